@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NetProtocolHelper : MonoBehaviour
+{
+	public void Stop()
+	{
+		base.StopAllCoroutines();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+public class RewardForm : MonoBehaviour {
+    public Reward m_reward;
+}

@@ -1,0 +1,5 @@
+public enum RANK_ACCURATE_STATUS
+{
+    FUZZY = 0,
+    ACCURATE = 1,
+}

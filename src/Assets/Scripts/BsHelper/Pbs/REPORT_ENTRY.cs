@@ -1,0 +1,5 @@
+public enum REPORT_ENTRY
+{
+    PLAYER = 0,
+    ALLIANCE = 1,
+}

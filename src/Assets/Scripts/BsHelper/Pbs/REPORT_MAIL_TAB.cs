@@ -1,0 +1,5 @@
+public enum REPORT_MAIL_TAB
+{
+    MAIL = 0,
+    REPORT = 1,
+}

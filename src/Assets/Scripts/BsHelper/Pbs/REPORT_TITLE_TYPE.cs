@@ -1,0 +1,7 @@
+public enum REPORT_TITLE_TYPE
+{
+    REASSIGN,
+    BATTLE,
+    RELIC,
+    INVALID,
+}

@@ -1,0 +1,7 @@
+public enum REPORT_TROOP_CATEGORY
+{
+	ground,
+	ranged,
+	mounted,
+	siege
+}

@@ -1,0 +1,8 @@
+public enum REQUIREMENT_STATUS
+{
+    OK = 0,
+    LACK_RESOURCE = 1,
+    LACK_ITEM = 2,
+    LACK_PRECONDITION = 3,
+    LACK_SKILL_LEVEL = 4
+}

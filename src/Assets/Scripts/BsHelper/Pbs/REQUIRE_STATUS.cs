@@ -1,0 +1,5 @@
+public enum REQUIRE_STATUS
+{
+    NOT_ENOUGH = 0,
+    ENOUGH = 1,
+}

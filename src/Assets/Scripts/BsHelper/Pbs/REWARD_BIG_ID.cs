@@ -1,0 +1,4 @@
+enum REWARD_BIG_ID
+{
+    GEM = 1
+}

@@ -1,0 +1,6 @@
+enum REWARD_GET_TYPE
+{
+    ALL = 0,
+    PART = 1,
+    ONLY_ONE = 2,
+}

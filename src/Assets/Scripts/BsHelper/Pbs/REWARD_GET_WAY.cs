@@ -1,0 +1,5 @@
+public enum REWARD_GET_WAY
+{
+    DRAW = 0,
+    ATTACK = 1,
+}

@@ -1,0 +1,6 @@
+public enum REWARD_WINDOW_GET_TYPE
+{
+    OPEN_CHEST = 1,
+    COMPOSE = 2,
+    DESTROY_EQUIP = 3
+}

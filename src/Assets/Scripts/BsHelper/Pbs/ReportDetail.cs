@@ -1,0 +1,51 @@
+public struct ReportDetail
+{
+    public const long INVAILD_ID = -1L;
+
+    public long m_id;
+    public long m_time;
+    public int m_type;
+    public string m_illust_icon_name;
+    public string m_title;
+    public string m_content;
+    public string m_desc;
+    public bool m_has_read;
+    public int m_category;
+    public string m_content_icon_name;
+    public int m_source_user_id;
+    public int m_source_city_id;
+    public Coord m_source_coord;
+    public int m_source_alliance_id;
+    public int m_source_wild_type;
+    public int m_source_wild_level;
+    public string m_source_user_name;
+    public string m_source_city_name;
+    public string m_source_alliance_name;
+    public string m_source_server_name;
+    public int m_source_sever_id;
+    public int m_source_kindom_id;
+    public int m_target_user_id;
+    public int m_target_city_id;
+    public Coord m_target_coord;
+    public int m_target_alliance_id;
+    public int m_target_wild_type;
+    public int m_target_wild_level;
+    public int m_target_wild_tile_type;
+    public string m_target_user_name;
+    public string m_target_city_name;
+    public string m_target_alliance_name;
+    public string m_target_server_name;
+    public int m_target_server_id;
+    public int m_target_kindom_id;
+    public float m_distance;
+    public bool m_is_self_active;
+    public int m_result;
+    public object m_param;
+    public string m_type_icon_name;
+    public string m_self_result_icon_name;
+    public string m_al_result_icon_name;
+    public int m_unread_num;
+    public int m_total_num;
+    public bool m_init;
+    public REPORT_DISPLAY_TYPE m_display_type;
+}

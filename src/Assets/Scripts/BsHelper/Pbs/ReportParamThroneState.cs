@@ -1,0 +1,4 @@
+public struct ReportParamThroneState
+{
+	public int m_time;
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+
+public struct ResourceListBrief
+{
+    public List<ResourceItemBrief> m_resource_list;
+}

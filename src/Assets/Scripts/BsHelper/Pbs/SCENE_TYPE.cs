@@ -1,0 +1,6 @@
+public enum SCENE_TYPE
+{
+    MAIN = 0,
+    WORLD_MAP = 1,
+    SERVER_MAP = 2
+}

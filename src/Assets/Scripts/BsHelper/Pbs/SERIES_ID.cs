@@ -1,0 +1,4 @@
+public enum SERIES_ID
+{
+    BASE = 1
+}

@@ -1,0 +1,6 @@
+public enum SKILL_STATUS
+{
+    NORMAL = 0,
+    LOCK = 1,
+    FULL = 2,
+}

@@ -1,0 +1,11 @@
+public enum LANGUAGE_TYPE
+{
+	ALL = -1,
+	ENGLISH ,
+	GERMAN ,
+	FRENCH ,
+	PORTUGUESE ,
+	SPAIN ,
+	RUSSIAN,
+    CHINESE,
+}

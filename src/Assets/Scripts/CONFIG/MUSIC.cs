@@ -1,0 +1,4 @@
+public enum MUSIC_ADD_TYPE
+{
+	LINER = 0,
+}

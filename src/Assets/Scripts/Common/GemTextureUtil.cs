@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GemTextureUtil : MonoBehaviour
+{
+
+	public int m_gem_num;
+}

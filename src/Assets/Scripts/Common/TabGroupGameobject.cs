@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TabGroupGameobject : MonoBehaviour
+{
+	public List<Transform> m_tab = new List<Transform>();
+
+	public void SetTab(Transform obj)
+	{
+		for (int i = 0; i < m_tab.Count; i++)
+		{
+			if (obj != null && m_tab[i] == obj)
+			{
+				Util.SetActive(m_tab[i], true);
+			}
+			else
+			{
+				Util.SetActive(m_tab[i], false);
+			}
+		}
+	}
+
+	public void SetTab(string obj)
+	{
+		for (int i = 0; i < m_tab.Count; i++)
+		{
+			if (!string.IsNullOrEmpty(obj) && m_tab[i].name == obj)
+			{
+				Util.SetActive(m_tab[i], true);
+			}
+			else
+			{
+				Util.SetActive(m_tab[i], false);
+			}
+		}
+	}
+}

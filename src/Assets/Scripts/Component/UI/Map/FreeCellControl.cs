@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class FreeCellControl : MonoBehaviour
+{
+	public virtual void Init ()
+	{
+	}
+	
+	public virtual void SetMapBlock ()
+	{
+	}
+}

@@ -1,0 +1,5 @@
+public enum LOTTERY_TYPE
+{
+    NORMAL = 1,
+    ACTIVE = 2
+};

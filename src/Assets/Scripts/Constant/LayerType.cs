@@ -1,0 +1,6 @@
+public enum LayerType
+{
+	Outside = 0,
+	Middle = 1,
+	Inside = 2,
+}

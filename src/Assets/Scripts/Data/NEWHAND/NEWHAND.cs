@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+public enum NEWHAND_ALLIANCE_STATUS
+{
+    HAS_QUIT,
+    JOIN_IN,
+    NOT_JOIN,
+};
+
+public enum PRE_DOWNLOAD_ORDER
+{
+   DRAGON_SENCE,
+   DRAGON_TRIAL,
+   IAP_PROMOTE,
+   WORLD_MAP_ASSET,
+   FREE_MAP_BUILD,
+   DECORATION,
+   NORMAL_DOWNLOAD = 10,
+   FORCE_DOWNLOAD = 11
+};

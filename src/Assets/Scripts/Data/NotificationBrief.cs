@@ -1,0 +1,11 @@
+public enum NOTIFICATION_STATUS
+{
+	CLOSE = 0,
+	OPEN_TEXT,
+	OPEN_SOUND_TEXT,
+}
+
+public enum NOTIFICATION_TYPE
+{
+	SPECIAL = 7,
+}

@@ -1,0 +1,6 @@
+using LuaInterface;
+
+public static class TestProtol
+{
+  public static LuaStringBuffer data;
+}

@@ -1,0 +1,10 @@
+public enum LogSeverity
+{
+	Log,
+	LogDebug,
+	LogInfo,
+	LogWarning,
+	LogAssert,
+	LogError,
+	LogException,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+class ChatItemContainer : MonoBehaviour
+{
+    public Chat m_chat;
+
+}
