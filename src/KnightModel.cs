@@ -236,7 +236,7 @@ public class KnightModel
 
             knight.m_march_buff_brief = new List<KnightBuffBrief>();
             GameBaseData.Knight GameDataKnight = new GameBaseData.Knight();
-            if (GameData.TryGetKnight(out GameDataKnight))
+            if (GameData.TryGetKnight(ref GameDataKnight))
             {
                 List<GameBaseData.Buff> knight_base_data_buff_list = GameDataKnight.b;
                 if (null != knight_base_data_buff_list)
@@ -296,12 +296,12 @@ public class KnightModel
         GameBaseData.KnightPos knight_pos = new GameBaseData.KnightPos();
         KnightPosition knight_position = new KnightPosition();
 
-        if (GameData.TryGetKnightPosById(id, out knight_pos))
+        if (GameData.TryGetKnightPosById(id, ref knight_pos))
         {
             knight_position.m_id = id;
             int descid = id - 1;
             DocmBaseData.KnightPosition docm_position = new DocmBaseData.KnightPosition();
-            if (DocmData.TryKnightPositionById(descid, out docm_position))
+            if (DocmData.TryKnightPositionById(descid, ref docm_position))
             {
                 knight_position.m_name = docm_position.name;
             }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Logic;
 using UnityEngine;
 
 public class SetGemMineCtl : WindowBaseCtl

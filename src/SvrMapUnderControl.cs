@@ -1,4 +1,5 @@
 using UnityEngine;
+using WorldTile = ServerBrief;
 
 public class SvrMapUnderControl : CellControl
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using DataAssist;
 using UnityEngine;
 
 public class AllianceThemeEventCtl : WindowBaseCtl

@@ -10,6 +10,24 @@ public class DocmBaseData
 {
 	public HashSet<string> m_has_init_set = new HashSet<string>();
 
+	// 建筑区域类型（BuildingAttribute.m_area_type）
+	public class AREA_ID
+	{
+		public const int ALL = 0;          // 全部区域
+		public const int LIVE = 1;         // 居住区
+		public const int PRODUCE = 2;      // 生产区
+		public const int DECORATION = 3;   // 装饰
+		public const int LAND_DEC = 4;     // 陆地装饰
+		public const int WATER_DEC = 5;    // 水面装饰
+		public const int FREE_MAP = 6;     // 自由地图
+	}
+
+	// 显示开关
+	public enum DisplayType
+	{
+		OPEN = 1,
+	}
+
 public struct Account : BaseData{
 	public string name;
 

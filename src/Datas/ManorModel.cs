@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DocmBaseData;
+using static DocmBaseData;
 
 //包括城堡、领地等战略要地的数据
 public class ManorModel

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 
 public struct MapTileBase {
+    public const int SERVER_TYPE_CITY_PLAYER = (int)SVR_WILD_TYPE.CITY;          //玩家城市
+    public const int SERVER_TYPE_MONSTER_NOVICE = (int)SVR_WILD_TYPE.MONSTER;     //普通怪物
+    public const int SERVER_TYPE_MONSTER_ELITE = (int)SVR_WILD_TYPE.ELITE_MONSTER; //精英怪物
+
     public int m_tile_id;                       //地块ID       
     public int m_block_id;                      //所在数据块ID
     public int m_server_type;                   //服务器类型

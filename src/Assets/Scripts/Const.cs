@@ -299,4 +299,292 @@ public class Const
 	{
 		return !Const.IS_RELEASE || Application.platform == RuntimePlatform.OSXEditor;
 	}
+
+	public const string ACTION_OPEN = "action_open";
+
+	public const string ACTION_CLOSE = "action_close";
+
+	public const string ACTION_REFRESH_WINDOW = "action_refresh_window";
+
+	public const string ACTION_REFRESH_STORE_WINDOW = "action_refresh_store_window";
+
+	public const string WINDOW_PLUGIN_BUFF = "Buff";
+
+	public const string WINDOW_PLUGIN_ERROR = "Error";
+
+	public const string WINDOW_PLUGIN_ALLIANCE_STORE = "AllianceStore";
+
+	public const string MSG_DEST_TYPE_DATA = "data";
+
+	// "status" of the Error window: a normal message
+	public const int ERROR_TIPS = 0;
+
+	// action types of the server (ACTION_TYPE)
+	public const int ACT_BUILD = (int)ACTION_TYPE.BUILD_UPGRADE;
+
+	public const int ACT_BUILD_DECORATION = 7;
+
+	public const int ACT_REMOVE_OBSTACLE = (int)ACTION_TYPE.REMOVE_OBSTACLE;
+
+	// requirement type of a resource
+	public const int REQ_RESOURCE = 1;
+
+	// upgrade_type of a building request paid with gems
+	public const int GEM_USE = 1;
+
+	public class ERROR_WINDOW_STATUS
+	{
+		public const int NEW_HAND = 0;
+	}
+
+	public class STATIC_FUNC_ID
+	{
+		public const int CASTLE = (int)BUILDING_FUNCTION_TYPE.CASTLE;
+	}
+
+	public enum MAIL_MAIN_LIST_TYPE
+	{
+		INDIVIDUAL = 0,
+		ALLIANCE = 1,
+		REPORT = 2,
+		SYSTEM = 3,
+		MULTI_MAIL = 4,
+		FOLLOW_US_INVITE = 5,
+		OPEN_THE_DOOR = 6,
+		RESPONSE_ALLIANCE = 7,
+		WORLD_INVITE = 8,
+		ALLIANCE_INVITE = 9,
+		SYSTEM_SEND = 10,
+		ENCOURAGE = 11,
+	}
+
+	public enum MAIL_OP_TYPE
+	{
+		MAIN_LIST = 0,
+		DETAIL_LIST = 1,
+	}
+
+	public enum MAIL_OPERATE_TYPE
+	{
+		DELETE = 0,
+		READ = 1,
+		STAR = 2,
+		UNSTAR = 3,
+		COLLECT_REWARD = 4,
+	}
+
+	public enum MAIL_MAIN_LIST_OP_TYPE
+	{
+		MAKE_INVALID = 5,
+	}
+
+	public enum MAIL_PRIORITY_LEVEL
+	{
+		UNREAD = 1,
+		HAS_REWARD = 2,
+	}
+
+	public enum FETCH_PAGE_TYPE
+	{
+		FIRST_PAGE = 1,
+	}
+
+	public enum MAIL_SEND_TYPE
+	{
+		PLAYER = 0,
+		ALLIANCE = 1,
+		FEEDBACK = 2,
+	}
+
+	// m_send_type of a mail of the server (MAIL_SEND_TYPE)
+	public enum MAIL_PLAYER_ID_SEND_TYPE
+	{
+		FACEBOOK = 2,
+		FEEDBACK = 4,
+		MAIL_MULTI = 6,
+	}
+
+	public enum WORLD_INVITE_MAIL_TYPE
+	{
+		ATTACK = 0,
+		SPY = 1,
+	}
+
+	public enum PU_EVENT_TYPE
+	{
+		MULTIPLE = 1,
+	}
+
+	public enum MAIL_JUMP_TYPE
+	{
+		NONE = 0,
+		OPEN_URL = 1,
+		OPEN_IAP = 2,
+		OPEN_EVENT = 3,
+		OPEN_PLAYERINFO = 4,
+		OPEN_URL_BASE64 = 5,
+		OPEN_HELP_VIEW = 6,
+	}
+
+	// icon ids of ICON_TYPE.MAIL_ICON
+	public enum MAIL_PHOTO_TYPE
+	{
+		REPORT = 1,
+		ALLIANCE_INVITE = 2,
+		CHATACTION_MAIL = 3,
+		ATTACK_CITY = 4,
+		INVITE = 5,
+		MULTI_MAIL = 6,
+		FACEBOOK = 7,
+		RESPONSE = 8,
+	}
+
+	// label ids of DocmData
+	public enum MAIL_MAIN_LIST_TITLE_LABEL
+	{
+		REPORT = 1,
+		WORLD_INVITE = 2,
+	}
+
+	public enum MAIL_SECOND_LIST_TITLE_LABEL
+	{
+		WORLD_INVITE_INFO = 3,
+		ATTACK_INVITE_INFO = 4,
+	}
+
+	public enum WORLD_CONTENT_COLOR_LABEL
+	{
+		ALLIANCE_NAME = 1,
+	}
+
+	// doc ids of the mails of the server
+	public enum MAIL_DOCM_ID
+	{
+		GIVE_GIFT = 1,
+		GIVE_FOR_FREE = 2,
+		GIVE_GIFT_PICK = 3,
+		NO_POWER = 4,
+		TITLE_DONE = 5,
+		FEEDBACK_REPLY = 6,
+		ATTACKED_ACTION = 7,
+		ATTACKING_ACTION = 8,
+		ATTACKED_ACTION_RST_DEF = 9,
+		ATTACKED_ACTION_RST_ATTACK = 10,
+		ATTACKING_ACTION_RST_DEF = 11,
+		ATTACKING_ACTION_RST_ATTACK = 12,
+		WORLD_INVITE_5 = 13,
+		WORLD_INVITE_6 = 14,
+		SPY_ACTION = 15,
+		SPY_ACTION_RST_DEF = 16,
+		SPY_ACTION_RST_ATTACK = 17,
+		ASSEMBLE_NOTIFICATION_1 = 18,
+		NOT_IN_ALLIANCE = 19,
+		INVITED_BY_ALLIANCE = 20,
+		WORLD_INVITE_1 = 21,
+		WORLD_INVITE_2 = 22,
+		WORLD_INVITE_3 = 23,
+		WORLD_INVITE_4 = 24,
+		WORLD_INVITE_MARCHRETREAT = 25,
+		SPY_COUNT_DOWN = 26,
+		ASSEMBLE_NOTIFICATION_1_RST = 27,
+		ATTACK_ENG_1 = 28,
+		ATTACK_ENG_2 = 29,
+		REDEYE_ATTACK_ENG = 30,
+		LORDTITLE_ASSIGN = 31,
+		LORDTITLE_TAKEN = 32,
+		GIFT_RECEIVE = 33,
+		NEWBIE_NEXT_DAY = 34,
+		THANK_YOU = 35,
+	}
+
+	public enum RallySide
+	{
+		RALLY_ATTACK = 0,
+		RALLY_DEFEND = 1,
+		RALLY_COMBAIND = 2,
+	}
+
+	public enum RankType
+	{
+		TYPE_RANK = 0,
+		TYPE_ALLIANCE = 1,
+	}
+
+	// request types (queues) of MdNetParam
+	public enum NetGroup
+	{
+		REPORT = 12,
+	}
+
+	public enum AjaxType
+	{
+		RANK = 5,
+		SVR_RALLY_WAR_INFO = 6,
+		SVR_RALLY_HISTORY = 7,
+	}
+
+	// ids of the basic factors of GameData
+	public enum BasicFactor
+	{
+		FACTOR_RANK_MAX_LIST = 1,
+		FACTOR_RANK_REQUEST = 2,
+		FACTOR_RANK_DRAG_SHOW = 3,
+	}
+
+	public enum ShowTroopType
+	{
+		NOT_KNOW_NUM = 0,
+	}
+
+	public enum ThemeEvent
+	{
+		NORMAL = 0,
+		THEME_EVENT = 1,
+	}
+
+	public enum EventListType
+	{
+		THEME_TASK_1 = 1,
+		THEME_TASK_2 = 2,
+	}
+
+	public enum SceneType : uint
+	{
+		SCENE_TYPE_MAIN_CITY = 1,
+		SCENE_TYPE_WOW_MAIN_CITY = 2,
+	}
+
+	public enum REMOVE_TYPE
+	{
+		NORMAL = 0,
+		USE_ITEM = 1,
+		BUY_AND_USE_ITEM = 2,
+	}
+
+	public enum REQUEST_CALL_BACK
+	{
+		SUCCESS = 0,
+	}
+
+	public enum CHEST_TYPE
+	{
+		LAND = 1,
+		EXP_CHEST = 2,
+	}
+
+	public enum BUILDING_IDS
+	{
+		JAIL_1 = BUILDING_ID.JAIL,
+	}
+
+	// the mail list an invite mail is kept in
+	public class MailToId
+	{
+		public const int SYSTEM = (int)MAIL_MAIN_LIST_TYPE.SYSTEM;
+	}
+
+	public enum ITEM_CID
+	{
+		DRAGON_EXECUTE = 1,
+	}
 }

@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 public static class GameData
 {
+    // game_basic 中的参数id
+    public enum PDI
+    {
+        MAX_MARCH_DISTANCE = 26,    // 最远行军距离
+    }
+
     private static GameBaseData m_base_data = new GameBaseData();
 
     public static void Init()

@@ -2,6 +2,42 @@ using System.Collections.Generic;
 
 public class GameBaseData
 {
+    // 资源类型与资源产量信息（[产量, 消耗, 容量]）的下标
+    public class Resource
+    {
+        public const int TYPE_MONEY = (int)RESOURCE_ID.GOLD;
+        public const int TYPE_FOOD = (int)RESOURCE_ID.FOOD;
+        public const int TYPE_WOOD = (int)RESOURCE_ID.WOOD;
+        public const int TYPE_STONE = (int)RESOURCE_ID.STRONE;
+        public const int TYPE_ORE = (int)RESOURCE_ID.ORE;
+
+        public const int IDX_PRODUCTION = 0;
+        public const int IDX_UPKEEP = 1;
+        public const int IDX_CAPACITY = 2;
+    }
+
+    public class Action
+    {
+        public enum ACTION_TYPE
+        {
+            ACT_RESEARCH = global::ACTION_TYPE.RESEARCH,
+        }
+    }
+
+    // game_basic / game_basic_range 中的id
+    public enum BasicId
+    {
+        BASIC_ICON_ID_ES = BASIC_RANGE_TYPE.RANGE_PLAYER_ICON_ID,  // 玩家头像id范围
+        DAILY_ALLIANCE_LOYAL = 30,                                  // 每日联盟忠诚度上限
+    }
+
+    // 国家信息
+    public struct CountryInfo
+    {
+        public int id;
+        public string name;
+    }
+
     public struct Reward:BaseData
     {
         public List<int> list;
@@ -38,6 +74,12 @@ public class GameBaseData
     
     public struct Buff : BaseData
     {
+        // list : [id, 数值, ?, 数值类型, 是否显示]
+        public const int IDX_ID = 0;
+        public const int IDX_VAL = 1;
+        public const int IDX_TYPE = 3;
+        public const int TYPE_INTEGER = 0;     // 数值类型：整数（否则为万分比）
+
         public List<int> list;
 
         public bool TryParse(JSONObject json)
@@ -1076,6 +1118,8 @@ public class GameBaseData
     
     public struct Research:BaseData
     {
+        public const int RESEARCH_IN_USE = 1;  // a.a3 : 研究项使用中
+
         public Attribute a;
         public Requirements r;
         public Bonus b;
@@ -1432,6 +1476,10 @@ public class GameBaseData
         public Attribute a;
         public Requirements r;
         public Bonus b;
+
+        public Attribute manipulate { get { return a; } }
+        public Requirements required { get { return r; } }
+        public Bonus effect { get { return b; } }
         public bool TryParse(JSONObject json)
         {
             if (json == null || !json.IsTable())
@@ -1458,6 +1506,7 @@ public class GameBaseData
         {
             public int a0;
             public int a1;
+            public int max_point { get { return a1; } }
             public bool TryParse(JSONObject json)
             {
                 if (json == null || !json.IsTable())
@@ -1478,6 +1527,7 @@ public class GameBaseData
         public struct Bonus:BaseData
         {
             public List<BuffDict> b0;
+            public List<BuffDict> buff { get { return b0; } }
             public bool TryParse(JSONObject json)
             {
                 if (json == null || !json.IsTable())
@@ -1499,6 +1549,7 @@ public class GameBaseData
     public struct ShowSkill:BaseData
     {
         public int a;
+        public int id { get { return a; } }
         public bool TryParse(JSONObject json)
         {
             if (json == null || !json.IsTable())
@@ -1781,6 +1832,10 @@ public class GameBaseData
         public Attribute a;
         public Condition o;
         public GetReward r;
+
+        public Attribute grouping { get { return a; } }
+        public Condition target { get { return o; } }
+        public GetReward reward { get { return r; } }
         public bool TryParse(JSONObject json)
         {
             if (json == null || !json.IsTable())
@@ -1811,6 +1866,8 @@ public class GameBaseData
             public int a3;
             public string a4;
             public string a5;
+            public int prequel { get { return a1; } }           // 前置任务
+            public int recommend_order { get { return a2; } }   // 推荐顺序
             public bool TryParse(JSONObject json)
             {
                 if (json == null || !json.IsTable())
@@ -1841,6 +1898,9 @@ public class GameBaseData
             public int a0;
             public int a1;
             public int a2;
+            public int condition_type { get { return a0; } }
+            public int condition_id { get { return a1; } }
+            public int condition_value { get { return a2; } }
             public bool TryParse(JSONObject json)
             {
                 if (json == null || !json.IsTable())
@@ -1864,6 +1924,8 @@ public class GameBaseData
         {
             public int a0;
             public RewardList a1;
+            public int get_type { get { return a0; } }
+            public RewardList reward_list { get { return a1; } }
 
             public bool TryParse(JSONObject json)
             {

@@ -40,7 +40,7 @@ public class CitywallView : BuildingBaseView {
 		play_tween = m_trans.GetComponent<UIPlayTween>();
 		m_ui_container.Prepare(needAddWidgetObj);
 		DynamicLoadNode ();
-		m_train_list_inst.Init (m_ui_container ["heal_list_panel"].transform, m_ui_container ["heal_list_root"].transform, null);
+		m_train_list_inst.Init (m_ui_container ["heal_list_panel"].transform, m_ui_container ["heal_list_root"].transform, (GameObject)null);
 	}
 
 	public void DynamicLoadNode() {

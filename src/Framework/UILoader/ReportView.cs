@@ -152,8 +152,8 @@ public partial class ReportView : WindowBaseView {
 			UiUtil.SetVipLevelIcon(m_ui_container[page_name]["king_info_root"]["king_vip_icon"].transform, (int)tmp_report_param.m_king_vip_level, true, false);
 		}
 		string throne_alocation = string.Empty;
-		DocmBaseData.World throne_data;
-		if (DocmData.TryGetWorldById(tmp_report_param.m_throne_sid, out throne_data)) {
+		DocmBaseData.World throne_data = default(DocmBaseData.World);
+		if (DocmData.TryGetWorldById(tmp_report_param.m_throne_sid, ref throne_data)) {
 			throne_alocation = throne_data.svr_name;
 		}
 		m_ui_container[page_name]["king_info_root"]["king_desc"].text = DocmData.GetEscLabel(38352, throne_alocation);

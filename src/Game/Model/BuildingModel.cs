@@ -2,15 +2,25 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Gamer;
-using DocmBaseData;
-using GameBaseData;
+using static DocmBaseData;
+using static GameBaseData;
 
 /// <summary>
 /// 散装信息管理器
 /// </summary>
 public class BuildingModel
 {
+    // function types (BUILDING_FUNCTION_TYPE numbers) other windows look buildings up by
+    public enum BUILDING_BH_CODE
+    {
+        LORDINFO = BUILDING_FUNCTION_TYPE.CASTLE,
+    }
+
+    public enum BuilingType
+    {
+        Altar = BUILDING_FUNCTION_TYPE.ALTAR,
+    }
+
     /// <summary>
     /// KEY:building
     /// </summary>

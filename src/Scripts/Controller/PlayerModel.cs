@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Debuger = SimpleDebuger;
+// using Debuger = SimpleDebuger;  (Debuger is the global SimpleDebuger now)
 
 public class HeroUpgradeTipHelper : MonoBehaviour
 {
@@ -103,8 +103,8 @@ public class PlayerModel
         if (CanLevelUp())
         {
             PlayerDetail player_detail = PlayerModel.GetSelfPlayerDetail();
-            GameBaseData.LordExp next_lord_exp;
-            if (GameData.TryGetLordExpById(player_detail.m_level + 2, out next_lord_exp))
+            GameBaseData.LordExp next_lord_exp = default(GameBaseData.LordExp);
+            if (GameData.TryGetLordExpById(player_detail.m_level + 2, ref next_lord_exp))
             {
                 if (player_detail.m_exp >= next_lord_exp.a0)
                     return true;
@@ -131,8 +131,8 @@ public class PlayerModel
     {
         int min_icon_id = 0;
         int max_icon_id_ = 0;
-        GameBaseData.BasicRange icon_id_range;
-        if (GameData.TryGetBasicRangeById((int)GameBaseData.BasicId.BASIC_ICON_ID_ES, out icon_id_range))
+        GameBaseData.BasicRange icon_id_range = default(GameBaseData.BasicRange);
+        if (GameData.TryGetBasicRangeById((int)GameBaseData.BasicId.BASIC_ICON_ID_ES, ref icon_id_range))
         {
             min_icon_id = icon_id_range.list[0];
             max_icon_id_ = icon_id_range.list[1];
@@ -193,8 +193,8 @@ public class PlayerModel
             player_detail.m_status = (int)data["status"].l;
             player_detail.m_exp = (int)data["exp"].l;
             player_detail.m_level = (int)data["level"].l;
-            GameBaseData.LordExp level_up_exp;
-            if (GameData.TryGetLordExpById(player_detail.m_level + 1, out level_up_exp))
+            GameBaseData.LordExp level_up_exp = default(GameBaseData.LordExp);
+            if (GameData.TryGetLordExpById(player_detail.m_level + 1, ref level_up_exp))
             {
                 player_detail.m_level_up_exp = (int)level_up_exp.a0;
             }
@@ -294,8 +294,8 @@ public class PlayerModel
             lord_exp_list = GameData.GetLordExpList();
             player_detail.m_top_level = lord_exp_list.Count - 1;
             player_detail.m_total_point = 0;
-            GameBaseData.LordExp cur_lord_exp;
-            if (GameData.TryGetLordExpById(player_detail.m_level, out cur_lord_exp))
+            GameBaseData.LordExp cur_lord_exp = default(GameBaseData.LordExp);
+            if (GameData.TryGetLordExpById(player_detail.m_level, ref cur_lord_exp))
             {
                 player_detail.m_total_point = cur_lord_exp.a1;
             }
@@ -309,10 +309,10 @@ public class PlayerModel
             {
                 if (player_detail.m_level < player_detail.m_top_level)
                 {
-                    GameBaseData.LordExp next_level_exp;
-                    GameBaseData.LordExp cur_level_exp;
-                    if (GameData.TryGetLordExpById(player_detail.m_level + 1, out next_level_exp) &&
-                    GameData.TryGetLordExpById(player_detail.m_level, out cur_level_exp))
+                    GameBaseData.LordExp next_level_exp = default(GameBaseData.LordExp);
+                    GameBaseData.LordExp cur_level_exp = default(GameBaseData.LordExp);
+                    if (GameData.TryGetLordExpById(player_detail.m_level + 1, ref next_level_exp) &&
+                    GameData.TryGetLordExpById(player_detail.m_level, ref cur_level_exp))
                     {
                         player_detail.m_next_level_exp = (int)(next_level_exp.a0 - cur_level_exp.a0);
                         // 当前等级已获得的经验 = 玩家经验 - 当前等级需要的累计经验,所以要减去

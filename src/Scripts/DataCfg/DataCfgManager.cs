@@ -2,7 +2,6 @@ using JsonFx.Json;
 using Pathfinding.Ionic.Zip;
 
 using UnityEngine;
-using CChessProtocol;
 
 public class DataTable
 {
@@ -16,6 +15,60 @@ public class DataTable
     public int m_sid;
     public long m_request_seq_num; // 请求流水号
     public int m_merge_type; // 0-merge 原有数据 1-全量数据
+
+    // 城墙训练界面使用的定义
+    public enum BUILDING_ID
+    {
+        CITY_WALL = global::BUILDING_ID.DEFENSE_IRON,
+    }
+
+    public enum ACTION_CATEGORY
+    {
+        TRAIN = global::ACTION_CATEGORY.TRAIN,
+    }
+
+    // 需求检查结果（DataUtil.GetRequireCheckResult）
+    public enum REQUIREMENT_STATE
+    {
+        RELY = 2,       // 缺少道具
+        LOCK = 3,       // 前置条件不满足
+    }
+
+    // 需求类型（Requirement.m_type）
+    public enum RESOURCE_REQIREMENT_TYPE
+    {
+        MATERIAL = 3,       // 资源
+        TROOP = 6,          // 人口
+        BUILDING = 7,       // 建筑等级
+        STUDY = 8,          // 研究等级
+        LODGE = 31,         // 某类建筑的等级
+        CITY_LEVEL = 38,    // 时代
+        ACHIEVLEVEL = 45,   // 龙等级
+    }
+
+    public enum RESOURCE_REQUIRE_ID
+    {
+        COIN = RESOURCE_ID.GOLD,
+        FOOD = RESOURCE_ID.FOOD,
+    }
+
+    public enum WindowName
+    {
+        TROOP_TRAINING_POP,
+        ERROR,
+    }
+
+    public static string WindowNameString(WindowName name)
+    {
+        switch (name)
+        {
+            case WindowName.TROOP_TRAINING_POP:
+                return "TroopTrainingPop";
+            case WindowName.ERROR:
+                return "Error";
+        }
+        return name.ToString();
+    }
 }
 
 public class DataTableBrief

@@ -68,6 +68,8 @@ public enum STATUS
 {
   ATTACKER = 0,
   DEFENDER = 1,
+  NORMAL = 0,
+  TRAIN = 2,
 }
 
 public enum SVR_WILD_TYPE
@@ -227,6 +229,9 @@ public enum TASK_STATUS
   PROGRESS_UPDATE = 2,
   NEW = 4,
   NEW_UPDATE = 8,
+  DOING = 0,
+  COMPLETE = 16,
+  WAITING_COMPLETE = 32,
 }
 
 public enum TASK_STYLE
@@ -446,6 +451,7 @@ public enum TROOP_BUFF_CATEGORY
   dragon = 1,
   equipment = 2,
   others = 3,
+  MAX = 4,
 }
 
 public enum TROOP_CATEGORY
@@ -483,6 +489,8 @@ public enum ThemeEventStatus
   PREVIEW = 0,
   GOING = 1,
   END = 2,
+  FORECAST = PREVIEW,
+  START_IN = PREVIEW,
 }
 
 public enum ThreadCount
@@ -540,12 +548,6 @@ internal enum URL_TYPE
   account_url = 2,
   socket_url = 3,
   init_url = 4,
-}
-
-public enum UniWebViewOrientation
-{
-  Portrait = 0,
-  LandScape = 1,
 }
 
 public enum VIP_PAGE

@@ -118,6 +118,10 @@ public struct SoulEquip
 
 public struct SpaceInfo
 {
+  // space types of m_type (0 a building)
+  public const int BUILD_DECORATE = 1;
+  public const int DECORATE_BIG = 2;
+
   public int m_id;
   public int m_status;
   public long m_timeleft;
@@ -365,6 +369,12 @@ public struct TroopBrief
 
 public struct TroopBuff
 {
+  // buff kinds of BuffModel.GetTotalTroopBuffById (its knight: 0 none)
+  public static class eBuffType_ST
+  {
+    public const int eBuffType_ST__HospitalHeal = 0;
+  }
+
   public float m_troop_attack_buff;
   public float m_troop_defense_buff;
   public float m_troop_life_buff;
@@ -415,6 +425,12 @@ public struct TroopInfo
 
 public struct TroopSize
 {
+  // troop types of m_troop_type, as TROOP_TRAP_CATEGORY
+  public enum TroopType
+  {
+    Normal = (int)TROOP_TRAP_CATEGORY.TROOP,
+  }
+
   public int m_id;
   public string m_name;
   public int m_num;

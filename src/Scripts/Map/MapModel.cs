@@ -5,6 +5,21 @@ using System.Collections.Generic;
 
 public class MapModel
 {
+    // server types of a world map tile (MapTileBase.m_server_type), as SVR_WILD_TYPE where they meet
+    public enum ServerMapTileType
+    {
+        TILE = 0,
+        CITY_TILE = 1,
+        MONSTER = 3,
+        BEAST_TILE = 4,
+        WAR = 6,
+        KING_TILE = 8,
+        WORLD_BOSS_MONSTER = 9,
+        SUPER_TILE = 12,
+        MAILCITY_TILE = 13,
+        VOLCANO_BEAST_TILE = 14,
+    }
+
     // 已请求/制造/经过的地区[请求服务器+本地制造]
     static private Dictionary<int, long> m_block_had_load = new Dictionary<int, long>();
 

@@ -67,7 +67,7 @@ public class CityModel
     {
         List<SpaceInfo> list = new List<SpaceInfo>();
         
-        List<ActionDetail> build_task_list = ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
+        List<ActionDetail> build_task_list = ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
         int recommend_pos = -1;
         bool age_changing = IsAgeChanging();
 
@@ -82,8 +82,8 @@ public class CityModel
             }
         }
 
-        build_task_list.AddRange(ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_TRANS, 0));
-        build_task_list.AddRange(ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_CLEAR, 0));
+        build_task_list.AddRange(ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_TRANS, 0));
+        build_task_list.AddRange(ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_CLEAR, 0));
 
         // 市内建筑列表
         DataTable city_table = DataManager.GetTable("svr_city_list");
@@ -152,7 +152,7 @@ public class CityModel
         else
         {
             // 通过行为队列建造的
-            List<ActionDetail> task_list = ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
+            List<ActionDetail> task_list = ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
             for (int i = 0; i < task_list.Count; i++)
             {
                 ActionDetail task = task_list[i];
@@ -194,9 +194,9 @@ public class CityModel
 
     public static SpaceInfo GetOneSpaceInfo(int id)
     {
-        List<ActionDetail> build_task_list = ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
-        build_task_list.AddRange(ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_TRANS, 0));
-        build_task_list.AddRange(ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_BUILDING_CLEAR, 0));
+        List<ActionDetail> build_task_list = ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_UPGRADE, 0);
+        build_task_list.AddRange(ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_TRANS, 0));
+        build_task_list.AddRange(ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_BUILDING_CLEAR, 0));
 
         int recommend_pos = QuestModel.GetRecommendedBuildingPos();
         bool age_changing = IsAgeChanging();
@@ -230,7 +230,7 @@ public class CityModel
 
     public static bool IsAgeChanging()
     {
-        int castle_max_level = BuildingModel.GetMaxLevelByFunction(BUILDING_FUNCTION_TYPE.TYPE_CASTLE);
+        int castle_max_level = BuildingModel.GetMaxLevelByFunction((int)BUILDING_FUNCTION_TYPE.TYPE_CASTLE);
         int player_age = PlayerModel.Age();
         int building_max_level = BuildingModel.GetCastleMaxLevelByAge(player_age);
         if (castle_max_level > building_max_level)
@@ -373,7 +373,7 @@ public class CityModel
             ActionParamBuild param = (ActionParamBuild)task.m_param;
             if (param.m_place_id == id)
             {
-                if (task.m_action_type == ACTION_TYPE.ACTION_BUILDING_CLEAR)
+                if (task.m_action_type == (int)ACTION_TYPE.ACTION_BUILDING_CLEAR)
                 {
                     info.m_status = 6;
                 }
@@ -447,7 +447,7 @@ public class CityModel
         //祭坛
         if (101 == space_info.m_function_type)
         {
-            List<ActionDetail> task_list = ActionModel.GetActionDetailList(ACTION_TYPE.ACTION_SACRIFICE, 0);
+            List<ActionDetail> task_list = ActionModel.GetActionDetailList((int)ACTION_TYPE.ACTION_SACRIFICE, 0);
             if (task_list.Count > 0)
             {
                 ActionDetail task = task_list[0];
@@ -535,10 +535,10 @@ public class CityModel
 
         switch(space_info.m_function_type)
         {
-            case BUILDING_FUNCTION_TYPE.TYPE_BARRACK:
-            case BUILDING_FUNCTION_TYPE.TYPE_STABLE:
-            case BUILDING_FUNCTION_TYPE.TYPE_WORKSHOP:
-            case BUILDING_FUNCTION_TYPE.TYPE_MAGIC_TOWER:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_BARRACK:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_STABLE:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_WORKSHOP:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_MAGIC_TOWER:
                 {
                     extra_bubble_type = 0;
                     bool has_healing_troop = TrainModel.HasTrainingTroop();
@@ -548,7 +548,7 @@ public class CityModel
                     }
                 }
                 break;
-            case BUILDING_FUNCTION_TYPE.TYPE_DEFENSE_WALL:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_DEFENSE_WALL:
                 {
                     extra_bubble_type = 0;
                     if (CityWallModel.IsTrainAvailable())
@@ -568,7 +568,7 @@ public class CityModel
                 }
                 break;
 
-            case BUILDING_FUNCTION_TYPE.TYPE_DRAGON_TRIAL:
+            case (int)BUILDING_FUNCTION_TYPE.TYPE_DRAGON_TRIAL:
                 {
                     DragonTrialBaseInfo base_info = DragonTrialModel.GetDragonTrialBaseInfo();
                     if (DragonTrialModel.GetRegularGiftData().m_have_regular_gift)
@@ -624,7 +624,7 @@ public class CityModel
         mutex_extra = true;
 
         // 研究
-        if (BUILDING_FUNCTION_TYPE.TYPE_TALENT == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_TALENT == function_type)
         {
             if (ResearchModel.HasResearching())
             {
@@ -633,8 +633,8 @@ public class CityModel
         }
 
         // 训练
-        if (BUILDING_FUNCTION_TYPE.TYPE_BARRACK <= function_type 
-            && function_type <= BUILDING_FUNCTION_TYPE.TYPE_MAGIC_TOWER)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_BARRACK <= function_type 
+            && function_type <= (int)BUILDING_FUNCTION_TYPE.TYPE_MAGIC_TOWER)
         {
             bool has_healing_troop = TrainModel.HasTrainingTroop(function_type);
             if (has_healing_troop)
@@ -649,7 +649,7 @@ public class CityModel
         }
 
         // 医院
-        if (BUILDING_FUNCTION_TYPE.TYPE_HOSPITAL == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_HOSPITAL == function_type)
         {
             bool has_healing_troop = HospitalModel.HasHealingTroop();
             if (has_healing_troop)
@@ -677,7 +677,7 @@ public class CityModel
         }
 
         // 城墙伤兵、训练
-        if (BUILDING_FUNCTION_TYPE.TYPE_DEFENSE_WALL == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_DEFENSE_WALL == function_type)
         {
             if (CityWallModel.IsHealing() || CityWallModel.IsTraining())
             {
@@ -686,7 +686,7 @@ public class CityModel
         }
         
         // 骑士小屋
-        if (BUILDING_FUNCTION_TYPE.TYPE_TOWER == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_TOWER == function_type)
         {
             List<KnightDetail> knight_list = KnightModel.GetAssignKnightList();
             foreach (KnightDetail detail in knight_list)
@@ -698,7 +698,7 @@ public class CityModel
             }
         }
         //龙巢
-        if (BUILDING_FUNCTION_TYPE.TYPE_DRAGONHOUSE == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_DRAGONHOUSE == function_type)
         {
             if (DragonModel.IsSelfDragonUnlock())
             {
@@ -721,7 +721,7 @@ public class CityModel
             }
         }
         //大法师塔
-        if (BUILDING_FUNCTION_TYPE.TYPE_CITYHALL == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_CITYHALL == function_type)
         {
             List<EventBrief> vecEventBrief = EventModel.GetEventBriefList();
             int bossReawardsCount = 0;
@@ -750,7 +750,7 @@ public class CityModel
             }
         }
         //宝石矿
-        if (BUILDING_FUNCTION_TYPE.TYPE_GEM_MINE == function_type)
+        if ((int)BUILDING_FUNCTION_TYPE.TYPE_GEM_MINE == function_type)
         {
             int digging_status = GemMineModel.GetDiggingStatus();
             if (digging_status == 1)

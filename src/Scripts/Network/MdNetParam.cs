@@ -24,6 +24,21 @@ using UnityEngine;
 /// 协议参数类实现，对于所有protocol都适用
 public class MdNetParam : NetParam
 {
+    // 请求参数名
+    public const string KEY0 = "key0";
+    public const string KEY1 = "key1";
+    public const string KEY2 = "key2";
+    public const string KEY3 = "key3";
+    public const string KEY4 = "key4";
+    public const string KEY5 = "key5";
+
+    // 请求队列类型：否/是
+    public enum NY
+    {
+        No = 0,
+        Yes = 1,
+    }
+
     public int refresh_type; //refresh button in mail pannel,you should put your code in your own SvrObj' new_mail code
 
     //目前所有协议都加密
@@ -32,7 +47,7 @@ public class MdNetParam : NetParam
 
     #region Params
 
-    public MdNetParam(string host, string command, int request_type
+    public MdNetParam(string host, string command = "", int request_type = 0
         , bool can_abandon = false
         , bool abandon_other = false
         , bool is_socket = false

@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 public class DocmData
 {
+    // doc_label 中的文本id
+    public enum LABEL
+    {
+        PER_2 = 8,      // "a/b"
+    }
+
     private static DocmBaseData data = new DocmBaseData();
 
     public static void Init()

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using EMatterType = MatterType;
 
 public class DragonModel
 {
+    // the dragon's status (DRAGON_STATUS) once it is unlocked and at home
+    public const int DRAGON_STATUS_UNLOCK = (int)DRAGON_STATUS.NORMAL;
 
     static long m_user_update_seq = 0;
 
@@ -102,7 +105,7 @@ public class DragonModel
         DragonDetail detail = new DragonDetail();
         detail.m_name = json["name"].str;
         detail.m_level = (int)json["lv"].l;
-        detail.m_top_level = BuffModel.GetTotalBuff(BUFF_TYPE.kDragonMaxLevelChange);
+        detail.m_top_level = BuffModel.GetTotalBuff((int)BUFF_TYPE.kDragonMaxLevelChange);
         detail.m_exp = (int)json["exp"].l;
         if (detail.m_level == 0)
         {
@@ -180,7 +183,7 @@ public class DragonModel
         }
         int max_energy = UserData.GetHeroMaxEnergy();
         int cur_energy = UserData.GetHeroEnergy();
-        float weak_ratio = GameData.GetBasicFactor(BUFF_TYPE.kHeroWeak) / 10000f;
+        float weak_ratio = GameData.GetBasicFactor((int)BUFF_TYPE.kHeroWeak) / 10000f;
         if (weak_ratio <= 0)
             weak_ratio = 0.2f;
         if (cur_energy / (float)max_energy > weak_ratio)
@@ -453,7 +456,7 @@ public class DragonModel
     {
         long exp = GetSelfDragonExp();
         int cur_level = GetSelfDragonLevel();
-        int top_lv = BuffModel.GetTotalBuff(BUFF_TYPE.kDragonMaxLevelChange);
+        int top_lv = BuffModel.GetTotalBuff((int)BUFF_TYPE.kDragonMaxLevelChange);
         if (exp >= GetDragonLevelExp(top_lv))
         {
             return (cur_level < top_lv);
@@ -478,7 +481,7 @@ public class DragonModel
         {
             long exp = GetSelfDragonExp();
             int cur_level = GetSelfDragonLevel();
-            int top_lv = BuffModel.GetTotalBuff(BUFF_TYPE.kDragonMaxLevelChange);
+            int top_lv = BuffModel.GetTotalBuff((int)BUFF_TYPE.kDragonMaxLevelChange);
             if (cur_level <= (top_lv - 2) && exp >= GetDragonLevelExp(cur_level + 2))
                 return true;
             else
@@ -491,7 +494,7 @@ public class DragonModel
     public static bool HasReachedMaxLevel()
     {
         int cur_level = GetSelfDragonLevel();
-        int top_lv = BuffModel.GetTotalBuff(BUFF_TYPE.kDragonMaxLevelChange);
+        int top_lv = BuffModel.GetTotalBuff((int)BUFF_TYPE.kDragonMaxLevelChange);
         return cur_level >= top_lv;
     }
 
@@ -499,7 +502,7 @@ public class DragonModel
     {
         long exp = GetSelfDragonExp() + more_exp;
         int cur_level = GetSelfDragonLevel();
-        int top_lv = BuffModel.GetTotalBuff(BUFF_TYPE.kDragonMaxLevelChange);
+        int top_lv = BuffModel.GetTotalBuff((int)BUFF_TYPE.kDragonMaxLevelChange);
         if (exp >= GetDragonLevelExp(top_lv))
         {
             return (cur_level < top_lv);

@@ -4,6 +4,33 @@ using UnityEngine;
 
 public static class DataUtil
 {
+	// 需求类型（Requirement.m_type）
+	public const int REQ_ITEM = 0;
+	public const int REQ_RESOURCE = 3;
+	public const int REQ_POPULATION = 6;
+
+	// 需求检查结果（GetRequireCheckResult）：0 全部满足，3 前置条件不满足
+	public const int REQ_CAN_TRAIN = 0;
+	public const int REQ_TRAINED = 3;
+
+	// 参数名
+	public const string TYPE = "type";
+
+	// 表中图标类型
+	public static class eTableIconType
+	{
+		public const ICON_TYPE HERO_SKILL = ICON_TYPE.HERO_SKILL;
+		public const ICON_TYPE DRAGON_SKILL = ICON_TYPE.DRAGON_SKILL;
+		public const ICON_TYPE DRAGON_MONSTER_SKILL = ICON_TYPE.MONSTER_SKILL;
+	}
+
+	// ICON_MISSING 类型中的图标id
+	public enum MISSING_NAME
+	{
+		TRIANGLE_RED = 141,
+		TRIANGLE_GREEN = 142,
+	}
+
 	public static List<Reward> ParseRewardList(GameBaseData.RewardList data)
 	{
 		return DataUtil.ParseRewardList(data.list);

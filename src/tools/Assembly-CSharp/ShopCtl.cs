@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using SeqType = ResetButton.Type;
+// using SeqType = ResetButton.Type;  (SeqType is a global class)
 
 public class ShopCtl : WindowBaseCtl
 {

@@ -59,6 +59,17 @@ public struct EventRewardTipDetail
 
 public static class EventModel
 {
+    // EventBrief.m_event_status of an event that is over (EventStatus.CLOSED)
+    public const int STAUS_END = EventStatus.CLOSED;
+
+    // EventBrief.m_event_type of the challenge events
+    public enum EventType
+    {
+        CHALLENGE_TYPE0 = 0,
+        CHALLENGE_TYPE1 = 1,
+        CHALLENGE_TYPE2 = 2,
+    }
+
     static long last_broadcast_opening_time;
     static List<EventBrief> m_last_list_tips = new List<EventBrief>();
     static bool m_has_checked = false;

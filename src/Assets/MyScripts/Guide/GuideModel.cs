@@ -347,8 +347,8 @@ public class GuideModel : MonoBehaviour {
 		DataManager.UpdateTable("svr_action_list");
 		DataManager.UpdateTable("svr_login");
 
-		DocmBaseData.Tips tip;
-		if(!DocmData.TryGetTipsById(16, out tip))
+		DocmBaseData.Tips tip = default(DocmBaseData.Tips);
+		if(!DocmData.TryGetTipsById(16, ref tip))
 			tip.content = string.Empty;
 		TipModel.AddTips(tip.content, 57);
 	}
@@ -790,9 +790,9 @@ public class GuideModel : MonoBehaviour {
 			lordInfo.SetField("exp", new JSONObject(exp));
 			//可能会导致升级
 			int old_lv = (int)lordInfo["level"].l;
-			GameBaseData.LordExp lordExp;
+			GameBaseData.LordExp lordExp = default(GameBaseData.LordExp);
 			lordExp = new GameBaseData.LordExp();
-			if(!GameData.TryGetLordExpById(old_lv+1, out lordExp))
+			if(!GameData.TryGetLordExpById(old_lv+1, ref lordExp))
 			{
 				lordExp.a0 = int.MaxValue;
 			}

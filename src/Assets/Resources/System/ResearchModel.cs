@@ -21,7 +21,7 @@ public class ResearchModel
     public static int GetResearchCategory(int id)
     {
         GameBaseData.Research research = new GameBaseData.Research();
-        if (GameData.TryGetResearchById(id, out research))
+        if (GameData.TryGetResearchById(id, ref research))
         {
             return research.a.a2;
         }
@@ -49,7 +49,7 @@ public class ResearchModel
             }
 
             DocmBaseData.ResearchTree research_tree = new DocmBaseData.ResearchTree();
-            if (!DocmData.TryGetResearchTreeById(brief.m_category, out research_tree))
+            if (!DocmData.TryGetResearchTreeById(brief.m_category, ref research_tree))
             {
                 research_tree.name = string.Empty;
             }
@@ -86,7 +86,7 @@ public class ResearchModel
         brief.m_id = -1;
 
         GameBaseData.Research research_data = new GameBaseData.Research();
-        if (false == GameData.TryGetResearchById(id, out research_data))
+        if (false == GameData.TryGetResearchById(id, ref research_data))
         {
             return brief;
         }
@@ -125,7 +125,7 @@ public class ResearchModel
 
         // info from docm
         DocmBaseData.Research research_info = new DocmBaseData.Research();
-        if (DocmData.TryGetResearchById(id, out research_info))
+        if (DocmData.TryGetResearchById(id, ref research_info))
         {
             brief.m_name = research_info.name;
             brief.m_short_desc = research_info.short_desc;
@@ -232,7 +232,7 @@ public class ResearchModel
     {
         ResearchDetail detail = new ResearchDetail();
         GameBaseData.Research research_data = new GameBaseData.Research();
-        if (false == GameData.TryGetResearchById(id, out research_data))
+        if (false == GameData.TryGetResearchById(id, ref research_data))
         {
             return detail;
         }
@@ -243,7 +243,7 @@ public class ResearchModel
         detail.m_name = brief.m_name;
         // info from docm
         DocmBaseData.Research research_info = new DocmBaseData.Research();
-        if (DocmData.TryGetResearchById(id, out research_info))
+        if (DocmData.TryGetResearchById(id, ref research_info))
         {
             detail.m_short_desc = research_info.short_desc;
             detail.m_desc = research_info.desc;

@@ -1017,7 +1017,7 @@ public class UserData {
             if (JSONObject.IsValid(json)) {
                 for (int i = 0; i < json.list_count; ++i) {
                     Resource temp = default(Resource);
-                    temp.m_id = ( ResourceDef ) i;
+                    temp.m_id = (int)( ResourceDef ) i;
                     temp.m_name = list[i].name;
                     temp.m_own = ResourceModel.GetTotalResourceById(temp.m_id);
                     temp.m_icon_name = DataUtil.GetIconName(ICON_TYPE.RESOURCE_MIN_ICON, (int)temp.m_id);

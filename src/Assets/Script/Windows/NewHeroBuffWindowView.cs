@@ -29,7 +29,7 @@ public class HeroBuffView : WindowBaseView
         m_play_tween = m_trans.GetComponent<UIPlayTween>();
         m_play_tween.tweenTarget = m_trans.gameObject;
 
-        m_buff_list_panel_inst.Init(m_ui_container["buff_list_panel"].transform, m_ui_container["buff_list_root"].transform, null, 0);
+        m_buff_list_panel_inst.Init(m_ui_container["buff_list_panel"].transform, m_ui_container["buff_list_root"].transform, (GameObject)null, 0);
     }
 
     public override IEnumerator view_open(Hashtable hash_param)

@@ -7,6 +7,15 @@ using System.Collections.Generic;
 [System.Serializable]
 public struct ActionDetail
 {
+    // m_action_status of a march (ACTION_STATUS.MARCH numbers)
+    public const int STATUS_RUN = ACTION_STATUS.MARCH.MARCHING;
+    public const int STATUS_BATTLE = ACTION_STATUS.MARCH.FIGHTING;
+
+    public class Action_Status
+    {
+        public const int Reinforcement = ACTION_STATUS.MARCH.CAMP_PROTECT;
+    }
+
     public long m_action_id;
     public long m_source_user_id;
     public int m_source_city_id;

@@ -183,8 +183,8 @@ public class GameStart : MonoBehaviour
 			{
 				if (pause_interval_time > Const.RELOAD_INTERVAL)
 				{
-					UserData.SwitchServer();
-					UserData.SwitchKindom();
+					UserData.SwitchServer(MaintainModel.m_cur_sid);
+					UserData.SwitchKindom(MaintainModel.m_cur_sid);
 
 					MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
 				}
@@ -266,8 +266,8 @@ public class GameStart : MonoBehaviour
 				if (DataManager.LoginOver)
 				{
 					Debug.LogError("[GameStart] LoginOver :yes");
-					UserData.SwitchServer();
-					UserData.SwitchKindom();
+					UserData.SwitchServer(MaintainModel.m_cur_sid);
+					UserData.SwitchKindom(MaintainModel.m_cur_sid);
 					MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
 					break;
 				}

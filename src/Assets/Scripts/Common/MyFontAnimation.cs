@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ssGUI;
 using DG.Tweening;
 
 public class MyFontAnimation : MonoBehaviour

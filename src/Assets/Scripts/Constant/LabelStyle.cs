@@ -155,6 +155,10 @@ public enum LabelStyle
 				     ThroneCivilized,
 				     GemKindNameWhite18N,
 				     GemKindDayWhite18B,
+	TOP,
+	NORMAL,
+	Red20BLACK,
+	Red20BLACK_O,
 }
 
 public struct LabelStyleInfo

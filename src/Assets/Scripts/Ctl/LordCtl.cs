@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXSGCodec;
 using System.Collections;
 using System.Collections.Generic;
 

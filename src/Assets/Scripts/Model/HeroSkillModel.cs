@@ -3,13 +3,26 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Const = GameBaseData.Const;
+// using Const = GameBaseData.Const;  (GameBaseData holds no Const: the global Const is the one used)
 using System.Data;
-using DocmBaseData;
-using GameBaseData;
+using static DocmBaseData;
+using static GameBaseData;
 
 public class HeroSkillModel
 {
+    // skill trees of GetSkillBriefList (type)
+    public enum HERO_SKILL_TREE
+    {
+        LORD = 0,
+    }
+
+    // states of HeroSkillBrief.m_status
+    public enum SKILL_STATUS
+    {
+        REACH_MIN_LEVEL = 0,
+        REACH_MAX_LEVEL = 2,
+    }
+
     public HeroSkillModel()
     {
     }
@@ -23,7 +36,7 @@ public class HeroSkillModel
 
         int user_level = UserData.GetUserLevel();
 
-        if (!GameData.TryGetLordSkillById(id, out skill))
+        if (!GameData.TryGetLordSkillById(id, ref skill))
         {
             return brief;
         }
@@ -33,7 +46,7 @@ public class HeroSkillModel
         brief.m_top_point = skill.manipulate.max_point; 
 
         //策划表
-        if (DocmData.TryLordSkillById(id, out docm))
+        if (DocmData.TryLordSkillById(id, ref docm))
         {
             brief.m_name = docm.name;
             brief.m_desc = docm.desc;
@@ -133,7 +146,7 @@ public class HeroSkillModel
         DragonSkill docm = new DragonSkill();
         Skill skill = new Skill();
 
-        if (!GameData.TryGetDragonSkillById(id, out skill))
+        if (!GameData.TryGetDragonSkillById(id, ref skill))
         {
             return brief;
         }
@@ -145,7 +158,7 @@ public class HeroSkillModel
         brief.m_top_point = skill.manipulate.max_point;
 
         //策划表
-        if (DocmData.TryDragonSkillById(id, out docm))
+        if (DocmData.TryDragonSkillById(id, ref docm))
         {
             brief.m_name = docm.name;
             brief.m_desc = docm.desc;
@@ -248,7 +261,7 @@ public class HeroSkillModel
         DragonMonsterSkill docm = new DragonMonsterSkill();
         Skill skill = new Skill();
 
-        if (!GameData.TryGetDragonSkillMonsterById(id, out skill))
+        if (!GameData.TryGetDragonSkillMonsterById(id, ref skill))
         {
             return brief;
         }
@@ -260,7 +273,7 @@ public class HeroSkillModel
         brief.m_top_point = skill.manipulate.max_point;
 
         //策划表
-        if (DocmData.TryDragonMonsterSkillById(id, out docm))
+        if (DocmData.TryDragonMonsterSkillById(id, ref docm))
         {
             brief.m_name = docm.name;
             brief.m_desc = docm.desc;
@@ -381,21 +394,21 @@ public class HeroSkillModel
         Skill skill = new Skill();
         if (skill_type == 0)
         {
-            if (!GameData.TryGetLordSkillById(id, out skill))
+            if (!GameData.TryGetLordSkillById(id, ref skill))
             {
                 return value;
             }
         }
         else if (skill_type == 1)
         {
-            if (!GameData.TryGetDragonSkillMonsterById(id, out skill))
+            if (!GameData.TryGetDragonSkillMonsterById(id, ref skill))
             {
                 return value;
             }
         }
         else if (skill_type == 2)
         {
-            if (!GameData.TryGetDragonSkillById(id, out skill))
+            if (!GameData.TryGetDragonSkillById(id, ref skill))
             {
                 return value;
             }
@@ -575,7 +588,7 @@ public class HeroSkillModel
 
         //检索lord_skill表格
         Skill skill = new Skill();
-        if (!GameData.TryGetLordSkillById(skill_id, out skill))
+        if (!GameData.TryGetLordSkillById(skill_id, ref skill))
         {
             return detail;
         }
@@ -603,7 +616,7 @@ public class HeroSkillModel
 
         //检索lord_skill表格
         Skill skill = new Skill();
-        if (!GameData.TryGetDragonSkillById(skill_id, out skill))
+        if (!GameData.TryGetDragonSkillById(skill_id, ref skill))
         {
             return detail;
         }
@@ -625,7 +638,7 @@ public class HeroSkillModel
 
         //检索lord_skill表格
         Skill skill = new Skill();
-        if (!GameData.TryGetDragonSkillMonsterById(skill_id, out skill))
+        if (!GameData.TryGetDragonSkillMonsterById(skill_id, ref skill))
         {
             return detail;
         }

@@ -7,6 +7,14 @@ using UnityEngine;
 using System.Linq;
 
 public class TaskModel{
+    // task red-dot states (GetTaskNotiStatus: 0 nothing to do, 2 a reward to take, 4 done and not taken)
+    public enum Status
+    {
+        HAS_NEW = 1,
+        CHANGED = 2,
+        COMPLETE = 4,
+    }
+
     public static int m_task_page_status;
     public static int m_task_detail_id;
     public static TaskStatusMgr m_data_status_mgr;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using Pomelo.DotNetClient;
 using client_netio_protocol;
-using Matrix;
 using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXSGCodec;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -308,7 +307,7 @@ public class LordView : WindowBaseView
 
         // 国家
         DocmBaseData.World kindom_info = default(DocmBaseData.World);
-        if (DocmData.TryGetWorldById(m_pd.m_kindom_id, out kindom_info))
+        if (DocmData.TryGetWorldById(m_pd.m_kindom_id, ref kindom_info))
         {
             m_ui_container["kindom_info"]["desc"].text = kindom_info.svr_name;
         }

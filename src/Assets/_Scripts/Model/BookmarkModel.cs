@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CountryInfo = GameBaseData.CountryInfo;
-using C = Cache;
 
 public class BookmarkModel {
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using G = Game;
 using UnityEngine;
-using CommandLevel = Command.CommandLevel;
-using C = Cache;
+// using CommandLevel = Command.CommandLevel;  (unused here, and no Command.CommandLevel exists)
 using ObjectChangedTypeEnum = ConfigHelper.ObjectChangedTypeEnum;
 using C2SGoalUpdt = C2S.Goal.Updt;
 

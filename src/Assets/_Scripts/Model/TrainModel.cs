@@ -257,9 +257,9 @@ public class TrainModel
                 ret.m_num = p.m_num;
                 ret.m_action_id = action_detail_list[i].m_action_id;
                 ret.action_btn_type = ActionModel.GetActionButtonType(detail);
-                ret.m_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP, ret.m_id);
-                DocmBaseData.Troop data;
-                if (!DocmData.TryGetTroopById(ret.m_id, out data)) {
+                ret.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, ret.m_id);
+                DocmBaseData.Troop data = default(DocmBaseData.Troop);
+                if (!DocmData.TryGetTroopById(ret.m_id, ref data)) {
                     data.name =""+ ret.m_id;
                 }
                 ret.m_name = data.name;
@@ -283,9 +283,9 @@ public class TrainModel
             ret.m_num = p.m_num;
             ret.m_action_id = action_detail_list[0].m_action_id;
             ret.action_btn_type = ActionModel.GetActionButtonType(detail);
-            ret.m_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP, ret.m_id);
-            DocmBaseData.Troop data;
-            if (!DocmData.TryGetTroopById(ret.m_id, out data)) {
+            ret.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, ret.m_id);
+            DocmBaseData.Troop data = default(DocmBaseData.Troop);
+            if (!DocmData.TryGetTroopById(ret.m_id, ref data)) {
                 data.name = "" + ret.m_id;
             }
             ret.m_name = data.name;
@@ -461,17 +461,17 @@ public class TrainModel
         TroopBrief list = new TroopBrief();
         GameBaseData.Troop.Attribute attribute = data.a;
         list.m_id = attribute.a0;
-        list.m_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP, list.m_id);
+        list.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, list.m_id);
 		list.m_load = attribute.a4;
         list.m_category = attribute.a5;
-        list.m_category_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP_CATEGORY, list.m_category);
+        list.m_category_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP_CATEGORY, list.m_category);
         list.m_tier = attribute.a6;
         list.m_display_order = attribute.a16;
         list.m_own = UserData.GetTroopNum(list.m_id);
 
         list.m_can_train = DataUtil.IsRequireMeeted(data.r,0);
-        DocmBaseData.Troop record;
-        if (!DocmData.TryGetTroopById(list.m_id, out record)) {
+        DocmBaseData.Troop record = default(DocmBaseData.Troop);
+        if (!DocmData.TryGetTroopById(list.m_id, ref record)) {
             record.name = "" + list.m_id;
         }
 
@@ -489,17 +489,17 @@ public class TrainModel
         TroopBrief list = new TroopBrief();
         GameBaseData.Troop.Attribute attribute = data.a;
         list.m_id = attribute.a0;
-        list.m_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP, list.m_id);
+        list.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, list.m_id);
         list.m_load = attribute.a4;
         list.m_category = attribute.a5;
-        list.m_category_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP_CATEGORY, list.m_category);
+        list.m_category_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP_CATEGORY, list.m_category);
         list.m_tier = attribute.a6;
         list.m_display_order = attribute.a16;
         list.m_own = UserData.GetAliveTroopNum(list.m_id);
 
         list.m_can_train = DataUtil.IsRequireMeeted(data.r,0);
-        DocmBaseData.Troop record;
-        if (!DocmData.TryGetTroopById(list.m_id, out record)) {
+        DocmBaseData.Troop record = default(DocmBaseData.Troop);
+        if (!DocmData.TryGetTroopById(list.m_id, ref record)) {
             record.name = "" + list.m_id;
         }
 
@@ -517,7 +517,7 @@ public class TrainModel
         detail.m_requirement = new List<Requirement>();
         GameBaseData.Troop.Attribute attribute = data.a;
         detail.m_id = attribute.a0;
-        detail.m_icon_name = DataUtil.GetIconName(DataUtil.ICON_TYPE.TROOP, detail.m_id);
+        detail.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, detail.m_id);
         detail.m_attribute.m_load = attribute.a4;
         detail.m_attribute.m_category = attribute.a5;
         detail.m_attribute.m_tier = attribute.a6;
@@ -527,16 +527,16 @@ public class TrainModel
 
         List<int> item = attribute.a10;
         detail.m_attribute.m_weak_vs = DocmData.GetLabel(25);
-        DocmBaseData.TroopType weak_troop;
+        DocmBaseData.TroopType weak_troop = default(DocmBaseData.TroopType);
         if (item.Count > 0)
         {
-            if (!DocmData.TryGetTroopTypeById(item[0], out weak_troop)) {
+            if (!DocmData.TryGetTroopTypeById(item[0], ref weak_troop)) {
                 weak_troop.name = ""+item[0];
             }
             detail.m_attribute.m_weak_vs = weak_troop.name;
             for (int i = 1; i < item.Count; i ++)
             {
-                if (!DocmData.TryGetTroopTypeById(item[i], out weak_troop)) {
+                if (!DocmData.TryGetTroopTypeById(item[i], ref weak_troop)) {
                     weak_troop.name = ""+item[i];
                 }
                 detail.m_attribute.m_weak_vs += DocmData.GetEscLabel(28, weak_troop.name);
@@ -547,13 +547,13 @@ public class TrainModel
         detail.m_attribute.m_strong_vs = DocmData.GetLabel(25);
         if (item.Count > 0)
         {
-            if (!DocmData.TryGetTroopTypeById(item[0], out weak_troop)) {
+            if (!DocmData.TryGetTroopTypeById(item[0], ref weak_troop)) {
                 weak_troop.name = "" + item[0];
             }
             detail.m_attribute.m_strong_vs = weak_troop.name;
             for (int i = 1; i < item.Count; i++)
             {
-                if (!DocmData.TryGetTroopTypeById(item[i], out weak_troop)) {
+                if (!DocmData.TryGetTroopTypeById(item[i], ref weak_troop)) {
                     weak_troop.name = "" + item[i];
                 }
                 detail.m_attribute.m_strong_vs += DocmData.GetEscLabel(28, weak_troop.name);
@@ -561,7 +561,7 @@ public class TrainModel
         }
 
         // category
-        if (!DocmData.TryGetTroopTypeById(detail.m_attribute.m_category, out weak_troop)) {
+        if (!DocmData.TryGetTroopTypeById(detail.m_attribute.m_category, ref weak_troop)) {
             weak_troop.name = "" + detail.m_attribute.m_category;
         }
         detail.m_attribute.m_category_desc = weak_troop.name;
@@ -595,8 +595,8 @@ public class TrainModel
         detail.m_time_cost = check_req.m_time;
 
         detail.m_own = UserData.GetTroopNum(detail.m_id);
-        DocmBaseData.Troop record;
-        if (!DocmData.TryGetTroopById(detail.m_id, out record)) {
+        DocmBaseData.Troop record = default(DocmBaseData.Troop);
+        if (!DocmData.TryGetTroopById(detail.m_id, ref record)) {
             record.name = ""+detail.m_id;
         }
         detail.m_name = record.name;

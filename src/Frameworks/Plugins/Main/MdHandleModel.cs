@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using ButtonType = ACTION_BUTTON_TYPE;
 using DG.Tweening;
 
 public class MainView : WindowBaseView

@@ -2,11 +2,31 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TALNEVEX;
-using ObviLia;
 
 public class MarchSelectView : WindowBaseView
 {
+    // March types of the march select window (MarchSelectParam.m_march_type), as MARCH_TYPE where they meet
+    public enum TroopType
+    {
+        TT_ATTACK = 0,
+        TT_TRANSPORT = 2,
+        TT_REINFORCE = 3,
+        TT_OCCUPY = 4,
+        TT_RALLY = 7,
+        TT_STATE_ASSIGN = 9,
+        TT_HOLD = 18,
+        TT_MATERIAL_HOLD = 19,
+        TT_MATERIAL_ATTACK = 20,
+        TT_MATERIAL_REINFORCE = 21,
+        TT_CALL = 22,
+    }
+
+    // Select types of a march limit (MarchSelectLimit.m_select_type), as MARCH_SELECT_TYPE
+    public enum ST
+    {
+        ST_SELECT_DISABLE = 2,
+    }
+
     private UIPlayTween play_tween; // 主面板播放动画组件
     private GameObject resource_obj; // 资源载入有关
     private enum MARCH_QUEUE_STATUS

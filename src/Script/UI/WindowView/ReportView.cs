@@ -106,7 +106,7 @@ public partial class ReportView : WindowBaseView
         m_report_top_tab_status.AddTab(m_ui_container["report_page"]["gem_title_root"].transform);
         m_report_top_tab_status.AddTab(m_ui_container["report_page"]["page_status"].transform);
 
-        m_visit_report_list.Init(m_ui_container["visit_page"]["report_list_panel"].transform, m_ui_container["visit_page"]["report_list_panel"]["report_item_list"].transform, null);
+        m_visit_report_list.Init(m_ui_container["visit_page"]["report_list_panel"].transform, m_ui_container["visit_page"]["report_list_panel"]["report_item_list"].transform, (GameObject)null);
         m_visit_report_list.SetDynamic(SetVisitValue);
         m_visit_report_list.SetDragBottomCallback(AddMoreVisitReport,50);
         m_visit_report_list.SetDragReleaseBottom(VisitReportDragStatus, VisitReportReleaseStatus, 50);

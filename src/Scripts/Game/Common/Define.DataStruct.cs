@@ -276,6 +276,35 @@ public enum BUFF_TYPE
     GATHERING_MARCH_SPEED = 242,
     KVK_MOVE_END_TIME = 246,
 
+    // names other windows use for the buffs above
+    kDragonMaxLevelChange = DRAGON_LEVEL_LIMIT,
+    HOSPTAL_CAP = HOSPITAL_CAPICATY,
+    HEAL_SPEED_0 = ALL_TROOP_ONLY_HEAL_SPEED,
+    RESOURCE_CAP = RESOURCE_CAPACITY,
+    GOLD_INCOME_ADD = GOLD_PRODUCTION,
+    GOLD_OUTPUT_GLOBAL = GOLD_PRODUCTION_PERCENT,
+    INDUSTRY_OUTPUT_GLOBAL = ALL_RESOURCE_PRODUCTION_PERCENT,
+    HOTEL_TROOP_SPEED = REINFORCE_SPEED_UP_PERCENT,
+    CATEGORY_A_TROOPS_COST_RESOURCE = INFANTRY_TRAIN_COST,
+    CATEGORY_B_TROOPS_COST_RESOURCE = ARCHER_TRAIN_COST,
+    CATEGORY_C_TROOPS_COST_RESOURCE = CAVALRY_TRAIN_COST,
+    CATEGORY_D_TROOPS_COST_RESOURCE = SIEGE_TRAIN_COST,
+
+    RECRUITIN_TROOP_ATTACK = 212,
+    RECRUITIN_SPEED_POP = 213,
+    HERO_GROUP_SPEED = 214,
+    IMPERIAL_GUARD_TROOPT_TRAIN = 215,
+    TROOPS_COST_REDUCE_TROOPS = 216,
+    KING_GUARD_FORCE = 217,
+    TROOP_HEAL_SPEED_0 = 218,
+    TROOP_HEAL_SPEED_1 = 219,
+    // a basic factor: the share of energy under which the dragon is weak
+    kHeroWeak = 220,
+
+    // the buff display categories of the player's profile, first and last
+    ATTACK = 301,
+    HEAL_MAX = 306,
+
     END = 500,
 
 }
@@ -319,6 +348,27 @@ public enum BUILDING_FUNCTION_TYPE
     STONE_GROUP = 104,
     GROVE = 105,
     MYSTERY_SHOP = 201,
+
+    // names other windows use for the functions above
+    TYPE_CASTLE = CASTLE,
+    BFT_CITY = CASTLE,
+    TYPE_DEFENSE_WALL = FORT,
+    TYPE_TALENT = RESEARCH,
+    BFT_ACADEMY = RESEARCH,
+    BFT_EMBASSY = CONSULATE,
+    BFT_TRAINING_GROUNDS = RALLY_FIELD,
+    TYPE_TOWER = WATCH_TOWER,
+    FORGE = BLACKSMITH,
+    TYPE_CITYHALL = ALTAR,
+    BFT_BARRACK = MILITARY_CAMP,
+    TYPE_HOSPITAL = HOSPITAL,
+    TYPE_BARRACK = CAMP_INF,
+    TYPE_WORKSHOP = CAMP_ARC,
+    TYPE_STABLE = CAMP_CAV,
+    TYPE_MAGIC_TOWER = CAMP_SIE,
+    TYPE_DRAGONHOUSE = DRAGON_FENCE,
+    TYPE_DRAGON_TRIAL = DRAGON_TRIAL,
+    TYPE_GEM_MINE = GEMS_MINE,
 }
 
 /// <summary>
@@ -389,6 +439,12 @@ public enum BUILDING_TYPE
     BUILDING = 0,
     OBSTACLE = 1,
     DECORATION = 2,
+
+    // function types (BUILDING_FUNCTION_TYPE numbers) some windows look buildings up by
+    CASTLE = BUILDING_FUNCTION_TYPE.CASTLE,
+    CITY_WALL = BUILDING_FUNCTION_TYPE.FORT,
+    WAREHOUSE = BUILDING_FUNCTION_TYPE.WAREHOUSE,
+    BT_HOUSE = BUILDING_FUNCTION_TYPE.HOUSE,
 }
 
 /// <summary>
@@ -438,6 +494,8 @@ public enum BUTTON_TYPE
     MAIN_FREE = 39,
     MAIN_CONFIRM = 40,
     MAIL_DETAIL_COLLECT = 41,
+    // the shop window's own buttons
+    SHOP = 42,
 }
 
 //每个业务接口解析返回数据的接口,是客户端同服务器数据交互的包装。
@@ -803,6 +861,17 @@ public enum COLLECT_EFFECT_TYPE
     LUCKY_BAG = 12,
 
     Err = 13,
+
+    // names other effects use for the types above
+    QUICK_EXP = HERO_EXP,
+    ITEMS = ITEM,
+    COIN = RESOURCE_GOLD,
+    GENERIC_REWARD = OTHER,
+
+    NONE = -1,
+    EXPLODE_LIGHT = 14,
+    REPORT = 15,
+    DRAGON_SEED = 16,
 }
 
 public enum COLLECT_STATUS
@@ -1110,6 +1179,22 @@ public enum DRAGON_STATUS
     BEING_ESCORT = 3,
     WAIT_KILL = 4,
     WAIT_RELEASE = 5,
+
+    // names other windows use for the statuses above
+    STATUS_NORMAL = NORMAL,
+    CAPTURED = BEING_ESCORT,
+    DS_OWN = BEING_ESCORT,
+    DROWN = WAIT_KILL,
+    DS_SLAUGHTER = WAIT_KILL,
+    WAITING_FOR_WATER = WAIT_RELEASE,
+
+    // the dragon trial's monster in rage mode
+    STATUS_VIOLENT = 6,
+    // in the jail, before it can be executed
+    DS_JAIL = 7,
+    // the dragon scene's camera: the dragon shown to design or to buy
+    DESIGN = 8,
+    BUY = 9,
 }
 
 public struct DecorationSeriesBrief
@@ -1149,6 +1234,7 @@ public enum DragonActionStatus
     RUNNING = 2,
     TURNNING = 3,
     TOUCHING = 4,
+    INVALID = -1,
 }
 
 public struct DragonAttackInfo

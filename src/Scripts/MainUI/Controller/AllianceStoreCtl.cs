@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CSProtocol;
 using System;
 
 public class AllianceStoreCtl : WindowBaseCtl

@@ -68,7 +68,7 @@ public class WindowManager : Manager
 			obj_name = plugin_name + WINDOW_END;
 		}
 
-		if(!s_window_pool.GetObject(obj_name, out trans))
+		if(!s_window_pool.GetObject(obj_name, ref trans))
 		{
 			if(force)
 			{
@@ -289,7 +289,7 @@ public class WindowManager : Manager
     {
         Transform trans = null;
         string obj_name = plugin_name + WINDOW_END;
-        if (s_window_pool.GetObject(obj_name, out trans))
+        if (s_window_pool.GetObject(obj_name, ref trans))
         {
             WindowSize cur_sz;
             if (window_size.ContainsKey(plugin_name)) {
@@ -707,4 +707,22 @@ public class WindowManager : Manager
         return children;
     }
 
+
+    /*
+     * 窗口动作名
+     * */
+    public static class WindowAction
+    {
+        public const string action_open = "action_open";
+        public const string action_close = "action_close";
+        public const string action_confirm_close = "action_confirm_close";
+    }
+
+    /*
+     * 获得已加载的窗口对象，不存在时为null
+     * */
+    public static Transform GetPluginTrans(string plugin_name)
+    {
+        return GetPluginTrans(plugin_name, false);
+    }
 }

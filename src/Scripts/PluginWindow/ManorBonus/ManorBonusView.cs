@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using DataTable;
+using static DataTable;
 
 /// <summary>
 /// 采邑详情弹框
@@ -122,13 +122,13 @@ public class ManorBonusView : WindowBaseView
 		ObjInstantian inst = new ObjInstantian ();
 		List<Transform> list = new List<Transform> ();
 		inst.Init (m_ui_container ["manor_buff_page"] ["buff_info_root"].transform, 72f, 1, 1, false);
-		inst.Instantiate (buff_info_list.Count, out list, true);
+		inst.Instantiate (buff_info_list.Count, ref list, true);
 		
 		for (int i = 0; i < list.Count; i++) {
 			UITransform temp = new UITransform (list [i]);
 			temp ["buff_num"].text = DocmData.GetEscLabel (2, buff_info_list [i].m_bonus.ToString ());
-			DocmBaseData.BuffInfo buff_info;
-			if (DocmData.TryBuffInfoById (buff_info_list [i].m_id, out buff_info)) {
+			DocmBaseData.BuffInfo buff_info = default(DocmBaseData.BuffInfo);
+			if (DocmData.TryBuffInfoById (buff_info_list [i].m_id, ref buff_info)) {
 				temp ["buff_name"].text = buff_info.name;				
 			} else {
 				temp ["buff_name"].text = buff_info_list[i].m_id.ToString ();								

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ItemAsset;
-using ReportAsset;
 
 public class TaskView: WindowBaseView
 {

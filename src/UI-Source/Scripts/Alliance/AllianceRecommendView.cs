@@ -1,5 +1,3 @@
-using Assets.Scripts.Model;
-using SLG.DataProtocol;
 using System;
 using System.Collections;
 using System.Collections.Generic;

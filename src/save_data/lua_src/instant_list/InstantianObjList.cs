@@ -1427,7 +1427,7 @@ public class InstantianObjList
     }
 
 
-    public void UpdateCamera(bool re_position, bool is_muti_camera)
+    public void UpdateCamera(bool re_position, bool is_muti_camera = false)
     {
         m_cur_queue_obj = UICameraManeger.GetInstance().GetCamera(cur_parent, false, 0);
         UICameraManeger.SetUILayerDepth(m_cur_root, cur_dragable_camera.gameObject, m_cur_queue_obj);

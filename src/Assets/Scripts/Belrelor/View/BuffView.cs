@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SerializerAll;
 
 // 显示Buff相关内容
 public class BuffView : WindowBaseView

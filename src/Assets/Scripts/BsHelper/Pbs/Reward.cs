@@ -1,5 +1,11 @@
 public struct Reward
 {
+    // reward types of m_type, as REWARD_TYPE
+    public enum TYPE
+    {
+        EQUIPMENT = (int)global::REWARD_TYPE.EQUIP,
+    }
+
     public int m_type;
     public long m_id;
     public int m_num;

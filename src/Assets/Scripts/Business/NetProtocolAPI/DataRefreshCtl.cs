@@ -314,7 +314,7 @@ public class DataRefreshCtl
                 string text = string.Empty;
                 DocmBaseData.Age first_age = new DocmBaseData.Age();
                 DocmBaseData.Age second_age = new DocmBaseData.Age();
-                if (DocmData.TryAgeById(age,out first_age) && DocmData.TryAgeById(age + 1, out second_age))
+                if (DocmData.TryAgeById(age,ref first_age) && DocmData.TryAgeById(age + 1, ref second_age))
                 {
                     text = DocmData.GetErrorDesc(10136, first_age.name + "&" + second_age.name);
                 }

@@ -70,7 +70,7 @@ public partial class DynamicScrollObjList
 
     public void Init(Transform panel, Transform content_root, SetItemValueDelegate set_item_value, ScrollDirection direction = ScrollDirection.Vertical,
         Callback cb_in_offset = null, Callback cb_out_offset = null, Callback cb_refresh = null,
-        int offset_dir = 0, int offset = 50, bool need_hide = false)
+        int offset_dir = 0, int offset_distance = 50, bool need_hide = false)
     {
         m_scrollview_panel = panel;
         m_content_root = content_root;
@@ -90,7 +90,7 @@ public partial class DynamicScrollObjList
         m_cb_out_offset = cb_out_offset;
         m_cb_refresh = cb_refresh;
         m_offset_direction = offset_dir;
-        m_offset_distance = offset;
+        m_offset_distance = offset_distance;
         m_need_hide = need_hide;
         m_scrollview_direction = direction;
 

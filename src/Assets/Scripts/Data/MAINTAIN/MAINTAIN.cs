@@ -5,6 +5,8 @@ public enum MAINTAIN_STATUS
 	MAINTAINING,//维护中
 	FORCE_UPDATE,//强制更新
 	ADVICE_UPDATE,//建议更新
+	RUNNING = MAINTAINING,//维护中
+	ACTIVATE = FORCE_UPDATE,//强制更新
 }
 
 public struct MaintainInfo

@@ -17,6 +17,9 @@ public enum MAP_IDOL_STATUS
     QUIET_PERIOD,
     CONQEST_PERIOD,
     PEACE_TIME,
+    STARTED,
+    BANNER_RECEIVED,
+    GATHER_STAGE_OVER,
 }
 
 //玩家缓存节点

@@ -6,6 +6,7 @@ public enum PAGE_STATE
     WAR_PAGE = 0,
     WAR_DETAIL_PAGE ,
     HISTORY_PAGE,
+    FORGE_PAGE,
 };
 
 
@@ -105,4 +106,5 @@ public enum MARCH_TYPE
 	RALLY_WAR_THRONE = 15,
 	REINFORCE_THRONE = 16,
     NONE = 17,
+    MT_SCOUT = SCOUT,
 };

@@ -21,6 +21,13 @@ public enum MATTER_TYPE
 
 public struct Matter
 {
+	public enum MATTER_TYPE
+	{
+		MATTER_TYPE_MATERIAL = (int)global::MATTER_TYPE.MATERIAL,
+		MATTER_TYPE_SOUL = (int)global::MATTER_TYPE.SOUL,
+		MATTER_TYPE_CRYSTAL = (int)global::MATTER_TYPE.CRYSTAL,
+	}
+
 	public int m_matter_type;//MATTER_TYPE
 	public int m_id;
 	public string m_name;

@@ -1,4 +1,3 @@
-using BM;
 using System.Collections.Generic;
 
 public class MapIdolModel {

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Message;
-using DataTable;
+using static DataTable;
 
 public partial class ReportView : WindowBaseView
 {

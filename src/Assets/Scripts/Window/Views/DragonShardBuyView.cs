@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using DataResource;
 using SQLite4Unity3d;
 using System;
-using CombatResource;
 
 public class DragonShardBuyView : WindowBaseView
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using StpSeverStruct;
-using StringSource;
 
 
 public partial class ReportView : WindowBaseView

@@ -3,6 +3,12 @@ using System.Net;
 
 public class DownloadHelper
 {
+    // DownloadAssetInfo.m_down_load_status
+    public const int DownLoadStatus_NULL = 0;
+    public const int DownLoadStatus_BEGIN = 1;
+    public const int DownLoadStatus_SUC = 2;
+    public const int DownLoadStatus_FAIL = 3;
+
     private WebClient m_client;
     private DownloadAssetInfo m_dai;
 

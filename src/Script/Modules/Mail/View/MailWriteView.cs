@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using DSPacker;
 
 public class MailWriteView : WindowBaseView
 {

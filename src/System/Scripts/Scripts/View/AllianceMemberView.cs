@@ -1,5 +1,4 @@
 using System.Collections;
-using Lanvelor.Tqm.Usg;
 using System.Collections.Generic;
 
 using UnityEngine;

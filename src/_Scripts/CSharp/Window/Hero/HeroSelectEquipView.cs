@@ -124,7 +124,7 @@ public class HeroSelectEquipView : WindowBaseView
         m_equip_compare_dic = (Dictionary<int, List<EquipBuffBrief>>)hash_param["compare_dic"];
 
         DocmBaseData.EquipmentParts equipment_parts = new DocmBaseData.EquipmentParts();
-        if (DocmData.TryEquipmentPartsById(m_equip_pos, out equipment_parts))
+        if (DocmData.TryEquipmentPartsById(m_equip_pos, ref equipment_parts))
         {
             m_ui_container["window_top_root"]["title_desc"].text = equipment_parts.name;
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Mail;
 using UnityEngine;
 
 public class HeroSettingContactCtl : WindowBaseCtl

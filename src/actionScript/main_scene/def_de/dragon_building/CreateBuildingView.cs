@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DicStaticData;
 using System;
 
 public class CreateBuildingView : WindowBaseView {

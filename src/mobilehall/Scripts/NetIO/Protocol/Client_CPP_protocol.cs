@@ -13,8 +13,6 @@ namespace client_netio_protocol
   using System;
   using System.Collections.Generic;
   using System.ComponentModel;
-  using client_gameover_propotol;
-  using data_broadcast_protocol;
   
   [global::System.Serializable, global::ProtoBuf.ProtoContract(Name=@"ClientRequest")]
   public partial class ClientRequest : global::ProtoBuf.IExtensible

@@ -6,6 +6,13 @@ using System.Collections.Generic;
 
 public class ForgePackCtl : WindowBaseCtl
 {
+    // pages of the forge pack window (m_page_status), and the forge's building function
+    public enum Status
+    {
+        FORGE_PACK_PAGE = 0,
+        SHOW_EQUIP_INFO = 1,
+        DEV_FUNC_FORGE = 15,
+    }
 
     // page status
     // 0 : forge entry to window

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using EmitLog;
 
 public class ReportDetailCtl : WindowBaseCtl 
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using EmitLog;
 public class ReportBonusView : WindowBaseView
 {
     private static string NEED_ITEM_NAME = "_slot_root";

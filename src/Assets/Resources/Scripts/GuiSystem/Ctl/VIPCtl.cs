@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SeqType = MsgHelper.SeqType;
+// using SeqType = MsgHelper.SeqType;  (SeqType is a global class)
 
 public class VIPCtl : WindowBaseCtl
 {

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DocumentMsg;
-using DataAccess;
 
 public class AllianceListInfoCtl : WindowBaseCtl
 {

@@ -1,6 +1,4 @@
 using System.Collections;
-using DataAccess;
-using DocumentMsg;
 public class AllianceManagePositionCtl : WindowBaseCtl
 {
     private PlayerDetail m_player = null;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
-using DocumentMsg;
 using UnityEngine;
-using DataAccess;
 using NGUI_Ex;
 
 public class AllianceListInfoView : WindowBaseView

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DataAccess;
-using DocumentMsg;
 using UnityEngine;
 
 public class AllianceManagePositionView : WindowBaseView

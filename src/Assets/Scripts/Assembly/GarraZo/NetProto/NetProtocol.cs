@@ -6,6 +6,12 @@ using System.Collections;
 using System.Collections.Generic;
 
 public class NetProtocol{
+	// 请求方式（用作请求队列类型）
+	public enum HTTP_METHOD {
+		GET = 0,
+		POST = 1,
+	}
+
 	/// <summary>
 	///异步请求协议	 
 	/// </summary>

@@ -4,6 +4,16 @@ using System.Collections.Generic;
 
 public class MainModel
 {
+    // relations of an action to the player (the action lists of ActionModel, by index)
+    public static class ENUM_ACTION_RELATION
+    {
+        public const int SELF = 0;
+        public const int OTHER = 1;
+        public const int SELF_ALLIANCE = 2;
+        public const int OTHER_ALLIANCE = 3;
+        public const int COUNT = 4;
+    }
+
     public const int DEFAULT_DISPLAY_NUM = 2;
     private static int m_max_cache_num = 20;
     private static List<long> m_has_help_action_list;

@@ -21,7 +21,7 @@ public class ResourceBuildCtl: BuildingBaseCtl
         string resource_name = string.Empty;
         DocmBaseData.Resource docm_resource = new DocmBaseData.Resource();
         int resource_id = 0;
-        switch (m_building_detail.m_function_type)
+        switch ((BUILD_TYPE)m_building_detail.m_function_type)
         {
             case BUILD_TYPE.FARM:
                 resource_id = 1;
@@ -36,7 +36,7 @@ public class ResourceBuildCtl: BuildingBaseCtl
                 resource_id = 4;
                 break;
         }
-        if (!DocmData.TryGetResourceById(resource_id, out docm_resource))
+        if (!DocmData.TryGetResourceById(resource_id, ref docm_resource))
         {
             docm_resource.name = resource_id.ToString();
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameBaseData;
+using static GameBaseData;
 
 public class HeroUpgradeCtl : WindowBaseCtl
 {

@@ -40,10 +40,10 @@ public class ShopView : WindowBaseView
         m_ui_container.Prepare(ui_param);
         play_tween = m_trans.GetComponent<UIPlayTween>();
         play_tween.tweenTarget = m_trans.gameObject;
-        m_normal_item_list.Init(m_ui_container["normal_item_list_panel"].transform, m_ui_container["items_normal_list_root"].transform, null);
-        m_my_normal_item_list.Init(m_ui_container["my_normal_item_list_panel"].transform, m_ui_container["items_my_normal_list_root"].transform, null);
-        m_chest_item_list.Init(m_ui_container["chest_item_list_panel"].transform, m_ui_container["items_chest_list_root"].transform, null);
-        m_my_chest_item_list.Init(m_ui_container["my_chest_item_list_panel"].transform, m_ui_container["items_my_chest_list_root"].transform, null);
+        m_normal_item_list.Init(m_ui_container["normal_item_list_panel"].transform, m_ui_container["items_normal_list_root"].transform, (GameObject)null);
+        m_my_normal_item_list.Init(m_ui_container["my_normal_item_list_panel"].transform, m_ui_container["items_my_normal_list_root"].transform, (GameObject)null);
+        m_chest_item_list.Init(m_ui_container["chest_item_list_panel"].transform, m_ui_container["items_chest_list_root"].transform, (GameObject)null);
+        m_my_chest_item_list.Init(m_ui_container["my_chest_item_list_panel"].transform, m_ui_container["items_my_chest_list_root"].transform, (GameObject)null);
         List<InstantianObjList.Item> item_pool_list = new List<InstantianObjList.Item>();
         item_pool_list.Add(new InstantianObjList.Item() { m_name = "rewards_list_title_item", m_line_num = 1 });
         item_pool_list.Add(new InstantianObjList.Item() { m_name = "items_reward_list_item", m_line_num = 1 });

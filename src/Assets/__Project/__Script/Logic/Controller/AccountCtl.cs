@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Config;
 
 #region ClassDescription
 //class name	: AccountCtl
@@ -49,7 +48,7 @@ public class AccountCtl : WindowBaseCtl
 		else
 		{
 			//账号系统
-			if (AccountModel.AccountLoginStatus == ACCOUNT_TYPE.LOGIN_STATUS)
+			if (AccountModel.AccountLoginStatus == (int)ACCOUNT_TYPE.LOGIN_STATUS)
 			{
 				//登录
 				AddParam(hash_param, "page_state", ACCOUNT_TYPE.LOGIN_PAGE_TYPE);
@@ -64,7 +63,7 @@ public class AccountCtl : WindowBaseCtl
 				//服务器名称
 				string svr_name = string.Empty;
 				DocmBaseData.World world_data = new DocmBaseData.World();
-				if(DocmData.TryGetWorldById(svr_id, out world_data) == true)
+				if(DocmData.TryGetWorldById(svr_id, ref world_data) == true)
 				{
 					svr_name = world_data.svr_name;
 				}
@@ -87,7 +86,7 @@ public class AccountCtl : WindowBaseCtl
 
 	private static void action_op_account_status_update(Hashtable hash_param)
 	{
-		if (AccountModel.AccountLoginStatus == ACCOUNT_TYPE.LOGIN_OVERDUE_STATUS)
+		if (AccountModel.AccountLoginStatus == (int)ACCOUNT_TYPE.LOGIN_OVERDUE_STATUS)
 		{
 			Hashtable param = new Hashtable()
 				{
@@ -96,7 +95,7 @@ public class AccountCtl : WindowBaseCtl
 				};
 			MsgManager.Broadcast(MsgHelper.Action(ERROR_PLUGIN.ERROR, ACTION.ACTION_OPEN), param);
 		}
-		else if (AccountModel.AccountLoginStatus == ACCOUNT_TYPE.LOGOUT_OVERDUE_STATUS)
+		else if (AccountModel.AccountLoginStatus == (int)ACCOUNT_TYPE.LOGOUT_OVERDUE_STATUS)
 		{
 			Hashtable param = new Hashtable()
 				{
@@ -105,7 +104,7 @@ public class AccountCtl : WindowBaseCtl
 				};
 			MsgManager.Broadcast(MsgHelper.Action(ERROR_PLUGIN.ERROR, ACTION.ACTION_OPEN), param);
 		}
-		else if ((AccountModel.AccountLoginStatus == ACCOUNT_TYPE.LOGOUT_STATUS
+		else if ((AccountModel.AccountLoginStatus == (int)ACCOUNT_TYPE.LOGOUT_STATUS
 				&& AccountModel.AccountReload == true))
 		{
 			AccountModel.AccountReload = false;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Config;
 using System.Text.RegularExpressions;
 
 #region ClassDescription
@@ -253,7 +252,7 @@ public class AccountInputCtl : WindowBaseCtl
 	public IEnumerator action_forget_btn(Hashtable hash_param)
 	{
 		m_return_page_state = m_page_state;
-		m_page_state = ACCOUNT_INPUT_TYPE.LOGIN_FORGET_PAGE_TYPE;
+		m_page_state = (int)ACCOUNT_INPUT_TYPE.LOGIN_FORGET_PAGE_TYPE;
 		RenderView(hash_param);
 		yield break;
 	}

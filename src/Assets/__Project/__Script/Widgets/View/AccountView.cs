@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Config;
 
 #region ClassDescription
 //class name	: AccountView

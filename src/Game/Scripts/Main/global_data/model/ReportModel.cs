@@ -5,6 +5,13 @@ using UnityEngine;
 
 public class ReportModel
 {
+    // report types of the second-level report lists (GetReportTypeInReportTotalList)
+    public const int OCCUPY_REPORT = (int)REPORT_TYPE.OCCUPY;
+    public const int BUILD_REPORT = (int)REPORT_TYPE.MONSTER_NEST_COLLECT;
+    public const int RESOURCETAKE_REPORT = (int)REPORT_TYPE.FAKE_REPORT_VISIT;
+    public const int TRANSPORT_REPORT = (int)REPORT_TYPE.TRANSPORT;
+    public const int DRAGON_FIGHT_REPORT = (int)REPORT_TYPE.FAKE_REPORT_DRAGON_FIGHT;
+
     private const int m_max_request_num_once = 40;
     public static int m_unread_num;
     public static bool m_has_new;
@@ -963,8 +970,8 @@ public class ReportModel
                     }
                     if (rd.m_category == 1)
                     {
-                        DocmBaseData.World world;
-                        if (!DocmData.TryGetWorldById(rd.m_target_server_id, out world))
+                        DocmBaseData.World world = default(DocmBaseData.World);
+                        if (!DocmData.TryGetWorldById(rd.m_target_server_id, ref world))
                         {
                             world.throne_name = rd.m_target_server_id.ToString();
                         }
@@ -1047,8 +1054,8 @@ public class ReportModel
                     if (rd.m_category == 1)
                     {
                         if (rd.m_type == (int)REPORT_TYPE.SCOUT_THRONE) {
-                            DocmBaseData.World world;
-                            if (!DocmData.TryGetWorldById(rd.m_target_server_id, out world))
+                            DocmBaseData.World world = default(DocmBaseData.World);
+                            if (!DocmData.TryGetWorldById(rd.m_target_server_id, ref world))
                             {
                                 world.throne_name = rd.m_target_server_id.ToString();
                             }
@@ -1061,8 +1068,8 @@ public class ReportModel
                     else
                     {
                         if (rd.m_type == (int)REPORT_TYPE.SCOUT_THRONE) {
-                            DocmBaseData.World world;
-                            if (!DocmData.TryGetWorldById(rd.m_source_sever_id, out world))
+                            DocmBaseData.World world = default(DocmBaseData.World);
+                            if (!DocmData.TryGetWorldById(rd.m_source_sever_id, ref world))
                             {
                                 world.throne_name = rd.m_source_sever_id.ToString();
                             }
@@ -1493,8 +1500,8 @@ public class ReportModel
                 ReportParamDragonAttack rphda = (ReportParamDragonAttack)report.m_param;
                 if (report.m_result == 0)
                 {
-                    DocmBaseData.Tile tile;
-                    if (!DocmData.TryGetTileById(rphda.m_monster.m_wild_id, out tile))
+                    DocmBaseData.Tile tile = default(DocmBaseData.Tile);
+                    if (!DocmData.TryGetTileById(rphda.m_monster.m_wild_id, ref tile))
                     {
                         tile.name = "fake_tile_name";
                     }
@@ -1550,8 +1557,8 @@ public class ReportModel
         Hashtable param_ht = new Hashtable();
         param_ht.Add("alliance_time", ChatModel.GetAllianceTickTime());
         TipDetail td = new TipDetail();
-        DocmBaseData.Tips tips_docm;
-        if(!DocmData.TryGetTipsById(182, out tips_docm)){
+        DocmBaseData.Tips tips_docm = default(DocmBaseData.Tips);
+        if(!DocmData.TryGetTipsById(182, ref tips_docm)){
             if(Const.IS_RELEASE){
                 tips_docm.content=string.Empty ;
             }else{
@@ -1648,8 +1655,8 @@ public class ReportModel
             if (rd.m_target_wild_type == 0)
             {
                 int source_type = MapModel.GetTileTypeByPos(rd.m_target_coord.m_x, rd.m_target_coord.m_y);
-                DocmBaseData.Tile tile;
-                if (!DocmData.TryGetTileById(source_type, out tile))
+                DocmBaseData.Tile tile = default(DocmBaseData.Tile);
+                if (!DocmData.TryGetTileById(source_type, ref tile))
                 {
                     tile.name = "fake_tile_name";
                 }
@@ -1661,8 +1668,8 @@ public class ReportModel
             }
             else if (rd.m_target_wild_type == (int)OCCUPY_WILD_TYPE.GUARDIAN) {
                 int idol_id = MapIdolModel.MapPosToIdolId(CityModel.CoordToId(rd.m_target_coord));
-                DocmBaseData.Guardian guadian;
-                if (!DocmData.TryGuardianById(idol_id, out guadian))
+                DocmBaseData.Guardian guadian = default(DocmBaseData.Guardian);
+                if (!DocmData.TryGuardianById(idol_id, ref guadian))
                 {
                     guadian.name = idol_id.ToString();
                 }
@@ -1679,8 +1686,8 @@ public class ReportModel
             }
             else if (rd.m_target_wild_type !=  (int)WILD_ID.THRONE)
             {
-                DocmBaseData.Tile tile;
-                if (!DocmData.TryGetTileById(rd.m_target_wild_type, out tile))
+                DocmBaseData.Tile tile = default(DocmBaseData.Tile);
+                if (!DocmData.TryGetTileById(rd.m_target_wild_type, ref tile))
                 {
                     tile.name = "fake_tile_name";
                 }
@@ -3863,8 +3870,8 @@ public class ReportModel
                         ts.m_icon_name = DataUtil.GetIconName(ICON_TYPE.TROOP, ts.m_id);
                     else
                         ts.m_icon_name = DataUtil.GetSeriesIconName(ICON_TYPE.EVIL_TROOP, series, ts.m_id);
-                    DocmBaseData.Troop troop;
-                    if (!DocmData.TryGetTroopById(ts.m_id, out troop))
+                    DocmBaseData.Troop troop = default(DocmBaseData.Troop);
+                    if (!DocmData.TryGetTroopById(ts.m_id, ref troop))
                     {
                         troop.name = (series * 1000 + ts.m_id).ToString();
                     }
@@ -3898,8 +3905,8 @@ public class ReportModel
                     ts.m_tier = game_fort_list[i].a.a6;
                     ts.m_category = game_fort_list[i].a.a5;
                     ts.m_ethnicity = game_fort_list[i].a.a23;
-                    DocmBaseData.Fort fort;
-                    if (!DocmData.TryFortById(ts.m_id, out fort))
+                    DocmBaseData.Fort fort = default(DocmBaseData.Fort);
+                    if (!DocmData.TryFortById(ts.m_id, ref fort))
                     {
                         fort.name = string.Empty;
                     }
@@ -3940,8 +3947,8 @@ public class ReportModel
             ts.m_tier = game_troop_list[i].a.a6;
             ts.m_ethnicity = game_troop_list[i].a.a23;
             ts.m_category = game_troop_list[i].a.a5;
-            DocmBaseData.Troop troop;
-            if (!DocmData.TryGetTroopById(ts.m_id, out troop))
+            DocmBaseData.Troop troop = default(DocmBaseData.Troop);
+            if (!DocmData.TryGetTroopById(ts.m_id, ref troop))
             {
                 troop.name = ts.m_id.ToString();
             }
@@ -3985,8 +3992,8 @@ public class ReportModel
             if (rp_knight.m_level > 0)
             {
                 rp_knight.m_id = (int)knight_json[0].l;
-                DocmBaseData.Knight knightBasic;
-                if (!DocmData.TryKnightById(rp_knight.m_id, out knightBasic))
+                DocmBaseData.Knight knightBasic = default(DocmBaseData.Knight);
+                if (!DocmData.TryKnightById(rp_knight.m_id, ref knightBasic))
                 {
                     knightBasic.name = (series * 1000 + rp_knight.m_id).ToString();
                 }
@@ -4114,7 +4121,7 @@ public class ReportModel
                 {
                     rp_dragon.m_icon_name = DataUtil.GetSeriesIconName(ICON_TYPE.EVIL_DRAGON, series, rp_dragon.m_id);
                     string tmp_name = string.Empty;
-                    if (!DocmData.TryDragonById(rp_dragon.m_id, out tmp_name))
+                    if (!DocmData.TryDragonById(rp_dragon.m_id, ref tmp_name))
                     {
                         tmp_name = (series * 1000 + rp_dragon.m_id).ToString();
                     }

@@ -1,13 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using libNetwork;
-using libMsg;
-using libEvent;
-using libWindow;
-using libPlugin;
-using libPath;
-using libEventProcedure;
 using System.Collections.Generic;
 
 public class DragonTrialCtl : WindowBaseCtl

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Hashtable = System.Collections.Hashtable;
-using TelneTro.Data.GameMechanicsDesc;
-using DataType;
 using UnityEngine;
 
 public class TransportSelectCtl : WindowBaseCtl

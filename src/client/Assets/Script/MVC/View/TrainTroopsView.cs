@@ -2,7 +2,6 @@ using Hashtable = System.Collections.Hashtable;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DataType;
 
 public class TrainTroopsView : WindowBaseView
 {

@@ -1,4 +1,5 @@
-internal enum ACCOUNT_INPUT_TYPE { REGIST_PAGE_TYPE, FORGET_PAGE_TYPE, LOGIN_PAGE_TYPE, CHANGE_PAGE_TYPE, BINGDING_PAGE_TYPE, }
+internal enum ACCOUNT_INPUT_TYPE { REGIST_PAGE_TYPE, FORGET_PAGE_TYPE, LOGIN_PAGE_TYPE, CHANGE_PAGE_TYPE, BINGDING_PAGE_TYPE,
+    LOGIN_FORGET_PAGE_TYPE = FORGET_PAGE_TYPE, }
 
 public enum ACCOUNT_LOGIN_STATUS
 {
@@ -22,7 +23,10 @@ public enum ACCOUNT_LOGIN_STATUS
 
 internal enum ACCOUNT_POP_TYPE { CHOSE_PAGE_TYPE, TIPS_PAGE_TYPE, MULTIDEVUCE_PAGE_TYPE, WARNING_PAGE_TYPE, }
 
-internal enum ACCOUNT_TYPE { ACCOUNT_PAGE_TYPE, LOGIN_PAGE_TYPE, }
+internal enum ACCOUNT_TYPE { ACCOUNT_PAGE_TYPE, LOGIN_PAGE_TYPE,
+    // AccountModel.AccountLoginStatus (ACCOUNT_LOGIN_STATUS numbers where they meet)
+    LOGIN_STATUS = ACCOUNT_LOGIN_STATUS.ACTIVE, LOGIN_OVERDUE_STATUS = ACCOUNT_LOGIN_STATUS.PASSWORD_CHANGE,
+    LOGOUT_OVERDUE_STATUS = ACCOUNT_LOGIN_STATUS.MULTI_DEVICE_LOGIN, LOGOUT_STATUS = 5, }
 
 public enum ACTION_BUTTON_TYPE
 {
@@ -99,6 +103,25 @@ public enum ACTION_RELATION
 
 public struct ACTION_STATUS
 {
+    // names other windows use for the march statuses below
+    public const int LEFT_TIME = MARCH.MARCHING;
+    public const int ST_ATK_READY = MARCH.MARCHING;
+    public const int BATTLING = MARCH.FIGHTING;
+    public const int ST_ATK = MARCH.FIGHTING;
+    public const int RETURNING = MARCH.RETURNING;
+    public const int ARRIVED = MARCH.DEFENDING;
+    public const int OCCUPY = MARCH.CAMPING;
+    public const int RALLY_WAR = MARCH.PREPARING;
+    public const int CREATE_RALLY_WAR = MARCH.WAITING;
+    public const int ST_GARRISON = MARCH.CAMP_NORMAL;
+    public const int SCOUT_REPORTING = 10;
+    public const int BATTLE_REPORTING = 11;
+    public const int GAG = 15;
+    public const int RETURNED = 16;
+    // a train or a build waiting for its queue
+    public const int TARIN_PAUSED = 17;
+    public const int BUILDING_PAUSE = 18;
+
     public struct MARCH
     {
         // 远征中
@@ -247,7 +270,34 @@ public enum ACTION_TYPE
     // KvK 迁城所需时间
     KVK_MOVE = 49,
 
-    END = 50
+    END = 50,
+
+    // names other windows use for the types above
+    BUIL_UPGRADE = BUILD_UPGRADE,
+    BUIL_BUILD_UP = BUILD_UPGRADE,
+    ACTION_BUILDING_UPGRADE = BUILD_UPGRADE,
+    UPGRADE_BUILDING = BUILD_UPGRADE,
+    DOWNGRADE_BUILDING = BUILD_REMOVE,
+    ACTION_BUILDING_CLEAR = REMOVE_OBSTACLE,
+    RESEARCH_UPGRADE = RESEARCH,
+    TRAIN = TROOP_TRAIN,
+    TRAIN_TROOP = TROOP_TRAIN,
+    AT_TRAIN_TROOP = TROOP_TRAIN,
+    FORGIFY_TROOP = CITY_WALL_TRAIN,
+    AC_HEAL = HEAL,
+    REFINE = EQUIP_UPGRADE,
+    REPAIR = FORT_REPAIR,
+    MARCH_RALLY = RALLY_WAR,
+    SELL = TRADE,
+    UNLOCK_DRAGAON = UNLOCK_DRAGON,
+
+    // moving a building
+    ACTION_BUILDING_TRANS = 14,
+    ACTION_SACRIFICE = 15,
+    FORGIFY_DRAGON = 16,
+    EXCHANGE_GOLD = 32,
+    // an alliance building built
+    BUILD = 33,
 }
 
 public enum ACTIVE_QUEST_STATUS
@@ -285,7 +335,9 @@ public enum AGE_TYPE
     AGE_2,     // 青铜时代
     AGE_3,     // 钢铁时代
     AGE_4,     // 娜迦--水晶
-    AGE_5      // 二向
+    AGE_5,     // 二向
+    // the age of the robots' cities
+    ROBOT = 6,
 }
 
 public enum ALLIANCE_ASSISTANCE_CATEGORY
@@ -364,7 +416,12 @@ public enum ALLIANCE_ICON
     ALLIANCE_INVITE_CITY,
 
     // 联盟任务
-    ALLIANCE_MISSION
+    ALLIANCE_MISSION,
+
+    // names other windows use for the icons above
+    ALLIANCE_BIG_ICON_MEMBER = ALLIANCE_MEMBER,
+    // the alliance's language
+    LANG = 16,
 }
 
 public enum ALLIANCE_JOIN_FLITER_TYPE
@@ -397,7 +454,13 @@ public enum ALLIANCE_RELATION
     NOMAL,                              // 普通
     HOSTILITY,                          // 敌对
     APPLY_FRIENDLY,                     // 待定申请
-    FRIENDLY                            // 友好
+    FRIENDLY,                           // 友好
+
+    // names other windows use for the relations above
+    NONE = NOMAL,
+    ALLIANCE_HOSTILE = HOSTILITY,
+    ALLIANCE_FRENEDLY = FRIENDLY,
+    ALLIANCE_ALLIED = APPLY_FRIENDLY,
 }
 
 public enum ALLIANCE_THEME_EVENT_DETAIL_PAGE

@@ -14,6 +14,25 @@ public struct ActionParam
 {
     public string m_action_name;
     public Hashtable m_action_param;
+
+    // keys of the windows' parameters
+    public const string SELECT_TAB = "select_tab";
+    public const string RE_POS = "re_pos";
+    public const string M_SELECTED_TAB = "m_selected_tab";
+    public const string SEARCH_MATCH = "search_match";
+    public const string ALLIANCE_INFO_LIST = "alliance_info_list";
+    public const string CONTENT = "content";
+    public const string BUTTON = "button";
+    public const string ALLIANCE_BRIEF = "alliance_brief";
+    public const string PLAYER = "player";
+    public const string CALLBACK = "callback";
+    public const string CALLBACK_PARAM = "callback_param";
+    public const string BUTTON_NUM = "button_num";
+    public const string LEFT_BTN_LB = "left_btn_lb";
+    public const string RIGHT_BTN_LB = "right_btn_lb";
+    public const string RIGHT_CALLBACK = "right_callback";
+    public const string POS = "pos";
+    public const string USER_ID = "user_id";
 }
 
 public struct ActionParamBuild
@@ -178,6 +197,7 @@ public enum ActionQueueType
     TIPS,
     POP_WINDOW,
     PLAY_ANIM,
+    ADD_TIP,
 }
 
 public struct ActiveBuffData

@@ -1,11 +1,35 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using DocmBaseData;
+using static DocmBaseData;
 using System.Collections;
 
 public class ActionModel
 {
+    // the action types and statuses of the server (ACTION_TYPE, ACTION_STATUS.MARCH)
+    public const int ACTION_TYPE_OCCUPY_FIXED = (int)ACTION_TYPE.OCCUPY;
+    public const int ACTION_TYPE_OCCUPY_FIXED_AGENCY = (int)ACTION_TYPE.CAMP;
+    public const int ACTION_STATUS_ARRIVED = ACTION_STATUS.MARCH.CAMPING;
+    public const int EVENT_TYPE_TROOP = (int)ACTION_TYPE.TROOP_TRAIN;
+    public const int EVENT_ID_NORMAL = 0;
+
+    public class ActionType
+    {
+        public const int THRONE_RECALLING = 27;
+        public const int THRONE_DRAGON_RECALLING = 28;
+    }
+
+    public enum RallyWarSide
+    {
+        ATTACKER = 0,
+    }
+
+    // ids of ICON_TYPE.ICON_MISSING
+    public enum IconID
+    {
+        FreeSpeedUp = 1,
+    }
+
     private static List<ActionDetail> m_self_list = new List<ActionDetail>();
     private static List<ActionDetail> m_other_list = new List<ActionDetail>();
     private static List<ActionDetail> m_self_alliance_list = new List<ActionDetail>();

@@ -35,9 +35,9 @@ public class HeroModel
     public static int GetNextLevelSkillPoint(int level)
     {
         int require_value = int.MaxValue;
-        GameBaseData.LordExp exp;
-        GameBaseData.LordExp next_exp;
-        if (!GameData.TryGetLordExpById(level, out exp) || !GameData.TryGetLordExpById(level+1, out next_exp))
+        GameBaseData.LordExp exp = default(GameBaseData.LordExp);
+        GameBaseData.LordExp next_exp = default(GameBaseData.LordExp);
+        if (!GameData.TryGetLordExpById(level, ref exp) || !GameData.TryGetLordExpById(level+1, ref next_exp))
         {
             return require_value;
         }
@@ -53,8 +53,8 @@ public class HeroModel
     {
         int st = 0;
         int ed = 0;
-        GameBaseData.BasicRange basic;
-        if (GameData.TryGetBasicRangeById(3, out basic))
+        GameBaseData.BasicRange basic = default(GameBaseData.BasicRange);
+        if (GameData.TryGetBasicRangeById(3, ref basic))
         {
             st = basic.list[0];
             ed = basic.list[1];

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Data;
-using GameDef;
 
 public class IapPromoteView : WindowBaseView
 {

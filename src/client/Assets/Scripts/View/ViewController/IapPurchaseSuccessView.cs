@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Data;
-using GameDef;
 
 public class IapPurchaseSuccessView : WindowBaseView
 {

@@ -127,7 +127,7 @@ public class EventView : WindowBaseView
         m_play_tween.Play(true);
         m_is_play_reverse = false;
 
-        m_event_tab_group.SetTab(null);
+        m_event_tab_group.SetTab((Transform)null);
         EVENT_PAGE page_state = (EVENT_PAGE)(int)hash_param["page_state"];
         switch (page_state)
         {
@@ -136,7 +136,7 @@ public class EventView : WindowBaseView
                 m_ui_container["event_list_page"]["event_list_panel"].active = false;
                 break;
             case EVENT_PAGE.EVENT_DETAIL_PAGE:
-                m_solo_event_tab_group.SetTab(null);
+                m_solo_event_tab_group.SetTab((Transform)null);
                 m_ui_container["event_detail_page"]["event_tab_group"].active = false;
                 break;
             case EVENT_PAGE.ALLI_MEMBER_PAGE:
@@ -623,7 +623,7 @@ public class EventView : WindowBaseView
     void SetEventDetailPage(Hashtable hash_param)
     {
         CancelInvoke("UpdateEventDetailPage");
-        m_solo_event_tab_group.SetTab(null);
+        m_solo_event_tab_group.SetTab((Transform)null);
         m_ui_container["event_detail_page"]["event_tab_group"].active = true;
         EVENT_TAB_STATUS event_tab = EVENT_TAB_STATUS.EVENT_DETAIL_TAB;
         m_event_type = (int)hash_param["event_type"];

@@ -3,6 +3,18 @@ using UnityEngine;
 
 public class MarchSelectModel
 {
+    // march types of MarchSelectParam.m_march_type, as MARCH_TYPE
+    public static class MarchType
+    {
+        public const int GATHER = (int)MARCH_TYPE.OCCUPY;
+    }
+
+    // march targets of the MarchSelect window ("type"), as MARCH_TYPE
+    public enum MarchTarget
+    {
+        MANOR_OCCUPY = (int)MARCH_TYPE.OCCUPY,
+    }
+
     //存储Reinforce出征选兵界面下方出征队列的位置状态信息；
     static List<MarchQueuePosBrief> m_reinforce_march_queue_brief_list = new List<MarchQueuePosBrief>();
     //存储没有带龙的出征队列的位置状态信息；

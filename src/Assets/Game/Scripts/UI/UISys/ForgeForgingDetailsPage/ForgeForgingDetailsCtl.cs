@@ -9,7 +9,7 @@ public class ForgeForgingDetailsCtl : WindowBaseCtl
     
     private  bool                       m_is_forge            = false;
     private  int                        m_forge_status        = 0;
-    private GameEquipment               m_game_equip          = null;
+    private GameEquipment               m_game_equip          = new GameEquipment();
     private List<Matter>                m_select_mats_list    = new List<Matter>();
     private int                         m_select_mats_idx     = 0;
     private List<float>                 m_forge_chance_list   = new List<float>();

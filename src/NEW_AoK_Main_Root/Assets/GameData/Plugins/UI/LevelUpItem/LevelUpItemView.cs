@@ -19,7 +19,7 @@ public class LevelUpItemView : WindowBaseView
 	{
 		m_ui_container.Prepare(new string[]{"item_title","item_icon","item_desc","gem_num"});
 		play_tween=m_trans.GetComponent<UIPlayTween>();
-		m_item_list_panel_inst.Init(m_ui_container["items_list_panel"].transform, m_ui_container["items_list_root"].transform, null);
+		m_item_list_panel_inst.Init(m_ui_container["items_list_panel"].transform, m_ui_container["items_list_root"].transform, (GameObject)null);
 		m_item_list_panel_inst.SetDynamic(SetItemListValue);
 	}
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using DataContainer;
 public class MapIdolCtl : WindowBaseCtl {
 	
 	// idol info

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DataContainer;
 
 public class MapIdolView : WindowBaseView {
 	UIPlayTween m_play_tween;

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using SPACE_BACKPACK;
 
 //活动中心项目
 

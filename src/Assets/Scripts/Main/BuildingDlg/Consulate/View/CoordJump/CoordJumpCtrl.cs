@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Message;
 
 public class CoordJumpCtl : WindowBaseCtl {
 	public CoordJumpCtl() {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Config;
 /// <summary>
 /// 龙试炼提示窗口
 /// </summary>

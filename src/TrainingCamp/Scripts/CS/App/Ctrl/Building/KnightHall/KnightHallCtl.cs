@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
-using Unit;
-using Component;
 
 public class KnightHallCtl : BuildingBaseCtl {
     // 最近要被卸下的城内武将

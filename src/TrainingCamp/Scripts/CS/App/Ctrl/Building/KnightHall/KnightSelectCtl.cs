@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Unit;
-using Component;
 
  public class KnightSelectCtl : WindowBaseCtl {
     private List<KnightDetail> m_unassign_list;

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
-using Unit;
-using Component;
 
 public class KnightSelectView : WindowBaseView {
     // ui引用

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 
-using GameBaseData;
-using DocmBaseData;
+using static GameBaseData;
+using static DocmBaseData;
 
 public class QuestModel
 {

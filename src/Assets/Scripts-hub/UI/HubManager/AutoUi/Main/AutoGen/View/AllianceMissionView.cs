@@ -67,7 +67,7 @@ public class AllianceMissionView : WindowBaseView {
         m_ui_container[m_trans].active = true;
         m_play_tween.Play(true);
 
-        m_mission_page_tab_group.SetTab(null);
+        m_mission_page_tab_group.SetTab((Transform)null);
 
         MISSION_PAGE page_state = (MISSION_PAGE)(int)hash_param["page_state"];
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ssGUI;
 
 /// <summary>
 /// 進捗Bar

@@ -1,0 +1,5 @@
+// The error code of a request that succeeded.
+public class ErrCodeConst
+{
+    public const int NOERR = 0;
+}

@@ -1,0 +1,5 @@
+// Pages of the hospital heal window ("status")
+public enum VIEW_STATUS
+{
+    HEALING = 1,
+}

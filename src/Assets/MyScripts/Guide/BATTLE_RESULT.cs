@@ -1,0 +1,4 @@
+public enum BATTLE_RESULT
+{
+	BR_WIN = 0,
+}

@@ -1,0 +1,5 @@
+// Panels of the hero window.
+public class eHeroSubPanel
+{
+    public const int skill_tree = 1;
+}

@@ -1,0 +1,5 @@
+// Reward types (REWARD_TYPE numbers) a wild tile shows apart.
+public enum FeatureViewUiType
+{
+    GEM = REWARD_TYPE.GEM,
+}

@@ -1,0 +1,5 @@
+// "status" of the Error window (ErrorView.ERROR_TYPE numbers).
+public enum ERROR_TYPE
+{
+    ERROR = ErrorView.ERROR_TYPE.NORMAL,
+}

@@ -1,0 +1,5 @@
+// Pages of the rally lock window
+public enum RALLY_LOCK_PAGE_TYPE
+{
+    RALLY_LOCK = 0,
+}

@@ -1,0 +1,7 @@
+// Types of the alliance's reports (their m_type)
+public enum ALLIANCE_ACTION_REPORT_TYPE
+{
+	ASSEMBLE_TYPE_CMD_START = 1,
+	PUBLISH_ACTION_TYPE_ASSEMBLE_START = 2,
+	DECLARE_WAR_SOLDIER_KILLED = 3,
+}

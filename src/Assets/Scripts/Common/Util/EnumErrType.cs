@@ -1,0 +1,9 @@
+// Result of Util.CheckInputName
+public enum EnumErrType
+{
+	none = 0,
+	name_empty_err = 1,
+	name_short_err = 2,
+	name_sp_char_err = 3,
+	empty = 4,
+}

@@ -1,0 +1,5 @@
+// Kinds of the Mask window ("status": 1 no loading picture within a second)
+public enum MaskStatus
+{
+    TYPE_CONNECT = 1,
+}

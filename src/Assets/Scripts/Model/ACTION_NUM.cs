@@ -1,0 +1,4 @@
+public enum ACTION_NUM
+{
+    AN_0 = 0,
+}

@@ -1,0 +1,5 @@
+// Whether an ad of the IAP config opens.
+public enum EnumOpenAd
+{
+    NO = 0,
+}

@@ -1,0 +1,5 @@
+// Ids of the functions that open step by step (FuncOpenModel).
+public enum FunctionOpenType
+{
+    BOUNTY = 2,
+}

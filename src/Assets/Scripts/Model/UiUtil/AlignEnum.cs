@@ -1,0 +1,5 @@
+// How UiUtil.SetBackgroundHeight lines a background up with its content.
+public enum AlignEnum
+{
+	TOP = 0,
+}

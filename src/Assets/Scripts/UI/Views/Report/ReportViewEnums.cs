@@ -1,0 +1,20 @@
+// Report types of the report window (ReportDetail.m_type), as REPORT_TYPE
+public enum SourceType
+{
+    ST_PLAYER = (int)REPORT_TYPE.ATTACK,
+    ST_NORMAL_SCOUT = (int)REPORT_TYPE.SCOUT,
+    ST_THRONE_SCOUT = (int)REPORT_TYPE.THRONE_SCOUT,
+    ST_MAYOR_ATTACK = 40,
+    ST_MAYOR_OCCUPY = 41,
+    ST_MAYOR_REINFORCE = 42,
+}
+
+// Results of a report (ReportDetail.m_result), as REPORT_RESULT where they meet
+public enum IndexResult
+{
+    INDEX_RESULT_ASELF_DEFEATED = (int)REPORT_RESULT.LOSE,
+    INDEX_RESULT_TARGET_OCCUPY = (int)REPORT_RESULT.TARGET_HAS_OCCUPIED,
+    INDEX_RESULT_ASELF_SCOUT_DEFEATED = 33,
+    INDEX_RESULT_HEROMONSTER_DEFEATED = 34,
+    INDEX_RESULT_HEROMONSTER_OCCUPIED = 35,
+}

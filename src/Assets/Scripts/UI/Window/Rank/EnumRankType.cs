@@ -1,0 +1,6 @@
+// Rank lists of the rank window
+public enum EnumRankType
+{
+	AllianceForce = 0,
+	KingdomKill = 1,
+}

@@ -1,0 +1,8 @@
+// Icons of ICON_TYPE.ICON_SMALL_TEXTURE
+public enum ICON_SMALL_TEXTURE
+{
+    FULL_LEVEL = 1,
+    RESEARCHABLE = 2,
+    CITYWALL_TRAIN_BG = 3,
+    EDIT_BUTTON = 4,
+}

@@ -1,0 +1,5 @@
+// "status" of the Error window (ErrorView.ERROR_TYPE numbers).
+public enum EnumErrStatus
+{
+    show = ErrorView.ERROR_TYPE.NORMAL,
+}

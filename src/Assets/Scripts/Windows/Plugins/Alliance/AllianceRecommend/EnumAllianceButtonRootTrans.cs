@@ -1,0 +1,5 @@
+// "btn_type" of the alliance recommend window's buttons.
+public enum EnumAllianceButtonRootTrans
+{
+    alliance = 0,
+}

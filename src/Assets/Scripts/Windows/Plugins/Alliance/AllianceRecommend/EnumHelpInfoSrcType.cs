@@ -1,0 +1,5 @@
+// Help source types (HelpModel.GetHelpInfo) of the alliance windows.
+public enum EnumHelpInfoSrcType
+{
+    allianceTips = 0,
+}

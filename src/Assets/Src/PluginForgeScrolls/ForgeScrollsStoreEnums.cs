@@ -1,0 +1,12 @@
+// Help ids of the HelpInfo window ("src_type") for the scroll store
+public enum LearnWayType
+{
+    TYPE_SERIES_BOX = 13,
+    TYPE_SERIES_THEME = 14,
+}
+
+// Kinds of the Error window ("status": 0 a plain message, 3 a message with a button)
+public enum TipStatus
+{
+    TIP_WITH_BUTTON = 3,
+}

@@ -1,0 +1,6 @@
+// Function types of the buildings items rely on (BUILDING_FUNCTION_TYPE numbers).
+public enum BUILING_TYPE
+{
+    RESEARCHINST = BUILDING_FUNCTION_TYPE.RESEARCH,
+    FOUNDRY = BUILDING_FUNCTION_TYPE.BLACKSMITH,
+}

@@ -1,0 +1,5 @@
+// Whether a chest's reward is unlocked (its IS_UNLOCK field).
+public enum FunctionEnable
+{
+    Enabled = 1,
+}

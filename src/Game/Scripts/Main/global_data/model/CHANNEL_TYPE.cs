@@ -1,0 +1,5 @@
+// Chat channels (CHAT_CATEGORY numbers).
+public enum CHANNEL_TYPE
+{
+    WORLD = CHAT_CATEGORY.WORLD,
+}

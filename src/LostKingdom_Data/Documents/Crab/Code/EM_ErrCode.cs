@@ -1,0 +1,5 @@
+// The error code of a request that succeeded.
+public enum EM_ErrCode
+{
+    OK = 0,
+}

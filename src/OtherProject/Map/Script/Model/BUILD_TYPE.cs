@@ -1,0 +1,10 @@
+// The edit mode's build types (DecorationConfig list[0]) and the resource buildings' function types (BUILDING_FUNCTION_TYPE).
+public enum BUILD_TYPE
+{
+	BUILD_BUILD = 0,
+	BUILD_SPEC = 5,
+	FARM = BUILDING_FUNCTION_TYPE.FARM,
+	LUMBER = BUILDING_FUNCTION_TYPE.LUMBERMILL,
+	STONE_MINE = BUILDING_FUNCTION_TYPE.QUARRY,
+	ORE = BUILDING_FUNCTION_TYPE.MINE,
+}

@@ -1,0 +1,4 @@
+public enum EDIT_STATUS
+{
+	EDIT_BUILD_NONE = 0,
+}

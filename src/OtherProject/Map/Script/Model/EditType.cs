@@ -1,0 +1,4 @@
+public enum EditType
+{
+	CHAT_2_FAIRY = 0,
+}

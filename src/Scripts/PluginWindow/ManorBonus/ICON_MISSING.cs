@@ -1,0 +1,7 @@
+// Icons of ICON_TYPE.ICON_MISSING
+public enum ICON_MISSING
+{
+    USER = 144,
+    ALLIANCE_POWER = 145,
+    PROVINCE_DETILA_FORCE = 146,
+}

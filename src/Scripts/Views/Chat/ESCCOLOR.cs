@@ -1,0 +1,5 @@
+// Esc colors (UiUtil.InsertColorForString ids).
+public enum ESCCOLOR
+{
+    GREEN = 1,
+}

@@ -1,0 +1,5 @@
+// Pages of the OpenItem window
+public enum OpenItemPageState
+{
+    Openitem = 0,
+}

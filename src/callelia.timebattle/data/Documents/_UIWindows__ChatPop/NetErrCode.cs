@@ -1,0 +1,7 @@
+/// <summary>
+/// 请求返回码
+/// </summary>
+public enum NetErrCode
+{
+    ECD_SUCC = 0,
+}

@@ -1,0 +1,9 @@
+// Items of the player's windows
+public static class MyItem
+{
+    // item ids, as ITEM_ID
+    public enum Item
+    {
+        ITEM_DIMENSIONDOOR = (int)ITEM_ID.BASE_EXACT_MOVE,
+    }
+}

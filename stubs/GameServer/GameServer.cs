@@ -1,0 +1,641 @@
+// Stand-in for the game's servers (login, game, chat, rank and static-data servers), on 127.0.0.1.
+// One TCP port speaks both of the client's transports:
+//  - the socket protocol of AsynchronousClient/AsynchronousSocket: packages framed and coded by the game's own
+//    Pomelo.DotNetClient.PackageProtocol, a ClientRequest in, a ClientResponse out whose table_dom_data carries tables;
+//  - plain HTTP/1.1 GETs (what WWW fetches): game requests (answered with a package, as DataManager.LoadDataPB
+//    reads it) and files under Data/files/.
+// It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
+// beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
+// tables in memory as its rule says (a mail marked read or deleted, a name changed). server.json "errors" (or Errors) answers a command
+// with a ret_code and no tables, e.g. {"init": 40001} for a failed login.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using client_netio_protocol;
+using Pomelo.DotNetClient;
+
+namespace GameServerStandIn
+{
+    public class GameServer
+    {
+        // service types of the socket protocol (see SocketNet, AsynchronousClient, MdNetParam)
+        public const int SERVICE_HEART_BEAT = 2001;
+        public const int SERVICE_HEART_BEAT_RESPONSE = 2002;
+        public const int SERVICE_RESPONSE = 2004;
+
+        private readonly object m_lock = new object();
+        private readonly Dictionary<string, JsonNode> m_tables = new Dictionary<string, JsonNode>();
+        private readonly List<Socket> m_clients = new List<Socket>();
+        private JsonObject m_writes = new JsonObject();
+        private uint m_svr_seq = 0;
+        private TcpListener m_listener;
+        private Thread m_accept_thread;
+        private volatile bool m_running;
+
+        public string DataDir { get; private set; }
+        public int Port { get; private set; }
+        public int Uid { get; private set; }
+        public int Sid { get; private set; }
+
+        // command -> ret_code the server answers it with (0 or absent: answered normally)
+        public Dictionary<string, int> Errors { get; } = new Dictionary<string, int>();
+
+        // what the server did, one line each (the player prints it)
+        public Action<string> Log = s => Console.WriteLine("[GameServer] " + s);
+
+        public GameServer(string data_dir = null)
+        {
+            DataDir = data_dir ?? DefaultDataDir();
+        }
+
+        public static string DefaultDataDir()
+        {
+            string dir = Path.Combine(AppContext.BaseDirectory, "Data");
+            if (Directory.Exists(dir))
+            {
+                return dir;
+            }
+            return Path.Combine(Directory.GetCurrentDirectory(), "Data");
+        }
+
+        // Starts listening on 127.0.0.1:port (0: any free port) and returns the port.
+        public int Start(int port)
+        {
+            m_listener = new TcpListener(IPAddress.Loopback, port);
+            m_listener.Start();
+            Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
+            LoadData();
+            PackageProtocol.Init();
+            m_running = true;
+            m_accept_thread = new Thread(AcceptLoop) { IsBackground = true, Name = "GameServer" };
+            m_accept_thread.Start();
+            Log("listening on 127.0.0.1:" + Port + ", data " + DataDir + ", " + m_tables.Count + " tables");
+            return Port;
+        }
+
+        public void Stop()
+        {
+            m_running = false;
+            try { m_listener?.Stop(); } catch (Exception) { }
+            lock (m_clients)
+            {
+                foreach (Socket s in m_clients)
+                {
+                    try { s.Close(); } catch (Exception) { }
+                }
+                m_clients.Clear();
+            }
+            m_accept_thread?.Join(2000);
+        }
+
+        // True when something accepts connections on 127.0.0.1:port.
+        public static bool IsListening(int port)
+        {
+            try
+            {
+                using (TcpClient c = new TcpClient())
+                {
+                    return c.ConnectAsync(IPAddress.Loopback, port).Wait(500) && c.Connected;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        #region data
+
+        private void LoadData()
+        {
+            lock (m_lock)
+            {
+                m_tables.Clear();
+                JsonObject conf = ReadJson(Path.Combine(DataDir, "server.json")) as JsonObject ?? new JsonObject();
+                Uid = conf["uid"] != null ? (int)conf["uid"] : 0;
+                Sid = conf["sid"] != null ? (int)conf["sid"] : 0;
+                if (conf["errors"] is JsonObject errors)
+                {
+                    foreach (var kv in errors)
+                    {
+                        if (!Errors.ContainsKey(kv.Key))
+                        {
+                            Errors[kv.Key] = (int)kv.Value;
+                        }
+                    }
+                }
+                m_writes = ReadJson(Path.Combine(DataDir, "writes.json")) as JsonObject ?? new JsonObject();
+
+                string table_dir = Path.Combine(DataDir, "tables");
+                if (Directory.Exists(table_dir))
+                {
+                    foreach (string file in Directory.GetFiles(table_dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        JsonNode table = ReadJson(file);
+                        if (table != null)
+                        {
+                            m_tables[Path.GetFileNameWithoutExtension(file)] = table;
+                        }
+                    }
+                }
+            }
+        }
+
+        // The server's own address stands in the files as "$HOST" and "$PORT" (e.g. svr_user_link).
+        private JsonNode ReadJson(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            string text = File.ReadAllText(file);
+            text = text.Replace("\"$PORT\"", Port.ToString()).Replace("$HOST", "127.0.0.1").Replace("$PORT", Port.ToString());
+            return JsonNode.Parse(text, documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+        }
+
+        // A copy of a table as the server holds it now (null when it has none).
+        public JsonNode GetTable(string name)
+        {
+            lock (m_lock)
+            {
+                JsonNode table;
+                return m_tables.TryGetValue(name, out table) ? table.DeepClone() : null;
+            }
+        }
+
+        // Replaces (or adds) a table; the next answers carry it.
+        public void PutTable(string name, JsonNode table)
+        {
+            lock (m_lock)
+            {
+                m_tables[name] = table.DeepClone();
+            }
+        }
+
+        #endregion
+
+        #region requests
+
+        // The answer to one request: heart beats get an empty 2002, every other request a 2004 with its ret_code and
+        // (when it is 0) all the player's tables.
+        public ClientResponse Answer(ClientRequest req)
+        {
+            ClientResponse rsp = new ClientResponse();
+            rsp.seq = req.seq;
+            rsp.uid = (uint)Uid;
+            rsp.sid = Sid;
+            rsp.game_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            rsp.cost_time = 0;
+            rsp.fresh_code = 0;
+            if (req.service_type == SERVICE_HEART_BEAT)
+            {
+                rsp.service_type = SERVICE_HEART_BEAT_RESPONSE;
+                return rsp;
+            }
+            rsp.service_type = SERVICE_RESPONSE;
+
+            Dictionary<string, string> param = ParseUrl(req.req_url == null ? string.Empty : Encoding.UTF8.GetString(req.req_url));
+            string cmd = !string.IsNullOrEmpty(req.cmd) ? req.cmd : (param.ContainsKey("command") ? param["command"] : string.Empty);
+
+            lock (m_lock)
+            {
+                rsp.svr_seq = ++m_svr_seq;
+                int err;
+                if (Errors.TryGetValue(cmd, out err) && err != 0)
+                {
+                    rsp.ret_code = err;
+                    Log("request " + cmd + " (seq " + req.seq + ") -> ret_code " + err);
+                    return rsp;
+                }
+
+                ApplyWrites(cmd, param);
+
+                foreach (var kv in m_tables)
+                {
+                    TableDomData tdd = new TableDomData();
+                    tdd.table_name = kv.Key;
+                    tdd.updt_type = 0;      // whole table
+                    tdd.dom_type = 1;       // json text
+                    tdd.dom_data = Encoding.UTF8.GetBytes(kv.Value.ToJsonString());
+                    tdd.seq = rsp.svr_seq;
+                    rsp.table_dom_data.Add(tdd);
+                }
+                Log("request " + cmd + " (service " + req.service_type + ", seq " + req.seq + ") -> " + m_tables.Count + " tables");
+            }
+            return rsp;
+        }
+
+        // The request's parameters from its url: host?request=lrct=10&reqno=1&...&command=init&key0=...
+        public static Dictionary<string, string> ParseUrl(string url)
+        {
+            Dictionary<string, string> param = new Dictionary<string, string>();
+            int q = url.IndexOf('?');
+            string query = q >= 0 ? url.Substring(q + 1) : url;
+            foreach (string pair in query.Split('&'))
+            {
+                string p = pair;
+                if (p.StartsWith("request=", StringComparison.Ordinal))
+                {
+                    p = p.Substring("request=".Length);
+                }
+                int eq = p.IndexOf('=');
+                if (eq <= 0)
+                {
+                    continue;
+                }
+                string key = p.Substring(0, eq);
+                string value = Uri.UnescapeDataString(p.Substring(eq + 1).Replace('+', ' '));
+                param[key] = value;
+            }
+            return param;
+        }
+
+        // writes.json: command -> list of rules, each
+        //   { "table": T, "path": "a/b", "each": "key0", "split": ",", "part": ":",
+        //     "find": "entries", "where": "head_mail/id", "equals": "{1}",
+        //     "set": { "field/path": "{key0}" } | "remove": true }
+        // "each" runs the rule once for each item of the parameter (split by "split", its parts by "part" as {0},{1}..);
+        // "path" picks a node of the table (default the table); "find" an array under it and "where"/"equals" the
+        // elements it applies to; "set" writes fields (a value that is one placeholder keeps a number a number),
+        // "remove" deletes the picked elements (or the field named by the path).
+        private void ApplyWrites(string cmd, Dictionary<string, string> param)
+        {
+            if (!(m_writes[cmd] is JsonArray rules))
+            {
+                return;
+            }
+            foreach (JsonNode node in rules)
+            {
+                JsonObject rule = node as JsonObject;
+                string table_name = (string)rule["table"];
+                if (rule == null || table_name == null || !m_tables.ContainsKey(table_name))
+                {
+                    continue;
+                }
+                List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
+                if (rule["each"] != null)
+                {
+                    string list;
+                    param.TryGetValue((string)rule["each"], out list);
+                    string split = rule["split"] != null ? (string)rule["split"] : ",";
+                    string part = rule["part"] != null ? (string)rule["part"] : ":";
+                    foreach (string item in (list ?? string.Empty).Split(new[] { split }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Dictionary<string, string> values = new Dictionary<string, string>(param);
+                        string[] parts = item.Split(new[] { part }, StringSplitOptions.None);
+                        for (int i = 0; i < parts.Length; ++i)
+                        {
+                            values[i.ToString()] = parts[i];
+                        }
+                        items.Add(values);
+                    }
+                }
+                else
+                {
+                    items.Add(param);
+                }
+                foreach (Dictionary<string, string> values in items)
+                {
+                    ApplyRule(table_name, rule, values);
+                }
+                Log("write " + cmd + " -> " + table_name);
+            }
+        }
+
+        private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
+        {
+            JsonNode target = m_tables[table_name];
+            string path = rule["path"] != null ? Fill((string)rule["path"], values) : string.Empty;
+            bool remove = rule["remove"] != null && (bool)rule["remove"];
+            if (rule["find"] == null && remove)
+            {
+                // remove the field the path names
+                int slash = path.LastIndexOf('/');
+                JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), false)) as JsonObject;
+                parent?.Remove(slash < 0 ? path : path.Substring(slash + 1));
+                return;
+            }
+            target = Walk(target, path, true);
+            List<JsonNode> picked = new List<JsonNode>();
+            if (rule["find"] != null)
+            {
+                JsonArray array = Walk(target, Fill((string)rule["find"], values), false) as JsonArray;
+                if (array == null)
+                {
+                    return;
+                }
+                string where = (string)rule["where"];
+                string equals = Fill((string)rule["equals"] ?? string.Empty, values);
+                for (int i = array.Count - 1; i >= 0; --i)
+                {
+                    JsonNode field = Walk(array[i], where ?? string.Empty, false);
+                    if (field != null && ValueText(field) == equals)
+                    {
+                        if (remove)
+                        {
+                            array.RemoveAt(i);
+                        }
+                        else
+                        {
+                            picked.Add(array[i]);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                picked.Add(target);
+            }
+            if (rule["set"] is JsonObject set)
+            {
+                foreach (JsonNode element in picked)
+                {
+                    foreach (var kv in set)
+                    {
+                        string field_path = Fill(kv.Key, values);
+                        int slash = field_path.LastIndexOf('/');
+                        JsonObject parent = (slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true)) as JsonObject;
+                        if (parent != null)
+                        {
+                            parent[slash < 0 ? field_path : field_path.Substring(slash + 1)] = FillValue(kv.Value, values);
+                        }
+                    }
+                }
+            }
+        }
+
+        // The node at a/b/c under node (an array index where the node is an array); creates objects when asked.
+        private static JsonNode Walk(JsonNode node, string path, bool create)
+        {
+            foreach (string key in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (node is JsonArray array)
+                {
+                    int idx;
+                    node = int.TryParse(key, out idx) && idx >= 0 && idx < array.Count ? array[idx] : null;
+                }
+                else if (node is JsonObject obj)
+                {
+                    if (obj[key] == null && create)
+                    {
+                        obj[key] = new JsonObject();
+                    }
+                    node = obj[key];
+                }
+                else
+                {
+                    return null;
+                }
+                if (node == null)
+                {
+                    return null;
+                }
+            }
+            return node;
+        }
+
+        private static string ValueText(JsonNode node)
+        {
+            if (node is JsonValue v && v.TryGetValue(out string s))
+            {
+                return s;
+            }
+            return node.ToJsonString();
+        }
+
+        private static string Fill(string template, Dictionary<string, string> values)
+        {
+            foreach (var kv in values)
+            {
+                template = template.Replace("{" + kv.Key + "}", kv.Value);
+            }
+            return template;
+        }
+
+        // A string value is filled in as a string; "#{key0}" makes the filled value a number.
+        private static JsonNode FillValue(JsonNode template, Dictionary<string, string> values)
+        {
+            if (template is JsonValue v && v.TryGetValue(out string s))
+            {
+                if (s.StartsWith("#", StringComparison.Ordinal))
+                {
+                    string text = Fill(s.Substring(1), values);
+                    long l;
+                    double d;
+                    if (long.TryParse(text, out l))
+                    {
+                        return JsonValue.Create(l);
+                    }
+                    if (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+                    {
+                        return JsonValue.Create(d);
+                    }
+                    return JsonValue.Create(text);
+                }
+                return JsonValue.Create(Fill(s, values));
+            }
+            return template?.DeepClone();
+        }
+
+        #endregion
+
+        #region transport
+
+        private void AcceptLoop()
+        {
+            while (m_running)
+            {
+                Socket client;
+                try
+                {
+                    client = m_listener.AcceptSocket();
+                }
+                catch (Exception)
+                {
+                    break;
+                }
+                lock (m_clients)
+                {
+                    m_clients.Add(client);
+                }
+                Thread t = new Thread(() => Serve(client)) { IsBackground = true, Name = "GameServer client" };
+                t.Start();
+            }
+        }
+
+        private void Serve(Socket client)
+        {
+            try
+            {
+                using (NetworkStream stream = new NetworkStream(client, true))
+                {
+                    int first = stream.ReadByte();
+                    if (first < 0)
+                    {
+                        return;
+                    }
+                    if (first >= 'A' && first <= 'Z')
+                    {
+                        ServeHttp(stream, (byte)first);
+                    }
+                    else
+                    {
+                        ServeSocket(stream, (byte)first);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                if (m_running && !(e is IOException) && !(e is ObjectDisposedException))
+                {
+                    Log("connection error: " + e.Message);
+                }
+            }
+            finally
+            {
+                lock (m_clients)
+                {
+                    m_clients.Remove(client);
+                }
+            }
+        }
+
+        // The socket protocol: 17-byte head (total length first), then the body; see PackageProtocol.
+        private void ServeSocket(NetworkStream stream, byte first)
+        {
+            Log("socket connected");
+            byte[] head = new byte[PackageProtocol.HEAD_LENGTH];
+            head[0] = first;
+            int have = 1;
+            while (m_running)
+            {
+                if (!ReadFully(stream, head, have, head.Length - have))
+                {
+                    break;
+                }
+                have = 0;
+                int total = (int)PackageProtocol.readUInt(0, head);
+                if (total < PackageProtocol.HEAD_LENGTH || total > 64 * 1024 * 1024)
+                {
+                    Log("bad package length " + total);
+                    break;
+                }
+                byte[] buffer = new byte[total];
+                Array.Copy(head, buffer, head.Length);
+                if (!ReadFully(stream, buffer, head.Length, total - head.Length))
+                {
+                    break;
+                }
+                Package pkg = PackageProtocol.decode(buffer);
+                if (pkg.m_request == null)
+                {
+                    Log("package without a request");
+                    continue;
+                }
+                Package answer = new Package();
+                answer.m_response_list = new List<ClientResponse> { Answer(pkg.m_request) };
+                byte[] bytes = PackageProtocol.encode(answer);
+                stream.Write(bytes, 0, bytes.Length);
+            }
+            Log("socket closed");
+        }
+
+        private static bool ReadFully(Stream stream, byte[] buffer, int offset, int count)
+        {
+            while (count > 0)
+            {
+                int n = stream.Read(buffer, offset, count);
+                if (n <= 0)
+                {
+                    return false;
+                }
+                offset += n;
+                count -= n;
+            }
+            return true;
+        }
+
+        // HTTP: a game request (a url with command=...) is answered with a package as on the socket; any other GET
+        // with the file under Data/files/ (a trailing _<timestamp> of the asset urls is let go).
+        private void ServeHttp(NetworkStream stream, byte first)
+        {
+            List<byte> head = new List<byte> { first };
+            while (head.Count < 65536)
+            {
+                int b = stream.ReadByte();
+                if (b < 0)
+                {
+                    return;
+                }
+                head.Add((byte)b);
+                int n = head.Count;
+                if (n >= 4 && head[n - 4] == '\r' && head[n - 3] == '\n' && head[n - 2] == '\r' && head[n - 1] == '\n')
+                {
+                    break;
+                }
+            }
+            string[] request_line = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n")[0].Split(' ');
+            string target = request_line.Length > 1 ? request_line[1] : "/";
+            int q = target.IndexOf('?');
+            string path = Uri.UnescapeDataString(q >= 0 ? target.Substring(0, q) : target).TrimStart('/');
+
+            if (q >= 0 && target.IndexOf("command=", q, StringComparison.Ordinal) >= 0)
+            {
+                // a game request over WWW (NetParam not on the socket): the answer is a package, as on the socket
+                Dictionary<string, string> param = ParseUrl(target);
+                ClientRequest req = new ClientRequest();
+                req.service_type = 2003;
+                uint seq;
+                req.seq = param.ContainsKey("sn") && uint.TryParse(param["sn"], out seq) ? seq : 0;
+                req.cmd = param.ContainsKey("command") ? param["command"] : string.Empty;
+                req.req_url = Encoding.UTF8.GetBytes(target);
+                Package answer = new Package();
+                answer.m_response_list = new List<ClientResponse> { Answer(req) };
+                WriteHttp(stream, "200 OK", PackageProtocol.encode(answer));
+                return;
+            }
+
+            string root = Path.GetFullPath(Path.Combine(DataDir, "files"));
+            string file = Path.GetFullPath(Path.Combine(root, path));
+            if (!File.Exists(file))
+            {
+                int us = file.LastIndexOf('_');
+                if (us > 0 && file.Substring(us + 1).All(char.IsDigit))
+                {
+                    file = file.Substring(0, us);
+                }
+            }
+            byte[] body;
+            string status;
+            if (file.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(file))
+            {
+                body = File.ReadAllBytes(file);
+                status = "200 OK";
+            }
+            else
+            {
+                body = Encoding.UTF8.GetBytes("not found: " + path);
+                status = "404 Not Found";
+            }
+            Log("http " + request_line[0] + " /" + path + " -> " + status);
+            WriteHttp(stream, status, body);
+        }
+
+        private static void WriteHttp(NetworkStream stream, string status, byte[] body)
+        {
+            byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + body.Length +
+                "\r\nContent-Type: application/octet-stream\r\nConnection: close\r\n\r\n");
+            stream.Write(header, 0, header.Length);
+            stream.Write(body, 0, body.Length);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for Prime31's Google Cloud Messaging plugin: there is no push service here, so a registration
+// always ends in registrationFailedEvent and no notification is ever pending.
+using System;
+
+namespace Prime31
+{
+	public static class GoogleCloudMessagingManager
+	{
+		public static event Action<string> registrationSucceededEvent;
+		public static event Action<string> registrationFailedEvent;
+
+		internal static void RaiseRegistrationFailed(string error)
+		{
+			if (registrationFailedEvent != null)
+				registrationFailedEvent(error);
+		}
+	}
+
+	public static class GoogleCloudMessaging
+	{
+		public static void checkForNotifications()
+		{
+		}
+
+		// Clears the notifications shown in the status bar: none are ever shown here.
+		public static void cancelAll()
+		{
+		}
+
+		public static void register(string gcmSenderId)
+		{
+			GoogleCloudMessagingManager.RaiseRegistrationFailed("SERVICE_NOT_AVAILABLE");
+		}
+	}
+}

@@ -1,0 +1,156 @@
+// Stand-in for Unity's engine: Resources (text assets from the Resources folder that ships with the game; placeholders for prefabs and art that don't ship), TextAsset, AssetBundle.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] m_bytes;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes) { m_bytes = bytes ?? new byte[0]; }
+		public string text
+		{
+			get
+			{
+				var b = m_bytes;
+				if (b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF) return Encoding.UTF8.GetString(b, 3, b.Length - 3);
+				return Encoding.UTF8.GetString(b);
+			}
+		}
+		public byte[] bytes => m_bytes;
+		public override string ToString() => text;
+	}
+
+	/// <summary>
+	/// Loads from the folders in <see cref="Roots"/>: a file "path", "path.txt", "path.bytes" or "path.json" is a TextAsset.
+	/// With no file: a GameObject (or untyped) load gives a placeholder GameObject named after the last part of the path
+	/// (a "Name_uiwindow" one carries the NameCtl and NameView scripts); a Texture/Sprite/Material/... load gives a blank one
+	/// of that type; a TextAsset load gives null. Loaded assets are cached by path and type until UnloadAsset.
+	/// </summary>
+	public static class Resources
+	{
+		static List<string> s_roots;
+		/// <summary>The Resources folders searched in order. Default: "Resources" beside the executing program, then
+		/// "Resources" beside the first folder holding Game.csproj found walking up from AppContext.BaseDirectory.</summary>
+		public static List<string> Roots
+		{
+			get
+			{
+				if (s_roots == null)
+				{
+					s_roots = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
+					for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+						if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) { s_roots.Add(Path.Combine(d.FullName, "Resources")); break; }
+				}
+				return s_roots;
+			}
+			set => s_roots = value;
+		}
+
+		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+		internal static void ClearCache() { lock (s_cache) s_cache.Clear(); }
+		static readonly string[] s_text_ext = { "", ".txt", ".bytes", ".json", ".xml", ".csv" };
+
+		/// <summary>The file behind a path, or null.</summary>
+		internal static string FindFile(string path)
+		{
+			if (string.IsNullOrEmpty(path)) return null;
+			foreach (var root in Roots)
+				foreach (var ext in s_text_ext)
+				{
+					string f = Path.Combine(root, path + ext);
+					if (File.Exists(f)) return f;
+				}
+			return null;
+		}
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null) return null;
+			Type type = systemTypeInstance ?? typeof(Object);
+			string key = path + "|" + type.FullName;
+			lock (s_cache) if (s_cache.TryGetValue(key, out var cached) && cached) return cached;
+			Object result = LoadNew(path, type);
+			if (result != null) lock (s_cache) s_cache[key] = result;
+			return result;
+		}
+
+		static Object LoadNew(string path, Type type)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			string file = FindFile(path);
+			if (file != null && (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset))))
+				return new TextAsset(File.ReadAllBytes(file)) { name = name };
+			if (type == typeof(TextAsset)) return null;
+			if (type == typeof(Object) || type == typeof(GameObject)) return MakePlaceholder(name);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				var go = MakePlaceholder(name);
+				return go.GetComponent(type);
+			}
+			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				var o = (Object)Activator.CreateInstance(type);
+				o.name = name;
+				return o;
+			}
+			return null;
+		}
+
+		/// <summary>A blank prefab standing in for one that does not ship; a window or scene prefab ("Name_uiwindow", "Name_scene") gets NameCtl and NameView.</summary>
+		internal static GameObject MakePlaceholder(string name)
+		{
+			var go = new GameObject(name);
+			go.m_is_asset = true;
+			go.m_placeholder = true;
+			foreach (var end in new[] { "_uiwindow", "_scene" })
+			{
+				if (!name.EndsWith(end, StringComparison.Ordinal)) continue;
+				// the plugin's scripts are <Name>Ctl and <Name>View; a variant prefab such as "IapPromotedefault"
+				// carries the scripts of the longest plugin name it starts with
+				string plugin = name.Substring(0, name.Length - end.Length);
+				while (plugin.Length > 0 && TypeFinder.Find(plugin + "Ctl") == null) plugin = plugin.Substring(0, plugin.Length - 1);
+				foreach (var suffix in new[] { "Ctl", "View" })
+				{
+					var t = plugin.Length > 0 ? TypeFinder.Find(plugin + suffix) : null;
+					if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) go.AddComponent(t);
+				}
+			}
+			return go;
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			if (assetToUnload == null) return;
+			lock (s_cache)
+			{
+				var keys = new List<string>();
+				foreach (var kv in s_cache) if (ReferenceEquals(kv.Value, assetToUnload)) keys.Add(kv.Key);
+				foreach (var k in keys) s_cache.Remove(k);
+			}
+		}
+	}
+
+	/// <summary>Asset bundles don't ship: a bundle loads from any existing file and holds placeholder assets.</summary>
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle { name = Path.GetFileNameWithoutExtension(path) } : null;
+		public static AssetBundle LoadFromMemory(byte[] binary) => binary == null ? null : new AssetBundle { name = "memory" };
+		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+		public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+		public Object LoadAsset(string name, Type type)
+		{
+			string n = name.Substring(name.LastIndexOf('/') + 1);
+			if (type == typeof(Object) || type == typeof(GameObject)) return Resources.MakePlaceholder(n);
+			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) { var o = (Object)Activator.CreateInstance(type); o.name = n; return o; }
+			return null;
+		}
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+}
