@@ -25,7 +25,7 @@ public class PlayerInfoView : WindowBaseView
 
     //Logic Mem
     private Animation m_dragon_animation = null;
-    private PlayerDetail m_player_detail = null;
+    private PlayerDetail m_player_detail;
     private List<Rank> m_rank_list = null;
     private const string EQUIPMENT_ITEM_NAME = "equipment_item";
 	private bool m_is_self = false;

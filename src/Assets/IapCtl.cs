@@ -7,7 +7,7 @@ public class IapCtl : WindowBaseCtl
     private List<long> m_theme_iap_project_list      = new List<long>();
 
     private string     m_product_id      = null;
-    private IapPromoteBrief m_ipb             = null;
+    private IapPromoteBrief m_ipb;
     private int        m_type            = (int)PURCHASE_TYPE.IAP;
     private bool       m_is_buying       = false;
     private long       m_open_time       = 0;

@@ -16,7 +16,7 @@ public class FreeObjHandle : MonoBehaviour
     static private string m_building_bubble_path = "prefab/scene/FreeMap/BuildingBubble/";
     static private string m_animation_path = "animation/";
 
-    public SpaceInfo m_obj_info = null;
+    public SpaceInfo m_obj_info;
     public int m_dragon_trial_test;
     public BuildingInstantObj m_building_inst_obj = new BuildingInstantObj(true);
     private GameObject m_building_done_anim = null;

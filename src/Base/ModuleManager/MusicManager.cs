@@ -363,7 +363,7 @@ public class MusicManager : Manager
     /// <summary>
     /// 动态增加音量
     /// </summary>
-    public static void DynamicAddMusicVolume(string music, float start, float duration, int type)
+    public static void DynamicAddMusicVolume(string music, float start, float duration, int type = 0)
     {
         if (false == m_music_switch)
         {

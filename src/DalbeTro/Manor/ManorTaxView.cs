@@ -10,7 +10,7 @@ public class ManorTaxView : WindowBaseView
     private UIPlayTween m_play_tween = null;
 
     private TabGroup m_manor_pop_tab_group = new TabGroup();
-    private ManorTileNeedData m_tile_data = null;
+    private ManorTileNeedData m_tile_data;
     private UnityEngine.Vector3 m_title_list_top_left_pos;
     private int page_state = 0;
 

@@ -26,7 +26,7 @@ public class ManorRankView : WindowBaseView
 
     private Dictionary<int, ManorRank> manor_rank_dic = new Dictionary<int, ManorRank>();
 
-    private ManorTileNeedData m_tile_data = null;
+    private ManorTileNeedData m_tile_data;
     private int page_state = 0;
 
     private UnityEngine.Transform cur_count_trans = null;

@@ -222,7 +222,7 @@ public partial class ReportView : WindowBaseView {
 		m_report_param_hero_dispose 		= new ReportParamDragonDispose();
 		m_report_param_throne_state 		= new ReportParamThroneState();
 		if (map.ContainsKey("ReportDetail"))  m_report_detail = (ReportDetail)map["ReportDetail"];
-		if (m_report_detail.m_category == REPORT_CATEGORY.REPORT_CATEGORY_ACITVITY) {
+		if (m_report_detail.m_category == (int)REPORT_CATEGORY.REPORT_CATEGORY_ACITVITY) {
 			m_is_active = true;
 		} else {
 			m_is_active = false;

@@ -1085,7 +1085,7 @@ public class MapModel
                     if (detail_temp.m_target_city_id == t_tile.m_tile_id &&
                         detail_temp.m_action_status != 2)
                     {
-                        cur_param = detail_temp.m_param as ActionParamMarch;
+                        cur_param = (ActionParamMarch)detail_temp.m_param;
                         if (detail_temp.m_time_end < TimerManager.GameTime())
                             continue;
 
@@ -1132,7 +1132,7 @@ public class MapModel
                         t_tile.m_end_time = m_cur_coucur_detail.m_time_end;
                         t_tile.m_action_status = m_cur_coucur_detail.m_action_status;
 
-                        ActionParamMarch action_param = m_cur_coucur_detail.m_param as ActionParamMarch;
+                        ActionParamMarch action_param = (ActionParamMarch)m_cur_coucur_detail.m_param;
 
                         if (t_tile.m_belong_type == (int)MapUtil.ETileBelongType.TYPE_SELF)
                         {

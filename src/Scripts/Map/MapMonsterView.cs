@@ -407,7 +407,7 @@ public class MapMonsterView : WindowBaseView
         {
             return;
         }
-        uint server_type = this.m_map_tile.m_server_type;
+        uint server_type = (uint)this.m_map_tile.m_server_type;
         switch (server_type)
         {
             case 3u:

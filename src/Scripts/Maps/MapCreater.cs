@@ -98,7 +98,7 @@ public class MapCreater
     {
     }
 
-    public static void Parse(NetParam param)
+    public static void Parse(NetParam param = null)
     {
         int mapId = MapModel.GetMapSvrId();
         string name = "op_" + mapId + "_all_lake";

@@ -514,7 +514,7 @@ public class BuffInfoModel : MonoBehaviour
 
     public static bool HasActiveBuff()
     {
-        List<ActionDetail> buff_list = ActionModel.GetActionDetailList((uint)ActionCategory.ITEM_EFFECT, (uint)ItemEffect.BUFF_ACTIVE);
+        List<ActionDetail> buff_list = ActionModel.GetActionDetailList((int)ActionCategory.ITEM_EFFECT, (int)ItemEffect.BUFF_ACTIVE);
         Dictionary<int, GameBaseData.BuffFuncInfo> buff_func_info_dict = GameData.GetBuffFuncInfoDict();
         for (int i = 0; i < buff_list.Count; ++i)
         {

@@ -6,8 +6,8 @@ public class ManorOccupyView : WindowBaseView
 {
 	private DynamicScrollObjList m_reinforce_obj_list = new DynamicScrollObjList() ;
 	private UIPlayTween m_play_tween = null  ;
-	private ManorTileNeedData m_manor_tile_data = null ;
-	private StationTroop m_station_troop = null ;
+	private ManorTileNeedData m_manor_tile_data;
+	private StationTroop m_station_troop;
 	private List<bool> m_is_display_troop_drop_down = null;
 
 	private static string[] needAddWidgetObj = new string[]{};

@@ -192,19 +192,19 @@ public partial class ReportView : WindowBaseView
         m_ui_container[cur_tran]["hero_dispose_status"]["report_detial_title_lb"].text = m_report_detail.m_desc;
         m_ui_container[cur_tran]["hero_dispose_status"]["detail_report_id_lb"].text = DocmData.GetEscLabel(38003, Util.LongValueToCommaString(m_report_detail.m_id));
         m_ui_container[cur_tran]["hero_dispose_status"]["detail_date_desc"].text = Util.SecToYMDHMS(m_report_detail.m_time);
-        if (m_report_detail.m_type == REPORT_TYPE.THRONE_ALIVE)
+        if (m_report_detail.m_type == (int)REPORT_TYPE.THRONE_ALIVE)
         {
             m_ui_container[cur_tran]["hero_desc"].text = DocmData.GetEscLabel(38423, Util.SecToHourTime(m_report_param_throne_state.m_time));
         }
-        else if (m_report_detail.m_type == REPORT_TYPE.THRONE_ALIVE_END)
+        else if (m_report_detail.m_type == (int)REPORT_TYPE.THRONE_ALIVE_END)
         {
             m_ui_container[cur_tran]["hero_desc"].text = DocmData.GetLabel(38421);
         }
-        else if (m_report_detail.m_type == REPORT_TYPE.THRONE_DEAD)
+        else if (m_report_detail.m_type == (int)REPORT_TYPE.THRONE_DEAD)
         {
             m_ui_container[cur_tran]["hero_desc"].text = DocmData.GetEscLabel(38425, Util.SecToHourTime(m_report_param_throne_state.m_time));
         }
-        else if (m_report_detail.m_type == REPORT_TYPE.THRONE_DEAD_END)
+        else if (m_report_detail.m_type == (int)REPORT_TYPE.THRONE_DEAD_END)
         {
             m_ui_container[cur_tran]["hero_desc"].text = DocmData.GetLabel(38427);
         }

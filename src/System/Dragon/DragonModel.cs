@@ -746,7 +746,7 @@ public class DragonModel
     /// <summary>
     ///判断是否有银铜铢
     /// </summary>
-    public static MdNetParam RequestDragonKill(long uid, Item item)
+    public static MdNetParam RequestDragonKill(long uid, Item item = null)
     {
         MdNetParam param_data = new MdNetParam(Const.s_server_url,
            "dragon_kill", 0);

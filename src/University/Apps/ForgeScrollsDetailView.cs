@@ -240,10 +240,10 @@ public class ForgeScrollsDetailView : WindowBaseView
 			
 			if (requirement.m_type == (int)LearnCond.COST_MATTER && mat_id < mat_list.Count)
 			{
-				Matter matter = null;
+				Matter? matter = null;
 				if (requirement.m_meeted == true)
 					matter = mat_list[mat_id];
-				if (matter != null && matter.m_id != -1)
+				if (matter != null && matter.Value.m_id != -1)
 				{
 					m_ui_container[require_item]["matter_status"]["quality_icon"].icon = mat_list[mat_id].m_quality_icon;
 				}

@@ -1785,6 +1785,11 @@ public static class DataUtil
 		return DataUtil.GetIconName((int)icon_type, name);
 	}
 
+	public static List<SelectIconItem> GetIconListByType(ICON_TYPE icon_type, int icon_id_min, int icon_id_max)
+	{
+		return DataUtil.GetIconListByType((int)icon_type, icon_id_min, icon_id_max);
+	}
+
 	public static List<SelectIconItem> GetIconListByType(int icon_type, int icon_id_min, int icon_id_max)
 	{
 		List<SelectIconItem> list = new List<SelectIconItem>();
@@ -1803,7 +1808,7 @@ public static class DataUtil
 		return string.Empty + icon_type + "-" + name;
 	}
 
-	public static string GetIconName(int icon_type, int id)
+	public static string GetIconName(int icon_type, int id = 0)
 	{
 		return DataUtil.GetIconName(icon_type, id + string.Empty);
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using LordInfoView = LordView;
 
 public class LordCtl : WindowBaseCtl
 {

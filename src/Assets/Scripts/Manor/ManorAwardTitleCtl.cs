@@ -8,7 +8,7 @@ public class ManorAwardTitleCtl : WindowBaseCtl
 	private List<Title> m_title_list;
 	private PlayerDetail m_player;
 	private int m_uid;
-	private ManorTileNeedData m_map_tile_data = null;
+	private ManorTileNeedData m_map_tile_data;
 
 	private string m_callback = null;
 	private Hashtable m_callback_param = null;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public delegate bool CanPopCallback();
-
 public class PopWindowItem
 {
     public string m_plugin_name;

@@ -255,6 +255,11 @@ public class JSONObject
         return json != null && json.type != Type.NULL;
     }
 
+    public static bool IsObject(JSONObject json)
+    {
+        return json != null && json.type == Type.OBJECT;
+    }
+
     public bool IsTable()
     {
         return type == Type.OBJECT;

@@ -4,6 +4,13 @@ using System.Collections.Generic;
 
 public class LordView : WindowBaseView
 {
+    // EditName窗口的"status"：改哪个名字
+    public enum EDIT_NAME_STATUS
+    {
+        PLAYER_NAME = 0,
+        CITY_NAME = 1,
+    }
+
     private float TITLE_ITEM_HEIGHT = 54f; // 称号项高度
     private string SKILL_ITEM_NAME = "tech_item";
     private string LINE_ITEM_NAME = "line_item";
@@ -14,7 +21,7 @@ public class LordView : WindowBaseView
     private CameraView m_lord_scroll_view = null;
     private CameraView m_lord_skill_tree_scroll_view = null;
     private static bool m_skill_tree_has_init = false;
-    private PlayerDetail m_pd = null;
+    private PlayerDetail m_pd;
 
     private ObjInstantian m_title_obj = null;
 

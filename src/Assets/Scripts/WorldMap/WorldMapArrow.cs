@@ -982,12 +982,12 @@ public class WorldMapArrow : MonoBehaviour
                             Transform tran = Util.GetTrans(fight_root, "dragon_attack_result_monster_blood");
                             tran.localPosition = s_monster_pos_offset;
                             m_ui_container[tran].sortingLayerID = 5;
-                            if (apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.CRIT)
+                            if (apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.CRIT)
                             {
                                 tran.localScale = Vector3.one * crit_attack_effect_factor;
                             }
-                            else if (apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.MASSIVE || apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.LETHAL ||
-                            apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.DOUBLE)
+                            else if (apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.MASSIVE || apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.LETHAL ||
+                            apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.DOUBLE)
                             {
                                 tran.localScale = Vector3.one * other_attack_effect_factor;
                             }
@@ -1004,12 +1004,12 @@ public class WorldMapArrow : MonoBehaviour
                             {
                                 Transform tran = Util.GetTrans(fight_root, "dragon_attack_result_dragon_exp");
                                 m_ui_container[tran].sortingLayerID = 5;
-                                if (apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.CRIT)
+                                if (apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.CRIT)
                                 {
                                     tran.localScale = Vector3.one * crit_attack_effect_factor;
                                 }
-                                else if (apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.MASSIVE || apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.LETHAL ||
-                                    apm.m_additional_attack_type == DRAGON_ADDITIONAL_ATTACK_TYPE.DOUBLE)
+                                else if (apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.MASSIVE || apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.LETHAL ||
+                                    apm.m_additional_attack_type == (int)DRAGON_ADDITIONAL_ATTACK_TYPE.DOUBLE)
                                 {
                                     tran.localScale = Vector3.one * other_attack_effect_factor;
                                 }

@@ -414,7 +414,7 @@ public partial class ReportView : WindowBaseView
         trans = m_item_pool.AddItem("knight_info_item");
         m_need_trans_list.Add(trans);
         NGUITools.SetActive(trans.gameObject, true);
-        if (m_report_detail.m_type == REPORT_TYPE.THRONE_REPORT)
+        if (m_report_detail.m_type == (int)REPORT_TYPE.THRONE_REPORT)
         {
             m_ui_container[trans]["hero_knight_title_lb"].text = DocmData.GetLabel(38413);
         }

@@ -1140,6 +1140,8 @@ public enum DRAGON_ADDITIONAL_ATTACK_TYPE
     HEAVY = 2,
     RAID = 3,
     DOUBLE = 4,
+    MASSIVE = 5,
+    LETHAL = 6,
 }
 
 //龙装备详细界面类型

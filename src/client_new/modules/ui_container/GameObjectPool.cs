@@ -88,20 +88,22 @@ public class GameObjectPool
 	}
 
 	/*
-	 * 销毁池里所有对象
+	 * 销毁池里名为name的对象
 	 * */
-	public void Destory()
+	public void Destory(string name)
 	{
-		foreach (var item in m_pool_hash)
+		List<Transform> list = null;
+		if (!m_pool_hash.TryGetValue(name, out list))
 		{
-			for (int i = 0; i < item.Value.Count; i++)
+			return;
+		}
+		for (int i = 0; i < list.Count; i++)
+		{
+			if (list[i] != null)
 			{
-				if (item.Value[i] != null)
-				{
-					Object.Destroy(item.Value[i].gameObject);
-				}
+				Object.Destroy(list[i].gameObject);
 			}
 		}
-		m_pool_hash.Clear();
+		m_pool_hash.Remove(name);
 	}
 }

@@ -26,7 +26,7 @@ public class GuardTowerView : BuildingBaseView
 	private int m_last_action_list_count = 0;
 	private List<UnityEngine.Transform> m_trans_list = null;
 	private List<ActionDetail> m_action_detail_list = null;
-	private ActionDetail m_cur_action_detail = null;
+	private ActionDetail m_cur_action_detail;
 
 	public override void view_init(Hashtable map)
 	{

@@ -7,7 +7,7 @@ public class KnightDetailView : WindowBaseView
 {
     private UIPlayTween m_play_tween = null;
 
-    private KnightDetail m_knight_detail = null;
+    private KnightDetail m_knight_detail;
     private TabGroup m_knight_detail_window_tab_group = new TabGroup();
     private TabGroup m_hero_status_tab_group = new TabGroup();
     private InstantianObjList m_march_buff_list_panel_inst = new InstantianObjList();

@@ -20,7 +20,7 @@ public class WorldmapTileView : WindowBaseView
     private Transform m_world_map_panel = null;
     private List<Transform> m_march_icon_trans_list;
     private TabGroup m_page_tabs = new TabGroup();
-    private MapTileBase m_map_tile = null;
+    private MapTileBase m_map_tile;
     private UITransform m_resource_header_trans = null;
     private string m_tab_name = string.Empty;
 

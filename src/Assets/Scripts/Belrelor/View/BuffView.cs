@@ -21,10 +21,10 @@ public class BuffView : WindowBaseView
 
     BUTTON_TYPE m_cur_btn_type = BUTTON_TYPE.NONE;
 
-    AdvDetail m_adv_detail = null;
+    AdvDetail m_adv_detail;
     List<BuffInfoBrief> m_buff_info_list = null;
     List<Transform> m_buff_trans_list = null;
-    BuffinfoDetail m_buff_detail = null;
+    BuffinfoDetail m_buff_detail;
 
     public override void view_init(Hashtable map)
     {

@@ -137,7 +137,7 @@ public static class Util
 		return count;
 	}
 
-	public static T GetOneWidget<T>(Transform root) where T : Component
+	public static T GetOneWidget<T>(this Transform root) where T : Component
 	{
 		if (root == null)
 			return null;
@@ -230,7 +230,7 @@ public static class Util
 		return go;
 	}
 
-	public static void SetLayer(GameObject obj, int layer)
+	public static void SetLayer(this GameObject obj, int layer)
 	{
 		if (obj == null)
 			return;
@@ -564,7 +564,7 @@ public static class Util
 	#endregion
 
 	#region 坐标
-	public static Coord IntToCoord(int pos)
+	public static Coord IntToCoord(this int pos)
 	{
 		return CityModel.IdToCoord(pos);
 	}

@@ -270,7 +270,8 @@ public class UiUtil
 	}
 
 	// down 紧贴在 up 的下方，间隔 padding；abs 为 true 时按整棵子树的范围计算
-	public static void SetWidgetUpDown(Transform up, Transform down, float padding = 0f, bool abs = false)
+	// isForceCalcullateAfterAdd：刚加入的 widget 也要重新计算范围（这里的范围每次都是现算的）
+	public static void SetWidgetUpDown(Transform up, Transform down, float padding = 0f, bool abs = false, bool isForceCalcullateAfterAdd = false)
 	{
 		if (up == null || down == null || up == down || down.parent == null)
 			return;

@@ -327,7 +327,7 @@ public class ManorTitleView : WindowBaseView
 
             int title_id = int.Parse(param_list[0]);
             
-            Title title = null;
+            Title title = default(Title);
             
             for(int i = 0; i < m_title_list.Count; i++) {
                 if(title_id == m_title_list[i].m_id) {

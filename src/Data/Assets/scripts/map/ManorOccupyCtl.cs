@@ -9,7 +9,7 @@ public class ManorOccupyCtl : WindowBaseCtl
 	private bool m_open_rally = false;
 
 	//!  界面数据
-	private ManorTileNeedData m_manor_tile_data = null;
+	private ManorTileNeedData m_manor_tile_data;
 
 	//!  据点界面中 部队下拉框是否打开
 	private List<bool> m_is_display_troop_drop_down = null;

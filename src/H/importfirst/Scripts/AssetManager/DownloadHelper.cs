@@ -10,7 +10,7 @@ public class DownloadHelper
     public const int DownLoadStatus_FAIL = 3;
 
     private WebClient m_client;
-    private DownloadAssetInfo m_dai;
+    private AssetUpdateManager.DownloadAssetInfo m_dai;
 
     public void UnInit()
     {
@@ -22,7 +22,7 @@ public class DownloadHelper
         }
     }
 
-    public void BeginDownLoad(DownloadAssetInfo dai)
+    public void BeginDownLoad(AssetUpdateManager.DownloadAssetInfo dai)
     {
         m_dai = dai;
         m_dai.m_down_load_status = 1;

@@ -311,7 +311,7 @@ public class EffectModel
 
 	//其它位置开始收集时调用
 	public static CollectEffectParam GetSimpleCollectParam(Vector3 screen_pos_start,
-	                                                   List<Reward> reward_list, List<BuffReward> buff_list,
+	                                                   List<Reward> reward_list, List<BuffReward> buff_list = null,
 	                                                        Vector3 screen_pos_end = new Vector3(),bool is_lucky_bag = false)
 	{
 		return new CollectEffectParam()

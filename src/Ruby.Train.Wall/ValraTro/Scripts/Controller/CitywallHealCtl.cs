@@ -112,7 +112,7 @@ public class CitywallHealCtl : WindowBaseCtl
 
 		MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_close"), null);
 		Hashtable hash_table = new Hashtable();
-		if (CityWallModel.GetRealHealTime(m_last_troop_id) == 0) {
+		if (CityWallModel.GetRealHealTime(m_last_troop_id, m_heal_num) == 0) {
 			MsgManager.Broadcast(MsgHelper.Action("Citywall", "action_open"), hash_table);
 		} else {
 			MsgManager.Broadcast(MsgHelper.Action("Citywall", "action_train_or_heal_callback"), hash_table);

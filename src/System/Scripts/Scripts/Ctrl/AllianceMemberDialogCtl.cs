@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class AllianceMemberDialogCtl : WindowBaseCtl
 {
     // 玩家
-    private PlayerDetail m_player = null;
+    private PlayerDetail m_player;
 
     // 是否在网络请求中
     private bool m_is_requesting = false;

@@ -73,9 +73,9 @@ public class TrainCtl : BuildingBaseCtl
         yield break;
     }
 #region TroopsList
-    private TroopTrain m_troop_train = null;
+    private TroopTrain m_troop_train;
 
-    private TroopBrief m_last_select_troop = null;
+    private TroopBrief m_last_select_troop;
     IEnumerator action_train_item_list_train(Hashtable hash_param)
     {
         //选择士兵信息

@@ -29,11 +29,11 @@ public class TrainView : BuildingBaseView
     private bool m_b_open_elves = false;
 
     private bool m_is_training = false;
-    private TroopTrain m_troop_train = null;
+    private TroopTrain m_troop_train;
 
     private List<TroopBrief> m_troop_brief_list = null;
 
-    private LevelHelpInfo m_help_info = null;
+    private LevelHelpInfo m_help_info;
     public override void view_init(Hashtable map)
     {
         base.view_init(map);

@@ -61,7 +61,7 @@ public class BigLuckyBagView : WindowBaseView
             List<Vector3> pos_list = new List<Vector3>();
             foreach (KeyValuePair <int, Reward> kvp in m_lucky_bag_data.m_collected_dic)
             {
-                if(kvp.Value.m_type == Data.ObjType.COMMON_GEM)
+                if(kvp.Value.m_type == ObjType.COMMON_GEM)
                 {
                     continue;
                 }

@@ -1,7 +1,7 @@
 using System.Collections;
 public class AllianceManagePositionCtl : WindowBaseCtl
 {
-    private PlayerDetail m_player = null;
+    private PlayerDetail m_player;
     private int m_target_user_pos;
     private string m_action_callback;
     private Hashtable m_call_back_param = null;

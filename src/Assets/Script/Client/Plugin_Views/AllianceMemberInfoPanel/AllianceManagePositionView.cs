@@ -5,7 +5,7 @@ using UnityEngine;
 public class AllianceManagePositionView : WindowBaseView
 {
     private UIPlayTween m_play_tween = null;
-    private PlayerDetail m_player = null;
+    private PlayerDetail m_player;
     ObjInstantian m_obj = new ObjInstantian();
     List<Transform> m_trans_list = null;
 

@@ -205,10 +205,10 @@ public class HeroSelectEquipCtl : WindowBaseCtl
 			{
 				up_effect_time = 0L;
 			}
-			err_param.Add("content", DocmData.GetEscLabel(47218, new object[]
+			err_param.Add("content", DocmData.GetEscLabel(47218, string.Concat(new object[]
 			{
 				Util.SecToString(up_effect_time)
-			}));
+			})));
 			err_param.Add("button_num", 2);
 			err_param.Add("left_btn_lb", DocmData.GetLabel(47012));
 			err_param.Add("right_btn_lb", DocmData.GetLabel(17));

@@ -6,7 +6,7 @@ using UnityEngine;
 public class IapPromoteCtl : WindowBaseCtl
 {
     private static bool m_first_init = false;
-    private IapPromoteBrief m_ipb = null;
+    private IapPromoteBrief m_ipb;
 
     public static void Init()
     {

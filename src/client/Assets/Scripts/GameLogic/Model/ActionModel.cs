@@ -1323,7 +1323,7 @@ public class ActionModel
         return cmd;
     }
 
-    public static MdNetParam RequestReinforceSpeedUp(long id, long rallywar_id, int item_id, int gem_cost)
+    public static MdNetParam RequestReinforceSpeedUp(long id, long rallywar_id, int item_id, int gem_cost = 0)
     {
         MdNetParam cmd = new MdNetParam(Const.s_server_url, "reinforce_speedup");
         cmd.AddParam("key0", id);
@@ -1333,7 +1333,7 @@ public class ActionModel
         return cmd;
     }
 
-    public static MdNetParam RequestThroneReinforceSpeedUp(long id, int item_id, int gem_cost)
+    public static MdNetParam RequestThroneReinforceSpeedUp(long id, int item_id, int gem_cost = 0)
     {
         MdNetParam cmd = new MdNetParam(Const.s_server_url, "throne_reinforce_speedup");
         cmd.AddParam("key0", id);

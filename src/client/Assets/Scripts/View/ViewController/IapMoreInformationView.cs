@@ -8,7 +8,7 @@ public class IapMoreInformationView : WindowBaseView
 {
     private const string c_default_name = "default";
     private UIPlayTween m_play_tween = null;
-    private IapPromoteBrief m_ipb = null;
+    private IapPromoteBrief m_ipb;
     private InstantianObjList m_reward_list_panel_inst = new InstantianObjList();
     private Bounds m_item_bounds = new Bounds();
     private Transform m_reward_item = null;

@@ -8,7 +8,7 @@ public class IapPromoteView : WindowBaseView
 {
     private UIPlayTween m_play_tween = null;    
     private InstantianObjList m_iap_brief_list = new InstantianObjList();    
-    private IapPromoteBrief m_iap_promote = null;   
+    private IapPromoteBrief m_iap_promote;   
     private CameraView m_camera = new CameraView();
 
     /// <summary>

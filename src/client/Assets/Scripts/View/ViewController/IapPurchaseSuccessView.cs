@@ -6,7 +6,7 @@ using UnityEngine;
 public class IapPurchaseSuccessView : WindowBaseView
 {
     private UIPlayTween m_play_tween = null;
-    private IapPromoteBrief m_ipb = null;    
+    private IapPromoteBrief m_ipb;    
     private InstantianObjList m_reward_list_panel_inst = new InstantianObjList();
     private Bounds m_item_bounds = new Bounds();
     private Transform m_reward_item = null;

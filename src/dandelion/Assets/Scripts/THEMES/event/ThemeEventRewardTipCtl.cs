@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class ThemeEventRewardTipCtl : WindowBaseCtl {
-	private EventRewardTipDetail m_tip_detail = null;
+	private EventRewardTipDetail m_tip_detail;
 	private List<EventRewardTipDetail> m_tip_detail_list = null;
 
 	private IEnumerator action_init (Hashtable hash_param) {

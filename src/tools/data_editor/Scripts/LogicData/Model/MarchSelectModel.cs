@@ -726,7 +726,7 @@ public class MarchSelectModel
         MdNetParam param = new MdNetParam(Const.s_server_url);
 
         if (march_param.m_march_type == (int)MyColorData.MarchType.MT_HELP &&
-            ManorModel.IsKing() && march_param.m_has_dragon)
+            ManorModel.IsKing(UserData.GetUserId(), true) && march_param.m_has_dragon)
         {
             march_param.m_march_type = (int)MyColorData.MarchType.MT_DISPATCH_HERO;
         }

@@ -14,11 +14,11 @@ public class ForgeForgingDetailsCtl : WindowBaseCtl
     private int                         m_select_mats_idx     = 0;
     private List<float>                 m_forge_chance_list   = new List<float>();
     private int                         m_select_quality_idx  = 1;
-    private ScrollsEquipBrief           m_scrolls_equip_brief = null;
-    private EquipCost                   m_equip_cost          = null;
+    private ScrollsEquipBrief           m_scrolls_equip_brief;
+    private EquipCost                   m_equip_cost;
     private List<EquipBuffBrief>        m_equip_buff_list     = new List<EquipBuffBrief>();
     private List<Matter>                m_own_mat_list        = new List<Matter>();
-    private ActionDetail                m_action_detail       = null;
+    private ActionDetail                m_action_detail;
     
     public ForgeForgingDetailsCtl()
     {

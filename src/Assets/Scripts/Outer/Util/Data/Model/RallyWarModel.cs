@@ -117,7 +117,7 @@ public class RallyWarModel
 	}
 	
 	//RallyWarModel.GetRallyMainAction
-	public static ActionDetail GetRallyMainAction(long main_action_id, int side)
+	public static ActionDetail GetRallyMainAction(long main_action_id, int side = (int)Const.RallySide.RALLY_ATTACK)
 	{
 		List<ActionDetail> war_list = new List<ActionDetail>();
 		if(side == (int)Const.RallySide.RALLY_ATTACK)

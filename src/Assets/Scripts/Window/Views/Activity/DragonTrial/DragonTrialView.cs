@@ -1124,7 +1124,7 @@ public class DragonTrialView : WindowBaseView
         cur_trans.name = Util.AddParam(m_reward_total_num) + REWARD_ITEM_NAME;
 
         m_ui_container[cur_trans]["reward_icon"].depth = m_reward_total_num;
-        RewardUtil.SetReward(m_ui_container[cur_trans]["reward_icon"].transform, reward, is_not_show_num: true, is_show_source: false, is_show_info_btn: true);
+        RewardUtil.SetReward(m_ui_container[cur_trans]["reward_icon"].transform, reward, show_dialog: true);
 
         m_ui_container[cur_trans]["reward_num"].depth = m_reward_total_num;
         m_ui_container[cur_trans]["reward_num"].text = "*" + reward.m_num;

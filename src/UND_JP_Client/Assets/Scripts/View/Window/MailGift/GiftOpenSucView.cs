@@ -42,7 +42,7 @@ public class GiftOpenSucView : WindowBaseView
             m_max_reward_show_num = 4;
         }
 
-        m_reward_list_panel_inst.Init(m_ui_container["reward_list_panel"].transform, m_ui_container["reward_list_root"].transform, null, height: 0f, width: 0f, column: 1, scrollDirection: InstantianObjList.ScrollDirection.Vertical, auto_resize_screen: false);
+        m_reward_list_panel_inst.Init(m_ui_container["reward_list_panel"].transform, m_ui_container["reward_list_root"].transform, null, height: 0f, weight: 0f, line_num: 1, cur_direction: InstantianObjList.ScrollDirection.Vertical, force_bounds: false);
         if (m_ui_container["reward_list_root"].transform.childCount > 0)
         {
             Transform child = m_ui_container["reward_list_root"].transform.GetChild(0);

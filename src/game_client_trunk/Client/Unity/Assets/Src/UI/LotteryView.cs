@@ -187,7 +187,7 @@ public class LotteryView : WindowBaseView
 
 		if (map.ContainsKey("lottery_info"))
 		{
-			m_lottery_info = map["lottery_info"] as LotteryInfo;
+			m_lottery_info = (LotteryInfo)map["lottery_info"];
 			m_last_user_score = m_lottery_info.m_user_score;
 
 			if (m_lottery_info.m_type != 2)

@@ -763,19 +763,19 @@ public class MapBlockControl : CellControl
                 main_asset = m_map_tile.m_server_type + "-" + m_map_tile.m_tile_type + "-" + idx;
                 string idol_asset_name = main_asset;
                 LoadMainAsset(idol_asset_name);
-                if (m_map_tile.m_status == MAP_IDOL_STATUS.STARTED)
+                if (m_map_tile.m_status == (int)MAP_IDOL_STATUS.STARTED)
                 {
                     idol_asset_name = idol_asset_name + "-extra-1";
                     LoadMainAsset(idol_asset_name);
                 }
-                else if (m_map_tile.m_status == MAP_IDOL_STATUS.BANNER_RECEIVED)
+                else if (m_map_tile.m_status == (int)MAP_IDOL_STATUS.BANNER_RECEIVED)
                 {
                     idol_asset_name = idol_asset_name + "-extra-4";
                     LoadMainAsset(idol_asset_name);
                     m_ui_container[main_root].active = false;
                     m_ui_container[main_root].active = true;
                 }
-                else if (m_map_tile.m_status == MAP_IDOL_STATUS.GATHER_STAGE_OVER)
+                else if (m_map_tile.m_status == (int)MAP_IDOL_STATUS.GATHER_STAGE_OVER)
                 {
                     idol_asset_name = idol_asset_name + "-extra-2";
                     LoadMainAsset(idol_asset_name);
