@@ -111,6 +111,8 @@ namespace GamePlayer
             Const.s_init_host = host;
             Const.s_init_port = port;
             Const.s_socket_url = host + ":" + port;
+            Const.s_udp_host = host;
+            Const.s_udp_port = port;
             Const.WITH_ENCRYPT = false;
             Meau.WITH_ENCRYPT = false;
             string root = "http://" + host + ":" + port + "/";

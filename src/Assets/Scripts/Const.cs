@@ -161,6 +161,10 @@ public class Const
 
 	public static int s_init_port = 27500;
 
+	// 客户端日志的 UDP 收集服务器
+	public static string s_udp_host = "203.0.113.11";
+	public static int s_udp_port = 28001;
+
 	public static List<string> s_socket_url_list = new List<string>();
 
 	public static int MAX_MAIL_NUM = 100;

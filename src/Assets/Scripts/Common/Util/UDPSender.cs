@@ -19,8 +19,8 @@ public class UDPSender : MonoBehaviour {
 
 	public static void Init()
 	{
-		m_ip = "203.0.113.11";
-		m_port = 28001;
+		m_ip = Const.s_udp_host;
+		m_port = Const.s_udp_port;
 		Debug.Log("[UDPSender]init, ip:" + m_ip + ", port:" + m_port);
 		IPAddress ipAddress = null;
 		System.Net.Dns.BeginGetHostEntry(m_ip, (IAsyncResult result_addr) => 

@@ -1,0 +1,66 @@
+using System;
+using System.Collections;
+using System.IO;
+using GamePlayer;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // One game for the whole suite, started as the player starts it: the server stand-in in-process, the game's
+    // settings pointed at it, the start scene with GameStart, frames until the login is over and Main is open.
+    public sealed class GameFixture : IDisposable
+    {
+        public GameServer Server { get; private set; }
+
+        public GameFixture()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Environment.SetEnvironmentVariable("GAME_PREFS_DIR", dir);
+            Server = new GameServer();
+            Server.Log = s => { };
+            int port = Server.Start(0);
+            Program.PointGameAt("127.0.0.1", port);
+            Program.MakeStartScene();
+            PlayerLoop.Pace = true;
+            if (!WaitForMain())
+            {
+                throw new InvalidOperationException("the game did not log in to the Main window");
+            }
+        }
+
+        public bool WaitForMain(float seconds = 90f)
+        {
+            return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow"), seconds);
+        }
+
+        // Opens a window the way the game's callers do, and runs frames until it stands in the scene.
+        public GameObject Open(string plugin, Hashtable param = null, float seconds = 10f)
+        {
+            MsgManager.Broadcast(MsgHelper.Action(plugin, "action_open"), param ?? new Hashtable());
+            PlayerLoop.RunUntil(() => Program.IsOpen(plugin + WindowManager.WINDOW_END), seconds);
+            PlayerLoop.RunFrames(5);
+            return GameObject.Find(plugin + WindowManager.WINDOW_END);
+        }
+
+        public void Close(string plugin)
+        {
+            MsgManager.Broadcast(MsgHelper.Action(plugin, "action_close"), new Hashtable());
+            PlayerLoop.RunFrames(5);
+        }
+
+        public void Dispose()
+        {
+            Application.Quit();
+            PlayerLoop.RunFrame();
+            Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
