@@ -4,6 +4,10 @@
 //    Pomelo.DotNetClient.PackageProtocol, a ClientRequest in, a ClientResponse out whose table_dom_data carries tables;
 //  - plain HTTP/1.1 GETs (what WWW fetches): game requests (answered with a package, as DataManager.LoadDataPB
 //    reads it) and files under Data/files/.
+// The static data (LoginCtl.LoadStaticFiles) ships as JSON: each folder Data/static/<file>/ holds one <table>.json a
+// table, and the server builds <file> from it at start as the client reads it (a raw ClientResponse whose
+// table_dom_data are the tables as json text); a plain file Data/static/<file> is served as it is. The table op_meta
+// lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
 // beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
 // tables in memory as its rule says (a mail marked read or deleted, a name changed). server.json "errors" (or Errors) answers a command
@@ -33,6 +37,7 @@ namespace GameServerStandIn
         private readonly object m_lock = new object();
         private readonly Dictionary<string, JsonNode> m_tables = new Dictionary<string, JsonNode>();
         private readonly List<Socket> m_clients = new List<Socket>();
+        private readonly Dictionary<string, byte[]> m_static_files = new Dictionary<string, byte[]>();
         private JsonObject m_writes = new JsonObject();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
@@ -145,7 +150,60 @@ namespace GameServerStandIn
                         }
                     }
                 }
+                LoadStatic();
             }
+        }
+
+        // Data/static: the static files and their op_meta (asset key "<file>---.force": the client fetches them at login)
+        private void LoadStatic()
+        {
+            m_static_files.Clear();
+            string static_dir = Path.Combine(DataDir, "static");
+            if (!Directory.Exists(static_dir))
+            {
+                return;
+            }
+            JsonObject assets = new JsonObject();
+            long ts = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            foreach (string entry in Directory.GetFileSystemEntries(static_dir).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                string name = Path.GetFileName(entry).ToLowerInvariant();
+                byte[] bytes;
+                if (Directory.Exists(entry))
+                {
+                    ClientResponse rsp = new ClientResponse();
+                    foreach (string file in Directory.GetFiles(entry, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        TableDomData tdd = new TableDomData();
+                        tdd.table_name = Path.GetFileNameWithoutExtension(file);
+                        tdd.updt_type = 0;
+                        tdd.dom_type = 1;       // json text
+                        tdd.dom_data = Encoding.UTF8.GetBytes(ReadJson(file).ToJsonString());
+                        rsp.table_dom_data.Add(tdd);
+                    }
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        ProtoBuf.Serializer.Serialize(ms, rsp);
+                        bytes = ms.ToArray();
+                    }
+                }
+                else
+                {
+                    bytes = File.ReadAllBytes(entry);
+                }
+                string key = name + "---.force";
+                m_static_files[key] = bytes;
+                JsonObject info = new JsonObject();
+                info["md5"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes)).ToLowerInvariant();
+                info["size"] = bytes.Length;
+                info["ts"] = ts;
+                assets[key] = info;
+            }
+            JsonObject meta = new JsonObject();
+            meta["url"] = "http://127.0.0.1:" + Port + "/static";
+            meta["url_bak"] = "http://127.0.0.1:" + Port + "/static";
+            meta["pkg"] = new JsonObject { ["static_files"] = assets };
+            m_tables["op_meta"] = meta;
         }
 
         // The server's own address stands in the files as "$HOST" and "$PORT" (e.g. svr_user_link).
@@ -599,6 +657,25 @@ namespace GameServerStandIn
                 Package answer = new Package();
                 answer.m_response_list = new List<ClientResponse> { Answer(req) };
                 WriteHttp(stream, "200 OK", PackageProtocol.encode(answer));
+                return;
+            }
+
+            // a static file: static/static_files/<asset key>_<timestamp>
+            if (path.StartsWith("static/static_files/", StringComparison.Ordinal))
+            {
+                string key = path.Substring("static/static_files/".Length);
+                int us = key.LastIndexOf('_');
+                if (us > 0 && key.Substring(us + 1).All(char.IsDigit))
+                {
+                    key = key.Substring(0, us);
+                }
+                byte[] data;
+                lock (m_lock)
+                {
+                    m_static_files.TryGetValue(key, out data);
+                }
+                Log("http " + request_line[0] + " /" + path + " -> " + (data != null ? "200 OK" : "404 Not Found"));
+                WriteHttp(stream, data != null ? "200 OK" : "404 Not Found", data ?? Encoding.UTF8.GetBytes("not found: " + path));
                 return;
             }
 

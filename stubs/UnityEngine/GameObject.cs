@@ -162,7 +162,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			foreach (var g in SelfAndChildren(includeInactive)) { var c = g.Find(type); if (c != null) return c; }
-			return null;
+			// a placeholder has the widget the real prefab holds somewhere below: it is made on the object asked
+			return IsPlaceholder && (includeInactive || ActiveChain) ? FindOrMake(type) : null;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
@@ -183,7 +184,10 @@ namespace UnityEngine
 		public Component GetComponentInParent(Type type)
 		{
 			for (Transform t = m_transform; t != null; t = t.m_parent) { var c = t.m_game_object.Find(type); if (c != null) return c; }
-			return null;
+			// under a placeholder the widget asked is the placeholder prefab's own (made on its top)
+			GameObject top = null;
+			for (Transform t = m_transform; t != null; t = t.m_parent) if (t.m_game_object.m_placeholder) top = t.m_game_object;
+			return top?.FindOrMake(type);
 		}
 		// ---- messages ----
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -29,7 +30,9 @@ namespace UnityEngine
 	/// Loads from the folders in <see cref="Roots"/>: a file "path", "path.txt", "path.bytes" or "path.json" is a TextAsset.
 	/// With no file: a GameObject (or untyped) load gives a placeholder GameObject named after the last part of the path
 	/// (a "Name_uiwindow" one carries the NameCtl and NameView scripts); a Texture/Sprite/Material/... load gives a blank one
-	/// of that type; a TextAsset load gives null. Loaded assets are cached by path and type until UnloadAsset.
+	/// of that type; a TextAsset load gives null. A folder that ships empty (only a dot file such as .gitkeep) says that none
+	/// of its assets ship: loads from it give null, as Unity's do for a missing asset (callers that probe a numbered series
+	/// stop there). Loaded assets are cached by path and type until UnloadAsset.
 	/// </summary>
 	public static class Resources
 	{
@@ -87,7 +90,7 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file != null && (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset))))
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
-			if (type == typeof(TextAsset)) return null;
+			if (type == typeof(TextAsset) || IsEmptyFolder(path)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject)) return MakePlaceholder(name);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -101,6 +104,20 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		/// <summary>True when the folder of the path ships in a root with no asset in it (at most dot files).</summary>
+		static bool IsEmptyFolder(string path)
+		{
+			int slash = path.LastIndexOf('/');
+			if (slash <= 0) return false;
+			foreach (var root in Roots)
+			{
+				string dir = Path.Combine(root, path.Substring(0, slash));
+				if (Directory.Exists(dir) && Directory.EnumerateFileSystemEntries(dir).All(e => Path.GetFileName(e).StartsWith(".")))
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>A blank prefab standing in for one that does not ship; a window or scene prefab ("Name_uiwindow", "Name_scene") gets NameCtl and NameView.</summary>
