@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using GamePlayer;
-using GameServerStandIn;
+using GameServer = GameServerStandIn.GameServer;
 using UnityEngine;
 using Xunit;
 

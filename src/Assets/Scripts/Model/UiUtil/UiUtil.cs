@@ -522,29 +522,10 @@ public class UiUtil
 			cam.cullingMask = 1 << layer;
 	}
 
-	// 全屏窗口：有显示中的 *_page 页面；弹出窗口的页面里是 pop_window_* 框（或窗口下直接是 pop_window_down_root）
+	// 全屏窗口：带显示中的 full_screen_window_frame 框
 	public static bool IsFullScreenWindow(Transform window)
 	{
-		if (window == null)
-			return false;
-		bool has_page = false;
-		for (int i = 0, len = window.childCount; i < len; ++i)
-		{
-			Transform child = window.GetChild(i);
-			if (!child.gameObject.activeSelf)
-				continue;
-			if (child.name.Contains("pop_window"))
-				return false;
-			if (!child.name.Contains("_page"))
-				continue;
-			for (int j = 0, clen = child.childCount; j < clen; ++j)
-			{
-				if (child.GetChild(j).name.Contains("pop_window"))
-					return false;
-			}
-			has_page = true;
-		}
-		return has_page;
+		return Util.GetActiveTrans(window, "full_screen_window_frame") != null;
 	}
 	#endregion
 
