@@ -419,10 +419,17 @@ namespace GameServerStandIn
                     {
                         string field_path = Fill(kv.Key, values);
                         int slash = field_path.LastIndexOf('/');
-                        JsonObject parent = (slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true)) as JsonObject;
-                        if (parent != null)
+                        JsonNode parent = slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true);
+                        string field = slash < 0 ? field_path : field_path.Substring(slash + 1);
+                        int idx;
+                        if (parent is JsonObject parent_obj)
                         {
-                            parent[slash < 0 ? field_path : field_path.Substring(slash + 1)] = FillValue(kv.Value, values);
+                            parent_obj[field] = FillValue(kv.Value, values);
+                        }
+                        else if (parent is JsonArray parent_arr && int.TryParse(field, out idx) && idx >= 0 && idx < parent_arr.Count)
+                        {
+                            // an element of an array, by its index (e.g. "base/2", the city's name)
+                            parent_arr[idx] = FillValue(kv.Value, values);
                         }
                     }
                 }

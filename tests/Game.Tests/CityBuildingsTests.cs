@@ -73,7 +73,7 @@ namespace Game.Tests
                 Assert.Equal("00:04:00", Text("BuildingDetail_uiwindow/can_upgrade_status_root/upgrade_btn/time_info"));
                 Transform list = GameObject.Find("BuildingDetail_uiwindow/require_info_root/require_list_root").transform;
                 Transform food = Item(list, "3#1#");
-                Assert.Equal("/1,600", food.Find("need_desc").GetComponents<UILabel>()[0].text);
+                Assert.Equal("Need: 1,600", food.Find("need_desc").GetComponents<UILabel>()[0].text);
                 Assert.Equal("48,000", food.Find("own_tab_root/meeted_status_root/desc").GetComponents<UILabel>()[0].text);
                 Assert.NotNull(Item(list, "7#1#"));
             }
@@ -91,8 +91,8 @@ namespace Game.Tests
             Assert.Equal(5, castle.m_build_status);
             Requirement iron = castle.m_requirement.First(r => r.m_type == 3 && r.m_id == 4);
             Assert.False(iron.m_meeted);
-            // the resources are paid at game_basic[18] (50) a gem: (18,000 + 14,400 + 7,200 + 10,800) / 50
-            Assert.Equal(1008, castle.m_building_gem_cost);
+            // the resources are paid at game_basic[18] (500) a gem: (18,000 + 14,400 + 7,200 + 10,800) / 500, in whole gems
+            Assert.Equal(100, castle.m_building_gem_cost);
             // a camp at 5 would need castle 6: a prerequisite no gem buys
             Assert.Equal(7, BuildingModel.GetBuildingDetail(6, 5, 6).m_build_status);
             // the farm's next level is met: it can upgrade, its removal takes half its build time
@@ -102,25 +102,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CastleUpgradeWithTooFewGemsOpensTheGemStore()
+        public void InstantCastleUpgradeWithoutTheIronShowsNotEnoughResources()
         {
-            int store_asked = 0;
-            Callback<Hashtable> on_store = h => store_asked++;
-            MsgManager.AddListener(MsgHelper.Action("Iap", "action_open"), on_store);
             m_game.Open("BuildingDetail", AtPos(1));
             try
             {
                 Assert.True(Active("BuildingDetail_uiwindow/lack_resource_status_root"));
                 MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_instant_btn"), new Hashtable());
-                PlayerLoop.RunFrames(10);
-                // 1,008 gems asked, 350 owned: err 20009, which the game answers with the gem store; nothing is sent
-                Assert.Equal(1, store_asked);
-                Assert.True(Program.IsOpen("BuildingDetail_uiwindow"));
+                // 100 gems of 350 would do, but the instant upgrade still wants the resources: err 20008, the window closes
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("Not enough resources.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 5f));
             }
             finally
             {
-                MsgManager.RemoveListener(MsgHelper.Action("Iap", "action_open"), on_store);
-                m_game.Close("Iap");
+                m_game.Close("Error");
                 m_game.Close("BuildingDetail");
             }
         }
@@ -146,13 +142,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ResourceBuildShowsTheFarmsProductionAndTheCitysTotals()
+        public void TheFarmsPopOpensResourceBuildWithItsProductionAndTheCitysTotals()
         {
+            // a tap on the farm in the city: FreeMap opens the pop over the building's place
             Hashtable param = AtPos(2);
-            param.Add("function_idx", 1);
-            m_game.Open("ResourceBuild", param);
+            param.Add("building_trans", GameObject.Find("FreeMap_scene/map_obj_root/2#place").transform);
+            m_game.Open("BuildingBlockPop", param);
             try
             {
+                // the farm's buttons: upgrade and its one function (Config/building_block_pop_config)
+                string[] buttons = LabelTexts("BuildingBlockPop_uiwindow", "function_status");
+                Assert.Contains("Upgrade", buttons);
+                Assert.Contains("Production", buttons);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ResourceBuild_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("BuildingBlockPop_uiwindow"));
                 Assert.Equal("Farm", Text("ResourceBuild_uiwindow/title_desc"));
                 Assert.Equal("3", Text("ResourceBuild_uiwindow/level_desc"));
                 // farm 3's own production (buff 87 of level 3), the city's food [production, upkeep, capacity]
@@ -164,7 +169,135 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("ResourceBuild");
+                m_game.Close("BuildingBlockPop");
             }
+        }
+
+        // what the pop's function button sends for a building
+        static Hashtable Function(int pos)
+        {
+            Hashtable param = AtPos(pos);
+            param.Add("function_idx", 1);
+            return param;
+        }
+
+        [Fact]
+        public void WareHouseShowsWhatItProtects()
+        {
+            m_game.Open("WareHouse", Function(21));
+            try
+            {
+                Assert.Equal("Warehouse", Text("WareHouse_uiwindow/title_desc"));
+                Assert.Equal("3", Text("WareHouse_uiwindow/level_desc"));
+                Assert.Equal("6,000", Text("WareHouse_uiwindow/grain_item_desc"));
+                Assert.Equal("6,000", Text("WareHouse_uiwindow/mineral_item_desc"));
+                Assert.Equal("3,000", Text("WareHouse_uiwindow/gold_item_desc"));
+            }
+            finally
+            {
+                m_game.Close("WareHouse");
+            }
+        }
+
+        [Fact]
+        public void HouseShowsItsLevelsIncomeAndTrainSpeed()
+        {
+            m_game.Open("House", Function(22));
+            try
+            {
+                Assert.Equal("2", Text("House_uiwindow/level_desc"));
+                // house 2: gold 50 x 2 an hour, train speed 100 x 2 / 100 %, troop attack 100 x 2 / 100 %
+                Assert.Equal("100/h", Text("House_uiwindow/income_item_lb"));
+                Assert.Equal("+2%", Text("House_uiwindow/self_train_speed_item_lb"));
+                Assert.Equal("+2%", Text("House_uiwindow/troop_attack_item/text_box/desc"));
+            }
+            finally
+            {
+                m_game.Close("House");
+            }
+        }
+
+        [Fact]
+        public void HotelShowsTheMarchSpeedBonuses()
+        {
+            m_game.Open("Hotel", Function(23));
+            try
+            {
+                Assert.Equal("Hotel", Text("Hotel_uiwindow/title_desc"));
+                Assert.Equal("+10%", Text("Hotel_uiwindow/march_speed_rate/desc"));
+                Assert.Equal("+5%", Text("Hotel_uiwindow/reinforce_speed_rate/desc"));
+            }
+            finally
+            {
+                m_game.Close("Hotel");
+            }
+        }
+
+        [Fact]
+        public void MarketShowsItsLevel()
+        {
+            m_game.Open("Market", Function(24));
+            try
+            {
+                Assert.Equal("Market", Text("Market_uiwindow/title_desc"));
+                Assert.Equal("1", Text("Market_uiwindow/level_desc"));
+            }
+            finally
+            {
+                m_game.Close("Market");
+            }
+        }
+
+        static Hashtable CityRename()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("status", (int)EditName.EDIT_TITLE.CASTLE_CHANGE);
+            return param;
+        }
+
+        static Hashtable Name(string key, string name)
+        {
+            Hashtable param = new Hashtable();
+            param.Add(key, name);
+            return param;
+        }
+
+        [Fact]
+        public void EditNameRenamesTheCityAndRefusesAnEmptyOrTheSameName()
+        {
+            m_game.Open("EditName", CityRename());
+            try
+            {
+                Assert.Equal("Change City Name", Text("EditName_uiwindow/change_name_title"));
+                Assert.Equal("Aldric's Keep", Text("EditName_uiwindow/change_name_input"));
+
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", ""));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("Enter a valid name.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                m_game.Close("Error");
+
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", "Northwatch"));
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetCityName() == "Northwatch", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("EditName_uiwindow"), 5f));
+
+                m_game.Open("EditName", CityRename());
+                Assert.Equal("Northwatch", Text("EditName_uiwindow/change_name_input"));
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", "Northwatch"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("That is the name already.", Program.Labels("Error_uiwindow").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                if (UserData.GetCityName() != "Aldric's Keep")
+                {
+                    m_game.Open("EditName", CityRename());
+                    MsgManager.Broadcast(MsgHelper.Action("EditName", "action_real_change_name"), Name("name", "Aldric's Keep"));
+                    PlayerLoop.RunUntil(() => UserData.GetCityName() == "Aldric's Keep", 10f);
+                }
+                m_game.Close("EditName");
+            }
+            Assert.Equal("Aldric's Keep", UserData.GetCityName());
         }
 
         [Fact]
@@ -192,7 +325,7 @@ namespace Game.Tests
             try
             {
                 string[] names = LabelTexts("CreateBuilding_uiwindow", "building_name_desc");
-                Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine" }, names);
+                Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market" }, names);
                 Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
             }
             finally
