@@ -146,6 +146,7 @@ public class GamePlugin
         Manager.RegistPlugin("EventReward", ResistType_Form);
         Manager.RegistPlugin("EventRewardTip", ResistType_Form);
         Manager.RegistPlugin("ThemeEvent", ResistType_Form);
+        Manager.RegistPlugin("Lottery", ResistType_Form);
         Manager.RegistPlugin("Task", ResistType_Form);
         Manager.RegistPlugin("TaskEncourage", ResistType_Form);
         Manager.RegistPlugin("Edit", ResistType_Form);
