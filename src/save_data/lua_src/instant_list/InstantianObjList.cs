@@ -173,6 +173,9 @@ public class InstantianObjList
 				}
 			   
 			}
+			// 模板没有控件(量不出大小)时用传入的大小
+			if (create_item_height <= 0f) create_item_height = height;
+			if (create_item_width <= 0f) create_item_width = weight;
              
 
         }
@@ -798,11 +801,11 @@ public class InstantianObjList
     {
         if (m_direction == ScrollDirection.Horizontal)
         {
-            m_dy_item_size = (int)(m_size_bc.x / (create_item_width) + 3);
+            m_dy_item_size = (int)(m_size_bc.x / Mathf.Max(create_item_width, 1f) + 3);
         }
         else
         {
-            m_dy_item_size = (int)(m_size_bc.y / create_item_height + 3) * create_item_line_num;
+            m_dy_item_size = (int)(m_size_bc.y / Mathf.Max(create_item_height, 1f) + 3) * create_item_line_num;
         }
     }
 
