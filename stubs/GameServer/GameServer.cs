@@ -322,7 +322,9 @@ namespace GameServerStandIn
         // "each" runs the rule once for each item of the parameter (split by "split", its parts by "part" as {0},{1}..);
         // "path" picks a node of the table (default the table); "find" an array under it and "where"/"equals" the
         // elements it applies to; "set" writes fields (a value that is one placeholder keeps a number a number),
-        // "remove" deletes the picked elements (or the field named by the path).
+        // "remove" deletes the picked elements (or the field named by the path); "add" appends the element (arrays and
+        // objects filled in part by part) to the array the path names; "when" applies the rule only to requests with those
+        // parameters (e.g. a chat send, cmd=1).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -334,6 +336,10 @@ namespace GameServerStandIn
                 JsonObject rule = node as JsonObject;
                 string table_name = (string)rule["table"];
                 if (rule == null || table_name == null || !m_tables.ContainsKey(table_name))
+                {
+                    continue;
+                }
+                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || param[kv.Key] != (string)kv.Value))
                 {
                     continue;
                 }
@@ -378,6 +384,19 @@ namespace GameServerStandIn
                 int slash = path.LastIndexOf('/');
                 JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), false)) as JsonObject;
                 parent?.Remove(slash < 0 ? path : path.Substring(slash + 1));
+                return;
+            }
+            if (rule["add"] != null)
+            {
+                // append the filled element to the array the path names (made when missing)
+                int slash = path.LastIndexOf('/');
+                JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), true)) as JsonObject;
+                string key = slash < 0 ? path : path.Substring(slash + 1);
+                if (parent != null && !(parent[key] is JsonArray))
+                {
+                    parent[key] = new JsonArray();
+                }
+                (parent?[key] as JsonArray)?.Add(FillValue(rule["add"], values));
                 return;
             }
             target = Walk(target, path, true);
@@ -480,6 +499,19 @@ namespace GameServerStandIn
         // A string value is filled in as a string; "#{key0}" makes the filled value a number.
         private static JsonNode FillValue(JsonNode template, Dictionary<string, string> values)
         {
+            if (template is JsonArray list)
+            {
+                return new JsonArray(list.Select(n => FillValue(n, values)).ToArray());
+            }
+            if (template is JsonObject obj)
+            {
+                JsonObject filled = new JsonObject();
+                foreach (var kv in obj)
+                {
+                    filled[kv.Key] = FillValue(kv.Value, values);
+                }
+                return filled;
+            }
             if (template is JsonValue v && v.TryGetValue(out string s))
             {
                 if (s.StartsWith("#", StringComparison.Ordinal))

@@ -1,0 +1,125 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Game")]
+    public class MailChatTests
+    {
+        readonly GameFixture m_game;
+
+        public MailChatTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        // The label named name under the list item whose name ends with item (e.g. "5001#0#mail_list_item").
+        static string ItemLabel(string window, string item, string name)
+        {
+            UILabel label = Program.Labels(window).FirstOrDefault(l => l.name == name && l.transform.parent.name.EndsWith(item));
+            return label == null ? null : label.text;
+        }
+
+        static List<string> Items(string window, string suffix)
+        {
+            GameObject go = GameObject.Find(window);
+            return go.GetComponentsInChildren<Transform>(false).Where(t => t.name.EndsWith(suffix) && t.name.Contains("#"))
+                .Select(t => t.name).ToList();
+        }
+
+        // What the mail item's select box sends: its button four levels under the item.
+        static Transform SelectButton(string window, string item_suffix)
+        {
+            Transform item = GameObject.Find(window).GetComponentsInChildren<Transform>(false).First(t => t.name.EndsWith(item_suffix));
+            return item.Find("item_move_root/edit_status/choice_root/mail_item_select_click_under");
+        }
+
+        [Fact]
+        public void MailOpensFromTheMenuWithTheServedMails()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                Assert.Equal(new[] { "0#5001#0#mail_list_item", "1#5002#3#mail_list_item" }, Items("Mail_uiwindow", "mail_list_item"));
+                Assert.Equal("Bertram", ItemLabel("Mail_uiwindow", "5001#0#mail_list_item", "title_lb"));
+                Assert.Equal("Welcome, my lord", ItemLabel("Mail_uiwindow", "5001#0#mail_list_item", "content_lb"));
+                Assert.Equal("Your city grows", ItemLabel("Mail_uiwindow", "5002#3#mail_list_item", "content_lb"));
+                // the unread count on the mail tab is the server's
+                Assert.Equal("1", Program.Labels("Mail_uiwindow").First(l => l.name == "new_num_lb" && l.transform.parent.parent.name == "mail_tab_btn").text);
+            }
+            finally
+            {
+                m_game.Close("Mail");
+            }
+        }
+
+        [Fact]
+        public void MarkingAMailReadAndDeletingOneReachTheServer()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            m_game.Open("Mail");
+            try
+            {
+                // read: edit, tick the unread mail, "mark read"
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "5002#3#mail_list_item") } });
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_readed_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => (int)m_game.Server.GetTable("svr_mail_total_list")["entries"][1]["head_mail"]["read"] == 1, 10f));
+
+                // delete: edit, tick the first mail, delete; the list comes back from the server with one mail
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "5001#0#mail_list_item") } });
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_delete_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray().Count == 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 1, 10f));
+                Assert.Equal(5002, MailModel.GetMainMailList().m_mail_brief_list[0].m_id);
+            }
+            finally
+            {
+                m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_total_list", saved);
+                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
+                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 2, 10f);
+            }
+        }
+
+        [Fact]
+        public void ChatShowsTheServedMessagesAndSendsToTheChatServer()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_chat");
+            m_game.Open("Chat", new Hashtable { { "status", 0 } });
+            try
+            {
+                Assert.Contains(Program.Labels("Chat_uiwindow"), l => l.name == "msg_desc" && l.text.Contains("Well met, lords of the kingdom!"));
+
+                // an empty line is not sent
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_world_send_btn"), new Hashtable { { "world_insert_label", "   " } });
+                PlayerLoop.RunFrames(10);
+                Assert.Single(m_game.Server.GetTable("svr_chat")["global_list"].AsArray());
+
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_world_send_btn"), new Hashtable { { "world_insert_label", "Hail from the test" } });
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_chat")["global_list"].AsArray().Count == 2, 10f));
+                JsonArray sent = m_game.Server.GetTable("svr_chat")["global_list"][1].AsArray();
+                Assert.Equal("Hail from the test", (string)sent[3]);
+                Assert.Equal("Aldric", (string)sent[2]);
+                Assert.Contains(Program.Labels("Chat_uiwindow"), l => l.name == "msg_desc" && l.text.Contains("Hail from the test"));
+            }
+            finally
+            {
+                m_game.Close("Chat");
+                m_game.Server.PutTable("svr_chat", saved);
+            }
+        }
+    }
+}
