@@ -335,17 +335,42 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DestroyShowsTheRemovalTime()
+        public void DestroyShowsTheRemovalTimeAndSendsTheRemoval()
         {
+            System.Collections.Concurrent.ConcurrentQueue<string> log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            System.Action<string> old = m_game.Server.Log;
+            m_game.Server.Log = s => log.Enqueue(s);
+            int removed = 0;
+            Callback<Hashtable> on_removed = h => removed++;
+            MsgManager.AddListener("test:building_removed", on_removed);
             Hashtable param = AtPos(2);
-            param.Add("destroy_callback", MsgHelper.Action("BuildingDetail", "action_remove_callback"));
+            param.Add("destroy_callback", "test:building_removed");
             m_game.Open("Destroy", param);
             try
             {
+                // half the farm's next build time (240 s)
                 Assert.Equal("00:02:00", Text("Destroy_uiwindow/time_left_lb"));
+
+                // a refused removal leaves the window open and calls nobody back
+                m_game.Server.Errors["building_remove"] = 10113;
+                MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => log.Any(s => s.StartsWith("request building_remove")), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.True(Program.IsOpen("Destroy_uiwindow"));
+                Assert.Equal(0, removed);
+                m_game.Close("Error");
+
+                m_game.Server.Errors.Remove("building_remove");
+                MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => removed == 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Destroy_uiwindow"), 5f));
             }
             finally
             {
+                m_game.Server.Errors.Remove("building_remove");
+                m_game.Server.Log = old;
+                MsgManager.RemoveListener("test:building_removed", on_removed);
+                m_game.Close("Error");
                 m_game.Close("Destroy");
             }
         }
