@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal bool m_is_asset;
 		/// <summary>A stand-in for a prefab that has no file: it (and all under it) makes the children and components asked for.</summary>
 		internal bool m_placeholder;
+		/// <summary>A node a prefab's layout file describes: it holds the scripts listed there and no others.</summary>
+		internal bool m_laid_out;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
@@ -62,7 +64,7 @@ namespace UnityEngine
 
 		internal bool IsPlaceholder
 		{
-			get { for (Transform t = m_transform; t != null; t = t.m_parent) if (t.m_game_object.m_placeholder) return true; return false; }
+			get { if (m_laid_out) return false; for (Transform t = m_transform; t != null; t = t.m_parent) if (t.m_game_object.m_placeholder) return true; return false; }
 		}
 
 		public void SetActive(bool value)

@@ -120,6 +120,7 @@ namespace UnityEngine
 			go.m_tag = src.m_tag;
 			go.m_layer = src.m_layer;
 			go.m_placeholder = src.m_placeholder;
+			go.m_laid_out = src.m_laid_out;
 			Transform st = src.transform, t = go.transform;
 			t.m_local_position = st.m_local_position; t.m_local_rotation = st.m_local_rotation; t.m_local_scale = st.m_local_scale;
 			t.m_euler_hint = st.m_euler_hint; t.m_has_euler_hint = st.m_has_euler_hint;

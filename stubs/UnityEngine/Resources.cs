@@ -91,7 +91,7 @@ namespace UnityEngine
 			if (file != null && (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset))))
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
 			if (type == typeof(TextAsset) || IsEmptyFolder(path)) return null;
-			if (type == typeof(Object) || type == typeof(GameObject)) return MakePlaceholder(name);
+			if (type == typeof(Object) || type == typeof(GameObject)) return WithLayout(MakePlaceholder(name), path);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				var go = MakePlaceholder(name);
@@ -104,6 +104,30 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// A prefab that does not ship may have its layout beside it, "path.prefab": {"child/path": ["Script", ...], ...}, the
+		/// children that hold the scripts the game's code relies on (a collider's click handler, say); its placeholder has them,
+		/// and each of them answers GetComponent with what it holds only (as the real one would).
+		/// </summary>
+		static GameObject WithLayout(GameObject go, string path)
+		{
+			string file = null;
+			foreach (var root in Roots) if (File.Exists(Path.Combine(root, path + ".prefab"))) { file = Path.Combine(root, path + ".prefab"); break; }
+			if (file == null) return go;
+			using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
+				foreach (var child in doc.RootElement.EnumerateObject())
+				{
+					Transform t = go.transform.MakePath(child.Name);
+					t.gameObject.m_laid_out = true;
+					foreach (var script in child.Value.EnumerateArray())
+					{
+						Type type = TypeFinder.Find(script.GetString());
+						if (type != null && t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);
+					}
+				}
+			return go;
 		}
 
 		/// <summary>True when the folder of the path ships in a root with no asset in it (at most dot files).</summary>

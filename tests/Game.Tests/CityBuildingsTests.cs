@@ -142,14 +142,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFarmsPopOpensResourceBuildWithItsProductionAndTheCitysTotals()
+        public void ATapOnTheFarmOpensItsPopAndItsProductionInResourceBuild()
         {
-            // a tap on the farm in the city: FreeMap opens the pop over the building's place
-            Hashtable param = AtPos(2);
-            param.Add("building_trans", GameObject.Find("FreeMap_scene/map_obj_root/2#place").transform);
-            m_game.Open("BuildingBlockPop", param);
+            // a tap on the farm where it stands in the city opens the pop over it
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/2#place/scale_root/block_mesh_collider")));
             try
             {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
                 // the farm's buttons: upgrade and its one function (Config/building_block_pop_config)
                 string[] buttons = LabelTexts("BuildingBlockPop_uiwindow", "function_status");
                 Assert.Contains("Upgrade", buttons);
