@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GamePlayer;
@@ -52,6 +53,62 @@ namespace Game.Tests
         {
             List<string> names = QuestModel.GetQuestList().m_finish_list.Select(q => q.m_name).ToList();
             Assert.Equal(new[] { "Lumber Mill level 2", "Build a Farm" }, names);
+        }
+            // Lottery (registered now): the four best prizes of the served daily lottery, one won by another player
+        [Fact]
+        public void LotteryShowsTheBestPrizesAndWhoWonThem()
+        {
+            GameObject window = m_game.Open("Lottery");
+            try
+            {
+                Assert.NotNull(window);
+                GameObject won = Child(window, Util.AddParam(1) + "best_prize_item");
+                GameObject free = Child(window, Util.AddParam(0) + "best_prize_item");
+                Assert.True(Child(won, "prize_other_status").activeSelf);
+                Assert.False(Child(won, "prize_nobody_status").activeSelf);
+                Assert.True(Child(free, "prize_nobody_status").activeSelf);
+                Assert.Equal(new[] { 0, 2, 0, 0 }, LotteryModel.GetLotteryInfo().m_big_list.Select(b => b.m_collect_status));
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+            }
+        }
+            // MainCtl's task button opens Task: the first task of the served display order is the recommended one
+        [Fact]
+        public void TaskOpensWithTheRecommendedTaskFirst()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("task_status", TaskModel.GetTaskNotiStatus());
+            GameObject window = m_game.Open("Task", param);
+            try
+            {
+                Assert.NotNull(window);
+                GameObject recommend = Child(window, "recommend_task_list_item");
+                Assert.True(recommend.activeSelf);
+                Assert.Equal("Train your army", Child(recommend, "name_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("Task");
+            }
+        }
+
+        // a task's progress stops at its target; a finished task waits to be claimed, an unfinished one is doing
+        [Fact]
+        public void TaskProgressIsCappedAndAFinishedTaskWaitsToBeClaimed()
+        {
+            TaskList list = TaskModel.GetDoingTaskList();
+            Assert.Equal(2, list.m_recommend_task_id);
+            TaskDetail army = list.m_task_list[0];
+            TaskDetail farm = list.m_task_list[1];
+            Assert.Equal(50, army.m_condition_list[0].m_cur_progress);
+            Assert.True(army.m_condition_list[0].m_has_finished);
+            Assert.Equal((int)TASK_STATUS.WAITING_COMPLETE, army.m_status);
+            Assert.Equal(1, farm.m_condition_list[0].m_cur_progress);
+            Assert.Equal(3, farm.m_condition_list[0].m_total_progress);
+            Assert.False(farm.m_condition_list[0].m_has_finished);
+            Assert.Equal((int)TASK_STATUS.DOING, farm.m_status);
         }
     }
 }
