@@ -110,5 +110,24 @@ namespace Game.Tests
             Assert.False(farm.m_condition_list[0].m_has_finished);
             Assert.Equal((int)TASK_STATUS.DOING, farm.m_status);
         }
+            // PopTips opens TaskEncourage with the task just finished: it shows the task's finish text
+        [Fact]
+        public void TaskEncourageShowsTheFinishedTasksText()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("task_detail", TaskModel.GetTaskDetail(2));
+            param.Add("need_delay", false);
+            GameObject window = m_game.Open("TaskEncourage", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Child(window, "detail_page").activeSelf);
+                Assert.Equal("Your army grows.", Child(window, "task_encourage_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("TaskEncourage");
+            }
+        }
     }
 }
