@@ -1,0 +1,55 @@
+using System.Collections;
+using System.Linq;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Game")]
+    public class DragonKnightTests
+    {
+        readonly GameFixture m_game;
+
+        public DragonKnightTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        // MarchSelect's call button opens KnightCall: it lists the served knights that are assigned
+        [Fact]
+        public void KnightCallListsTheAssignedKnights()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("call_knight_callback", MsgHelper.Action("MarchSelect", "action_call_knight_callback"));
+            GameObject window = m_game.Open("KnightCall", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] names = Program.Labels("KnightCall_uiwindow").Where(l => l.name == "item_name_desc").Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "Sir Aldwin", "Sir Corwin" }, names);
+            }
+            finally
+            {
+                m_game.Close("KnightCall");
+            }
+        }
+
+        // a knight's level comes from its total exp and the exp table, capped at the max level (game_basic 1);
+        // the exp shown is the part earned in the level, the next level costs the step to the next row
+        [Fact]
+        public void KnightLevelAndExpFollowTheExpTableUpToTheMaxLevel()
+        {
+            KnightDetail aldwin = KnightModel.GetKnightDetail(0);
+            Assert.Equal("Sir Aldwin", aldwin.m_name);
+            Assert.Equal(2, aldwin.m_level);
+            Assert.Equal(50, aldwin.m_cur_exp);
+            Assert.Equal(300, aldwin.m_level_up_exp);
+            Assert.Equal(300, aldwin.m_salary);
+            Assert.True(aldwin.m_can_level_up);
+            Assert.Equal(10, KnightModel.KnightExpToLevel(999999));
+            Assert.Equal(0, KnightModel.KnightExpToLevel(99));
+            Assert.Equal(1, KnightModel.KnightExpToLevel(100));
+        }
+    }
+}
