@@ -51,5 +51,54 @@ namespace Game.Tests
             Assert.Equal(0, KnightModel.KnightExpToLevel(99));
             Assert.Equal(1, KnightModel.KnightExpToLevel(100));
         }
+            // the dragon building's pop opens DragonPop: the served player has its dragon, so it shows the unlocked page
+        [Fact]
+        public void DragonPopShowsTheUnlockedDragon()
+        {
+            GameObject window = m_game.Open("DragonPop");
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(DragonModel.IsSelfDragonUnlock());
+                Assert.True(Child(window, "unlock_dragon_status").activeSelf);
+                Assert.Null(Child(window, "can_unlock_dragon_status"));
+            }
+            finally
+            {
+                m_game.Close("DragonPop");
+            }
+        }
+
+        // the dragon button switches the scene: SceneManager's current scene is DragonScene, its view stands in the
+        // scene and Main is closed; switching back to the main scene reopens Main
+        [Fact]
+        public void TheDragonSceneOpensAndTheMainSceneComesBack()
+        {
+            try
+            {
+                MdUtil.SwitchToDargonScene();
+                Assert.True(PlayerLoop.RunUntil(() => Object.FindObjectsOfType<DragonSceneView>().Length > 0, 20f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("DragonScene", SceneManager.GetCurScene());
+                Assert.False(Program.IsOpen("Main_uiwindow"));
+            }
+            finally
+            {
+                MdUtil.SwitchToMainScene();
+            }
+            Assert.True(m_game.WaitForMain(30f));
+        }
+
+        static GameObject Child(GameObject root, string name)
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+            {
+                if (t.name == name)
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
     }
 }
