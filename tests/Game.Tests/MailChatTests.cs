@@ -121,5 +121,63 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_chat", saved);
             }
         }
+
+        static Transform Item(string window, string suffix)
+        {
+            return GameObject.Find(window).GetComponentsInChildren<Transform>(false).First(t => t.name.EndsWith(suffix));
+        }
+
+        [Fact]
+        public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
+                    new Hashtable { { "button", Item("Mail_uiwindow", "5001#0#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
+                // the conversation: one message from the other player (the others' side of the item)
+                Assert.Equal("Welcome, my lord", Label("MailDetail_uiwindow", "msg_desc"));
+                Assert.Equal("others_status_root", AllLabels("MailDetail_uiwindow").First(l => l.name == "msg_desc").transform.parent.name);
+                m_game.Close("MailDetail");
+
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
+                    new Hashtable { { "button", Item("Mail_uiwindow", "5002#3#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                m_game.Close("MailListInfo");
+            }
+            finally
+            {
+                m_game.Close("Mail");
+            }
+        }
+
+        // what the view wrote in a label (a placeholder prefab may hold it in a node a tab hid)
+        static IEnumerable<UILabel> AllLabels(string window)
+        {
+            return GameObject.Find(window).GetComponentsInChildren<UILabel>(true);
+        }
+
+        static string Label(string window, string name)
+        {
+            UILabel label = AllLabels(window).FirstOrDefault(l => l.name == name);
+            return label == null ? null : label.text;
+        }
+
+        static void Dump(string window)
+        {
+            foreach (UILabel l in GameObject.Find(window).GetComponentsInChildren<UILabel>(true))
+            {
+                string p = l.name;
+                for (Transform x = l.transform.parent; x != null && x.name != window; x = x.parent) p = x.name + "/" + p;
+                string a = "";
+                for (Transform x = l.transform; x != null; x = x.parent) a = x.name + (x.gameObject.activeSelf ? "+" : "-") + "/" + a;
+                System.Console.WriteLine("LABEL " + p + " = " + l.text + " " + a);
+            }
+        }
     }
 }

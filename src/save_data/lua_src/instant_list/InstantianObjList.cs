@@ -126,6 +126,13 @@ public class InstantianObjList
         m_cur_root = panel;
         cur_parent = parent;
         m_parent_offset = cur_parent.localPosition;
+        if (parent.childCount == 0)
+        {
+            // 列表下没有模板项时，用传入的预制体(没有时用一个空节点)做模板
+            Debug.LogError("Init Error! " + parent.name + " has no child!");
+            GameObject sample_obj = instantiate != null ? GameObject.Instantiate(instantiate) : new GameObject(parent.name + "_item");
+            sample_obj.transform.parent = parent;
+        }
         if (parent.childCount > 0)
         {
            
