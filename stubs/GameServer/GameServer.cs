@@ -54,6 +54,9 @@ namespace GameServerStandIn
         public int Uid { get; private set; }
         public int Sid { get; private set; }
 
+        // the requests answered, in order: their url parameters with "command" (what a test reads to see an action reached the server)
+        public List<Dictionary<string, string>> Requests { get; } = new List<Dictionary<string, string>>();
+
         // command -> ret_code the server answers it with (0 or absent: answered normally)
         public Dictionary<string, int> Errors { get; } = new Dictionary<string, int>();
 
@@ -278,6 +281,12 @@ namespace GameServerStandIn
 
             lock (m_lock)
             {
+                Dictionary<string, string> logged = new Dictionary<string, string>(param);
+                logged["command"] = cmd;
+                lock (Requests)
+                {
+                    Requests.Add(logged);
+                }
                 rsp.svr_seq = ++m_svr_seq;
                 int err;
                 if (Errors.TryGetValue(cmd, out err) && err != 0)

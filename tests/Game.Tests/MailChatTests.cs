@@ -179,5 +179,45 @@ namespace Game.Tests
                 System.Console.WriteLine("LABEL " + p + " = " + l.text + " " + a);
             }
         }
+
+        static void SetInput(string window, string name, string value)
+        {
+            Transform t = GameObject.Find(window).GetComponentsInChildren<Transform>(true).First(x => x.name == name);
+            UIInput input = t.GetComponent<UIInput>();
+            if (input != null) input.value = value; else t.GetComponent<UILabel>().text = value;
+        }
+
+        [Fact]
+        public void MailWriteChecksTheAddressAndSendsTheMail()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+
+                // no address: the error says so and nothing goes out
+                SetInput("MailWrite_uiwindow", "to_input", "");
+                SetInput("MailWrite_uiwindow", "content_input", "Meet me at the river");
+                int sent = m_game.Server.Requests.Count(r => r["command"] == "mail_send");
+                MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains(Program.Labels("Error_uiwindow"), l => l.text == "Enter who the mail is for.");
+                m_game.Close("Error");
+
+                SetInput("MailWrite_uiwindow", "to_input", "Bertram");
+                MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Count(r => r["command"] == "mail_send") == sent + 1, 10f));
+                var req = m_game.Server.Requests.Last(r => r["command"] == "mail_send");
+                Assert.Equal("Bertram", req["key1"]);
+                Assert.Equal("Meet me at the river", req["key3"]);
+            }
+            finally
+            {
+                m_game.Close("MailWrite");
+                m_game.Close("Mail");
+            }
+        }
     }
 }
