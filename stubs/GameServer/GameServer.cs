@@ -422,11 +422,12 @@ namespace GameServerStandIn
                 int slash = path.LastIndexOf('/');
                 JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), true)) as JsonObject;
                 string key = slash < 0 ? path : path.Substring(slash + 1);
-                if (parent != null && !(parent[key] is JsonArray))
+                if (path.Length > 0 && parent != null && !(parent[key] is JsonArray))
                 {
                     parent[key] = new JsonArray();
                 }
-                (parent?[key] as JsonArray)?.Add(FillValue(rule["add"], values));
+                JsonArray list = path.Length == 0 ? target as JsonArray : parent?[key] as JsonArray;
+                list?.Add(FillValue(rule["add"], values));
                 return;
             }
             target = Walk(target, path, true);

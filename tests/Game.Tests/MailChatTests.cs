@@ -219,5 +219,28 @@ namespace Game.Tests
                 m_game.Close("Mail");
             }
         }
+
+        [Fact]
+        public void BlackListShowsTheBlockedPlayerAndUnblocksOnTheServer()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_blacklist");
+            m_game.Open("BlackList");
+            try
+            {
+                Assert.Equal(new[] { "1003#black_list_item" }, Items("BlackList_uiwindow", "black_list_item"));
+                Assert.Equal("Grimwald", Label("BlackList_uiwindow", "player_name_desc"));
+                Assert.True(BlackListModel.IsInBlackList(1003));
+
+                Transform button = Item("BlackList_uiwindow", "1003#black_list_item").Find("unblock_btn");
+                MsgManager.Broadcast(MsgHelper.Action("BlackList", "action_unblock_btn"), new Hashtable { { "button", button } });
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_blacklist").AsArray().Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => BlackListModel.GetBlackListBriefList().Count == 0, 10f));
+            }
+            finally
+            {
+                m_game.Close("BlackList");
+                m_game.Server.PutTable("svr_blacklist", saved);
+            }
+        }
     }
 }
