@@ -121,5 +121,126 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_chat", saved);
             }
         }
+
+        static Transform Item(string window, string suffix)
+        {
+            return GameObject.Find(window).GetComponentsInChildren<Transform>(false).First(t => t.name.EndsWith(suffix));
+        }
+
+        [Fact]
+        public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
+                    new Hashtable { { "button", Item("Mail_uiwindow", "5001#0#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
+                // the conversation: one message from the other player (the others' side of the item)
+                Assert.Equal("Welcome, my lord", Label("MailDetail_uiwindow", "msg_desc"));
+                Assert.Equal("others_status_root", AllLabels("MailDetail_uiwindow").First(l => l.name == "msg_desc").transform.parent.name);
+                m_game.Close("MailDetail");
+
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
+                    new Hashtable { { "button", Item("Mail_uiwindow", "5002#3#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                m_game.Close("MailListInfo");
+            }
+            finally
+            {
+                m_game.Close("Mail");
+            }
+        }
+
+        // what the view wrote in a label (a placeholder prefab may hold it in a node a tab hid)
+        static IEnumerable<UILabel> AllLabels(string window)
+        {
+            return GameObject.Find(window).GetComponentsInChildren<UILabel>(true);
+        }
+
+        static string Label(string window, string name)
+        {
+            UILabel label = AllLabels(window).FirstOrDefault(l => l.name == name);
+            return label == null ? null : label.text;
+        }
+
+        static void Dump(string window)
+        {
+            foreach (UILabel l in GameObject.Find(window).GetComponentsInChildren<UILabel>(true))
+            {
+                string p = l.name;
+                for (Transform x = l.transform.parent; x != null && x.name != window; x = x.parent) p = x.name + "/" + p;
+                string a = "";
+                for (Transform x = l.transform; x != null; x = x.parent) a = x.name + (x.gameObject.activeSelf ? "+" : "-") + "/" + a;
+                System.Console.WriteLine("LABEL " + p + " = " + l.text + " " + a);
+            }
+        }
+
+        static void SetInput(string window, string name, string value)
+        {
+            Transform t = GameObject.Find(window).GetComponentsInChildren<Transform>(true).First(x => x.name == name);
+            UIInput input = t.GetComponent<UIInput>();
+            if (input != null) input.value = value; else t.GetComponent<UILabel>().text = value;
+        }
+
+        [Fact]
+        public void MailWriteChecksTheAddressAndSendsTheMail()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+
+                // no address: the error says so and nothing goes out
+                SetInput("MailWrite_uiwindow", "to_input", "");
+                SetInput("MailWrite_uiwindow", "content_input", "Meet me at the river");
+                int sent = m_game.Server.Requests.Count(r => r["command"] == "mail_send");
+                MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains(Program.Labels("Error_uiwindow"), l => l.text == "Enter who the mail is for.");
+                m_game.Close("Error");
+
+                SetInput("MailWrite_uiwindow", "to_input", "Bertram");
+                MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Count(r => r["command"] == "mail_send") == sent + 1, 10f));
+                var req = m_game.Server.Requests.Last(r => r["command"] == "mail_send");
+                Assert.Equal("Bertram", req["key1"]);
+                Assert.Equal("Meet me at the river", req["key3"]);
+            }
+            finally
+            {
+                m_game.Close("MailWrite");
+                m_game.Close("Mail");
+            }
+        }
+
+        [Fact]
+        public void BlackListShowsTheBlockedPlayerAndUnblocksOnTheServer()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_blacklist");
+            m_game.Open("BlackList");
+            try
+            {
+                Assert.Equal(new[] { "1003#black_list_item" }, Items("BlackList_uiwindow", "black_list_item"));
+                Assert.Equal("Grimwald", Label("BlackList_uiwindow", "player_name_desc"));
+                Assert.True(BlackListModel.IsInBlackList(1003));
+
+                Transform button = Item("BlackList_uiwindow", "1003#black_list_item").Find("unblock_btn");
+                MsgManager.Broadcast(MsgHelper.Action("BlackList", "action_unblock_btn"), new Hashtable { { "button", button } });
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_blacklist").AsArray().Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => BlackListModel.GetBlackListBriefList().Count == 0, 10f));
+            }
+            finally
+            {
+                m_game.Close("BlackList");
+                m_game.Server.PutTable("svr_blacklist", saved);
+            }
+        }
     }
 }
