@@ -44,13 +44,32 @@ namespace UnityEngine
 			m_parent = p;
 			p?.m_children.Add(this);
 		}
+		// A child that a placeholder made for a view's Find stands for a widget of the real prefab; when it is asked for its
+		// children first and has none, it gets one placeholder child "item": the item template a list root holds in the prefab,
+		// with its widget (NGUI's default size), so that lists measure their items.
+		[NonSerialized] internal bool m_template_due;
+		List<Transform> Children()
+		{
+			if (m_template_due)
+			{
+				m_template_due = false;
+				if (m_children.Count == 0)
+				{
+					Transform item = MakePath("item");
+					item.m_template_due = false;
+					item.gameObject.AddComponent<UIWidget>();
+				}
+			}
+			return m_children;
+		}
 		internal void DetachFromParent() { m_parent?.m_children.Remove(this); m_parent = null; }
 
 		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-		public int childCount => m_children.Count;
-		public int GetChildCount() => m_children.Count;
+		public int childCount => Children().Count;
+		public int GetChildCount() => Children().Count;
 		public Transform GetChild(int index)
 		{
+			Children();
 			if (index < 0 || index >= m_children.Count) throw new UnityException("Transform child out of bounds");
 			return m_children[index];
 		}
@@ -94,6 +113,7 @@ namespace UnityEngine
 					g.m_placeholder = true;
 					g.layer = cur.gameObject.layer;
 					next = g.transform;
+					next.m_template_due = true;
 					next.SetParentRaw(cur);
 					GameObject.SyncTree(next);
 				}
