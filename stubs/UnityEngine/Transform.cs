@@ -45,14 +45,20 @@ namespace UnityEngine
 			p?.m_children.Add(this);
 		}
 		// A child that a placeholder made for a view's Find stands for a widget of the real prefab; when it is asked for its
-		// children first and has none, it gets one placeholder child "item": the item template a list root holds in the prefab.
+		// children first and has none, it gets one placeholder child "item": the item template a list root holds in the prefab,
+		// with its widget (NGUI's default size), so that lists measure their items.
 		[NonSerialized] internal bool m_template_due;
 		List<Transform> Children()
 		{
 			if (m_template_due)
 			{
 				m_template_due = false;
-				if (m_children.Count == 0) MakePath("item").m_template_due = false;
+				if (m_children.Count == 0)
+				{
+					Transform item = MakePath("item");
+					item.m_template_due = false;
+					item.gameObject.AddComponent<UIWidget>();
+				}
 			}
 			return m_children;
 		}
@@ -93,7 +99,7 @@ namespace UnityEngine
 			return cur;
 		}
 
-		internal Transform MakePath(string n)
+		Transform MakePath(string n)
 		{
 			Transform cur = this;
 			foreach (var part in n.Split('/'))
