@@ -99,7 +99,7 @@ namespace UnityEngine
 			return cur;
 		}
 
-		Transform MakePath(string n)
+		internal Transform MakePath(string n)
 		{
 			Transform cur = this;
 			foreach (var part in n.Split('/'))
