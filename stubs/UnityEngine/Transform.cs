@@ -48,6 +48,8 @@ namespace UnityEngine
 		// children first and has none, it gets one placeholder child "item": the item template a list root holds in the prefab,
 		// with its widget (NGUI's default size), so that lists measure their items.
 		[NonSerialized] internal bool m_template_due;
+		// the made "item" is a guess: once a named child is asked of its list root, the prefab plainly holds that one instead
+		[NonSerialized] internal bool m_speculative;
 		List<Transform> Children()
 		{
 			if (m_template_due)
@@ -57,6 +59,7 @@ namespace UnityEngine
 				{
 					Transform item = MakePath("item");
 					item.m_template_due = false;
+					item.m_speculative = true;
 					item.gameObject.AddComponent<UIWidget>();
 				}
 			}
@@ -109,6 +112,7 @@ namespace UnityEngine
 				foreach (var c in cur.m_children) if (!c.m_destroyed && c.name == part) { next = c; break; }
 				if (next == null)
 				{
+					cur.m_children.RemoveAll(c => c.m_speculative);
 					var g = new GameObject(part);
 					g.m_placeholder = true;
 					g.layer = cur.gameObject.layer;
