@@ -374,5 +374,39 @@ namespace Game.Tests
                 m_game.Close("Destroy");
             }
         }
+
+        [Fact]
+        public void TheFarmsUpkeepButtonExplainsTheFoodUpkeep()
+        {
+            m_game.Open("ResourceBuild", Function(2));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ResourceBuild", "action_upkeep_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("UpkeepInfo_uiwindow"), 10f));
+                Assert.Equal("Food Upkeep", Text("UpkeepInfo_uiwindow/title_desc"));
+            }
+            finally
+            {
+                m_game.Close("UpkeepInfo");
+                m_game.Close("ResourceBuild");
+            }
+        }
+
+        [Fact]
+        public void ResourceShowsWhatThePlayerOwnsOfEachResource()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("resource_id", 1);
+            m_game.Open("Resource", param);
+            try
+            {
+                Assert.Equal("48K", Text("Resource_uiwindow/btn_group/food_tab/tab_selected_bg/Label"));
+                Assert.Equal("9K", Text("Resource_uiwindow/btn_group/iron_tab/tab_selected_bg/Label"));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+            }
+        }
     }
 }
