@@ -126,6 +126,11 @@ public class InstantianObjList
         m_cur_root = panel;
         cur_parent = parent;
         m_parent_offset = cur_parent.localPosition;
+        if (parent.childCount == 0 && instantiate != null)
+        {
+            // a list root with no sample item under it takes a copy of the given one as its sample
+            GameObject.Instantiate(instantiate).transform.parent = parent;
+        }
         if (parent.childCount > 0)
         {
            
