@@ -126,10 +126,11 @@ public class InstantianObjList
         m_cur_root = panel;
         cur_parent = parent;
         m_parent_offset = cur_parent.localPosition;
-        if (parent.childCount == 0 && instantiate != null)
+        if (parent.childCount == 0)
         {
-            // a list root with no sample item under it takes a copy of the given one as its sample
-            GameObject.Instantiate(instantiate).transform.parent = parent;
+            // a list root with no sample item under it (its prefab didn't ship) takes a copy of the given one, or a blank one
+            GameObject sample = instantiate != null ? GameObject.Instantiate(instantiate) : new GameObject(parent.name + "_item");
+            sample.transform.parent = parent;
         }
         if (parent.childCount > 0)
         {
