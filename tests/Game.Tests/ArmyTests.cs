@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     // Army, walls and hospital: the camps' Train window, training troops, the wall and the hospital.
-    // Served: barracks (pos 41, infantry camp, lv 5), food 48,000, wood 36,000; buffs: infantry population 600,
+    // Served: barracks (pos 21, infantry camp, lv 5), food 48,000, wood 36,000; buffs: infantry population 600,
     // infantry train speed +25%, infantry train cost -20%; siege population 100.
     [Collection("Game")]
     public class ArmyTests
@@ -21,32 +21,47 @@ namespace Game.Tests
             m_game = game;
         }
 
-        // The node at a path of existing children (no placeholder children made), or null.
+        // The node at a path of names, each found among the existing descendants of the one before (no placeholder
+        // children made), or null.
         static Transform Node(GameObject window, string path)
         {
             Transform t = window == null ? null : window.transform;
-            foreach (string name in path.Split('/'))
+            foreach (string name in path.Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
             {
-                if (t == null)
-                {
-                    return null;
-                }
-                Transform next = null;
-                for (int i = 0; i < t.childCount && next == null; i++)
-                {
-                    if (t.GetChild(i).name == name)
-                    {
-                        next = t.GetChild(i);
-                    }
-                }
-                t = next;
+                t = t == null ? null : Below(t, name);
             }
             return t;
         }
 
+        static Transform Below(Transform t, string name)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                if (t.GetChild(i).name == name)
+                {
+                    return t.GetChild(i);
+                }
+            }
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform found = Below(t.GetChild(i), name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
         static string Text(GameObject window, string path)
         {
+            // as the game's UITransform.text reads it: an input's value, else the label's text
             Transform t = Node(window, path);
+            UIInput input = t == null ? null : t.GetComponents<Component>().OfType<UIInput>().FirstOrDefault();
+            if (input != null)
+            {
+                return input.value;
+            }
             UILabel label = t == null ? null : t.GetComponents<Component>().OfType<UILabel>().FirstOrDefault();
             return label == null ? null : label.text;
         }
@@ -82,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void TrainListsTheCampsTroopsWithTheirCountsAndLocks()
         {
-            GameObject window = m_game.Open("Train", Param("building_pos", 41, "function_idx", 0));
+            GameObject window = m_game.Open("Train", Param("building_pos", 21, "function_idx", 0));
             try
             {
                 Assert.Equal("Barracks", Text(window, "title_desc"));
@@ -156,6 +171,179 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("TrainTroops");
+            }
+        }
+
+        // Wounded: 30 swordsmen, 12 riders; hospital capacity 2,000.
+        [Fact]
+        public void HospitalListsTheWoundedHighestTierAndFirstCategoryFirst()
+        {
+            GameObject window = m_game.Open("Hospital", Param("building_pos", 43, "function_idx", 0));
+            try
+            {
+                Assert.Equal("Hospital", Text(window, "title_desc"));
+                Assert.Equal("42/2,000", Text(window, "progress_bar/Label"));
+                Transform root = Node(window, "heal_list_root");
+                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
+                Assert.Equal(new[] { "0#troop_list_item", "2#troop_list_item" }, items);
+                Assert.Equal("Swordsman", Text(window, "0#troop_list_item/troop_name_desc"));
+                Assert.Equal("30", Text(window, "0#troop_list_item/item_own_lb"));
+                Assert.Equal("12", Text(window, "2#troop_list_item/item_own_lb"));
+            }
+            finally
+            {
+                m_game.Close("Hospital");
+            }
+        }
+
+        // Healing takes all the wounded the resources pay for; its time: 6 s a swordsman over the infantry speed buff.
+        [Fact]
+        public void HospitalHealHealsTheWoundedAtTheCampsSpeed()
+        {
+            GameObject window = m_game.Open("HospitalHeal", Param("troop_id", 0));
+            try
+            {
+                Assert.Equal("Swordsman", Text(window, "top_info/title_lb"));
+                Assert.Equal("30", Text(window, "short_input/num_lb"));
+                Assert.Equal("00:02:24", Text(window, "time_left/time_lb"));   // 6 s * 30 / 1.25
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "31")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_heal");    // more than are wounded
+
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "20")));
+                var heal = requests.Single(r => r.Key == "troop_heal").Value;
+                Assert.Equal("0", heal["key0"]);
+                Assert.Equal("20", heal["key1"]);
+                Assert.Equal("96", heal["key2"]);                              // 6 s * 20 / 1.25
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("HospitalHeal");
+                m_game.Close("Hospital");
+            }
+        }
+
+        // The wall: 10 rolling logs of 500 places, 6 wounded of 300.
+        [Fact]
+        public void CitywallListsItsTrapsAndTheirPlaces()
+        {
+            GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0));
+            try
+            {
+                Assert.Equal("City Wall", Text(window, "title_desc"));
+                Assert.Equal("Rolling Logs", Text(window, "0#heal_list_root_item/fort_name_desc"));
+                Assert.Equal("10", Text(window, "0#heal_list_root_item/item_own_lb"));
+                Assert.Equal("Boiling Oil", Text(window, "1#heal_list_root_item/fort_name_desc"));
+                List<string> places = Descendants(window.transform).Where(t => t.name == "desc").Select(t => Text(t.gameObject, "")).ToList();
+                Assert.Contains("10/500", places);
+                Assert.Contains("6/300", places);
+            }
+            finally
+            {
+                m_game.Close("Citywall");
+            }
+        }
+
+        // Traps built at once: 200 (fewer than the 490 free places and what wood and stone pay for); time: 10 s a
+        // trap over the wall build speed (+10%).
+        [Fact]
+        public void CitywallTrainBuildsTheMostTheQueueAllowsAtTheWallsSpeed()
+        {
+            GameObject window = m_game.Open("CitywallTrain", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Rolling Logs", Text(window, "item_name"));
+                Assert.Equal("200", Text(window, "train_defense_input"));
+                Assert.Equal("00:30:19", Text(window, "time_lb"));
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallTrain", "action_train_btn"), Param("num_lb", "100")));
+                var train = requests.Single(r => r.Key == "fort_train").Value;
+                Assert.Equal("0", train["key0"]);
+                Assert.Equal("100", train["key1"]);
+                Assert.Equal("910", train["key2"]);    // 10 s * 100 / 1.1
+                Assert.Equal("100", train["key3"]);    // lord exp: 1,000 s at 10 s a point
+            }
+            finally
+            {
+                m_game.Close("CitywallTrain");
+                m_game.Close("Citywall");
+            }
+        }
+
+        // Repair: the 6 wounded logs for 20 wood each, 4 s each over the wall build speed.
+        [Fact]
+        public void CitywallHealRepairsTheWoundedTraps()
+        {
+            GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Rolling Logs", Text(window, "title_lb"));
+                Assert.Equal("6", Text(window, "short_input/num_lb"));
+                Assert.Equal("00:00:22", Text(window, "time_lb"));
+                Assert.Equal("Need: 120", Text(window, "0#resource_item/need_desc"));
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "0")));
+                Assert.DoesNotContain(requests, r => r.Key == "dead_fort_heal");
+                Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
+                m_game.Close("Error");
+
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "6")));
+                var heal = requests.Single(r => r.Key == "dead_fort_heal").Value;
+                Assert.Equal("6", heal["key1"]);
+                Assert.Equal("22", heal["key2"]);
+            }
+            finally
+            {
+                m_game.Close("CitywallHeal");
+                m_game.Close("Citywall");
+            }
+        }
+
+        // The details a troop's or trap's icon opens: what the player has of it, from the served city.
+        [Theory]
+        [InlineData("TroopDetail", "other_info_root/item_own_lb", "Owned: 120")]
+        [InlineData("HospitalWoundedDetail", "other_info_root/item_own_lb", "Wounded: 30")]
+        [InlineData("CitywallTroopDetail", "left_detail_desc/own_lb", "Owned: 10")]
+        [InlineData("CitywallWoundedDetail", "other_info_root/item_own_lb", "Wounded: 6")]
+        public void DetailsShowWhatThePlayerHas(string plugin, string path, string text)
+        {
+            GameObject window = m_game.Open(plugin, Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal(text, Text(window, path));
+            }
+            finally
+            {
+                m_game.Close(plugin);
+            }
+        }
+
+        [Fact]
+        public void GuardTowerShowsNoMarchesComing()
+        {
+            GameObject window = m_game.Open("GuardTower", Param("building_pos", 39, "function_idx", 0));
+            try
+            {
+                Assert.Equal("Watchtower", Text(window, "guard_tower_page/title_desc"));
+                Assert.Equal("0", Text(window, "in_coming_num_desc"));
+                Assert.Equal("0", Text(window, "reinforce_num_desc"));
+            }
+            finally
+            {
+                m_game.Close("GuardTower");
+            }
+        }
+
+        static IEnumerable<Transform> Descendants(Transform t)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                yield return t.GetChild(i);
+                foreach (Transform d in Descendants(t.GetChild(i)))
+                {
+                    yield return d;
+                }
             }
         }
     }
