@@ -335,6 +335,57 @@ namespace Game.Tests
             }
         }
 
+        // One troop queue for all camps: while 50 riders train in the stables, the stables' Train shows them, a rider's
+        // training offers the speed-up (TroopTrainingPop) and a swordsman's is refused.
+        [Fact]
+        public void ATrainingCampFillsTheQueue()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9001"": {
+                ""basic"": [9001, 1001, 1250250, 0, 0, 0, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 4, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": ["""", """", """", """"], ""target"": ["""", """", """", """"] },
+                ""param"": { ""id"": 2, ""num"": 50 } } }"));
+            Reload();
+            try
+            {
+                GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
+                Assert.True(Node(train, "training_item_tab").gameObject.activeSelf);
+                Assert.Equal("Troops: 50", Text(train, "training_item_tab/num_desc"));
+                Assert.StartsWith("00:1", Text(train, "training_item_tab/time_desc"));   // some 19 minutes left
+                m_game.Close("Train");
+
+                m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
+                Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
+                Assert.Equal("0", Text(pop, "need_lb"));   // no speed-up items served to price the time
+                m_game.Close("TroopTrainingPop");
+                m_game.Close("TrainTroops");
+
+                m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Equal("Troops are already training.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
+                m_game.Close("Error");
+                m_game.Close("TrainTroops");
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_action_list", actions);
+                Reload();
+            }
+        }
+
+        // The served tables reach the game with a request's answer: the game reloads and logs in again.
+        void Reload()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+            PlayerLoop.RunFrames(5);
+            Assert.True(m_game.WaitForMain());
+        }
+
         static IEnumerable<Transform> Descendants(Transform t)
         {
             for (int i = 0; i < t.childCount; i++)
