@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     // Army, walls and hospital: the camps' Train window, training troops, the wall and the hospital.
-    // Served: barracks (pos 21, infantry camp, lv 5), food 48,000, wood 36,000; buffs: infantry population 600,
+    // Served: barracks (pos 28, infantry camp, lv 5), food 48,000, wood 36,000; buffs: infantry population 600,
     // infantry train speed +25%, infantry train cost -20%; siege population 100.
     [Collection("Game")]
     public class ArmyTests
@@ -97,19 +97,19 @@ namespace Game.Tests
         [Fact]
         public void TrainListsTheCampsTroopsWithTheirCountsAndLocks()
         {
-            GameObject window = m_game.Open("Train", Param("building_pos", 21, "function_idx", 0));
+            GameObject window = m_game.Open("Train", Param("building_pos", 28, "function_idx", 0));
             try
             {
                 Assert.Equal("Barracks", Text(window, "title_desc"));
                 Transform root = Node(window, "train_list_root");
                 List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
-                Assert.Equal(new[] { "0#train_list_item(Clone)", "4#train_list_item(Clone)" }, items);
-                Assert.Equal("Swordsman", Text(window, "train_list_root/0#train_list_item(Clone)/troop_list_item/troop_name_desc"));
-                Assert.Equal("120", Text(window, "train_list_root/0#train_list_item(Clone)/troop_list_item/item_own_lb"));
-                Assert.NotNull(Node(window, "train_list_root/0#train_list_item(Clone)/normal_status"));
+                Assert.Equal(new[] { "0#item", "4#item" }, items);
+                Assert.Equal("Swordsman", Text(window, "train_list_root/0#item/troop_name_desc"));
+                Assert.Equal("120", Text(window, "train_list_root/0#item/item_own_lb"));
+                Assert.NotNull(Node(window, "train_list_root/0#item/normal_status"));
                 // the pikeman needs the barracks at level 10
-                Assert.Equal("Pikeman", Text(window, "train_list_root/4#train_list_item(Clone)/troop_list_item/troop_name_desc"));
-                Assert.NotNull(Node(window, "train_list_root/4#train_list_item(Clone)/lock_status"));
+                Assert.Equal("Pikeman", Text(window, "train_list_root/4#item/troop_name_desc"));
+                Assert.NotNull(Node(window, "train_list_root/4#item/lock_status"));
             }
             finally
             {
@@ -232,9 +232,9 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("City Wall", Text(window, "title_desc"));
-                Assert.Equal("Rolling Logs", Text(window, "0#heal_list_root_item/fort_name_desc"));
-                Assert.Equal("10", Text(window, "0#heal_list_root_item/item_own_lb"));
-                Assert.Equal("Boiling Oil", Text(window, "1#heal_list_root_item/fort_name_desc"));
+                Assert.Equal("Rolling Logs", Text(window, "0#item/fort_name_desc"));
+                Assert.Equal("10", Text(window, "0#item/item_own_lb"));
+                Assert.Equal("Boiling Oil", Text(window, "1#item/fort_name_desc"));
                 List<string> places = Descendants(window.transform).Where(t => t.name == "desc").Select(t => Text(t.gameObject, "")).ToList();
                 Assert.Contains("10/500", places);
                 Assert.Contains("6/300", places);

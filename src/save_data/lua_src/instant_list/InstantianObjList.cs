@@ -126,12 +126,6 @@ public class InstantianObjList
         m_cur_root = panel;
         cur_parent = parent;
         m_parent_offset = cur_parent.localPosition;
-        if (parent.childCount == 0)
-        {
-            // a list root with no sample item under it (its prefab didn't ship) takes a copy of the given one, or a blank one
-            GameObject sample = instantiate != null ? GameObject.Instantiate(instantiate) : new GameObject(parent.name + "_item");
-            sample.transform.parent = parent;
-        }
         if (parent.childCount > 0)
         {
            
@@ -179,6 +173,9 @@ public class InstantianObjList
 				}
 			   
 			}
+			// 模板没有控件(量不出大小)时用传入的大小
+			if (create_item_height <= 0f) create_item_height = height;
+			if (create_item_width <= 0f) create_item_width = weight;
              
 
         }
@@ -804,11 +801,11 @@ public class InstantianObjList
     {
         if (m_direction == ScrollDirection.Horizontal)
         {
-            m_dy_item_size = (int)(m_size_bc.x / (create_item_width) + 3);
+            m_dy_item_size = (int)(m_size_bc.x / Mathf.Max(create_item_width, 1f) + 3);
         }
         else
         {
-            m_dy_item_size = (int)(m_size_bc.y / create_item_height + 3) * create_item_line_num;
+            m_dy_item_size = (int)(m_size_bc.y / Mathf.Max(create_item_height, 1f) + 3) * create_item_line_num;
         }
     }
 
