@@ -336,7 +336,7 @@ namespace Game.Tests
         }
 
         // One troop queue for all camps: while 50 riders train in the stables, the stables' Train shows them, a rider's
-        // training offers the speed-up (TroopTrainingPop) and a swordsman's is refused.
+        // training offers the speed-up (TroopTrainingPop), a swordsman's is refused, and the training can be cancelled.
         [Fact]
         public void ATrainingCampFillsTheQueue()
         {
@@ -353,6 +353,13 @@ namespace Game.Tests
                 Assert.True(Node(train, "training_item_tab").gameObject.activeSelf);
                 Assert.Equal("Troops: 50", Text(train, "training_item_tab/num_desc"));
                 Assert.StartsWith("00:1", Text(train, "training_item_tab/time_desc"));   // some 19 minutes left
+                // cancelling asks first; its confirm sends the training's action
+                MsgManager.Broadcast(MsgHelper.Action("Train", "action_item_cancel_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
+                m_game.Close("Error");
+                var cancel = Requests(() => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable()));
+                Assert.Equal("9001", cancel.Single(r => r.Key == "troop_cancel").Value["key0"]);
                 m_game.Close("Train");
 
                 m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
