@@ -393,6 +393,26 @@ namespace Game.Tests
             Assert.True(m_game.WaitForMain());
         }
 
+        // The troops of the marches a window sums up (the consulate's reinforcements, a rally), as the march's troop
+        // list parses: highest tier first, then by category.
+        [Fact]
+        public void TotalTroopListsTheMarchesTroopsHighestTierFirst()
+        {
+            List<TroopSize> troops = DataUtil.ParseTroopList(new JSONObject("[20, 10, 5, 0, 3]"));
+            GameObject window = m_game.Open("TotalTroop", Param("troop_brief_list", troops));
+            try
+            {
+                List<string> names = Descendants(window.transform).Where(t => t.name == "troop_name_desc").Select(t => Text(t.gameObject, "")).ToList();
+                List<string> counts = Descendants(window.transform).Where(t => t.name == "item_own_lb").Select(t => Text(t.gameObject, "")).ToList();
+                Assert.Equal(new[] { "Pikeman", "Swordsman", "Archer", "Rider" }, names);
+                Assert.Equal(new[] { "3", "20", "10", "5" }, counts);
+            }
+            finally
+            {
+                m_game.Close("TotalTroop");
+            }
+        }
+
         static IEnumerable<Transform> Descendants(Transform t)
         {
             for (int i = 0; i < t.childCount; i++)
