@@ -129,5 +129,24 @@ namespace Game.Tests
                 m_game.Close("TaskEncourage");
             }
         }
+            // Event needs its building (63) in the city: the served city has none, so it says so and stays closed
+        [Fact]
+        public void EventWithoutItsBuildingSaysSoAndStaysClosed()
+        {
+            Assert.False(BuildingModel.HasBuilding(63));
+            MsgManager.Broadcast(MsgHelper.Action("Event", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("Build the Event Center to take part in events.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("Event_uiwindow") && GameObject.Find("Event_uiwindow").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("Event");
+            }
+        }
     }
 }
