@@ -1,0 +1,91 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Game")]
+    public class AllianceTests
+    {
+        readonly GameFixture m_game;
+
+        public AllianceTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        static string Label(string window, string name)
+        {
+            UILabel label = Program.Labels(window).FirstOrDefault(l => l.name == name);
+            return label == null ? null : label.text;
+        }
+
+        // The create button's handler sends the three inputs' values.
+        static Hashtable CreateInput(string name, string nickname)
+        {
+            Hashtable map = new Hashtable();
+            map.Add("create_alliance_name_insert", name);
+            map.Add("create_alliance_nickname_insert", nickname);
+            map.Add("create_alliance_desc_insert", "We build.");
+            return map;
+        }
+
+        string ErrorShownAfter(Hashtable create_input)
+        {
+            MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), create_input);
+            PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f);
+            string text = Label("Error_uiwindow", "normal_desc");
+            m_game.Close("Error");
+            return text;
+        }
+
+        [Fact]
+        public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
+        {
+            Assert.Equal(0, UserData.GetAllianceId());
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_alliance_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceRecommend_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("Alliance_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceRecommend");
+                m_game.Close("Alliance");
+            }
+        }
+
+        [Fact]
+        public void AllianceCreateShowsTheLanguageChecksNameAndTagThenSendsTheRequest()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            List<string> commands = new List<string>();
+            System.Action<string> log = m_game.Server.Log;
+            try
+            {
+                Assert.Equal("International", Label("AllianceCreate_uiwindow", "select_language_lb"));
+
+                Assert.Equal("Please enter a name.", ErrorShownAfter(CreateInput("", "ABC")));
+                Assert.Equal("The name is too short or holds characters that can't be used.", ErrorShownAfter(CreateInput("Ab", "ABC")));
+                Assert.Equal("The tag must be 3 letters or digits.", ErrorShownAfter(CreateInput("Iron Wolves", "AB")));
+
+                m_game.Server.Log = s => { lock (commands) commands.Add(s); };
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Iron Wolves", "IRW"));
+                Assert.True(PlayerLoop.RunUntil(() => { lock (commands) return commands.Any(c => c.StartsWith("request al_create")); }, 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("AllianceCreate_uiwindow"));
+            }
+            finally
+            {
+                m_game.Server.Log = log;
+                m_game.Close("AllianceCreate");
+                m_game.Close("AllianceRecommend");
+                m_game.Close("Alliance");
+            }
+        }
+    }
+}
