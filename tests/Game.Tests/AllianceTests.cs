@@ -42,6 +42,31 @@ namespace Game.Tests
             return text;
         }
 
+        static GameObject Child(GameObject window, string name)
+        {
+            Transform t = window.GetComponentsInChildren<Transform>(true).FirstOrDefault(c => c.name == name);
+            return t == null ? null : t.gameObject;
+        }
+
+        [Fact]
+        public void AllianceJoinShowsTheFirstJoinAdvantagesToAPlayerWhoNeverJoinedAndItsOkCloses()
+        {
+            GameObject window = m_game.Open("AllianceJoin", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Child(window, "first_time_join_alliance_status").activeSelf);
+                Assert.False(Child(window, "normal_join_alliance_status").activeSelf);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceJoin", "action_ok_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceJoin_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceJoin");
+            }
+        }
+
         [Fact]
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
