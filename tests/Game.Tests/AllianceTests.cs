@@ -67,6 +67,25 @@ namespace Game.Tests
             }
         }
 
+        // The tip a player sees after leaving the newcomers' alliance: its ok leads to the recommended alliances.
+        [Fact]
+        public void AllianceNewhandQuitTipOkOpensTheRecommendedAlliances()
+        {
+            Assert.NotNull(m_game.Open("AllianceNewhandQuitTip", new Hashtable()));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceNewhandQuitTip", "action_ok_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceRecommend_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceNewhandQuitTip_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceNewhandQuitTip");
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
         [Fact]
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
