@@ -86,6 +86,49 @@ namespace Game.Tests
             }
         }
 
+        // AllianceRecommend picks the first recommended alliance; its join button asks the server to join it, and with
+        // the player in it the main Alliance window opens; AllianceLeave's confirm leaves it again.
+        [Fact]
+        public void JoiningTheFirstRecommendedAllianceThenLeavingIt()
+        {
+            List<string> requests = new List<string>();
+            System.Action<string> log = m_game.Server.Log;
+            m_game.Server.Log = s => { lock (requests) requests.Add(s); };
+            try
+            {
+                Assert.NotNull(m_game.Open("AllianceRecommend", new Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+                Assert.True(AllianceModel.HasJoin());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("AllianceRecommend_uiwindow"));
+
+                Assert.NotNull(m_game.Open("AllianceLeave", new Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("AllianceLeave_uiwindow"));
+                Assert.False(Program.IsOpen("Alliance_uiwindow"));
+                lock (requests)
+                {
+                    Assert.Contains(requests, r => r.StartsWith("request al_join "));
+                    Assert.Contains(requests, r => r.StartsWith("request al_leave "));
+                }
+            }
+            finally
+            {
+                m_game.Server.Log = log;
+                if (UserData.GetAllianceId() != 0)
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                    PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                }
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
         [Fact]
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
