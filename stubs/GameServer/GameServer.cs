@@ -10,8 +10,8 @@
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
 // beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
-// tables in memory as its rule says (a mail marked read or deleted, a name changed). Tables server.json lists in "changed_only"
-// go at login and then only when changed, as a real server sends a list once. server.json "errors" (or Errors) answers a command
+// tables in memory as its rule says (a mail marked read or deleted, a name changed). Tables server.json lists in "sent_on"
+// go only with the answers to the commands named there (the mail list with mail_get), as a real server sends them. server.json "errors" (or Errors) answers a command
 // with a ret_code and no tables, e.g. {"init": 40001} for a failed login.
 using System;
 using System.Collections.Generic;
@@ -40,10 +40,9 @@ namespace GameServerStandIn
         private readonly List<Socket> m_clients = new List<Socket>();
         private readonly Dictionary<string, byte[]> m_static_files = new Dictionary<string, byte[]>();
         private JsonObject m_writes = new JsonObject();
-        // server.json "changed_only": tables sent at login and then only when they changed (a list the client keeps and
-        // empties when the table comes again, e.g. the mail list)
-        private readonly HashSet<string> m_changed_only = new HashSet<string>();
-        private readonly Dictionary<string, string> m_last_sent = new Dictionary<string, string>();
+        // server.json "sent_on": table -> the commands whose answers carry it (a list the client asks for and keeps, and
+        // empties when it comes again, e.g. the mail list on mail_get); the other tables go with every answer
+        private readonly Dictionary<string, List<string>> m_sent_on = new Dictionary<string, List<string>>();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -145,13 +144,12 @@ namespace GameServerStandIn
                     }
                 }
                 m_writes = ReadJson(Path.Combine(DataDir, "writes.json")) as JsonObject ?? new JsonObject();
-                m_changed_only.Clear();
-                m_last_sent.Clear();
-                if (conf["changed_only"] is JsonArray changed_only)
+                m_sent_on.Clear();
+                if (conf["sent_on"] is JsonObject sent_on)
                 {
-                    foreach (JsonNode name in changed_only)
+                    foreach (var kv in sent_on)
                     {
-                        m_changed_only.Add((string)name);
+                        m_sent_on[kv.Key] = kv.Value.AsArray().Select(n => (string)n).ToList();
                     }
                 }
 
@@ -301,12 +299,11 @@ namespace GameServerStandIn
                 foreach (var kv in m_tables)
                 {
                     string json = kv.Value.ToJsonString();
-                    string last;
-                    if (cmd != "init" && m_changed_only.Contains(kv.Key) && m_last_sent.TryGetValue(kv.Key, out last) && last == json)
+                    List<string> sent_on;
+                    if (m_sent_on.TryGetValue(kv.Key, out sent_on) && !sent_on.Contains(cmd))
                     {
                         continue;
                     }
-                    m_last_sent[kv.Key] = json;
                     TableDomData tdd = new TableDomData();
                     tdd.table_name = kv.Key;
                     tdd.updt_type = 0;      // whole table

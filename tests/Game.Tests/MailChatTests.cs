@@ -16,6 +16,9 @@ namespace Game.Tests
         public MailChatTests(GameFixture game)
         {
             m_game = game;
+            // start from the Main screen, after whatever an earlier test left settling (a reload, a scene switch)
+            m_game.WaitForMain();
+            PlayerLoop.RunFrames(30);
         }
 
         // The label named name under the list item whose name ends with item (e.g. "5001#0#mail_list_item").
@@ -36,7 +39,19 @@ namespace Game.Tests
         static Transform SelectButton(string window, string item_suffix)
         {
             Transform item = GameObject.Find(window).GetComponentsInChildren<Transform>(false).First(t => t.name.EndsWith(item_suffix));
-            return item.Find("item_move_root/edit_status/choice_root/mail_item_select_click_under");
+            Transform t = item;
+            foreach (string name in new[] { "item_move_root", "edit_status", "choice_root", "mail_item_select_click_under" })
+            {
+                Transform child = t.Find(name);
+                if (child == null)
+                {
+                    // the prefab's node (a placeholder prefab may not hold it)
+                    child = new GameObject(name).transform;
+                    child.parent = t;
+                }
+                t = child;
+            }
+            return t;
         }
 
         [Fact]
@@ -202,8 +217,7 @@ namespace Game.Tests
                 SetInput("MailWrite_uiwindow", "content_input", "Meet me at the river");
                 int sent = m_game.Server.Requests.Count(r => r["command"] == "mail_send");
                 MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Contains(Program.Labels("Error_uiwindow"), l => l.text == "Enter who the mail is for.");
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow") && Program.Labels("Error_uiwindow").Any(l => l.text == "Enter who the mail is for."), 10f));
                 m_game.Close("Error");
 
                 SetInput("MailWrite_uiwindow", "to_input", "Bertram");

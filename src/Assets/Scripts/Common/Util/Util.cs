@@ -62,13 +62,20 @@ public static class Util
 	// 按名字深度优先查找子孙节点（含自己）
 	public static Transform GetTrans(Transform root, string name)
 	{
+		Transform ret = FindTrans(root, name);
+		// 找不到时按子节点名取(预制体占位时由它补上)
+		return ret != null || root == null ? ret : root.Find(name);
+	}
+
+	static Transform FindTrans(Transform root, string name)
+	{
 		if (root == null)
 			return null;
 		if (root.name == name)
 			return root;
 		for (int i = 0, len = root.childCount; i < len; ++i)
 		{
-			Transform ret = GetTrans(root.GetChild(i), name);
+			Transform ret = FindTrans(root.GetChild(i), name);
 			if (ret != null)
 				return ret;
 		}
