@@ -59,6 +59,9 @@ namespace GameServerStandIn
         // command -> ret_code the server answers it with (0 or absent: answered normally)
         public Dictionary<string, int> Errors { get; } = new Dictionary<string, int>();
 
+        // each request as it comes: its command and the parameters of its url
+        public Action<string, Dictionary<string, string>> Requested = (cmd, param) => { };
+
         // what the server did, one line each (the player prints it)
         public Action<string> Log = s => Console.WriteLine("[GameServer] " + s);
 
@@ -277,6 +280,7 @@ namespace GameServerStandIn
             Dictionary<string, string> param = ParseUrl(req.req_url == null ? string.Empty : Encoding.UTF8.GetString(req.req_url));
             string cmd = !string.IsNullOrEmpty(req.cmd) ? req.cmd : (param.ContainsKey("command") ? param["command"] : string.Empty);
 
+            Requested(cmd, param);
             lock (m_lock)
             {
                 Dictionary<string, string> logged = new Dictionary<string, string>(param);
@@ -466,10 +470,17 @@ namespace GameServerStandIn
                     {
                         string field_path = Fill(kv.Key, values);
                         int slash = field_path.LastIndexOf('/');
-                        JsonObject parent = (slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true)) as JsonObject;
-                        if (parent != null)
+                        JsonNode parent = slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true);
+                        string field = slash < 0 ? field_path : field_path.Substring(slash + 1);
+                        int idx;
+                        if (parent is JsonObject parent_obj)
                         {
-                            parent[slash < 0 ? field_path : field_path.Substring(slash + 1)] = FillValue(kv.Value, values);
+                            parent_obj[field] = FillValue(kv.Value, values);
+                        }
+                        else if (parent is JsonArray parent_arr && int.TryParse(field, out idx) && idx >= 0 && idx < parent_arr.Count)
+                        {
+                            // an element of an array, by its index (e.g. "base/2", the city's name)
+                            parent_arr[idx] = FillValue(kv.Value, values);
                         }
                     }
                 }
