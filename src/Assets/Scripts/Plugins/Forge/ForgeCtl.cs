@@ -68,6 +68,50 @@ public class ForgeCtl : BuildingBaseCtl
         yield break;
     }
 
+    // 基础页的入口：锻造、卷轴商店、合成材料（这些窗口关闭时回到 action_forge_main_page）
+    public IEnumerator action_forge_info_root(Hashtable hash_param)
+    {
+        MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsForge", "action_open"), new Hashtable());
+        yield break;
+    }
+
+    public IEnumerator action_store_info_root(Hashtable hash_param)
+    {
+        MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsStore", "action_open"), new Hashtable());
+        yield break;
+    }
+
+    public IEnumerator action_compose_matter_info_root(Hashtable hash_param)
+    {
+        MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_open"), new Hashtable());
+        yield break;
+    }
+
+    // 镶嵌页的入口：装备背包、材料、水晶
+    public IEnumerator action_inventory_info_root(Hashtable hash_param)
+    {
+        Hashtable param = new Hashtable();
+        param.Add("status", 0);     // ForgePackCtl: FORGE_PACK_PAGE, the forge entry
+        MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_open"), param);
+        yield break;
+    }
+
+    public IEnumerator action_materials_info_root(Hashtable hash_param)
+    {
+        Hashtable param = new Hashtable();
+        param.Add("status", (int)IngredientDetailsPage.Material);
+        MsgManager.Broadcast(MsgHelper.Action("ForgeMatter", "action_open"), param);
+        yield break;
+    }
+
+    public IEnumerator action_cystals_info_root(Hashtable hash_param)
+    {
+        Hashtable param = new Hashtable();
+        param.Add("status", (int)IngredientDetailsPage.CrystalSoul);
+        MsgManager.Broadcast(MsgHelper.Action("ForgeMatter", "action_open"), param);
+        yield break;
+    }
+
     private void SetForgeMainPageParam(Hashtable hash_param)
     {
         AddParam(hash_param, "status", m_status);
