@@ -56,6 +56,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HeroSettingContactShowsTheServedSupportAddress()
+        {
+            Assert.NotNull(m_game.Open("HeroSettingContact"));
+            Assert.Equal("help@keep-support.example", Label("HeroSettingContact", "email_desc"));
+            m_game.Close("HeroSettingContact");
+        }
+
+        [Fact]
         public void HeroChangeNameRenamesTheDragonOnTheServerAndRefusesTheSameName()
         {
             Assert.NotNull(m_game.Open("HeroChangeName"));
