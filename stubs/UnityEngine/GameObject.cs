@@ -130,6 +130,8 @@ namespace UnityEngine
 		{
 			if (type == null) return null;
 			var c = Find(type);
+			// NGUI's abstract sprite base: the placeholder's widget is a plain sprite
+			if (c == null && IsPlaceholder && type == typeof(UIBasicSprite)) type = typeof(UISprite);
 			if (c == null && IsPlaceholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type)
 				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
 				c = AddComponent(type);
