@@ -10,7 +10,8 @@
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
 // beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
-// tables in memory as its rule says (a mail marked read or deleted, a name changed). server.json "errors" (or Errors) answers a command
+// tables in memory as its rule says (a mail marked read or deleted, a name changed). Tables server.json lists in "changed_only"
+// go at login and then only when changed, as a real server sends a list once. server.json "errors" (or Errors) answers a command
 // with a ret_code and no tables, e.g. {"init": 40001} for a failed login.
 using System;
 using System.Collections.Generic;
@@ -39,6 +40,10 @@ namespace GameServerStandIn
         private readonly List<Socket> m_clients = new List<Socket>();
         private readonly Dictionary<string, byte[]> m_static_files = new Dictionary<string, byte[]>();
         private JsonObject m_writes = new JsonObject();
+        // server.json "changed_only": tables sent at login and then only when they changed (a list the client keeps and
+        // empties when the table comes again, e.g. the mail list)
+        private readonly HashSet<string> m_changed_only = new HashSet<string>();
+        private readonly Dictionary<string, string> m_last_sent = new Dictionary<string, string>();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -49,8 +54,14 @@ namespace GameServerStandIn
         public int Uid { get; private set; }
         public int Sid { get; private set; }
 
+        // the requests answered, in order: their url parameters with "command" (what a test reads to see an action reached the server)
+        public List<Dictionary<string, string>> Requests { get; } = new List<Dictionary<string, string>>();
+
         // command -> ret_code the server answers it with (0 or absent: answered normally)
         public Dictionary<string, int> Errors { get; } = new Dictionary<string, int>();
+
+        // each request as it comes: its command and the parameters of its url
+        public Action<string, Dictionary<string, string>> Requested = (cmd, param) => { };
 
         // what the server did, one line each (the player prints it)
         public Action<string> Log = s => Console.WriteLine("[GameServer] " + s);
@@ -137,6 +148,15 @@ namespace GameServerStandIn
                     }
                 }
                 m_writes = ReadJson(Path.Combine(DataDir, "writes.json")) as JsonObject ?? new JsonObject();
+                m_changed_only.Clear();
+                m_last_sent.Clear();
+                if (conf["changed_only"] is JsonArray changed_only)
+                {
+                    foreach (JsonNode name in changed_only)
+                    {
+                        m_changed_only.Add((string)name);
+                    }
+                }
 
                 string table_dir = Path.Combine(DataDir, "tables");
                 if (Directory.Exists(table_dir))
@@ -262,8 +282,15 @@ namespace GameServerStandIn
             Dictionary<string, string> param = ParseUrl(req.req_url == null ? string.Empty : Encoding.UTF8.GetString(req.req_url));
             string cmd = !string.IsNullOrEmpty(req.cmd) ? req.cmd : (param.ContainsKey("command") ? param["command"] : string.Empty);
 
+            Requested(cmd, param);
             lock (m_lock)
             {
+                Dictionary<string, string> logged = new Dictionary<string, string>(param);
+                logged["command"] = cmd;
+                lock (Requests)
+                {
+                    Requests.Add(logged);
+                }
                 rsp.svr_seq = ++m_svr_seq;
                 int err;
                 if (Errors.TryGetValue(cmd, out err) && err != 0)
@@ -277,11 +304,18 @@ namespace GameServerStandIn
 
                 foreach (var kv in m_tables)
                 {
+                    string json = kv.Value.ToJsonString();
+                    string last;
+                    if (cmd != "init" && m_changed_only.Contains(kv.Key) && m_last_sent.TryGetValue(kv.Key, out last) && last == json)
+                    {
+                        continue;
+                    }
+                    m_last_sent[kv.Key] = json;
                     TableDomData tdd = new TableDomData();
                     tdd.table_name = kv.Key;
                     tdd.updt_type = 0;      // whole table
                     tdd.dom_type = 1;       // json text
-                    tdd.dom_data = Encoding.UTF8.GetBytes(kv.Value.ToJsonString());
+                    tdd.dom_data = Encoding.UTF8.GetBytes(json);
                     tdd.seq = rsp.svr_seq;
                     rsp.table_dom_data.Add(tdd);
                 }
@@ -322,7 +356,9 @@ namespace GameServerStandIn
         // "each" runs the rule once for each item of the parameter (split by "split", its parts by "part" as {0},{1}..);
         // "path" picks a node of the table (default the table); "find" an array under it and "where"/"equals" the
         // elements it applies to; "set" writes fields (a value that is one placeholder keeps a number a number),
-        // "remove" deletes the picked elements (or the field named by the path).
+        // "remove" deletes the picked elements (or the field named by the path); "add" appends the element (arrays and
+        // objects filled in part by part) to the array the path names; "when" applies the rule only to requests with those
+        // parameters (e.g. a chat send, cmd=1).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -334,6 +370,10 @@ namespace GameServerStandIn
                 JsonObject rule = node as JsonObject;
                 string table_name = (string)rule["table"];
                 if (rule == null || table_name == null || !m_tables.ContainsKey(table_name))
+                {
+                    continue;
+                }
+                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || param[kv.Key] != (string)kv.Value))
                 {
                     continue;
                 }
@@ -380,6 +420,20 @@ namespace GameServerStandIn
                 parent?.Remove(slash < 0 ? path : path.Substring(slash + 1));
                 return;
             }
+            if (rule["add"] != null)
+            {
+                // append the filled element to the array the path names (made when missing)
+                int slash = path.LastIndexOf('/');
+                JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), true)) as JsonObject;
+                string key = slash < 0 ? path : path.Substring(slash + 1);
+                if (path.Length > 0 && parent != null && !(parent[key] is JsonArray))
+                {
+                    parent[key] = new JsonArray();
+                }
+                JsonArray list = path.Length == 0 ? target as JsonArray : parent?[key] as JsonArray;
+                list?.Add(FillValue(rule["add"], values));
+                return;
+            }
             target = Walk(target, path, true);
             List<JsonNode> picked = new List<JsonNode>();
             if (rule["find"] != null)
@@ -419,10 +473,17 @@ namespace GameServerStandIn
                     {
                         string field_path = Fill(kv.Key, values);
                         int slash = field_path.LastIndexOf('/');
-                        JsonObject parent = (slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true)) as JsonObject;
-                        if (parent != null)
+                        JsonNode parent = slash < 0 ? element : Walk(element, field_path.Substring(0, slash), true);
+                        string field = slash < 0 ? field_path : field_path.Substring(slash + 1);
+                        int idx;
+                        if (parent is JsonObject parent_obj)
                         {
-                            parent[slash < 0 ? field_path : field_path.Substring(slash + 1)] = FillValue(kv.Value, values);
+                            parent_obj[field] = FillValue(kv.Value, values);
+                        }
+                        else if (parent is JsonArray parent_arr && int.TryParse(field, out idx) && idx >= 0 && idx < parent_arr.Count)
+                        {
+                            // an element of an array, by its index (e.g. "base/2", the city's name)
+                            parent_arr[idx] = FillValue(kv.Value, values);
                         }
                     }
                 }
@@ -480,6 +541,19 @@ namespace GameServerStandIn
         // A string value is filled in as a string; "#{key0}" makes the filled value a number.
         private static JsonNode FillValue(JsonNode template, Dictionary<string, string> values)
         {
+            if (template is JsonArray list)
+            {
+                return new JsonArray(list.Select(n => FillValue(n, values)).ToArray());
+            }
+            if (template is JsonObject obj)
+            {
+                JsonObject filled = new JsonObject();
+                foreach (var kv in obj)
+                {
+                    filled[kv.Key] = FillValue(kv.Value, values);
+                }
+                return filled;
+            }
             if (template is JsonValue v && v.TryGetValue(out string s))
             {
                 if (s.StartsWith("#", StringComparison.Ordinal))

@@ -22,10 +22,10 @@ namespace Game.Tests
             return label == null ? null : label.text;
         }
 
-        // as BuildingBlockPopCtl opens it from the Forge building (position 7 of the served city)
+        // as BuildingBlockPopCtl opens it from the Forge building (position 8 of the served city)
         GameObject OpenForge()
         {
-            return m_game.Open("Forge", new Hashtable { { "building_pos", 7 }, { "function_idx", 0 } });
+            return m_game.Open("Forge", new Hashtable { { "building_pos", 8 }, { "function_idx", 0 } });
         }
 
         [Fact]

@@ -126,6 +126,13 @@ public class InstantianObjList
         m_cur_root = panel;
         cur_parent = parent;
         m_parent_offset = cur_parent.localPosition;
+        if (parent.childCount == 0)
+        {
+            // 列表下没有模板项时，用传入的预制体(没有时用一个空节点)做模板
+            Debug.LogError("Init Error! " + parent.name + " has no child!");
+            GameObject sample_obj = instantiate != null ? GameObject.Instantiate(instantiate) : new GameObject(parent.name + "_item");
+            sample_obj.transform.parent = parent;
+        }
         if (parent.childCount > 0)
         {
            
@@ -173,6 +180,9 @@ public class InstantianObjList
 				}
 			   
 			}
+			// 模板没有控件(量不出大小)时用传入的大小
+			if (create_item_height <= 0f) create_item_height = height;
+			if (create_item_width <= 0f) create_item_width = weight;
              
 
         }
@@ -798,11 +808,11 @@ public class InstantianObjList
     {
         if (m_direction == ScrollDirection.Horizontal)
         {
-            m_dy_item_size = (int)(m_size_bc.x / (create_item_width) + 3);
+            m_dy_item_size = (int)(m_size_bc.x / Mathf.Max(create_item_width, 1f) + 3);
         }
         else
         {
-            m_dy_item_size = (int)(m_size_bc.y / create_item_height + 3) * create_item_line_num;
+            m_dy_item_size = (int)(m_size_bc.y / Mathf.Max(create_item_height, 1f) + 3) * create_item_line_num;
         }
     }
 

@@ -1,0 +1,428 @@
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Army, walls and hospital: the camps' Train window, training troops, the wall and the hospital.
+    // Served: barracks (pos 28, infantry camp, lv 5), food 48,000, wood 36,000; buffs: infantry population 600,
+    // infantry train speed +25%, infantry train cost -20%; siege population 100.
+    [Collection("Game")]
+    public class ArmyTests
+    {
+        readonly GameFixture m_game;
+
+        public ArmyTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        // The node at a path of names, each found among the existing descendants of the one before (no placeholder
+        // children made), or null.
+        static Transform Node(GameObject window, string path)
+        {
+            Transform t = window == null ? null : window.transform;
+            foreach (string name in path.Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                t = t == null ? null : Below(t, name);
+            }
+            return t;
+        }
+
+        static Transform Below(Transform t, string name)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                if (t.GetChild(i).name == name)
+                {
+                    return t.GetChild(i);
+                }
+            }
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform found = Below(t.GetChild(i), name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        static string Text(GameObject window, string path)
+        {
+            // as the game's UITransform.text reads it: an input's value, else the label's text
+            Transform t = Node(window, path);
+            UIInput input = t == null ? null : t.GetComponents<Component>().OfType<UIInput>().FirstOrDefault();
+            if (input != null)
+            {
+                return input.value;
+            }
+            UILabel label = t == null ? null : t.GetComponents<Component>().OfType<UILabel>().FirstOrDefault();
+            return label == null ? null : label.text;
+        }
+
+        // Runs an action as its button does and collects the requests the server gets meanwhile.
+        List<KeyValuePair<string, Dictionary<string, string>>> Requests(System.Action act, float seconds = 2f)
+        {
+            ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>> got = new ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>>();
+            System.Action<string, Dictionary<string, string>> hook = (cmd, param) => got.Enqueue(new KeyValuePair<string, Dictionary<string, string>>(cmd, param));
+            m_game.Server.Requested += hook;
+            try
+            {
+                act();
+                PlayerLoop.Run(seconds);
+            }
+            finally
+            {
+                m_game.Server.Requested -= hook;
+            }
+            return got.ToList();
+        }
+
+        static Hashtable Param(params object[] kv)
+        {
+            Hashtable map = new Hashtable();
+            for (int i = 0; i + 1 < kv.Length; i += 2)
+            {
+                map[kv[i]] = kv[i + 1];
+            }
+            return map;
+        }
+
+        [Fact]
+        public void TrainListsTheCampsTroopsWithTheirCountsAndLocks()
+        {
+            GameObject window = m_game.Open("Train", Param("building_pos", 28, "function_idx", 0));
+            try
+            {
+                Assert.Equal("Barracks", Text(window, "title_desc"));
+                Transform root = Node(window, "train_list_root");
+                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
+                Assert.Equal(new[] { "0#item", "4#item" }, items);
+                Assert.Equal("Swordsman", Text(window, "train_list_root/0#item/troop_name_desc"));
+                Assert.Equal("120", Text(window, "train_list_root/0#item/item_own_lb"));
+                Assert.NotNull(Node(window, "train_list_root/0#item/normal_status"));
+                // the pikeman needs the barracks at level 10
+                Assert.Equal("Pikeman", Text(window, "train_list_root/4#item/troop_name_desc"));
+                Assert.NotNull(Node(window, "train_list_root/4#item/lock_status"));
+            }
+            finally
+            {
+                m_game.Close("Train");
+            }
+        }
+
+        // The most troops a camp trains at once: its population, or what the scarcest resource pays for at the
+        // reduced cost; the time: seconds a troop times the number, over the train speed buff.
+        [Theory]
+        [InlineData(0, "Swordsman", "540", "01:26:24")]   // wood 36,000 / (80 / 1.2); 12 s * 540 / 1.25
+        [InlineData(3, "Ram", "100", "00:50:00")]         // siege population 100; 30 s * 100, no speed buff
+        public void TrainTroopsOffersTheMostTheCampAndResourcesAllow(int troop_id, string name, string max, string time)
+        {
+            GameObject window = m_game.Open("TrainTroops", Param("troop_id", troop_id, "cur_status", 0));
+            try
+            {
+                Assert.Equal(name, Text(window, "info_root/item_name"));
+                Assert.Equal(max, Text(window, "item_train_slider_input/num_lb"));
+                Assert.Equal(time, Text(window, "item_train_time/time_lb"));
+            }
+            finally
+            {
+                m_game.Close("TrainTroops");
+            }
+        }
+
+        [Fact]
+        public void TrainButtonSendsTheTrainingWithItsRealTime()
+        {
+            m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+            var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "300")));
+            var train = requests.Single(r => r.Key == "troop_train").Value;
+            Assert.Equal("0", train["key0"]);
+            Assert.Equal("300", train["key1"]);
+            Assert.Equal("2880", train["key2"]);   // 12 s * 300 / 1.25
+            Assert.Equal("360", train["key3"]);    // lord exp: the base 3,600 s at 10 s a point
+            Assert.False(Program.IsOpen("TrainTroops_uiwindow") && GameObject.Find("TrainTroops_uiwindow").activeSelf);
+            m_game.Close("TrainTroops");
+        }
+
+        [Fact]
+        public void TrainButtonChecksTheNumberBeforeAnyRequest()
+        {
+            GameObject window = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "0")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
+                m_game.Close("Error");
+
+                // more than the food pays for (100 / 1.2 a troop): the resource window opens for food
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "600")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.True(Program.IsOpen("Resource_uiwindow"));
+                m_game.Close("Resource");
+            }
+            finally
+            {
+                m_game.Close("TrainTroops");
+            }
+        }
+
+        // Wounded: 30 swordsmen, 12 riders; hospital capacity 2,000.
+        [Fact]
+        public void HospitalListsTheWoundedHighestTierAndFirstCategoryFirst()
+        {
+            GameObject window = m_game.Open("Hospital", Param("building_pos", 43, "function_idx", 0));
+            try
+            {
+                Assert.Equal("Hospital", Text(window, "title_desc"));
+                Assert.Equal("42/2,000", Text(window, "progress_bar/Label"));
+                Transform root = Node(window, "heal_list_root");
+                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
+                Assert.Equal(new[] { "0#troop_list_item", "2#troop_list_item" }, items);
+                Assert.Equal("Swordsman", Text(window, "0#troop_list_item/troop_name_desc"));
+                Assert.Equal("30", Text(window, "0#troop_list_item/item_own_lb"));
+                Assert.Equal("12", Text(window, "2#troop_list_item/item_own_lb"));
+            }
+            finally
+            {
+                m_game.Close("Hospital");
+            }
+        }
+
+        // Healing takes all the wounded the resources pay for; its time: 6 s a swordsman over the infantry speed buff.
+        [Fact]
+        public void HospitalHealHealsTheWoundedAtTheCampsSpeed()
+        {
+            GameObject window = m_game.Open("HospitalHeal", Param("troop_id", 0));
+            try
+            {
+                Assert.Equal("Swordsman", Text(window, "top_info/title_lb"));
+                Assert.Equal("30", Text(window, "short_input/num_lb"));
+                Assert.Equal("00:02:24", Text(window, "time_left/time_lb"));   // 6 s * 30 / 1.25
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "31")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_heal");    // more than are wounded
+
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "20")));
+                var heal = requests.Single(r => r.Key == "troop_heal").Value;
+                Assert.Equal("0", heal["key0"]);
+                Assert.Equal("20", heal["key1"]);
+                Assert.Equal("96", heal["key2"]);                              // 6 s * 20 / 1.25
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("HospitalHeal");
+                m_game.Close("Hospital");
+            }
+        }
+
+        // The wall: 10 rolling logs of 500 places, 6 wounded of 300.
+        [Fact]
+        public void CitywallListsItsTrapsAndTheirPlaces()
+        {
+            GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0));
+            try
+            {
+                Assert.Equal("City Wall", Text(window, "title_desc"));
+                Assert.Equal("Rolling Logs", Text(window, "0#item/fort_name_desc"));
+                Assert.Equal("10", Text(window, "0#item/item_own_lb"));
+                Assert.Equal("Boiling Oil", Text(window, "1#item/fort_name_desc"));
+                List<string> places = Descendants(window.transform).Where(t => t.name == "desc").Select(t => Text(t.gameObject, "")).ToList();
+                Assert.Contains("10/500", places);
+                Assert.Contains("6/300", places);
+            }
+            finally
+            {
+                m_game.Close("Citywall");
+            }
+        }
+
+        // Traps built at once: 200 (fewer than the 490 free places and what wood and stone pay for); time: 10 s a
+        // trap over the wall build speed (+10%).
+        [Fact]
+        public void CitywallTrainBuildsTheMostTheQueueAllowsAtTheWallsSpeed()
+        {
+            GameObject window = m_game.Open("CitywallTrain", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Rolling Logs", Text(window, "item_name"));
+                Assert.Equal("200", Text(window, "train_defense_input"));
+                Assert.Equal("00:30:19", Text(window, "time_lb"));
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallTrain", "action_train_btn"), Param("num_lb", "100")));
+                var train = requests.Single(r => r.Key == "fort_train").Value;
+                Assert.Equal("0", train["key0"]);
+                Assert.Equal("100", train["key1"]);
+                Assert.Equal("910", train["key2"]);    // 10 s * 100 / 1.1
+                Assert.Equal("100", train["key3"]);    // lord exp: 1,000 s at 10 s a point
+            }
+            finally
+            {
+                m_game.Close("CitywallTrain");
+                m_game.Close("Citywall");
+            }
+        }
+
+        // Repair: the 6 wounded logs for 20 wood each, 4 s each over the wall build speed.
+        [Fact]
+        public void CitywallHealRepairsTheWoundedTraps()
+        {
+            GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Rolling Logs", Text(window, "title_lb"));
+                Assert.Equal("6", Text(window, "short_input/num_lb"));
+                Assert.Equal("00:00:22", Text(window, "time_lb"));
+                Assert.Equal("Need: 120", Text(window, "0#resource_item/need_desc"));
+
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "0")));
+                Assert.DoesNotContain(requests, r => r.Key == "dead_fort_heal");
+                Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
+                m_game.Close("Error");
+
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "6")));
+                var heal = requests.Single(r => r.Key == "dead_fort_heal").Value;
+                Assert.Equal("6", heal["key1"]);
+                Assert.Equal("22", heal["key2"]);
+            }
+            finally
+            {
+                m_game.Close("CitywallHeal");
+                m_game.Close("Citywall");
+            }
+        }
+
+        // The details a troop's or trap's icon opens: what the player has of it, from the served city.
+        [Theory]
+        [InlineData("TroopDetail", "other_info_root/item_own_lb", "Owned: 120")]
+        [InlineData("HospitalWoundedDetail", "other_info_root/item_own_lb", "Wounded: 30")]
+        [InlineData("CitywallTroopDetail", "left_detail_desc/own_lb", "Owned: 10")]
+        [InlineData("CitywallWoundedDetail", "other_info_root/item_own_lb", "Wounded: 6")]
+        public void DetailsShowWhatThePlayerHas(string plugin, string path, string text)
+        {
+            GameObject window = m_game.Open(plugin, Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal(text, Text(window, path));
+            }
+            finally
+            {
+                m_game.Close(plugin);
+            }
+        }
+
+        [Fact]
+        public void GuardTowerShowsNoMarchesComing()
+        {
+            GameObject window = m_game.Open("GuardTower", Param("building_pos", 39, "function_idx", 0));
+            try
+            {
+                Assert.Equal("Watchtower", Text(window, "guard_tower_page/title_desc"));
+                Assert.Equal("0", Text(window, "in_coming_num_desc"));
+                Assert.Equal("0", Text(window, "reinforce_num_desc"));
+            }
+            finally
+            {
+                m_game.Close("GuardTower");
+            }
+        }
+
+        // One troop queue for all camps: while 50 riders train in the stables, the stables' Train shows them, a rider's
+        // training offers the speed-up (TroopTrainingPop), a swordsman's is refused, and the training can be cancelled.
+        [Fact]
+        public void ATrainingCampFillsTheQueue()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9001"": {
+                ""basic"": [9001, 1001, 1250250, 0, 0, 0, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 4, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": ["""", """", """", """"], ""target"": ["""", """", """", """"] },
+                ""param"": { ""id"": 2, ""num"": 50 } } }"));
+            Reload();
+            try
+            {
+                GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
+                Assert.True(Node(train, "training_item_tab").gameObject.activeSelf);
+                Assert.Equal("Troops: 50", Text(train, "training_item_tab/num_desc"));
+                Assert.StartsWith("00:1", Text(train, "training_item_tab/time_desc"));   // some 19 minutes left
+                // cancelling asks first; its confirm sends the training's action
+                MsgManager.Broadcast(MsgHelper.Action("Train", "action_item_cancel_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
+                m_game.Close("Error");
+                var cancel = Requests(() => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable()));
+                Assert.Equal("9001", cancel.Single(r => r.Key == "troop_cancel").Value["key0"]);
+                m_game.Close("Train");
+
+                m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
+                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
+                Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
+                Assert.Equal("0", Text(pop, "need_lb"));   // no speed-up items served to price the time
+                m_game.Close("TroopTrainingPop");
+                m_game.Close("TrainTroops");
+
+                m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
+                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Equal("Troops are already training.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
+                m_game.Close("Error");
+                m_game.Close("TrainTroops");
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_action_list", actions);
+                Reload();
+            }
+        }
+
+        // The served tables reach the game with a request's answer: the game reloads and logs in again.
+        void Reload()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+            PlayerLoop.RunFrames(5);
+            Assert.True(m_game.WaitForMain());
+        }
+
+        // The troops of the marches a window sums up (the consulate's reinforcements, a rally), as the march's troop
+        // list parses: highest tier first, then by category.
+        [Fact]
+        public void TotalTroopListsTheMarchesTroopsHighestTierFirst()
+        {
+            List<TroopSize> troops = DataUtil.ParseTroopList(new JSONObject("[20, 10, 5, 0, 3]"));
+            GameObject window = m_game.Open("TotalTroop", Param("troop_brief_list", troops));
+            try
+            {
+                List<string> names = Descendants(window.transform).Where(t => t.name == "troop_name_desc").Select(t => Text(t.gameObject, "")).ToList();
+                List<string> counts = Descendants(window.transform).Where(t => t.name == "item_own_lb").Select(t => Text(t.gameObject, "")).ToList();
+                Assert.Equal(new[] { "Pikeman", "Swordsman", "Archer", "Rider" }, names);
+                Assert.Equal(new[] { "3", "20", "10", "5" }, counts);
+            }
+            finally
+            {
+                m_game.Close("TotalTroop");
+            }
+        }
+
+        static IEnumerable<Transform> Descendants(Transform t)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                yield return t.GetChild(i);
+                foreach (Transform d in Descendants(t.GetChild(i)))
+                {
+                    yield return d;
+                }
+            }
+        }
+    }
+}
