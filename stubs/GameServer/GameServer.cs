@@ -59,9 +59,6 @@ namespace GameServerStandIn
         // command -> ret_code the server answers it with (0 or absent: answered normally)
         public Dictionary<string, int> Errors { get; } = new Dictionary<string, int>();
 
-        // each request as it comes: its command and the parameters of its url
-        public Action<string, Dictionary<string, string>> Requested = (cmd, param) => { };
-
         // what the server did, one line each (the player prints it)
         public Action<string> Log = s => Console.WriteLine("[GameServer] " + s);
 
@@ -280,7 +277,6 @@ namespace GameServerStandIn
             Dictionary<string, string> param = ParseUrl(req.req_url == null ? string.Empty : Encoding.UTF8.GetString(req.req_url));
             string cmd = !string.IsNullOrEmpty(req.cmd) ? req.cmd : (param.ContainsKey("command") ? param["command"] : string.Empty);
 
-            Requested(cmd, param);
             lock (m_lock)
             {
                 Dictionary<string, string> logged = new Dictionary<string, string>(param);

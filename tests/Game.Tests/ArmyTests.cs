@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using GamePlayer;
@@ -69,19 +68,18 @@ namespace Game.Tests
         // Runs an action as its button does and collects the requests the server gets meanwhile.
         List<KeyValuePair<string, Dictionary<string, string>>> Requests(System.Action act, float seconds = 2f)
         {
-            ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>> got = new ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>>();
-            System.Action<string, Dictionary<string, string>> hook = (cmd, param) => got.Enqueue(new KeyValuePair<string, Dictionary<string, string>>(cmd, param));
-            m_game.Server.Requested += hook;
-            try
+            List<Dictionary<string, string>> all = m_game.Server.Requests;
+            int before;
+            lock (all)
             {
-                act();
-                PlayerLoop.Run(seconds);
+                before = all.Count;
             }
-            finally
+            act();
+            PlayerLoop.Run(seconds);
+            lock (all)
             {
-                m_game.Server.Requested -= hook;
+                return all.Skip(before).Select(r => new KeyValuePair<string, Dictionary<string, string>>(r["command"], r)).ToList();
             }
-            return got.ToList();
         }
 
         static Hashtable Param(params object[] kv)
