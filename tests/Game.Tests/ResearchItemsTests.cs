@@ -1,0 +1,90 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Game")]
+    public class ResearchItemsTests
+    {
+        const long ACTION_ID = 9001;
+        readonly GameFixture m_game;
+
+        public ResearchItemsTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        // A research (action type 3) of Agriculture (101) to level 2 under way on the server, ending left seconds from now.
+        void ServeResearchAction(long left)
+        {
+            long now = TimerManager.GameTime();
+            string action = "{\"" + ACTION_ID + "\":{\"basic\":[" + ACTION_ID + ",1001,1,0,1001,1,0," + (now - 100) + "," + (left + 100) + ","
+                + (now + left) + ",3,1,0,0,0,0,0,1,0,1,1,1,1],"
+                + "\"name_info\":{\"source\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"],\"target\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"]},"
+                + "\"param\":{\"id\":101,\"target_lv\":2}}}";
+            m_game.Server.PutTable("svr_action_list", JsonNode.Parse(action));
+            Refresh();
+        }
+
+        void Refresh()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+            Assert.True(m_game.WaitForMain());
+        }
+
+        void ClearActions()
+        {
+            m_game.Server.PutTable("svr_action_list", new JsonObject());
+            Refresh();
+        }
+
+        static string Label(string window, string path_end)
+        {
+            UILabel label = Program.Labels(window).FirstOrDefault(l => l.name == path_end);
+            return label == null ? null : label.text;
+        }
+
+        [Fact]
+        public void ResearchOpensWithTheResearchUnderWayAndTheGems()
+        {
+            ServeResearchAction(1800);
+            try
+            {
+                GameObject go = m_game.Open("Research", new System.Collections.Hashtable());
+                Assert.NotNull(go);
+                Assert.Equal(UserData.GetGems().ToString(), Label("Research_uiwindow", "gem_num_desc"));
+                Assert.Matches("^00:(29|30):[0-9][0-9]$", Label("Research_uiwindow", "researching_progress_bar"));
+                m_game.Close("Research");
+            }
+            finally
+            {
+                ClearActions();
+            }
+        }
+
+        // The gem cost of the time left after the free minutes: the cheapest mix of the served speed-ups by seconds
+        // (function 10001: 60 s for 1, 300 s for 5, 3600 s for 50, 28800 s for 300); other speed-ups don't count.
+        [Theory]
+        [InlineData(1800, 30)]
+        [InlineData(3700, 52)]
+        [InlineData(10800, 150)]
+        public void SpeedUpCostsTheGemsOfTheTimeLeftAfterTheFreeTime(long beyond_free, int gems)
+        {
+            ServeResearchAction(DataUtil.GetFreeInstantTime() + beyond_free);
+            try
+            {
+                SpeedUpBase speed_up = SpeedUpModel.GetSpeedUpBase(ACTION_ID);
+                Assert.Equal(ACTION_ID, speed_up.m_action_id);
+                Assert.Equal(gems, speed_up.m_cost_gem);
+                Assert.Equal((int)SpeedUpType.NormalUseGem, speed_up.m_speedup_type);
+            }
+            finally
+            {
+                ClearActions();
+            }
+        }
+    }
+}
