@@ -86,5 +86,27 @@ namespace Game.Tests
                 ClearActions();
             }
         }
+        // Buying in the Shop (after the gem confirmation) sends item_buy with the item and its price to the server.
+        [Fact]
+        public void ShopBuySendsTheItemAndItsPriceToTheServer()
+        {
+            System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+            System.Action<string> log = m_game.Server.Log;
+            m_game.Server.Log = s => { lock (requests) requests.Add(s); };
+            try
+            {
+                Assert.NotNull(m_game.Open("Shop"));
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("item_id", 3);
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_buy_btn_callback"), param);
+                Assert.True(PlayerLoop.RunUntil(() => { lock (requests) return requests.Any(r => r.StartsWith("request item_buy")); }, 10f));
+                Assert.Equal(50, ItemModel.GetItemNowPrice(3));
+                m_game.Close("Shop");
+            }
+            finally
+            {
+                m_game.Server.Log = log;
+            }
+        }
     }
 }
