@@ -365,7 +365,7 @@ namespace Game.Tests
                 Assert.DoesNotContain(requests, r => r.Key == "troop_train");
                 GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
                 Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
-                Assert.Equal("0", Text(pop, "need_lb"));   // no speed-up items served to price the time
+                Assert.Equal("19", Text(pop, "need_lb"));   // the time left priced at the served speed-ups
                 m_game.Close("TroopTrainingPop");
                 m_game.Close("TrainTroops");
 

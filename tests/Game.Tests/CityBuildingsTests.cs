@@ -91,8 +91,9 @@ namespace Game.Tests
             Assert.Equal(5, castle.m_build_status);
             Requirement iron = castle.m_requirement.First(r => r.m_type == 3 && r.m_id == 4);
             Assert.False(iron.m_meeted);
-            // the resources are paid at game_basic[18] (500) a gem: (18,000 + 14,400 + 7,200 + 10,800) / 500, in whole gems
-            Assert.Equal(100, castle.m_building_gem_cost);
+            // the resources are paid at game_basic[18] (500) a gem: (18,000 + 14,400 + 7,200 + 10,800) / 500, in whole gems,
+            // and the build time beyond the free time at the served speed-ups: 1 gem
+            Assert.Equal(101, castle.m_building_gem_cost);
             // a camp at 5 would need castle 6: a prerequisite no gem buys
             Assert.Equal(7, BuildingModel.GetBuildingDetail(6, 5, 6).m_build_status);
             // the farm's next level is met: it can upgrade, its removal takes half its build time
@@ -325,7 +326,7 @@ namespace Game.Tests
             try
             {
                 string[] names = LabelTexts("CreateBuilding_uiwindow", "building_name_desc");
-                Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market" }, names);
+                Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market", "Academy" }, names);
                 Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
             }
             finally
