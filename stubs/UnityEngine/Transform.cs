@@ -47,8 +47,19 @@ namespace UnityEngine
 		internal void DetachFromParent() { m_parent?.m_children.Remove(this); m_parent = null; }
 
 		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-		public int childCount => m_children.Count;
-		public int GetChildCount() => m_children.Count;
+		public int childCount { get { MakeListTemplate(); return m_children.Count; } }
+		public int GetChildCount() => childCount;
+
+		// A scroll list's root ("..._list_root") in a real prefab holds its item template as its first child: under a
+		// placeholder, an empty list root makes that template (itself a placeholder) the first time its children are counted.
+		[NonSerialized] bool m_list_template_made;
+		void MakeListTemplate()
+		{
+			if (m_list_template_made || m_children.Count > 0 || name == null || !name.EndsWith("_list_root", StringComparison.Ordinal)) return;
+			if (!gameObject.IsPlaceholder) return;
+			m_list_template_made = true;
+			MakePath("item");
+		}
 		public Transform GetChild(int index)
 		{
 			if (index < 0 || index >= m_children.Count) throw new UnityException("Transform child out of bounds");

@@ -166,6 +166,12 @@ public class MsgManager
 		{
 			return;
 		}
+		// 动态列表项 "<参数>#<名>" 的点击：action_<参数>#<名> -> action__d_<名>
+		int param_end = action.LastIndexOf(Util.PARAM_SPLIT);
+		if (param_end >= 0 && action.StartsWith("action_"))
+		{
+			action = "action__d_" + action.Substring(param_end + 1);
+		}
 
 		Plugin plugin = PluginManager.GetPlugin(plugin_name);
 		if (plugin == null)

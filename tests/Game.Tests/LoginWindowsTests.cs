@@ -1,0 +1,134 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main screen's menu (MainMetro), the More window and the settings, opened as the player reaches them.
+    [Collection("Game")]
+    public class LoginWindowsTests
+    {
+        readonly GameFixture m_game;
+
+        public LoginWindowsTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        static UILabel FindLabel(string window, string path)
+        {
+            return Program.Labels(window).FirstOrDefault(l => PathOf(l.transform).EndsWith(path));
+        }
+
+        static string Label(string window, string path)
+        {
+            UILabel label = FindLabel(window, path);
+            return label == null ? null : label.text;
+        }
+
+        static string PathOf(Transform t)
+        {
+            string p = t.name;
+            for (t = t.parent; t != null; t = t.parent)
+            {
+                p = t.name + "/" + p;
+            }
+            return p;
+        }
+
+        // A tap on a button: the prefab's buttons carry the game's OnClickHandle, which broadcasts "action_<button name>"
+        // to the window holding the button, with the button.
+        static void Tap(string window, Transform button)
+        {
+            Hashtable param = new Hashtable();
+            param.Add(MsgConst.DATA_BUTTON, button);
+            MsgManager.Broadcast(MsgHelper.Action(window, "action_" + button.name), param);
+            PlayerLoop.RunFrames(10);
+        }
+
+        JsonNode Static(string file, string table)
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(m_game.Server.DataDir, "static", file, table + ".json")));
+        }
+
+        void OpenMore()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_more_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("More_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+        }
+
+        List<Transform> MoreItems()
+        {
+            Transform root = GameObject.Find("More_uiwindow").transform.Find("item_list_root");
+            List<Transform> items = new List<Transform>();
+            foreach (Transform t in root)
+            {
+                if (t.gameObject.activeSelf)
+                {
+                    items.Add(t);
+                }
+            }
+            return items;
+        }
+
+        [Fact]
+        public void MainOpensItsMenuWithTheUnreadMailCount()
+        {
+            Assert.True(Program.IsOpen("MainMetro_uiwindow"));
+            JsonArray mails = m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray();
+            int unread = mails.Count(m => (int)m["head_mail"]["read"] == 0);
+            Assert.True(unread > 0);
+            Assert.Equal(unread.ToString(), Label("MainMetro_uiwindow", "mail_num_root/new_mail_count_desc"));
+        }
+
+        [Fact]
+        public void MoreListsTheShownEntriesInDisplayOrder()
+        {
+            OpenMore();
+            try
+            {
+                Assert.Equal("More", Label("More_uiwindow", "window_top_root/window_title_desc"));
+                // game_more_interface: u = 1 shown, ordered by d, then by id; names from doc_more
+                JsonObject rows = Static("game.bytes.txt", "game_more_interface").AsObject();
+                JsonNode names = Static("document_english.bytes.txt", "doc_more");
+                List<string> expected = rows.Where(r => (int)r.Value["u"] == 1)
+                    .OrderBy(r => (int)r.Value["d"]).ThenBy(r => int.Parse(r.Key))
+                    .Select(r => (string)names[r.Key]["name"]).ToList();
+                List<string> shown = MoreItems().Select(t => Label("More_uiwindow", t.name + "/item_desc")).ToList();
+                Assert.Equal(expected, shown);
+                Assert.DoesNotContain("Petition", shown);
+            }
+            finally
+            {
+                m_game.Close("More");
+            }
+        }
+
+        [Fact]
+        public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
+        {
+            OpenMore();
+            Transform settings = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Settings");
+            Tap("More", settings);
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Setting_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("More_uiwindow"));
+                Assert.Equal("Settings", Label("Setting_uiwindow", "window_title_desc"));
+                Assert.Equal("English", Label("Setting_uiwindow", "langage_info/language_desc"));
+                Assert.Equal("Version " + Const.CLIENT_VERSION.ToString("0.0"), Label("Setting_uiwindow", "footer/version_desc"));
+            }
+            finally
+            {
+                m_game.Close("Setting");
+            }
+        }
+    }
+}
