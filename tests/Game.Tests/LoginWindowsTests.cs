@@ -130,5 +130,45 @@ namespace Game.Tests
                 m_game.Close("Setting");
             }
         }
+
+        // The king's name: the same name or a short one is refused with its message and sends nothing; a new one is
+        // sent to the server, which keeps it, and the settings show it.
+        [Fact]
+        public void SettingsChangeTheKingsNameOnlyToAValidNewOne()
+        {
+            string old_name = UserData.GetUserName();
+            m_game.Open("Setting");
+            try
+            {
+                foreach (string[] refused in new[] { new[] { old_name, "That is already your name." }, new[] { "ab", "The name must have at least 3 letters and no special characters." } })
+                {
+                    Hashtable param = new Hashtable();
+                    param.Add("name", refused[0]);
+                    MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), param);
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal(refused[1], Label("Error_uiwindow", "normal_desc"));
+                    m_game.Close("Error");
+                    Assert.Equal(old_name, (string)m_game.Server.GetTable("svr_player")["uname"]);
+                }
+
+                Hashtable rename = new Hashtable();
+                rename.Add("name", "Beren");
+                MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), rename);
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetUserName() == "Beren", 10f));
+                Assert.Equal("Beren", (string)m_game.Server.GetTable("svr_player")["uname"]);
+            }
+            finally
+            {
+                if (UserData.GetUserName() != old_name)
+                {
+                    Hashtable back = new Hashtable();
+                    back.Add("name", old_name);
+                    MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), back);
+                    PlayerLoop.RunUntil(() => UserData.GetUserName() == old_name, 10f);
+                }
+                m_game.Close("Setting");
+            }
+        }
     }
 }
