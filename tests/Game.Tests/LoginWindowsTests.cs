@@ -170,5 +170,33 @@ namespace Game.Tests
                 m_game.Close("Setting");
             }
         }
+
+        // A maintenance announced in the served op_new_maintain opens Maintain with its text, the time put in, at the
+        // next answer of the server.
+        [Fact]
+        public void AnnouncedMaintenanceOpensMaintainWithItsTime()
+        {
+            JsonNode saved = m_game.Server.GetTable("op_new_maintain");
+            JsonNode maintain = saved.DeepClone();
+            long begin = TimerManager.GameTime() + 3600;
+            maintain["global"]["status"] = 1;
+            maintain["global"]["begin"] = begin;
+            maintain["global"]["end"] = begin + 7200;
+            maintain["base"]["to_maintain"] = "Maintenance at $MAINTAIN_TIME$.";
+            m_game.Server.PutTable("op_new_maintain", maintain);
+            try
+            {
+                NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName()));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Maintain_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Maintenance at " + Util.GetMonthDayTimeTelve(begin) + ".", Label("Maintain_uiwindow", "normal_desc"));
+                Assert.Equal("Server Maintenance", Label("Maintain_uiwindow", "title_lb"));
+            }
+            finally
+            {
+                m_game.Server.PutTable("op_new_maintain", saved);
+                m_game.Close("Maintain");
+            }
+        }
     }
 }
