@@ -191,10 +191,14 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Maintenance at " + Util.GetMonthDayTimeTelve(begin) + ".", Label("Maintain_uiwindow", "normal_desc"));
                 Assert.Equal("Server Maintenance", Label("Maintain_uiwindow", "title_lb"));
+                // only announced: the requests still go out
+                Assert.NotEqual(0, NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName())));
             }
             finally
             {
                 m_game.Server.PutTable("op_new_maintain", saved);
+                NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName()));
+                PlayerLoop.RunUntil(() => MaintainModel.GetMaintain().m_status == 0, 10f);
                 m_game.Close("Maintain");
             }
         }
