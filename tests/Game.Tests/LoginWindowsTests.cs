@@ -202,5 +202,43 @@ namespace Game.Tests
                 m_game.Close("Maintain");
             }
         }
+
+        // More's Blog entry opens the blog page in the web view, with the player's base parameters.
+        [Fact]
+        public void MoreOpensTheBlogPageWithThePlayersParameters()
+        {
+            OpenMore();
+            Tap("More", MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Blog"));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WebPageBlog_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Blog", Label("WebPageBlog_uiwindow", "window_top_root/title_desc"));
+                UniWebView web = GameObject.Find("WebPageBlog_uiwindow").GetComponentInChildren<UniWebView>();
+                Assert.StartsWith(Const.s_blog_url + "time=", web.url);
+                Assert.Contains("&uid=" + UserData.GetUserId(), web.url);
+            }
+            finally
+            {
+                m_game.Close("WebPageBlog");
+            }
+        }
+
+        // The debug window shows the served player and the build time that ships in Config/build_config.
+        [Fact]
+        public void DebugShowsThePlayerAndTheBuildTime()
+        {
+            m_game.Open("Debug");
+            try
+            {
+                Assert.Equal(UserData.GetUserId().ToString(), Label("Debug_uiwindow", "uid_desc"));
+                Assert.Equal("Aldric's Keep", Label("Debug_uiwindow", "cname_desc"));
+                Assert.Equal(Util.SecToYMDHMS(Const.BUILD_VERSION_TIME), Label("Debug_uiwindow", "build_time_desc"));
+            }
+            finally
+            {
+                m_game.Close("Debug");
+            }
+        }
     }
 }
