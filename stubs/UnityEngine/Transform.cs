@@ -58,7 +58,8 @@ namespace UnityEngine
 			if (m_list_template_made || m_children.Count > 0 || name == null || !name.EndsWith("_list_root", StringComparison.Ordinal)) return;
 			if (!gameObject.IsPlaceholder) return;
 			m_list_template_made = true;
-			MakePath("item");
+			// the template is a widget of NGUI's default size, so the list lays its items out a row apart
+			MakePath("item").gameObject.AddComponent<global::UIWidget>();
 		}
 		public Transform GetChild(int index)
 		{

@@ -240,5 +240,36 @@ namespace Game.Tests
                 m_game.Close("Debug");
             }
         }
+
+        // Settings' language button lists the served languages that are on (doc_language status 1), in id order,
+        // the current one first; cancelling keeps the language.
+        [Fact]
+        public void SettingsListTheLanguagesThatAreOn()
+        {
+            m_game.Open("Setting");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SettingSelectLanguage_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                JsonObject languages = Static("document_english.bytes.txt", "doc_language").AsObject();
+                List<string> on = languages.Where(l => (int)l.Value["status"] == 1).OrderBy(l => int.Parse(l.Key))
+                    .Select(l => (string)l.Value["desc"]).ToList();
+                List<string> shown = Program.Labels("SettingSelectLanguage_uiwindow").Where(l => l.name == "language_lb")
+                    .OrderBy(l => l.transform.parent.name).Select(l => l.text).ToList();
+                Assert.NotEmpty(shown);
+                Assert.Equal(on.Take(shown.Count), shown);
+                Assert.Equal("English", shown[0]);
+
+                MsgManager.Broadcast(MsgHelper.Action("SettingSelectLanguage", "action_cancel_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(0, ConfigUtil.GetIntField(ConfigType.LANGUAGE));
+            }
+            finally
+            {
+                m_game.Close("SettingSelectLanguage");
+                m_game.Close("Setting");
+            }
+        }
     }
 }
