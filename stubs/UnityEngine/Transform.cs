@@ -44,25 +44,35 @@ namespace UnityEngine
 			m_parent = p;
 			p?.m_children.Add(this);
 		}
+		// A child that a placeholder made for a view's Find stands for a widget of the real prefab; when it is asked for its
+		// children first and has none, it gets one placeholder child "item": the item template a list root holds in the prefab,
+		// with its widget (NGUI's default size), so that lists measure their items.
+		[NonSerialized] internal bool m_template_due;
+		// the made "item" is a guess: once a named child is asked of its list root, the prefab plainly holds that one instead
+		[NonSerialized] internal bool m_speculative;
+		List<Transform> Children()
+		{
+			if (m_template_due)
+			{
+				m_template_due = false;
+				if (m_children.Count == 0)
+				{
+					Transform item = MakePath("item");
+					item.m_template_due = false;
+					item.m_speculative = true;
+					item.gameObject.AddComponent<UIWidget>();
+				}
+			}
+			return m_children;
+		}
 		internal void DetachFromParent() { m_parent?.m_children.Remove(this); m_parent = null; }
 
 		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-		public int childCount { get { MakeListTemplate(); return m_children.Count; } }
-		public int GetChildCount() => childCount;
-
-		// A scroll list's root ("..._list_root") in a real prefab holds its item template as its first child: under a
-		// placeholder, an empty list root makes that template (itself a placeholder) the first time its children are counted.
-		[NonSerialized] bool m_list_template_made;
-		void MakeListTemplate()
-		{
-			if (m_list_template_made || m_children.Count > 0 || name == null || !name.EndsWith("_list_root", StringComparison.Ordinal)) return;
-			if (!gameObject.IsPlaceholder) return;
-			m_list_template_made = true;
-			// the template is a widget of NGUI's default size, so the list lays its items out a row apart
-			MakePath("item").gameObject.AddComponent<global::UIWidget>();
-		}
+		public int childCount => Children().Count;
+		public int GetChildCount() => Children().Count;
 		public Transform GetChild(int index)
 		{
+			Children();
 			if (index < 0 || index >= m_children.Count) throw new UnityException("Transform child out of bounds");
 			return m_children[index];
 		}
@@ -92,7 +102,7 @@ namespace UnityEngine
 			return cur;
 		}
 
-		Transform MakePath(string n)
+		internal Transform MakePath(string n)
 		{
 			Transform cur = this;
 			foreach (var part in n.Split('/'))
@@ -102,10 +112,12 @@ namespace UnityEngine
 				foreach (var c in cur.m_children) if (!c.m_destroyed && c.name == part) { next = c; break; }
 				if (next == null)
 				{
+					cur.m_children.RemoveAll(c => c.m_speculative);
 					var g = new GameObject(part);
 					g.m_placeholder = true;
 					g.layer = cur.gameObject.layer;
 					next = g.transform;
+					next.m_template_due = true;
 					next.SetParentRaw(cur);
 					GameObject.SyncTree(next);
 				}

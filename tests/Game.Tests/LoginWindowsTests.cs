@@ -140,7 +140,8 @@ namespace Game.Tests
             m_game.Open("Setting");
             try
             {
-                foreach (string[] refused in new[] { new[] { old_name, "That is already your name." }, new[] { "ab", "The name must have at least 3 letters and no special characters." } })
+                JsonNode errors = Static("document_english.bytes.txt", "doc_err_info");
+                foreach (string[] refused in new[] { new[] { old_name, (string)errors["10032"]["info"] }, new[] { "ab", (string)errors["10008"]["info"] } })
                 {
                     Hashtable param = new Hashtable();
                     param.Add("name", refused[0]);

@@ -1,0 +1,412 @@
+using System.Collections;
+using System.Linq;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The city's buildings (svr_city_list: castle 5, farm 3, lumber mill 3, quarry 2, mine 2, camp 4) and the windows a tap on them opens.
+    [Collection("Game")]
+    public class CityBuildingsTests
+    {
+        readonly GameFixture m_game;
+
+        public CityBuildingsTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        static UILabel LabelAt(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            return go == null ? null : go.GetComponents<UILabel>().FirstOrDefault();
+        }
+
+        static string Text(string path)
+        {
+            UILabel label = LabelAt(path);
+            return label == null ? null : label.text;
+        }
+
+        static bool Active(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            return go != null && go.activeSelf;
+        }
+
+        static string[] LabelTexts(string window, string name)
+        {
+            return Program.Labels(window).Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // a list item, named "<type>#<id>#..." by the view
+        static Transform Item(Transform list, string prefix)
+        {
+            for (int i = 0; i < list.childCount; i++)
+            {
+                if (list.GetChild(i).name.StartsWith(prefix) && list.GetChild(i).gameObject.activeSelf)
+                {
+                    return list.GetChild(i);
+                }
+            }
+            return null;
+        }
+
+        // the upgrade button of the building block opens BuildingDetail with the building's position
+        static Hashtable AtPos(int pos)
+        {
+            Hashtable param = new Hashtable();
+            param.Add("building_pos", pos);
+            return param;
+        }
+
+        [Fact]
+        public void BuildingDetailShowsTheNextLevelsCostsAndTime()
+        {
+            m_game.Open("BuildingDetail", AtPos(2));
+            try
+            {
+                Assert.Equal("Farm", Text("BuildingDetail_uiwindow/full_screen_window_frame/window_title_desc"));
+                Assert.True(Active("BuildingDetail_uiwindow/can_upgrade_status_root"));
+                // farm 3 -> 4: 240 s, food and wood 100 x 4 x 4, castle 4
+                Assert.Equal("00:04:00", Text("BuildingDetail_uiwindow/can_upgrade_status_root/upgrade_btn/time_info"));
+                Transform list = GameObject.Find("BuildingDetail_uiwindow/require_info_root/require_list_root").transform;
+                Transform food = Item(list, "3#1#");
+                Assert.Equal("Need: 1,600", food.Find("need_desc").GetComponents<UILabel>()[0].text);
+                Assert.Equal("48,000", food.Find("own_tab_root/meeted_status_root/desc").GetComponents<UILabel>()[0].text);
+                Assert.NotNull(Item(list, "7#1#"));
+            }
+            finally
+            {
+                m_game.Close("BuildingDetail");
+            }
+        }
+
+        [Fact]
+        public void UpgradeStatusFollowsResourcesAndPrerequisites()
+        {
+            // castle 5 -> 6 needs 10,800 iron, 9,000 owned: resources lack, gems can pay them
+            BuildingDetail castle = BuildingModel.GetBuildingDetailByPos(1);
+            Assert.Equal(5, castle.m_build_status);
+            Requirement iron = castle.m_requirement.First(r => r.m_type == 3 && r.m_id == 4);
+            Assert.False(iron.m_meeted);
+            // the resources are paid at game_basic[18] (500) a gem: (18,000 + 14,400 + 7,200 + 10,800) / 500, in whole gems
+            Assert.Equal(100, castle.m_building_gem_cost);
+            // a camp at 5 would need castle 6: a prerequisite no gem buys
+            Assert.Equal(7, BuildingModel.GetBuildingDetail(6, 5, 6).m_build_status);
+            // the farm's next level is met: it can upgrade, its removal takes half its build time
+            BuildingDetail farm = BuildingModel.GetBuildingDetailByPos(2);
+            Assert.Equal(0, farm.m_build_status);
+            Assert.Equal(120, farm.m_remove_time);
+        }
+
+        [Fact]
+        public void InstantCastleUpgradeWithoutTheIronShowsNotEnoughResources()
+        {
+            m_game.Open("BuildingDetail", AtPos(1));
+            try
+            {
+                Assert.True(Active("BuildingDetail_uiwindow/lack_resource_status_root"));
+                MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_instant_btn"), new Hashtable());
+                // 100 gems of 350 would do, but the instant upgrade still wants the resources: err 20008, the window closes
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("Not enough resources.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("BuildingDetail");
+            }
+        }
+
+        [Fact]
+        public void FarmUpgradeIsSentToTheServer()
+        {
+            System.Collections.Concurrent.ConcurrentQueue<string> log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            System.Action<string> old = m_game.Server.Log;
+            m_game.Server.Log = s => log.Enqueue(s);
+            try
+            {
+                m_game.Open("BuildingDetail", AtPos(2));
+                MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_upgrade_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => log.Any(s => s.StartsWith("request building_upgrade")), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Server.Log = old;
+                m_game.Close("BuildingDetail");
+            }
+        }
+
+        [Fact]
+        public void ATapOnTheFarmOpensItsPopAndItsProductionInResourceBuild()
+        {
+            // a tap on the farm where it stands in the city opens the pop over it
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/2#place/scale_root/block_mesh_collider")));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                // the farm's buttons: upgrade and its one function (Config/building_block_pop_config)
+                string[] buttons = LabelTexts("BuildingBlockPop_uiwindow", "function_status");
+                Assert.Contains("Upgrade", buttons);
+                Assert.Contains("Production", buttons);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ResourceBuild_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("BuildingBlockPop_uiwindow"));
+                Assert.Equal("Farm", Text("ResourceBuild_uiwindow/title_desc"));
+                Assert.Equal("3", Text("ResourceBuild_uiwindow/level_desc"));
+                // farm 3's own production (buff 87 of level 3), the city's food [production, upkeep, capacity]
+                Assert.Equal("300/h", Text("ResourceBuild_uiwindow/self_pro_lb"));
+                Assert.Equal("1,200/h", Text("ResourceBuild_uiwindow/total_pro_lb"));
+                Assert.Equal("240/h", Text("ResourceBuild_uiwindow/upkeep_lb"));
+                Assert.Equal("100,000", Text("ResourceBuild_uiwindow/total_cap_lb"));
+            }
+            finally
+            {
+                m_game.Close("ResourceBuild");
+                m_game.Close("BuildingBlockPop");
+            }
+        }
+
+        // what the pop's function button sends for a building
+        static Hashtable Function(int pos)
+        {
+            Hashtable param = AtPos(pos);
+            param.Add("function_idx", 1);
+            return param;
+        }
+
+        [Fact]
+        public void WareHouseShowsWhatItProtects()
+        {
+            m_game.Open("WareHouse", Function(21));
+            try
+            {
+                Assert.Equal("Warehouse", Text("WareHouse_uiwindow/title_desc"));
+                Assert.Equal("3", Text("WareHouse_uiwindow/level_desc"));
+                Assert.Equal("6,000", Text("WareHouse_uiwindow/grain_item_desc"));
+                Assert.Equal("6,000", Text("WareHouse_uiwindow/mineral_item_desc"));
+                Assert.Equal("3,000", Text("WareHouse_uiwindow/gold_item_desc"));
+            }
+            finally
+            {
+                m_game.Close("WareHouse");
+            }
+        }
+
+        [Fact]
+        public void HouseShowsItsLevelsIncomeAndTrainSpeed()
+        {
+            m_game.Open("House", Function(22));
+            try
+            {
+                Assert.Equal("2", Text("House_uiwindow/level_desc"));
+                // house 2: gold 50 x 2 an hour, train speed 100 x 2 / 100 %, troop attack 100 x 2 / 100 %
+                Assert.Equal("100/h", Text("House_uiwindow/income_item_lb"));
+                Assert.Equal("+2%", Text("House_uiwindow/self_train_speed_item_lb"));
+                Assert.Equal("+2%", Text("House_uiwindow/troop_attack_item/text_box/desc"));
+            }
+            finally
+            {
+                m_game.Close("House");
+            }
+        }
+
+        [Fact]
+        public void HotelShowsTheMarchSpeedBonuses()
+        {
+            m_game.Open("Hotel", Function(23));
+            try
+            {
+                Assert.Equal("Hotel", Text("Hotel_uiwindow/title_desc"));
+                Assert.Equal("+10%", Text("Hotel_uiwindow/march_speed_rate/desc"));
+                Assert.Equal("+5%", Text("Hotel_uiwindow/reinforce_speed_rate/desc"));
+            }
+            finally
+            {
+                m_game.Close("Hotel");
+            }
+        }
+
+        [Fact]
+        public void MarketShowsItsLevel()
+        {
+            m_game.Open("Market", Function(24));
+            try
+            {
+                Assert.Equal("Market", Text("Market_uiwindow/title_desc"));
+                Assert.Equal("1", Text("Market_uiwindow/level_desc"));
+            }
+            finally
+            {
+                m_game.Close("Market");
+            }
+        }
+
+        static Hashtable CityRename()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("status", (int)EditName.EDIT_TITLE.CASTLE_CHANGE);
+            return param;
+        }
+
+        static Hashtable Name(string key, string name)
+        {
+            Hashtable param = new Hashtable();
+            param.Add(key, name);
+            return param;
+        }
+
+        [Fact]
+        public void EditNameRenamesTheCityAndRefusesAnEmptyOrTheSameName()
+        {
+            m_game.Open("EditName", CityRename());
+            try
+            {
+                Assert.Equal("Change City Name", Text("EditName_uiwindow/change_name_title"));
+                Assert.Equal("Aldric's Keep", Text("EditName_uiwindow/change_name_input"));
+
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", ""));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("Enter a valid name.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                m_game.Close("Error");
+
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", "Northwatch"));
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetCityName() == "Northwatch", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("EditName_uiwindow"), 5f));
+
+                m_game.Open("EditName", CityRename());
+                Assert.Equal("Northwatch", Text("EditName_uiwindow/change_name_input"));
+                MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", "Northwatch"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Contains("That is the name already.", Program.Labels("Error_uiwindow").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                if (UserData.GetCityName() != "Aldric's Keep")
+                {
+                    m_game.Open("EditName", CityRename());
+                    MsgManager.Broadcast(MsgHelper.Action("EditName", "action_real_change_name"), Name("name", "Aldric's Keep"));
+                    PlayerLoop.RunUntil(() => UserData.GetCityName() == "Aldric's Keep", 10f);
+                }
+                m_game.Close("EditName");
+            }
+            Assert.Equal("Aldric's Keep", UserData.GetCityName());
+        }
+
+        [Fact]
+        public void CastleShowsItsLevelAndTroops()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            m_game.Open("Castle", param);
+            try
+            {
+                Assert.Contains("Castle", LabelTexts("Castle_uiwindow", "title_desc"));
+                Assert.Contains("5", LabelTexts("Castle_uiwindow", "level_desc"));
+                Assert.Contains("240", LabelTexts("Castle_uiwindow", "total_troop_desc"));
+            }
+            finally
+            {
+                m_game.Close("Castle");
+            }
+        }
+
+        [Fact]
+        public void CreateBuildingListsTheBuildableBuildings()
+        {
+            m_game.Open("CreateBuilding", AtPos(20));
+            try
+            {
+                string[] names = LabelTexts("CreateBuilding_uiwindow", "building_name_desc");
+                Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market" }, names);
+                Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
+            }
+            finally
+            {
+                m_game.Close("CreateBuilding");
+            }
+        }
+
+        [Fact]
+        public void DestroyShowsTheRemovalTimeAndSendsTheRemoval()
+        {
+            System.Collections.Concurrent.ConcurrentQueue<string> log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            System.Action<string> old = m_game.Server.Log;
+            m_game.Server.Log = s => log.Enqueue(s);
+            int removed = 0;
+            Callback<Hashtable> on_removed = h => removed++;
+            MsgManager.AddListener("test:building_removed", on_removed);
+            Hashtable param = AtPos(2);
+            param.Add("destroy_callback", "test:building_removed");
+            m_game.Open("Destroy", param);
+            try
+            {
+                // half the farm's next build time (240 s)
+                Assert.Equal("00:02:00", Text("Destroy_uiwindow/time_left_lb"));
+
+                // a refused removal leaves the window open and calls nobody back
+                m_game.Server.Errors["building_remove"] = 10113;
+                MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => log.Any(s => s.StartsWith("request building_remove")), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.True(Program.IsOpen("Destroy_uiwindow"));
+                Assert.Equal(0, removed);
+                m_game.Close("Error");
+
+                m_game.Server.Errors.Remove("building_remove");
+                MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => removed == 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Destroy_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Server.Errors.Remove("building_remove");
+                m_game.Server.Log = old;
+                MsgManager.RemoveListener("test:building_removed", on_removed);
+                m_game.Close("Error");
+                m_game.Close("Destroy");
+            }
+        }
+
+        [Fact]
+        public void TheFarmsUpkeepButtonExplainsTheFoodUpkeep()
+        {
+            m_game.Open("ResourceBuild", Function(2));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ResourceBuild", "action_upkeep_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("UpkeepInfo_uiwindow"), 10f));
+                Assert.Equal("Food Upkeep", Text("UpkeepInfo_uiwindow/title_desc"));
+            }
+            finally
+            {
+                m_game.Close("UpkeepInfo");
+                m_game.Close("ResourceBuild");
+            }
+        }
+
+        [Fact]
+        public void ResourceShowsWhatThePlayerOwnsOfEachResource()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("resource_id", 1);
+            m_game.Open("Resource", param);
+            try
+            {
+                Assert.Equal("48K", Text("Resource_uiwindow/btn_group/food_tab/tab_selected_bg/Label"));
+                Assert.Equal("9K", Text("Resource_uiwindow/btn_group/iron_tab/tab_selected_bg/Label"));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+            }
+        }
+    }
+}
