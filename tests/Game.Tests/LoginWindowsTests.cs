@@ -1,0 +1,276 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main screen's menu (MainMetro), the More window and the settings, opened as the player reaches them.
+    [Collection("Game")]
+    public class LoginWindowsTests
+    {
+        readonly GameFixture m_game;
+
+        public LoginWindowsTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        static UILabel FindLabel(string window, string path)
+        {
+            return Program.Labels(window).FirstOrDefault(l => PathOf(l.transform).EndsWith(path));
+        }
+
+        static string Label(string window, string path)
+        {
+            UILabel label = FindLabel(window, path);
+            return label == null ? null : label.text;
+        }
+
+        static string PathOf(Transform t)
+        {
+            string p = t.name;
+            for (t = t.parent; t != null; t = t.parent)
+            {
+                p = t.name + "/" + p;
+            }
+            return p;
+        }
+
+        // A tap on a button: the prefab's buttons carry the game's OnClickHandle, which broadcasts "action_<button name>"
+        // to the window holding the button, with the button.
+        static void Tap(string window, Transform button)
+        {
+            Hashtable param = new Hashtable();
+            param.Add(MsgConst.DATA_BUTTON, button);
+            MsgManager.Broadcast(MsgHelper.Action(window, "action_" + button.name), param);
+            PlayerLoop.RunFrames(10);
+        }
+
+        JsonNode Static(string file, string table)
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(m_game.Server.DataDir, "static", file, table + ".json")));
+        }
+
+        void OpenMore()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_more_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("More_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+        }
+
+        List<Transform> MoreItems()
+        {
+            Transform root = GameObject.Find("More_uiwindow").transform.Find("item_list_root");
+            List<Transform> items = new List<Transform>();
+            foreach (Transform t in root)
+            {
+                if (t.gameObject.activeSelf)
+                {
+                    items.Add(t);
+                }
+            }
+            return items;
+        }
+
+        [Fact]
+        public void MainOpensItsMenuWithTheUnreadMailCount()
+        {
+            Assert.True(Program.IsOpen("MainMetro_uiwindow"));
+            JsonArray mails = m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray();
+            int unread = mails.Count(m => (int)m["head_mail"]["read"] == 0);
+            Assert.True(unread > 0);
+            Assert.Equal(unread.ToString(), Label("MainMetro_uiwindow", "mail_num_root/new_mail_count_desc"));
+        }
+
+        [Fact]
+        public void MoreListsTheShownEntriesInDisplayOrder()
+        {
+            OpenMore();
+            try
+            {
+                Assert.Equal("More", Label("More_uiwindow", "window_top_root/window_title_desc"));
+                // game_more_interface: u = 1 shown, ordered by d, then by id; names from doc_more
+                JsonObject rows = Static("game.bytes.txt", "game_more_interface").AsObject();
+                JsonNode names = Static("document_english.bytes.txt", "doc_more");
+                List<string> expected = rows.Where(r => (int)r.Value["u"] == 1)
+                    .OrderBy(r => (int)r.Value["d"]).ThenBy(r => int.Parse(r.Key))
+                    .Select(r => (string)names[r.Key]["name"]).ToList();
+                List<string> shown = MoreItems().Select(t => Label("More_uiwindow", t.name + "/item_desc")).ToList();
+                Assert.Equal(expected, shown);
+                Assert.DoesNotContain("Petition", shown);
+            }
+            finally
+            {
+                m_game.Close("More");
+            }
+        }
+
+        [Fact]
+        public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
+        {
+            OpenMore();
+            Transform settings = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Settings");
+            Tap("More", settings);
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Setting_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("More_uiwindow"));
+                Assert.Equal("Settings", Label("Setting_uiwindow", "window_title_desc"));
+                Assert.Equal("English", Label("Setting_uiwindow", "langage_info/language_desc"));
+                Assert.Equal("Version " + Const.CLIENT_VERSION.ToString("0.0"), Label("Setting_uiwindow", "footer/version_desc"));
+            }
+            finally
+            {
+                m_game.Close("Setting");
+            }
+        }
+
+        // The king's name: the same name or a short one is refused with its message and sends nothing; a new one is
+        // sent to the server, which keeps it, and the settings show it.
+        [Fact]
+        public void SettingsChangeTheKingsNameOnlyToAValidNewOne()
+        {
+            string old_name = UserData.GetUserName();
+            m_game.Open("Setting");
+            try
+            {
+                JsonNode errors = Static("document_english.bytes.txt", "doc_err_info");
+                foreach (string[] refused in new[] { new[] { old_name, (string)errors["10032"]["info"] }, new[] { "ab", (string)errors["10008"]["info"] } })
+                {
+                    Hashtable param = new Hashtable();
+                    param.Add("name", refused[0]);
+                    MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), param);
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal(refused[1], Label("Error_uiwindow", "normal_desc"));
+                    m_game.Close("Error");
+                    Assert.Equal(old_name, (string)m_game.Server.GetTable("svr_player")["uname"]);
+                }
+
+                Hashtable rename = new Hashtable();
+                rename.Add("name", "Beren");
+                MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), rename);
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetUserName() == "Beren", 10f));
+                Assert.Equal("Beren", (string)m_game.Server.GetTable("svr_player")["uname"]);
+            }
+            finally
+            {
+                if (UserData.GetUserName() != old_name)
+                {
+                    Hashtable back = new Hashtable();
+                    back.Add("name", old_name);
+                    MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_king_name"), back);
+                    PlayerLoop.RunUntil(() => UserData.GetUserName() == old_name, 10f);
+                }
+                m_game.Close("Setting");
+            }
+        }
+
+        // A maintenance announced in the served op_new_maintain opens Maintain with its text, the time put in, at the
+        // next answer of the server.
+        [Fact]
+        public void AnnouncedMaintenanceOpensMaintainWithItsTime()
+        {
+            JsonNode saved = m_game.Server.GetTable("op_new_maintain");
+            JsonNode maintain = saved.DeepClone();
+            long begin = TimerManager.GameTime() + 3600;
+            maintain["global"]["status"] = 1;
+            maintain["global"]["begin"] = begin;
+            maintain["global"]["end"] = begin + 7200;
+            maintain["base"]["to_maintain"] = "Maintenance at $MAINTAIN_TIME$.";
+            m_game.Server.PutTable("op_new_maintain", maintain);
+            try
+            {
+                NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName()));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Maintain_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Maintenance at " + Util.GetMonthDayTimeTelve(begin) + ".", Label("Maintain_uiwindow", "normal_desc"));
+                Assert.Equal("Server Maintenance", Label("Maintain_uiwindow", "title_lb"));
+                // only announced: the requests still go out
+                Assert.NotEqual(0, NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName())));
+            }
+            finally
+            {
+                m_game.Server.PutTable("op_new_maintain", saved);
+                NetProtocol.AsyncRequest(UserData.ChangePlayerName(UserData.GetUserName()));
+                PlayerLoop.RunUntil(() => MaintainModel.GetMaintain().m_status == 0, 10f);
+                m_game.Close("Maintain");
+            }
+        }
+
+        // More's Blog entry opens the blog page in the web view, with the player's base parameters.
+        [Fact]
+        public void MoreOpensTheBlogPageWithThePlayersParameters()
+        {
+            OpenMore();
+            Tap("More", MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Blog"));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WebPageBlog_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Blog", Label("WebPageBlog_uiwindow", "window_top_root/title_desc"));
+                UniWebView web = GameObject.Find("WebPageBlog_uiwindow").GetComponentInChildren<UniWebView>();
+                Assert.StartsWith(Const.s_blog_url + "time=", web.url);
+                Assert.Contains("&uid=" + UserData.GetUserId(), web.url);
+            }
+            finally
+            {
+                m_game.Close("WebPageBlog");
+            }
+        }
+
+        // The debug window shows the served player and the build time that ships in Config/build_config.
+        [Fact]
+        public void DebugShowsThePlayerAndTheBuildTime()
+        {
+            m_game.Open("Debug");
+            try
+            {
+                Assert.Equal(UserData.GetUserId().ToString(), Label("Debug_uiwindow", "uid_desc"));
+                Assert.Equal("Aldric's Keep", Label("Debug_uiwindow", "cname_desc"));
+                Assert.Equal(Util.SecToYMDHMS(Const.BUILD_VERSION_TIME), Label("Debug_uiwindow", "build_time_desc"));
+            }
+            finally
+            {
+                m_game.Close("Debug");
+            }
+        }
+
+        // Settings' language button lists the served languages that are on (doc_language status 1), in id order,
+        // the current one first; cancelling keeps the language.
+        [Fact]
+        public void SettingsListTheLanguagesThatAreOn()
+        {
+            m_game.Open("Setting");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Setting", "action_change_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SettingSelectLanguage_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                JsonObject languages = Static("document_english.bytes.txt", "doc_language").AsObject();
+                List<string> on = languages.Where(l => (int)l.Value["status"] == 1).OrderBy(l => int.Parse(l.Key))
+                    .Select(l => (string)l.Value["desc"]).ToList();
+                List<string> shown = Program.Labels("SettingSelectLanguage_uiwindow").Where(l => l.name == "language_lb")
+                    .OrderBy(l => l.transform.parent.name).Select(l => l.text).ToList();
+                Assert.NotEmpty(shown);
+                Assert.Equal(on.Take(shown.Count), shown);
+                Assert.Equal("English", shown[0]);
+
+                MsgManager.Broadcast(MsgHelper.Action("SettingSelectLanguage", "action_cancel_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(0, ConfigUtil.GetIntField(ConfigType.LANGUAGE));
+            }
+            finally
+            {
+                m_game.Close("SettingSelectLanguage");
+                m_game.Close("Setting");
+            }
+        }
+    }
+}
