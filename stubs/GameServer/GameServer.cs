@@ -206,19 +206,40 @@ namespace GameServerStandIn
                 {
                     bytes = File.ReadAllBytes(entry);
                 }
-                string key = name + "---.force";
-                m_static_files[key] = bytes;
-                JsonObject info = new JsonObject();
-                info["md5"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes)).ToLowerInvariant();
-                info["size"] = bytes.Length;
-                info["ts"] = ts;
-                assets[key] = info;
+                AddAsset(assets, "static_files", name, bytes, ts);
+            }
+            JsonObject pkg = new JsonObject { ["static_files"] = assets };
+            // Data/packages/<package>/<file>: the asset packages (the Lua base package's main.lua), fetched the same way
+            string packages_dir = Path.Combine(DataDir, "packages");
+            if (Directory.Exists(packages_dir))
+            {
+                foreach (string dir in Directory.GetDirectories(packages_dir).OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    JsonObject files = new JsonObject();
+                    foreach (string file in Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        AddAsset(files, Path.GetFileName(dir), Path.GetFileName(file).ToLowerInvariant(), File.ReadAllBytes(file), ts);
+                    }
+                    pkg[Path.GetFileName(dir)] = files;
+                }
             }
             JsonObject meta = new JsonObject();
             meta["url"] = "http://127.0.0.1:" + Port + "/static";
             meta["url_bak"] = "http://127.0.0.1:" + Port + "/static";
-            meta["pkg"] = new JsonObject { ["static_files"] = assets };
+            meta["pkg"] = pkg;
             m_tables["op_meta"] = meta;
+        }
+
+        // one asset of a package, key "<file>---.force" (the client fetches it at login), served as static/<package>/<key>
+        private void AddAsset(JsonObject assets, string package, string name, byte[] bytes, long ts)
+        {
+            string key = name + "---.force";
+            m_static_files[package + "/" + key] = bytes;
+            JsonObject info = new JsonObject();
+            info["md5"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes)).ToLowerInvariant();
+            info["size"] = bytes.Length;
+            info["ts"] = ts;
+            assets[key] = info;
         }
 
         // The server's own address stands in the files as "$HOST" and "$PORT" (e.g. svr_user_link).
@@ -727,10 +748,10 @@ namespace GameServerStandIn
                 return;
             }
 
-            // a static file: static/static_files/<asset key>_<timestamp>
-            if (path.StartsWith("static/static_files/", StringComparison.Ordinal))
+            // an asset: static/<package>/<asset key>_<timestamp>
+            if (path.StartsWith("static/", StringComparison.Ordinal))
             {
-                string key = path.Substring("static/static_files/".Length);
+                string key = path.Substring("static/".Length);
                 int us = key.LastIndexOf('_');
                 if (us > 0 && key.Substring(us + 1).All(char.IsDigit))
                 {

@@ -42,10 +42,10 @@ end
         LuaTable wait_table = lua_mgr.GetLuaTable("LuaWaitSeconds");
         s_update_func = wait_table == null ? null : wait_table["Update"] as LuaFunction;
 
-        GameObject manager_obj = Manager.GetManagerObj();
-        if (manager_obj.GetComponent<LuaWaitSeconds>() == null)
+        // 挂在自己的节点上：重新加载游戏(ManagerUnInit)会销毁Manager节点，lua虚拟机和base包却还在
+        if (GameObject.Find("LuaWaitSeconds") == null)
         {
-            manager_obj.AddComponent<LuaWaitSeconds>();
+            new GameObject("LuaWaitSeconds").AddComponent<LuaWaitSeconds>();
         }
     }
 
