@@ -27,7 +27,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Loads from the folders in <see cref="Roots"/>: a file "path", "path.txt", "path.bytes" or "path.json" is a TextAsset.
+	/// Loads from the folders in <see cref="Roots"/>: a file "path", "path.txt", "path.bytes" or "path.json" is a TextAsset;
+	/// a file "path.wav" is an AudioClip (untyped or AudioClip loads).
 	/// With no file: a GameObject (or untyped) load gives a placeholder GameObject named after the last part of the path
 	/// (a "Name_uiwindow" one carries the NameCtl and NameView scripts); a Texture/Sprite/Material/... load gives a blank one
 	/// of that type; a TextAsset load gives null. A folder that ships empty (only a dot file such as .gitkeep) says that none
@@ -90,6 +91,11 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file != null && (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset))))
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
+			if (type == typeof(Object) || type == typeof(AudioClip))
+			{
+				string wav = FindAudio(path);
+				if (wav != null) return LoadWav(wav, name);
+			}
 			if (type == typeof(TextAsset) || IsEmptyFolder(path)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject)) return WithLayout(MakePlaceholder(name), path);
 			if (typeof(Component).IsAssignableFrom(type))
@@ -104,6 +110,26 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		/// <summary>The sound "path.wav" in a root, or null.</summary>
+		static string FindAudio(string path)
+		{
+			foreach (var root in Roots)
+			{
+				string f = Path.Combine(root, path + ".wav");
+				if (File.Exists(f)) return f;
+			}
+			return null;
+		}
+
+		/// <summary>A clip as long as the PCM data of its WAV file (byte rate at 28, data size at 40).</summary>
+		static AudioClip LoadWav(string file, string name)
+		{
+			byte[] b = File.ReadAllBytes(file);
+			int rate = b.Length >= 32 ? BitConverter.ToInt32(b, 28) : 0;
+			int size = b.Length >= 44 ? BitConverter.ToInt32(b, 40) : 0;
+			return new AudioClip { name = name, length = rate > 0 ? (float)size / rate : 0f };
 		}
 
 		/// <summary>
