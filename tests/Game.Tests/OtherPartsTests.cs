@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +33,38 @@ namespace Game.Tests
             {
                 MusicManager.Stop(bgm);
             }
+        }
+    
+
+        [Fact]
+        public void GoingToTheBackgroundAndBackReportsToTheUdpHost()
+        {
+            // the reports go to Const.s_udp_host:s_udp_port, which the tests point at this machine
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, Const.s_udp_port)))
+            {
+                GameObject game_start = GameObject.Find("GameStart");
+                game_start.SendMessage("OnApplicationPause", true);
+                PlayerLoop.RunFrames(2);
+                game_start.SendMessage("OnApplicationPause", false);
+                string report = null;
+                PlayerLoop.RunUntil(() =>
+                {
+                    while (listener.Available > 0)
+                    {
+                        IPEndPoint from = null;
+                        string msg = Encoding.UTF8.GetString(listener.Receive(ref from));
+                        if (msg.StartsWith("game_return:"))
+                        {
+                            report = msg;
+                        }
+                    }
+                    return report != null;
+                }, 10f);
+                Assert.NotNull(report);
+                Assert.Contains("|uid=" + UserData.GetUserId() + "|", report);
+                Assert.Contains("|did=" + Util.GetDeviceId() + "|", report);
+            }
+            Assert.True(m_game.WaitForMain());
         }
     }
 }

@@ -74,6 +74,7 @@ public class GameStart : MonoBehaviour
 
 		GamePlugin.PluginRegister();
 		Manager.ManagerInit();
+		UDPSender.Init();
 
 		MsgManager.AddListener(MsgHelper.Action("system", "reload"), Reload);
 		MsgManager.AddListener("Login_uiwindow:action_close:end", DestroyLogin);
