@@ -17,12 +17,13 @@ namespace Game.Tests
             m_game = game;
         }
 
-        // A research (action type 3) of Agriculture (101) to level 2 under way on the server, ending left seconds from now.
+        // A research (action type 3, status 0: running; 1 is over) of Agriculture (101) to level 2 under way on the server,
+        // ending left seconds from now.
         void ServeResearchAction(long left)
         {
             long now = TimerManager.GameTime();
             string action = "{\"" + ACTION_ID + "\":{\"basic\":[" + ACTION_ID + ",1001,1,0,1001,1,0," + (now - 100) + "," + (left + 100) + ","
-                + (now + left) + ",3,1,0,0,0,0,0,1,0,1,1,1,1],"
+                + (now + left) + ",3,0,0,0,0,0,0,1,0,1,1,1,1],"
                 + "\"name_info\":{\"source\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"],\"target\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"]},"
                 + "\"param\":{\"id\":101,\"target_lv\":2}}}";
             m_game.Server.PutTable("svr_action_list", JsonNode.Parse(action));
@@ -57,6 +58,29 @@ namespace Game.Tests
                 Assert.NotNull(go);
                 Assert.Equal(UserData.GetGems().ToString(), Label("Research_uiwindow", "gem_num_desc"));
                 Assert.Matches("^00:(29|30):[0-9][0-9]$", Label("Research_uiwindow", "researching_progress_bar"));
+                m_game.Close("Research");
+            }
+            finally
+            {
+                ClearActions();
+            }
+        }
+
+        // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
+        // (its view checks the action every second and closes once it is over) and shows the time left.
+        [Fact]
+        public void SpeedUpOpensFromResearchAndStaysOpenWhileTheActionRuns()
+        {
+            ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+            try
+            {
+                Assert.NotNull(m_game.Open("Research", new System.Collections.Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_researching_speed_up_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                PlayerLoop.RunUntil(() => false, 3f);
+                Assert.True(Program.IsOpen("SpeedUp_uiwindow"));
+                Assert.Contains(Program.Labels("SpeedUp_uiwindow"), l => l.name == "progress_bar" && l.text != null && System.Text.RegularExpressions.Regex.IsMatch(l.text, "^00:(3[0-9]|4[0-9]):[0-9][0-9]$"));
+                m_game.Close("SpeedUp");
                 m_game.Close("Research");
             }
             finally
