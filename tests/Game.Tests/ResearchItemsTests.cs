@@ -132,5 +132,40 @@ namespace Game.Tests
                 m_game.Server.Log = log;
             }
         }
+        // The quests' help button opens HelpInfo on the help text of the quests (doc_help 10): its title and its paragraphs.
+        [Fact]
+        public void HelpInfoShowsTheServedHelpOfItsSource()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("src_type", (int)SRC_TYPE.TASK);
+            Assert.NotNull(m_game.Open("HelpInfo", param));
+            string[] texts = Program.Labels("HelpInfo_uiwindow").Select(l => l.text).ToArray();
+            Assert.Contains("Quests", texts);
+            Assert.Contains("Complete quests to earn resources and items.", texts);
+            Assert.Contains("Collect the reward of a finished quest in the quest list.", texts);
+            m_game.Close("HelpInfo");
+        }
+
+        // A one-button prompt (as the chat opens it): the default title, the content and the button's label; its button
+        // closes it and sends the caller's callback with the caller's parameters (here: open the quests' help).
+        [Fact]
+        public void PromptInfoShowsItsTextAndItsButtonRunsTheCallback()
+        {
+            System.Collections.Hashtable help = new System.Collections.Hashtable();
+            help.Add("src_type", (int)SRC_TYPE.TASK);
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("button_num", 1);
+            param.Add("content", "Name your lord first.");
+            param.Add("center_btn_lb", DocmData.GetLabel(16));
+            param.Add("ok_callback", MsgHelper.Action("HelpInfo", "action_open"));
+            param.Add("call_back_param", help);
+            Assert.NotNull(m_game.Open("PromptInfo", param));
+            Assert.Equal("Notice", Label("PromptInfo_uiwindow", "window_title_desc"));
+            Assert.Equal("Name your lord first.", Label("PromptInfo_uiwindow", "info_desc"));
+            Assert.Equal("OK", Label("PromptInfo_uiwindow", "center_btn"));
+            MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_center_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow") && !Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            m_game.Close("HelpInfo");
+        }
     }
 }
