@@ -167,5 +167,19 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow") && !Program.IsOpen("PromptInfo_uiwindow"), 10f));
             m_game.Close("HelpInfo");
         }
+        // A normal tip (as the free map adds one when a building can't be placed) pops up from the tip queue with its
+        // text, and closes itself after its stay time.
+        [Fact]
+        public void TipPopsUpFromTheQueueAndClosesItselfAfterItsStayTime()
+        {
+            TipDetail tip = new TipDetail();
+            tip.m_content = "You can't place the building here.";
+            tip.m_icon_name = DataUtil.GetIconName(ICON_TYPE.ICON_MISSING, 18);
+            tip.m_tip_type = 1;
+            TipModel.AddTips(tip);
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Tip_uiwindow"), 10f));
+            Assert.Equal("You can't place the building here.", Label("Tip_uiwindow", "content_desc"));
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Tip_uiwindow"), tip.m_stay_time + 5f));
+        }
     }
 }

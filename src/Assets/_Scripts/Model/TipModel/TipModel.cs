@@ -28,6 +28,10 @@ public class TipModel
         Clear();
         m_delay_content_type_set.Clear();
         m_last_svr_tip_time = 0;
+        if (Manager.GetManagerObj().GetComponent<TipHelper>() == null)
+        {
+            Manager.GetManagerObj().AddComponent<TipHelper>();
+        }
     }
 
     public static void Clear()
