@@ -181,5 +181,12 @@ namespace Game.Tests
             Assert.Equal("You can't place the building here.", Label("Tip_uiwindow", "content_desc"));
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Tip_uiwindow"), tip.m_stay_time + 5f));
         }
+        // The login opens the Effect layer (collect effects, attack warnings) over the Main window; it stays open.
+        [Fact]
+        public void EffectLayerStandsOpenOverMainAfterTheLogin()
+        {
+            Assert.True(m_game.WaitForMain());
+            Assert.True(Program.IsOpen("Effect_uiwindow"));
+        }
     }
 }
