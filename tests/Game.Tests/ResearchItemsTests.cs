@@ -17,12 +17,13 @@ namespace Game.Tests
             m_game = game;
         }
 
-        // A research (action type 3) of Agriculture (101) to level 2 under way on the server, ending left seconds from now.
+        // A research (action type 3, status 0: running; 1 is over) of Agriculture (101) to level 2 under way on the server,
+        // ending left seconds from now.
         void ServeResearchAction(long left)
         {
             long now = TimerManager.GameTime();
             string action = "{\"" + ACTION_ID + "\":{\"basic\":[" + ACTION_ID + ",1001,1,0,1001,1,0," + (now - 100) + "," + (left + 100) + ","
-                + (now + left) + ",3,1,0,0,0,0,0,1,0,1,1,1,1],"
+                + (now + left) + ",3,0,0,0,0,0,0,1,0,1,1,1,1],"
                 + "\"name_info\":{\"source\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"],\"target\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"]},"
                 + "\"param\":{\"id\":101,\"target_lv\":2}}}";
             m_game.Server.PutTable("svr_action_list", JsonNode.Parse(action));
@@ -57,6 +58,29 @@ namespace Game.Tests
                 Assert.NotNull(go);
                 Assert.Equal(UserData.GetGems().ToString(), Label("Research_uiwindow", "gem_num_desc"));
                 Assert.Matches("^00:(29|30):[0-9][0-9]$", Label("Research_uiwindow", "researching_progress_bar"));
+                m_game.Close("Research");
+            }
+            finally
+            {
+                ClearActions();
+            }
+        }
+
+        // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
+        // (its view checks the action every second and closes once it is over) and shows the time left.
+        [Fact]
+        public void SpeedUpOpensFromResearchAndStaysOpenWhileTheActionRuns()
+        {
+            ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+            try
+            {
+                Assert.NotNull(m_game.Open("Research", new System.Collections.Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_researching_speed_up_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                PlayerLoop.RunUntil(() => false, 3f);
+                Assert.True(Program.IsOpen("SpeedUp_uiwindow"));
+                Assert.Contains(Program.Labels("SpeedUp_uiwindow"), l => l.name == "progress_bar" && l.text != null && System.Text.RegularExpressions.Regex.IsMatch(l.text, "^00:(3[0-9]|4[0-9]):[0-9][0-9]$"));
+                m_game.Close("SpeedUp");
                 m_game.Close("Research");
             }
             finally
@@ -107,6 +131,62 @@ namespace Game.Tests
             {
                 m_game.Server.Log = log;
             }
+        }
+        // The quests' help button opens HelpInfo on the help text of the quests (doc_help 10): its title and its paragraphs.
+        [Fact]
+        public void HelpInfoShowsTheServedHelpOfItsSource()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("src_type", (int)SRC_TYPE.TASK);
+            Assert.NotNull(m_game.Open("HelpInfo", param));
+            string[] texts = Program.Labels("HelpInfo_uiwindow").Select(l => l.text).ToArray();
+            Assert.Contains("Quests", texts);
+            Assert.Contains("Complete quests to earn resources and items.", texts);
+            Assert.Contains("Collect the reward of a finished quest in the quest list.", texts);
+            m_game.Close("HelpInfo");
+        }
+
+        // A one-button prompt (as the chat opens it): the default title, the content and the button's label; its button
+        // closes it and sends the caller's callback with the caller's parameters (here: open the quests' help).
+        [Fact]
+        public void PromptInfoShowsItsTextAndItsButtonRunsTheCallback()
+        {
+            System.Collections.Hashtable help = new System.Collections.Hashtable();
+            help.Add("src_type", (int)SRC_TYPE.TASK);
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("button_num", 1);
+            param.Add("content", "Name your lord first.");
+            param.Add("center_btn_lb", DocmData.GetLabel(16));
+            param.Add("ok_callback", MsgHelper.Action("HelpInfo", "action_open"));
+            param.Add("call_back_param", help);
+            Assert.NotNull(m_game.Open("PromptInfo", param));
+            Assert.Equal("Notice", Label("PromptInfo_uiwindow", "window_title_desc"));
+            Assert.Equal("Name your lord first.", Label("PromptInfo_uiwindow", "info_desc"));
+            Assert.Equal("OK", Label("PromptInfo_uiwindow", "center_btn"));
+            MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_center_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow") && !Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            m_game.Close("HelpInfo");
+        }
+        // A normal tip (as the free map adds one when a building can't be placed) pops up from the tip queue with its
+        // text, and closes itself after its stay time.
+        [Fact]
+        public void TipPopsUpFromTheQueueAndClosesItselfAfterItsStayTime()
+        {
+            TipDetail tip = new TipDetail();
+            tip.m_content = "You can't place the building here.";
+            tip.m_icon_name = DataUtil.GetIconName(ICON_TYPE.ICON_MISSING, 18);
+            tip.m_tip_type = 1;
+            TipModel.AddTips(tip);
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Tip_uiwindow"), 10f));
+            Assert.Equal("You can't place the building here.", Label("Tip_uiwindow", "content_desc"));
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Tip_uiwindow"), tip.m_stay_time + 5f));
+        }
+        // The login opens the Effect layer (collect effects, attack warnings) over the Main window; it stays open.
+        [Fact]
+        public void EffectLayerStandsOpenOverMainAfterTheLogin()
+        {
+            Assert.True(m_game.WaitForMain());
+            Assert.True(Program.IsOpen("Effect_uiwindow"));
         }
     }
 }
