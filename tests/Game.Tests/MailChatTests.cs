@@ -256,5 +256,72 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_blacklist", saved);
             }
         }
+    
+
+        [Fact]
+        public void AReportOpensFromTheMailsReportPageAndItsBattleDetail()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "0#7001#0#report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
+                Assert.Equal("Battle Report", ItemLabel("Mail_uiwindow", "7001#0#report_list_item", "title_lb"));
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_report_list_item"),
+                    new Hashtable { { "button", Item("Mail_uiwindow", "7001#0#report_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                // the won attack: its title, the sides' names and the plunder, as ReportModel read them from the served report
+                Assert.Equal("Attack Successful", Label("Report_uiwindow", "report_detial_title_lb"));
+                Assert.Equal("Aldric", Label("Report_uiwindow", "attack_name"));
+                Assert.Equal("Bertram", Label("Report_uiwindow", "defender_name"));
+                Assert.Equal(new[] { "1.2K", "3K", "2.5K", "-", "-" },
+                    new[] { "gold_lb", "food_lb", "wood_lb", "rock_lb", "roal_lb" }.Select(n => Label("Report_uiwindow", n)));
+                MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ReportDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                // each side's troops: the defender's 20 survivors of 60, the attacker's 80 of 100, and who killed how many
+                List<UILabel> detail = AllLabels("ReportDetail_uiwindow").ToList();
+                Assert.Equal(new[] { "Defender: Bertram", "Attacker: Aldric" }, detail.Where(l => l.name == "attkers_title_user").Select(l => l.text));
+                Assert.Equal(new[] { "20", "80" }, detail.Where(l => l.name == "attacker_survived").Select(l => l.text));
+                Assert.Equal("Swordsman", detail.First(l => l.name == "attacker_name").text);
+                Assert.Equal(new[] { "20", "40", "0" }, detail.Where(l => l.name == "title_desc").Select(l => l.text));
+                m_game.Close("ReportDetail");
+                m_game.Close("Report");
+            }
+            finally
+            {
+                m_game.Close("Mail");
+            }
+        }
+    
+
+        [Fact]
+        public void TappingAPlayerInTheChatOpensChatPop()
+        {
+            m_game.Open("Chat", new Hashtable { { "status", 0 } });
+            try
+            {
+                Transform icon = GameObject.Find("Chat_uiwindow").GetComponentsInChildren<Transform>(true)
+                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("1002#"));
+                // the icon's click handler sends this (OnClickHandle: the window's action named after the button)
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), new Hashtable { { "button", icon } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                // Bertram is in no alliance and not on the black list: the outsider's page with the block button
+                Transform pop = GameObject.Find("ChatPop_uiwindow").transform;
+                Transform outside = pop.GetComponentsInChildren<Transform>(true).First(t => t.name == "not_ally_status");
+                Assert.True(outside.gameObject.activeSelf);
+                Assert.DoesNotContain(pop.GetComponentsInChildren<Transform>(true), t => t.name == "ally_status" && t.gameObject.activeSelf);
+                Assert.True(outside.GetComponentsInChildren<Transform>(true).First(t => t.name == "add_block_tab_status").gameObject.activeSelf);
+                Assert.DoesNotContain(outside.GetComponentsInChildren<Transform>(true), t => t.name == "remove_block_tab_status" && t.gameObject.activeSelf);
+                m_game.Close("ChatPop");
+            }
+            finally
+            {
+                m_game.Close("Chat");
+            }
+        }
     }
 }
