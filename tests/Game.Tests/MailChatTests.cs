@@ -259,7 +259,7 @@ namespace Game.Tests
     
 
         [Fact]
-        public void AReportOpensFromTheMailsReportPageAndItsBattleDetail()
+        public void AReportOpensFromTheMailsReportPageWithItsBattleDetailAndBonus()
         {
             m_game.Open("Mail");
             try
@@ -288,6 +288,17 @@ namespace Game.Tests
                 Assert.Equal("Swordsman", detail.First(l => l.name == "attacker_name").text);
                 Assert.Equal(new[] { "20", "40", "0" }, detail.Where(l => l.name == "title_desc").Select(l => l.text));
                 m_game.Close("ReportDetail");
+
+                MsgManager.Broadcast(MsgHelper.Action("Report", "action_bonus_detail_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ReportBonus_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                // the bonus page of one's own report (not an alliance one): the normal page with its mail button,
+                // and a bonus row pair for the one troop category the report's troop_buff holds
+                Transform bonus = GameObject.Find("ReportBonus_uiwindow").transform;
+                Assert.True(bonus.Find("normal_root").gameObject.activeSelf);
+                Assert.True(bonus.Find("normal_root/mail_btn").gameObject.activeSelf);
+                Assert.Contains(bonus.GetComponentsInChildren<Transform>(true), t => t.name == "report_bonus_detail_item");
+                m_game.Close("ReportBonus");
                 m_game.Close("Report");
             }
             finally
