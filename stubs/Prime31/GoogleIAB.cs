@@ -95,12 +95,16 @@ namespace Prime31
 		static bool s_paid;
 		static bool s_billing_supported;
 		static int s_order;
+		static bool s_inited;
 		static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
 
 		// Test-only: opens a store that sells these products (null closes it again).
 		public static void TestOnlySetStore(params GoogleSkuInfo[] skus)
 		{
 			s_store = skus == null ? null : new List<GoogleSkuInfo>(skus);
+			// a game that found no billing at init hears the service come up, as when Play connects late
+			if (s_store != null && s_inited)
+				GoogleIABManager.RaiseBillingSupported();
 		}
 
 		// Test-only: true lets the next purchases be paid; by default every purchase is cancelled.
@@ -111,6 +115,7 @@ namespace Prime31
 
 		public static void init(string publicKey)
 		{
+			s_inited = true;
 			if (s_store != null)
 				GoogleIABManager.RaiseBillingSupported();
 			else
