@@ -71,6 +71,30 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void APaidPurchaseIsCheckedByTheServerBeforeItCounts()
+        {
+            Transform item = OpenIap();
+            RuntimePlatform platform = Application.platform;
+            Application.platform = RuntimePlatform.Android;
+            GoogleIAB.TestOnlySetPaid(true);
+            try
+            {
+                int before;
+                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("Iap", "action_iap_buy_btn"), new Hashtable { { "button", item.Find("iap_buy_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => IapPurchase.GetLastErrorCode() == 0, 10f), "code " + IapPurchase.GetLastErrorCode());
+                lock (m_game.Server.Requests)
+                    Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "gem_recharge");
+            }
+            finally
+            {
+                GoogleIAB.TestOnlySetPaid(false);
+                Application.platform = platform;
+                m_game.Close("Iap");
+            }
+        }
+
         // as the quest page's VIP entry opens it
         [Fact]
         public void VipShowsTheServedVipLevel()
