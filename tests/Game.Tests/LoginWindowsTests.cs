@@ -272,5 +272,90 @@ namespace Game.Tests
                 m_game.Close("Setting");
             }
         }
+
+        // Rate: the gem picture is the largest gem pack not above the served rating reward (svr_login.rating_gem);
+        // rating sends rating_reward_collect with that reward and closes the window.
+        [Fact]
+        public void RateShowsTheRewardAndRatingCollectsIt()
+        {
+            int reward = (int)m_game.Server.GetTable("svr_login")["rating_gem"];
+            GameObject window = m_game.Open("Rate");
+            try
+            {
+                Assert.NotNull(window);
+                int[] packs = { 10, 50, 100, 240, 375, 665, 1600 };
+                int pack = packs.Where(p => reward >= p).DefaultIfEmpty(packs[0]).Max();
+                UISprite gem = window.transform.GetComponentsInChildren<UISprite>(true).First(s => s.name == "gem_icon");
+                Assert.Equal(pack + "gems", gem.spriteName);
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                MsgManager.Broadcast(MsgHelper.Action("Rate", "action_rate_btn"), new Hashtable());
+                PlayerLoop.Run(2f);
+                Dictionary<string, string> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).FirstOrDefault(r => r["command"] == "rating_reward_collect");
+                }
+                Assert.NotNull(sent);
+                Assert.Equal(reward.ToString(), sent["key0"]);
+                Assert.False(Program.IsOpen("Rate_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Rate");
+            }
+        }
+
+        // PostNotice (the alliance wall's own message): it opens empty with send off; an empty message shows its error and
+        // sends nothing; a message goes to the server as al_wall_msg_add and the window closes.
+        [Fact]
+        public void PostNoticeRefusesAnEmptyMessageAndSendsAWrittenOne()
+        {
+            GameObject window = m_game.Open("PostNotice");
+            try
+            {
+                Assert.NotNull(window);
+                Transform[] all_trans = window.GetComponentsInChildren<Transform>(true);
+                Assert.False(all_trans.First(t => t.name == "send_btn").gameObject.activeSelf);
+                Assert.True(all_trans.First(t => t.name == "not_send_btn").gameObject.activeSelf);
+                Assert.Matches(@"^0/\d+$", System.Text.RegularExpressions.Regex.Replace(Label("PostNotice_uiwindow", "bg_root/text_desc"), @"\[[0-9a-fA-F]{6,8}\]|\[-\]", ""));
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                Hashtable empty = new Hashtable();
+                empty.Add("alliance_desc", "   ");
+                MsgManager.Broadcast(MsgHelper.Action("PostNotice", "action_send_btn"), empty);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal((string)Static("document_english.bytes.txt", "doc_err_info")["10201"]["info"], Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                Hashtable written = new Hashtable();
+                written.Add("alliance_desc", "We build.");
+                MsgManager.Broadcast(MsgHelper.Action("PostNotice", "action_send_btn"), written);
+                PlayerLoop.Run(2f);
+                List<Dictionary<string, string>> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).Where(r => r["command"] == "al_wall_msg_add").ToList();
+                }
+                Assert.Single(sent);
+                Assert.Equal("We build.", sent[0]["key0"]);
+                Assert.False(Program.IsOpen("PostNotice_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("PostNotice");
+            }
+        }
     }
 }
