@@ -357,5 +357,93 @@ namespace Game.Tests
                 m_game.Close("PostNotice");
             }
         }
+
+        // Mask: without a status its loading picture shows after a second; status 1 keeps it hidden. Each open counts:
+        // the mask stays until as many closes have come.
+        [Fact]
+        public void MaskShowsItsLoadingPictureAfterASecondAndStaysUntilEveryOpenerCloses()
+        {
+            GameObject window = m_game.Open("Mask");
+            try
+            {
+                Assert.NotNull(window);
+                GameObject load = window.GetComponentsInChildren<Transform>(true).First(t => t.name == "ui-load").gameObject;
+                Assert.False(load.activeSelf);
+                PlayerLoop.Run(1.3f);
+                Assert.True(load.activeSelf);
+
+                Hashtable quiet = new Hashtable();
+                quiet.Add("status", 1);
+                m_game.Open("Mask", quiet);
+                PlayerLoop.Run(1.2f);
+                Assert.False(load.activeSelf);
+                m_game.Close("Mask");
+                PlayerLoop.Run(0.2f);
+                Assert.True(Program.IsOpen("Mask_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Mask");
+                PlayerLoop.Run(0.2f);
+            }
+            Assert.False(Program.IsOpen("Mask_uiwindow"));
+        }
+
+        // NotificationSet lists the served push switches (svr_login.apns_switch, one a type from 1, type 7 left out) by
+        // their doc_notification_type names, the served state selected; switching one off sends apns_switch type 0.
+        [Fact]
+        public void NotificationSetListsTheSwitchesAndTurnsOneOff()
+        {
+            JsonArray flags = m_game.Server.GetTable("svr_login")["apns_switch"].AsArray();
+            JsonNode names = Static("document_english.bytes.txt", "doc_notification_type");
+            List<int> types = Enumerable.Range(1, flags.Count - 1).Where(t => t != 7).ToList();
+            GameObject window = m_game.Open("NotificationSet");
+            try
+            {
+                Assert.NotNull(window);
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("notification_list_item") && t.name != "notification_list_item" && t.gameObject.activeInHierarchy).ToList();
+                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text).ToList();
+                // the list makes only the items its view holds
+                Assert.NotEmpty(shown);
+                Assert.Equal(types.Take(shown.Count).Select(t => (string)names[t.ToString()]["name"]), shown);
+
+                int on = types[0];
+                Transform item = items[0];
+                string[] buttons = { "close_btn", "open_text_btn", "open_sound_text_btn" };
+                Transform selected_btn = item.GetComponentsInChildren<Transform>(true).First(t => t.name == buttons[(int)flags[on]]);
+                Assert.NotEqual(0, (int)flags[on]);
+                Assert.True(selected_btn.Find("tab_selected_bg").gameObject.activeSelf);
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                // the prefab holds each switch four levels under its item (the Ctl reads the type from that item's name)
+                Transform at = item;
+                foreach (string level in new[] { "switch_status_root", "close_root", "close_btn_root", "close_btn" })
+                {
+                    Transform child = new GameObject(level).transform;
+                    child.parent = at;
+                    at = child;
+                }
+                Tap("NotificationSet", at);
+                PlayerLoop.Run(2f);
+                Dictionary<string, string> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).FirstOrDefault(r => r["command"] == "apns_switch");
+                }
+                Assert.NotNull(sent);
+                Assert.Equal(on.ToString(), sent["key0"]);
+                Assert.Equal("0", sent["key1"]);
+            }
+            finally
+            {
+                m_game.Close("NotificationSet");
+            }
+        }
     }
 }
