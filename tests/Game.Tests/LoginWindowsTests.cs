@@ -445,5 +445,54 @@ namespace Game.Tests
                 m_game.Close("NotificationSet");
             }
         }
+
+        // AMeau (the debug start menu over Meau's settings): after login it offers the way back, shows the quick-login uid
+        // kept in the config and which account path the next start takes; its return button closes it.
+        [Fact]
+        public void AMeauShowsTheStartPathFromTheConfig()
+        {
+            GameObject window = m_game.Open("AMeau");
+            try
+            {
+                Assert.NotNull(window);
+                Transform[] all_trans = window.GetComponentsInChildren<Transform>(true);
+                Assert.True(all_trans.First(t => t.name == "return_btn").gameObject.activeSelf);
+                int uid = ConfigUtil.GetIntField(ConfigType.QUICK_LOGIN_KEY);
+                UIInput input = all_trans.First(t => t.name == "login_uid_input").GetComponent<UIInput>();
+                Assert.Equal(uid.ToString(), input.value);
+                string path = ConfigUtil.GetField(ConfigType.IS_ACCOUNT_REPLACE).b ? "当前使用新账号"
+                    : !ConfigUtil.GetField(ConfigType.USE_QUICK_LOGIN).b ? "当前走正常账号流程" : "当前使用UID ：" + uid;
+                Assert.Equal(path, Program.Labels("AMeau_uiwindow").First(l => l.name == "load_status_info_lb").text);
+
+                MsgManager.Broadcast(MsgHelper.Action("AMeau", "action_return_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("AMeau_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AMeau");
+            }
+        }
+
+        // WebPageHelp, opened as a mail's help link opens it (no status: the help page), loads the help address with the
+        // player's base parameters in the UniWebView stand-in.
+        [Fact]
+        public void WebPageHelpLoadsTheHelpPageWithThePlayersParameters()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("WebPageHelp", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WebPageHelp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Help", Label("WebPageHelp_uiwindow", "window_top_root/title_desc"));
+                UniWebView web = GameObject.Find("WebPageHelp_uiwindow").GetComponentInChildren<UniWebView>();
+                Assert.StartsWith(Const.s_help_url + "time=", web.url);
+                Assert.Contains("&uid=" + UserData.GetUserId(), web.url);
+            }
+            finally
+            {
+                m_game.Close("WebPageHelp");
+            }
+        }
     }
 }

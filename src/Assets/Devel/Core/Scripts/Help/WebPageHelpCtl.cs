@@ -18,7 +18,7 @@ public class WebPageHelpCtl : WindowBaseCtl
     public override IEnumerator action_open(Hashtable hash_param)
     {
         yield return StartCoroutine(base.action_open(hash_param));
-        int status = (int)hash_param["status"];
+        int status = hash_param.ContainsKey("status") ? (int)hash_param["status"] : (int)HELP_VIEW_STATE.WEB;
         if (status == (int)HELP_VIEW_STATE.WEB) {
             PlayerModel.ClearHelpBubble();
             var sb = new StringBuilder();
