@@ -272,5 +272,227 @@ namespace Game.Tests
                 m_game.Close("Setting");
             }
         }
+
+        // Rate: the gem picture is the largest gem pack not above the served rating reward (svr_login.rating_gem);
+        // rating sends rating_reward_collect with that reward and closes the window.
+        [Fact]
+        public void RateShowsTheRewardAndRatingCollectsIt()
+        {
+            int reward = (int)m_game.Server.GetTable("svr_login")["rating_gem"];
+            GameObject window = m_game.Open("Rate");
+            try
+            {
+                Assert.NotNull(window);
+                int[] packs = { 10, 50, 100, 240, 375, 665, 1600 };
+                int pack = packs.Where(p => reward >= p).DefaultIfEmpty(packs[0]).Max();
+                UISprite gem = window.transform.GetComponentsInChildren<UISprite>(true).First(s => s.name == "gem_icon");
+                Assert.Equal(pack + "gems", gem.spriteName);
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                MsgManager.Broadcast(MsgHelper.Action("Rate", "action_rate_btn"), new Hashtable());
+                PlayerLoop.Run(2f);
+                Dictionary<string, string> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).FirstOrDefault(r => r["command"] == "rating_reward_collect");
+                }
+                Assert.NotNull(sent);
+                Assert.Equal(reward.ToString(), sent["key0"]);
+                Assert.False(Program.IsOpen("Rate_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Rate");
+            }
+        }
+
+        // PostNotice (the alliance wall's own message): it opens empty with send off; an empty message shows its error and
+        // sends nothing; a message goes to the server as al_wall_msg_add and the window closes.
+        [Fact]
+        public void PostNoticeRefusesAnEmptyMessageAndSendsAWrittenOne()
+        {
+            GameObject window = m_game.Open("PostNotice");
+            try
+            {
+                Assert.NotNull(window);
+                Transform[] all_trans = window.GetComponentsInChildren<Transform>(true);
+                Assert.False(all_trans.First(t => t.name == "send_btn").gameObject.activeSelf);
+                Assert.True(all_trans.First(t => t.name == "not_send_btn").gameObject.activeSelf);
+                Assert.Matches(@"^0/\d+$", System.Text.RegularExpressions.Regex.Replace(Label("PostNotice_uiwindow", "bg_root/text_desc"), @"\[[0-9a-fA-F]{6,8}\]|\[-\]", ""));
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                Hashtable empty = new Hashtable();
+                empty.Add("alliance_desc", "   ");
+                MsgManager.Broadcast(MsgHelper.Action("PostNotice", "action_send_btn"), empty);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal((string)Static("document_english.bytes.txt", "doc_err_info")["10201"]["info"], Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                Hashtable written = new Hashtable();
+                written.Add("alliance_desc", "We build.");
+                MsgManager.Broadcast(MsgHelper.Action("PostNotice", "action_send_btn"), written);
+                PlayerLoop.Run(2f);
+                List<Dictionary<string, string>> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).Where(r => r["command"] == "al_wall_msg_add").ToList();
+                }
+                Assert.Single(sent);
+                Assert.Equal("We build.", sent[0]["key0"]);
+                Assert.False(Program.IsOpen("PostNotice_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("PostNotice");
+            }
+        }
+
+        // Mask: without a status its loading picture shows after a second; status 1 keeps it hidden. Each open counts:
+        // the mask stays until as many closes have come.
+        [Fact]
+        public void MaskShowsItsLoadingPictureAfterASecondAndStaysUntilEveryOpenerCloses()
+        {
+            GameObject window = m_game.Open("Mask");
+            try
+            {
+                Assert.NotNull(window);
+                GameObject load = window.GetComponentsInChildren<Transform>(true).First(t => t.name == "ui-load").gameObject;
+                Assert.False(load.activeSelf);
+                PlayerLoop.Run(1.3f);
+                Assert.True(load.activeSelf);
+
+                Hashtable quiet = new Hashtable();
+                quiet.Add("status", 1);
+                m_game.Open("Mask", quiet);
+                PlayerLoop.Run(1.2f);
+                Assert.False(load.activeSelf);
+                m_game.Close("Mask");
+                PlayerLoop.Run(0.2f);
+                Assert.True(Program.IsOpen("Mask_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Mask");
+                PlayerLoop.Run(0.2f);
+            }
+            Assert.False(Program.IsOpen("Mask_uiwindow"));
+        }
+
+        // NotificationSet lists the served push switches (svr_login.apns_switch, one a type from 1, type 7 left out) by
+        // their doc_notification_type names, the served state selected; switching one off sends apns_switch type 0.
+        [Fact]
+        public void NotificationSetListsTheSwitchesAndTurnsOneOff()
+        {
+            JsonArray flags = m_game.Server.GetTable("svr_login")["apns_switch"].AsArray();
+            JsonNode names = Static("document_english.bytes.txt", "doc_notification_type");
+            List<int> types = Enumerable.Range(1, flags.Count - 1).Where(t => t != 7).ToList();
+            GameObject window = m_game.Open("NotificationSet");
+            try
+            {
+                Assert.NotNull(window);
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("notification_list_item") && t.name != "notification_list_item" && t.gameObject.activeInHierarchy).ToList();
+                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text).ToList();
+                // the list makes only the items its view holds
+                Assert.NotEmpty(shown);
+                Assert.Equal(types.Take(shown.Count).Select(t => (string)names[t.ToString()]["name"]), shown);
+
+                int on = types[0];
+                Transform item = items[0];
+                string[] buttons = { "close_btn", "open_text_btn", "open_sound_text_btn" };
+                Transform selected_btn = item.GetComponentsInChildren<Transform>(true).First(t => t.name == buttons[(int)flags[on]]);
+                Assert.NotEqual(0, (int)flags[on]);
+                Assert.True(selected_btn.Find("tab_selected_bg").gameObject.activeSelf);
+
+                List<Dictionary<string, string>> all = m_game.Server.Requests;
+                int before;
+                lock (all)
+                {
+                    before = all.Count;
+                }
+                // the prefab holds each switch four levels under its item (the Ctl reads the type from that item's name)
+                Transform at = item;
+                foreach (string level in new[] { "switch_status_root", "close_root", "close_btn_root", "close_btn" })
+                {
+                    Transform child = new GameObject(level).transform;
+                    child.parent = at;
+                    at = child;
+                }
+                Tap("NotificationSet", at);
+                PlayerLoop.Run(2f);
+                Dictionary<string, string> sent;
+                lock (all)
+                {
+                    sent = all.Skip(before).FirstOrDefault(r => r["command"] == "apns_switch");
+                }
+                Assert.NotNull(sent);
+                Assert.Equal(on.ToString(), sent["key0"]);
+                Assert.Equal("0", sent["key1"]);
+            }
+            finally
+            {
+                m_game.Close("NotificationSet");
+            }
+        }
+
+        // AMeau (the debug start menu over Meau's settings): after login it offers the way back, shows the quick-login uid
+        // kept in the config and which account path the next start takes; its return button closes it.
+        [Fact]
+        public void AMeauShowsTheStartPathFromTheConfig()
+        {
+            GameObject window = m_game.Open("AMeau");
+            try
+            {
+                Assert.NotNull(window);
+                Transform[] all_trans = window.GetComponentsInChildren<Transform>(true);
+                Assert.True(all_trans.First(t => t.name == "return_btn").gameObject.activeSelf);
+                int uid = ConfigUtil.GetIntField(ConfigType.QUICK_LOGIN_KEY);
+                UIInput input = all_trans.First(t => t.name == "login_uid_input").GetComponent<UIInput>();
+                Assert.Equal(uid.ToString(), input.value);
+                string path = ConfigUtil.GetField(ConfigType.IS_ACCOUNT_REPLACE).b ? "当前使用新账号"
+                    : !ConfigUtil.GetField(ConfigType.USE_QUICK_LOGIN).b ? "当前走正常账号流程" : "当前使用UID ：" + uid;
+                Assert.Equal(path, Program.Labels("AMeau_uiwindow").First(l => l.name == "load_status_info_lb").text);
+
+                MsgManager.Broadcast(MsgHelper.Action("AMeau", "action_return_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("AMeau_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AMeau");
+            }
+        }
+
+        // WebPageHelp, opened as a mail's help link opens it (no status: the help page), loads the help address with the
+        // player's base parameters in the UniWebView stand-in.
+        [Fact]
+        public void WebPageHelpLoadsTheHelpPageWithThePlayersParameters()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("WebPageHelp", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WebPageHelp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Help", Label("WebPageHelp_uiwindow", "window_top_root/title_desc"));
+                UniWebView web = GameObject.Find("WebPageHelp_uiwindow").GetComponentInChildren<UniWebView>();
+                Assert.StartsWith(Const.s_help_url + "time=", web.url);
+                Assert.Contains("&uid=" + UserData.GetUserId(), web.url);
+            }
+            finally
+            {
+                m_game.Close("WebPageHelp");
+            }
+        }
     }
 }
