@@ -174,5 +174,99 @@ namespace Game.Tests
                 m_game.Close("Alliance");
             }
         }
+
+        // AllianceCreate's language button opens AllianceSelectLanguage with the languages; an item tapped and confirmed
+        // goes back to AllianceCreate, which shows that language's name.
+        [Fact]
+        public void AllianceSelectLanguageListsTheLanguagesAndItsChoiceShowsInAllianceCreate()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_language_change_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceSelectLanguage_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("alliance_language_item")).ToList();
+                // the list makes the items its panel shows, in the languages' order
+                string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
+                Assert.True(items.Count >= 3);
+                foreach (Transform shown in items)
+                {
+                    int idx = int.Parse(Util.GetParamList(shown.name)[0]);
+                    Assert.Equal(languages[idx], shown.GetComponentsInChildren<UILabel>(true).First(l => l.name == "language_lb").text);
+                }
+
+                Transform item = items.First(t => t.name.StartsWith(Util.AddParam(2)));
+                Hashtable click = new Hashtable();
+                click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceSelectLanguage_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceSelectLanguage");
+                m_game.Close("AllianceCreate");
+            }
+        }
+
+        void JoinTheFirstRecommendedAlliance()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+            PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f);
+            m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
+        }
+
+        void LeaveTheAlliance()
+        {
+            if (UserData.GetAllianceId() != 0)
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+            }
+            m_game.Close("AllianceLeave");
+            m_game.Close("Alliance");
+        }
+
+        // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
+        // members and shows them under their positions, highest position first, then by power.
+        [Fact]
+        public void AllianceMemberShowsTheServedMembersByPositionThenPower()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                GameObject window = m_game.Open("AllianceMember", param);
+                Assert.NotNull(window);
+                PlayerLoop.RunFrames(10);
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("member_title_item") || t.name.EndsWith("member_list_item")).ToList();
+                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>(true)
+                    .First(l => l.name == (t.name.EndsWith("member_title_item") ? "pos_desc" : "name_desc")).text).ToList();
+                System.Console.WriteLine("shown: " + string.Join(", ", shown));
+                Transform leader = items.First(t => t.name.EndsWith("member_title_item"));
+                Assert.Equal("Leader", leader.GetComponentsInChildren<UILabel>(true).First(l => l.name == "pos_desc").text);
+                Assert.Equal("1/1", leader.GetComponentsInChildren<UILabel>(true).First(l => l.name == "population").text);
+                string[] order = { "Leader", "Brenna", "Officer", "Elite", "Corliss", "Veteran", "Member", "Oswin", "Aldric" };
+                Assert.Equal(order.Take(shown.Count), shown);
+                Assert.Equal("Power: 640,000", items.First(t => t.name.EndsWith("member_list_item"))
+                    .GetComponentsInChildren<UILabel>(true).First(l => l.name == "force_desc").text);
+            }
+            finally
+            {
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
     }
 }
