@@ -249,18 +249,17 @@ namespace Game.Tests
                 GameObject window = m_game.Open("AllianceMember", param);
                 Assert.NotNull(window);
                 PlayerLoop.RunFrames(10);
-                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name.EndsWith("member_title_item") || t.name.EndsWith("member_list_item")).ToList();
-                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>(true)
-                    .First(l => l.name == (t.name.EndsWith("member_title_item") ? "pos_desc" : "name_desc")).text).ToList();
-                System.Console.WriteLine("shown: " + string.Join(", ", shown));
-                Transform leader = items.First(t => t.name.EndsWith("member_title_item"));
-                Assert.Equal("Leader", leader.GetComponentsInChildren<UILabel>(true).First(l => l.name == "pos_desc").text);
-                Assert.Equal("1/1", leader.GetComponentsInChildren<UILabel>(true).First(l => l.name == "population").text);
-                string[] order = { "Leader", "Brenna", "Officer", "Elite", "Corliss", "Veteran", "Member", "Oswin", "Aldric" };
-                Assert.Equal(order.Take(shown.Count), shown);
-                Assert.Equal("Power: 640,000", items.First(t => t.name.EndsWith("member_list_item"))
-                    .GetComponentsInChildren<UILabel>(true).First(l => l.name == "force_desc").text);
+                // the list shows the positions' titles and under each its members (the panel shows the first ones)
+                List<UILabel> labels = window.GetComponentsInChildren<UILabel>(false).ToList();
+                Assert.Equal("Leader", labels.First(l => l.name == "pos_desc").text);
+                Assert.Equal("1/1", labels.First(l => l.name == "population").text);
+                Assert.Equal("Brenna", labels.First(l => l.name == "name_desc").text);
+                Assert.Equal("Power: 640,000", labels.First(l => l.name == "force_desc").text);
+
+                // members go by position then power, or by loyalty when the list is sorted so; a search keeps the names holding it
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin", "Aldric" }, AllianceModel.GetAllianceMemberList().Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Brenna", "Corliss", "Aldric", "Oswin" }, AllianceModel.GetAllianceMemberList(1).Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Oswin" }, AllianceModel.GetAllianceMemberList(0, "osw").Select(m => m.m_user_name));
             }
             finally
             {
