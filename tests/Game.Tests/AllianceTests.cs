@@ -214,25 +214,28 @@ namespace Game.Tests
             }
         }
 
+        // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)...
         void JoinTheFirstRecommendedAlliance()
         {
             m_game.Open("AllianceRecommend", new Hashtable());
             MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
-            PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f);
-            m_game.Close("Alliance");
-            m_game.Close("AllianceRecommend");
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
         }
 
+        // ...and leave through AllianceLeave's confirm
         void LeaveTheAlliance()
         {
             if (UserData.GetAllianceId() != 0)
             {
+                m_game.Open("AllianceLeave", new Hashtable());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
                 PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
             }
             m_game.Close("AllianceLeave");
             m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
         }
 
         // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
