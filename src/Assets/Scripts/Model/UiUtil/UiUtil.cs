@@ -331,19 +331,9 @@ public class UiUtil
 	public static void SetBackgroundHeight(Transform content, Transform bg, Enum align, float padding)
 	{
 		if (!AlignEnum.TOP.Equals(align))
-		{
 			SetBackgroundHeight(content, bg, padding / 2f);
-			return;
-		}
-		if (content == null || bg == null || bg.parent == null)
-			return;
-		UIWidget bg_widget = bg.GetComponent<UIWidget>();
-		if (bg_widget == null)
-			return;
-		Bounds c = NGUIMath.CalculateRelativeWidgetBounds(bg.parent, content);
-		bg_widget.height = Mathf.RoundToInt(c.size.y + padding);
-		Bounds b = GetBounds(bg.parent, bg, false);
-		bg.localPosition += new Vector3(0f, c.max.y - b.max.y, 0f);
+		else
+			SetBackgroundHeight(content, bg, 0f, padding);
 	}
 
 	// 背景宽度包住内容：内容宽度 + 左右各 padding + extra（加在右边）
