@@ -21,7 +21,7 @@ public class BuildingBaseCtl : WindowBaseCtl {
     /// </summary>
     public override IEnumerator action_open(Hashtable map)
     {
-        if (map.Contains("building_pos"))
+        if (map.Contains("building_pos") && (int)map["building_pos"] >= 0)
         {
             int building_pos = (int)map["building_pos"];
             m_building_detail = BuildingModel.GetBuildingDetailByPos(building_pos);
