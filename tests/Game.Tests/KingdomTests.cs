@@ -45,5 +45,270 @@ namespace Game.Tests
                 m_game.Close("Error");
             }
         }
+    
+
+        // the labels of an open window, hidden parts included (the views switch tabs the placeholders don't hold)
+        static UILabel[] AllLabels(string window, string name)
+        {
+            GameObject go = GameObject.Find(window);
+            return go == null ? new UILabel[0] : go.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).ToArray();
+        }
+
+        static string Label(string window, string name)
+        {
+            UILabel label = AllLabels(window, name).FirstOrDefault();
+            return label == null ? null : label.text;
+        }
+
+        static string[] Labels(string window, string name)
+        {
+            return AllLabels(window, name).Where(l => l.text != "").Select(l => l.text).ToArray();
+        }
+
+        static GameObject Part(string window, string path)
+        {
+            GameObject go = GameObject.Find(window);
+            Transform t = go == null ? null : go.transform.Find(path);
+            return t == null ? null : t.gameObject;
+        }
+
+        bool Asked(string command)
+        {
+            lock (m_game.Server.Requests)
+            {
+                return m_game.Server.Requests.Any(r => r["command"] == command);
+            }
+        }
+
+        // The world map's throne tile opens ManorMain (no parameters): it asks for the throne's detail and shows its king.
+        GameObject OpenManorMain()
+        {
+            lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+            GameObject go = m_game.Open("ManorMain", null);
+            Assert.True(PlayerLoop.RunUntil(() => Label("ManorMain_uiwindow", "window_title_desc") == "Throne of Aldmere", 10f));
+            return go;
+        }
+
+        void CloseManor()
+        {
+            foreach (string w in new[] { "ManorRank", "ManorBonus", "ManorTitle", "ManorTax", "ManorMain", "Error" })
+            {
+                m_game.Close(w);
+            }
+        }
+
+        [Fact]
+        public void ManorMainShowsTheThroneItsKingAndHisAlliance()
+        {
+            try
+            {
+                Assert.NotNull(OpenManorMain());
+                Assert.True(Asked("get_throne_info"));
+                Assert.Equal("(CRW)Godfrey", Label("ManorMain_uiwindow", "player_name_desc"));
+                Assert.Equal("Alliance: (CRW)Crown Guard", Label("ManorMain_uiwindow", "desc"));
+                // the king's city 1300320 is x 130, y 320 of kingdom 1
+                Assert.Equal("Kingdom #1 X:130 Y:320", Label("ManorMain_uiwindow", "kingdom_location_desc"));
+                // the player (no alliance) is not of the holding alliance
+                Assert.Equal("The throne belongs to another alliance.", Label("ManorMain_uiwindow", "tip_desc"));
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's rank item opens ManorRank: the alliances that held the throne, longest first, the holder's running time counted.
+        [Fact]
+        public void ManorRankSortsTheHoldersByTheirTimeOnTheThrone()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_rank_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ManorRank_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                // Crown Guard holds it now (3600 s before, since 1796900000), Sea Wolves held it 7200 s, Oak Riders 5400 s
+                Assert.Equal(new[] { "Crown Guard", "Sea Wolves", "Oak Riders" }, ManorModel.GetManorRankList().Select(r => r.m_al_name).ToArray());
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's tax item opens ManorTax: the three rates of game_throne_tax, the throne's current one; only the king may change it.
+        [Fact]
+        public void ManorTaxShowsTheRatesAndOnlyTheKingMayChooseOne()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_tax_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_level_desc") != null, 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "5%", "10%", "20%" }, Labels("ManorTax_uiwindow", "tex_desc"));
+                Assert.Equal("Current tax: 10%", Label("ManorTax_uiwindow", "tex_level_desc"));
+                Assert.Equal("Only the king can set the tax.", Label("ManorTax_uiwindow", "tex_tips_desc"));
+                Assert.True(Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/1_tex_item/cant_select_sp").activeSelf);
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's bonus item opens ManorBonus with the throne's buffs.
+        [Fact]
+        public void ManorBonusShowsTheThronesBuffs()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_bonus_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
+                Assert.Equal(new[] { "+10%", "+5%" }, Labels("ManorBonus_uiwindow", "buff_num"));
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's loyal and traitor items open ManorTitle on the titles of their side (not the king's), with their holders.
+        [Fact]
+        public void ManorTitleListsTheTitlesOfEachSide()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_loyola_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ManorTitle_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal(new[] { 7001, 7002 }, ManorModel.GetTitleList((int)ManorTitleType.Loyola).Select(t => t.m_id).ToArray());
+                Assert.Equal(new[] { 7003, 7004 }, ManorModel.GetTitleList((int)ManorTitleType.Traitor).Select(t => t.m_id).ToArray());
+                Assert.Equal("Aldric", ManorModel.GetTitle(7001).m_occupy_player_name);
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // The world map's title button on a player's city opens ManorAwardTitle on the honor page (page 0) for that player.
+        [Fact]
+        public void ManorAwardTitleListsTheTitlesAndWhoHoldsThem()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("uid", 1001);
+            param.Add("page_state", 0);
+            try
+            {
+                OpenManorMain();
+                m_game.Close("ManorMain");
+                m_game.Open("ManorAwardTitle", param);
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item") != null, 10f));
+                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item"));
+                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item").transform;
+                Assert.Equal("Duke", duke.Find("dismiss_status/honor_name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Aldric", duke.Find("dismiss_status/player_name_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("ManorAwardTitle");
+                CloseManor();
+            }
+        }
+
+        // The world map's capture button on a city opens Prison: it asks for that city's prison and lists the dragons held there.
+        [Fact]
+        public void PrisonListsTheDragonsACityHolds()
+        {
+            MapTileBase tile = new MapTileBase();
+            tile.m_owner_id = 7004;
+            tile.m_owner_name = "Ingrid";
+            tile.m_alliance_id = 7003;
+            tile.m_alliance_nick_name = "SEA";
+            tile.m_tile_id = 1300320;
+            tile.m_server_id = 1;
+            Hashtable param = new Hashtable();
+            param.Add("map_tile_base", tile);
+            try
+            {
+                m_game.Open("Prison", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Prison_uiwindow", "prison_tips_desc") != null, 10f));
+                Assert.True(Asked("prison_info"));
+                Assert.Equal("Dragons held by (SEA)Ingrid", Label("Prison_uiwindow", "prison_tips_desc"));
+                string[] dragons = Labels("Prison_uiwindow", "hero_name_level_desc");
+                Assert.Equal(2, dragons.Length);
+                Assert.Contains("Ashwing Lv.7", dragons);
+                Assert.Contains("Frostfang Lv.4", dragons);
+                // an owner of another kingdom shows with it
+                Assert.Contains("#2 Osric", Labels("Prison_uiwindow", "owner_desc"));
+            }
+            finally
+            {
+                m_game.Close("Prison");
+            }
+        }
+
+        // The world map's reinforce button opens Consulate on its page; the player's city has no embassy, so it says so and closes.
+        [Fact]
+        public void ConsulateWithoutAnEmbassySaysSoAndCloses()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Consulate", "action_open"), param);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Build an Embassy first.", Label("Error_uiwindow", "normal_desc"));
+                Assert.False(Program.IsOpen("Consulate_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("Consulate");
+            }
+        }
+
+        // Main's idol guide button opens MapManorGuide with the idols' and the kingdom's throne pictures.
+        [Fact]
+        public void MapManorGuideOpensFromMain()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_manor_idol_guide_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapManorGuide_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                foreach (string part in new[] { "P1/img", "P2/img", "P3/img", "V1/img" })
+                {
+                    Assert.NotNull(Part("MapManorGuide_uiwindow", part));
+                }
+            }
+            finally
+            {
+                m_game.Close("MapManorGuide");
+            }
+        }
+
+        // The kingdom event's history button opens KVKEventHistory: it asks for the history; none is served, so it says there is none.
+        [Fact]
+        public void KVKEventHistoryWithNoPastEventsShowsNone()
+        {
+            try
+            {
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                m_game.Open("KVKEventHistory", null);
+                Assert.True(PlayerLoop.RunUntil(() => Asked("kvk_event_history_info_get"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.True(Part("KVKEventHistory_uiwindow", "history_tab_status/have_no_history_status").activeSelf);
+                Assert.False(Part("KVKEventHistory_uiwindow", "history_tab_status/history_list_panel").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("KVKEventHistory");
+            }
+        }
     }
 }
