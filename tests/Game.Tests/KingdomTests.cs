@@ -310,5 +310,91 @@ namespace Game.Tests
                 m_game.Close("KVKEventHistory");
             }
         }
+    
+
+        // what the building pop's function button sends for the building at a position
+        static Hashtable Function(int pos)
+        {
+            Hashtable param = new Hashtable();
+            param.Add("building_pos", pos);
+            param.Add("function_idx", 1);
+            return param;
+        }
+
+        // The jail (position 59) lists the dragons held in the city (svr_city_list's prison).
+        [Fact]
+        public void JailListsTheCapturedDragons()
+        {
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
+                Assert.Equal("Jail", Label("Jail_uiwindow", "title_desc"));
+                Assert.Equal("3", Label("Jail_uiwindow", "level_desc"));
+                Transform item = Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform;
+                Assert.Equal("Cinderjaw Lv.9", item.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("(SEA)Ingrid", item.Find("player_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("Jail");
+            }
+        }
+
+        // A captured dragon's execute button asks in JailExecutePop; its right button sends dragon_kill, which takes the dragon out of the jail.
+        [Fact]
+        public void JailExecutePopAsksThenPutsTheDragonToDeath()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
+                Hashtable click = new Hashtable();
+                click.Add("button", Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("Jail", "action__d_capture_list_item"), click);
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("Jail", "action_execute_hero_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("JailExecutePop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Put this dragon to death?", Label("JailExecutePop_uiwindow", "other_desc"));
+                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => Part("JailExecutePop_uiwindow", b + "/desc").GetComponent<UILabel>().text).ToArray());
+
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                MsgManager.Broadcast(MsgHelper.Action("JailExecutePop", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Asked("dragon_kill"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("JailExecutePop_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Close("JailExecutePop");
+                m_game.Close("Jail");
+                // the next answer brings the prisoner back to the client
+                MdNetParam login = new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false);
+                NetProtocol.AsyncRequest(login);
+                PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 1, 10f);
+            }
+        }
+
+        // The altar (position 42, level 2) shows the boosts an execution would give at its level (game_building 42's b3), none running.
+        [Fact]
+        public void AltarShowsItsBoostsAtItsLevel()
+        {
+            try
+            {
+                m_game.Open("Altar", Function(42));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
+                Assert.Equal("Altar", Label("Altar_uiwindow", "title_desc"));
+                Assert.Equal("2", Label("Altar_uiwindow", "level_desc"));
+                Assert.Equal(new[] { "+2%", "+1%" }, Labels("Altar_uiwindow", "buff_num_desc"));
+                Assert.True(Part("Altar_uiwindow", "unactive_tab_status").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("Altar");
+            }
+        }
     }
 }
