@@ -396,5 +396,54 @@ namespace Game.Tests
                 m_game.Close("Altar");
             }
         }
+    
+
+        // Rank lists each ranking's champion (svr_player_champion); its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
+        [Fact]
+        public void RankListsTheChampionOfEachRanking()
+        {
+            try
+            {
+                m_game.Open("Rank", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                Assert.Equal(new[] { "Power", "Kills" }, Labels("Rank_uiwindow", "kingdom_list_type"));
+                Assert.Equal(new[] { "2,500,000", "18,000" }, Labels("Rank_uiwindow", "kingdom_list_points"));
+                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Labels("Rank_uiwindow", "kingdom_list_rank"));
+
+                MsgManager.Broadcast(MsgHelper.Action("Rank", "action_alliance_group_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
+                Assert.Equal(new[] { "Alliance Power" }, Labels("Rank_uiwindow", "alliance_list_type"));
+                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Labels("Rank_uiwindow", "alliance_list_rank"));
+            }
+            finally
+            {
+                m_game.Close("Rank");
+            }
+        }
+
+        // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile.
+        [Fact]
+        public void ManorOccupyShowsTheThronesGarrison()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("tile_id", 2500600);
+            try
+            {
+                OpenManorMain();
+                m_game.Close("ManorMain");
+                m_game.Open("ManorOccupy", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorOccupy_uiwindow", "target_crood_desc") != null, 10f));
+                Assert.Equal("Throne Garrison", Label("ManorOccupy_uiwindow", "window_title_desc"));
+                // the throne stands at tile 2500600 of the map's kingdom
+                Assert.Equal("Kingdom #1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
+                // nobody garrisons it
+                Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("ManorOccupy");
+                CloseManor();
+            }
+        }
     }
 }

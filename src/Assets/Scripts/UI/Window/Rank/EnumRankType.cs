@@ -1,6 +1,6 @@
 // Rank lists of the rank window
 public enum EnumRankType
 {
-	AllianceForce = 0,
+	AllianceForce = 100,
 	KingdomKill = 1,
 }
