@@ -445,5 +445,37 @@ namespace Game.Tests
                 CloseManor();
             }
         }
+    
+
+        // When the player is the king, ManorTax lets him choose a rate: the first one sends throne_tax_set with level 1 and shows 5 %.
+        [Fact]
+        public void TheKingSetsTheTax()
+        {
+            System.Text.Json.Nodes.JsonNode throne = m_game.Server.GetTable("svr_throne_detail_info");
+            System.Text.Json.Nodes.JsonNode mine = throne.DeepClone();
+            mine["2500600"]["owner"]["uid"] = 1001;
+            mine["2500600"]["owner"]["name"] = "Aldric";
+            m_game.Server.PutTable("svr_throne_detail_info", mine);
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_tax_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_tips_desc") == "Choose the tax the kingdom pays you.", 10f));
+                Assert.Equal("Current tax: 10%", Label("ManorTax_uiwindow", "tex_level_desc"));
+                Hashtable click = new Hashtable();
+                click.Add("button", Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/0_tex_item/select_box_btn").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorTax", "action_select_box_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_level_desc") == "Current tax: 5%", 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Equal("1", m_game.Server.Requests.Last(r => r["command"] == "throne_tax_set")["key0"]);
+                }
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_throne_detail_info", throne);
+                CloseManor();
+            }
+        }
     }
 }
