@@ -1,5 +1,5 @@
-// Stand-in for Prime31's Google Cloud Messaging plugin: there is no push service here, so a registration
-// always ends in registrationFailedEvent and no notification is ever pending.
+// Stand-in for Prime31's Google Cloud Messaging plugin: there is no push service here; a registration gets a
+// registration id made on this machine (registrationSucceededEvent), and no notification is ever pending.
 using System;
 
 namespace Prime31
@@ -9,10 +9,10 @@ namespace Prime31
 		public static event Action<string> registrationSucceededEvent;
 		public static event Action<string> registrationFailedEvent;
 
-		internal static void RaiseRegistrationFailed(string error)
+		internal static void RaiseRegistrationSucceeded(string registrationId)
 		{
-			if (registrationFailedEvent != null)
-				registrationFailedEvent(error);
+			if (registrationSucceededEvent != null)
+				registrationSucceededEvent(registrationId);
 		}
 	}
 
@@ -29,7 +29,7 @@ namespace Prime31
 
 		public static void register(string gcmSenderId)
 		{
-			GoogleCloudMessagingManager.RaiseRegistrationFailed("SERVICE_NOT_AVAILABLE");
+			GoogleCloudMessagingManager.RaiseRegistrationSucceeded(gcmSenderId + ":" + Guid.NewGuid().ToString("N"));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -65,6 +66,29 @@ namespace Game.Tests
                 Assert.Contains("|did=" + Util.GetDeviceId() + "|", report);
             }
             Assert.True(m_game.WaitForMain());
+        }
+
+        [Fact]
+        public void TheLoginWritesTheServedAssetsAndAMissingOneIsFetchedAgain()
+        {
+            string file = AssetUpdateManager.GetAssetFullName("base", "main.lua");
+            byte[] served = File.ReadAllBytes(Path.Combine(m_game.Server.DataDir, "packages", "base", "main.lua"));
+            Assert.Equal(served, File.ReadAllBytes(file));
+            File.Delete(file);
+            Assert.False(AssetUpdateManager.IsAssetDownloaded("base", "main.lua", true));
+            Assert.True(PlayerLoop.RunUntil(() => AssetUpdateManager.IsAssetDownloaded("base", "main.lua"), 30f));
+            Assert.Equal(served, File.ReadAllBytes(file));
+        }
+
+        [Fact]
+        public void TheLoadedGameSendsItsPushTokenToTheServer()
+        {
+            // at load_over NotificationCtl registers for pushes and hands the registration id to the server
+            Assert.True(PlayerLoop.RunUntil(() => NotificationCtl.Token != string.Empty, 30f));
+            lock (m_game.Server.Requests)
+            {
+                Assert.Contains(m_game.Server.Requests, r => r["command"] == "apns_token" && r["key0"] == NotificationCtl.Token);
+            }
         }
     }
 }

@@ -502,6 +502,8 @@ public class LoginCtl : WindowBaseCtl {
         UserLinkerModel.Init();
 
         ThemeEventModel.Init();
+
+        NotificationCtl.Init();
     }
 
     /// <summary>
