@@ -172,6 +172,16 @@ namespace Game.Tests
         }
 
         // what the view wrote in a label (a placeholder prefab may hold it in a node a tab hid)
+        // The node at a path of names under t, among its existing children (no placeholder made), or null.
+        static Transform Child(Transform t, string path)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                t = t == null ? null : Enumerable.Range(0, t.childCount).Select(t.GetChild).FirstOrDefault(c => c.name == name);
+            }
+            return t;
+        }
+
         static IEnumerable<UILabel> AllLabels(string window)
         {
             return GameObject.Find(window).GetComponentsInChildren<UILabel>(true);
@@ -281,12 +291,13 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ReportDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                // each side's troops: the defender's 20 survivors of 60, the attacker's 80 of 100, and who killed how many
+                // each side's troops, the player's own attack first: the attacker's 80 survivors of 100, the defender's
+                // 20 of 60, and who killed how many
                 List<UILabel> detail = AllLabels("ReportDetail_uiwindow").ToList();
-                Assert.Equal(new[] { "Defender: Bertram", "Attacker: Aldric" }, detail.Where(l => l.name == "attkers_title_user").Select(l => l.text));
-                Assert.Equal(new[] { "20", "80" }, detail.Where(l => l.name == "attacker_survived").Select(l => l.text));
+                Assert.Equal(new[] { "Attacker: Aldric", "Defender: Bertram" }, detail.Where(l => l.name == "attkers_title_user").Select(l => l.text));
+                Assert.Equal(new[] { "80", "20" }, detail.Where(l => l.name == "attacker_survived").Select(l => l.text));
                 Assert.Equal("Swordsman", detail.First(l => l.name == "attacker_name").text);
-                Assert.Equal(new[] { "20", "40", "0" }, detail.Where(l => l.name == "title_desc").Select(l => l.text));
+                Assert.Equal(new[] { "40", "0", "20" }, detail.Where(l => l.name == "title_desc").Select(l => l.text));
                 m_game.Close("ReportDetail");
 
                 MsgManager.Broadcast(MsgHelper.Action("Report", "action_bonus_detail_btn"), new Hashtable());
@@ -295,9 +306,26 @@ namespace Game.Tests
                 // the bonus page of one's own report (not an alliance one): the normal page with its mail button,
                 // and a bonus row pair for the one troop category the report's troop_buff holds
                 Transform bonus = GameObject.Find("ReportBonus_uiwindow").transform;
-                Assert.True(bonus.Find("normal_root").gameObject.activeSelf);
-                Assert.True(bonus.Find("normal_root/mail_btn").gameObject.activeSelf);
-                Assert.Contains(bonus.GetComponentsInChildren<Transform>(true), t => t.name == "report_bonus_detail_item");
+                Assert.True(bonus.Find("report_bonus_page/normal_root/mail_btn").gameObject.activeInHierarchy);
+                Assert.False(bonus.Find("report_bonus_page/alliance_root").gameObject.activeSelf);
+                // scrolled down to it, the row marks where the sides' research bonuses differ (attack 20 to 5, defence
+                // 0 to 15) and shows "-" where they are equal (life 10, the dragon, equipment and other bonuses)
+                UIDraggableCamera list = bonus.GetComponentsInChildren<UIDraggableCamera>(true).Single();
+                list.Press(true);
+                Transform row = null;
+                for (int i = 0; i < 10 && row == null; i++)
+                {
+                    list.Drag(new Vector2(0, 40));
+                    PlayerLoop.RunFrames(3);
+                    row = bonus.GetComponentsInChildren<Transform>(false).SingleOrDefault(t => t.name == "report_bonus_detail_item" && Child(t, "attack_root") != null);
+                }
+                Assert.NotNull(row);
+                list.Press(false);
+                Assert.Equal(new[] { "attack_root", "defense_root" }, new[] { "attack_root", "life_root", "defense_root" }
+                    .Where(pos => Child(row, pos + "/0_slot_root/icon_status") != null));
+                Assert.Equal("-", Child(row, "life_root/0_slot_root/lb_status/lb").GetComponent<UILabel>().text);
+                Assert.All(new[] { "attack_root", "life_root", "defense_root" }, pos => Assert.Equal(new[] { "-", "-", "-" },
+                    new[] { 1, 2, 3 }.Select(c => Child(row, pos + "/" + c + "_slot_root/lb_status/lb").GetComponent<UILabel>().text)));
                 m_game.Close("ReportBonus");
                 m_game.Close("Report");
             }

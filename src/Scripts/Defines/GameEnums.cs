@@ -451,7 +451,6 @@ public enum TROOP_BUFF_CATEGORY
   dragon = 1,
   equipment = 2,
   others = 3,
-  MAX = 4,
 }
 
 public enum TROOP_CATEGORY

@@ -1,7 +1,8 @@
-// Report categories (ReportDetail.m_category)
+// Report categories (ReportDetail.m_category, as REPORT_CATEGORY: the player's own attack, the attack on him);
+// Aid is the troop category of the wall's traps a report lists (as ETroopType.TROOP_CITYWALL)
 public enum Category
 {
-	Attack = 0,
-	Aid = 1,
+	Attack = 1,
+	Aid = 5,
 	Defence = 2,
 }

@@ -3822,7 +3822,7 @@ public class ReportModel
     private static List<ReportAttackCategoryBuff> ParseCategoryDetailBuff(JSONObject buff_json)
     {
         List<ReportAttackCategoryBuff> category_detail_buff_list = new List<ReportAttackCategoryBuff>();
-        for (int i = 0; i < (int)TROOP_BUFF_CATEGORY.MAX; ++i)
+        for (int i = 0; i < Enum.GetValues(typeof(TROOP_BUFF_CATEGORY)).Length; ++i)
         {
             ReportAttackCategoryBuff category_detail_buff = new ReportAttackCategoryBuff();
             string category_string = ((TROOP_BUFF_CATEGORY)i).ToString();
