@@ -95,6 +95,105 @@ namespace Game.Tests
             }
         }
 
+        // The promotion the server serves for a while (op_iap_promote, as the game asks it with getdata iap_promote):
+        // one themed package of 2,500 gems (the store's 240-gem product) with 250 gems, two 1-hour speed-ups and five
+        // food packs on top.
+        internal const string c_promote = @"{ ""promote"": { ""promote_theme"": { ""instant_id"": 2001, ""starttime"": 1700000000,
+            ""endtime"": 2000000000, ""ui_useful"": [], ""project_list"": [ { ""project_id"": 2002, ""ui_style"": ""default"",
+            ""gems"": 2500, ""flag"": 0, ""starttime"": 1700000000, ""endtime"": 2000000000,
+            ""localization"": { ""1"": { ""name"": ""Lord's Chest"", ""desc"": ""Gems, speed-ups and food."" } },
+            ""bonus"": [ [1, 0, 250, 0, 1], [0, 3, 2, 0, 50], [0, 6, 5, 0, 20] ] } ] } } }";
+
+        // Serves the promotion (or none) and asks for it as the game's refresh does, until the game holds it.
+        void ServePromote(bool on)
+        {
+            m_game.Server.PutTable("op_iap_promote", System.Text.Json.Nodes.JsonNode.Parse(on ? c_promote : @"{ ""promote"": {} }"));
+            NetProtocol.AsyncRequest(IapPromoteModel.RequestIapPromote());
+            Assert.True(PlayerLoop.RunUntil(() => IapPromoteModel.HasIapPromote() == on, 10f));
+        }
+
+        static string[] BonusNames(string plugin, string label)
+        {
+            return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == label).Select(l => l.text).ToArray();
+        }
+
+        // The Iap list's promotion entry, its "more" button: IapMoreInformation shows the package's price and bonus; a
+        // purchase the store answers unpaid sends nothing to the server and leaves the window open.
+        [Fact]
+        public void IapMoreInformationShowsThePromotionAndAnUnpaidPurchaseSendsNothing()
+        {
+            ServePromote(true);
+            RuntimePlatform platform = Application.platform;
+            try
+            {
+                OpenMoreInformation();
+                Assert.Equal("$19.99", Label("IapMoreInformation", "buy_btn_desc"));
+                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack" }, BonusNames("IapMoreInformation", "iap_onsale_name_lb"));
+
+                Application.platform = RuntimePlatform.Android;
+                int before;
+                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("IapMoreInformation", "action_buy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => IapPurchase.GetLastErrorCode() == 10110, 5f));
+                PlayerLoop.RunFrames(10);
+                lock (m_game.Server.Requests)
+                    Assert.DoesNotContain(m_game.Server.Requests.Skip(before), r => r["command"].Contains("recharge"));
+                Assert.True(Program.IsOpen("IapMoreInformation_uiwindow"));
+                Assert.False(Program.IsOpen("IapPurchaseSuccess_uiwindow"));
+            }
+            finally
+            {
+                Application.platform = platform;
+                m_game.Close("IapMoreInformation");
+                m_game.Close("Iap");
+                ServePromote(false);
+            }
+        }
+
+        // A paid purchase of the promotion goes to the server stand-in's check; once it answers, IapPurchaseSuccess
+        // shows what the package brought.
+        [Fact]
+        public void APaidPromotionOpensIapPurchaseSuccessWithItsBonus()
+        {
+            ServePromote(true);
+            RuntimePlatform platform = Application.platform;
+            try
+            {
+                OpenMoreInformation();
+                Application.platform = RuntimePlatform.Android;
+                GoogleIAB.TestOnlySetPaid(true);
+                int before;
+                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("IapMoreInformation", "action_buy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("IapPurchaseSuccess_uiwindow"), 10f), "code " + IapPurchase.GetLastErrorCode());
+                PlayerLoop.RunFrames(5);
+                lock (m_game.Server.Requests)
+                    Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "gem_recharge");
+                Assert.False(Program.IsOpen("IapMoreInformation_uiwindow"));
+                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack" }, BonusNames("IapPurchaseSuccess", "iap_onsale_name_desc"));
+            }
+            finally
+            {
+                GoogleIAB.TestOnlySetPaid(false);
+                Application.platform = platform;
+                m_game.Close("IapPurchaseSuccess");
+                m_game.Close("IapMoreInformation");
+                m_game.Close("Iap");
+                ServePromote(false);
+            }
+        }
+
+        // The Iap list's entry of the served promotion (named after its instance and project), its "more" button.
+        void OpenMoreInformation()
+        {
+            OpenIap();
+            Transform promote = GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true)
+                .First(t => t.name.StartsWith("2001#2002#") && t.name.EndsWith("theme_item"));
+            MsgManager.Broadcast(MsgHelper.Action("Iap", "action_more_btn"), new Hashtable { { "button", promote.Find("default_more_btn") } });
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("IapMoreInformation_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+        }
+
         // as the quest page's VIP entry opens it
         [Fact]
         public void VipShowsTheServedVipLevel()
