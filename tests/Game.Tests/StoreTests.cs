@@ -194,6 +194,34 @@ namespace Game.Tests
             PlayerLoop.RunFrames(5);
         }
 
+        // At the last level of the VIP stage (level 3), the VIP page's unlock button offers the level's unlock item
+        // (game_vip_new): the player has none, so it costs its price in gems; buying and using it asks the server.
+        [Fact]
+        public void UnlockVipStagePopOffersTheLevelsUnlockItemAtItsPrice()
+        {
+            m_game.Open("VIP", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("VIP", "action_main_page_unlock_vip_stage_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("UnlockVipStagePop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("VIP Stage Key", Label("UnlockVipStagePop", "name_desc"));
+                Assert.Equal("1000", Label("UnlockVipStagePop", "gems_cost_lb"));
+                Assert.Null(Label("UnlockVipStagePop", "own_num_lb"));   // the player has none
+                int before;
+                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("UnlockVipStagePop", "action_buy_and_use_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("UnlockVipStagePop_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                    Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "unlock_vip_stage" && r["key0"] == "2001" && r["key1"] == "1000");
+            }
+            finally
+            {
+                m_game.Close("UnlockVipStagePop");
+                m_game.Close("VIP");
+            }
+        }
+
         // as the quest page's VIP entry opens it
         [Fact]
         public void VipShowsTheServedVipLevel()
