@@ -383,6 +383,54 @@ namespace Game.Tests
             }
         }
 
+        // The player's own march (svr_action_list: 100 troops attacking Bertram's city, some 19 minutes to go): its
+        // position button in the March list moves to the world map and opens TroopPop, the owner's page with its
+        // detail, speed-up and cancel buttons; cancelling asks for the recall item, and the recall goes to the server.
+        [Fact]
+        public void AnOwnMarchsPositionOpensTroopPopOnTheWorldMap()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9101"": {
+                ""basic"": [9101, 1001, 1250251, 0, 1002, 1250260, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": [""Aldric"", ""Aldric's Keep"", """", """"], ""target"": [""Bertram"", ""Bertram's Hold"", """", """"] },
+                ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
+            Reload();
+            try
+            {
+                GameObject march = m_game.Open("March", new Hashtable());   // as Main's march button
+                Transform item = Descendants(march.transform).First(t => t.name == "9101#12#march_item");
+                // the item's position button, three levels under it (as MarchCtl climbs back to the item)
+                Transform button = item.Find("location_root/location_status/march_list_pos_btn");
+                MsgManager.Broadcast(MsgHelper.Action("March", "action_march_list_pos_btn"), Param("button", button));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 30f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("WorldMap", SceneManager.GetCurScene());
+                GameObject pop = GameObject.Find("TroopPop_uiwindow");
+                Assert.True(Node(pop, "self_page").gameObject.activeSelf);
+                Assert.False(Node(pop, "other_page").gameObject.activeSelf);
+                Assert.Equal(new[] { true, true, true, false }, new[] { "detail_btn", "speed_up_btn", "cancel_btn", "not_cancel_btn" }
+                    .Select(b => Node(pop, "self_page/btn_root/" + b).gameObject.activeSelf));
+                Assert.StartsWith("00:1", Text(pop, "self_page/progress_bar/process_val_desc"));   // some 19 minutes to go
+
+                MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_cancel_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeUnlockEquipGride_uiwindow"), 10f));
+                m_game.Close("ForgeUnlockEquipGride");
+                // the recall item's use calls back the march's recall
+                var recall = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_recall_use_gem_succ_callback"), Param("action_id", 9101L)));
+                Assert.Equal(new[] { "9101", "306" }, new[] { "key0", "key1" }.Select(k => recall.Single(r => r.Key == "action_recall").Value[k]));
+            }
+            finally
+            {
+                m_game.Close("TroopPop");
+                m_game.Close("March");
+                m_game.Server.PutTable("svr_action_list", actions);
+                MdUtil.SwitchToMainScene();
+                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+                Reload();
+            }
+        }
+
         // The served tables reach the game with a request's answer: the game reloads and logs in again.
         void Reload()
         {
