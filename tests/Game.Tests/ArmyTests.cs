@@ -333,6 +333,37 @@ namespace Game.Tests
             }
         }
 
+        // Bertram's attack on the player's city (svr_p_action_list: 100 troops, some 19 minutes away): the watchtower
+        // counts it and lists it; at level 3 it tells where the march goes but not who sends it, when it arrives or
+        // how many come (those show from levels 7, 5 and 11).
+        [Fact]
+        public void GuardTowerListsAnIncomingAttackAsFarAsItsLevelSees()
+        {
+            System.Text.Json.Nodes.JsonNode incoming = m_game.Server.GetTable("svr_p_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_p_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9201"": {
+                ""basic"": [9201, 1002, 1250260, 0, 1001, 1250251, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": [""Bertram"", ""Bertram's Hold"", """", """"], ""target"": [""Aldric"", ""Aldric's Keep"", """", """"] },
+                ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
+            Reload();
+            GameObject window = m_game.Open("GuardTower", Param("building_pos", 39, "function_idx", 0));
+            try
+            {
+                Assert.Equal("1", Text(window, "in_coming_num_desc"));
+                Transform item = Descendants(window.transform).Single(t => t.name == "9201#incoming_attack_list_item");
+                Assert.Equal("K:1 X:125 Y:251", Text(item.gameObject, "from_info/item_to_xy_desc"));   // the player's city
+                Assert.Equal(new[] { "Unknown Lord", "Unknown", "Unknown", "Unknown" },
+                    new[] { "source_name", "alliance_info/desc", "arrival_info/desc", "troops_info/desc" }.Select(p => Text(item.gameObject, p)));
+            }
+            finally
+            {
+                m_game.Close("GuardTower");
+                if (incoming == null) incoming = new System.Text.Json.Nodes.JsonObject();
+                m_game.Server.PutTable("svr_p_action_list", incoming);
+                Reload();
+            }
+        }
+
         // One troop queue for all camps: while 50 riders train in the stables, the stables' Train shows them, a rider's
         // training offers the speed-up (TroopTrainingPop), a swordsman's is refused, and the training can be cancelled.
         [Fact]
