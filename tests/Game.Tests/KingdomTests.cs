@@ -435,7 +435,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Label("ManorOccupy_uiwindow", "target_crood_desc") != null, 10f));
                 Assert.Equal("Throne Garrison", Label("ManorOccupy_uiwindow", "window_title_desc"));
                 // the throne stands at tile 2500600 of the map's kingdom
-                Assert.Equal("Kingdom #1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
+                Assert.Equal("K:1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
                 // nobody garrisons it
                 Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
             }
