@@ -477,5 +477,49 @@ namespace Game.Tests
                 CloseManor();
             }
         }
+    
+
+        // ManorAwardTitle for a lord who holds a title: entitling him again says he holds one; dismissing his title sends
+        // throne_dismiss_title and the title is free again.
+        [Fact]
+        public void ManorAwardTitleGivesOneTitleALordAndDismissesIt()
+        {
+            System.Text.Json.Nodes.JsonNode titles = m_game.Server.GetTable("svr_all_title_info");
+            Hashtable param = new Hashtable();
+            param.Add("uid", 1001);
+            param.Add("page_state", 0);
+            try
+            {
+                m_game.Open("ManorAwardTitle", param);
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item") != null, 10f));
+                Hashtable entitle = new Hashtable();
+                entitle.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item/entitle_status").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_entitle_btn"), entitle);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("That lord already holds a title.", Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                Hashtable dismiss = new Hashtable();
+                dismiss.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item/dismiss_status").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_dismiss_btn"), dismiss);
+                Assert.True(PlayerLoop.RunUntil(() => Asked("throne_dismiss_title"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Dictionary<string, string> sent = m_game.Server.Requests.Last(r => r["command"] == "throne_dismiss_title");
+                    Assert.Equal(new[] { "1001", "7001" }, new[] { sent["key0"], sent["key1"] });
+                }
+                Assert.True(PlayerLoop.RunUntil(() => !ManorModel.GetTitle(7001).m_has_occupy, 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_all_title_info", titles);
+                m_game.Close("Error");
+                m_game.Close("ManorAwardTitle");
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "get_all_title_info", 0, false, false, false, false, false));
+                PlayerLoop.RunUntil(() => ManorModel.GetTitle(7001).m_occupy_player_id == 1001, 10f);
+            }
+        }
     }
 }
