@@ -292,25 +292,26 @@ namespace Game.Tests
             }
         }
 
-        // The kingdom event's history button opens KVKEventHistory: it asks for the history; none is served, so it says there is none.
+        // The kingdom event's history button opens KVKEventHistory: it asks for the history and lists each past event's kingdoms as they ranked.
         [Fact]
-        public void KVKEventHistoryWithNoPastEventsShowsNone()
+        public void KVKEventHistoryListsThePastEventsKingdoms()
         {
             try
             {
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
                 m_game.Open("KVKEventHistory", null);
                 Assert.True(PlayerLoop.RunUntil(() => Asked("kvk_event_history_info_get"), 10f));
-                PlayerLoop.RunFrames(10);
-                Assert.True(Part("KVKEventHistory_uiwindow", "history_tab_status/have_no_history_status").activeSelf);
-                Assert.False(Part("KVKEventHistory_uiwindow", "history_tab_status/history_list_panel").activeSelf);
+                Assert.True(PlayerLoop.RunUntil(() => Labels("KVKEventHistory_uiwindow", "name_desc").Length == 3, 10f));
+                Assert.Equal(new[] { "Norholt", "Aldmere", "Sunreach" }, Labels("KVKEventHistory_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "K2", "K1", "K3" }, Labels("KVKEventHistory_uiwindow", "server_num_desc"));
+                Assert.Equal(new[] { "182,000", "150,500", "99,000" }, Labels("KVKEventHistory_uiwindow", "points_desc"));
+                Assert.True(Part("KVKEventHistory_uiwindow", "history_tab_status/have_history_status").activeSelf);
             }
             finally
             {
                 m_game.Close("KVKEventHistory");
             }
         }
-    
 
         // what the building pop's function button sends for the building at a position
         static Hashtable Function(int pos)
