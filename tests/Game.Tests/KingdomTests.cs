@@ -251,14 +251,39 @@ namespace Game.Tests
             }
         }
 
-        // The world map's reinforce button opens Consulate on its page; the player's city has no embassy, so it says so and closes.
+        // The world map's reinforce button opens Consulate on its page: the embassy (position 35) holds no allied troops, of 20,000 (buff 199).
         [Fact]
-        public void ConsulateWithoutAnEmbassySaysSoAndCloses()
+        public void ConsulateShowsTheEmbassysRoomForAllies()
         {
             Hashtable param = new Hashtable();
             param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
             try
             {
+                m_game.Open("Consulate", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Consulate_uiwindow", "no_desc") == "No allied troops are stationed here.", 10f));
+                Assert.Equal("Embassy", Label("Consulate_uiwindow", "title_desc"));
+                Assert.Equal(new[] { "Allied troops: 0/20000" }, Labels("Consulate_uiwindow", "lb").Distinct().ToArray());
+            }
+            finally
+            {
+                m_game.Close("Consulate");
+            }
+        }
+
+        // Without an embassy in the city, the same button says so and Consulate closes.
+        [Fact]
+        public void ConsulateWithoutAnEmbassySaysSoAndCloses()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            System.Text.Json.Nodes.JsonNode no_embassy = city.DeepClone();
+            no_embassy[0]["building"].AsObject().Remove("35");
+            m_game.Server.PutTable("svr_city_list", no_embassy);
+            Hashtable param = new Hashtable();
+            param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            try
+            {
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetPosByType(4) < 0, 10f));
                 MsgManager.Broadcast(MsgHelper.Action("Consulate", "action_open"), param);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -267,8 +292,11 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Server.PutTable("svr_city_list", city);
                 m_game.Close("Error");
                 m_game.Close("Consulate");
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                PlayerLoop.RunUntil(() => BuildingModel.GetPosByType(4) == 35, 10f);
             }
         }
 
