@@ -219,7 +219,7 @@ namespace Game.Tests
             }
         }
 
-        // The world map's capture button on a city opens Prison: it asks for that city's prison and lists the dragons held there.
+        // The world map's capture button on a city opens Prison: it asks for that city's prison and lists the dragons held there, first jailed first.
         [Fact]
         public void PrisonListsTheDragonsACityHolds()
         {
@@ -238,12 +238,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Label("Prison_uiwindow", "prison_tips_desc") != null, 10f));
                 Assert.True(Asked("prison_info"));
                 Assert.Equal("Dragons held by (SEA)Ingrid", Label("Prison_uiwindow", "prison_tips_desc"));
-                string[] dragons = Labels("Prison_uiwindow", "hero_name_level_desc");
-                Assert.Equal(2, dragons.Length);
-                Assert.Contains("Ashwing Lv.7", dragons);
-                Assert.Contains("Frostfang Lv.4", dragons);
-                // an owner of another kingdom shows with it
-                Assert.Contains("#2 Osric", Labels("Prison_uiwindow", "owner_desc"));
+                // the dragons in the order they were jailed; an owner of another kingdom shows with it
+                Assert.Equal(new[] { "Frostfang Lv.4", "Ashwing Lv.7" }, Labels("Prison_uiwindow", "hero_name_level_desc"));
+                Assert.Equal(new[] { "#2 Osric", "(OAK)Hilda" }, Labels("Prison_uiwindow", "owner_desc"));
             }
             finally
             {
