@@ -72,6 +72,7 @@ public class BuildingBlockPopView : WindowBaseView {
 		FreeObjHandle foh = m_scene_trans.GetComponent<FreeObjHandle>();
 		m_scene_trans = m_ui_container[m_scene_trans]["scale_root"].transform;
 
+		m_ui_container[m_trans].active = true;	// closed, it gave its camera back (OnDisable): enabled, it takes one again
 		m_cur_camera = m_camera_obj.m_camera.GetComponent<Camera>();
 		// update window rect
 		{
