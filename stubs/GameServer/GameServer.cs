@@ -742,9 +742,7 @@ namespace GameServerStandIn
                 req.seq = param.ContainsKey("sn") && uint.TryParse(param["sn"], out seq) ? seq : 0;
                 req.cmd = param.ContainsKey("command") ? param["command"] : string.Empty;
                 req.req_url = Encoding.UTF8.GetBytes(target);
-                Package answer = new Package();
-                answer.m_response_list = new List<ClientResponse> { Answer(req) };
-                WriteHttp(stream, "200 OK", PackageProtocol.encode(answer));
+                WriteHttp(stream, "200 OK", TextAnswer(Answer(req)));
                 return;
             }
 
@@ -791,6 +789,30 @@ namespace GameServerStandIn
             }
             Log("http " + request_line[0] + " /" + path + " -> " + status);
             WriteHttp(stream, status, body);
+        }
+
+        // A request over WWW (not on the socket, so not protobuf: the account service) reads its answer as text
+        // (DataManager.LoadDataBytes): a byte, the header {"ret_code":..,"ret_time_s":..,"sid":..}, then one module
+        // "[name:md5:time:0:length]", 9 bytes and its data: the tables, each in the same form with its json.
+        private static byte[] TextAnswer(ClientResponse rsp)
+        {
+            List<byte> tables = new List<byte>();
+            foreach (TableDomData tdd in rsp.table_dom_data)
+            {
+                AddTextEntry(tables, tdd.table_name, tdd.dom_data, rsp.game_time);
+            }
+            List<byte> body = new List<byte> { (byte)' ' };
+            body.AddRange(Encoding.UTF8.GetBytes("{\"ret_code\":" + rsp.ret_code + ",\"ret_time_s\":" + rsp.game_time + ",\"sid\":" + rsp.sid + "}"));
+            AddTextEntry(body, "data", tables.ToArray(), rsp.game_time);
+            return body.ToArray();
+        }
+
+        private static void AddTextEntry(List<byte> to, string name, byte[] data, uint time)
+        {
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(data)).ToLowerInvariant();
+            to.AddRange(Encoding.UTF8.GetBytes("[" + name + ":" + md5 + ":" + time + ":0:" + data.Length + "]"));
+            to.AddRange(Encoding.ASCII.GetBytes("         "));
+            to.AddRange(data);
         }
 
         private static void WriteHttp(NetworkStream stream, string status, byte[] body)
