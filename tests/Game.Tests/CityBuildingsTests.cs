@@ -409,5 +409,176 @@ namespace Game.Tests
                 m_game.Close("Resource");
             }
         }
+
+        // the requests the server gets while an action runs
+        System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>> Sent(System.Action act, System.Func<bool> until)
+        {
+            var all = m_game.Server.Requests;
+            int before;
+            lock (all)
+            {
+                before = all.Count;
+            }
+            act();
+            PlayerLoop.RunUntil(until, 10f);
+            lock (all)
+            {
+                return all.Skip(before).ToList();
+            }
+        }
+
+        [Fact]
+        public void ThePopOpensAgainOnAnotherBuildingAfterItClosed()
+        {
+            // a closed window gives its UI camera back; the next tap's pop must take one again
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/2#place/scale_root/block_mesh_collider")));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                m_game.Close("BuildingBlockPop");
+                Assert.False(Program.IsOpen("BuildingBlockPop_uiwindow"));
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/1#place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Assert.Contains("Castle", LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
+            }
+            finally
+            {
+                m_game.Close("BuildingBlockPop");
+            }
+        }
+
+        [Fact]
+        public void CastleRewardListsTheCastleTasksRewardsAndCollectCloses()
+        {
+            // PopTips opens it with a finished castle task (style 1): task 1001 gives 20,000 food and 15,000 wood
+            Hashtable param = new Hashtable();
+            param.Add("task_detail", TaskModel.GetTaskDetail(1001));
+            param.Add("need_delay", false);
+            GameObject window = m_game.Open("CastleReward", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] names = LabelTexts("CastleReward_uiwindow", "name_desc");
+                Assert.Equal(new[] { "Rewards", "Food", "Wood" }, names.Take(3).ToArray());
+                Assert.Equal(new[] { "x 20,000", "x 15,000" }, LabelTexts("CastleReward_uiwindow", "num_desc").Take(2).ToArray());
+                Hashtable collect = new Hashtable();
+                collect.Add("button", window.transform);
+                MsgManager.Broadcast(MsgHelper.Action("CastleReward", "action_collect_btn"), collect);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("CastleReward_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("CastleReward");
+            }
+        }
+
+        [Fact]
+        public void TheQuarrysMissingPlansOpenLevelUpItemWhoseBuyReachesTheServer()
+        {
+            // quarry 2 -> 3 needs one Quarry Plans (item 1001, 50 gems, on sale at 40), none owned: gems can buy the
+            // upgrade (status 6) at all its resources at 500 a gem (1,800 -> 3, whole gems), 1 gem for its time (within
+            // the free time one second still costs the one-minute speed-up) and the missing plans at their sale price
+            BuildingDetail quarry = BuildingModel.GetBuildingDetailByPos(4);
+            Requirement plans = quarry.m_requirement.First(r => r.m_type == 0 && r.m_id == 1001);
+            Assert.False(plans.m_meeted);
+            Assert.Equal(6, quarry.m_build_status);
+            Assert.Equal(3 + 1 + 40, quarry.m_building_gem_cost);
+            m_game.Open("BuildingDetail", AtPos(4));
+            try
+            {
+                // the requirement's guide button sends its item to action_buy_item_btn
+                Hashtable item = new Hashtable();
+                item.Add("item_id", 1001);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_buy_item_btn"), item);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("LevelUpItem_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Quarry Plans", Text("LevelUpItem_uiwindow/window_title_desc"));
+                Assert.Equal("0", Text("LevelUpItem_uiwindow/own_desc"));
+                Assert.Equal("Need: 1", Text("LevelUpItem_uiwindow/need_desc"));
+                Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1001#items_list_item");
+                Assert.Equal("40", entry.GetComponentsInChildren<UILabel>().First(l => l.name == "need_lb").text);
+
+                // its buy button (three levels under the item) buys it from the server
+                Transform button = entry.Find("status_root/buy_item_status/buy_btn");
+                Hashtable buy = new Hashtable();
+                buy.Add("button", button);
+                var sent = Sent(() =>
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn"), buy);
+                    PlayerLoop.RunFrames(5);
+                    if (Program.IsOpen("Error_uiwindow"))
+                    {
+                        // a price over the served reminder asks first
+                        MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn_callback"), new Hashtable());
+                    }
+                }, () => m_game.Server.Requests.ToList().Any(r => r["command"] == "item_buy"));
+                Assert.Equal("1001", sent.First(r => r["command"] == "item_buy")["key0"]);
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("LevelUpItem");
+                m_game.Close("BuildingDetail");
+            }
+        }
+
+        [Fact]
+        public void EditListsTheDecorationsLeftBySize()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                // nothing picked up: the buildings tab is empty; two small Stone Fountains are left to place
+                Assert.Equal("Pick up a building to place it again.", Text("Edit_uiwindow/free_edit_page/empty_build_desc"));
+                Assert.Equal("2", Text("Edit_uiwindow/free_edit_page/tab_root/small_tab_btn/quest_num_root/uncomplete_build_desc"));
+                Assert.False(Active("Edit_uiwindow/free_edit_page/tab_root/medium_tab_btn/quest_num_root"));
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_small_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                Assert.Equal(new[] { "Stone Fountain" }, LabelTexts("Edit_uiwindow", "item_name"));
+                Assert.Equal(new[] { "x2" }, LabelTexts("Edit_uiwindow", "item_lv_num"));
+                // nothing changed: closing asks nothing and brings Main back
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_close_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Edit_uiwindow") && Program.IsOpen("Main_uiwindow"), 10f));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
+            }
+        }
+
+        [Fact]
+        public void TheFarmsInstantUpgradeSendsItsGemCost()
+        {
+            // farm 3 -> 4 has its resources; instantly it costs its time beyond the free time (300 s) in gems: 240 s are
+            // within it, yet a second is still priced (the one-minute speed-up, 1 gem)
+            BuildingDetail farm = BuildingModel.GetBuildingDetailByPos(2);
+            Assert.Equal(0, farm.m_build_status);
+            m_game.Open("BuildingDetail", AtPos(2));
+            try
+            {
+                var sent = Sent(() => MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_instant_btn"), new Hashtable()),
+                    () => m_game.Server.Requests.ToList().Any(r => r["command"] == "building_upgrade" && r["key0"] == "1"));
+                var upgrade = sent.First(r => r["command"] == "building_upgrade");
+                Assert.Equal("1", upgrade["key0"]);
+                Assert.Equal("2", upgrade["key1"]);
+                Assert.Equal("4", upgrade["key3"]);
+                Assert.Equal(farm.m_building_gem_cost.ToString(), upgrade["key4"]);
+                Assert.Equal(1, farm.m_building_gem_cost);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Close("BuildingDetail");
+                m_game.WaitForMain(20f);
+            }
+        }
     }
 }

@@ -494,5 +494,111 @@ namespace Game.Tests
                 m_game.Close("WebPageHelp");
             }
         }
+
+        // The shield after a move to another kingdom (an action of type 49, buff 246): CountDown, opened with no
+        // parameters as the move does, counts its time down and closes when it is over.
+        [Fact]
+        public void CountDownShowsTheShieldTimeLeftAndClosesWhenItEnds()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_action_list");
+            long now = TimerManager.GameTime();
+            m_game.Server.PutTable("svr_action_list", JsonNode.Parse("{\"1001\":{\"basic\":[1001,1001,1250251,0,0,0,0," + (now - 60) + ",90,"
+                + (now + 30) + ",49,0,0,0,0,0,1,1,0],\"name_info\":{\"source\":[\"\",\"\",\"\",\"\"],\"target\":[\"\",\"\",\"\",\"\"]},\"param\":{}}}"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(m_game.WaitForMain());
+                Assert.True(ActionModel.CountDownBuffActive());
+                MsgManager.Broadcast(MsgHelper.Action("CountDown", "action_open"), null);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 10f));
+                long left = 30 - (TimerManager.GameTime() - now);
+                string shown = Label("CountDown_uiwindow", "normal_desc");
+                Assert.Matches("^Your peace shield ends in 00:00:[0-3][0-9]$", shown);
+                Assert.InRange(int.Parse(shown.Substring(shown.Length - 2)), left - 2, left + 1);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("CountDown_uiwindow"), 40f));
+            }
+            finally
+            {
+                m_game.Close("CountDown");
+                m_game.Server.PutTable("svr_action_list", saved);
+                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+                PlayerLoop.RunFrames(5);
+                m_game.WaitForMain();
+                PlayerLoop.Run(3f);     // the login's last answers (and their masks) settle
+            }
+        }
+
+        // Account, opened as a mail's account link opens it, asks the account service for the account's status: never
+        // bound, it shows the account page. Its create button opens AccountInput's register page, whose mail check refuses
+        // a bad address before anything is sent; its help opens AccountPop's tips page.
+        [Fact]
+        public void AccountShowsTheServedStatusAndItsInputChecksTheMail()
+        {
+            int before = m_game.Server.Requests.Count;
+            MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Account_uiwindow") && Label("Account_uiwindow", "account_desc") != null, 15f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(m_game.Server.Requests.ToList().Skip(before), r => r["command"] == "check_account_status");
+                Assert.Equal("Account", Label("Account_uiwindow", "window_title_desc"));
+                Assert.StartsWith("Your game is not bound", Label("Account_uiwindow", "account_desc"));
+
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_create_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Register Account", Label("AccountInput_uiwindow", "window_title_desc"));
+                Hashtable input = new Hashtable();
+                input.Add("mail_input", "aldric");
+                input.Add("password_input", "keep1234");
+                input.Add("password_enter_input", "keep1234");
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_regist_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Please enter a valid email address.", Label("Error_uiwindow", "normal_desc"));
+                Assert.DoesNotContain(m_game.Server.Requests.ToList().Skip(sent), r => r["command"] == "register");
+                m_game.Close("Error");
+
+                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_help_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Help", Label("AccountPop_uiwindow", "window_title_desc"));
+                Assert.Equal("Contact Support", Label("AccountPop_uiwindow", "enter_btn/desc"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("AccountPop");
+                m_game.Close("AccountInput");
+                m_game.Close("Account");
+            }
+        }
+
+        // The world button switches the scene under the Cloud (MdUtil): the cloud covers the switch, the city scene is
+        // closed, and the cloud goes once the world map and Main have opened; back to the city the same way.
+        [Fact]
+        public void TheCloudCoversTheSwitchToTheWorldMapAndBack()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Cloud_uiwindow"), 10f));
+                Assert.Equal("WorldMap", SceneManager.GetCurScene());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Cloud_uiwindow"), 30f));
+                Assert.True(GameObject.Find("WorldMap_scene") != null);
+                Assert.True(GameObject.Find("FreeMap_scene") == null || !GameObject.Find("FreeMap_scene").activeInHierarchy);
+                Assert.True(Program.IsOpen("Main_uiwindow"));
+            }
+            finally
+            {
+                MdUtil.SwitchToMainScene();
+                PlayerLoop.RunUntil(() => Program.IsOpen("Cloud_uiwindow"), 10f);
+                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 30f);
+                PlayerLoop.RunFrames(60);
+            }
+            Assert.Equal("FreeMap", SceneManager.GetCurScene());
+        }
     }
 }
