@@ -500,25 +500,24 @@ namespace Game.Tests
                 Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1001#items_list_item");
                 Assert.Equal("40", entry.GetComponentsInChildren<UILabel>().First(l => l.name == "need_lb").text);
 
-                // its buy button (three levels under the item) buys it from the server
+                // its buy button (three levels under the item) asks first (the served reminder is 0 gems); the answer
+                // buys it from the server at its sale price
                 Transform button = entry.Find("status_root/buy_item_status/buy_btn");
                 Hashtable buy = new Hashtable();
                 buy.Add("button", button);
-                var sent = Sent(() =>
-                {
-                    MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn"), buy);
-                    PlayerLoop.RunFrames(5);
-                    if (Program.IsOpen("Error_uiwindow"))
-                    {
-                        // a price over the served reminder asks first
-                        MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn_callback"), new Hashtable());
-                    }
-                }, () => m_game.Server.Requests.ToList().Any(r => r["command"] == "item_buy"));
-                Assert.Equal("1001", sent.First(r => r["command"] == "item_buy")["key0"]);
+                MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn"), buy);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains("Spend gems to buy this item?", LabelTexts("PromptInfo_uiwindow", "info_desc"));
+                var sent = Sent(() => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()),
+                    () => m_game.Server.Requests.ToList().Any(r => r["command"] == "item_buy"));
+                var bought = sent.First(r => r["command"] == "item_buy");
+                Assert.Equal("1001", bought["key0"]);
+                Assert.Equal("40", bought["key1"]);
             }
             finally
             {
-                m_game.Close("Error");
+                m_game.Close("PromptInfo");
                 m_game.Close("LevelUpItem");
                 m_game.Close("BuildingDetail");
             }
