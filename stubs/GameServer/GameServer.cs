@@ -708,7 +708,7 @@ namespace GameServerStandIn
             return true;
         }
 
-        // HTTP: a game request (a url with command=...) is answered with a package as on the socket; any other GET
+        // HTTP: a game request (a url with command=...) is answered as on the socket, in the text form; any other GET
         // with the file under Data/files/ (a trailing _<timestamp> of the asset urls is let go).
         private void ServeHttp(NetworkStream stream, byte first)
         {
@@ -734,7 +734,7 @@ namespace GameServerStandIn
 
             if (q >= 0 && target.IndexOf("command=", q, StringComparison.Ordinal) >= 0)
             {
-                // a game request over WWW (NetParam not on the socket): the answer is a package, as on the socket
+                // a game request over WWW (NetParam not on the socket): the same answer, in the text form WWW reads
                 Dictionary<string, string> param = ParseUrl(target);
                 ClientRequest req = new ClientRequest();
                 req.service_type = 2003;
