@@ -503,7 +503,7 @@ namespace Game.Tests
             JsonNode saved = m_game.Server.GetTable("svr_action_list");
             long now = TimerManager.GameTime();
             m_game.Server.PutTable("svr_action_list", JsonNode.Parse("{\"1001\":{\"basic\":[1001,1001,1250251,0,0,0,0," + (now - 60) + ",90,"
-                + (now + 30) + ",49,0,0,0,0,0,1,1,0],\"name_info\":{\"source\":[\"\",\"\",\"\",\"\"],\"target\":[\"\",\"\",\"\",\"\"]},\"param\":{}}}"));
+                + (now + 25) + ",49,0,0,0,0,0,1,1,0],\"name_info\":{\"source\":[\"\",\"\",\"\",\"\"],\"target\":[\"\",\"\",\"\",\"\"]},\"param\":{}}}"));
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
@@ -512,9 +512,9 @@ namespace Game.Tests
                 Assert.True(ActionModel.CountDownBuffActive());
                 MsgManager.Broadcast(MsgHelper.Action("CountDown", "action_open"), null);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 10f));
-                long left = 30 - (TimerManager.GameTime() - now);
+                long left = 25 - (TimerManager.GameTime() - now);
                 string shown = Label("CountDown_uiwindow", "normal_desc");
-                Assert.Matches("^Your peace shield ends in 00:00:[0-3][0-9]$", shown);
+                Assert.Matches("^Your peace shield ends in 00:00:[0-2][0-9]$", shown);
                 Assert.InRange(int.Parse(shown.Substring(shown.Length - 2)), left - 2, left + 1);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("CountDown_uiwindow"), 40f));
             }
