@@ -547,5 +547,29 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => ManorModel.GetTitle(7001).m_occupy_player_id == 1001, 10f);
             }
         }
+    
+
+        // The altar's history button lists the dragons the player put to death and, on its other tab, his dragons others put to death.
+        [Fact]
+        public void AltarHistoryListsTheExecutions()
+        {
+            try
+            {
+                m_game.Open("Altar", Function(42));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Altar", "action_history_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "hero_name_level_desc").Length > 0, 10f));
+                Assert.Equal(new[] { "Grimscale Lv.6" }, Labels("Altar_uiwindow", "hero_name_level_desc"));
+                Assert.Contains("(SEA)Ingrid", Labels("Altar_uiwindow", "desc"));
+
+                MsgManager.Broadcast(MsgHelper.Action("Altar", "action_be_execute_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "hero_name_level_desc").Contains("Ember Lv.5"), 10f));
+                Assert.Contains("(OAK)Hilda", Labels("Altar_uiwindow", "desc"));
+            }
+            finally
+            {
+                m_game.Close("Altar");
+            }
+        }
     }
 }
