@@ -41,7 +41,7 @@ public static class ResearchIndex
 public static class MatterLv
 {
     public const int MIN = 0;
-    public const int MAX = 5;
+    public const int MAX = 6;      // six qualities: the forge views show chances 1..6 (a chance list of MAX + 1)
 }
 
 // Item ids of the forge items, as ITEM_ID
