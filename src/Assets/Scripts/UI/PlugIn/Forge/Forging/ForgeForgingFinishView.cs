@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 public class ForgeForgingFinishView : WindowBaseView {
+    private enum PAGE_STATE { FORGE_PAGE = 0 }  // the view's own pages (page_state 0), not the march window's PAGE_STATE
     private UIPlayTween m_play_tween;
     private TabGroup m_forge_forging_finish_window_tab_group = new TabGroup();
     
