@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using GamePlayer;
 using UnityEngine;
@@ -20,6 +21,55 @@ namespace Game.Tests
         {
             UILabel label = Program.Labels(plugin + WindowManager.WINDOW_END).FirstOrDefault(l => l.name == name);
             return label == null ? null : label.text;
+        }
+
+        static string[] Labels(string plugin, string name)
+        {
+            return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // the labels of a list's items: the item views switch their "mat_root" tab on, which leaves the placeholder
+        // widgets beside it (in the prefab they lie under it) switched off, so they are read whether on or off
+        static string[] ItemLabels(string plugin, string name)
+        {
+            GameObject window = GameObject.Find(plugin + WindowManager.WINDOW_END);
+            return window == null ? new string[0] : window.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // a list item's button as the view names it ("<id>#..._item"), under `depth` parents when the Ctl reads an ancestor's name
+        static Transform Button(string name, int depth = 0)
+        {
+            Transform button = new GameObject(name).transform;
+            for (int i = 0; i < depth; i++)
+            {
+                Transform child = new GameObject("child" + i).transform;
+                child.parent = button;
+                button = child;
+            }
+            return button;
+        }
+
+        bool Opens(string plugin, string action, Transform button, string window)
+        {
+            MsgManager.Broadcast(MsgHelper.Action(plugin, action), button == null ? new Hashtable() : new Hashtable { { "button", button } });
+            return PlayerLoop.RunUntil(() => Program.IsOpen(window + WindowManager.WINDOW_END), 10f);
+        }
+
+        // the requests the server gets while an action runs
+        List<Dictionary<string, string>> Requests(string command, System.Action act, float seconds = 2f)
+        {
+            List<Dictionary<string, string>> all = m_game.Server.Requests;
+            int before;
+            lock (all)
+            {
+                before = all.Count;
+            }
+            act();
+            PlayerLoop.Run(seconds);
+            lock (all)
+            {
+                return all.Skip(before).Where(r => r["command"] == command).ToList();
+            }
         }
 
         // as BuildingBlockPopCtl opens it from the Forge building (position 8 of the served city)
@@ -55,6 +105,134 @@ namespace Game.Tests
                 Assert.True(Program.IsOpen("Forge_uiwindow"));
             }
             m_game.Close("Forge");
+        }
+
+        [Fact]
+        public void ForgeMatterListsTheServedMaterialsAndCrystalsAndTheirDetails()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
+            // Iron Ore of level 2 and 1, then Dragon Hide (display order, then the higher level first)
+            Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, ItemLabels("ForgeMatter", "name_desc").Take(3));
+            Assert.Equal(new[] { "1", "9", "2" }, ItemLabels("ForgeMatter", "num_desc").Take(3));
+            Assert.True(Opens("ForgeMatter", "action__d_material_mat_item", Button("4001#material_mat_item"), "ForgeMatterDetails"));
+            Assert.Contains("Ore for the forge.", Labels("ForgeMatterDetails", "desc"));
+            m_game.Close("ForgeMatterDetails");
+            m_game.Close("ForgeMatter");
+
+            Assert.True(Opens("Forge", "action_cystals_info_root", null, "ForgeMatter"));
+            Assert.Contains("Ruby Crystal", ItemLabels("ForgeMatter", "name_desc"));
+            Assert.Contains("5", ItemLabels("ForgeMatter", "num_desc"));
+            Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
+            m_game.Close("ForgeFilter");
+            m_game.Close("ForgeMatter");
+            m_game.Close("Forge");
+        }
+
+        [Fact]
+        public void ForgeComposeSendsAMaterialOfFourOrMoreAndRefusesFewer()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
+            try
+            {
+                // Dragon Hide: 2 owned, four make one
+                MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4011#crystal_mat_item") } });
+                Assert.Empty(Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
+
+                // Iron Ore: 9 owned
+                MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4001#crystal_mat_item") } });
+                var sent = Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f);
+                Assert.Single(sent);
+                Assert.Equal("4001", sent[0]["key0"]);
+                Assert.Equal("0", sent[0]["key1"]);
+            }
+            finally
+            {
+                m_game.Close("ForgeCompose");
+                m_game.Close("Forge");
+            }
+        }
+
+        [Fact]
+        public void ForgeScrollsStoreShowsTheServedSeriesAndOpensItsDesigns()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            Assert.Equal("Armour", Label("ForgeScrollsStore", "name_desc"));
+            Assert.True(Opens("ForgeScrollsStore", "action__d_series_list_item", Button("4001#series_list_item"), "ForgeScrollsDesign"));
+            Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
+            Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
+            m_game.Close("ForgeScrollsDesign");
+            m_game.Close("ForgeScrollsStore");
+            m_game.Close("Forge");
+        }
+
+        [Fact]
+        public void ForgeScrollsForgeShowsTheChancesOfTheBestOwnedMaterialsAndTheScrollDetail()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+            Assert.Contains("Ember Helm", Labels("ForgeScrollsForge", "name_desc"));
+            // the helm takes two Iron Ore and two Dragon Hide; the owned level-2 Iron Ore goes first: levels 1-1-1-2
+            Assert.Equal(new[] { "60%", "30%", "10%", "0%", "0%", "0%" }, Labels("ForgeScrollsForge", "desc"));
+            Assert.True(Opens("ForgeScrollsForge", "action_detail_btn", Button("4001#scrolls_equip_item", 2), "ForgeScrollsDetail"));
+            Assert.Equal("Ember Helm", Label("ForgeScrollsDetail", "name_desc"));
+            Assert.Contains("Iron Ore", Labels("ForgeScrollsDetail", "name_desc"));
+            m_game.Close("ForgeScrollsDetail");
+            m_game.Close("ForgeScrollsForge");
+            m_game.Close("Forge");
+        }
+
+        [Fact]
+        public void ForgeForgingDetailsForgesTheEquipmentWithTheChosenMaterials()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+            Assert.True(Opens("ForgeScrollsForge", "action_normal_can_forge_btn", Button("4001#scrolls_equip_item", 3), "ForgeForgingDetails"));
+            Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
+            Assert.Equal("500", Label("ForgeForgingDetails", "gold_num_desc"));
+
+            var sent = Requests("compose_equip", () => MsgManager.Broadcast(MsgHelper.Action("ForgeForgingDetails", "action_forging_btn"), new Hashtable()), 4f);
+            Assert.Single(sent);
+            Assert.Equal("4001", sent[0]["key0"]);
+            Assert.Equal("4002:4001:4011:4011", sent[0]["key2"]);
+            // forging closes the details and the Forge
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
+            m_game.Close("ForgeScrollsForge");
+        }
+
+        [Fact]
+        public void ForgePackListsTheServedEquipmentAndItsCrystalWindowsSendTheirRequests()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
+            Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
+
+            // ForgePackCtl's equipment detail opens them with the equipment and a slot
+            SvrEquipment helm = EquipmentModel.GetSvrEquipment(40001);
+            Assert.NotNull(m_game.Open("ForgeHeroInlaySelectCrystal", new Hashtable { { "slot_pos", 1 }, { "svr_equip", helm } }));
+            Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
+            MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action__d_crystal_list_item"), new Hashtable { { "button", Button("4021#crystal_list_item") } });
+            var sent = Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
+            Assert.Single(sent);
+            Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
+            m_game.Close("ForgeHeroInlaySelectCrystal");
+
+            Assert.NotNull(m_game.Open("ForgeRemoveCrystal", new Hashtable { { "slot_index", 0 }, { "svr_equip", helm } }));
+            Assert.True(Program.IsOpen("ForgeRemoveCrystal_uiwindow"));
+            m_game.Close("ForgeRemoveCrystal");
+            m_game.Close("ForgePack");
+            m_game.Close("Forge");
+        }
+
+        [Fact]
+        public void ForgeForgingFinishShowsTheGemCostOfTheSpeedUp()
+        {
+            // as ForgeScrollsForgeCtl opens it while an equipment is being forged
+            Assert.NotNull(m_game.Open("ForgeForgingFinish", new Hashtable { { "gem_cost", 1250 }, { "action_callback", MsgHelper.Action("ForgeScrollsForge", "action_speed_up_callback") } }));
+            Assert.Equal("1,250", Label("ForgeForgingFinish", "gem_num_desc"));
+            m_game.Close("ForgeForgingFinish");
         }
     }
 }
