@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using GamePlayer;
 using UnityEngine;
@@ -25,6 +26,45 @@ namespace Game.Tests
         static string[] Labels(string plugin, string name)
         {
             return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+
+        // a list item's button under three parents, the top one named as the view names the item ("<item id>#item")
+        static Transform ItemButton(string name)
+        {
+            Transform button = new GameObject(name).transform;
+            for (int i = 0; i < 3; i++)
+            {
+                Transform child = new GameObject("child" + i).transform;
+                child.parent = button;
+                button = child;
+            }
+            return button;
+        }
+
+        // the requests of a command the server gets while an action runs
+        List<Dictionary<string, string>> Requests(string command, System.Action act, float seconds = 2f)
+        {
+            List<Dictionary<string, string>> all = m_game.Server.Requests;
+            int before;
+            lock (all)
+            {
+                before = all.Count;
+            }
+            act();
+            PlayerLoop.Run(seconds);
+            lock (all)
+            {
+                return all.Skip(before).Where(r => r["command"] == command).ToList();
+            }
+        }
+
+        // buys and uses an item from a list whose price asks first (PromptInfo), as its right button does
+        List<Dictionary<string, string>> BuyAndUse(string plugin, int item_id)
+        {
+            MsgManager.Broadcast(MsgHelper.Action(plugin, "action_buy_use_btn"), new Hashtable { { "button", ItemButton(item_id + "#item") } });
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            return Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
         }
 
         [Fact]
@@ -87,6 +127,74 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("HeroChangeName", "action_use_btn"), new Hashtable { { "label", "Ember" } });
                 PlayerLoop.RunUntil(() => DragonModel.GetSelfDragonBrief().m_name == "Ember", 10f);
                 m_game.Close("HeroChangeName");
+            }
+        }
+
+        [Fact]
+        public void HeroSelectEquipOffersThePackedHelmForTheEmptyHeadAndWearsIt()
+        {
+            Assert.NotNull(m_game.Open("Hero"));
+            try
+            {
+                // HeroCtl: an empty slot with equipment in the pack opens the choice
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action__d_equipment_item"), new Hashtable { { "pos", 1 } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
+                Assert.Equal("Ember Helm", Label("HeroSelectEquip", "equip_name_desc"));
+
+                var sent = Requests("put_on_equip", () => MsgManager.Broadcast(MsgHelper.Action("HeroSelectEquip", "action_wear_btn"), new Hashtable()));
+                Assert.Single(sent);
+                Assert.Equal(new[] { "40001", "1" }, new[] { sent[0]["key0"], sent[0]["key1"] });
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("HeroSelectEquip");
+                m_game.Close("Hero");
+            }
+        }
+
+        [Fact]
+        public void PlayerAddExpShowsTheLordsLevelProgressAndBuysAnExpItem()
+        {
+            Assert.NotNull(m_game.Open("Lord"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Lord", "action_add_exp_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerAddExp_uiwindow"), 10f));
+                // level 12 begins at 7,200 exp and level 13 at 8,450: 7,800 exp is 600 of 1,250
+                Assert.Equal("600/1,250", Label("PlayerAddExp", "count_desc"));
+                Assert.Equal("Lord's Tome", Label("PlayerAddExp", "item_name"));
+                Assert.Equal("100", Label("PlayerAddExp", "need_lb"));
+
+                var sent = BuyAndUse("PlayerAddExp", 4001);
+                Assert.Single(sent);
+                Assert.Equal(new[] { "4001", "100" }, new[] { sent[0]["key0"], sent[0]["key2"] });
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("PlayerAddExp");
+                m_game.Close("Lord");
+            }
+        }
+
+        [Fact]
+        public void HeroAddEnergyShowsTheDragonsEnergyAndBuysAnEnergyItem()
+        {
+            // as MapMonsterCtl opens it from a monster
+            Assert.NotNull(m_game.Open("HeroAddEnergy", new Hashtable { { "position_id", 0 } }));
+            try
+            {
+                Assert.Equal("40/100", Label("HeroAddEnergy", "energy_lb"));
+                Assert.Equal("Dragon Feast", Label("HeroAddEnergy", "item_name"));
+                var sent = BuyAndUse("HeroAddEnergy", 4002);
+                Assert.Single(sent);
+                Assert.Equal("4002", sent[0]["key0"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("HeroAddEnergy");
             }
         }
     }
