@@ -197,5 +197,59 @@ namespace Game.Tests
                 m_game.Close("HeroAddEnergy");
             }
         }
+
+        [Fact]
+        public void PlayerAvatarChangeListsTheServedIconRangeAndChangesTheAvatar()
+        {
+            Assert.NotNull(m_game.Open("Lord"));
+            try
+            {
+                Assert.Equal(new[] { "4" }, ChangeAvatar("3#4#item"));
+                Assert.Equal(4L, (long)m_game.Server.GetTable("svr_player")["avatar"]);
+                Assert.True(PlayerLoop.RunUntil(() => PlayerModel.GetSelfPlayerDetail().m_player_icon_id == 4, 10f));
+            }
+            finally
+            {
+                ChangeAvatar("0#1#item");
+                m_game.Close("PlayerAvatarChange");
+                m_game.Close("Lord");
+            }
+        }
+
+        // opens the icon list from the Lord's icon, picks an icon ("<index>#<icon id>#item") and uses the change item
+        string[] ChangeAvatar(string icon)
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Lord", "action_player_icon_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerAvatarChange_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            // the served range of player icons: 1 to 6
+            Assert.Equal(6, GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>(true).Count(t => t.name.EndsWith("#item")));
+            MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action__d__d_player_avatar_change_list_item"), new Hashtable { { "button", new GameObject(icon).transform } });
+            return Requests("player_avatar_change", () => MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action_use_btn"), new Hashtable())).Select(r => r["key0"]).ToArray();
+        }
+
+        [Fact]
+        public void HeroResetSkillShowsThePriceOfTheLordsResetItemAndBuysIt()
+        {
+            Assert.NotNull(m_game.Open("Lord"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Lord", "action_reset_skill_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroResetSkill_uiwindow"), 10f));
+                Assert.Equal("200", Label("HeroResetSkill", "gem_lb"));
+
+                MsgManager.Broadcast(MsgHelper.Action("HeroResetSkill", "action_buy_use_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = Requests("lord_skill_reset", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                Assert.Single(sent);
+                Assert.Equal(new[] { "1", "200", "350" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("HeroResetSkill");
+                m_game.Close("Lord");
+            }
+        }
     }
 }
