@@ -251,5 +251,28 @@ namespace Game.Tests
                 m_game.Close("Lord");
             }
         }
+
+        [Fact]
+        public void HeroSkillAddShowsTheServedLordSkillAndSendsItsUpgrade()
+        {
+            Assert.NotNull(m_game.Open("Lord"));
+            try
+            {
+                // a skill of the Lord's skill tree: "<show position>#tech_item"
+                MsgManager.Broadcast(MsgHelper.Action("Lord", "action__d_tech_item"), new Hashtable { { "button", new GameObject("0#tech_item").transform } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
+                Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
+                Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
+
+                var sent = Requests("lord_skill_upgrade_new", () => MsgManager.Broadcast(MsgHelper.Action("HeroSkillAdd", "action_add_skill_btn"), new Hashtable()));
+                Assert.Single(sent);
+                Assert.Equal("4001:1", sent[0]["key0"]);
+            }
+            finally
+            {
+                m_game.Close("HeroSkillAdd");
+                m_game.Close("Lord");
+            }
+        }
     }
 }
