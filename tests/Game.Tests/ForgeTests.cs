@@ -234,5 +234,27 @@ namespace Game.Tests
             Assert.Equal("1,250", Label("ForgeForgingFinish", "gem_num_desc"));
             m_game.Close("ForgeForgingFinish");
         }
+
+        [Fact]
+        public void ForgeUnlockEquipGrideOffersTheBagSlotsItemAndBuysSlots()
+        {
+            // as ForgeForgingDetailsCtl opens it when the forge bag is full
+            Assert.NotNull(m_game.Open("ForgeUnlockEquipGride"));
+            try
+            {
+                Assert.Equal("Forge Bag Slots", Label("ForgeUnlockEquipGride", "name_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("ForgeUnlockEquipGride", "action_buy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = Requests("add_equip_grid", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                Assert.Single(sent);
+                // no item owned: gems buy four slots
+                Assert.Equal(new[] { "4", "0" }, new[] { sent[0]["key1"], sent[0]["key2"] });
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("ForgeUnlockEquipGride");
+            }
+        }
     }
 }

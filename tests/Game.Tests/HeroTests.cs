@@ -274,5 +274,15 @@ namespace Game.Tests
                 m_game.Close("Lord");
             }
         }
+
+        [Fact]
+        public void HeroUpgradeShowsTheNextLevelAndItsServedRewards()
+        {
+            // as PopTipsHelper opens it when the lord levels up (the model's level is still 12)
+            Assert.NotNull(m_game.Open("HeroUpgrade"));
+            Assert.Equal("13", Label("HeroUpgrade", "rate_desc"));
+            Assert.Equal(2, GameObject.Find("HeroUpgrade_uiwindow").GetComponentsInChildren<Transform>().Count(t => t.name.EndsWith("#heroupgrade_list_item")));
+            m_game.Close("HeroUpgrade");
+        }
     }
 }
