@@ -284,5 +284,15 @@ namespace Game.Tests
             Assert.Equal(2, GameObject.Find("HeroUpgrade_uiwindow").GetComponentsInChildren<Transform>().Count(t => t.name.EndsWith("#heroupgrade_list_item")));
             m_game.Close("HeroUpgrade");
         }
+
+        [Fact]
+        public void AgeEffectShowsThePlayersServedAgeAndClosesItselfWhenLoaded()
+        {
+            // as FreeMapView opens it when the age changes
+            Assert.NotNull(m_game.Open("AgeEffect"));
+            Assert.Equal("Age of Villages", Label("AgeEffect", "age_desc"));
+            // nothing to download for age 0: it closes itself after three seconds
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AgeEffect_uiwindow"), 15f));
+        }
     }
 }
