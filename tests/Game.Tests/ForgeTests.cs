@@ -256,5 +256,23 @@ namespace Game.Tests
                 m_game.Close("ForgeUnlockEquipGride");
             }
         }
+
+        [Fact]
+        public void ForgeOthersEquipBriefShowsAnotherPlayersDragonEquipment()
+        {
+            // as ManorMainCtl opens another player's info; the server answers player_info_get with svr_player_info_list
+            Assert.NotNull(m_game.Open("PlayerInfo", new Hashtable { { "player_id", 1002 } }));
+            try
+            {
+                Assert.Equal("Bertram", Label("PlayerInfo", "name_desc"));
+                Assert.True(Opens("PlayerInfo", "action__d_equipment_item", Button("1#equipment_item"), "ForgeOthersEquipBrief"));
+                Assert.Equal("Ember Helm", Label("ForgeOthersEquipBrief", "equip_title_desc"));
+            }
+            finally
+            {
+                m_game.Close("ForgeOthersEquipBrief");
+                m_game.Close("PlayerInfo");
+            }
+        }
     }
 }
