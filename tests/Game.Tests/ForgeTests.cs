@@ -220,7 +220,11 @@ namespace Game.Tests
             m_game.Close("ForgeHeroInlaySelectCrystal");
 
             Assert.NotNull(m_game.Open("ForgeRemoveCrystal", new Hashtable { { "slot_index", 0 }, { "svr_equip", helm } }));
-            Assert.True(Program.IsOpen("ForgeRemoveCrystal_uiwindow"));
+            // a level-1 crystal: every remover (level 3 and up) may take it; the served one is the level-3 tongs
+            Assert.Contains("Crystal Tongs", ItemLabels("ForgeRemoveCrystal", "title_desc"));
+            sent = Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
+            Assert.Single(sent);
+            Assert.Equal(new[] { "40001", "0", "218" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key3"] });
             m_game.Close("ForgeRemoveCrystal");
             m_game.Close("ForgePack");
             m_game.Close("Forge");
