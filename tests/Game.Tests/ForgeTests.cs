@@ -163,6 +163,10 @@ namespace Game.Tests
             Assert.True(Opens("ForgeScrollsStore", "action__d_series_list_item", Button("4001#series_list_item"), "ForgeScrollsDesign"));
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
+            // buying the plate's scroll costs its served 80 gems
+            var sent = Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
+            Assert.Single(sent);
+            Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
             m_game.Close("ForgeScrollsDesign");
             m_game.Close("ForgeScrollsStore");
             m_game.Close("Forge");
