@@ -102,6 +102,13 @@ namespace Game.Tests
                 Assert.True(AllianceModel.HasJoin());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("AllianceRecommend_uiwindow"));
+                // the main page shows the served alliance: tag and name, power, leader, members of the limit, language
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(IRW)Iron Wolves", Label("Alliance_uiwindow", "alliance_name_lb"));
+                Assert.Equal("1,850,000", Label("Alliance_uiwindow", "alliance_force_lb"));
+                Assert.Equal("Leader: Brenna", Label("Alliance_uiwindow", "alliance_leader_lb"));
+                Assert.Equal("4/100", Label("Alliance_uiwindow", "alliance_member_lb"));
+                Assert.Equal("Language: English", Label("Alliance_uiwindow", "language_lb"));
 
                 Assert.NotNull(m_game.Open("AllianceLeave", new Hashtable()));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
@@ -109,6 +116,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.False(Program.IsOpen("AllianceLeave_uiwindow"));
                 Assert.False(Program.IsOpen("Alliance_uiwindow"));
+                Assert.Equal(string.Empty, AllianceModel.GetSelfAlliance().m_name);
                 lock (requests)
                 {
                     Assert.Contains(requests, r => r.StartsWith("request al_join "));
@@ -172,6 +180,102 @@ namespace Game.Tests
                 m_game.Close("AllianceCreate");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
+            }
+        }
+
+        // AllianceCreate's language button opens AllianceSelectLanguage with the languages; an item tapped and confirmed
+        // goes back to AllianceCreate, which shows that language's name.
+        [Fact]
+        public void AllianceSelectLanguageListsTheLanguagesAndItsChoiceShowsInAllianceCreate()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_language_change_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceSelectLanguage_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("alliance_language_item")).ToList();
+                // the list makes the items its panel shows, in the languages' order
+                string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
+                Assert.True(items.Count >= 3);
+                foreach (Transform shown in items)
+                {
+                    int idx = int.Parse(Util.GetParamList(shown.name)[0]);
+                    Assert.Equal(languages[idx], shown.GetComponentsInChildren<UILabel>(true).First(l => l.name == "language_lb").text);
+                }
+
+                Transform item = items.First(t => t.name.StartsWith(Util.AddParam(2)));
+                Hashtable click = new Hashtable();
+                click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceSelectLanguage_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceSelectLanguage");
+                m_game.Close("AllianceCreate");
+            }
+        }
+
+        // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)...
+        void JoinTheFirstRecommendedAlliance()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
+        }
+
+        // ...and leave through AllianceLeave's confirm
+        void LeaveTheAlliance()
+        {
+            if (UserData.GetAllianceId() != 0)
+            {
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+            }
+            m_game.Close("AllianceLeave");
+            m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
+        }
+
+        // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
+        // members and shows them under their positions, highest position first, then by power.
+        [Fact]
+        public void AllianceMemberShowsTheServedMembersByPositionThenPower()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                GameObject window = m_game.Open("AllianceMember", param);
+                Assert.NotNull(window);
+                PlayerLoop.RunFrames(10);
+                // the list shows the positions' titles and under each its members (the panel shows the first ones)
+                List<UILabel> labels = window.GetComponentsInChildren<UILabel>(false).ToList();
+                Assert.Equal("Leader", labels.First(l => l.name == "pos_desc").text);
+                Assert.Equal("1/1", labels.First(l => l.name == "population").text);
+                Assert.Equal("Brenna", labels.First(l => l.name == "name_desc").text);
+                Assert.Equal("Power: 640,000", labels.First(l => l.name == "force_desc").text);
+
+                // members go by position then power, or by loyalty when the list is sorted so; a search keeps the names holding it
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin", "Aldric" }, AllianceModel.GetAllianceMemberList().Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Brenna", "Corliss", "Aldric", "Oswin" }, AllianceModel.GetAllianceMemberList(1).Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Oswin" }, AllianceModel.GetAllianceMemberList(0, "osw").Select(m => m.m_user_name));
+            }
+            finally
+            {
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
             }
         }
     }
