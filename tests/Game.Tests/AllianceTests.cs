@@ -48,6 +48,24 @@ namespace Game.Tests
             return t == null ? null : t.gameObject;
         }
 
+        // For a player who never joined, AllianceRecommend opens AllianceJoin while it waits for the server, still
+        // hidden; when loading AllianceJoin finds the window pool full, WindowManager.WindowPreAddCallback destroys the
+        // hidden windows, AllianceRecommend among them. The tests that take that path start with the idle windows
+        // removed, as the game does on a scene change (WindowManager.RemoveAllWindow), whatever ran before them.
+        static void RemoveIdleWindows()
+        {
+            Transform root = GameObject.Find("Main_uiwindow").transform.parent;
+            List<string> shown = new List<string>();
+            for (int i = 0; i < root.childCount; ++i)
+            {
+                if (root.GetChild(i).gameObject.activeSelf)
+                {
+                    shown.Add(root.GetChild(i).name);
+                }
+            }
+            WindowManager.RemoveAllWindow(shown);
+        }
+
         [Fact]
         public void AllianceJoinShowsTheFirstJoinAdvantagesToAPlayerWhoNeverJoinedAndItsOkCloses()
         {
@@ -71,6 +89,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceNewhandQuitTipOkOpensTheRecommendedAlliances()
         {
+            RemoveIdleWindows();
             Assert.NotNull(m_game.Open("AllianceNewhandQuitTip", new Hashtable()));
             try
             {
@@ -141,6 +160,7 @@ namespace Game.Tests
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
             Assert.Equal(0, UserData.GetAllianceId());
+            RemoveIdleWindows();
             MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_alliance_btn"), new Hashtable());
             try
             {
@@ -275,6 +295,97 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's notice button opens AllianceNoticeBoard with the served notice; saving a new one sends it, and
+        // on closing, the main page shows it.
+        [Fact]
+        public void AllianceNoticeBoardShowsTheNoticeAndASavedOneShowsOnTheMainPage()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_edit_notice_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceNoticeBoard_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rally at the river at 20:00.", Label("AllianceNoticeBoard_uiwindow", "alliance_desc_lb"));
+
+                Hashtable input = new Hashtable();
+                input.Add("itme_text_box", "Gather at dawn.");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceNoticeBoard", "action_desc_save_button"), input);
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_notice == "Gather at dawn.", 10f));
+                m_game.Close("AllianceNoticeBoard");
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_notice_desc") == "Gather at dawn.", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceNoticeBoard");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The description button opens AllianceDescription with the served description; a saved one is sent and shown.
+        [Fact]
+        public void AllianceDescriptionShowsTheDescriptionAndSavesANewOne()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_description_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDescription_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Active every day, all welcome.", Label("AllianceDescription_uiwindow", "display_desc"));
+
+                Hashtable input = new Hashtable();
+                input.Add("alliance_desc_lb", "Builders first.");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDescription", "action_desc_save_button"), input);
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceDescription_uiwindow", "display_desc") == "Builders first.", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceDescription");
+                LeaveTheAlliance();
+            }
+        }
+
+        string ErrorShownAfterRenaming(string name)
+        {
+            Hashtable input = new Hashtable();
+            input.Add("change_name_label", name);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceChangeName", "action_change_name_btn"), input);
+            PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f);
+            string text = Label("Error_uiwindow", "normal_desc");
+            m_game.Close("Error");
+            return text;
+        }
+
+        // The name button opens AllianceChangeName with the name; the same name or a bad one shows its error, a good
+        // one is sent, the window closes and the main page shows it.
+        [Fact]
+        public void AllianceChangeNameChecksTheNameThenRenamesTheAlliance()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_name_change_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Iron Wolves", Label("AllianceChangeName_uiwindow", "change_name_label"));
+
+                Assert.Equal("That is the name already.", ErrorShownAfterRenaming("Iron Wolves"));
+                Assert.Equal("The name is too short or holds characters that can't be used.", ErrorShownAfterRenaming("Ab"));
+
+                Hashtable input = new Hashtable();
+                input.Add("change_name_label", "Iron Bears");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeName", "action_change_name_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_name_lb") == "(IRW)Iron Bears", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceChangeName");
                 LeaveTheAlliance();
             }
         }
