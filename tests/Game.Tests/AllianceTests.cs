@@ -161,6 +161,7 @@ namespace Game.Tests
         {
             Assert.Equal(0, UserData.GetAllianceId());
             RemoveIdleWindows();
+            { Transform root = GameObject.Find("Main_uiwindow").transform.parent; for (int i = 0; i < root.childCount; i++) System.Console.WriteLine("DBGWIN " + root.GetChild(i).name + " " + root.GetChild(i).gameObject.activeSelf); }
             MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_alliance_btn"), new Hashtable());
             try
             {
@@ -386,6 +387,172 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceChangeName");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's store opens AllianceStore with the items sold for loyalty; an item's buy button opens
+        // AllianceStoreBuy on its member page (name, loyalty price), whose buy sends the item and the count.
+        [Fact]
+        public void AllianceStoreListsTheLoyaltyItemsAndAllianceStoreBuySendsThePurchase()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject store = GameObject.Find("AllianceStore_uiwindow");
+                Transform item = Child(store, Util.AddParam(6001) + Util.AddParam(0) + "alliance_shop_item").transform;
+                Assert.Equal("Alliance Banner", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text);
+                Assert.Equal("500", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "no_buy_item_price").text);
+
+                // the buy button sits four levels under the item in the prefab
+                Transform button = item;
+                for (int i = 0; i < 4; ++i)
+                {
+                    Transform level = new GameObject(i == 3 ? "loyalty_buy_btn" : "level" + i).transform;
+                    level.parent = button;
+                    button = level;
+                }
+                Hashtable click = new Hashtable();
+                click.Add("button", button);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_loyalty_buy_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject buy = GameObject.Find("AllianceStoreBuy_uiwindow");
+                Assert.True(Child(buy, "member_page").activeSelf);
+                Assert.Equal("Alliance Banner", Label("AllianceStoreBuy_uiwindow", "window_title_desc"));
+                Assert.Equal("500", Label("AllianceStoreBuy_uiwindow", "fund_desc"));
+
+                Hashtable input = new Hashtable();
+                input.Add("member_desc", "2");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStoreBuy", "action_member_buy_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "al_item_exchange" && r["key0"] == "6001" && r["key1"] == "2");
+                }
+            }
+            finally
+            {
+                m_game.Close("AllianceStoreBuy");
+                m_game.Close("AllianceStore");
+                LeaveTheAlliance();
+            }
+        }
+
+        string ErrorShownAfterConfirmingTheRelation()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+            PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f);
+            string text = Label("Error_uiwindow", "normal_desc");
+            m_game.Close("Error");
+            return text;
+        }
+
+        // A recommended alliance tapped opens AllianceDetails with its served brief; its diplomacy button opens
+        // AllianceDiplomacy: the relation it has already is refused, another one is sent and kept by the server.
+        [Fact]
+        public void AllianceDetailsShowsARecommendedAllianceAndAllianceDiplomacySetsItsRelation()
+        {
+            GameObject recommend = m_game.Open("AllianceRecommend", new Hashtable());
+            try
+            {
+                Hashtable tap = new Hashtable();
+                tap.Add("button", Child(recommend, Util.AddParam(3002) + "alliance_recommend_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action__d_alliance_recommend_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
+                Assert.Equal("Leader: (SOK)Corwin", Label("AllianceDetails_uiwindow", "alliance_leader_name"));
+                Assert.Equal("920,000", Label("AllianceDetails_uiwindow", "force_lb"));
+                Assert.Equal("21", Label("AllianceDetails_uiwindow", "member_num_lb"));
+                Assert.Equal("Neutral", Label("AllianceDetails_uiwindow", "alliance_diplomacy"));
+
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_diplomacy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDiplomacy_uiwindow"), 10f));
+                Assert.Equal("That is the relation already.", ErrorShownAfterConfirmingTheRelation());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_hostility_select_btn"), new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceRelation(3002) == 1, 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceDiplomacy_uiwindow"));
+            }
+            finally
+            {
+                if (AllianceModel.GetAllianceRelation(3002) != 0)
+                {
+                    Hashtable back = new Hashtable();
+                    back.Add("aid", 3002);
+                    back.Add("al_relation", AllianceModel.GetAllianceRelation(3002));
+                    back.Add("owner_id", 2002);
+                    m_game.Open("AllianceDiplomacy", back);
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_normal_select_btn"), new Hashtable());
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+                    PlayerLoop.RunUntil(() => AllianceModel.GetAllianceRelation(3002) == 0, 10f);
+                }
+                m_game.Close("AllianceDiplomacy");
+                m_game.Close("AllianceDetails");
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
+        void TapPosition(GameObject window, int pos)
+        {
+            Hashtable tap = new Hashtable();
+            tap.Add("button", Child(window, Util.AddParam(pos) + "pos_item").transform);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action__d_pos_item"), tap);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_assign_btn"), new Hashtable());
+        }
+
+        // The leader taps an officer in AllianceMember: AllianceMemberDialog shows its manage buttons, whose manage
+        // opens AllianceManagePosition; the leader's place asks first, another place is sent and the member list,
+        // asked again, shows the member there.
+        [Fact]
+        public void TheLeaderMovesAnOfficerThroughAllianceMemberDialogAndAllianceManagePosition()
+        {
+            JoinTheFirstRecommendedAlliance();
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("svr_al_member_list");
+            System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
+            player["alpos"] = 6;
+            m_game.Server.PutTable("svr_player", player);
+            System.Text.Json.Nodes.JsonNode led = members.DeepClone();
+            led[0]["alpos"] = 5;
+            m_game.Server.PutTable("svr_al_member_list", led);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMember_uiwindow") && UserData.GetAlliancePos() == 6, 10f));
+                PlayerLoop.RunFrames(5);
+                Hashtable tap = new Hashtable();
+                tap.Add("button", Child(GameObject.Find("AllianceMember_uiwindow"), Util.AddParam(2001) + "member_list_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMember", "action__d_member_list_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                Assert.True(Child(GameObject.Find("AllianceMemberDialog_uiwindow"), "manage_root").activeSelf);
+
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject manage = GameObject.Find("AllianceManagePosition_uiwindow");
+                Assert.Equal("Officer", Child(manage, Util.AddParam(5) + "pos_item").GetComponentsInChildren<UILabel>(true).First(l => l.name == "pos_desc").text);
+
+                TapPosition(manage, 6);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Equal("Hand the leadership over to this member?", Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                TapPosition(manage, 4);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceMemberById(2001).m_alliance_position_id == 4, 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_al_member_list", members);
+                m_game.Close("Error");
+                m_game.Close("AllianceManagePosition");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
                 LeaveTheAlliance();
             }
         }
