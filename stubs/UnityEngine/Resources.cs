@@ -188,6 +188,8 @@ namespace UnityEngine
 					var t = plugin.Length > 0 ? TypeFinder.Find(plugin + suffix) : null;
 					if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) go.AddComponent(t);
 				}
+				// a window's UIPlayTween shows it when a view plays it forward (the game's window prefabs: EnableThenPlay)
+				if (end == "_uiwindow") go.AddComponent<UIPlayTween>().ifDisabledOnPlay = UIPlayTween.EnableCondition.EnableThenPlay;
 			}
 			return go;
 		}

@@ -48,22 +48,16 @@ namespace Game.Tests
             return t == null ? null : t.gameObject;
         }
 
-        // For a player who never joined, AllianceRecommend opens AllianceJoin while it waits for the server, still
-        // hidden; when loading AllianceJoin finds the window pool full, WindowManager.WindowPreAddCallback destroys the
-        // hidden windows, AllianceRecommend among them. The tests that take that path start with the idle windows
-        // removed, as the game does on a scene change (WindowManager.RemoveAllWindow), whatever ran before them.
-        static void RemoveIdleWindows()
+        // Without an alliance, AllianceRecommend opens AllianceJoin while it waits for the server, still hidden (its window
+        // stays inactive until its view opens). The window pool keeps WindowManager.MAX_WINDOW_NUM (7) windows: when
+        // loading AllianceJoin or the net Mask finds it full, WindowManager.WindowPreAddCallback destroys every inactive
+        // window, AllianceRecommend among them, and it never shows. Whether the pool is full depends on what ran before,
+        // so the tests on that path give it room while they run.
+        static int GiveTheWindowPoolRoom()
         {
-            Transform root = GameObject.Find("Main_uiwindow").transform.parent;
-            List<string> shown = new List<string>();
-            for (int i = 0; i < root.childCount; ++i)
-            {
-                if (root.GetChild(i).gameObject.activeSelf)
-                {
-                    shown.Add(root.GetChild(i).name);
-                }
-            }
-            WindowManager.RemoveAllWindow(shown);
+            int max = WindowManager.MAX_WINDOW_NUM;
+            WindowManager.MAX_WINDOW_NUM = 30;
+            return max;
         }
 
         [Fact]
@@ -89,7 +83,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceNewhandQuitTipOkOpensTheRecommendedAlliances()
         {
-            RemoveIdleWindows();
+            int max_windows = GiveTheWindowPoolRoom();
             Assert.NotNull(m_game.Open("AllianceNewhandQuitTip", new Hashtable()));
             try
             {
@@ -101,7 +95,9 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceNewhandQuitTip");
+                m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
+                WindowManager.MAX_WINDOW_NUM = max_windows;
             }
         }
 
@@ -160,8 +156,7 @@ namespace Game.Tests
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
             Assert.Equal(0, UserData.GetAllianceId());
-            RemoveIdleWindows();
-            { Transform root = GameObject.Find("Main_uiwindow").transform.parent; for (int i = 0; i < root.childCount; i++) System.Console.WriteLine("DBGWIN " + root.GetChild(i).name + " " + root.GetChild(i).gameObject.activeSelf); }
+            int max_windows = GiveTheWindowPoolRoom();
             MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_alliance_btn"), new Hashtable());
             try
             {
@@ -170,8 +165,10 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
+                WindowManager.MAX_WINDOW_NUM = max_windows;
             }
         }
 
@@ -553,6 +550,106 @@ namespace Game.Tests
                 m_game.Close("AllianceManagePosition");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's reports open AllianceReports: it asks the server for the alliance's reports and lists them
+        // with who attacked whom.
+        [Fact]
+        public void AllianceReportsListsTheServedAllianceReports()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_report_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceReports_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject item = Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(0) + "alliance_report_list_item");
+                Assert.NotNull(item);
+                List<UILabel> labels = item.GetComponentsInChildren<UILabel>(true).ToList();
+                Assert.Equal("(IRW)Corliss", labels.First(l => l.name == "from_desc").text);
+                Assert.Equal("Bertram", labels.First(l => l.name == "to_desc").text);
+                Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
+            }
+            finally
+            {
+                m_game.Close("AllianceReports");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's flag opens AllianceChangeFlag with the served flag range and the alliance's flag chosen;
+        // another flag tapped and bought is sent, and the alliance has it.
+        [Fact]
+        public void AllianceChangeFlagListsTheFlagsAndChangesTheAlliancesFlag()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_change_icon_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeFlag_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
+                GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
+                List<Transform> flags = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => Util.GetParamList(t.name).Count == 2 && t.parent != null && !t.parent.name.Contains("#")).ToList();
+                Assert.Equal(12, flags.Count);
+
+                Hashtable tap = new Hashtable();
+                tap.Add("button", flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7))));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action__d__d_flag_change_list_item"), tap);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action_buy_use_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_flag_id == 7, 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceChangeFlag");
+                LeaveTheAlliance();
+            }
+        }
+
+        // A gift item used from the shop opens GiftSelectMember (ShopCtl's parameters): it asks for the members and shows
+        // its member page, as the alliance has members of the player's kingdom; its next opens GiftWishesPost with the
+        // chosen members, whose send gives the gift to them with the wish.
+        [Fact]
+        public void GiftSelectMemberShowsTheMembersAndGiftWishesPostSendsTheGift()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                param.Add("gift_id", 6001);
+                param.Add("num", 1);
+                param.Add("type", GIFT_TYPES.GIFT);
+                GameObject window = m_game.Open("GiftSelectMember", param);
+                Assert.NotNull(window);
+                PlayerLoop.RunFrames(5);
+                Assert.True(Child(window, "member_page").activeInHierarchy);
+                Assert.False(Child(window, "empty_page").activeInHierarchy);
+                Assert.Equal("Gift to Members", Label("GiftSelectMember_uiwindow", "title"));
+
+                Dictionary<int, PlayerBrief> chosen = new Dictionary<int, PlayerBrief>();
+                chosen.Add(2001, AllianceModel.GetAllianceMemberById(2001));
+                Hashtable next = new Hashtable();
+                next.Add("member_list", chosen);
+                next.Add("gift_id", 6001);
+                Assert.NotNull(m_game.Open("GiftWishesPost", next));
+                Hashtable wish = new Hashtable();
+                wish.Add("wishes_desc", "For the walls.");
+                MsgManager.Broadcast(MsgHelper.Action("GiftWishesPost", "action_send_btn"), wish);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("GiftWishesPost_uiwindow") && !Program.IsOpen("GiftSelectMember_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "give_gift" && r["key0"] == "6001" && r["key1"] == "For the walls." && r["key2"] == "2001");
+                }
+            }
+            finally
+            {
+                m_game.Close("GiftWishesPost");
+                m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();
             }
         }
