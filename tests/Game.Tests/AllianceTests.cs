@@ -8,13 +8,37 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Game")]
-    public class AllianceTests
+    public class AllianceTests : System.IDisposable
     {
         readonly GameFixture m_game;
+        readonly int m_max_windows;
 
+        // A window stays inactive while its Ctl waits for the server in action_open (its view shows it afterwards), and
+        // the window pool destroys inactive windows when it is full: WindowManager.WindowPreAddCallback all of them once
+        // it holds MAX_WINDOW_NUM (7), ObjectPool the least used ones. A window loaded meanwhile (the net Mask,
+        // AllianceJoin that AllianceRecommend opens) then destroys AllianceRecommend half-opened, and it never shows.
+        // Whether the pool is full depends on the tests that ran before, so these tests start with the idle windows
+        // removed (WindowManager.RemoveAllWindow, as on a scene change) and the pool's all-at-once clean-up raised.
         public AllianceTests(GameFixture game)
         {
             m_game = game;
+            Transform root = GameObject.Find("Main_uiwindow").transform.parent;
+            List<string> shown = new List<string>();
+            for (int i = 0; i < root.childCount; ++i)
+            {
+                if (root.GetChild(i).gameObject.activeSelf)
+                {
+                    shown.Add(root.GetChild(i).name);
+                }
+            }
+            WindowManager.RemoveAllWindow(shown);
+            m_max_windows = WindowManager.MAX_WINDOW_NUM;
+            WindowManager.MAX_WINDOW_NUM = 30;
+        }
+
+        public void Dispose()
+        {
+            WindowManager.MAX_WINDOW_NUM = m_max_windows;
         }
 
         static string Label(string window, string name)
@@ -48,18 +72,6 @@ namespace Game.Tests
             return t == null ? null : t.gameObject;
         }
 
-        // Without an alliance, AllianceRecommend opens AllianceJoin while it waits for the server, still hidden (its window
-        // stays inactive until its view opens). The window pool keeps WindowManager.MAX_WINDOW_NUM (7) windows: when
-        // loading AllianceJoin or the net Mask finds it full, WindowManager.WindowPreAddCallback destroys every inactive
-        // window, AllianceRecommend among them, and it never shows. Whether the pool is full depends on what ran before,
-        // so the tests on that path give it room while they run.
-        static int GiveTheWindowPoolRoom()
-        {
-            int max = WindowManager.MAX_WINDOW_NUM;
-            WindowManager.MAX_WINDOW_NUM = 30;
-            return max;
-        }
-
         [Fact]
         public void AllianceJoinShowsTheFirstJoinAdvantagesToAPlayerWhoNeverJoinedAndItsOkCloses()
         {
@@ -83,7 +95,6 @@ namespace Game.Tests
         [Fact]
         public void AllianceNewhandQuitTipOkOpensTheRecommendedAlliances()
         {
-            int max_windows = GiveTheWindowPoolRoom();
             Assert.NotNull(m_game.Open("AllianceNewhandQuitTip", new Hashtable()));
             try
             {
@@ -97,7 +108,6 @@ namespace Game.Tests
                 m_game.Close("AllianceNewhandQuitTip");
                 m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
-                WindowManager.MAX_WINDOW_NUM = max_windows;
             }
         }
 
@@ -156,7 +166,6 @@ namespace Game.Tests
         public void MainAllianceButtonWithoutAnAllianceOpensTheRecommendedAlliances()
         {
             Assert.Equal(0, UserData.GetAllianceId());
-            int max_windows = GiveTheWindowPoolRoom();
             MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_main_alliance_btn"), new Hashtable());
             try
             {
@@ -168,7 +177,6 @@ namespace Game.Tests
                 m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
-                WindowManager.MAX_WINDOW_NUM = max_windows;
             }
         }
 
@@ -651,6 +659,68 @@ namespace Game.Tests
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();
+            }
+        }
+
+        // The main page's missions open AllianceMission (it asks for the events first), its members' tab asks the
+        // server for the members; the assistance item opens AllianceAssistance, which asks for the assists.
+        [Fact]
+        public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
+        {
+            JoinTheFirstRecommendedAlliance();
+            int asked;
+            lock (m_game.Server.Requests)
+            {
+                asked = m_game.Server.Requests.Count;
+            }
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_mission_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Alliance Missions", Label("AllianceMission_uiwindow", "window_title_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceMission");
+
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    List<string> commands = m_game.Server.Requests.Skip(asked).Select(r => r["command"]).ToList();
+                    Assert.Contains("all_event_get", commands);
+                    Assert.Contains("al_member_get", commands);
+                    Assert.Contains("al_assist_get", commands);
+                }
+            }
+            finally
+            {
+                m_game.Close("AllianceMission");
+                m_game.Close("AllianceAssistance");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main screen's theme event button opens AllianceThemeEvent; a player without an alliance is sent to the
+        // Alliance window instead, which for him opens the recommended alliances.
+        [Fact]
+        public void AllianceThemeEventWithoutAnAllianceLeadsToTheRecommendedAlliances()
+        {
+            Assert.Equal(0, UserData.GetAllianceId());
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceThemeEvent", "action_open"), param);
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceRecommend_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("AllianceThemeEvent_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceJoin");
+                m_game.Close("AllianceRecommend");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceThemeEvent");
             }
         }
     }
