@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,14 @@ namespace Game.Tests
         // it holds MAX_WINDOW_NUM (7), ObjectPool the least used ones. A window loaded meanwhile (the net Mask,
         // AllianceJoin that AllianceRecommend opens) then destroys AllianceRecommend half-opened, and it never shows.
         // Whether the pool is full depends on the tests that ran before, so these tests start with the idle windows
-        // removed (WindowManager.RemoveAllWindow, as on a scene change) and the pool's all-at-once clean-up raised.
+        // removed (WindowManager.RemoveAllWindow, as on a scene change) and give the pool room while they run.
+        static void SetWindowPoolSize(int size)
+        {
+            WindowManager.MAX_WINDOW_NUM = size;
+            typeof(ObjectPool<string, Transform>).GetField("m_max_num", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(WindowManager.s_window_pool, size);
+        }
+
         public AllianceTests(GameFixture game)
         {
             m_game = game;
@@ -33,12 +41,12 @@ namespace Game.Tests
             }
             WindowManager.RemoveAllWindow(shown);
             m_max_windows = WindowManager.MAX_WINDOW_NUM;
-            WindowManager.MAX_WINDOW_NUM = 30;
+            SetWindowPoolSize(30);
         }
 
         public void Dispose()
         {
-            WindowManager.MAX_WINDOW_NUM = m_max_windows;
+            SetWindowPoolSize(m_max_windows);
         }
 
         static string Label(string window, string name)
