@@ -27,9 +27,19 @@ namespace Game.Tests
                 .SetValue(WindowManager.s_window_pool, size);
         }
 
+        static bool s_settled;
+
         public AllianceTests(GameFixture game)
         {
             m_game = game;
+            if (!s_settled)
+            {
+                // a test of another class may have reloaded the game just before: its login (and the socket it
+                // reconnects) finishes after Main shows again, and a request sent meanwhile times out
+                m_game.WaitForMain();
+                PlayerLoop.RunUntil(() => false, 5f);
+                s_settled = true;
+            }
             Transform root = GameObject.Find("Main_uiwindow").transform.parent;
             List<string> shown = new List<string>();
             for (int i = 0; i < root.childCount; ++i)
