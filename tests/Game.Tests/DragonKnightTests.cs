@@ -89,6 +89,42 @@ namespace Game.Tests
             Assert.True(m_game.WaitForMain(30f));
         }
 
+        // Hero's add-exp button opens DragonAddExp: the dragon's level and its exp in the level from the dragon exp
+        // table (max level from the buffs), the served exp items; buying one, once confirmed, sends item_buy_and_use
+        [Fact]
+        public void DragonAddExpShowsTheDragonsExpAndBuysAnExpItem()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Hero", "action_add_exp_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonAddExp_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            try
+            {
+                DragonDetail dragon = DragonModel.GetSelfDragonDetail();
+                Assert.Equal(10, dragon.m_top_level);
+                Assert.Equal(20, dragon.m_cur_level_exp);
+                Assert.Equal(150, dragon.m_next_level_exp);
+                string[] labels = Program.Labels("DragonAddExp_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("20/150", labels);
+                Assert.Contains("Dragon Treat", labels);
+                GameObject item = Object.FindObjectsOfType<Transform>().First(t => t.name.StartsWith(Util.AddParam(5001))).gameObject;
+                // the button stands two levels under its list item, as the Ctl reads it (button.parent.parent.parent)
+                Transform button = item.transform.Find("buy_item_status/btn_root/buy_use_btn");
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", button);
+                MsgManager.Broadcast(MsgHelper.Action("DragonAddExp", "action_buy_use_btn"), param);
+                // the price is not under the served remind threshold (game_basic 82): PromptInfo asks first
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow") && GameObject.Find("PromptInfo_uiwindow").activeSelf, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "item_buy_and_use"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("DragonAddExp");
+            }
+        }
+
         static GameObject Child(GameObject root, string name)
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))

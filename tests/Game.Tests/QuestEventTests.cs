@@ -29,6 +29,29 @@ namespace Game.Tests
             return null;
         }
 
+        // DataRefreshCtl opens GuideWarning while the city changes age, with the served text (doc_err_info 10136)
+        // and FreeMap's callback; its continue button runs the callback and closes it
+        [Fact]
+        public void GuideWarningShowsTheAgeChangeTextAndContinues()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("layer", true);
+            param.Add("text", DocmData.GetErrorDesc(10136, "Bronze Age&Iron Age"));
+            param.Add("call_back", MsgHelper.Action("FreeMap", "action_age_change"));
+            GameObject window = m_game.Open("GuideWarning", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Your city grows from the Bronze Age into the Iron Age.", Child(window, "new_hand_desc").GetComponent<UILabel>().text);
+                MsgManager.Broadcast(MsgHelper.Action("GuideWarning", "action_continue_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("GuideWarning");
+            }
+        }
+
         // MainMetro's quest button opens Quest; the empire tab shows the served quests that can be claimed
         [Fact]
         public void QuestOpensOnTheEmpireTabWithQuestsToClaim()
