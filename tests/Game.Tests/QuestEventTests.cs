@@ -52,6 +52,57 @@ namespace Game.Tests
             }
         }
 
+        // Main's bounty button opens Bounty (open: game_func_open 2, svr_bounty): 4 stars passed the first stage (3),
+        // so the next is 6; a goal shows its current stage's target (the second, 100,000) and its progress;
+        // the detail button shows all the stars
+        [Fact]
+        public void BountyShowsTheStageReachedAndTheGoalsCurrentTarget()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_bounty_info_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bounty_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            try
+            {
+                string[] labels = Program.Labels("Bounty_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("4/6", labels);
+                Assert.Contains("Stockpile", labels);
+                Assert.Contains("Hold 100,000 resources in your city.", labels);
+                Assert.Contains("60,000/100,000", labels);
+                MsgManager.Broadcast(MsgHelper.Action("Bounty", "action_bounty_info_root"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Bounty_uiwindow").Any(l => l.name == "bounty_star_num_desc" && l.text == "9"), 10f));
+                Assert.False(BountyModel.GetBountyDetail().m_finish);
+            }
+            finally
+            {
+                m_game.Close("Bounty");
+            }
+        }
+
+        // Main's mystery gift opens MysteryGift: the served gift's time is over, so it can be collected; the collect
+        // button sends mistery_gift_collect
+        [Fact]
+        public void MysteryGiftCanBeCollectedOnceItsTimeIsOver()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_mystery_gift_root"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MysteryGift_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            GameObject window = GameObject.Find("MysteryGift_uiwindow");
+            try
+            {
+                Assert.True(Child(window, "can_collect_tab").activeSelf);
+                Assert.False(Child(window, "not_collect_tab").activeSelf);
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", Child(window, "can_collect_tab").transform.Find("can_collect_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("MysteryGift", "action_can_collect_btn"), param);
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "mistery_gift_collect"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MysteryGift");
+            }
+        }
+
         // MainMetro's quest button opens Quest; the empire tab shows the served quests that can be claimed
         [Fact]
         public void QuestOpensOnTheEmpireTabWithQuestsToClaim()
