@@ -103,6 +103,86 @@ namespace Game.Tests
             }
         }
 
+        static bool Sent(GameFixture game, int before, string command)
+        {
+            return PlayerLoop.RunUntil(() => game.Server.Requests.Skip(before).Any(r => r["command"] == command), 10f);
+        }
+
+        // the event building's second button opens RegularsGift: the served trial gift (svr_trial), its reward and
+        // the time left; collecting sends trial_gift_collect
+        [Fact]
+        public void RegularsGiftShowsTheTrialGiftAndCollectsIt()
+        {
+            GameObject window = m_game.Open("RegularsGift", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Gems *30", Child(window, "collect_num").GetComponent<UILabel>().text);
+                Assert.StartsWith("Gone in: ", Child(window, "collect_time_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", Child(window, "collect_num").transform);
+                MsgManager.Broadcast(MsgHelper.Action("RegularsGift", "action_can_collect_btn"), param);
+                Assert.True(Sent(m_game, before, "trial_gift_collect"));
+            }
+            finally
+            {
+                m_game.Close("RegularsGift");
+            }
+        }
+
+        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); picking a bag sends trial_lucky_bag_normal
+        // and the picked bag shows the first served reward
+        [Fact]
+        public void SmallLuckyBagOpensAPickedBag()
+        {
+            Hashtable open = new Hashtable();
+            open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            GameObject window = m_game.Open("SmallLuckyBag", open);
+            GameObject bag = null;
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Small Lucky Bag", Child(window, "title_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                bag = new GameObject(Util.AddParam(1) + "reward_item");
+                bag.transform.SetParent(window.transform);
+                Hashtable param = new Hashtable();
+                param.Add("button", bag.transform);
+                MsgManager.Broadcast(MsgHelper.Action("SmallLuckyBag", "action_can_collect_btn"), param);
+                Assert.True(Sent(m_game, before, "trial_lucky_bag_normal"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("SmallLuckyBag_uiwindow").Any(l => l.name == "desc" && l.text == "5*Gems"), 10f));
+            }
+            finally
+            {
+                m_game.Close("SmallLuckyBag");
+                Object.Destroy(bag);
+            }
+        }
+
+        // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
+        // lucky-gems bag (the second of the three served)
+        [Fact]
+        public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
+        {
+            BigLuckyBagNeedData data = DragonTrialModel.GetBigLuckyBagNeedData();
+            Assert.Equal(1, data.m_cur_times);
+            Assert.Equal(2, data.m_can_collect_times);
+            Assert.Equal(3, data.m_bag_num);
+            Hashtable open = new Hashtable();
+            open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            GameObject window = m_game.Open("BigLuckyBag", open);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(window.activeSelf);
+            }
+            finally
+            {
+                m_game.Close("BigLuckyBag");
+            }
+        }
+
         // MainMetro's quest button opens Quest; the empire tab shows the served quests that can be claimed
         [Fact]
         public void QuestOpensOnTheEmpireTabWithQuestsToClaim()
