@@ -43,11 +43,14 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public bool isPlaying => false;
+		// a clip played by name (its state is the prefab's) plays through the frame it starts in: a loop that plays
+		// and waits while it plays goes on a frame later
+		int m_played_frame = -1;
+		public bool isPlaying => m_played_frame == Time.frameCount;
 		public bool Play() => clip != null;
 		public bool Play(string animation) => false;
-		public void CrossFade(string animation) { }
-		public void CrossFade(string animation, float fadeLength) { }
+		public void CrossFade(string animation) { m_played_frame = Time.frameCount; }
+		public void CrossFade(string animation, float fadeLength) { m_played_frame = Time.frameCount; }
 		public void Stop() { }
 	}
 

@@ -116,7 +116,8 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		Material[] m_materials = new Material[0];
-		public Material sharedMaterial { get => m_materials.Length > 0 ? m_materials[0] : null; set => m_materials = value == null ? new Material[0] : new[] { value }; }
+		// a renderer of a placeholder prefab has the material the real prefab's renderer holds
+		public Material sharedMaterial { get { if (m_materials.Length == 0 && gameObject != null && gameObject.IsPlaceholder) m_materials = new[] { new Material() }; return m_materials.Length > 0 ? m_materials[0] : null; } set => m_materials = value == null ? new Material[0] : new[] { value }; }
 		public Material material { get { if (m_materials.Length == 0) m_materials = new[] { new Material() }; return m_materials[0]; } set => sharedMaterial = value; }
 		public Material[] materials { get => (Material[])m_materials.Clone(); set => m_materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		public int sortingOrder;

@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         // the dragon button switches the scene: SceneManager's current scene is DragonScene, its view stands in the
-        // scene and Main is closed; switching back to the main scene reopens Main
+        // scene with the dragon and its camera, and Main is closed; switching back to the main scene reopens Main
         [Fact]
         public void TheDragonSceneOpensAndTheMainSceneComesBack()
         {
@@ -81,6 +81,13 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("DragonScene", SceneManager.GetCurScene());
                 Assert.False(Program.IsOpen("Main_uiwindow"));
+                // the view has put the dragon model in the scene (layer 12) and its DragonSceneCamera sees the scene
+                // (layer 11) and the dragon
+                DragonSceneView view = Object.FindObjectsOfType<DragonSceneView>()[0];
+                GameObject dragon = Child(view.gameObject, "DragonModel");
+                Assert.Equal(12, dragon.layer);
+                DragonSceneCamera camera = view.GetComponentsInChildren<DragonSceneCamera>(true).Single();
+                Assert.Equal((1 << 11) | (1 << 12), camera.GetComponent<Camera>().cullingMask);
             }
             finally
             {
