@@ -103,6 +103,12 @@ namespace Game.Tests
             }
         }
 
+        // the dragon trial comes with the answer to the event request the game sends after the login (all_event_get)
+        static bool TrialServed()
+        {
+            return PlayerLoop.RunUntil(() => UserData.GetDragonTrial() != null, 15f);
+        }
+
         static bool Sent(GameFixture game, int before, string command)
         {
             return PlayerLoop.RunUntil(() => game.Server.Requests.Skip(before).Any(r => r["command"] == command), 10f);
@@ -113,6 +119,7 @@ namespace Game.Tests
         [Fact]
         public void RegularsGiftShowsTheTrialGiftAndCollectsIt()
         {
+            Assert.True(TrialServed());
             GameObject window = m_game.Open("RegularsGift", new Hashtable());
             try
             {
@@ -136,6 +143,7 @@ namespace Game.Tests
         [Fact]
         public void SmallLuckyBagOpensAPickedBag()
         {
+            Assert.True(TrialServed());
             Hashtable open = new Hashtable();
             open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
             GameObject window = m_game.Open("SmallLuckyBag", open);
@@ -165,6 +173,7 @@ namespace Game.Tests
         [Fact]
         public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
         {
+            Assert.True(TrialServed());
             BigLuckyBagNeedData data = DragonTrialModel.GetBigLuckyBagNeedData();
             Assert.Equal(1, data.m_cur_times);
             Assert.Equal(2, data.m_can_collect_times);
@@ -180,6 +189,51 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("BigLuckyBag");
+            }
+        }
+
+        // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
+        // lists the served past events with their titles
+        [Fact]
+        public void ThemeEventHistoryAsksTheServerAndListsThePastEvents()
+        {
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEventHistory", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "theme_event_history_info_get"));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "title_lb").GetComponent<UILabel>().text == "Event History", 10f));
+                Assert.False(Child(window, "no_event_list_lb").activeSelf);
+                Assert.Equal(new[] { "Harvest Festival" }, ThemeEventModel.GetHistoryEventBriefList().Select(b => b.m_name));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventHistory");
+            }
+        }
+
+        // GiftSelectMember opens ThemeEventScoreDonate for the member picked, with the player's event score; the
+        // donate button sends send_event_score for that member
+        [Fact]
+        public void ThemeEventScoreDonateShowsTheScoreAndDonatesToTheMember()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("target_uid", 1250252);
+            param.Add("total_score", 120);
+            param.Add("goal", 0);
+            GameObject window = m_game.Open("ThemeEventScoreDonate", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("120", Child(window, "extra_point_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEventScoreDonate", "action_donate_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "send_event_score" && r["key0"] == "1250252"), 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventScoreDonate");
             }
         }
 
