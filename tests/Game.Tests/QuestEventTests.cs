@@ -78,11 +78,72 @@ namespace Game.Tests
             }
         }
 
+        // PopTipsHelper opens BountyReward for a bounty stage reached (page 1) with that stage's served reward; its
+        // check button closes it and opens Bounty
+        [Fact]
+        public void BountyRewardShowsTheStageReachedAndLeadsToTheBounty()
+        {
+            BountyDetail bounty = BountyModel.GetBountyDetail();
+            BountyBrief brief = new BountyBrief();
+            brief.m_cur_star = bounty.m_cur_star;
+            brief.m_total_star = bounty.m_total_star;
+            brief.m_star_list = bounty.m_star_list;
+            brief.m_cur_stage = 1;
+            brief.m_reward_list = bounty.m_reward_list[0];
+            Hashtable param = new Hashtable();
+            param.Add("page_state", 1);
+            param.Add("bounty_brief", brief);
+            GameObject window = m_game.Open("BountyReward", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] labels = Program.Labels("BountyReward_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Stage 1 reached!", labels);
+                Assert.Contains("Gems x50", labels);
+                Hashtable click = new Hashtable();
+                click.Add("button", window.transform);
+                MsgManager.Broadcast(MsgHelper.Action("BountyReward", "action_check_bounty_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bounty_uiwindow") && GameObject.Find("Bounty_uiwindow").activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("BountyReward");
+                m_game.Close("Bounty");
+            }
+        }
+
+        // a quest's guide button opens QuestGuide for a building under way (type 150): it leads through the served
+        // steps (op_guide's quest_guide_config), each step's caption from doc_guide; after the last it closes
+        [Fact]
+        public void QuestGuideLeadsThroughItsStepsAndCloses()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("quest_guide_type", 150);
+            param.Add("id", 2);
+            GameObject window = m_game.Open("QuestGuide", param);
+            try
+            {
+                Assert.NotNull(window);
+                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your builders are at work on this building.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_next_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Speed them up to finish sooner.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_ok_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+            }
+        }
+
         // Main's mystery gift opens MysteryGift: the served gift's time is over, so it can be collected; the collect
         // button sends mistery_gift_collect
         [Fact]
         public void MysteryGiftCanBeCollectedOnceItsTimeIsOver()
         {
+            // the gift comes with the event request's answer after the login, as the trial does
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetMysteryGift().m_is_valid, 15f));
             MsgManager.Broadcast(MsgHelper.Action("Main", "action_mystery_gift_root"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MysteryGift_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
