@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -110,6 +111,46 @@ namespace Game.Tests
                 m_game.Close("BountyReward");
                 m_game.Close("Bounty");
             }
+        }
+
+        // the new-hand guide: the served player has done stage 2 (guide_flag), so nothing guides it; a player who has
+        // not, and meets its trigger (a building of function 15 at level 1), is led by NewHandGuide through the stage's
+        // served steps (op_guide guid_config, captions from doc_guide); the last step sends guide_finish_stage, the
+        // server records the stage and the guide closes
+        [Fact]
+        public void NewHandGuideLeadsAPlayerThroughAStageNotDone()
+        {
+            Assert.True(GuideModel.IsClaim(2));
+            Assert.True(GuideModel.IsFinishWithPlayerData(2));
+            Assert.False(GuideModel.IsGuideing());
+            JsonNode login = m_game.Server.GetTable("svr_login");
+            try
+            {
+                JsonNode not_done = login.DeepClone();
+                not_done["guide_flag"] = new JsonArray();
+                m_game.Server.PutTable("svr_login", not_done);
+                MdUtil.RequestUpdate();
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 20f));
+                Assert.Equal(2, GuideModel.GetCurStageIndex());
+                GameObject window = GameObject.Find("NewHandGuide_uiwindow");
+                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Lumber Mill stands. Let us see what it gives.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_next_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Well done, my lord!", 10f));
+                int before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_ok_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "guide_finish_stage" && r["key0"] == "2"), 20f));
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
+                Assert.Equal(new long[] { 2 }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => (long)n));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_login", login);
+                m_game.Close("NewHandGuide");
+                MdUtil.RequestUpdate();
+                PlayerLoop.RunUntil(() => !GuideModel.IsGuideing(), 20f);
+            }
+            Assert.True(m_game.WaitForMain(30f));
         }
 
         // a quest's guide button opens QuestGuide for a building under way (type 150): it leads through the served
