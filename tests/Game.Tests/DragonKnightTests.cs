@@ -158,6 +158,29 @@ namespace Game.Tests
             }
         }
 
+        // PopTipsCtl pops DragonUpgrade when the dragon can level up: the next level and the level's served rewards
+        // (game_dragon_level_up 5: gems first); its OK button collects them (dragon_level_up with the current level)
+        [Fact]
+        public void DragonUpgradeShowsTheNextLevelsRewardsAndCollectsThem()
+        {
+            GameObject window = m_game.Open("DragonUpgrade", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Your dragon reached level 6!", Child(window, "title_desc").GetComponent<UILabel>().text);
+                Assert.Equal(new[] { 1, 3 }, DragonModel.GetLevelUpReward().Select(r => r.m_type));
+                int before = m_game.Server.Requests.Count;
+                Hashtable click = new Hashtable();
+                click.Add("button", window.transform);
+                MsgManager.Broadcast(MsgHelper.Action("DragonUpgrade", "action_ok_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "dragon_level_up" && r["key0"] == "5"), 10f));
+            }
+            finally
+            {
+                m_game.Close("DragonUpgrade");
+            }
+        }
+
         static GameObject Child(GameObject root, string name)
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
