@@ -294,6 +294,35 @@ namespace Game.Tests
             }
         }
 
+        // Main's theme event button opens ThemeEvent: it asks for the events (all_event_get) and shows the served
+        // event (svr_theme_event_list), the player's score and how points are scored; its rank reward button opens
+        // ThemeEventRankRewards with the event's rank rewards (a single rank, then a range)
+        [Fact]
+        public void ThemeEventShowsTheEventAndItsRankRewards()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEvent", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "all_event_get"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ThemeEvent_uiwindow").Any(l => l.name == "name_lb" && l.text == "Dragon Hunt"), 10f));
+                string[] labels = Program.Labels("ThemeEvent_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("1200", labels);
+                Assert.Contains("Kill a monster", labels);
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_reward_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow") && Program.Labels("ThemeEventRankRewards_uiwindow").Any(l => l.text == "Ranks 2-10"), 10f));
+                Assert.Contains("Rank 1", Program.Labels("ThemeEventRankRewards_uiwindow").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventRankRewards");
+                m_game.Close("ThemeEvent");
+            }
+        }
+
         // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
         // lists the served past events with their titles
         [Fact]
