@@ -323,6 +323,26 @@ namespace Game.Tests
             }
         }
 
+        // ThemeEvent's contribution button opens ThemeEventContribution: it asks for the events and lists the alliance
+        // members who scored in the served contribution list (a member with no score is left out), in its order
+        [Fact]
+        public void ThemeEventContributionListsTheMembersWhoScored()
+        {
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEventContribution", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "all_event_get"));
+                Assert.Equal(new[] { "Bertram", "Aldric" }, ThemeEventModel.GetThemeEventAlMember().Select(m => m.m_name));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ThemeEventContribution_uiwindow").Any(l => l.name == "name_desc" && l.text == "Aldric"), 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventContribution");
+            }
+        }
+
         // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
         // lists the served past events with their titles
         [Fact]
