@@ -343,6 +343,38 @@ namespace Game.Tests
             }
         }
 
+        // PopTipsCtl opens ThemeEventRewardTip with a theme event goal the player reached: the event's title, the goal
+        // and the player's score; OK closes it
+        [Fact]
+        public void ThemeEventRewardTipShowsTheGoalReached()
+        {
+            EventRewardTipDetail tip = new EventRewardTipDetail();
+            tip.Init();
+            tip.m_event_type = ThemeEventType.THEMEEVENT;
+            tip.m_reward_type = 0;
+            tip.m_reached_goal = 1000;
+            tip.m_score = 1200;
+            tip.m_goal_list.Add(1000);
+            tip.m_goal_list.Add(2000);
+            Hashtable param = new Hashtable();
+            param.Add("reward_tip_list", new List<EventRewardTipDetail> { tip });
+            GameObject window = m_game.Open("ThemeEventRewardTip", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] labels = Program.Labels("ThemeEventRewardTip_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Theme Event", labels);
+                Assert.Contains("Goal reached: 1000 points", labels);
+                Assert.Contains("1,200", labels);
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEventRewardTip", "action_ok_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventRewardTip");
+            }
+        }
+
         // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
         // lists the served past events with their titles
         [Fact]
