@@ -127,7 +127,7 @@ namespace Game.Tests
             try
             {
                 JsonNode not_done = login.DeepClone();
-                not_done["guide_flag"] = new JsonArray();
+                not_done["guide_flag"] = new JsonArray(1);
                 m_game.Server.PutTable("svr_login", not_done);
                 MdUtil.RequestUpdate();
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 20f));
@@ -141,7 +141,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_ok_button"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "guide_finish_stage" && r["key0"] == "2"), 20f));
                 Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
-                Assert.Equal(new long[] { 2 }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => (long)n));
+                Assert.Equal(new long[] { 1, 2 }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => (long)n));
             }
             finally
             {
