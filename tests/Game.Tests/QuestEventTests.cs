@@ -141,7 +141,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_ok_button"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "guide_finish_stage" && r["key0"] == "2"), 20f));
                 Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
-                Assert.Equal(new long[] { 1, 2 }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => (long)n));
+                Assert.Equal(new[] { "1", "2" }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => n.ToJsonString()));
             }
             finally
             {
