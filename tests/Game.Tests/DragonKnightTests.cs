@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         // the dragon button switches the scene: SceneManager's current scene is DragonScene, its view stands in the
-        // scene and Main is closed; switching back to the main scene reopens Main
+        // scene with the dragon and its camera, and Main is closed; switching back to the main scene reopens Main
         [Fact]
         public void TheDragonSceneOpensAndTheMainSceneComesBack()
         {
@@ -81,12 +81,104 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("DragonScene", SceneManager.GetCurScene());
                 Assert.False(Program.IsOpen("Main_uiwindow"));
+                // the view has put the dragon model in the scene (layer 12) and its DragonSceneCamera sees the scene
+                // (layer 11) and the dragon
+                DragonSceneView view = Object.FindObjectsOfType<DragonSceneView>()[0];
+                GameObject dragon = Child(view.gameObject, "DragonModel");
+                Assert.Equal(12, dragon.layer);
+                DragonSceneCamera camera = view.GetComponentsInChildren<DragonSceneCamera>(true).Single();
+                Assert.Equal((1 << 11) | (1 << 12), camera.GetComponent<Camera>().cullingMask);
             }
             finally
             {
                 MdUtil.SwitchToMainScene();
             }
             Assert.True(m_game.WaitForMain(30f));
+        }
+
+        // Hero's add-exp button opens DragonAddExp: the dragon's level and its exp in the level from the dragon exp
+        // table (max level from the buffs), the served exp items; buying one, once confirmed, sends item_buy_and_use
+        [Fact]
+        public void DragonAddExpShowsTheDragonsExpAndBuysAnExpItem()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Hero", "action_add_exp_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonAddExp_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            try
+            {
+                DragonDetail dragon = DragonModel.GetSelfDragonDetail();
+                Assert.Equal(10, dragon.m_top_level);
+                Assert.Equal(20, dragon.m_cur_level_exp);
+                Assert.Equal(150, dragon.m_next_level_exp);
+                string[] labels = Program.Labels("DragonAddExp_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("20/150", labels);
+                Assert.Contains("Dragon Treat", labels);
+                GameObject item = Object.FindObjectsOfType<Transform>().First(t => t.name.StartsWith(Util.AddParam(5001))).gameObject;
+                // the button stands two levels under its list item, as the Ctl reads it (button.parent.parent.parent)
+                Transform button = item.transform.Find("buy_item_status/btn_root/buy_use_btn");
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", button);
+                MsgManager.Broadcast(MsgHelper.Action("DragonAddExp", "action_buy_use_btn"), param);
+                // the price is not under the served remind threshold (game_basic 82): PromptInfo asks first
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow") && GameObject.Find("PromptInfo_uiwindow").activeSelf, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "item_buy_and_use"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("DragonAddExp");
+            }
+        }
+
+        // PopTipsCtl opens DragonChallengerReward with the challenger reward the server showed: the reward's name; its
+        // open button uses the item (item_use)
+        [Fact]
+        public void DragonChallengerRewardShowsTheRewardAndUsesIt()
+        {
+            RewardShowBrief brief = new RewardShowBrief();
+            brief.Init();
+            brief.m_is_valid = true;
+            brief.m_reward_list = DataUtil.ParseRewardList(new JSONObject("[[0, 5001, 1]]"));
+            Hashtable param = new Hashtable();
+            param.Add("reward_brief", brief);
+            GameObject window = m_game.Open("DragonChallengerReward", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Dragon Treat", Child(window, "reward_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("DragonChallengerReward", "action_open_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "item_use" && r["key0"] == "5001"), 10f));
+            }
+            finally
+            {
+                m_game.Close("DragonChallengerReward");
+            }
+        }
+
+        // PopTipsCtl pops DragonUpgrade when the dragon can level up: the next level and the level's served rewards
+        // (game_dragon_level_up 5: gems first); its OK button collects them (dragon_level_up with the current level)
+        [Fact]
+        public void DragonUpgradeShowsTheNextLevelsRewardsAndCollectsThem()
+        {
+            GameObject window = m_game.Open("DragonUpgrade", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Your dragon reached level 6!", Child(window, "title_desc").GetComponent<UILabel>().text);
+                Assert.Equal(new[] { 1, 3 }, DragonModel.GetLevelUpReward().Select(r => r.m_type));
+                int before = m_game.Server.Requests.Count;
+                Hashtable click = new Hashtable();
+                click.Add("button", window.transform);
+                MsgManager.Broadcast(MsgHelper.Action("DragonUpgrade", "action_ok_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "dragon_level_up" && r["key0"] == "5"), 10f));
+            }
+            finally
+            {
+                m_game.Close("DragonUpgrade");
+            }
         }
 
         static GameObject Child(GameObject root, string name)

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,396 @@ namespace Game.Tests
                 }
             }
             return null;
+        }
+
+        // DataRefreshCtl opens GuideWarning while the city changes age, with the served text (doc_err_info 10136)
+        // and FreeMap's callback; its continue button runs the callback and closes it
+        [Fact]
+        public void GuideWarningShowsTheAgeChangeTextAndContinues()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("layer", true);
+            param.Add("text", DocmData.GetErrorDesc(10136, "Bronze Age&Iron Age"));
+            param.Add("call_back", MsgHelper.Action("FreeMap", "action_age_change"));
+            GameObject window = m_game.Open("GuideWarning", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Your city grows from the Bronze Age into the Iron Age.", Child(window, "new_hand_desc").GetComponent<UILabel>().text);
+                MsgManager.Broadcast(MsgHelper.Action("GuideWarning", "action_continue_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("GuideWarning");
+            }
+        }
+
+        // Main's bounty button opens Bounty (open: game_func_open 2, svr_bounty): 4 stars passed the first stage (3),
+        // so the next is 6; a goal shows its current stage's target (the second, 100,000) and its progress;
+        // the detail button shows all the stars
+        [Fact]
+        public void BountyShowsTheStageReachedAndTheGoalsCurrentTarget()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_bounty_info_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bounty_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            try
+            {
+                string[] labels = Program.Labels("Bounty_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("4/6", labels);
+                Assert.Contains("Stockpile", labels);
+                Assert.Contains("Hold 100,000 resources in your city.", labels);
+                Assert.Contains("60,000/100,000", labels);
+                MsgManager.Broadcast(MsgHelper.Action("Bounty", "action_bounty_info_root"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Bounty_uiwindow").Any(l => l.name == "bounty_star_num_desc" && l.text == "9"), 10f));
+                Assert.False(BountyModel.GetBountyDetail().m_finish);
+            }
+            finally
+            {
+                m_game.Close("Bounty");
+            }
+        }
+
+        // PopTipsHelper opens BountyReward for a bounty stage reached (page 1) with that stage's served reward; its
+        // check button closes it and opens Bounty
+        [Fact]
+        public void BountyRewardShowsTheStageReachedAndLeadsToTheBounty()
+        {
+            BountyDetail bounty = BountyModel.GetBountyDetail();
+            BountyBrief brief = new BountyBrief();
+            brief.m_cur_star = bounty.m_cur_star;
+            brief.m_total_star = bounty.m_total_star;
+            brief.m_star_list = bounty.m_star_list;
+            brief.m_cur_stage = 1;
+            brief.m_reward_list = bounty.m_reward_list[0];
+            Hashtable param = new Hashtable();
+            param.Add("page_state", 1);
+            param.Add("bounty_brief", brief);
+            GameObject window = m_game.Open("BountyReward", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] labels = Program.Labels("BountyReward_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Stage 1 reached!", labels);
+                Assert.Contains("Gems x50", labels);
+                Hashtable click = new Hashtable();
+                click.Add("button", window.transform);
+                MsgManager.Broadcast(MsgHelper.Action("BountyReward", "action_check_bounty_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bounty_uiwindow") && GameObject.Find("Bounty_uiwindow").activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("BountyReward");
+                m_game.Close("Bounty");
+            }
+        }
+
+        // the new-hand guide: the served player has done stage 2 (guide_flag), so nothing guides it; a player who has
+        // not, and meets its trigger (a building of function 15 at level 1), is led by NewHandGuide through the stage's
+        // served steps (op_guide guid_config, captions from doc_guide); the last step sends guide_finish_stage, the
+        // server records the stage and the guide closes
+        [Fact]
+        public void NewHandGuideLeadsAPlayerThroughAStageNotDone()
+        {
+            Assert.True(GuideModel.IsClaim(2));
+            Assert.True(GuideModel.IsFinishWithPlayerData(2));
+            Assert.False(GuideModel.IsGuideing());
+            JsonNode login = m_game.Server.GetTable("svr_login");
+            try
+            {
+                JsonNode not_done = login.DeepClone();
+                not_done["guide_flag"] = new JsonArray(1);
+                m_game.Server.PutTable("svr_login", not_done);
+                MdUtil.RequestUpdate();
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 20f));
+                Assert.Equal(2, GuideModel.GetCurStageIndex());
+                GameObject window = GameObject.Find("NewHandGuide_uiwindow");
+                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Lumber Mill stands. Let us see what it gives.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_next_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Well done, my lord!", 10f));
+                int before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_ok_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "guide_finish_stage" && r["key0"] == "2"), 20f));
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
+                Assert.Equal(new[] { "1", "2" }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => n.ToJsonString()));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_login", login);
+                m_game.Close("NewHandGuide");
+                MdUtil.RequestUpdate();
+                PlayerLoop.RunUntil(() => !GuideModel.IsGuideing(), 20f);
+            }
+            Assert.True(m_game.WaitForMain(30f));
+        }
+
+        // a quest's guide button opens QuestGuide for a building under way (type 150): it leads through the served
+        // steps (op_guide's quest_guide_config), each step's caption from doc_guide; after the last it closes
+        [Fact]
+        public void QuestGuideLeadsThroughItsStepsAndCloses()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("quest_guide_type", 150);
+            param.Add("id", 2);
+            GameObject window = m_game.Open("QuestGuide", param);
+            try
+            {
+                Assert.NotNull(window);
+                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your builders are at work on this building.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_next_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Speed them up to finish sooner.", 10f));
+                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_ok_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+            }
+        }
+
+        // Main's mystery gift opens MysteryGift: the served gift's time is over, so it can be collected; the collect
+        // button sends mistery_gift_collect
+        [Fact]
+        public void MysteryGiftCanBeCollectedOnceItsTimeIsOver()
+        {
+            // the gift comes with the event request's answer after the login, as the trial does
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetMysteryGift().m_is_valid, 15f));
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_mystery_gift_root"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MysteryGift_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            GameObject window = GameObject.Find("MysteryGift_uiwindow");
+            try
+            {
+                Assert.True(Child(window, "can_collect_tab").activeSelf);
+                Assert.False(Child(window, "not_collect_tab").activeSelf);
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", Child(window, "can_collect_tab").transform.Find("can_collect_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("MysteryGift", "action_can_collect_btn"), param);
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "mistery_gift_collect"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MysteryGift");
+            }
+        }
+
+        // the dragon trial comes with the answer to the event request the game sends after the login (all_event_get)
+        static bool TrialServed()
+        {
+            return PlayerLoop.RunUntil(() => UserData.GetDragonTrial() != null, 15f);
+        }
+
+        static bool Sent(GameFixture game, int before, string command)
+        {
+            return PlayerLoop.RunUntil(() => game.Server.Requests.Skip(before).Any(r => r["command"] == command), 10f);
+        }
+
+        // the event building's second button opens RegularsGift: the served trial gift (svr_trial), its reward and
+        // the time left; collecting sends trial_gift_collect
+        [Fact]
+        public void RegularsGiftShowsTheTrialGiftAndCollectsIt()
+        {
+            Assert.True(TrialServed());
+            GameObject window = m_game.Open("RegularsGift", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Gems *30", Child(window, "collect_num").GetComponent<UILabel>().text);
+                Assert.StartsWith("Gone in: ", Child(window, "collect_time_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                Hashtable param = new Hashtable();
+                param.Add("button", Child(window, "collect_num").transform);
+                MsgManager.Broadcast(MsgHelper.Action("RegularsGift", "action_can_collect_btn"), param);
+                Assert.True(Sent(m_game, before, "trial_gift_collect"));
+            }
+            finally
+            {
+                m_game.Close("RegularsGift");
+            }
+        }
+
+        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); picking a bag sends trial_lucky_bag_normal
+        // and the picked bag shows the first served reward
+        [Fact]
+        public void SmallLuckyBagOpensAPickedBag()
+        {
+            Assert.True(TrialServed());
+            Hashtable open = new Hashtable();
+            open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            GameObject window = m_game.Open("SmallLuckyBag", open);
+            GameObject bag = null;
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("Small Lucky Bag", Child(window, "title_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                bag = new GameObject(Util.AddParam(1) + "reward_item");
+                bag.transform.SetParent(window.transform);
+                Hashtable param = new Hashtable();
+                param.Add("button", bag.transform);
+                MsgManager.Broadcast(MsgHelper.Action("SmallLuckyBag", "action_can_collect_btn"), param);
+                Assert.True(Sent(m_game, before, "trial_lucky_bag_normal"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("SmallLuckyBag_uiwindow").Any(l => l.name == "desc" && l.text == "5*Gems"), 10f));
+            }
+            finally
+            {
+                m_game.Close("SmallLuckyBag");
+                Object.Destroy(bag);
+            }
+        }
+
+        // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
+        // lucky-gems bag (the second of the three served)
+        [Fact]
+        public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
+        {
+            Assert.True(TrialServed());
+            BigLuckyBagNeedData data = DragonTrialModel.GetBigLuckyBagNeedData();
+            Assert.Equal(1, data.m_cur_times);
+            Assert.Equal(2, data.m_can_collect_times);
+            Assert.Equal(3, data.m_bag_num);
+            Hashtable open = new Hashtable();
+            open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            GameObject window = m_game.Open("BigLuckyBag", open);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(window.activeSelf);
+            }
+            finally
+            {
+                m_game.Close("BigLuckyBag");
+            }
+        }
+
+        // Main's theme event button opens ThemeEvent: it asks for the events (all_event_get) and shows the served
+        // event (svr_theme_event_list), the player's score and how points are scored; its rank reward button opens
+        // ThemeEventRankRewards with the event's rank rewards (a single rank, then a range)
+        [Fact]
+        public void ThemeEventShowsTheEventAndItsRankRewards()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEvent", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "all_event_get"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ThemeEvent_uiwindow").Any(l => l.name == "name_lb" && l.text == "Dragon Hunt"), 10f));
+                string[] labels = Program.Labels("ThemeEvent_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("1200", labels);
+                Assert.Contains("Kill a monster", labels);
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_reward_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow") && Program.Labels("ThemeEventRankRewards_uiwindow").Any(l => l.text == "Ranks 2-10"), 10f));
+                Assert.Contains("Rank 1", Program.Labels("ThemeEventRankRewards_uiwindow").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventRankRewards");
+                m_game.Close("ThemeEvent");
+            }
+        }
+
+        // ThemeEvent's contribution button opens ThemeEventContribution: it asks for the events and lists the alliance
+        // members who scored in the served contribution list (a member with no score is left out), in its order
+        [Fact]
+        public void ThemeEventContributionListsTheMembersWhoScored()
+        {
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEventContribution", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "all_event_get"));
+                Assert.Equal(new[] { "Bertram", "Aldric" }, ThemeEventModel.GetThemeEventAlMember().Select(m => m.m_name));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ThemeEventContribution_uiwindow").Any(l => l.name == "name_desc" && l.text == "Aldric"), 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventContribution");
+            }
+        }
+
+        // PopTipsCtl opens ThemeEventRewardTip with a theme event goal the player reached: the event's title, the goal
+        // and the player's score; OK closes it
+        [Fact]
+        public void ThemeEventRewardTipShowsTheGoalReached()
+        {
+            EventRewardTipDetail tip = new EventRewardTipDetail();
+            tip.Init();
+            tip.m_event_type = ThemeEventType.THEMEEVENT;
+            tip.m_reward_type = 0;
+            tip.m_reached_goal = 1000;
+            tip.m_score = 1200;
+            tip.m_goal_list.Add(1000);
+            tip.m_goal_list.Add(2000);
+            Hashtable param = new Hashtable();
+            param.Add("reward_tip_list", new List<EventRewardTipDetail> { tip });
+            GameObject window = m_game.Open("ThemeEventRewardTip", param);
+            try
+            {
+                Assert.NotNull(window);
+                string[] labels = Program.Labels("ThemeEventRewardTip_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Theme Event", labels);
+                Assert.Contains("Goal reached: 1000 points", labels);
+                Assert.Contains("1,200", labels);
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEventRewardTip", "action_ok_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventRewardTip");
+            }
+        }
+
+        // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
+        // lists the served past events with their titles
+        [Fact]
+        public void ThemeEventHistoryAsksTheServerAndListsThePastEvents()
+        {
+            int before = m_game.Server.Requests.Count;
+            GameObject window = m_game.Open("ThemeEventHistory", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Sent(m_game, before, "theme_event_history_info_get"));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "title_lb").GetComponent<UILabel>().text == "Event History", 10f));
+                Assert.False(Child(window, "no_event_list_lb").activeSelf);
+                Assert.Equal(new[] { "Harvest Festival" }, ThemeEventModel.GetHistoryEventBriefList().Select(b => b.m_name));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventHistory");
+            }
+        }
+
+        // GiftSelectMember opens ThemeEventScoreDonate for the member picked, with the player's event score; the
+        // donate button sends send_event_score for that member
+        [Fact]
+        public void ThemeEventScoreDonateShowsTheScoreAndDonatesToTheMember()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("target_uid", 1250252);
+            param.Add("total_score", 120);
+            param.Add("goal", 0);
+            GameObject window = m_game.Open("ThemeEventScoreDonate", param);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal("120", Child(window, "extra_point_desc").GetComponent<UILabel>().text);
+                int before = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEventScoreDonate", "action_donate_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "send_event_score" && r["key0"] == "1250252"), 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventScoreDonate");
+            }
         }
 
         // MainMetro's quest button opens Quest; the empire tab shows the served quests that can be claimed
