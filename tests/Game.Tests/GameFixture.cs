@@ -33,6 +33,8 @@ namespace Game.Tests
 
         public bool WaitForMain(float seconds = 90f)
         {
+            // a reload destroys the windows at the end of its frame, and DataManager.LoginOver stays set
+            PlayerLoop.RunFrame();
             return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow"), seconds);
         }
 
