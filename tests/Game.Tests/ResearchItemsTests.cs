@@ -188,5 +188,79 @@ namespace Game.Tests
             Assert.True(m_game.WaitForMain());
             Assert.True(Program.IsOpen("Effect_uiwindow"));
         }
+
+        const int CHEST_ID = 3001;
+
+        // Runs act with the chest rewards and the bag of the server kept as they were.
+        void KeepingTheBagAndRewards(System.Action act)
+        {
+            JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
+            JsonNode buff = m_game.Server.GetTable("svr_buff");
+            try
+            {
+                act();
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
+                m_game.Server.PutTable("svr_bag", bag);
+                m_game.Server.PutTable("svr_buff", buff);
+                Refresh();
+            }
+        }
+
+        static Transform ListItem(string window, string name)
+        {
+            foreach (Transform t in Object.FindObjectsOfType<Transform>())
+            {
+                for (Transform p = t; t.name == name && p != null; p = p.parent)
+                {
+                    if (p.name == window)
+                    {
+                        return t;
+                    }
+                }
+            }
+            return null;
+        }
+
+        int CountRequests(string command, string key0)
+        {
+            lock (m_game.Server.Requests)
+            {
+                return m_game.Server.Requests.Count(r => r["command"] == command && (key0 == null || (r.ContainsKey("key0") && r["key0"] == key0)));
+            }
+        }
+
+        // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
+        // with the player's three; its use button opens OpenItem, which sends item_use for the chest and shows the first
+        // reward the answer carries (svr_reward_window_new: 5000 food).
+        [Fact]
+        public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("chest_type_status", 1);
+                param.Add("chest_type_list", new System.Collections.Generic.List<int> { 7, 5 });
+                param.Add("window_title", DocmData.GetLabel(61003));
+                Assert.NotNull(m_game.Open("Get", param));
+                Transform item = ListItem("Get_uiwindow", Util.AddParam(CHEST_ID) + "matter_list_item");
+                Assert.NotNull(item);
+                Assert.EndsWith("Supply Chest", item.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Get Souls", Label("Get_uiwindow", "title"));
+                int sent = CountRequests("item_use", CHEST_ID.ToString());
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_status/usel_chest_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Get", "action_usel_chest_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && CountRequests("item_use", CHEST_ID.ToString()) == sent + 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                Assert.EndsWith("Food", Label("OpenItem_uiwindow", "reward_name"));
+                Assert.Equal("Chests left: 3", Label("OpenItem_uiwindow", "chest_left_desc"));
+                m_game.Close("OpenItem");
+                m_game.Close("Get");
+            });
+        }
     }
 }

@@ -85,6 +85,8 @@ public class OpenItemCtl : WindowBaseCtl
                 if (err_code == 0) 
                 {
                     MusicManager.Play(Enum_Music.Open_Chest.ToString(), true, 1f, false);
+                    AddParam(hash_param, "chest_id", m_chest_id);
+                    RenderView(hash_param);
                     MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open_oneitem_page"), new Hashtable());
                 }
                 else
