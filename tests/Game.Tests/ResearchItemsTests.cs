@@ -262,5 +262,33 @@ namespace Game.Tests
                 m_game.Close("Get");
             });
         }
+
+        // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
+        // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood).
+        [Fact]
+        public void UsingAChestOfTheBagInTheShopShowsItsContentsInItemChestDetail()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(3002) + "chest_item");
+                Assert.NotNull(item);
+                int sent = CountRequests("item_use", "3002");
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_root/use_status/use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && CountRequests("item_use", "3002") == sent + 1, 10f));
+                PlayerLoop.RunFrames(5);
+                string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
+                Assert.Equal(2, texts.Count(t => t == "x 2000"));
+                Assert.Contains("Food", texts);
+                Assert.Contains("Wood", texts);
+                m_game.Close("ItemChestDetail");
+                m_game.Close("Shop");
+            });
+        }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Note : 界面按钮发起的异步请求
 /// 请求期间按钮处于等待状态（界面显示加载动画），请求结束后通知插件 action_reset_btn 恢复按钮，
-/// 成功时广播 suc_action，失败时广播 fail_action
+/// 成功时广播 ASY_REQ_PREFIX + suc_action，失败时广播 ASY_REQ_PREFIX + fail_action (the plugins listen to these and forward them)
 /// </summary>
 public class NetParamCtlModel
 {
@@ -32,7 +32,7 @@ public class NetParamCtlModel
                 RequestOver(net_param, plugin, btn_type, btn);
                 if (!string.IsNullOrEmpty(suc_action))
                 {
-                    MsgManager.Broadcast(suc_action, suc_param);
+                    MsgManager.Broadcast(Const.ASY_REQ_PREFIX + suc_action, suc_param);
                 }
             },
             (NetParam net_param) =>
@@ -44,7 +44,7 @@ public class NetParamCtlModel
                 RequestOver(net_param, plugin, btn_type, btn);
                 if (!string.IsNullOrEmpty(fail_action))
                 {
-                    MsgManager.Broadcast(fail_action, fail_param);
+                    MsgManager.Broadcast(Const.ASY_REQ_PREFIX + fail_action, fail_param);
                 }
             });
 
