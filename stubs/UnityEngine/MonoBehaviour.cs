@@ -153,6 +153,14 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			var m = Messages.Pick(GetType(), methodName, value, out bool with_arg);
+			if (m != null && m.ReturnType == typeof(void))
+			{
+				// as Unity does, a method that is no coroutine runs at once, and no coroutine is started
+				if (!CanStart(methodName)) return null;
+				try { m.Invoke(this, with_arg ? new[] { value } : null); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, this); }
+				return null;
+			}
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

@@ -290,5 +290,44 @@ namespace Game.Tests
                 m_game.Close("Shop");
             });
         }
+
+        // With the buff of batch opening of advanced chests (209: up to two at once) the Shop's use of the Supply Chest (three in the bag)
+        // opens OpenItemMulti offering two; opening them sends vip_open_chest for two and shows what the answer gave in
+        // ItemChestDetail (5000 food, two 5-minute speed-ups).
+        [Fact]
+        public void OpenItemMultiOpensAsManyChestsAsTheBuffAllowsAndShowsTheAnsweredRewards()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
+                buff[209] = 2;
+                m_game.Server.PutTable("svr_buff", buff);
+                Refresh();
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_root/use_status/use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open 2");
+                int sent = CountRequests("vip_open_chest", CHEST_ID.ToString());
+                System.Collections.Hashtable open = new System.Collections.Hashtable();
+                open.Add("button", GameObject.Find("OpenItemMulti_uiwindow").transform.Find("open_muti_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("OpenItemMulti", "action_open_muti_btn"), open);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && !Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                Assert.Equal(sent + 1, CountRequests("vip_open_chest", CHEST_ID.ToString()));
+                Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "vip_open_chest")["key1"]);
+                PlayerLoop.RunFrames(5);
+                string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("x 5000", texts);
+                Assert.Contains("x 2", texts);
+                m_game.Close("ItemChestDetail");
+                m_game.Close("Shop");
+            });
+        }
     }
 }
