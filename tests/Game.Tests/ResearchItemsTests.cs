@@ -329,5 +329,39 @@ namespace Game.Tests
                 m_game.Close("Shop");
             });
         }
+
+        // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province), the
+        // first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
+        // move_city_new to that province.
+        [Fact]
+        public void ItemDimensionDoorListsTheProvincesAndMovesToTheChosenOne()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("callback", MsgHelper.Action("Shop", "action_refresh"));
+            System.Collections.Hashtable cparam = new System.Collections.Hashtable();
+            cparam.Add("need_re_pos", false);
+            param.Add("callback_param", cparam);
+            Assert.NotNull(m_game.Open("ItemDimensionDoor", param));
+            string kingdom = PlayerModel.GetSelfPlayerDetail().m_svr_id.ToString();
+            string[] texts = Program.Labels("ItemDimensionDoor_uiwindow").Select(l => l.text).ToArray();
+            Assert.Contains("North Province of Kingdom " + kingdom, texts);
+            Assert.Contains("South Province of Kingdom " + kingdom, texts);
+            Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
+            System.Collections.Hashtable pick = new System.Collections.Hashtable();
+            pick.Add("button", south);
+            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_" + south.name), pick);
+            PlayerLoop.RunFrames(5);
+            Assert.True(south.Find("select_status").gameObject.activeSelf);
+            int prepared = CountRequests("move_city_prepare_new", null);
+            int moved = CountRequests("move_city_new", null);
+            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_submit_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            Assert.Equal("Move your city to a random place in the chosen province?", Label("PromptInfo_uiwindow", "info_desc"));
+            MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => CountRequests("move_city_new", null) == moved + 1, 15f));
+            Assert.Equal(prepared + 1, CountRequests("move_city_prepare_new", null));
+            Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "move_city_new")["key6"]);
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
+        }
     }
 }
