@@ -363,5 +363,39 @@ namespace Game.Tests
             Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "move_city_new")["key6"]);
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
         }
+
+        // The map tile's move button opens Itemlocationshift (move item 1, the tile's coordinates): it shows where the city
+        // stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
+        // price); coordinates off the map are refused with their error and nothing is sent.
+        [Fact]
+        public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
+        {
+            int svr_id = PlayerModel.GetSelfPlayerDetail().m_svr_id;
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("default_coord", new Coord(127, 253));
+            param.Add("item_id", 1);
+            param.Add("svr_id", svr_id);
+            param.Add("callback", MsgHelper.Action("WorldmapTile", "action_close"));
+            GameObject window = m_game.Open("Itemlocationshift", param);
+            Assert.NotNull(window);
+            Coord city = CityModel.GetCurrCoord();
+            Assert.Equal(new Coord(125, 251), city);
+            Assert.Equal("Kingdom " + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
+            Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
+            Transform button = window.transform.Find("bottom/submit_root/submit_buy_use_status/btn_root/buy_submit_btn");
+            Transform root = button.parent.parent.parent.parent.parent;
+            root.Find("cordinate/k_root/k_input/input_desc").GetComponent<UILabel>().text = svr_id.ToString();
+            root.Find("cordinate/x_root/x_input/input_desc").GetComponent<UILabel>().text = "600";
+            root.Find("cordinate/y_root/y_input/input_desc").GetComponent<UILabel>().text = "251";
+            int sent = CountRequests("move_city_prepare_new", null);
+            System.Collections.Hashtable click = new System.Collections.Hashtable();
+            click.Add("button", button);
+            MsgManager.Broadcast(MsgHelper.Action("Itemlocationshift", "action_buy_submit_btn"), click);
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+            Assert.Equal("These coordinates are not on the map.", Label("Error_uiwindow", "normal_desc"));
+            Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
+            m_game.Close("Error");
+            m_game.Close("Itemlocationshift");
+        }
     }
 }
