@@ -191,9 +191,12 @@ namespace Game.Tests
 
         const int CHEST_ID = 3001;
 
-        // Runs act with the chest rewards and the bag of the server kept as they were.
+        // Runs act with the chest rewards, the bag and the buffs of the server kept as they were. It starts from a fresh
+        // login: once seven windows are loaded, loading one more destroys the inactive ones (WindowManager's pool), and a
+        // chest's answer loads RewardShow right after ItemChestDetail, which is still inactive until its open runs.
         void KeepingTheBagAndRewards(System.Action act)
         {
+            Refresh();
             JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
             JsonNode bag = m_game.Server.GetTable("svr_bag");
             JsonNode buff = m_game.Server.GetTable("svr_buff");
@@ -396,6 +399,30 @@ namespace Game.Tests
             Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
             m_game.Close("Error");
             m_game.Close("Itemlocationshift");
+        }
+
+        // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
+        // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
+        [Fact]
+        public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
+        {
+            Assert.NotNull(m_game.Open("Buff"));
+            Transform row = null;
+            Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(3001) + Util.AddParam(0) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
+            Assert.Equal("Gathering Speed", row.Find("name_desc").GetComponent<UILabel>().text);
+            System.Collections.Hashtable click = new System.Collections.Hashtable();
+            click.Add("button", row);
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_" + row.name), click);
+            Transform item = null;
+            Assert.True(PlayerLoop.RunUntil(() => (item = ListItem("Buff_uiwindow", Util.AddParam(3003) + "buff_items_list_item")) != null, 10f));
+            Assert.Equal("Gathering Speed", Label("Buff_uiwindow", "buff_detail_page_title"));
+            Assert.EndsWith("Gathering Boost", item.Find("name_desc").GetComponent<UILabel>().text);
+            int sent = CountRequests("item_use", "3003");
+            System.Collections.Hashtable use = new System.Collections.Hashtable();
+            use.Add("button", item.Find("can_use_status/btn_root/use_btn"));
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_item_use_btn"), use);
+            Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
+            m_game.Close("Buff");
         }
     }
 }
