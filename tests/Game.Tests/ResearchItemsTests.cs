@@ -424,5 +424,27 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
             m_game.Close("Buff");
         }
+
+        // The dragon trial's rage button opens GetViolentModel when the rage mode is off: with rage potions (item 835) in
+        // the bag it shows how many and its use button sends trial_rage_mode, then closes.
+        [Fact]
+        public void GetViolentModelShowsTheRagePotionsAndItsUseSendsTheRageMode()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonNode bag = m_game.Server.GetTable("svr_bag");
+                bag["item_list"]["835"] = 2;
+                m_game.Server.PutTable("svr_bag", bag);
+                Refresh();
+                GameObject window = m_game.Open("GetViolentModel");
+                Assert.NotNull(window);
+                Assert.Equal("Owned: 2", Label("GetViolentModel_uiwindow", "own_desc"));
+                int sent = CountRequests("trial_rage_mode", null);
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", window.transform.Find("go_to_use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("GetViolentModel", "action_go_to_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => CountRequests("trial_rage_mode", null) == sent + 1 && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
+            });
+        }
     }
 }
