@@ -228,6 +228,18 @@ namespace Game.Tests
             return null;
         }
 
+        static bool Under(Transform t, string window)
+        {
+            for (Transform p = t; p != null; p = p.parent)
+            {
+                if (p.name == window)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         int CountRequests(string command, string key0)
         {
             lock (m_game.Server.Requests)
@@ -267,9 +279,10 @@ namespace Game.Tests
         }
 
         // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
-        // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood).
+        // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood);
+        // a tap on a reward opens RewardDialog on it.
         [Fact]
-        public void UsingAChestOfTheBagInTheShopShowsItsContentsInItemChestDetail()
+        public void UsingAChestOfTheBagInTheShopShowsItsContentsInItemChestDetailAndATapOnOneShowsIt()
         {
             KeepingTheBagAndRewards(() =>
             {
@@ -289,6 +302,14 @@ namespace Game.Tests
                 Assert.Equal(2, texts.Count(t => t == "x 2000"));
                 Assert.Contains("Food", texts);
                 Assert.Contains("Wood", texts);
+                // a tap on a reward's icon opens RewardDialog on that reward (its RewardForm, OnClickHandle)
+                Transform icon = Object.FindObjectsOfType<OnClickHandle>().Select(h => h.transform).First(t => Under(t, "ItemChestDetail_uiwindow") && t.GetComponent<RewardForm>() != null);
+                Assert.True(UICamera.Click(icon.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardDialog_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(icon.GetComponent<RewardForm>().m_reward.m_name, Label("RewardDialog_uiwindow", "item_name"));
+                Assert.Equal("Resource: " + Label("RewardDialog_uiwindow", "item_name"), Label("RewardDialog_uiwindow", "item_desc"));
+                m_game.Close("RewardDialog");
                 m_game.Close("ItemChestDetail");
                 m_game.Close("Shop");
             });
