@@ -467,5 +467,24 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => CountRequests("trial_rage_mode", null) == sent + 1 && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
             });
         }
+
+        // Confirming the forge's resolve of an equipment (ForgePack's ok) sends equip_destroy; the materials its answer
+        // gives (svr_reward_window_new, got by destroying: two Iron Bars of level 1) pop up in RewardShow.
+        [Fact]
+        public void RewardShowPopsUpWithTheMaterialsAnEquipmentResolveGave()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                int sent = CountRequests("equip_destroy", null);
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_ok_resolve_equip"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 15f));
+                Assert.Equal(sent + 1, CountRequests("equip_destroy", null));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Lv.1 Iron Bar x2", Label("RewardShow_uiwindow", "name_desc"));
+                Assert.Equal("Material", Label("RewardShow_uiwindow", "matter_title_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("RewardShow", "action_matter_page_close_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RewardShow_uiwindow"), 10f));
+            });
+        }
     }
 }
