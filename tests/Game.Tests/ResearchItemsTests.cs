@@ -30,10 +30,15 @@ namespace Game.Tests
             Refresh();
         }
 
+        // A reload, and the socket's reconnect that the login's server address asks for once the login is over (it drops
+        // the requests then under way), so that requests sent next get their answers.
         void Refresh()
         {
             MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
             Assert.True(m_game.WaitForMain());
+            PlayerLoop.RunUntil(() => SocketNet.needReconnect, 2f);
+            Assert.True(PlayerLoop.RunUntil(() => !SocketNet.needReconnect, 30f));
+            PlayerLoop.RunFrames(10);
         }
 
         void ClearActions()
