@@ -320,16 +320,19 @@ namespace Game.Tests
             });
         }
 
-        // With the buff of batch opening of advanced chests (209: up to two at once) the Shop's use of the Supply Chest (three in the bag)
-        // opens OpenItemMulti offering two; opening them sends vip_open_chest for two and shows what the answer gave in
-        // ItemChestDetail (5000 food, two 5-minute speed-ups).
-        [Fact]
-        public void OpenItemMultiOpensAsManyChestsAsTheBuffAllowsAndShowsTheAnsweredRewards()
+        // With the buff of batch opening of advanced chests (209: up to that many at once) the Shop's use of the Supply
+        // Chest (three in the bag) opens OpenItemMulti offering as many as the buff allows but no more than the bag holds;
+        // opening them sends vip_open_chest for that many and shows what the answer gave in ItemChestDetail (5000 food,
+        // two 5-minute speed-ups).
+        [Theory]
+        [InlineData(2, 2)]
+        [InlineData(5, 3)]
+        public void OpenItemMultiOpensAsManyChestsAsTheBuffAllowsAndShowsTheAnsweredRewards(int batch, int opened)
         {
             KeepingTheBagAndRewards(() =>
             {
                 JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
-                buff[209] = 2;
+                buff[209] = batch;
                 m_game.Server.PutTable("svr_buff", buff);
                 Refresh();
                 System.Collections.Hashtable param = new System.Collections.Hashtable();
@@ -342,14 +345,14 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open 2");
+                Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open " + opened);
                 int sent = CountRequests("vip_open_chest", CHEST_ID.ToString());
                 System.Collections.Hashtable open = new System.Collections.Hashtable();
                 open.Add("button", GameObject.Find("OpenItemMulti_uiwindow").transform.Find("open_muti_btn"));
                 MsgManager.Broadcast(MsgHelper.Action("OpenItemMulti", "action_open_muti_btn"), open);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && !Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
                 Assert.Equal(sent + 1, CountRequests("vip_open_chest", CHEST_ID.ToString()));
-                Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "vip_open_chest")["key1"]);
+                Assert.Equal(opened.ToString(), m_game.Server.Requests.Last(r => r["command"] == "vip_open_chest")["key1"]);
                 PlayerLoop.RunFrames(5);
                 string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("x 5000", texts);
