@@ -304,7 +304,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && CountRequests("item_use", "3002") == sent + 1, 10f));
                 PlayerLoop.RunFrames(5);
                 string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
-                Assert.Equal(2, texts.Count(t => t == "x 2000"));
+                Assert.Equal(2, texts.Count(t => t == "x2000"));
                 Assert.Contains("Food", texts);
                 Assert.Contains("Wood", texts);
                 // a tap on a reward's icon opens RewardDialog on that reward (its RewardForm, OnClickHandle)
@@ -355,8 +355,8 @@ namespace Game.Tests
                 Assert.Equal(opened.ToString(), m_game.Server.Requests.Last(r => r["command"] == "vip_open_chest")["key1"]);
                 PlayerLoop.RunFrames(5);
                 string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
-                Assert.Contains("x 5000", texts);
-                Assert.Contains("x 2", texts);
+                Assert.Contains("x5000", texts);
+                Assert.Contains("x2", texts);
                 m_game.Close("ItemChestDetail");
                 m_game.Close("Shop");
             });
@@ -412,7 +412,7 @@ namespace Game.Tests
             Assert.NotNull(window);
             Coord city = CityModel.GetCurrCoord();
             Assert.Equal(new Coord(125, 251), city);
-            Assert.Equal("Kingdom " + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
+            Assert.Equal("Kingdom #" + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
             Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
             Transform button = window.transform.Find("bottom/submit_root/submit_buy_use_status/btn_root/buy_submit_btn");
             Transform root = button.parent.parent.parent.parent.parent;
