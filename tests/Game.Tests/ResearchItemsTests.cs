@@ -362,8 +362,8 @@ namespace Game.Tests
             });
         }
 
-        // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province), the
-        // first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
+        // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province) of the
+        // player's kingdom (doc_world 1), the first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
         // move_city_new to that province.
         [Fact]
         public void ItemDimensionDoorListsTheProvincesAndMovesToTheChosenOne()
@@ -374,10 +374,9 @@ namespace Game.Tests
             cparam.Add("need_re_pos", false);
             param.Add("callback_param", cparam);
             Assert.NotNull(m_game.Open("ItemDimensionDoor", param));
-            string kingdom = PlayerModel.GetSelfPlayerDetail().m_svr_id.ToString();
             string[] texts = Program.Labels("ItemDimensionDoor_uiwindow").Select(l => l.text).ToArray();
-            Assert.Contains("North Province of Kingdom " + kingdom, texts);
-            Assert.Contains("South Province of Kingdom " + kingdom, texts);
+            Assert.Contains("North Province of Kingdom of Aldmere", texts);
+            Assert.Contains("South Province of Kingdom of Aldmere", texts);
             Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
             System.Collections.Hashtable pick = new System.Collections.Hashtable();
             pick.Add("button", south);
