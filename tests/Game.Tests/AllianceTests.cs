@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -8,13 +9,54 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Game")]
-    public class AllianceTests
+    public class AllianceTests : System.IDisposable
     {
         readonly GameFixture m_game;
+        readonly int m_max_windows;
+
+        // A window stays inactive while its Ctl waits for the server in action_open (its view shows it afterwards), and
+        // the window pool destroys inactive windows when it is full: WindowManager.WindowPreAddCallback all of them once
+        // it holds MAX_WINDOW_NUM (7), ObjectPool the least used ones. A window loaded meanwhile (the net Mask,
+        // AllianceJoin that AllianceRecommend opens) then destroys AllianceRecommend half-opened, and it never shows.
+        // Whether the pool is full depends on the tests that ran before, so these tests start with the idle windows
+        // removed (WindowManager.RemoveAllWindow, as on a scene change) and give the pool room while they run.
+        static void SetWindowPoolSize(int size)
+        {
+            WindowManager.MAX_WINDOW_NUM = size;
+            typeof(ObjectPool<string, Transform>).GetField("m_max_num", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(WindowManager.s_window_pool, size);
+        }
+
+        static bool s_settled;
 
         public AllianceTests(GameFixture game)
         {
             m_game = game;
+            if (!s_settled)
+            {
+                // a test of another class may have reloaded the game just before: its login (and the socket it
+                // reconnects) finishes after Main shows again, and a request sent meanwhile times out
+                m_game.WaitForMain();
+                PlayerLoop.RunUntil(() => false, 5f);
+                s_settled = true;
+            }
+            Transform root = GameObject.Find("Main_uiwindow").transform.parent;
+            List<string> shown = new List<string>();
+            for (int i = 0; i < root.childCount; ++i)
+            {
+                if (root.GetChild(i).gameObject.activeSelf)
+                {
+                    shown.Add(root.GetChild(i).name);
+                }
+            }
+            WindowManager.RemoveAllWindow(shown);
+            m_max_windows = WindowManager.MAX_WINDOW_NUM;
+            SetWindowPoolSize(30);
+        }
+
+        public void Dispose()
+        {
+            SetWindowPoolSize(m_max_windows);
         }
 
         static string Label(string window, string name)
@@ -82,6 +124,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceNewhandQuitTip");
+                m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
             }
         }
@@ -102,6 +145,13 @@ namespace Game.Tests
                 Assert.True(AllianceModel.HasJoin());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("AllianceRecommend_uiwindow"));
+                // the main page shows the served alliance: tag and name, power, leader, members of the limit, language
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(IRW)Iron Wolves", Label("Alliance_uiwindow", "alliance_name_lb"));
+                Assert.Equal("1,850,000", Label("Alliance_uiwindow", "alliance_force_lb"));
+                Assert.Equal("Leader: Brenna", Label("Alliance_uiwindow", "alliance_leader_lb"));
+                Assert.Equal("4/100", Label("Alliance_uiwindow", "alliance_member_lb"));
+                Assert.Equal("Language: English", Label("Alliance_uiwindow", "language_lb"));
 
                 Assert.NotNull(m_game.Open("AllianceLeave", new Hashtable()));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
@@ -109,6 +159,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.False(Program.IsOpen("AllianceLeave_uiwindow"));
                 Assert.False(Program.IsOpen("Alliance_uiwindow"));
+                Assert.Equal(string.Empty, AllianceModel.GetSelfAlliance().m_name);
                 lock (requests)
                 {
                     Assert.Contains(requests, r => r.StartsWith("request al_join "));
@@ -141,6 +192,7 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("AllianceJoin");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
             }
@@ -172,6 +224,521 @@ namespace Game.Tests
                 m_game.Close("AllianceCreate");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
+            }
+        }
+
+        // AllianceCreate's language button opens AllianceSelectLanguage with the languages; an item tapped and confirmed
+        // goes back to AllianceCreate, which shows that language's name.
+        [Fact]
+        public void AllianceSelectLanguageListsTheLanguagesAndItsChoiceShowsInAllianceCreate()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_language_change_button"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceSelectLanguage_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
+                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name.EndsWith("alliance_language_item")).ToList();
+                // the list makes the items its panel shows, in the languages' order
+                string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
+                Assert.True(items.Count >= 3);
+                foreach (Transform shown in items)
+                {
+                    int idx = int.Parse(Util.GetParamList(shown.name)[0]);
+                    Assert.Equal(languages[idx], shown.GetComponentsInChildren<UILabel>(true).First(l => l.name == "language_lb").text);
+                }
+
+                Transform item = items.First(t => t.name.StartsWith(Util.AddParam(2)));
+                Hashtable click = new Hashtable();
+                click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceSelectLanguage_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceSelectLanguage");
+                m_game.Close("AllianceCreate");
+            }
+        }
+
+        // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)...
+        void JoinTheFirstRecommendedAlliance()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
+        }
+
+        // ...and leave through AllianceLeave's confirm
+        void LeaveTheAlliance()
+        {
+            if (UserData.GetAllianceId() != 0)
+            {
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+            }
+            m_game.Close("AllianceLeave");
+            m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
+        }
+
+        // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
+        // members and shows them under their positions, highest position first, then by power.
+        [Fact]
+        public void AllianceMemberShowsTheServedMembersByPositionThenPower()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                GameObject window = m_game.Open("AllianceMember", param);
+                Assert.NotNull(window);
+                PlayerLoop.RunFrames(10);
+                // the list shows the positions' titles and under each its members (the panel shows the first ones)
+                List<UILabel> labels = window.GetComponentsInChildren<UILabel>(false).ToList();
+                Assert.Equal("Leader", labels.First(l => l.name == "pos_desc").text);
+                Assert.Equal("1/1", labels.First(l => l.name == "population").text);
+                Assert.Equal("Brenna", labels.First(l => l.name == "name_desc").text);
+                Assert.Equal("Power: 640,000", labels.First(l => l.name == "force_desc").text);
+
+                // members go by position then power, or by loyalty when the list is sorted so; a search keeps the names holding it
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin", "Aldric" }, AllianceModel.GetAllianceMemberList().Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Brenna", "Corliss", "Aldric", "Oswin" }, AllianceModel.GetAllianceMemberList(1).Select(m => m.m_user_name));
+                Assert.Equal(new[] { "Oswin" }, AllianceModel.GetAllianceMemberList(0, "osw").Select(m => m.m_user_name));
+            }
+            finally
+            {
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's notice button opens AllianceNoticeBoard with the served notice; saving a new one sends it, and
+        // on closing, the main page shows it.
+        [Fact]
+        public void AllianceNoticeBoardShowsTheNoticeAndASavedOneShowsOnTheMainPage()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_edit_notice_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceNoticeBoard_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rally at the river at 20:00.", Label("AllianceNoticeBoard_uiwindow", "alliance_desc_lb"));
+
+                Hashtable input = new Hashtable();
+                input.Add("itme_text_box", "Gather at dawn.");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceNoticeBoard", "action_desc_save_button"), input);
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_notice == "Gather at dawn.", 10f));
+                m_game.Close("AllianceNoticeBoard");
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_notice_desc") == "Gather at dawn.", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceNoticeBoard");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The description button opens AllianceDescription with the served description; a saved one is sent and shown.
+        [Fact]
+        public void AllianceDescriptionShowsTheDescriptionAndSavesANewOne()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_description_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDescription_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Active every day, all welcome.", Label("AllianceDescription_uiwindow", "display_desc"));
+
+                Hashtable input = new Hashtable();
+                input.Add("alliance_desc_lb", "Builders first.");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDescription", "action_desc_save_button"), input);
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceDescription_uiwindow", "display_desc") == "Builders first.", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceDescription");
+                LeaveTheAlliance();
+            }
+        }
+
+        string ErrorShownAfterRenaming(string name)
+        {
+            Hashtable input = new Hashtable();
+            input.Add("change_name_label", name);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceChangeName", "action_change_name_btn"), input);
+            PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f);
+            string text = Label("Error_uiwindow", "normal_desc");
+            m_game.Close("Error");
+            return text;
+        }
+
+        // The name button opens AllianceChangeName with the name; the same name or a bad one shows its error, a good
+        // one is sent, the window closes and the main page shows it.
+        [Fact]
+        public void AllianceChangeNameChecksTheNameThenRenamesTheAlliance()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_name_change_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Iron Wolves", Label("AllianceChangeName_uiwindow", "change_name_label"));
+
+                Assert.Equal("That is the name already.", ErrorShownAfterRenaming("Iron Wolves"));
+                Assert.Equal("The name is too short or holds characters that can't be used.", ErrorShownAfterRenaming("Ab"));
+
+                Hashtable input = new Hashtable();
+                input.Add("change_name_label", "Iron Bears");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeName", "action_change_name_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_name_lb") == "(IRW)Iron Bears", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceChangeName");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's store opens AllianceStore with the items sold for loyalty; an item's buy button opens
+        // AllianceStoreBuy on its member page (name, loyalty price), whose buy sends the item and the count.
+        [Fact]
+        public void AllianceStoreListsTheLoyaltyItemsAndAllianceStoreBuySendsThePurchase()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject store = GameObject.Find("AllianceStore_uiwindow");
+                Transform item = Child(store, Util.AddParam(6001) + Util.AddParam(0) + "alliance_shop_item").transform;
+                Assert.Equal("Alliance Banner", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text);
+                Assert.Equal("500", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "no_buy_item_price").text);
+
+                // the buy button sits four levels under the item in the prefab
+                Transform button = item;
+                for (int i = 0; i < 4; ++i)
+                {
+                    Transform level = new GameObject(i == 3 ? "loyalty_buy_btn" : "level" + i).transform;
+                    level.parent = button;
+                    button = level;
+                }
+                Hashtable click = new Hashtable();
+                click.Add("button", button);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_loyalty_buy_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject buy = GameObject.Find("AllianceStoreBuy_uiwindow");
+                Assert.True(Child(buy, "member_page").activeSelf);
+                Assert.Equal("Alliance Banner", Label("AllianceStoreBuy_uiwindow", "window_title_desc"));
+                Assert.Equal("500", Label("AllianceStoreBuy_uiwindow", "fund_desc"));
+
+                Hashtable input = new Hashtable();
+                input.Add("member_desc", "2");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStoreBuy", "action_member_buy_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "al_item_exchange" && r["key0"] == "6001" && r["key1"] == "2");
+                }
+            }
+            finally
+            {
+                m_game.Close("AllianceStoreBuy");
+                m_game.Close("AllianceStore");
+                LeaveTheAlliance();
+            }
+        }
+
+        string ErrorShownAfterConfirmingTheRelation()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+            PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f);
+            string text = Label("Error_uiwindow", "normal_desc");
+            m_game.Close("Error");
+            return text;
+        }
+
+        // A recommended alliance tapped opens AllianceDetails with its served brief; its diplomacy button opens
+        // AllianceDiplomacy: the relation it has already is refused, another one is sent and kept by the server.
+        [Fact]
+        public void AllianceDetailsShowsARecommendedAllianceAndAllianceDiplomacySetsItsRelation()
+        {
+            GameObject recommend = m_game.Open("AllianceRecommend", new Hashtable());
+            try
+            {
+                Hashtable tap = new Hashtable();
+                tap.Add("button", Child(recommend, Util.AddParam(3002) + "alliance_recommend_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action__d_alliance_recommend_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
+                Assert.Equal("Leader: (SOK)Corwin", Label("AllianceDetails_uiwindow", "alliance_leader_name"));
+                Assert.Equal("920,000", Label("AllianceDetails_uiwindow", "force_lb"));
+                Assert.Equal("21", Label("AllianceDetails_uiwindow", "member_num_lb"));
+                Assert.Equal("Neutral", Label("AllianceDetails_uiwindow", "alliance_diplomacy"));
+
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_diplomacy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDiplomacy_uiwindow"), 10f));
+                Assert.Equal("That is the relation already.", ErrorShownAfterConfirmingTheRelation());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_hostility_select_btn"), new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceRelation(3002) == 1, 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("AllianceDiplomacy_uiwindow"));
+            }
+            finally
+            {
+                if (AllianceModel.GetAllianceRelation(3002) != 0)
+                {
+                    Hashtable back = new Hashtable();
+                    back.Add("aid", 3002);
+                    back.Add("al_relation", AllianceModel.GetAllianceRelation(3002));
+                    back.Add("owner_id", 2002);
+                    m_game.Open("AllianceDiplomacy", back);
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_normal_select_btn"), new Hashtable());
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
+                    PlayerLoop.RunUntil(() => AllianceModel.GetAllianceRelation(3002) == 0, 10f);
+                }
+                m_game.Close("AllianceDiplomacy");
+                m_game.Close("AllianceDetails");
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
+        void TapPosition(GameObject window, int pos)
+        {
+            Hashtable tap = new Hashtable();
+            tap.Add("button", Child(window, Util.AddParam(pos) + "pos_item").transform);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action__d_pos_item"), tap);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_assign_btn"), new Hashtable());
+        }
+
+        // The leader taps an officer in AllianceMember: AllianceMemberDialog shows its manage buttons, whose manage
+        // opens AllianceManagePosition; the leader's place asks first, another place is sent and the member list,
+        // asked again, shows the member there.
+        [Fact]
+        public void TheLeaderMovesAnOfficerThroughAllianceMemberDialogAndAllianceManagePosition()
+        {
+            JoinTheFirstRecommendedAlliance();
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("svr_al_member_list");
+            System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
+            player["alpos"] = 6;
+            m_game.Server.PutTable("svr_player", player);
+            System.Text.Json.Nodes.JsonNode led = members.DeepClone();
+            led[0]["alpos"] = 5;
+            m_game.Server.PutTable("svr_al_member_list", led);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMember_uiwindow") && UserData.GetAlliancePos() == 6, 10f));
+                PlayerLoop.RunFrames(5);
+                Hashtable tap = new Hashtable();
+                tap.Add("button", Child(GameObject.Find("AllianceMember_uiwindow"), Util.AddParam(2001) + "member_list_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMember", "action__d_member_list_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                Assert.True(Child(GameObject.Find("AllianceMemberDialog_uiwindow"), "manage_root").activeSelf);
+
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject manage = GameObject.Find("AllianceManagePosition_uiwindow");
+                Assert.Equal("Officer", Child(manage, Util.AddParam(5) + "pos_item").GetComponentsInChildren<UILabel>(true).First(l => l.name == "pos_desc").text);
+
+                TapPosition(manage, 6);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Equal("Hand the leadership over to this member?", Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                TapPosition(manage, 4);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceMemberById(2001).m_alliance_position_id == 4, 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_al_member_list", members);
+                m_game.Close("Error");
+                m_game.Close("AllianceManagePosition");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's reports open AllianceReports: it asks the server for the alliance's reports and lists them
+        // with who attacked whom.
+        [Fact]
+        public void AllianceReportsListsTheServedAllianceReports()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_report_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceReports_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject item = Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(0) + "alliance_report_list_item");
+                Assert.NotNull(item);
+                List<UILabel> labels = item.GetComponentsInChildren<UILabel>(true).ToList();
+                Assert.Equal("(IRW)Corliss", labels.First(l => l.name == "from_desc").text);
+                Assert.Equal("Bertram", labels.First(l => l.name == "to_desc").text);
+                Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
+            }
+            finally
+            {
+                m_game.Close("AllianceReports");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's flag opens AllianceChangeFlag with the served flag range and the alliance's flag chosen;
+        // another flag tapped and bought is sent, and the alliance has it.
+        [Fact]
+        public void AllianceChangeFlagListsTheFlagsAndChangesTheAlliancesFlag()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_change_icon_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeFlag_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
+                GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
+                List<Transform> flags = window.GetComponentsInChildren<Transform>(true)
+                    .Where(t => Util.GetParamList(t.name).Count == 2 && t.parent != null && !t.parent.name.Contains("#")).ToList();
+                Assert.Equal(12, flags.Count);
+
+                Hashtable tap = new Hashtable();
+                tap.Add("button", flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7))));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action__d__d_flag_change_list_item"), tap);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action_buy_use_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_flag_id == 7, 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceChangeFlag");
+                LeaveTheAlliance();
+            }
+        }
+
+        // A gift item used from the shop opens GiftSelectMember (ShopCtl's parameters): it asks for the members and shows
+        // its member page, as the alliance has members of the player's kingdom; its next opens GiftWishesPost with the
+        // chosen members, whose send gives the gift to them with the wish.
+        [Fact]
+        public void GiftSelectMemberShowsTheMembersAndGiftWishesPostSendsTheGift()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                param.Add("gift_id", 6001);
+                param.Add("num", 1);
+                param.Add("type", GIFT_TYPES.GIFT);
+                GameObject window = m_game.Open("GiftSelectMember", param);
+                Assert.NotNull(window);
+                PlayerLoop.RunFrames(5);
+                Assert.True(Child(window, "member_page").activeInHierarchy);
+                Assert.False(Child(window, "empty_page").activeInHierarchy);
+                Assert.Equal("Gift to Members", Label("GiftSelectMember_uiwindow", "title"));
+
+                Dictionary<int, PlayerBrief> chosen = new Dictionary<int, PlayerBrief>();
+                chosen.Add(2001, AllianceModel.GetAllianceMemberById(2001));
+                Hashtable next = new Hashtable();
+                next.Add("member_list", chosen);
+                next.Add("gift_id", 6001);
+                Assert.NotNull(m_game.Open("GiftWishesPost", next));
+                Hashtable wish = new Hashtable();
+                wish.Add("wishes_desc", "For the walls.");
+                MsgManager.Broadcast(MsgHelper.Action("GiftWishesPost", "action_send_btn"), wish);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("GiftWishesPost_uiwindow") && !Program.IsOpen("GiftSelectMember_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "give_gift" && r["key0"] == "6001" && r["key1"] == "For the walls." && r["key2"] == "2001");
+                }
+            }
+            finally
+            {
+                m_game.Close("GiftWishesPost");
+                m_game.Close("GiftSelectMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main page's missions open AllianceMission (it asks for the events first), its members' tab asks the
+        // server for the members; the assistance item opens AllianceAssistance, which asks for the assists.
+        [Fact]
+        public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
+        {
+            JoinTheFirstRecommendedAlliance();
+            int asked;
+            lock (m_game.Server.Requests)
+            {
+                asked = m_game.Server.Requests.Count;
+            }
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_mission_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Alliance Missions", Label("AllianceMission_uiwindow", "window_title_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceMission");
+
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    List<string> commands = m_game.Server.Requests.Skip(asked).Select(r => r["command"]).ToList();
+                    Assert.Contains("all_event_get", commands);
+                    Assert.Contains("al_member_get", commands);
+                    Assert.Contains("al_assist_get", commands);
+                }
+            }
+            finally
+            {
+                m_game.Close("AllianceMission");
+                m_game.Close("AllianceAssistance");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The main screen's theme event button opens AllianceThemeEvent; a player without an alliance is sent to the
+        // Alliance window instead, which for him opens the recommended alliances.
+        [Fact]
+        public void AllianceThemeEventWithoutAnAllianceLeadsToTheRecommendedAlliances()
+        {
+            Assert.Equal(0, UserData.GetAllianceId());
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            MsgManager.Broadcast(MsgHelper.Action("AllianceThemeEvent", "action_open"), param);
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceRecommend_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("AllianceThemeEvent_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("AllianceJoin");
+                m_game.Close("AllianceRecommend");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceThemeEvent");
             }
         }
     }
