@@ -67,6 +67,7 @@ public class WorldmapTileView : WindowBaseView
 	public override IEnumerator view_open(Hashtable map)
 	{
         Util.SetActiveChildren(m_trans.gameObject,false);
+        m_ui_container[m_trans].active = true;
 
         IconCtrl.LoadIcon(m_ui_container["space_tile_page"]["common_info"]["bg"].transform, DataUtil.GetIconName(ICON_TYPE.ICON_SMALL_TEXTURE,25),false);
         IconCtrl.LoadIcon(m_ui_container["player_city_page"]["detail_info"]["bg"].transform, DataUtil.GetIconName(ICON_TYPE.ICON_SMALL_TEXTURE,25),false);
