@@ -552,7 +552,7 @@ namespace GameServerStandIn
             return template;
         }
 
-        // A string value is filled in as a string; "#{key0}" makes the filled value a number.
+        // A string value is filled in as a string; "#{key0}" makes the filled value a number ("#{a}+{b}" their sum).
         private static JsonNode FillValue(JsonNode template, Dictionary<string, string> values)
         {
             if (template is JsonArray list)
@@ -578,6 +578,12 @@ namespace GameServerStandIn
                     if (long.TryParse(text, out l))
                     {
                         return JsonValue.Create(l);
+                    }
+                    // "#{time}+{key0}": a sum of numbers (a march's end: it starts now and lasts what the request says)
+                    string[] terms = text.Split('+');
+                    if (terms.Length > 1 && terms.All(t => long.TryParse(t, out l)))
+                    {
+                        return JsonValue.Create(terms.Sum(t => long.Parse(t)));
                     }
                     if (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
                     {

@@ -21,34 +21,116 @@ namespace Game.Tests
             PlayerLoop.RunFrames(30);
         }
 
+        // the Main screen's world button: the map asks the server for the tiles around the city and keeps what it serves
+        void OpenWorldMap()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(127, 251)).m_is_valid, 20f));
+            PlayerLoop.RunFrames(30);
+        }
+
+        void BackToTheCity()
+        {
+            m_game.Close("MarchSelect");
+            m_game.Close("WorldmapTile");
+            m_game.Close("Error");
+            MdUtil.SwitchToMainScene();
+            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+            PlayerLoop.RunFrames(60);
+        }
+
+        // a tap on a cell, as WorldMapCamera sends a hit on it
+        static void Tap(string cell_name)
+        {
+            GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == cell_name).gameObject;
+            MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+            PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f);
+            PlayerLoop.RunFrames(20);
+        }
+
+        static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<UILabel>().text;
+        }
+
         [Fact]
         public void TheWorldButtonShowsTheServedTilesAndATapOpensTheTile()
         {
-            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
-                PlayerLoop.RunFrames(30);
-                // the map asks the server for the tiles around the city and keeps what it serves: the player's city on its cell
-                Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(125, 251)).m_is_valid, 20f));
+                OpenWorldMap();
                 Assert.Contains(m_game.Server.Requests.ToList(), r => r["command"] == "map_get");
-                MapTileBase city = MapModel.GetTile(new Coord(125, 251));
-                Assert.Equal("Aldric", city.m_owner_name);
+                Assert.Equal("Aldric", MapModel.GetTile(new Coord(125, 251)).m_owner_name);
 
-                // a tap on the city's tile (what WorldMapCamera sends for a hit on a cell)
-                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "125,251").gameObject;
-                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
-                PlayerLoop.RunFrames(20);
-                // the tap reached WorldmapTile's open action for that tile (its window is loaded under the UI root)
-                WorldmapTileCtl tile_ctl = GameObject.Find("UI_root").GetComponentsInChildren<WorldmapTileCtl>(true).FirstOrDefault();
-                Assert.NotNull(tile_ctl);
+                // a tap on the player's city shows WorldmapTile's city page with the tile's served owner, level and place
+                Tap("125,251");
+                Assert.True(Program.IsOpen("WorldmapTile_uiwindow"));
+                string page = "WorldmapTile_uiwindow/player_city_page/detail_info/";
+                Assert.Equal("Aldric", Text(page + "player_name_desc"));
+                Assert.Equal("Lv.12 Aldric's Keep", Text(page + "city_name_desc"));
+                Assert.Equal("K:1 X:125 Y:251", Text(page + "city_location_desc"));
             }
             finally
             {
-                m_game.Close("WorldmapTile");
-                MdUtil.SwitchToMainScene();
-                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                PlayerLoop.RunFrames(60);
+                BackToTheCity();
+            }
+        }
+
+        // Another lord's city: its tile's attack button opens MarchSelect (with no War Hall it says so first); the march
+        // of the chosen troops goes to the server with the march time the distance and the slowest troop give, and the
+        // server's answer shows it on the map as an arrow to the target
+        [Fact]
+        public void AMarchFromMarchSelectReachesTheServerAndShowsOnTheMap()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                Assert.Equal("Bertram", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("Build a War Hall first.", Text("Error_uiwindow/normal_desc"));
+                Assert.False(Program.IsOpen("MarchSelect_uiwindow"));
+                m_game.Close("Error");
+
+                // a War Hall (building function 6) in the city, brought by the map's next answer
+                BackToTheCity();
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) == 1, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<string> troops = Program.Labels("MarchSelect_uiwindow").Where(l => l.name == "item_name").Select(l => l.text).ToList();
+                Assert.Equal(new[] { "Swordsman", "Archer", "Rider" }, troops);
+
+                // quick select fills the march up to its size (200) from the served troops, then the march goes
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "march_attack"), 10f));
+                Dictionary<string, string> march = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "march_attack");
+                Assert.Equal("1270251", march["key1"]);
+                Assert.Equal("150", march["key0"]); // distance 2 at the slowest speed 80: 2 / 80 * 6000 s
+                Assert.Equal("3", march["key2"]);   // the free knight
+                Assert.Equal("80:80:40", march["key3"]);
+                Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_target_city_id == 1270251), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>().Where(a => a.gameObject.activeInHierarchy));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_action_list", actions);
+                BackToTheCity();
             }
         }
     }
