@@ -125,12 +125,110 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>().Where(a => a.gameObject.activeInHierarchy));
+
+                // the Main screen's march button: March lists the march, its troops and its target's place
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<UILabel> labels = Program.Labels("March_uiwindow");
+                Assert.Equal("Aldric's Marches", labels.First(l => l.name == "march_list_page_title").text);
+                Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
+                m_game.Close("March");
             }
             finally
             {
                 m_game.Server.PutTable("svr_city_list", city);
                 m_game.Server.PutTable("svr_action_list", actions);
                 BackToTheCity();
+            }
+        }
+
+        // the tile's other march buttons check what the march needs before they open their windows
+        [Fact]
+        public void TheTilesMarchButtonsAskForWhatTheMarchNeeds()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                var checks = new[] {
+                    new[] { "scout_btn", "Research Scouting first." },          // research 62
+                    new[] { "reinforce_btn", "Build an Embassy first." },       // building function 4
+                    new[] { "rally_war_btn", "Join an alliance first." },
+                };
+                foreach (string[] check in checks)
+                {
+                    Tap("127,251");
+                    MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_" + check[0]), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f), check[0]);
+                    Assert.Equal(check[1], Program.Labels("Error_uiwindow").First(l => l.name == "normal_desc" || l.name == "two_button_desc" && l.text != "").text);
+                    m_game.Close("Error");
+                    m_game.Close("WorldmapTile");
+                }
+                Assert.False(Program.IsOpen("MarchScout_uiwindow") || Program.IsOpen("MarchSelect_uiwindow") || Program.IsOpen("RallyTime_uiwindow"));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                BackToTheCity();
+            }
+        }
+
+        // the tile's bookmark button: BookmarkRename offers the owner's name; confirmed, the bookmark goes to the server and
+        // the Main screen's Bookmark list holds it after the player's own city
+        [Fact]
+        public void ABookmarkOfATileReachesTheServerAndTheBookmarkList()
+        {
+            JsonNode bookmarks = m_game.Server.GetTable("svr_bookmark_list");
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_book_mark_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                UILabel input = Program.Labels("BookmarkRename_uiwindow").First(l => l.name == "input_lb");
+                Assert.Equal("Bertram", input.text);
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("BookmarkRename", "action_confirm_btn"), new Hashtable { { "button", GameObject.Find("BookmarkRename_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "confirm_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "bookmark_add"), 10f));
+                Dictionary<string, string> add = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "bookmark_add");
+                Assert.Equal("1270251", add["key0"]);
+                Assert.Equal("Bertram", add["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+
+                m_game.Open("Bookmark", new Hashtable { { "re_pos", true } });
+                string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "Aldric", "Bertram" }, names);
+                m_game.Close("Bookmark");
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_bookmark_list", bookmarks);
+                BackToTheCity();
+            }
+        }
+
+        // the Main screen's kingdom coordinates button: CoordJump starts at the player's city in the player's kingdom
+        [Fact]
+        public void CoordJumpStartsAtThePlayersCity()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_kindom_coord_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CoordJump_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                UIInput[] inputs = GameObject.Find("CoordJump_uiwindow").GetComponentsInChildren<UIInput>(true);
+                Assert.Equal("125", inputs.First(i => i.name == "kindom_x_input").value);
+                Assert.Equal("251", inputs.First(i => i.name == "kindom_y_input").value);
+                Assert.Equal("1", inputs.First(i => i.name == "kindom_k_input").value);
+            }
+            finally
+            {
+                m_game.Close("CoordJump");
             }
         }
     }
