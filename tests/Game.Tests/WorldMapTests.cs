@@ -177,6 +177,32 @@ namespace Game.Tests
             }
         }
 
+        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
+        [Fact]
+        public void TransportSelectOffersTheCitysResources()
+        {
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TransportSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<UILabel> labels = Program.Labels("TransportSelect_uiwindow");
+                Assert.Equal(new[] { "Food", "Wood", "Stone", "Iron", "Gold" }, labels.Where(l => l.name == "item_name_desc").Select(l => l.text));
+                Assert.Equal("48K", labels.First(l => l.name == "food_desc").text);
+                Assert.Equal("12.5K", labels.First(l => l.name == "gold_desc").text);
+                MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
+            }
+            finally
+            {
+                m_game.Close("TransportSelect");
+                BackToTheCity();
+            }
+        }
+
         // the tile's bookmark button: BookmarkRename offers the owner's name; confirmed, the bookmark goes to the server and
         // the Main screen's Bookmark list holds it after the player's own city
         [Fact]
