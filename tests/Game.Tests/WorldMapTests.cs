@@ -40,6 +40,16 @@ namespace Game.Tests
             PlayerLoop.RunFrames(60);
         }
 
+        // after a test put back the server's tables: a trip to the map brings them (its map_get answer carries them all)
+        void BringTheServersTables()
+        {
+            BackToTheCity();
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f);
+            PlayerLoop.RunFrames(30);
+            BackToTheCity();
+        }
+
         // a tap on a cell, as WorldMapCamera sends a hit on it
         static void Tap(string cell_name)
         {
@@ -139,7 +149,7 @@ namespace Game.Tests
             {
                 m_game.Server.PutTable("svr_city_list", city);
                 m_game.Server.PutTable("svr_action_list", actions);
-                BackToTheCity();
+                BringTheServersTables();
             }
         }
 
@@ -173,7 +183,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_city_list", city);
-                BackToTheCity();
+                BringTheServersTables();
             }
         }
 
@@ -234,7 +244,52 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_bookmark_list", bookmarks);
+                BringTheServersTables();
+            }
+        }
+
+        // the HUD's server map button: ServerMap shows the served kingdom's cell; a tap on it offers to enter the kingdom
+        [Fact]
+        public void TheServerMapShowsTheServedKingdom()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && GameObject.Find("ServerMap_scene") != null, 20f));
+                PlayerLoop.RunFrames(30);
+                Assert.Equal(new Coord(250, 500), ServerModel.GetTileBySvrId(1).m_tile_coord);
+                GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "250,500").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("ServerMap", "action_block_click"), new Hashtable { { "block", cell } });
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "kindom_enter_root"), 10f));
+            }
+            finally
+            {
                 BackToTheCity();
+            }
+        }
+
+        // the War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
+        [Fact]
+        public void RallyFieldShowsTheMarchQueuesAndSize()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                BackToTheCity();
+                Assert.Equal(1, BuildingModel.GetMaxLevelByFunction(6));
+                m_game.Open("RallyField", new Hashtable { { "building_pos", 8001 }, { "function_idx", 1 } });
+                Assert.Equal("2", Text("RallyField_uiwindow/march_num_item/desc"));     // buff 44
+                Assert.Equal("200", Text("RallyField_uiwindow/troops_num_item/desc"));  // buff 48
+            }
+            finally
+            {
+                m_game.Close("RallyField");
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
             }
         }
 
