@@ -187,6 +187,46 @@ namespace Game.Tests
             }
         }
 
+        // the tile's scout button (with the scouting research and a War Hall): MarchScout shows the gold a scout of the tile's level costs
+        // and the time the scout's speed gives; its scout button sends the scout to the server
+        [Fact]
+        public void AScoutFromMarchScoutReachesTheServer()
+        {
+            JsonNode research = m_game.Server.GetTable("svr_research");
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_scouting = research.DeepClone();
+                with_scouting["62"] = 1;
+                m_game.Server.PutTable("svr_research", with_scouting);
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => ResearchModel.GetLevel(62) == 1, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_scout_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchScout_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("5,000", Text("MarchScout_uiwindow/require_root/normal_status/resource_num_desc")); // level 10: game_scout[9]
+                Assert.Equal("2m", Text("MarchScout_uiwindow/scout_time_root/time_lb"));                        // 2 / speed 100 * 6000 s
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchScout", "action_scout_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "march_scout"), 10f));
+                Dictionary<string, string> scout = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "march_scout");
+                Assert.Equal("120", scout["key0"]);
+                Assert.Equal("1270251", scout["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchScout_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MarchScout");
+                m_game.Server.PutTable("svr_research", research);
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
         [Fact]
         public void TransportSelectOffersTheCitysResources()
