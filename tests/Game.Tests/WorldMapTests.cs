@@ -333,6 +333,50 @@ namespace Game.Tests
             }
         }
 
+        // the Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
+        // SetGemMine with its gem rate, the workers the player's gems allow and the gems they bring; digging goes to the server
+        [Fact]
+        public void GemMineListsItsVeinsAndADigReachesTheServer()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_mine = city.DeepClone();
+                with_mine[0]["building"]["64"] = new JsonArray(64, 1);
+                m_game.Server.PutTable("svr_city_list", with_mine);
+                BringTheServersTables();
+                Assert.Equal(1, BuildingModel.GetMaxLevel(64));
+                m_game.Open("GemMine", new Hashtable { { "building_pos", 64 }, { "function_idx", 1 } });
+                List<UILabel> labels = Program.Labels("GemMine_uiwindow");
+                Assert.Equal(new[] { "Shallow Vein", "Deep Vein" }, labels.Where(l => l.name == "gem_mine_name_desc").Select(l => l.text));
+                Assert.Equal(new[] { "1 day", "3 days" }, labels.Where(l => l.name == "dig_time_lb").Select(l => l.text));
+
+                Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "0#gem_mine_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("GemMine", "action_0#gem_mine_list_item"), new Hashtable { { "button", vein } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SetGemMine_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                string root = "SetGemMine_uiwindow/gem_mine_item_basic_root/";
+                Assert.Equal("Shallow Vein", Text(root + "item_name"));
+                Assert.Equal("Gems: +20.00%", Text(root + "reward_rate"));
+                Assert.Equal("Workers: 5", Text(root + "worker_num"));        // the vein's most workers, as the player's gems allow
+                Assert.Equal("Gems expected: 6", Text(root + "expect_gem_num")); // 5 + 5 * 20%
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("SetGemMine", "action_start_to_dig_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "start_mining"), 10f));
+                Dictionary<string, string> dig = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "start_mining");
+                Assert.Equal("86400", dig["key1"]);
+                Assert.Equal("0", dig["key2"]);
+                Assert.Equal("1", dig["key3"]);
+            }
+            finally
+            {
+                m_game.Close("SetGemMine");
+                m_game.Close("GemMine");
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
         // the Main screen's kingdom coordinates button: CoordJump starts at the player's city in the player's kingdom
         [Fact]
         public void CoordJumpStartsAtThePlayersCity()
