@@ -377,6 +377,25 @@ namespace Game.Tests
             }
         }
 
+        // the Main screen's rally button: RallyWar opens on its attack page; the served player leads no rally, so it says none
+        [Fact]
+        public void RallyWarShowsNoRallyForThePlayer()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rally Wars", Text("RallyWar_uiwindow/war_page/window_top_root/window_title_desc"));
+                Assert.NotNull(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/no_war_status"));
+                Assert.Null(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/have_war_status"));
+            }
+            finally
+            {
+                m_game.Close("RallyWar");
+            }
+        }
+
         // the Main screen's kingdom coordinates button: CoordJump starts at the player's city in the player's kingdom
         [Fact]
         public void CoordJumpStartsAtThePlayersCity()
