@@ -227,6 +227,27 @@ namespace Game.Tests
             }
         }
 
+        // the tile's march boost button: MarchEffect opens on the march speed items' page
+        [Fact]
+        public void MarchEffectOffersTheMarchBoosts()
+        {
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_improve_march_num"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchEffect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("March Boosts", Text("MarchEffect_uiwindow/window_title_desc"));
+                Assert.Equal("Use an item to speed up your marches.", Text("MarchEffect_uiwindow/desc"));
+            }
+            finally
+            {
+                m_game.Close("MarchEffect");
+                BackToTheCity();
+            }
+        }
+
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
         [Fact]
         public void TransportSelectOffersTheCitysResources()
