@@ -248,6 +248,36 @@ namespace Game.Tests
             }
         }
 
+        // a tap on a served monster's cell opens MapMonster with its name, level, place and health; its icon opens MonsterHelp
+        [Fact]
+        public void AMonstersTileShowsItAndItsHelp()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("WorldmapTile_uiwindow"));
+                string info = "MapMonster_uiwindow/monster_page/monster_info/";
+                Assert.Equal("Goblin Raiders Lv.2", Text(info + "monster_name_desc"));   // doc_tile 301, the tile's level
+                Assert.Equal("K:1 X:123 Y:251", Text(info + "monster_location_desc"));
+                Assert.Equal("50.00%", Text(info + "monster_hp_progress_bar/monster_hp_value_desc")); // 5000 of 10000
+                MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_monster_icon"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MonsterHelp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Lv.2 Goblin Raiders", Text("MonsterHelp_uiwindow/basic_info_root/title_name_desc"));
+                Assert.Equal("A war band of goblins.", Text("MonsterHelp_uiwindow/basic_info_root/desc")); // doc_tile's level 2 text
+            }
+            finally
+            {
+                m_game.Close("MonsterHelp");
+                m_game.Close("MapMonster");
+                BackToTheCity();
+            }
+        }
+
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
         [Fact]
         public void TransportSelectOffersTheCitysResources()
