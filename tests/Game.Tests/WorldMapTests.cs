@@ -278,6 +278,31 @@ namespace Game.Tests
             }
         }
 
+        // a tap on a served monster nest's cell opens MapNest: its name, level and place, nobody holds it, and the player
+        // (in no alliance) is told to join one to gather there
+        [Fact]
+        public void AMonsterNestsTileShowsIt()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Lv.1 Wolf Den", Text("MapNest_uiwindow/nest_page/city_name_desc"));   // doc_tile 401
+                Assert.Equal("K:1 X:121 Y:251", Text("MapNest_uiwindow/nest_page/city_location_desc"));
+                Assert.Equal("Unoccupied", Text("MapNest_uiwindow/nest_page/detail_info/alliance_status/name_desc"));
+                Assert.NotNull(GameObject.Find("MapNest_uiwindow/nest_page/status_root/no_join_alliance_status"));
+                Assert.Null(GameObject.Find("MapNest_uiwindow/nest_page/status_root/occupied_myself_status"));
+            }
+            finally
+            {
+                m_game.Close("MapNest");
+                BackToTheCity();
+            }
+        }
+
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
         [Fact]
         public void TransportSelectOffersTheCitysResources()

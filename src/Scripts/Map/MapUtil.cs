@@ -32,8 +32,8 @@ public class MapUtil
 	// 地块归属（m_belong_type）
 	public enum ETileBelongType
 	{
-		UNOWNED = 0,		// 无主
-		TYPE_SELF = 1,		// 自己
+		TYPE_SELF = 0,		// 自己 (the views take 0 for the player's own: m_belong_type == 0 && a city is the player's city)
+		UNOWNED = 1,		// 无主
 		TYPE_UNION = 2,		// 盟友
 		TYPE_FOE = 3,		// 敌人
 		TYPE_CONFLICT = 4,	// 交战中
