@@ -472,6 +472,25 @@ namespace Game.Tests
             }
         }
 
+        // an idol's tile button (WorldmapTile's idol button sends the idol's place): MapIdol asks the server for the idol's
+        // state; the idols are not open on the served kingdom, so it shows their inactive page
+        [Fact]
+        public void MapIdolAsksForTheIdolsState()
+        {
+            int sent = m_game.Server.Requests.Count;
+            m_game.Open("MapIdol", new Hashtable { { "map_pos", Const.MAP_IDOL_POS_LIST[0] } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "get_idol_info"), 10f));
+                Assert.Equal(Const.MAP_IDOL_POS_LIST[0].ToString(), m_game.Server.Requests.Skip(sent).First(r => r["command"] == "get_idol_info")["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MapIdol_uiwindow").Any(l => l.name == "unactive_detail_desc"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MapIdol");
+            }
+        }
+
         // the Main screen's kingdom coordinates button: CoordJump starts at the player's city in the player's kingdom
         [Fact]
         public void CoordJumpStartsAtThePlayersCity()
