@@ -303,6 +303,43 @@ namespace Game.Tests
             }
         }
 
+        // the tile's rally button (in an alliance, with a War Hall and an Embassy): RallyTime offers the gathering times
+        // (game_rally_war); set, it hands the rally to MarchSelect
+        [Fact]
+        public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            try
+            {
+                JsonNode with_halls = city.DeepClone();
+                with_halls[0]["building"]["8001"] = new JsonArray(8001, 1);
+                with_halls[0]["building"]["8002"] = new JsonArray(8002, 1);
+                m_game.Server.PutTable("svr_city_list", with_halls);
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 8001;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin() && BuildingModel.GetMaxLevelByFunction(4) == 1, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyTime_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(4, Program.Labels("RallyTime_uiwindow").Count(l => l.name == "time_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("RallyTime", "action_set_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MarchSelect");
+                m_game.Close("RallyTime");
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_player", player);
+                BringTheServersTables();
+            }
+        }
+
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
         [Fact]
         public void TransportSelectOffersTheCitysResources()
