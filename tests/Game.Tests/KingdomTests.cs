@@ -45,5 +45,531 @@ namespace Game.Tests
                 m_game.Close("Error");
             }
         }
+    
+
+        // the labels of an open window, hidden parts included (the views switch tabs the placeholders don't hold)
+        static UILabel[] AllLabels(string window, string name)
+        {
+            GameObject go = GameObject.Find(window);
+            return go == null ? new UILabel[0] : go.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).ToArray();
+        }
+
+        static string Label(string window, string name)
+        {
+            UILabel label = AllLabels(window, name).FirstOrDefault();
+            return label == null ? null : label.text;
+        }
+
+        static string[] Labels(string window, string name)
+        {
+            return AllLabels(window, name).Where(l => l.text != "").Select(l => l.text).ToArray();
+        }
+
+        static GameObject Part(string window, string path)
+        {
+            GameObject go = GameObject.Find(window);
+            Transform t = go == null ? null : go.transform.Find(path);
+            return t == null ? null : t.gameObject;
+        }
+
+        bool Asked(string command)
+        {
+            lock (m_game.Server.Requests)
+            {
+                return m_game.Server.Requests.Any(r => r["command"] == command);
+            }
+        }
+
+        // The world map's throne tile opens ManorMain (no parameters): it asks for the throne's detail and shows its king.
+        GameObject OpenManorMain()
+        {
+            lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+            GameObject go = m_game.Open("ManorMain", null);
+            Assert.True(PlayerLoop.RunUntil(() => Label("ManorMain_uiwindow", "window_title_desc") == "Throne of Aldmere", 10f));
+            return go;
+        }
+
+        void CloseManor()
+        {
+            foreach (string w in new[] { "ManorRank", "ManorBonus", "ManorTitle", "ManorTax", "ManorMain", "Error" })
+            {
+                m_game.Close(w);
+            }
+        }
+
+        [Fact]
+        public void ManorMainShowsTheThroneItsKingAndHisAlliance()
+        {
+            try
+            {
+                Assert.NotNull(OpenManorMain());
+                Assert.True(Asked("get_throne_info"));
+                Assert.Equal("(CRW)Godfrey", Label("ManorMain_uiwindow", "player_name_desc"));
+                Assert.Equal("Alliance: (CRW)Crown Guard", Label("ManorMain_uiwindow", "desc"));
+                // the king's city 1300320 is x 130, y 320 of kingdom 1
+                Assert.Equal("Kingdom #1 X:130 Y:320", Label("ManorMain_uiwindow", "kingdom_location_desc"));
+                // the player (no alliance) is not of the holding alliance
+                Assert.Equal("The throne belongs to another alliance.", Label("ManorMain_uiwindow", "tip_desc"));
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's rank item opens ManorRank: the alliances that held the throne, longest first, the holder's running time counted.
+        [Fact]
+        public void ManorRankSortsTheHoldersByTheirTimeOnTheThrone()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_rank_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ManorRank_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                // Crown Guard holds it now (3600 s before, since 1796900000), Sea Wolves held it 7200 s, Oak Riders 5400 s
+                Assert.Equal(new[] { "Crown Guard", "Sea Wolves", "Oak Riders" }, ManorModel.GetManorRankList().Select(r => r.m_al_name).ToArray());
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's tax item opens ManorTax: the three rates of game_throne_tax, the throne's current one; only the king may change it.
+        [Fact]
+        public void ManorTaxShowsTheRatesAndOnlyTheKingMayChooseOne()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_tax_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_level_desc") != null, 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "5%", "10%", "20%" }, Labels("ManorTax_uiwindow", "tex_desc"));
+                Assert.Equal("Current tax: 10%", Label("ManorTax_uiwindow", "tex_level_desc"));
+                Assert.Equal("Only the king can set the tax.", Label("ManorTax_uiwindow", "tex_tips_desc"));
+                Assert.True(Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/1_tex_item/cant_select_sp").activeSelf);
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's bonus item opens ManorBonus with the throne's buffs.
+        [Fact]
+        public void ManorBonusShowsTheThronesBuffs()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_bonus_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
+                Assert.Equal(new[] { "+10%", "+5%" }, Labels("ManorBonus_uiwindow", "buff_num"));
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // ManorMain's loyal and traitor items open ManorTitle on the titles of their side (not the king's), with their holders.
+        [Fact]
+        public void ManorTitleListsTheTitlesOfEachSide()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_loyola_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ManorTitle_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal(new[] { 7001, 7002 }, ManorModel.GetTitleList((int)ManorTitleType.Loyola).Select(t => t.m_id).ToArray());
+                Assert.Equal(new[] { 7003, 7004 }, ManorModel.GetTitleList((int)ManorTitleType.Traitor).Select(t => t.m_id).ToArray());
+                Assert.Equal("Aldric", ManorModel.GetTitle(7001).m_occupy_player_name);
+            }
+            finally
+            {
+                CloseManor();
+            }
+        }
+
+        // The world map's title button on a player's city opens ManorAwardTitle on the honor page (page 0) for that player.
+        [Fact]
+        public void ManorAwardTitleListsTheTitlesAndWhoHoldsThem()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("uid", 1001);
+            param.Add("page_state", 0);
+            try
+            {
+                OpenManorMain();
+                m_game.Close("ManorMain");
+                m_game.Open("ManorAwardTitle", param);
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item") != null, 10f));
+                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item"));
+                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item").transform;
+                Assert.Equal("Duke", duke.Find("dismiss_status/honor_name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Aldric", duke.Find("dismiss_status/player_name_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("ManorAwardTitle");
+                CloseManor();
+            }
+        }
+
+        // The world map's capture button on a city opens Prison: it asks for that city's prison and lists the dragons held there, first jailed first.
+        [Fact]
+        public void PrisonListsTheDragonsACityHolds()
+        {
+            MapTileBase tile = new MapTileBase();
+            tile.m_owner_id = 7004;
+            tile.m_owner_name = "Ingrid";
+            tile.m_alliance_id = 7003;
+            tile.m_alliance_nick_name = "SEA";
+            tile.m_tile_id = 1300320;
+            tile.m_server_id = 1;
+            Hashtable param = new Hashtable();
+            param.Add("map_tile_base", tile);
+            try
+            {
+                m_game.Open("Prison", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Prison_uiwindow", "prison_tips_desc") != null, 10f));
+                Assert.True(Asked("prison_info"));
+                Assert.Equal("Dragons held by (SEA)Ingrid", Label("Prison_uiwindow", "prison_tips_desc"));
+                // the dragons in the order they were jailed; an owner of another kingdom shows with it
+                Assert.Equal(new[] { "Frostfang Lv.4", "Ashwing Lv.7" }, Labels("Prison_uiwindow", "hero_name_level_desc"));
+                Assert.Equal(new[] { "#2 Osric", "(OAK)Hilda" }, Labels("Prison_uiwindow", "owner_desc"));
+            }
+            finally
+            {
+                m_game.Close("Prison");
+            }
+        }
+
+        // The world map's reinforce button opens Consulate on its page: the embassy (position 35) holds no allied troops, of 20,000 (buff 199).
+        [Fact]
+        public void ConsulateShowsTheEmbassysRoomForAllies()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            try
+            {
+                m_game.Open("Consulate", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Consulate_uiwindow", "no_desc") == "No allied troops are stationed here.", 10f));
+                Assert.Equal("Embassy", Label("Consulate_uiwindow", "title_desc"));
+                Assert.Equal(new[] { "Allied troops: 0/20000" }, Labels("Consulate_uiwindow", "lb").Distinct().ToArray());
+            }
+            finally
+            {
+                m_game.Close("Consulate");
+            }
+        }
+
+        // Without an embassy in the city, the same button says so and Consulate closes.
+        [Fact]
+        public void ConsulateWithoutAnEmbassySaysSoAndCloses()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            System.Text.Json.Nodes.JsonNode no_embassy = city.DeepClone();
+            no_embassy[0]["building"].AsObject().Remove("35");
+            m_game.Server.PutTable("svr_city_list", no_embassy);
+            Hashtable param = new Hashtable();
+            param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            try
+            {
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetPosByType(4) < 0, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Consulate", "action_open"), param);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Build an Embassy first.", Label("Error_uiwindow", "normal_desc"));
+                Assert.False(Program.IsOpen("Consulate_uiwindow"));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Close("Error");
+                m_game.Close("Consulate");
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                PlayerLoop.RunUntil(() => BuildingModel.GetPosByType(4) == 35, 10f);
+            }
+        }
+
+        // Main's idol guide button opens MapManorGuide with the idols' and the kingdom's throne pictures.
+        [Fact]
+        public void MapManorGuideOpensFromMain()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_manor_idol_guide_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapManorGuide_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                foreach (string part in new[] { "P1/img", "P2/img", "P3/img", "V1/img" })
+                {
+                    Assert.NotNull(Part("MapManorGuide_uiwindow", part));
+                }
+            }
+            finally
+            {
+                m_game.Close("MapManorGuide");
+            }
+        }
+
+        // The kingdom event's history button opens KVKEventHistory: it asks for the history and lists each past event's kingdoms as they ranked.
+        [Fact]
+        public void KVKEventHistoryListsThePastEventsKingdoms()
+        {
+            try
+            {
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                m_game.Open("KVKEventHistory", null);
+                Assert.True(PlayerLoop.RunUntil(() => Asked("kvk_event_history_info_get"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("KVKEventHistory_uiwindow", "name_desc").Length == 3, 10f));
+                Assert.Equal(new[] { "Norholt", "Aldmere", "Sunreach" }, Labels("KVKEventHistory_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "K2", "K1", "K3" }, Labels("KVKEventHistory_uiwindow", "server_num_desc"));
+                Assert.Equal(new[] { "182,000", "150,500", "99,000" }, Labels("KVKEventHistory_uiwindow", "points_desc"));
+                Assert.True(Part("KVKEventHistory_uiwindow", "history_tab_status/have_history_status").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("KVKEventHistory");
+            }
+        }
+
+        // what the building pop's function button sends for the building at a position
+        static Hashtable Function(int pos)
+        {
+            Hashtable param = new Hashtable();
+            param.Add("building_pos", pos);
+            param.Add("function_idx", 1);
+            return param;
+        }
+
+        // The jail (position 59) lists the dragons held in the city (svr_city_list's prison).
+        [Fact]
+        public void JailListsTheCapturedDragons()
+        {
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
+                Assert.Equal("Jail", Label("Jail_uiwindow", "title_desc"));
+                Assert.Equal("3", Label("Jail_uiwindow", "level_desc"));
+                Transform item = Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform;
+                Assert.Equal("Cinderjaw Lv.9", item.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("(SEA)Ingrid", item.Find("player_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("Jail");
+            }
+        }
+
+        // A captured dragon's execute button asks in JailExecutePop; its right button sends dragon_kill, which takes the dragon out of the jail.
+        [Fact]
+        public void JailExecutePopAsksThenPutsTheDragonToDeath()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
+                Hashtable click = new Hashtable();
+                click.Add("button", Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform);
+                MsgManager.Broadcast(MsgHelper.Action("Jail", "action__d_capture_list_item"), click);
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("Jail", "action_execute_hero_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("JailExecutePop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Put this dragon to death?", Label("JailExecutePop_uiwindow", "other_desc"));
+                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => Part("JailExecutePop_uiwindow", b + "/desc").GetComponent<UILabel>().text).ToArray());
+
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                MsgManager.Broadcast(MsgHelper.Action("JailExecutePop", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Asked("dragon_kill"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("JailExecutePop_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Close("JailExecutePop");
+                m_game.Close("Jail");
+                // the next answer brings the prisoner back to the client
+                MdNetParam login = new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false);
+                NetProtocol.AsyncRequest(login);
+                PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 1, 10f);
+            }
+        }
+
+        // The altar (position 42, level 2) shows the boosts an execution would give at its level (game_building 42's b3), none running.
+        [Fact]
+        public void AltarShowsItsBoostsAtItsLevel()
+        {
+            try
+            {
+                m_game.Open("Altar", Function(42));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
+                Assert.Equal("Altar", Label("Altar_uiwindow", "title_desc"));
+                Assert.Equal("2", Label("Altar_uiwindow", "level_desc"));
+                Assert.Equal(new[] { "+2%", "+1%" }, Labels("Altar_uiwindow", "buff_num_desc"));
+                Assert.True(Part("Altar_uiwindow", "unactive_tab_status").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("Altar");
+            }
+        }
+    
+
+        // Rank lists each ranking's champion (svr_player_champion); its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
+        [Fact]
+        public void RankListsTheChampionOfEachRanking()
+        {
+            try
+            {
+                m_game.Open("Rank", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                Assert.Equal(new[] { "Power", "Kills" }, Labels("Rank_uiwindow", "kingdom_list_type"));
+                Assert.Equal(new[] { "2,500,000", "18,000" }, Labels("Rank_uiwindow", "kingdom_list_points"));
+                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Labels("Rank_uiwindow", "kingdom_list_rank"));
+
+                MsgManager.Broadcast(MsgHelper.Action("Rank", "action_alliance_group_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
+                Assert.Equal(new[] { "Alliance Power" }, Labels("Rank_uiwindow", "alliance_list_type"));
+                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Labels("Rank_uiwindow", "alliance_list_rank"));
+            }
+            finally
+            {
+                m_game.Close("Rank");
+            }
+        }
+
+        // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile.
+        [Fact]
+        public void ManorOccupyShowsTheThronesGarrison()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("tile_id", 2500600);
+            try
+            {
+                OpenManorMain();
+                m_game.Close("ManorMain");
+                m_game.Open("ManorOccupy", param);
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorOccupy_uiwindow", "target_crood_desc") != null, 10f));
+                Assert.Equal("Throne Garrison", Label("ManorOccupy_uiwindow", "window_title_desc"));
+                // the throne stands at tile 2500600 of the map's kingdom
+                Assert.Equal("K:1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
+                // nobody garrisons it
+                Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("ManorOccupy");
+                CloseManor();
+            }
+        }
+    
+
+        // When the player is the king, ManorTax lets him choose a rate: the first one sends throne_tax_set with level 1 and shows 5 %.
+        [Fact]
+        public void TheKingSetsTheTax()
+        {
+            System.Text.Json.Nodes.JsonNode throne = m_game.Server.GetTable("svr_throne_detail_info");
+            System.Text.Json.Nodes.JsonNode mine = throne.DeepClone();
+            mine["2500600"]["owner"]["uid"] = 1001;
+            mine["2500600"]["owner"]["name"] = "Aldric";
+            m_game.Server.PutTable("svr_throne_detail_info", mine);
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_tax_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_tips_desc") == "Choose the tax the kingdom pays you.", 10f));
+                Assert.Equal("Current tax: 10%", Label("ManorTax_uiwindow", "tex_level_desc"));
+                Hashtable click = new Hashtable();
+                click.Add("button", Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/0_tex_item/select_box_btn").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorTax", "action_select_box_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorTax_uiwindow", "tex_level_desc") == "Current tax: 5%", 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Equal("1", m_game.Server.Requests.Last(r => r["command"] == "throne_tax_set")["key0"]);
+                }
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_throne_detail_info", throne);
+                CloseManor();
+            }
+        }
+    
+
+        // ManorAwardTitle for a lord who holds a title: entitling him again says he holds one; dismissing his title sends
+        // throne_dismiss_title and the title is free again.
+        [Fact]
+        public void ManorAwardTitleGivesOneTitleALordAndDismissesIt()
+        {
+            System.Text.Json.Nodes.JsonNode titles = m_game.Server.GetTable("svr_all_title_info");
+            Hashtable param = new Hashtable();
+            param.Add("uid", 1001);
+            param.Add("page_state", 0);
+            try
+            {
+                m_game.Open("ManorAwardTitle", param);
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item") != null, 10f));
+                Hashtable entitle = new Hashtable();
+                entitle.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item/entitle_status").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_entitle_btn"), entitle);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("That lord already holds a title.", Label("Error_uiwindow", "normal_desc"));
+                m_game.Close("Error");
+
+                lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
+                Hashtable dismiss = new Hashtable();
+                dismiss.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item/dismiss_status").transform);
+                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_dismiss_btn"), dismiss);
+                Assert.True(PlayerLoop.RunUntil(() => Asked("throne_dismiss_title"), 10f));
+                lock (m_game.Server.Requests)
+                {
+                    Dictionary<string, string> sent = m_game.Server.Requests.Last(r => r["command"] == "throne_dismiss_title");
+                    Assert.Equal(new[] { "1001", "7001" }, new[] { sent["key0"], sent["key1"] });
+                }
+                Assert.True(PlayerLoop.RunUntil(() => !ManorModel.GetTitle(7001).m_has_occupy, 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_all_title_info", titles);
+                m_game.Close("Error");
+                m_game.Close("ManorAwardTitle");
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "get_all_title_info", 0, false, false, false, false, false));
+                PlayerLoop.RunUntil(() => ManorModel.GetTitle(7001).m_occupy_player_id == 1001, 10f);
+            }
+        }
+    
+
+        // The altar's history button lists the dragons the player put to death and, on its other tab, his dragons others put to death.
+        [Fact]
+        public void AltarHistoryListsTheExecutions()
+        {
+            try
+            {
+                m_game.Open("Altar", Function(42));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Altar", "action_history_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "hero_name_level_desc").Length > 0, 10f));
+                Assert.Equal(new[] { "Grimscale Lv.6" }, Labels("Altar_uiwindow", "hero_name_level_desc"));
+                Assert.Contains("(SEA)Ingrid", Labels("Altar_uiwindow", "desc"));
+
+                MsgManager.Broadcast(MsgHelper.Action("Altar", "action_be_execute_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "hero_name_level_desc").Contains("Ember Lv.5"), 10f));
+                Assert.Contains("(OAK)Hilda", Labels("Altar_uiwindow", "desc"));
+            }
+            finally
+            {
+                m_game.Close("Altar");
+            }
+        }
     }
 }

@@ -166,7 +166,6 @@ namespace Game.Tests
                 OpenWorldMap();
                 var checks = new[] {
                     new[] { "scout_btn", "Research Scouting first." },          // research 62
-                    new[] { "reinforce_btn", "Build an Embassy first." },       // building function 4
                     new[] { "rally_war_btn", "Join an alliance first." },
                 };
                 foreach (string[] check in checks)
@@ -303,7 +302,7 @@ namespace Game.Tests
             }
         }
 
-        // the tile's rally button (in an alliance, with a War Hall and an Embassy): RallyTime offers the gathering times
+        // the tile's rally button (in an alliance, with a War Hall and the served Embassy): RallyTime offers the gathering times
         // (game_rally_war); set, it hands the rally to MarchSelect
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
@@ -314,13 +313,12 @@ namespace Game.Tests
             {
                 JsonNode with_halls = city.DeepClone();
                 with_halls[0]["building"]["8001"] = new JsonArray(8001, 1);
-                with_halls[0]["building"]["8002"] = new JsonArray(8002, 1);
                 m_game.Server.PutTable("svr_city_list", with_halls);
                 JsonNode in_alliance = player.DeepClone();
                 in_alliance["aid"] = 8001;
                 m_game.Server.PutTable("svr_player", in_alliance);
                 OpenWorldMap();
-                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin() && BuildingModel.GetMaxLevelByFunction(4) == 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin() && BuildingModel.GetMaxLevelByFunction(4) > 0, 10f));
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyTime_uiwindow"), 10f));
