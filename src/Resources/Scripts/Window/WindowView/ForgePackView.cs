@@ -506,7 +506,7 @@ public class ForgePackView : WindowBaseView
 
 		if (m_svr_equip.m_mystery_buff_list.Count > 0) {
 			item_list = new List<Transform>();
-			m_equip_buff_list_panel_inst.GopInstantiate(1, ref item_list);
+			m_equip_buff_list_panel_inst.GopInstantiate(1, ref item_list, 0);
 
 			if (last_item_trans != null) {
 				UiUtil.SetWidgetUpDown(last_item_trans, item_list[0], 0.0f);
@@ -576,7 +576,7 @@ public class ForgePackView : WindowBaseView
 		} else {
 			// 品级
 			item_list = new List<Transform>();
-			m_equip_buff_list_panel_inst.GopInstantiate(1, ref item_list);
+			m_equip_buff_list_panel_inst.GopInstantiate(1, ref item_list, 0);
 
 			if (last_item_trans != null) {
 				UiUtil.SetWidgetUpDown(last_item_trans, item_list[0], 0.0f);
