@@ -167,6 +167,10 @@ namespace Game.Tests
             var sent = Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
             Assert.Single(sent);
             Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
+            // a design's detail button shows its equipment
+            Assert.True(Opens("ForgeScrollsDesign", "action_scrolls_detail_btn", Button("4002#scrolls_equip_item", 3), "ForgeScrollsDetail"));
+            Assert.Equal("Ember Plate", Label("ForgeScrollsDetail", "name_desc"));
+            m_game.Close("ForgeScrollsDetail");
             m_game.Close("ForgeScrollsDesign");
             m_game.Close("ForgeScrollsStore");
             m_game.Close("Forge");
@@ -206,32 +210,113 @@ namespace Game.Tests
             m_game.Close("ForgeScrollsForge");
         }
 
+        // a part of an open window by the end of its path ("1#slot_crystal_info/inlay_status/inlay_crystal_btn")
+        static Transform Part(string plugin, string path)
+        {
+            string[] names = path.Split('/');
+            foreach (Transform t in GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>(true))
+            {
+                Transform cur = t;
+                int i = names.Length - 1;
+                while (i >= 0 && cur != null && cur.name == names[i])
+                {
+                    cur = cur.parent;
+                    i--;
+                }
+                if (i < 0)
+                {
+                    return t;
+                }
+            }
+            return null;
+        }
+
+        // the shown rows of a list root from top to bottom, each as its labels' texts
+        static string[] Rows(string plugin, string root, params string[] labels)
+        {
+            return Part(plugin, root).Cast<Transform>().Where(t => t.gameObject.activeSelf).OrderByDescending(t => t.localPosition.y)
+                .Select(t => string.Join(" ", t.GetComponentsInChildren<UILabel>(true).Where(l => labels.Contains(l.name) && l.text.Length > 0).Select(l => l.text))).ToArray();
+        }
+
         [Fact]
-        public void ForgePackListsTheServedEquipmentAndItsCrystalWindowsSendTheirRequests()
+        public void ForgePackListsTheServedEquipmentAndItsDetailSendsItsRequests()
         {
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
-            Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
+            try
+            {
+                Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
 
-            // ForgePackCtl's equipment detail opens them with the equipment and a slot
-            SvrEquipment helm = EquipmentModel.GetSvrEquipment(40001);
-            Assert.NotNull(m_game.Open("ForgeHeroInlaySelectCrystal", new Hashtable { { "slot_pos", 1 }, { "svr_equip", helm } }));
-            Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
-            MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action__d_crystal_list_item"), new Hashtable { { "button", Button("4021#crystal_list_item") } });
-            var sent = Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
-            Assert.Single(sent);
-            Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
-            m_game.Close("ForgeHeroInlaySelectCrystal");
+                // the helm's detail (level 2): its served buff, its quality's buff, the crystal in its first slot
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action__d_equip_pack_item"), new Hashtable { { "button", Part("ForgePack", "40001#equip_pack_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Length > 0, 10f));
+                Assert.Equal("Ember Helm", Program.Labels("ForgePack_uiwindow").Single(l => l.name == "title" && l.transform.parent.parent.name == "forge_equip_details_page").text);
+                Assert.Equal(new[] { "Quality Uncommon", "Troop Might +200", "Quality bonus Uncommon", "Troop Might +200", "Crystal 1 Common" },
+                    Rows("ForgePack", "equip_buff_list_root", "quality_title_lb", "quality_name_lb", "name_desc", "num_desc"));
 
-            Assert.NotNull(m_game.Open("ForgeRemoveCrystal", new Hashtable { { "slot_index", 0 }, { "svr_equip", helm } }));
-            // a level-1 crystal: every remover (level 3 and up) may take it; the served one is the level-3 tongs
-            Assert.Contains("Crystal Tongs", ItemLabels("ForgeRemoveCrystal", "title_desc"));
-            sent = Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
-            Assert.Single(sent);
-            Assert.Equal(new[] { "40001", "0", "218" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key3"] });
-            m_game.Close("ForgeRemoveCrystal");
-            m_game.Close("ForgePack");
-            m_game.Close("Forge");
+                // slot 1 is empty: its inlay button offers the owned crystals
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_inlay_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "1#slot_crystal_info/inlay_status/inlay_crystal_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeHeroInlaySelectCrystal_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action__d_crystal_list_item"), new Hashtable { { "button", Button("4021#crystal_list_item") } });
+                var sent = Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
+                Assert.Single(sent);
+                Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
+                m_game.Close("ForgeHeroInlaySelectCrystal");
+
+                // slot 0 holds a level-1 crystal: every remover (level 3 and up) may take it; the served one is the level-3 tongs
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "0#slot_crystal_info/move_status/move_crystal_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeRemoveCrystal_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains("Crystal Tongs", ItemLabels("ForgeRemoveCrystal", "title_desc"));
+                sent = Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
+                Assert.Single(sent);
+                Assert.Equal(new[] { "40001", "0", "218" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key3"] });
+                m_game.Close("ForgeRemoveCrystal");
+
+                // resolving asks first; its left button sends equip_destroy (the server keeps its data)
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_resolve_equip_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                sent = Requests("equip_destroy", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
+                Assert.Single(sent);
+                Assert.Equal("40001", sent[0]["key0"]);
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("ForgeRemoveCrystal");
+                m_game.Close("ForgeHeroInlaySelectCrystal");
+                m_game.Close("ForgePack");
+                m_game.Close("Forge");
+            }
+        }
+
+        [Fact]
+        public void ForgeScrollsBagListsTheOwnedScrollsByWhetherTheirMaterialsAreOwnedAndOpensTheirDetail()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            try
+            {
+                Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
+                Assert.Equal("Scroll Bag", Label("ForgeScrollsBag", "title_desc"));
+                // the helm's scroll: its two Iron Ore and two Dragon Hide are owned, so it can be forged; no other scroll is owned
+                Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "No other scrolls." },
+                    Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
+
+                Assert.True(UICamera.Click(Part("ForgeScrollsBag", "4001#srolls_bag_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Ember Helm", Label("ForgeScrollsDetail", "name_desc"));
+            }
+            finally
+            {
+                m_game.Close("ForgeScrollsDetail");
+                m_game.Close("ForgeScrollsBag");
+                m_game.Close("ForgeScrollsStore");
+                m_game.Close("Forge");
+            }
         }
 
         [Fact]

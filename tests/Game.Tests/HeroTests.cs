@@ -258,8 +258,12 @@ namespace Game.Tests
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
-                // a skill of the Lord's skill tree: "<show position>#tech_item"
-                MsgManager.Broadcast(MsgHelper.Action("Lord", "action__d_tech_item"), new Hashtable { { "button", new GameObject("0#tech_item").transform } });
+                // the skill tree's slot of show position 0 ("<show position>#tech_item") shows the served skill; a tap opens it
+                MsgManager.Broadcast(MsgHelper.Action("Lord", "action_skill_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Lord", "tech_name_desc").Length > 0, 10f));
+                Assert.Equal(new[] { "Iron Will" }, Labels("Lord", "tech_name_desc"));
+                Assert.Equal(new[] { "0/5" }, Labels("Lord", "tech_level_desc"));
+                Assert.True(UICamera.Click(GameObject.Find("Lord_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "0#tech_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
                 Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
                 Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
@@ -272,6 +276,32 @@ namespace Game.Tests
             {
                 m_game.Close("HeroSkillAdd");
                 m_game.Close("Lord");
+            }
+        }
+
+        [Fact]
+        public void HeroBuffSumsEachBuffOfTheDragonsSkillsAtTheirServedLevelsByCategory()
+        {
+            Assert.NotNull(m_game.Open("Hero"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action_hero_buff_info_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Labels("HeroBuff", "title_desc").Length > 0, 10f));
+                Assert.Equal("Ember Lv.5", Label("HeroBuff", "hero_name_lb"));
+                // Troop Attack: Fire Breath at level 2 (10%) and Claw at level 1 (2.5%), a battle buff;
+                // Food Output: only the unlearned Harvest Wind gives it (0), a production buff
+                Assert.Equal(new[] { "Battle", "Production" }, Labels("HeroBuff", "title_desc"));
+                Assert.Equal(new[] { "Troop Attack", "Food Output" }, Labels("HeroBuff", "name_desc"));
+                Assert.Equal(new[] { "+12.5%", "0" }, Labels("HeroBuff", "value_desc"));
+
+                MsgManager.Broadcast(MsgHelper.Action("HeroBuff", "action_change_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroChangeName_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("HeroChangeName");
+                m_game.Close("HeroBuff");
+                m_game.Close("Hero");
             }
         }
 

@@ -193,7 +193,7 @@ public class ForgeScrollsDesignCtl : WindowBaseCtl
 			yield break;
 		}
 
-		ScrollsBrief sb = EquipmentModel.GetSrollsBriefById(id);
+		ScrollsEquipBrief sb = EquipmentModel.GetScrollsEquipBriefById(id);
 		Hashtable param = new Hashtable();
 		param.Add("srolls_brief", sb);
 		param.Add("callback", MsgHelper.Action(m_cur_plugin, "action_refresh"));

@@ -85,7 +85,7 @@ public class ForgeScrollsBagCtl : WindowBaseCtl
             yield break;
         }
 
-        ScrollsBrief sb = EquipmentModel.GetSrollsBriefById(scrolls_id);
+        ScrollsEquipBrief sb = EquipmentModel.GetScrollsEquipBriefById(scrolls_id);
 
         {
             Hashtable param = new Hashtable();
