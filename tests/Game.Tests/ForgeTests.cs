@@ -319,6 +319,44 @@ namespace Game.Tests
             }
         }
 
+        // a scroll whose equipment asks for a higher forge than the served one (level 3) can't be forged, owned materials or not
+        [Fact]
+        public void ForgeScrollsBagListsAScrollAboveTheForgesLevelAmongThoseItCannotForge()
+        {
+            System.Text.Json.Nodes.JsonNode scrolls = m_game.Server.GetTable("svr_scrolls_new");
+            System.Text.Json.Nodes.JsonNode more = scrolls.DeepClone();
+            more["4002"] = System.Text.Json.Nodes.JsonNode.Parse(@"{ ""num"": 1, ""get_time"": 1796900000 }");
+            m_game.Server.PutTable("svr_scrolls_new", more);
+            Reload();
+            try
+            {
+                Assert.NotNull(OpenForge());
+                Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+                Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
+                // the plate asks for a forge of level 20
+                Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "Ember Plate" },
+                    Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
+            }
+            finally
+            {
+                m_game.Close("ForgeScrollsBag");
+                m_game.Close("ForgeScrollsStore");
+                m_game.Close("Forge");
+                m_game.Server.PutTable("svr_scrolls_new", scrolls);
+                Reload();
+            }
+        }
+
+        // the served tables reach the game with the answers of its login: it reloads and logs in again (its login
+        // finishes after Main shows again, and a request sent meanwhile would time out)
+        void Reload()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+            PlayerLoop.RunFrames(5);
+            Assert.True(m_game.WaitForMain());
+            PlayerLoop.Run(5f);
+        }
+
         [Fact]
         public void ForgeForgingFinishShowsTheGemCostOfTheSpeedUp()
         {
