@@ -319,9 +319,9 @@ namespace Game.Tests
             }
         }
 
-        // a scroll whose equipment asks for a higher forge than the served one (level 3) can't be forged, owned materials or not
+        // a scroll whose equipment asks for a higher dragon level than the served dragon's (5) can't be forged, owned materials or not
         [Fact]
-        public void ForgeScrollsBagListsAScrollAboveTheForgesLevelAmongThoseItCannotForge()
+        public void ForgeScrollsBagListsAScrollAboveTheDragonsLevelAmongThoseItCannotForge()
         {
             System.Text.Json.Nodes.JsonNode scrolls = m_game.Server.GetTable("svr_scrolls_new");
             System.Text.Json.Nodes.JsonNode more = scrolls.DeepClone();
@@ -333,7 +333,7 @@ namespace Game.Tests
                 Assert.NotNull(OpenForge());
                 Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
                 Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
-                // the plate asks for a forge of level 20
+                // the plate asks for a dragon of level 20 (the helm for level 3)
                 Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "Ember Plate" },
                     Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
             }
