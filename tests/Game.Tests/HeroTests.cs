@@ -89,9 +89,12 @@ namespace Game.Tests
         [Fact]
         public void PlayerInfoShowsTheServedPlayer()
         {
+            // the titles come at the end of the login (get_all_title_info): Aldric is the Duke, a positive title
+            Assert.True(PlayerLoop.RunUntil(() => ManorModel.GetUserOwnTitle(UserData.GetUserId()).Count > 0, 15f));
             Assert.NotNull(m_game.Open("PlayerInfo"));
             Assert.Equal("Aldric", Label("PlayerInfo", "name_desc"));
             Assert.Equal("48,250", Label("PlayerInfo", "king_force_desc"));
+            Assert.Equal("Duke (Kingdom of Aldmere)", Label("PlayerInfo", "name_positive_desc_status"));
             m_game.Close("PlayerInfo");
         }
 
