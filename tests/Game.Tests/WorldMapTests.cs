@@ -302,6 +302,33 @@ namespace Game.Tests
             }
         }
 
+        // MapNest's equipment button: NestHelp names the nest and its reward, and lists the equipment of the nest's sub series
+        // (equip_scroll_theme 4001: its scrolls shown in the store, each scroll's equipment by name)
+        [Fact]
+        public void NestHelpListsTheNestsEquipment()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MapNest", "action_equip_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NestHelp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("The Wolf Den may drop this equipment:", Text("NestHelp_uiwindow/detail_info/prompt_desc"));
+                Assert.Equal("Defeat the Wolf Den to win Food.", Text("NestHelp_uiwindow/detail_info/reward_desc"));
+                Assert.Equal(new[] { "Ember Helm", "Ember Plate" }, Program.Labels("NestHelp_uiwindow").Where(l => l.name == "reward_item_name_desc").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("NestHelp");
+                m_game.Close("MapNest");
+                BackToTheCity();
+            }
+        }
+
         // the tile's rally button (in an alliance, with a War Hall and the served Embassy): RallyTime offers the gathering times
         // (game_rally_war); set, it hands the rally to MarchSelect
         [Fact]
