@@ -534,6 +534,92 @@ namespace Game.Tests
             }
         }
 
+        // the player's rally on Bertram, preparing for an hour: its leader's march of 100 troops and room for 400 more in the
+        // rally's slots (basic factor 64: 4), none of them opened yet
+        static JsonNode Rally()
+        {
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return JsonNode.Parse("{\"basic\": [9801, 1001, 1250251, 9800, 1002, 1270251, 0, " + now + ", 3600, " + (now + 3600) + ", 24, 8, 0, 0, 0, 0, 1, 1, 0],"
+                + " \"name_info\": {\"source\": [\"Aldric\", \"Aldric's Keep\", \"Iron Wolves\", \"IWF\"], \"target\": [\"Bertram\", \"Bertram's Hold\", \"\", \"\"]},"
+                + " \"param\": {\"troop\": [100], \"troop_num\": 100, \"knight\": [], \"dragon\": []},"
+                + " \"rally_attacker\": {\"reinforce_troop_num\": 0, \"reinforce_troop_force\": 0, \"total_troop_num\": 100, \"total_troop_force\": 500,"
+                + " \"reinforce_troop_limit\": 400, \"slot\": [], \"total_troop\": [100]}}");
+        }
+
+        // the Main screen's rally button with the player's rally served (svr_al_action_list): RallyWar lists it; its detail
+        // (rally_war_info: svr_rally_war_info) shows the target and the locked slots; a slot's lock button opens RallyLock with
+        // the slot items' gem prices (items 303, 304); the leader holds a private slot already, so buying one says so; a public
+        // slot is bought from the server (rally_buy_slot), and the detail asks for the rally again
+        [Fact]
+        public void RallyLockOffersTheSlotsOfTheRallysDetail()
+        {
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
+            JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
+            try
+            {
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 9800;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                m_game.Server.PutTable("svr_al_action_list", new JsonObject { ["9801"] = Rally() });
+                m_game.Server.PutTable("svr_rally_war_info", new JsonObject { ["main_action"] = Rally(), ["reinforce_attacker"] = new JsonArray() });
+                BringTheServersTables();
+                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
+
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<UILabel> labels = Program.Labels("RallyWar_uiwindow");
+                Assert.Equal("(IWF)Aldric's Rally", labels.First(l => l.name == "source_desc").text);
+                Assert.Equal("100/500", labels.First(l => l.name == "desc").text);
+
+                int sent = m_game.Server.Requests.Count;
+                Transform item = labels.First(l => l.name == "source_desc").transform.parent.parent;
+                Assert.Equal("0#9801#item", item.name);
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action__d__d_attack_list_item"), new Hashtable { { "button", item } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
+                PlayerLoop.RunFrames(10);
+                Dictionary<string, string> detail = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_war_info");
+                Assert.Equal("9801", detail["key0"]);
+                Assert.Equal("0", detail["key1"]);
+                labels = Program.Labels("RallyWar_uiwindow");
+                Assert.Equal("Attacking Bertram's Hold", labels.First(l => l.name == "city_name_desc").text);
+                Assert.Equal("K:1 X:127 Y:251", labels.First(l => l.name == "city_crood_desc").text);
+                Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1#-1#assist_list_item");
+                Assert.True(slot.Find("lock_status").gameObject.activeSelf);
+
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Unlock a Rally Slot", Text("RallyLock_uiwindow/pop_window_frame/window_title_desc"));
+                Assert.Equal("2,000", Text("RallyLock_uiwindow/private_status_root/buy_status/gem_num_desc"));
+                Assert.Equal("500", Text("RallyLock_uiwindow/public_status_root/buy_status/gem_num_desc"));
+
+                MsgManager.Broadcast(MsgHelper.Action("RallyLock", "action_private_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("You hold a private slot in this rally already.", Program.Labels("Error_uiwindow").First(l => l.name == "normal_desc").text);
+                m_game.Close("Error");
+
+                sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("RallyLock", "action_public_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_buy_slot"), 10f));
+                Dictionary<string, string> buy = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_buy_slot");
+                Assert.Equal(new[] { "9801", "0", "304", "500", "0", "0" }, new[] { buy["key0"], buy["key1"], buy["key2"], buy["key3"], buy["key4"], buy["key5"] });
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyLock_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_war_info"), 10f));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("RallyLock");
+                m_game.Close("RallyWar");
+                m_game.Server.PutTable("svr_player", player);
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
+                m_game.Server.PutTable("svr_rally_war_info", rally_info);
+                BringTheServersTables();
+            }
+        }
+
         // an idol's tile button (WorldmapTile's idol button sends the idol's place): MapIdol asks the server for the idol's
         // state; the idols are not open on the served kingdom, so it shows their inactive page
         [Fact]

@@ -1,6 +1,6 @@
-// Which rally slot is bought: the alliance's or the player's own
+// Which rally slot is bought (rally_buy_slot's key4, is_private): RallyLock's private buttons send UNDER_GUILD, its public ones UNDER_UNIT
 public enum ALLANCE_SIDE
 {
-	UNDER_GUILD = 0,
-	UNDER_UNIT = 1,
+	UNDER_GUILD = 1,
+	UNDER_UNIT = 0,
 }
