@@ -1254,7 +1254,7 @@ public class AssetUpdateManager
     {
         asset_name = asset_name.ToLower();
         JSONObject asset_json = GetAssetJson(m_server_data, pkg_name, asset_name);
-        if (asset_json == null)
+        if (!JSONObject.IsValid(asset_json))
         {
             return null;
         }
