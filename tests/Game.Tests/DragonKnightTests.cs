@@ -181,6 +181,50 @@ namespace Game.Tests
             }
         }
 
+        // A tap on the knight hall (position 33) opens its pop; its Knights button opens KnightHall on the knights, most
+        // exp first, the assigned one at its post; the Posts tab shows the served posts, the knight's salary and the
+        // post's buff at the knight's level (1% a level: Lv.4 gives +4%)
+        [Fact]
+        public void KnightHallFromItsBuildingShowsTheKnightsAndTheirPosts()
+        {
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/33#place/scale_root/block_mesh_collider")));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightHall_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Knight Hall", Label("KnightHall_uiwindow", "title_desc").Single());
+                Assert.Equal("Knights (3)", Label("KnightHall_uiwindow", "tab_selected_bg").Single());
+                Transform heroes = GameObject.Find("KnightHall_uiwindow/hero_list_panel/hero_list_root").transform;
+                string[] names = Enumerable.Range(0, heroes.childCount).Select(i => heroes.GetChild(i)).Where(t => t.gameObject.activeSelf)
+                    .Select(t => t.Find("item_name").GetComponent<UILabel>().text).ToArray();
+                Assert.Equal(new[] { "Lady Maren", "Sir Aldwin", "Sir Corwin" }, names);
+                Assert.Equal("Alchemist", Label("KnightHall_uiwindow", "positioned_lb").Single());
+
+                MsgManager.Broadcast(MsgHelper.Action("KnightHall", "action_position_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Foreman", "Marshal" }, Label("KnightHall_uiwindow", "name_desc"));
+                Assert.Equal("Alchemist", Label("KnightHall_uiwindow", "pos_name_desc").Single());
+                Assert.Equal("Lv.4 Lady Maren", Label("KnightHall_uiwindow", "knight_name_lv_desc").Single());
+                Assert.Equal("Salary: 500", Label("KnightHall_uiwindow", "salary_name_desc").Single());
+                Assert.Equal("Research Speed", Label("KnightHall_uiwindow", "buff_name_desc").Single());
+                Assert.Equal("+4%", Label("KnightHall_uiwindow", "buff_num_desc").Single());
+            }
+            finally
+            {
+                m_game.Close("KnightHall");
+                m_game.Close("BuildingBlockPop");
+            }
+        }
+
+        // the texts of a window's active labels of that name
+        static string[] Label(string window, string name)
+        {
+            return Program.Labels(window).Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+        }
+
         static GameObject Child(GameObject root, string name)
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
