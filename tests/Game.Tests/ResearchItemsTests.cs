@@ -254,8 +254,8 @@ namespace Game.Tests
         }
 
         // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
-        // with the player's three; its use button opens OpenItem, which sends item_use for the chest and shows the first
-        // reward the answer carries (svr_reward_window_new: 5000 food).
+        // with the player's three; its use button opens OpenItem, which sends item_use for the chest and lists the
+        // rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each.
         [Fact]
         public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
         {
@@ -276,7 +276,10 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Get", "action_usel_chest_btn"), click);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && CountRequests("item_use", CHEST_ID.ToString()) == sent + 1, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
-                Assert.EndsWith("Food", Label("OpenItem_uiwindow", "reward_name"));
+                Transform rows = GameObject.Find("OpenItem_uiwindow/get_moreitem_page/chest_list_root").transform;
+                string[] shown = Enumerable.Range(0, rows.childCount).Select(i => rows.GetChild(i)).Where(r => r.gameObject.activeInHierarchy)
+                    .Select(r => r.Find("reward_name").GetComponent<UILabel>().text + " " + r.Find("reward_lv").GetComponent<UILabel>().text).ToArray();
+                Assert.Equal(new[] { "Food * 5000", "Wood * 3000" }, shown);
                 Assert.Equal("Chests left: 3", Label("OpenItem_uiwindow", "chest_left_desc"));
                 m_game.Close("OpenItem");
                 m_game.Close("Get");
