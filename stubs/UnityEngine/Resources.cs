@@ -149,8 +149,12 @@ namespace UnityEngine
 					t.gameObject.m_laid_out = true;
 					foreach (var script in child.Value.EnumerateArray())
 					{
-						Type type = TypeFinder.Find(script.GetString());
+						// "BoxCollider 560x500": a collider of the prefab's size (a scroll panel's is the list's viewport)
+						string[] parts = script.GetString().Split(' ');
+						Type type = TypeFinder.Find(parts[0]);
 						if (type != null && t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);
+						if (parts.Length > 1 && t.gameObject.GetComponent(type) is BoxCollider box)
+							box.size = new Vector3(float.Parse(parts[1].Split('x')[0]), float.Parse(parts[1].Split('x')[1]), 0f);
 					}
 				}
 			return go;

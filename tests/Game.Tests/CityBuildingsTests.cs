@@ -456,7 +456,8 @@ namespace Game.Tests
         [Fact]
         public void CastleRewardListsTheCastleTasksRewardsAndCollectCloses()
         {
-            // PopTips opens it with a finished castle task (style 1): task 1001 gives 20,000 food and 15,000 wood
+            // PopTips opens it with a finished castle task (style 1): task 1001 gives 20,000 food and 15,000 wood, and
+            // 100 troops in a section of their own; the list shows the rows top down, all within its view
             Hashtable param = new Hashtable();
             param.Add("task_detail", TaskModel.GetTaskDetail(1001));
             param.Add("need_delay", false);
@@ -464,9 +465,10 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(window);
-                string[] names = LabelTexts("CastleReward_uiwindow", "name_desc");
-                Assert.Equal(new[] { "Rewards", "Food", "Wood" }, names.Take(3).ToArray());
-                Assert.Equal(new[] { "x 20,000", "x 15,000" }, LabelTexts("CastleReward_uiwindow", "num_desc").Take(2).ToArray());
+                UILabel[] rows = Program.Labels("CastleReward_uiwindow").Where(l => l.gameObject.activeInHierarchy)
+                    .OrderByDescending(l => l.transform.parent.localPosition.y).ToArray();
+                Assert.Equal(new[] { "Rewards", "Food", "Wood", "Troops", "Swordsman" }, rows.Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
+                Assert.Equal(new[] { "x 20,000", "x 15,000", "x 100" }, rows.Where(l => l.name == "num_desc").Select(l => l.text).ToArray());
                 Hashtable collect = new Hashtable();
                 collect.Add("button", window.transform);
                 MsgManager.Broadcast(MsgHelper.Action("CastleReward", "action_collect_btn"), collect);
