@@ -196,11 +196,11 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightHall_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("Knight Hall", Label("KnightHall_uiwindow", "title_desc").Single());
-                Assert.Equal("Knights (3)", Label("KnightHall_uiwindow", "tab_selected_bg").Single());
+                Assert.Equal("Knights (4)", Label("KnightHall_uiwindow", "tab_selected_bg").Single());
                 Transform heroes = GameObject.Find("KnightHall_uiwindow/hero_list_panel/hero_list_root").transform;
                 string[] names = Enumerable.Range(0, heroes.childCount).Select(i => heroes.GetChild(i)).Where(t => t.gameObject.activeSelf)
                     .Select(t => t.Find("item_name").GetComponent<UILabel>().text).ToArray();
-                Assert.Equal(new[] { "Lady Maren", "Sir Aldwin", "Sir Corwin" }, names);
+                Assert.Equal(new[] { "Lady Maren", "Sir Aldwin", "Sir Edric", "Sir Corwin" }, names);
                 Assert.Equal("Alchemist", Label("KnightHall_uiwindow", "positioned_lb").Single());
 
                 MsgManager.Broadcast(MsgHelper.Action("KnightHall", "action_position_btn"), new Hashtable());
