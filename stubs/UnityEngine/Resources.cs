@@ -149,11 +149,30 @@ namespace UnityEngine
 					t.gameObject.m_laid_out = true;
 					foreach (var script in child.Value.EnumerateArray())
 					{
-						Type type = TypeFinder.Find(script.GetString());
+						// a script is its name, or {"Name": {"field": value}} with the values the prefab sets (numbers; arrays for vectors)
+						var set = script.ValueKind == System.Text.Json.JsonValueKind.Object ? script.EnumerateObject().First() : default;
+						Type type = TypeFinder.Find(script.ValueKind == System.Text.Json.JsonValueKind.Object ? set.Name : script.GetString());
 						if (type != null && t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);
+						if (type != null && script.ValueKind == System.Text.Json.JsonValueKind.Object) SetFields(t.gameObject.GetComponent(type), set.Value);
 					}
 				}
 			return go;
+		}
+
+		/// <summary>Sets the component's fields a layout gives: a number, or an array of two or three numbers for a vector.</summary>
+		static void SetFields(Component c, System.Text.Json.JsonElement fields)
+		{
+			foreach (var f in fields.EnumerateObject())
+			{
+				var info = c.GetType().GetField(f.Name);
+				if (info == null) continue;
+				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
+				else
+				{
+					float[] v = f.Value.EnumerateArray().Select(e => e.GetSingle()).ToArray();
+					info.SetValue(c, info.FieldType == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f));
+				}
+			}
 		}
 
 		/// <summary>True when the folder of the path ships in a root with no asset in it (at most dot files).</summary>

@@ -129,6 +129,10 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(20);
                 // Crown Guard holds it now (3600 s before, since 1796900000), Sea Wolves held it 7200 s, Oak Riders 5400 s
                 Assert.Equal(new[] { "Crown Guard", "Sea Wolves", "Oak Riders" }, ManorModel.GetManorRankList().Select(r => r.m_al_name).ToArray());
+                // the rows, placed in the scroll view's box (its layout file), each named by its alliance; the holder's row is lit
+                Assert.Equal(new[] { "(CRW)Crown Guard", "(SEA)Sea Wolves", "(OAK)Oak Riders" }, Labels("ManorRank_uiwindow", "rank_name_desc"));
+                Assert.Equal("02:00:00", Part("ManorRank_uiwindow", "rank_detail_list_root/7003#rank_item/rank_score_desc").GetComponent<UILabel>().text);
+                Assert.True(Part("ManorRank_uiwindow", "rank_detail_list_root/7001#rank_item/highlight_bg").activeSelf);
             }
             finally
             {
@@ -187,6 +191,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { 7001, 7002 }, ManorModel.GetTitleList((int)ManorTitleType.Loyola).Select(t => t.m_id).ToArray());
                 Assert.Equal(new[] { 7003, 7004 }, ManorModel.GetTitleList((int)ManorTitleType.Traitor).Select(t => t.m_id).ToArray());
                 Assert.Equal("Aldric", ManorModel.GetTitle(7001).m_occupy_player_name);
+                // the loyal side's rows, placed in the list panel's box (its layout file): the Duke held by Aldric, the Marshal free
+                Transform duke = Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/7001#honor_brief_list_item").transform;
+                Assert.Equal("Duke", duke.Find("honor_name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Aldric", duke.Find("have_assign_status/player_name_desc").GetComponent<UILabel>().text);
+                Assert.True(Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/7002#honor_brief_list_item/not_assign_status").activeSelf);
             }
             finally
             {
