@@ -546,6 +546,13 @@ namespace Game.Tests
                     Assert.Equal(new[] { "1001", "7001" }, new[] { sent["key0"], sent["key1"] });
                 }
                 Assert.True(PlayerLoop.RunUntil(() => !ManorModel.GetTitle(7001).m_has_occupy, 10f));
+                // the window reopens on the list: the Duke's shown row (the list's pool keeps hidden rows under their old names)
+                // is free to give, its entitle part shown, not its dismiss part
+                System.Func<Transform> duke = () => Part("ManorAwardTitle_uiwindow", "honor_list_root").transform.Cast<Transform>()
+                    .FirstOrDefault(t => t.name == "7001#honor_list_item" && t.gameObject.activeSelf);
+                Assert.True(PlayerLoop.RunUntil(() => duke() != null && duke().Find("entitle_status").gameObject.activeSelf, 10f));
+                Assert.False(duke().Find("dismiss_status").gameObject.activeSelf);
+                Assert.Equal("Duke", duke().Find("entitle_status/honor_name_desc").GetComponent<UILabel>().text);
             }
             finally
             {
