@@ -146,10 +146,13 @@ namespace UnityEngine
 				foreach (var child in doc.RootElement.EnumerateObject())
 				{
 					Transform t = go.transform.MakePath(child.Name);
-					t.gameObject.m_laid_out = true;
+					// a part whose layout only sets values of its scripts stays a placeholder for the rest
+					t.gameObject.m_laid_out = !child.Value.EnumerateArray().Any() || child.Value.EnumerateArray().Any(e => e.ValueKind != System.Text.Json.JsonValueKind.Object);
 					foreach (var script in child.Value.EnumerateArray())
 					{
-						// a script is its name, or {"Name": {"field": value}} with the values the prefab sets (numbers; arrays for vectors)
+						// a script is its name, or {"Name": {"field": value}} with the values the prefab sets (numbers; arrays for vectors);
+						// {} only places the part
+						if (script.ValueKind == System.Text.Json.JsonValueKind.Object && !script.EnumerateObject().Any()) continue;
 						var set = script.ValueKind == System.Text.Json.JsonValueKind.Object ? script.EnumerateObject().First() : default;
 						Type type = TypeFinder.Find(script.ValueKind == System.Text.Json.JsonValueKind.Object ? set.Name : script.GetString());
 						if (type != null && t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);

@@ -596,6 +596,8 @@ namespace Game.Tests
                 List<UILabel> labels = item.GetComponentsInChildren<UILabel>(true).ToList();
                 Assert.Equal("(IRW)Corliss", labels.First(l => l.name == "from_desc").text);
                 Assert.Equal("Bertram", labels.First(l => l.name == "to_desc").text);
+                // the row shows, placed in the list panel's box (its layout file)
+                Assert.True(item.activeInHierarchy);
                 Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
             }
             finally
@@ -656,6 +658,9 @@ namespace Game.Tests
                 Assert.True(Child(window, "member_page").activeInHierarchy);
                 Assert.False(Child(window, "empty_page").activeInHierarchy);
                 Assert.Equal("Gift to Members", Label("GiftSelectMember_uiwindow", "title"));
+                // the member rows, placed in the list panel's box (its layout file), by position
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin" }, window.GetComponentsInChildren<UILabel>()
+                    .Where(l => l.name == "name_desc" && l.transform.parent.name.EndsWith("member_list_item")).Select(l => l.text).ToArray());
 
                 Dictionary<int, PlayerBrief> chosen = new Dictionary<int, PlayerBrief>();
                 chosen.Add(2001, AllianceModel.GetAllianceMemberById(2001));
