@@ -724,6 +724,44 @@ namespace Game.Tests
             }
         }
 
+        // A gift an ally sent in a mail conversation (the served 5001 with Bertram): tapping it opens GiftAnim, whose box
+        // tapped asks the server to collect it (mail_reward_collect), then GiftOpenSuc shows the gift's wishes, received.
+        [Fact]
+        public void AGiftInAMailConversationOpensGiftAnimThenGiftOpenSuc()
+        {
+            System.Func<string, string, Transform> shown = (window, suffix) => GameObject.Find(window).GetComponentsInChildren<Transform>(false)
+                .FirstOrDefault(t => t.name.EndsWith(suffix));
+            try
+            {
+                m_game.Open("Mail");
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "5001#0#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "#9501#1#item") != null, 10f));
+                Transform gift = shown("MailDetail_uiwindow", "#9501#1#item");
+                Assert.Equal("Alliance Banner", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_name_desc").text);
+                Assert.Equal("Tap to open the gift", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_lb").text);
+
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", gift } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftAnim_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("GiftAnim", "action_gift_bg_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftOpenSuc_uiwindow"), 15f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "mail_reward_collect" && r["key0"] == "9501");
+                }
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("For your walls.", Label("GiftOpenSuc_uiwindow", "wishes_lb"));
+                Assert.Equal("Gift received", Label("GiftOpenSuc_uiwindow", "receive_lb"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("GiftAnim_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("GiftOpenSuc");
+                m_game.Close("GiftAnim");
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
+            }
+        }
+
         // The main screen's theme event button opens AllianceThemeEvent; a player without an alliance is sent to the
         // Alliance window instead, which for him opens the recommended alliances.
         [Fact]

@@ -21,6 +21,7 @@ public class GiftAnimView : WindowBaseView
     public override IEnumerator view_open(Hashtable map)
     {   
         CancelInvoke("RefreshMysteryBoxTimeLeft");
+        m_ui_container[m_trans].active = true;
         m_ui_container["anim_page"]["mask_bg"].active = false;
         m_ui_container["mail_gift_root"]["gift_box_ready"].active = true;
         ResourceManager.LoadAnimation(m_ui_container["mail_gift_root"]["gift_box_ready"].transform, "animation/youjian-xiangzi-01", null);
