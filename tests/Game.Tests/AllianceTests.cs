@@ -708,6 +708,14 @@ namespace Game.Tests
 
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
+                // the served request (svr_al_assist_list): Brenna lacks 5,000 food and 2,000 stone; another member may send
+                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item") != null, 10f));
+                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item");
+                Assert.True(request.activeInHierarchy);
+                Assert.Equal("Brenna", request.transform.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal(new[] { "5K", "-", "2K", "-", "-" }, Enumerable.Range(0, 5)
+                    .Select(i => request.transform.Find("resource_item[" + i + "]/resource_desc").GetComponent<UILabel>().text).ToArray());
+                Assert.True(request.transform.Find("transport_btn").gameObject.activeInHierarchy);
                 lock (m_game.Server.Requests)
                 {
                     List<string> commands = m_game.Server.Requests.Skip(asked).Select(r => r["command"]).ToList();
