@@ -162,7 +162,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets the component's fields a layout gives: a number, or an array of two or three numbers for a vector.</summary>
+		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component.</summary>
 		static void SetFields(Component c, System.Text.Json.JsonElement fields)
 		{
 			foreach (var f in fields.EnumerateObject())
@@ -170,6 +170,8 @@ namespace UnityEngine
 				var info = c.GetType().GetField(f.Name);
 				if (info == null) continue;
 				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
+				// a reference to another component: the path of its part under this one
+				else if (f.Value.ValueKind == System.Text.Json.JsonValueKind.String) info.SetValue(c, c.transform.Find(f.Value.GetString())?.GetComponent(info.FieldType));
 				else
 				{
 					float[] v = f.Value.EnumerateArray().Select(e => e.GetSingle()).ToArray();

@@ -702,6 +702,12 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Missions", Label("AllianceMission_uiwindow", "window_title_desc"));
+                // the served alliance event (svr_event_list 1000, with all_event_get): its points and its goals on the bar
+                GameObject mission = GameObject.Find("AllianceMission_uiwindow");
+                Assert.True(Child(mission, "have_mission_status").activeInHierarchy);
+                Assert.Equal("1,500", Label("AllianceMission_uiwindow", "cur_points"));
+                Assert.Equal("1,500 points", Label("AllianceMission_uiwindow", "point_desc"));
+                Assert.Equal(new[] { "(1,000)", "(5,000)" }, mission.GetComponentsInChildren<UILabel>().Where(l => l.name == "label_desc").Select(l => l.text).ToArray());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
                 m_game.Close("AllianceMission");
