@@ -30,10 +30,15 @@ namespace Game.Tests
             Refresh();
         }
 
+        // A reload, and the socket's reconnect that the login's server address asks for once the login is over (it drops
+        // the requests then under way), so that requests sent next get their answers.
         void Refresh()
         {
             MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
             Assert.True(m_game.WaitForMain());
+            PlayerLoop.RunUntil(() => SocketNet.needReconnect, 2f);
+            Assert.True(PlayerLoop.RunUntil(() => !SocketNet.needReconnect, 30f));
+            PlayerLoop.RunFrames(10);
         }
 
         void ClearActions()
@@ -187,6 +192,306 @@ namespace Game.Tests
         {
             Assert.True(m_game.WaitForMain());
             Assert.True(Program.IsOpen("Effect_uiwindow"));
+        }
+
+        const int CHEST_ID = 3001;
+
+        // Runs act with the chest rewards, the bag and the buffs of the server kept as they were. It starts from a fresh
+        // login: once seven windows are loaded, loading one more destroys the inactive ones (WindowManager's pool), and a
+        // chest's answer loads RewardShow right after ItemChestDetail, which is still inactive until its open runs.
+        void KeepingTheBagAndRewards(System.Action act)
+        {
+            Refresh();
+            JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
+            JsonNode buff = m_game.Server.GetTable("svr_buff");
+            try
+            {
+                act();
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
+                m_game.Server.PutTable("svr_bag", bag);
+                m_game.Server.PutTable("svr_buff", buff);
+                Refresh();
+            }
+        }
+
+        static Transform ListItem(string window, string name)
+        {
+            foreach (Transform t in Object.FindObjectsOfType<Transform>())
+            {
+                for (Transform p = t; t.name == name && p != null; p = p.parent)
+                {
+                    if (p.name == window)
+                    {
+                        return t;
+                    }
+                }
+            }
+            return null;
+        }
+
+        static bool Under(Transform t, string window)
+        {
+            for (Transform p = t; p != null; p = p.parent)
+            {
+                if (p.name == window)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        int CountRequests(string command, string key0)
+        {
+            lock (m_game.Server.Requests)
+            {
+                return m_game.Server.Requests.Count(r => r["command"] == command && (key0 == null || (r.ContainsKey("key0") && r["key0"] == key0)));
+            }
+        }
+
+        // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
+        // with the player's three; its use button opens OpenItem, which sends item_use for the chest and shows the first
+        // reward the answer carries (svr_reward_window_new: 5000 food).
+        [Fact]
+        public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("chest_type_status", 1);
+                param.Add("chest_type_list", new System.Collections.Generic.List<int> { 7, 5 });
+                param.Add("window_title", DocmData.GetLabel(61003));
+                Assert.NotNull(m_game.Open("Get", param));
+                Transform item = ListItem("Get_uiwindow", Util.AddParam(CHEST_ID) + "matter_list_item");
+                Assert.NotNull(item);
+                Assert.EndsWith("Supply Chest", item.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Get Souls", Label("Get_uiwindow", "title"));
+                int sent = CountRequests("item_use", CHEST_ID.ToString());
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_status/usel_chest_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Get", "action_usel_chest_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && CountRequests("item_use", CHEST_ID.ToString()) == sent + 1, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                Assert.EndsWith("Food", Label("OpenItem_uiwindow", "reward_name"));
+                Assert.Equal("Chests left: 3", Label("OpenItem_uiwindow", "chest_left_desc"));
+                m_game.Close("OpenItem");
+                m_game.Close("Get");
+            });
+        }
+
+        // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
+        // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood);
+        // a tap on a reward opens RewardDialog on it.
+        [Fact]
+        public void UsingAChestOfTheBagInTheShopShowsItsContentsInItemChestDetailAndATapOnOneShowsIt()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(3002) + "chest_item");
+                Assert.NotNull(item);
+                int sent = CountRequests("item_use", "3002");
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_root/use_status/use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && CountRequests("item_use", "3002") == sent + 1, 10f));
+                PlayerLoop.RunFrames(5);
+                string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
+                Assert.Equal(2, texts.Count(t => t == "x2000"));
+                Assert.Contains("Food", texts);
+                Assert.Contains("Wood", texts);
+                // a tap on a reward's icon opens RewardDialog on that reward (its RewardForm, OnClickHandle)
+                Transform icon = Object.FindObjectsOfType<OnClickHandle>().Select(h => h.transform).First(t => Under(t, "ItemChestDetail_uiwindow") && t.GetComponent<RewardForm>() != null);
+                Assert.True(UICamera.Click(icon.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardDialog_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(icon.GetComponent<RewardForm>().m_reward.m_name, Label("RewardDialog_uiwindow", "item_name"));
+                Assert.Equal("Resource: " + Label("RewardDialog_uiwindow", "item_name"), Label("RewardDialog_uiwindow", "item_desc"));
+                m_game.Close("RewardDialog");
+                m_game.Close("ItemChestDetail");
+                m_game.Close("Shop");
+            });
+        }
+
+        // With the buff of batch opening of advanced chests (209: up to that many at once) the Shop's use of the Supply
+        // Chest (three in the bag) opens OpenItemMulti offering as many as the buff allows but no more than the bag holds;
+        // opening them sends vip_open_chest for that many and shows what the answer gave in ItemChestDetail (5000 food,
+        // two 5-minute speed-ups).
+        [Theory]
+        [InlineData(2, 2)]
+        [InlineData(5, 3)]
+        public void OpenItemMultiOpensAsManyChestsAsTheBuffAllowsAndShowsTheAnsweredRewards(int batch, int opened)
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
+                buff[209] = batch;
+                m_game.Server.PutTable("svr_buff", buff);
+                Refresh();
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", item.Find("use_root/use_status/use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open " + opened);
+                int sent = CountRequests("vip_open_chest", CHEST_ID.ToString());
+                System.Collections.Hashtable open = new System.Collections.Hashtable();
+                open.Add("button", GameObject.Find("OpenItemMulti_uiwindow").transform.Find("open_muti_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("OpenItemMulti", "action_open_muti_btn"), open);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && !Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                Assert.Equal(sent + 1, CountRequests("vip_open_chest", CHEST_ID.ToString()));
+                Assert.Equal(opened.ToString(), m_game.Server.Requests.Last(r => r["command"] == "vip_open_chest")["key1"]);
+                PlayerLoop.RunFrames(5);
+                string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("x5000", texts);
+                Assert.Contains("x2", texts);
+                m_game.Close("ItemChestDetail");
+                m_game.Close("Shop");
+            });
+        }
+
+        // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province) of the
+        // player's kingdom (doc_world 1), the first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
+        // move_city_new to that province.
+        [Fact]
+        public void ItemDimensionDoorListsTheProvincesAndMovesToTheChosenOne()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("callback", MsgHelper.Action("Shop", "action_refresh"));
+            System.Collections.Hashtable cparam = new System.Collections.Hashtable();
+            cparam.Add("need_re_pos", false);
+            param.Add("callback_param", cparam);
+            Assert.NotNull(m_game.Open("ItemDimensionDoor", param));
+            string[] texts = Program.Labels("ItemDimensionDoor_uiwindow").Select(l => l.text).ToArray();
+            Assert.Contains("North Province of Kingdom of Aldmere", texts);
+            Assert.Contains("South Province of Kingdom of Aldmere", texts);
+            Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
+            System.Collections.Hashtable pick = new System.Collections.Hashtable();
+            pick.Add("button", south);
+            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_" + south.name), pick);
+            PlayerLoop.RunFrames(5);
+            Assert.True(south.Find("select_status").gameObject.activeSelf);
+            int prepared = CountRequests("move_city_prepare_new", null);
+            int moved = CountRequests("move_city_new", null);
+            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_submit_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            Assert.Equal("Move your city to a random place in the chosen province?", Label("PromptInfo_uiwindow", "info_desc"));
+            MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => CountRequests("move_city_new", null) == moved + 1, 15f));
+            Assert.Equal(prepared + 1, CountRequests("move_city_prepare_new", null));
+            Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "move_city_new")["key6"]);
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
+        }
+
+        // The map tile's move button opens Itemlocationshift (move item 1, the tile's coordinates): it shows where the city
+        // stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
+        // price); coordinates off the map are refused with their error and nothing is sent.
+        [Fact]
+        public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
+        {
+            int svr_id = PlayerModel.GetSelfPlayerDetail().m_svr_id;
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("default_coord", new Coord(127, 253));
+            param.Add("item_id", 1);
+            param.Add("svr_id", svr_id);
+            param.Add("callback", MsgHelper.Action("WorldmapTile", "action_close"));
+            GameObject window = m_game.Open("Itemlocationshift", param);
+            Assert.NotNull(window);
+            Coord city = CityModel.GetCurrCoord();
+            Assert.Equal(new Coord(125, 251), city);
+            Assert.Equal("Kingdom #" + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
+            Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
+            Transform button = window.transform.Find("bottom/submit_root/submit_buy_use_status/btn_root/buy_submit_btn");
+            Transform root = button.parent.parent.parent.parent.parent;
+            root.Find("cordinate/k_root/k_input/input_desc").GetComponent<UILabel>().text = svr_id.ToString();
+            root.Find("cordinate/x_root/x_input/input_desc").GetComponent<UILabel>().text = "600";
+            root.Find("cordinate/y_root/y_input/input_desc").GetComponent<UILabel>().text = "251";
+            int sent = CountRequests("move_city_prepare_new", null);
+            System.Collections.Hashtable click = new System.Collections.Hashtable();
+            click.Add("button", button);
+            MsgManager.Broadcast(MsgHelper.Action("Itemlocationshift", "action_buy_submit_btn"), click);
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+            Assert.Equal("These coordinates are not on the map.", Label("Error_uiwindow", "normal_desc"));
+            Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
+            m_game.Close("Error");
+            m_game.Close("Itemlocationshift");
+        }
+
+        // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
+        // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
+        [Fact]
+        public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
+        {
+            Assert.NotNull(m_game.Open("Buff"));
+            Transform row = null;
+            Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(3001) + Util.AddParam(0) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
+            Assert.Equal("Gathering Speed", row.Find("name_desc").GetComponent<UILabel>().text);
+            System.Collections.Hashtable click = new System.Collections.Hashtable();
+            click.Add("button", row);
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_" + row.name), click);
+            Transform item = null;
+            Assert.True(PlayerLoop.RunUntil(() => (item = ListItem("Buff_uiwindow", Util.AddParam(3003) + "buff_items_list_item")) != null, 10f));
+            Assert.Equal("Gathering Speed", Label("Buff_uiwindow", "buff_detail_page_title"));
+            Assert.EndsWith("Gathering Boost", item.Find("name_desc").GetComponent<UILabel>().text);
+            int sent = CountRequests("item_use", "3003");
+            System.Collections.Hashtable use = new System.Collections.Hashtable();
+            use.Add("button", item.Find("can_use_status/btn_root/use_btn"));
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_item_use_btn"), use);
+            Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
+            m_game.Close("Buff");
+        }
+
+        // The dragon trial's rage button opens GetViolentModel when the rage mode is off: with rage potions (item 835) in
+        // the bag it shows how many and its use button sends trial_rage_mode, then closes.
+        [Fact]
+        public void GetViolentModelShowsTheRagePotionsAndItsUseSendsTheRageMode()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonNode bag = m_game.Server.GetTable("svr_bag");
+                bag["item_list"]["835"] = 2;
+                m_game.Server.PutTable("svr_bag", bag);
+                Refresh();
+                GameObject window = m_game.Open("GetViolentModel");
+                Assert.NotNull(window);
+                Assert.Equal("Owned: 2", Label("GetViolentModel_uiwindow", "own_desc"));
+                int sent = CountRequests("trial_rage_mode", null);
+                System.Collections.Hashtable click = new System.Collections.Hashtable();
+                click.Add("button", window.transform.Find("go_to_use_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("GetViolentModel", "action_go_to_use_btn"), click);
+                Assert.True(PlayerLoop.RunUntil(() => CountRequests("trial_rage_mode", null) == sent + 1 && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
+            });
+        }
+
+        // Confirming the forge's resolve of an equipment (ForgePack's ok) sends equip_destroy; the materials its answer
+        // gives (svr_reward_window_new, got by destroying: two Iron Bars of level 1) pop up in RewardShow.
+        [Fact]
+        public void RewardShowPopsUpWithTheMaterialsAnEquipmentResolveGave()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                int sent = CountRequests("equip_destroy", null);
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_ok_resolve_equip"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 15f));
+                Assert.Equal(sent + 1, CountRequests("equip_destroy", null));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Lv.1 Iron Bar x2", Label("RewardShow_uiwindow", "name_desc"));
+                Assert.Equal("Material", Label("RewardShow_uiwindow", "matter_title_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("RewardShow", "action_matter_page_close_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RewardShow_uiwindow"), 10f));
+            });
         }
     }
 }

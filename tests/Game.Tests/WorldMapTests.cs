@@ -21,34 +21,528 @@ namespace Game.Tests
             PlayerLoop.RunFrames(30);
         }
 
+        // the Main screen's world button: the map asks the server for the tiles around the city and keeps what it serves
+        void OpenWorldMap()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(127, 251)).m_is_valid, 20f));
+            PlayerLoop.RunFrames(30);
+        }
+
+        void BackToTheCity()
+        {
+            m_game.Close("MarchSelect");
+            m_game.Close("WorldmapTile");
+            m_game.Close("Error");
+            MdUtil.SwitchToMainScene();
+            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+            PlayerLoop.RunFrames(60);
+        }
+
+        // after a test put back the server's tables: a trip to the map brings them (its map_get answer carries them all)
+        void BringTheServersTables()
+        {
+            BackToTheCity();
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f);
+            PlayerLoop.RunFrames(30);
+            BackToTheCity();
+        }
+
+        // a tap on a cell, as WorldMapCamera sends a hit on it
+        static void Tap(string cell_name)
+        {
+            GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == cell_name).gameObject;
+            MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+            PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f);
+            PlayerLoop.RunFrames(20);
+        }
+
+        static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<UILabel>().text;
+        }
+
         [Fact]
         public void TheWorldButtonShowsTheServedTilesAndATapOpensTheTile()
         {
-            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
-                PlayerLoop.RunFrames(30);
-                // the map asks the server for the tiles around the city and keeps what it serves: the player's city on its cell
-                Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(125, 251)).m_is_valid, 20f));
+                OpenWorldMap();
                 Assert.Contains(m_game.Server.Requests.ToList(), r => r["command"] == "map_get");
-                MapTileBase city = MapModel.GetTile(new Coord(125, 251));
-                Assert.Equal("Aldric", city.m_owner_name);
+                Assert.Equal("Aldric", MapModel.GetTile(new Coord(125, 251)).m_owner_name);
 
-                // a tap on the city's tile (what WorldMapCamera sends for a hit on a cell)
-                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "125,251").gameObject;
-                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
-                PlayerLoop.RunFrames(20);
-                // the tap reached WorldmapTile's open action for that tile (its window is loaded under the UI root)
-                WorldmapTileCtl tile_ctl = GameObject.Find("UI_root").GetComponentsInChildren<WorldmapTileCtl>(true).FirstOrDefault();
-                Assert.NotNull(tile_ctl);
+                // a tap on the player's city shows WorldmapTile's city page with the tile's served owner, level and place
+                Tap("125,251");
+                Assert.True(Program.IsOpen("WorldmapTile_uiwindow"));
+                string page = "WorldmapTile_uiwindow/player_city_page/detail_info/";
+                Assert.Equal("Aldric", Text(page + "player_name_desc"));
+                Assert.Equal("Lv.12 Aldric's Keep", Text(page + "city_name_desc"));
+                Assert.Equal("K:1 X:125 Y:251", Text(page + "city_location_desc"));
             }
             finally
             {
-                m_game.Close("WorldmapTile");
-                MdUtil.SwitchToMainScene();
-                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                PlayerLoop.RunFrames(60);
+                BackToTheCity();
+            }
+        }
+
+        // Another lord's city: its tile's attack button opens MarchSelect (with no War Hall it says so first); the march
+        // of the chosen troops goes to the server with the march time the distance and the slowest troop give, and the
+        // server's answer shows it on the map as an arrow to the target
+        [Fact]
+        public void AMarchFromMarchSelectReachesTheServerAndShowsOnTheMap()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                Assert.Equal("Bertram", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("Build a War Hall first.", Text("Error_uiwindow/normal_desc"));
+                Assert.False(Program.IsOpen("MarchSelect_uiwindow"));
+                m_game.Close("Error");
+
+                // a War Hall (building function 6) in the city, brought by the map's next answer
+                BackToTheCity();
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) == 1, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<string> troops = Program.Labels("MarchSelect_uiwindow").Where(l => l.name == "item_name").Select(l => l.text).ToList();
+                Assert.Equal(new[] { "Swordsman", "Archer", "Rider" }, troops);
+
+                // quick select fills the march up to its size (200) from the served troops, then the march goes
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "march_attack"), 10f));
+                Dictionary<string, string> march = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "march_attack");
+                Assert.Equal("1270251", march["key1"]);
+                Assert.Equal("150", march["key0"]); // distance 2 at the slowest speed 80: 2 / 80 * 6000 s
+                Assert.Equal("3", march["key2"]);   // the free knight
+                Assert.Equal("80:80:40", march["key3"]);
+                Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_target_city_id == 1270251), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>().Where(a => a.gameObject.activeInHierarchy));
+
+                // the Main screen's march button: March lists the march, its troops and its target's place
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<UILabel> labels = Program.Labels("March_uiwindow");
+                Assert.Equal("Aldric's Marches", labels.First(l => l.name == "march_list_page_title").text);
+                Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
+                m_game.Close("March");
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_action_list", actions);
+                BringTheServersTables();
+            }
+        }
+
+        // the tile's other march buttons check what the march needs before they open their windows
+        [Fact]
+        public void TheTilesMarchButtonsAskForWhatTheMarchNeeds()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                var checks = new[] {
+                    new[] { "scout_btn", "Research Scouting first." },          // research 62
+                    new[] { "rally_war_btn", "Join an alliance first." },
+                };
+                foreach (string[] check in checks)
+                {
+                    Tap("127,251");
+                    MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_" + check[0]), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f), check[0]);
+                    Assert.Equal(check[1], Program.Labels("Error_uiwindow").First(l => l.name == "normal_desc" || l.name == "two_button_desc" && l.text != "").text);
+                    m_game.Close("Error");
+                    m_game.Close("WorldmapTile");
+                }
+                Assert.False(Program.IsOpen("MarchScout_uiwindow") || Program.IsOpen("MarchSelect_uiwindow") || Program.IsOpen("RallyTime_uiwindow"));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
+        // the tile's scout button (with the scouting research and a War Hall): MarchScout shows the gold a scout of the tile's level costs
+        // and the time the scout's speed gives; its scout button sends the scout to the server
+        [Fact]
+        public void AScoutFromMarchScoutReachesTheServer()
+        {
+            JsonNode research = m_game.Server.GetTable("svr_research");
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_scouting = research.DeepClone();
+                with_scouting["62"] = 1;
+                m_game.Server.PutTable("svr_research", with_scouting);
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => ResearchModel.GetLevel(62) == 1, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_scout_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchScout_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("5,000", Text("MarchScout_uiwindow/require_root/normal_status/resource_num_desc")); // level 10: game_scout[9]
+                Assert.Equal("2m", Text("MarchScout_uiwindow/scout_time_root/time_lb"));                        // 2 / speed 100 * 6000 s
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchScout", "action_scout_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "march_scout"), 10f));
+                Dictionary<string, string> scout = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "march_scout");
+                Assert.Equal("120", scout["key0"]);
+                Assert.Equal("1270251", scout["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchScout_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MarchScout");
+                m_game.Server.PutTable("svr_research", research);
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
+        // the tile's march boost button: MarchEffect opens on the march speed items' page
+        [Fact]
+        public void MarchEffectOffersTheMarchBoosts()
+        {
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_improve_march_num"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchEffect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("March Boosts", Text("MarchEffect_uiwindow/window_title_desc"));
+                Assert.Equal("Use an item to speed up your marches.", Text("MarchEffect_uiwindow/desc"));
+            }
+            finally
+            {
+                m_game.Close("MarchEffect");
+                BackToTheCity();
+            }
+        }
+
+        // a tap on a served monster's cell opens MapMonster with its name, level, place and health; its icon opens MonsterHelp
+        [Fact]
+        public void AMonstersTileShowsItAndItsHelp()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.False(Program.IsOpen("WorldmapTile_uiwindow"));
+                string info = "MapMonster_uiwindow/monster_page/monster_info/";
+                Assert.Equal("Goblin Raiders Lv.2", Text(info + "monster_name_desc"));   // doc_tile 301, the tile's level
+                Assert.Equal("K:1 X:123 Y:251", Text(info + "monster_location_desc"));
+                Assert.Equal("50.00%", Text(info + "monster_hp_progress_bar/monster_hp_value_desc")); // 5000 of 10000
+                MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_monster_icon"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MonsterHelp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Lv.2 Goblin Raiders", Text("MonsterHelp_uiwindow/basic_info_root/title_name_desc"));
+                Assert.Equal("A war band of goblins.", Text("MonsterHelp_uiwindow/basic_info_root/desc")); // doc_tile's level 2 text
+            }
+            finally
+            {
+                m_game.Close("MonsterHelp");
+                m_game.Close("MapMonster");
+                BackToTheCity();
+            }
+        }
+
+        // a tap on a served monster nest's cell opens MapNest: its name, level and place, nobody holds it, and the player
+        // (in no alliance) is told to join one to gather there
+        [Fact]
+        public void AMonsterNestsTileShowsIt()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Lv.1 Wolf Den", Text("MapNest_uiwindow/nest_page/city_name_desc"));   // doc_tile 401
+                Assert.Equal("K:1 X:121 Y:251", Text("MapNest_uiwindow/nest_page/city_location_desc"));
+                Assert.Equal("Unoccupied", Text("MapNest_uiwindow/nest_page/detail_info/alliance_status/name_desc"));
+                Assert.NotNull(GameObject.Find("MapNest_uiwindow/nest_page/status_root/no_join_alliance_status"));
+                Assert.Null(GameObject.Find("MapNest_uiwindow/nest_page/status_root/occupied_myself_status"));
+            }
+            finally
+            {
+                m_game.Close("MapNest");
+                BackToTheCity();
+            }
+        }
+
+        // the tile's rally button (in an alliance, with a War Hall and the served Embassy): RallyTime offers the gathering times
+        // (game_rally_war); set, it hands the rally to MarchSelect
+        [Fact]
+        public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            try
+            {
+                JsonNode with_halls = city.DeepClone();
+                with_halls[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_halls);
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 8001;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin() && BuildingModel.GetMaxLevelByFunction(4) > 0, 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyTime_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(4, Program.Labels("RallyTime_uiwindow").Count(l => l.name == "time_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("RallyTime", "action_set_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MarchSelect");
+                m_game.Close("RallyTime");
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_player", player);
+                BringTheServersTables();
+            }
+        }
+
+        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
+        [Fact]
+        public void TransportSelectOffersTheCitysResources()
+        {
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TransportSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                List<UILabel> labels = Program.Labels("TransportSelect_uiwindow");
+                Assert.Equal(new[] { "Food", "Wood", "Stone", "Iron", "Gold" }, labels.Where(l => l.name == "item_name_desc").Select(l => l.text));
+                Assert.Equal("48K", labels.First(l => l.name == "food_desc").text);
+                Assert.Equal("12.5K", labels.First(l => l.name == "gold_desc").text);
+                MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
+            }
+            finally
+            {
+                m_game.Close("TransportSelect");
+                BackToTheCity();
+            }
+        }
+
+        // the tile's bookmark button: BookmarkRename offers the owner's name; confirmed, the bookmark goes to the server and
+        // the Main screen's Bookmark list holds it after the player's own city
+        [Fact]
+        public void ABookmarkOfATileReachesTheServerAndTheBookmarkList()
+        {
+            JsonNode bookmarks = m_game.Server.GetTable("svr_bookmark_list");
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_book_mark_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                UILabel input = Program.Labels("BookmarkRename_uiwindow").First(l => l.name == "input_lb");
+                Assert.Equal("Bertram", input.text);
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("BookmarkRename", "action_confirm_btn"), new Hashtable { { "button", GameObject.Find("BookmarkRename_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "confirm_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "bookmark_add"), 10f));
+                Dictionary<string, string> add = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "bookmark_add");
+                Assert.Equal("1270251", add["key0"]);
+                Assert.Equal("Bertram", add["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+
+                m_game.Open("Bookmark", new Hashtable { { "re_pos", true } });
+                string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "Aldric", "Bertram" }, names);
+                m_game.Close("Bookmark");
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_bookmark_list", bookmarks);
+                BringTheServersTables();
+            }
+        }
+
+        // the HUD's server map button: ServerMap shows the served kingdom's cell; a tap on it offers to enter the kingdom
+        [Fact]
+        public void TheServerMapShowsTheServedKingdom()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && GameObject.Find("ServerMap_scene") != null, 20f));
+                PlayerLoop.RunFrames(30);
+                Assert.Equal(new Coord(250, 500), ServerModel.GetTileBySvrId(1).m_tile_coord);
+                GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "250,500").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("ServerMap", "action_block_click"), new Hashtable { { "block", cell } });
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "kindom_enter_root"), 10f));
+            }
+            finally
+            {
+                BackToTheCity();
+            }
+        }
+
+        // the War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
+        [Fact]
+        public void RallyFieldShowsTheMarchQueuesAndSize()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_hall = city.DeepClone();
+                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
+                m_game.Server.PutTable("svr_city_list", with_hall);
+                OpenWorldMap();
+                BackToTheCity();
+                Assert.Equal(1, BuildingModel.GetMaxLevelByFunction(6));
+                m_game.Open("RallyField", new Hashtable { { "building_pos", 8001 }, { "function_idx", 1 } });
+                Assert.Equal("2", Text("RallyField_uiwindow/march_num_item/desc"));     // buff 44
+                Assert.Equal("200", Text("RallyField_uiwindow/troops_num_item/desc"));  // buff 48
+            }
+            finally
+            {
+                m_game.Close("RallyField");
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
+        // the Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
+        // SetGemMine with its gem rate, the workers the player's gems allow and the gems they bring; digging goes to the server
+        [Fact]
+        public void GemMineListsItsVeinsAndADigReachesTheServer()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            try
+            {
+                JsonNode with_mine = city.DeepClone();
+                with_mine[0]["building"]["64"] = new JsonArray(64, 1);
+                m_game.Server.PutTable("svr_city_list", with_mine);
+                BringTheServersTables();
+                Assert.Equal(1, BuildingModel.GetMaxLevel(64));
+                m_game.Open("GemMine", new Hashtable { { "building_pos", 64 }, { "function_idx", 1 } });
+                List<UILabel> labels = Program.Labels("GemMine_uiwindow");
+                Assert.Equal(new[] { "Shallow Vein", "Deep Vein" }, labels.Where(l => l.name == "gem_mine_name_desc").Select(l => l.text));
+                Assert.Equal(new[] { "1 day", "3 days" }, labels.Where(l => l.name == "dig_time_lb").Select(l => l.text));
+
+                Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "0#gem_mine_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("GemMine", "action_0#gem_mine_list_item"), new Hashtable { { "button", vein } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SetGemMine_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                string root = "SetGemMine_uiwindow/gem_mine_item_basic_root/";
+                Assert.Equal("Shallow Vein", Text(root + "item_name"));
+                Assert.Equal("Gems: +20.00%", Text(root + "reward_rate"));
+                Assert.Equal("Workers: 5", Text(root + "worker_num"));        // the vein's most workers, as the player's gems allow
+                Assert.Equal("Gems expected: 6", Text(root + "expect_gem_num")); // 5 + 5 * 20%
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("SetGemMine", "action_start_to_dig_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "start_mining"), 10f));
+                Dictionary<string, string> dig = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "start_mining");
+                Assert.Equal("86400", dig["key1"]);
+                Assert.Equal("0", dig["key2"]);
+                Assert.Equal("1", dig["key3"]);
+            }
+            finally
+            {
+                m_game.Close("SetGemMine");
+                m_game.Close("GemMine");
+                m_game.Server.PutTable("svr_city_list", city);
+                BringTheServersTables();
+            }
+        }
+
+        // the Main screen's rally button: RallyWar opens on its attack page; the served player leads no rally, so it says none
+        [Fact]
+        public void RallyWarShowsNoRallyForThePlayer()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rally Wars", Text("RallyWar_uiwindow/war_page/window_top_root/window_title_desc"));
+                Assert.NotNull(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/no_war_status"));
+                Assert.Null(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/have_war_status"));
+            }
+            finally
+            {
+                m_game.Close("RallyWar");
+            }
+        }
+
+        // an idol's tile button (WorldmapTile's idol button sends the idol's place): MapIdol asks the server for the idol's
+        // state; the idols are not open on the served kingdom, so it shows their inactive page
+        [Fact]
+        public void MapIdolAsksForTheIdolsState()
+        {
+            int sent = m_game.Server.Requests.Count;
+            m_game.Open("MapIdol", new Hashtable { { "map_pos", Const.MAP_IDOL_POS_LIST[0] } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "get_idol_info"), 10f));
+                Assert.Equal(Const.MAP_IDOL_POS_LIST[0].ToString(), m_game.Server.Requests.Skip(sent).First(r => r["command"] == "get_idol_info")["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MapIdol_uiwindow").Any(l => l.name == "unactive_detail_desc"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MapIdol");
+            }
+        }
+
+        // the Main screen's kingdom coordinates button: CoordJump starts at the player's city in the player's kingdom
+        [Fact]
+        public void CoordJumpStartsAtThePlayersCity()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_kindom_coord_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CoordJump_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                UIInput[] inputs = GameObject.Find("CoordJump_uiwindow").GetComponentsInChildren<UIInput>(true);
+                Assert.Equal("125", inputs.First(i => i.name == "kindom_x_input").value);
+                Assert.Equal("251", inputs.First(i => i.name == "kindom_y_input").value);
+                Assert.Equal("1", inputs.First(i => i.name == "kindom_k_input").value);
+            }
+            finally
+            {
+                m_game.Close("CoordJump");
             }
         }
     }
