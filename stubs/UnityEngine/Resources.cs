@@ -146,18 +146,38 @@ namespace UnityEngine
 				foreach (var child in doc.RootElement.EnumerateObject())
 				{
 					Transform t = go.transform.MakePath(child.Name);
-					t.gameObject.m_laid_out = true;
+					// a part whose layout only sets values of its scripts stays a placeholder for the rest
+					t.gameObject.m_laid_out = !child.Value.EnumerateArray().Any() || child.Value.EnumerateArray().Any(e => e.ValueKind != System.Text.Json.JsonValueKind.Object);
 					foreach (var script in child.Value.EnumerateArray())
 					{
-						// "BoxCollider 560x500": a collider of the prefab's size (a scroll panel's is the list's viewport)
-						string[] parts = script.GetString().Split(' ');
-						Type type = TypeFinder.Find(parts[0]);
+						// a script is its name, or {"Name": {"field": value}} with the values the prefab sets (numbers; arrays for vectors);
+						// {} only places the part
+						if (script.ValueKind == System.Text.Json.JsonValueKind.Object && !script.EnumerateObject().Any()) continue;
+						var set = script.ValueKind == System.Text.Json.JsonValueKind.Object ? script.EnumerateObject().First() : default;
+						Type type = TypeFinder.Find(script.ValueKind == System.Text.Json.JsonValueKind.Object ? set.Name : script.GetString());
 						if (type != null && t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);
-						if (parts.Length > 1 && t.gameObject.GetComponent(type) is BoxCollider box)
-							box.size = new Vector3(float.Parse(parts[1].Split('x')[0]), float.Parse(parts[1].Split('x')[1]), 0f);
+						if (type != null && script.ValueKind == System.Text.Json.JsonValueKind.Object) SetFields(t.gameObject.GetComponent(type), set.Value);
 					}
 				}
 			return go;
+		}
+
+		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component.</summary>
+		static void SetFields(Component c, System.Text.Json.JsonElement fields)
+		{
+			foreach (var f in fields.EnumerateObject())
+			{
+				var info = c.GetType().GetField(f.Name);
+				if (info == null) continue;
+				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
+				// a reference to another component: the path of its part under this one
+				else if (f.Value.ValueKind == System.Text.Json.JsonValueKind.String) info.SetValue(c, c.transform.Find(f.Value.GetString())?.GetComponent(info.FieldType));
+				else
+				{
+					float[] v = f.Value.EnumerateArray().Select(e => e.GetSingle()).ToArray();
+					info.SetValue(c, info.FieldType == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f));
+				}
+			}
 		}
 
 		/// <summary>True when the folder of the path ships in a root with no asset in it (at most dot files).</summary>

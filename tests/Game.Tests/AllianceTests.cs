@@ -596,6 +596,8 @@ namespace Game.Tests
                 List<UILabel> labels = item.GetComponentsInChildren<UILabel>(true).ToList();
                 Assert.Equal("(IRW)Corliss", labels.First(l => l.name == "from_desc").text);
                 Assert.Equal("Bertram", labels.First(l => l.name == "to_desc").text);
+                // the row shows, placed in the list panel's box (its layout file)
+                Assert.True(item.activeInHierarchy);
                 Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
             }
             finally
@@ -656,6 +658,9 @@ namespace Game.Tests
                 Assert.True(Child(window, "member_page").activeInHierarchy);
                 Assert.False(Child(window, "empty_page").activeInHierarchy);
                 Assert.Equal("Gift to Members", Label("GiftSelectMember_uiwindow", "title"));
+                // the member rows, placed in the list panel's box (its layout file), by position
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin" }, window.GetComponentsInChildren<UILabel>()
+                    .Where(l => l.name == "name_desc" && l.transform.parent.name.EndsWith("member_list_item")).Select(l => l.text).ToArray());
 
                 Dictionary<int, PlayerBrief> chosen = new Dictionary<int, PlayerBrief>();
                 chosen.Add(2001, AllianceModel.GetAllianceMemberById(2001));
@@ -697,12 +702,26 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Missions", Label("AllianceMission_uiwindow", "window_title_desc"));
+                // the served alliance event (svr_event_list 1000, with all_event_get): its points and its goals on the bar
+                GameObject mission = GameObject.Find("AllianceMission_uiwindow");
+                Assert.True(Child(mission, "have_mission_status").activeInHierarchy);
+                Assert.Equal("1,500", Label("AllianceMission_uiwindow", "cur_points"));
+                Assert.Equal("1,500 points", Label("AllianceMission_uiwindow", "point_desc"));
+                Assert.Equal(new[] { "(1,000)", "(5,000)" }, mission.GetComponentsInChildren<UILabel>().Where(l => l.name == "label_desc").Select(l => l.text).ToArray());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
                 m_game.Close("AllianceMission");
 
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
+                // the served request (svr_al_assist_list): Brenna lacks 5,000 food and 2,000 stone; another member may send
+                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item") != null, 10f));
+                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item");
+                Assert.True(request.activeInHierarchy);
+                Assert.Equal("Brenna", request.transform.Find("name_desc").GetComponent<UILabel>().text);
+                Assert.Equal(new[] { "5K", "-", "2K", "-", "-" }, Enumerable.Range(0, 5)
+                    .Select(i => request.transform.Find("resource_item[" + i + "]/resource_desc").GetComponent<UILabel>().text).ToArray());
+                Assert.True(request.transform.Find("transport_btn").gameObject.activeInHierarchy);
                 lock (m_game.Server.Requests)
                 {
                     List<string> commands = m_game.Server.Requests.Skip(asked).Select(r => r["command"]).ToList();
@@ -716,6 +735,44 @@ namespace Game.Tests
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceAssistance");
                 LeaveTheAlliance();
+            }
+        }
+
+        // A gift an ally sent in a mail conversation (the served 5001 with Bertram): tapping it opens GiftAnim, whose box
+        // tapped asks the server to collect it (mail_reward_collect), then GiftOpenSuc shows the gift's wishes, received.
+        [Fact]
+        public void AGiftInAMailConversationOpensGiftAnimThenGiftOpenSuc()
+        {
+            System.Func<string, string, Transform> shown = (window, suffix) => GameObject.Find(window).GetComponentsInChildren<Transform>(false)
+                .FirstOrDefault(t => t.name.EndsWith(suffix));
+            try
+            {
+                m_game.Open("Mail");
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "5001#0#mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "#9501#1#item") != null, 10f));
+                Transform gift = shown("MailDetail_uiwindow", "#9501#1#item");
+                Assert.Equal("Alliance Banner", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_name_desc").text);
+                Assert.Equal("Tap to open the gift", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_lb").text);
+
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", gift } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftAnim_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("GiftAnim", "action_gift_bg_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftOpenSuc_uiwindow"), 15f));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.Contains(m_game.Server.Requests, r => r["command"] == "mail_reward_collect" && r["key0"] == "9501");
+                }
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("For your walls.", Label("GiftOpenSuc_uiwindow", "wishes_lb"));
+                Assert.Equal("Gift received", Label("GiftOpenSuc_uiwindow", "receive_lb"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("GiftAnim_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("GiftOpenSuc");
+                m_game.Close("GiftAnim");
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
             }
         }
 
