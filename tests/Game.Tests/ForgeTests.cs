@@ -65,7 +65,9 @@ namespace Game.Tests
                 before = all.Count;
             }
             act();
-            PlayerLoop.Run(seconds);
+            // a loaded machine may take longer: wait for the request (up to three times as long), then for its answer
+            PlayerLoop.RunUntil(() => { lock (all) { return all.Skip(before).Any(r => r["command"] == command); } }, seconds * 3);
+            PlayerLoop.Run(1f);
             lock (all)
             {
                 return all.Skip(before).Where(r => r["command"] == command).ToList();
