@@ -414,8 +414,8 @@ namespace Game.Tests
             }
         }
 
-        // The player's own march (svr_action_list: 100 troops attacking Bertram's city, some 19 minutes to go): its
-        // position button in the March list moves to the world map and opens TroopPop, the owner's page with its
+        // The player's own march (svr_action_list: 100 troops attacking Bertram's city, some 19 minutes to go): on the
+        // world map its position button in the March list opens TroopPop, the owner's page with its
         // detail, speed-up and cancel buttons; cancelling asks for the recall item, and the recall goes to the server.
         [Fact]
         public void AnOwnMarchsPositionOpensTroopPopOnTheWorldMap()
@@ -429,14 +429,17 @@ namespace Game.Tests
             Reload();
             try
             {
+                // from the world map's HUD: TroopPop then opens with no scene switch (from the city it waits, inactive, for
+                // the switch, and the window pool (7) may destroy it when the Cloud loads)
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && !Program.IsOpen("Cloud_uiwindow"), 30f));
                 GameObject march = m_game.Open("March", new Hashtable());   // as Main's march button
                 Transform item = Descendants(march.transform).First(t => t.name == "9101#12#march_item");
                 // the item's position button, three levels under it (as MarchCtl climbs back to the item)
                 Transform button = item.Find("location_root/location_status/march_list_pos_btn");
                 MsgManager.Broadcast(MsgHelper.Action("March", "action_march_list_pos_btn"), Param("button", button));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 30f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                Assert.Equal("WorldMap", SceneManager.GetCurScene());
                 GameObject pop = GameObject.Find("TroopPop_uiwindow");
                 Assert.True(Node(pop, "self_page").gameObject.activeSelf);
                 Assert.False(Node(pop, "other_page").gameObject.activeSelf);

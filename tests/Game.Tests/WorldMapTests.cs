@@ -134,7 +134,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_target_city_id == 1270251), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
-                Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>().Where(a => a.gameObject.activeInHierarchy));
+                Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>(), a => a.gameObject.activeInHierarchy);
 
                 // the Main screen's march button: March lists the march, its troops and its target's place
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
