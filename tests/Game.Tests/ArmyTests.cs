@@ -65,23 +65,6 @@ namespace Game.Tests
             return label == null ? null : label.text;
         }
 
-        // Runs an action as its button does and collects the requests the server gets meanwhile.
-        List<KeyValuePair<string, Dictionary<string, string>>> Requests(System.Action act, float seconds = 2f)
-        {
-            List<Dictionary<string, string>> all = m_game.Server.Requests;
-            int before;
-            lock (all)
-            {
-                before = all.Count;
-            }
-            act();
-            PlayerLoop.Run(seconds);
-            lock (all)
-            {
-                return all.Skip(before).Select(r => new KeyValuePair<string, Dictionary<string, string>>(r["command"], r)).ToList();
-            }
-        }
-
         static Hashtable Param(params object[] kv)
         {
             Hashtable map = new Hashtable();
@@ -139,8 +122,7 @@ namespace Game.Tests
         public void TrainButtonSendsTheTrainingWithItsRealTime()
         {
             m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
-            var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "300")));
-            var train = requests.Single(r => r.Key == "troop_train").Value;
+            var train = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "300"))).Single();
             Assert.Equal("0", train["key0"]);
             Assert.Equal("300", train["key1"]);
             Assert.Equal("2880", train["key2"]);   // 12 s * 300 / 1.25
@@ -155,14 +137,12 @@ namespace Game.Tests
             GameObject window = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
             try
             {
-                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "0")));
-                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "0")), 0.7f));
                 Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
                 m_game.Close("Error");
 
                 // more than the food pays for (100 / 1.2 a troop): the resource window opens for food
-                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "600")));
-                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "600")), 0.7f));
                 Assert.True(Program.IsOpen("Resource_uiwindow"));
                 m_game.Close("Resource");
             }
@@ -205,11 +185,9 @@ namespace Game.Tests
                 Assert.Equal("30", Text(window, "short_input/num_lb"));
                 Assert.Equal("00:02:24", Text(window, "time_left/time_lb"));   // 6 s * 30 / 1.25
 
-                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "31")));
-                Assert.DoesNotContain(requests, r => r.Key == "troop_heal");    // more than are wounded
+                Assert.Empty(m_game.Requests("troop_heal", () => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "31")), 0.7f));    // more than are wounded
 
-                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "20")));
-                var heal = requests.Single(r => r.Key == "troop_heal").Value;
+                var heal = m_game.Requests("troop_heal", () => MsgManager.Broadcast(MsgHelper.Action("HospitalHeal", "action_heal_btn"), Param("num_lb", "20"))).Single();
                 Assert.Equal("0", heal["key0"]);
                 Assert.Equal("20", heal["key1"]);
                 Assert.Equal("96", heal["key2"]);                              // 6 s * 20 / 1.25
@@ -255,8 +233,7 @@ namespace Game.Tests
                 Assert.Equal("200", Text(window, "train_defense_input"));
                 Assert.Equal("00:30:19", Text(window, "time_lb"));
 
-                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallTrain", "action_train_btn"), Param("num_lb", "100")));
-                var train = requests.Single(r => r.Key == "fort_train").Value;
+                var train = m_game.Requests("fort_train", () => MsgManager.Broadcast(MsgHelper.Action("CitywallTrain", "action_train_btn"), Param("num_lb", "100"))).Single();
                 Assert.Equal("0", train["key0"]);
                 Assert.Equal("100", train["key1"]);
                 Assert.Equal("910", train["key2"]);    // 10 s * 100 / 1.1
@@ -281,13 +258,11 @@ namespace Game.Tests
                 Assert.Equal("00:00:22", Text(window, "time_lb"));
                 Assert.Equal("Need: 120", Text(window, "0#resource_item/need_desc"));
 
-                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "0")));
-                Assert.DoesNotContain(requests, r => r.Key == "dead_fort_heal");
+                Assert.Empty(m_game.Requests("dead_fort_heal", () => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "0")), 0.7f));
                 Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
                 m_game.Close("Error");
 
-                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "6")));
-                var heal = requests.Single(r => r.Key == "dead_fort_heal").Value;
+                var heal = m_game.Requests("dead_fort_heal", () => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "6"))).Single();
                 Assert.Equal("6", heal["key1"]);
                 Assert.Equal("22", heal["key2"]);
             }
@@ -387,13 +362,11 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
                 m_game.Close("Error");
-                var cancel = Requests(() => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable()));
-                Assert.Equal("9001", cancel.Single(r => r.Key == "troop_cancel").Value["key0"]);
+                Assert.Equal("9001", m_game.Requests("troop_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable())).Single()["key0"]);
                 m_game.Close("Train");
 
                 m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
-                var requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
-                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")), 0.7f));
                 GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
                 Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
                 Assert.Equal("19", Text(pop, "need_lb"));   // the time left priced at the served speed-ups
@@ -401,8 +374,7 @@ namespace Game.Tests
                 m_game.Close("TrainTroops");
 
                 m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
-                requests = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")));
-                Assert.DoesNotContain(requests, r => r.Key == "troop_train");
+                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")), 0.7f));
                 Assert.Equal("Troops are already training.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
                 m_game.Close("Error");
                 m_game.Close("TrainTroops");
@@ -432,7 +404,8 @@ namespace Game.Tests
                 // from the world map's HUD: TroopPop then opens with no scene switch (from the city it waits, inactive, for
                 // the switch, and the window pool (7) may destroy it when the Cloud loads)
                 MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && !Program.IsOpen("Cloud_uiwindow"), 30f));
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null && !Program.IsOpen("Cloud_uiwindow"), 30f));
+                PlayerLoop.RunFrames(30);
                 GameObject march = m_game.Open("March", new Hashtable());   // as Main's march button
                 Transform item = Descendants(march.transform).First(t => t.name == "9101#12#march_item");
                 // the item's position button, three levels under it (as MarchCtl climbs back to the item)
@@ -451,8 +424,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeUnlockEquipGride_uiwindow"), 10f));
                 m_game.Close("ForgeUnlockEquipGride");
                 // the recall item's use calls back the march's recall
-                var recall = Requests(() => MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_recall_use_gem_succ_callback"), Param("action_id", 9101L)));
-                Assert.Equal(new[] { "9101", "306" }, new[] { "key0", "key1" }.Select(k => recall.Single(r => r.Key == "action_recall").Value[k]));
+                var recall = m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_recall_use_gem_succ_callback"), Param("action_id", 9101L))).Single();
+                Assert.Equal(new[] { "9101", "306" }, new[] { "key0", "key1" }.Select(k => recall[k]));
             }
             finally
             {

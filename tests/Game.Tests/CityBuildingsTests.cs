@@ -410,27 +410,6 @@ namespace Game.Tests
             }
         }
 
-        // the requests the server gets while an action runs, until one of the given command has come
-        System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>> Sent(System.Action act, string command)
-        {
-            var all = m_game.Server.Requests;
-            int before;
-            lock (all)
-            {
-                before = all.Count;
-            }
-            act();
-            System.Func<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>> since = () =>
-            {
-                lock (all)
-                {
-                    return all.Skip(before).ToList();
-                }
-            };
-            PlayerLoop.RunUntil(() => since().Any(r => r["command"] == command), 10f);
-            return since();
-        }
-
         [Fact]
         public void ThePopOpensAgainOnAnotherBuildingAfterItClosed()
         {
@@ -515,7 +494,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("Spend gems to buy this item?", LabelTexts("PromptInfo_uiwindow", "info_desc"));
-                var sent = Sent(() => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()), "item_buy");
+                var sent = m_game.Requests("item_buy", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()), 4f);
                 var bought = sent.First(r => r["command"] == "item_buy");
                 Assert.Equal("1001", bought["key0"]);
                 Assert.Equal("40", bought["key1"]);
@@ -568,7 +547,7 @@ namespace Game.Tests
             m_game.Open("BuildingDetail", AtPos(2));
             try
             {
-                var sent = Sent(() => MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_instant_btn"), new Hashtable()), "building_upgrade");
+                var sent = m_game.Requests("building_upgrade", () => MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_instant_btn"), new Hashtable()), 4f);
                 var upgrade = sent.First(r => r["command"] == "building_upgrade");
                 Assert.Equal("1", upgrade["key0"]);
                 Assert.Equal("2", upgrade["key1"]);

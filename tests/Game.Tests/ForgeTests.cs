@@ -55,25 +55,6 @@ namespace Game.Tests
             return PlayerLoop.RunUntil(() => Program.IsOpen(window + WindowManager.WINDOW_END), 10f);
         }
 
-        // the requests the server gets while an action runs
-        List<Dictionary<string, string>> Requests(string command, System.Action act, float seconds = 2f)
-        {
-            List<Dictionary<string, string>> all = m_game.Server.Requests;
-            int before;
-            lock (all)
-            {
-                before = all.Count;
-            }
-            act();
-            // a loaded machine may take longer: wait for the request (up to three times as long), then for its answer
-            PlayerLoop.RunUntil(() => { lock (all) { return all.Skip(before).Any(r => r["command"] == command); } }, seconds * 3);
-            PlayerLoop.Run(1f);
-            lock (all)
-            {
-                return all.Skip(before).Where(r => r["command"] == command).ToList();
-            }
-        }
-
         // as BuildingBlockPopCtl opens it from the Forge building (position 8 of the served city)
         GameObject OpenForge()
         {
@@ -140,11 +121,11 @@ namespace Game.Tests
             {
                 // Dragon Hide: 2 owned, four make one
                 MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4011#crystal_mat_item") } });
-                Assert.Empty(Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
+                Assert.Empty(m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
 
                 // Iron Ore: 9 owned
                 MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4001#crystal_mat_item") } });
-                var sent = Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f);
+                var sent = m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f);
                 Assert.Single(sent);
                 Assert.Equal("4001", sent[0]["key0"]);
                 Assert.Equal("0", sent[0]["key1"]);
@@ -166,7 +147,7 @@ namespace Game.Tests
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
             // buying the plate's scroll costs its served 80 gems
-            var sent = Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
+            var sent = m_game.Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
             Assert.Single(sent);
             Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
             // a design's detail button shows its equipment
@@ -203,7 +184,7 @@ namespace Game.Tests
             Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
             Assert.Equal("500", Label("ForgeForgingDetails", "gold_num_desc"));
 
-            var sent = Requests("compose_equip", () => MsgManager.Broadcast(MsgHelper.Action("ForgeForgingDetails", "action_forging_btn"), new Hashtable()), 4f);
+            var sent = m_game.Requests("compose_equip", () => MsgManager.Broadcast(MsgHelper.Action("ForgeForgingDetails", "action_forging_btn"), new Hashtable()), 4f);
             Assert.Single(sent);
             Assert.Equal("4001", sent[0]["key0"]);
             Assert.Equal("4002:4001:4011:4011", sent[0]["key2"]);
@@ -262,7 +243,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
                 MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action__d_crystal_list_item"), new Hashtable { { "button", Button("4021#crystal_list_item") } });
-                var sent = Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
+                var sent = m_game.Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
                 m_game.Close("ForgeHeroInlaySelectCrystal");
@@ -272,7 +253,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeRemoveCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("Crystal Tongs", ItemLabels("ForgeRemoveCrystal", "title_desc"));
-                sent = Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
+                sent = m_game.Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "0", "218" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key3"] });
                 m_game.Close("ForgeRemoveCrystal");
@@ -280,7 +261,7 @@ namespace Game.Tests
                 // resolving asks first; its left button sends equip_destroy (the server keeps its data)
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_resolve_equip_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                sent = Requests("equip_destroy", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
+                sent = m_game.Requests("equip_destroy", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal("40001", sent[0]["key0"]);
             }
@@ -378,7 +359,7 @@ namespace Game.Tests
                 Assert.Equal("Forge Bag Slots", Label("ForgeUnlockEquipGride", "name_desc"));
                 MsgManager.Broadcast(MsgHelper.Action("ForgeUnlockEquipGride", "action_buy_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
-                var sent = Requests("add_equip_grid", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                var sent = m_game.Requests("add_equip_grid", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
                 Assert.Single(sent);
                 // no item owned: gems buy four slots
                 Assert.Equal(new[] { "4", "0" }, new[] { sent[0]["key1"], sent[0]["key2"] });

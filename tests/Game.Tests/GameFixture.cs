@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using GamePlayer;
 using GameServer = GameServerStandIn.GameServer;
@@ -45,6 +47,25 @@ namespace Game.Tests
             PlayerLoop.RunUntil(() => Program.IsOpen(plugin + WindowManager.WINDOW_END), seconds);
             PlayerLoop.RunFrames(5);
             return GameObject.Find(plugin + WindowManager.WINDOW_END);
+        }
+
+        // Runs an action as its button does and returns the requests of a command the server gets meanwhile: waits for the
+        // first (a loaded machine may take three times as long as given), then a second for its answer.
+        public List<Dictionary<string, string>> Requests(string command, Action act, float seconds = 2f)
+        {
+            List<Dictionary<string, string>> all = Server.Requests;
+            int before;
+            lock (all)
+            {
+                before = all.Count;
+            }
+            act();
+            PlayerLoop.RunUntil(() => { lock (all) { return all.Skip(before).Any(r => r["command"] == command); } }, seconds * 3);
+            PlayerLoop.Run(1f);
+            lock (all)
+            {
+                return all.Skip(before).Where(r => r["command"] == command).ToList();
+            }
         }
 
         public void Close(string plugin)

@@ -42,29 +42,12 @@ namespace Game.Tests
             return button;
         }
 
-        // the requests of a command the server gets while an action runs
-        List<Dictionary<string, string>> Requests(string command, System.Action act, float seconds = 2f)
-        {
-            List<Dictionary<string, string>> all = m_game.Server.Requests;
-            int before;
-            lock (all)
-            {
-                before = all.Count;
-            }
-            act();
-            PlayerLoop.Run(seconds);
-            lock (all)
-            {
-                return all.Skip(before).Where(r => r["command"] == command).ToList();
-            }
-        }
-
         // buys and uses an item from a list whose price asks first (PromptInfo), as its right button does
         List<Dictionary<string, string>> BuyAndUse(string plugin, int item_id)
         {
             MsgManager.Broadcast(MsgHelper.Action(plugin, "action_buy_use_btn"), new Hashtable { { "button", ItemButton(item_id + "#item") } });
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
-            return Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+            return m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
         }
 
         [Fact]
@@ -144,7 +127,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
                 Assert.Equal("Ember Helm", Label("HeroSelectEquip", "equip_name_desc"));
 
-                var sent = Requests("put_on_equip", () => MsgManager.Broadcast(MsgHelper.Action("HeroSelectEquip", "action_wear_btn"), new Hashtable()));
+                var sent = m_game.Requests("put_on_equip", () => MsgManager.Broadcast(MsgHelper.Action("HeroSelectEquip", "action_wear_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "1" }, new[] { sent[0]["key0"], sent[0]["key1"] });
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
@@ -228,7 +211,7 @@ namespace Game.Tests
             // the served range of player icons: 1 to 6
             Assert.Equal(6, GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>(true).Count(t => t.name.EndsWith("#item")));
             MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action__d__d_player_avatar_change_list_item"), new Hashtable { { "button", new GameObject(icon).transform } });
-            return Requests("player_avatar_change", () => MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action_use_btn"), new Hashtable())).Select(r => r["key0"]).ToArray();
+            return m_game.Requests("player_avatar_change", () => MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action_use_btn"), new Hashtable())).Select(r => r["key0"]).ToArray();
         }
 
         [Fact]
@@ -243,7 +226,7 @@ namespace Game.Tests
 
                 MsgManager.Broadcast(MsgHelper.Action("HeroResetSkill", "action_buy_use_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
-                var sent = Requests("lord_skill_reset", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                var sent = m_game.Requests("lord_skill_reset", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal(new[] { "1", "200", "350" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
             }
@@ -271,7 +254,7 @@ namespace Game.Tests
                 Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
                 Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
 
-                var sent = Requests("lord_skill_upgrade_new", () => MsgManager.Broadcast(MsgHelper.Action("HeroSkillAdd", "action_add_skill_btn"), new Hashtable()));
+                var sent = m_game.Requests("lord_skill_upgrade_new", () => MsgManager.Broadcast(MsgHelper.Action("HeroSkillAdd", "action_add_skill_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal("4001:1", sent[0]["key0"]);
             }
