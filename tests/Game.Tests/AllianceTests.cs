@@ -531,7 +531,7 @@ namespace Game.Tests
 
         // The leader taps an officer in AllianceMember: AllianceMemberDialog shows its manage buttons, whose manage
         // opens AllianceManagePosition; the leader's place asks first, another place is sent and the member list,
-        // asked again, shows the member there.
+        // asked again, shows the member there; the kick asks first, then removes the member.
         [Fact]
         public void TheLeaderMovesAnOfficerThroughAllianceMemberDialogAndAllianceManagePosition()
         {
@@ -568,11 +568,23 @@ namespace Game.Tests
                 TapPosition(manage, 4);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceMemberById(2001).m_alliance_position_id == 4, 10f));
+
+                // the kick asks first; its confirm sends the kick and the member leaves the list
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_kick_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 5f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Remove this member from the alliance?", Label("PromptInfo_uiwindow", "info_desc"));
+                var kick = m_game.Requests("al_kick", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("2001", kick["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceMemberById(2001).m_user_id != 2001, 10f));
             }
             finally
             {
                 m_game.Server.PutTable("svr_al_member_list", members);
                 m_game.Close("Error");
+                m_game.Close("PromptInfo");
                 m_game.Close("AllianceManagePosition");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
