@@ -35,9 +35,10 @@ namespace Game.Tests
 
         public bool WaitForMain(float seconds = 90f)
         {
-            // a reload destroys the windows at the end of its frame, and DataManager.LoginOver stays set
+            // a reload destroys the windows at the end of its frame, and DataManager.LoginOver stays set: the login is
+            // over when its window has gone (after the socket's reconnect, which drops any request under way)
             PlayerLoop.RunFrame();
-            return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow"), seconds);
+            return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Login_uiwindow"), seconds);
         }
 
         // Opens a window the way the game's callers do, and runs frames until it stands in the scene.
