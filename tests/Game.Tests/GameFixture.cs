@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
+using System.Linq;
 using GamePlayer;
 using GameServer = GameServerStandIn.GameServer;
 using UnityEngine;
