@@ -320,7 +320,7 @@ namespace Game.Tests
                 ""basic"": [9201, 1002, 1250260, 0, 1001, 1250251, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
                 ""name_info"": { ""source"": [""Bertram"", ""Bertram's Hold"", """", """"], ""target"": [""Aldric"", ""Aldric's Keep"", """", """"] },
                 ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
-            Reload();
+            m_game.Reload();
             GameObject window = m_game.Open("GuardTower", Param("building_pos", 39, "function_idx", 0));
             try
             {
@@ -335,7 +335,7 @@ namespace Game.Tests
                 m_game.Close("GuardTower");
                 if (incoming == null) incoming = new System.Text.Json.Nodes.JsonObject();
                 m_game.Server.PutTable("svr_p_action_list", incoming);
-                Reload();
+                m_game.Reload();
             }
         }
 
@@ -350,7 +350,7 @@ namespace Game.Tests
                 ""basic"": [9001, 1001, 1250250, 0, 0, 0, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 4, 0, 0, 0, 0, 1, 1, 1, 0],
                 ""name_info"": { ""source"": ["""", """", """", """"], ""target"": ["""", """", """", """"] },
                 ""param"": { ""id"": 2, ""num"": 50 } } }"));
-            Reload();
+            m_game.Reload();
             try
             {
                 GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
@@ -382,7 +382,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_action_list", actions);
-                Reload();
+                m_game.Reload();
             }
         }
 
@@ -398,7 +398,7 @@ namespace Game.Tests
                 ""basic"": [9101, 1001, 1250251, 0, 1002, 1250260, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
                 ""name_info"": { ""source"": [""Aldric"", ""Aldric's Keep"", """", """"], ""target"": [""Bertram"", ""Bertram's Hold"", """", """"] },
                 ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
-            Reload();
+            m_game.Reload();
             try
             {
                 // from the world map's HUD: TroopPop then opens with no scene switch (from the city it waits, inactive, for
@@ -434,16 +434,8 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_action_list", actions);
                 MdUtil.SwitchToMainScene();
                 PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                Reload();
+                m_game.Reload();
             }
-        }
-
-        // The served tables reach the game with a request's answer: the game reloads and logs in again.
-        void Reload()
-        {
-            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
-            PlayerLoop.RunFrames(5);
-            Assert.True(m_game.WaitForMain());
         }
 
         // The troops of the marches a window sums up (the consulate's reinforcements, a rally), as the march's troop

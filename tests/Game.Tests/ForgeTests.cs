@@ -334,9 +334,7 @@ namespace Game.Tests
         // finishes after Main shows again, and a request sent meanwhile would time out)
         void Reload()
         {
-            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
-            PlayerLoop.RunFrames(5);
-            Assert.True(m_game.WaitForMain());
+            m_game.Reload();
             PlayerLoop.Run(5f);
         }
 

@@ -41,6 +41,14 @@ namespace Game.Tests
             return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Login_uiwindow"), seconds);
         }
 
+        // The served tables reach the game with the answers of its login: it reloads and logs in again.
+        public void Reload()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+            PlayerLoop.RunFrames(5);
+            Assert.True(WaitForMain());
+        }
+
         // Opens a window the way the game's callers do, and runs frames until it stands in the scene.
         public GameObject Open(string plugin, Hashtable param = null, float seconds = 10f)
         {

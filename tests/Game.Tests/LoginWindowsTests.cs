@@ -506,9 +506,7 @@ namespace Game.Tests
                 + (now + 25) + ",49,0,0,0,0,0,1,1,0],\"name_info\":{\"source\":[\"\",\"\",\"\",\"\"],\"target\":[\"\",\"\",\"\",\"\"]},\"param\":{}}}"));
             try
             {
-                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
-                PlayerLoop.RunFrames(5);
-                Assert.True(m_game.WaitForMain());
+                m_game.Reload();
                 Assert.True(ActionModel.CountDownBuffActive());
                 MsgManager.Broadcast(MsgHelper.Action("CountDown", "action_open"), null);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 10f));
