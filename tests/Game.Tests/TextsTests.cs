@@ -1,0 +1,71 @@
+using System.Collections;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The texts the windows show come from the served doc_label, doc_err_info and doc_buff_info: a label id with no text
+    // shows as "labelNNNN", an error code with none as doc_err_info's 1000 ("Something went wrong.").
+    [Collection("Game")]
+    public class TextsTests
+    {
+        readonly GameFixture m_game;
+
+        public TextsTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        static Hashtable Param(params object[] pairs)
+        {
+            Hashtable param = new Hashtable();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                param.Add(pairs[i], pairs[i + 1]);
+            }
+            return param;
+        }
+
+        // the active labels of a window that show a raw label key or the unknown error's text
+        static string[] RawTexts(string window)
+        {
+            return Program.Labels(window + WindowManager.WINDOW_END)
+                .Where(l => l.gameObject.activeInHierarchy && l.text != null)
+                .Where(l => Regex.IsMatch(l.text, @"label\d+") || l.text.Contains("Something went wrong."))
+                .Select(l => l.name + ": " + l.text).ToArray();
+        }
+
+        [Fact]
+        public void WindowsOfSeveralGroupsShowNoRawLabelKey()
+        {
+            // as their callers open them: the castle's and hotel's function buttons, Main's lord, quest and VIP buttons,
+            // the mail menu, an empty building spot
+            object[][] windows =
+            {
+                new object[] { "Castle", Param("building_pos", 1, "function_idx", 1) },
+                new object[] { "Hotel", Param("building_pos", 23, "function_idx", 1) },
+                new object[] { "CreateBuilding", Param("building_pos", 20) },
+                new object[] { "Lord", new Hashtable() },
+                new object[] { "Quest", new Hashtable() },
+                new object[] { "VIP", new Hashtable() },
+                new object[] { "Mail", new Hashtable() },
+            };
+            foreach (object[] window in windows)
+            {
+                string name = (string)window[0];
+                Assert.NotNull(m_game.Open(name, (Hashtable)window[1]));
+                try
+                {
+                    Assert.Empty(RawTexts(name));
+                }
+                finally
+                {
+                    m_game.Close(name);
+                }
+            }
+        }
+    }
+}
