@@ -136,6 +136,8 @@ namespace GamePlayer
         // The start scene as Unity loads it: one GameObject with GameStart, its fonts set as in the inspector.
         public static GameObject MakeStartScene()
         {
+            // the game is the Android build (Google Play billing, GCM push): Unity's Android player says so
+            Application.platform = RuntimePlatform.Android;
             GameObject go = new GameObject("GameStart");
             GameStart game_start = go.AddComponent<GameStart>();
             Font font = new Font();

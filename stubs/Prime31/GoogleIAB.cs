@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Google Play In-App Billing plugin (GoogleIAB, GoogleIABManager, GooglePurchase,
-// GoogleSkuInfo). There is no Play store here: billing is not supported and nothing is bought. Only a test's
-// own calls (TestOnlySetStore, TestOnlySetPaid) open a store with products and let a purchase go through.
+// GoogleSkuInfo). The store is there and answers the game's queries with the products it sells (the game's six gem
+// packages, at their store prices), but nothing is bought: every purchase is answered unpaid (the user cancelled).
+// Only a test's own call (TestOnlySetPaid) lets a purchase through.
 // The events are raised at once, from inside the call that causes them.
 using System;
 using System.Collections.Generic;
@@ -91,21 +92,15 @@ namespace Prime31
 		const int RESULT_USER_CANCELED = 1;
 		const int RESULT_BILLING_UNAVAILABLE = 3;
 
-		static List<GoogleSkuInfo> s_store;     // null: no store on this machine
+		// the products the store sells, as the game's Play console lists them (null: no store)
+		static List<GoogleSkuInfo> s_store = new List<GoogleSkuInfo> {
+			new GoogleSkuInfo("10gems9", "$0.99"), new GoogleSkuInfo("50gems9", "$4.99"), new GoogleSkuInfo("100gems9", "$9.99"),
+			new GoogleSkuInfo("240gems9", "$19.99"), new GoogleSkuInfo("665gems9", "$49.99"), new GoogleSkuInfo("1600gems9", "$99.99") };
 		static bool s_paid;
 		static bool s_billing_supported;
 		static int s_order;
 		static bool s_inited;
 		static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
-
-		// Test-only: opens a store that sells these products (null closes it again).
-		public static void TestOnlySetStore(params GoogleSkuInfo[] skus)
-		{
-			s_store = skus == null ? null : new List<GoogleSkuInfo>(skus);
-			// a game that found no billing at init hears the service come up, as when Play connects late
-			if (s_store != null && s_inited)
-				GoogleIABManager.RaiseBillingSupported();
-		}
 
 		// Test-only: true lets the next purchases be paid; by default every purchase is cancelled.
 		public static void TestOnlySetPaid(bool paid)

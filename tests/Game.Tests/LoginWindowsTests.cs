@@ -87,6 +87,28 @@ namespace Game.Tests
             Assert.Equal(unread.ToString(), Label("MainMetro_uiwindow", "mail_num_root/new_mail_count_desc"));
         }
 
+        // MainMetro's items and more buttons: the window they open (Shop, More) marks its menu button selected while it
+        // is open (btn_type: the menu's index) and unmarks it when it closes
+        [Fact]
+        public void TheItemsAndMoreButtonsAreSelectedWhileTheirWindowIsOpen()
+        {
+            Transform metro = GameObject.Find("MainMetro_uiwindow").transform;
+            foreach (string[] menu in new[] { new[] { "main_items_btn", "Shop" }, new[] { "main_more_btn", "More" } })
+            {
+                GameObject selected = metro.Find(menu[0] + "/selected_bg").gameObject;
+                try
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_" + menu[0]), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(menu[1] + "_uiwindow") && selected.activeSelf, 10f), menu[0]);
+                }
+                finally
+                {
+                    m_game.Close(menu[1]);
+                }
+                Assert.True(PlayerLoop.RunUntil(() => !selected.activeSelf, 5f), menu[0]);
+            }
+        }
+
         [Fact]
         public void MoreListsTheShownEntriesInDisplayOrder()
         {
@@ -564,9 +586,20 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Help", Label("AccountPop_uiwindow", "window_title_desc"));
                 Assert.Equal("Contact Support", Label("AccountPop_uiwindow", "enter_btn/desc"));
+                m_game.Close("AccountPop");
+
+                // a valid address is registered with the account service (the native crypt_compress keeps it) and
+                // AccountPop shows the service's answer
+                input["mail_input"] = "aldric@example.com";
+                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_regist_btn"), input);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow") && !Program.IsOpen("AccountInput_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(m_game.Server.Requests.ToList().Skip(sent), r => r["command"] == "register");
+                Assert.Equal("Your account aldric@example.com is registered.", Label("AccountPop_uiwindow", "tips_desc"));
             }
             finally
             {
+                AccountUtil.ClearAccount();     // the served player has no account
                 m_game.Close("Error");
                 m_game.Close("AccountPop");
                 m_game.Close("AccountInput");

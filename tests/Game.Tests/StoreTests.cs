@@ -15,9 +15,6 @@ namespace Game.Tests
         public StoreTests(GameFixture game)
         {
             m_game = game;
-            // a Play store that sells three of the served packages (op_client_conf: 10, 50 and 100 gems on sale)
-            GoogleIAB.TestOnlySetStore(new GoogleSkuInfo("10gems9", "$0.99"), new GoogleSkuInfo("50gems9", "$4.99"),
-                new GoogleSkuInfo("100gems9", "$9.99"), new GoogleSkuInfo("240gems9", "$19.99"));
         }
 
         static string Label(string plugin, string name)
@@ -26,37 +23,57 @@ namespace Game.Tests
             return label == null ? null : label.text;
         }
 
-        // as the Main window's gem button opens it (window_base_view)
+        // Main's gem button opens Iap; the store answers the game's query for its packages at its prices
         Transform OpenIap()
         {
-            GameObject go = m_game.Open("Iap", new Hashtable());
-            Assert.NotNull(go);
-            return go.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name.EndsWith("iap_item"));
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_gems_info_root"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Iap_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name.StartsWith("2001#2002#") && t.gameObject.activeInHierarchy);
         }
 
-        [Fact]
-        public void IapShowsTheServedPackagesAtTheStorePrice()
+        static Transform Package(string product)
         {
-            Transform item = OpenIap();
-            Assert.NotNull(item);
-            // the cheapest package on sale comes first, priced as the store answers
-            Assert.Equal("10gems9#iap_item", item.name);
-            Assert.Equal("$0.99", Label("Iap", "buy_btn_desc"));
-            m_game.Close("Iap");
+            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == product + "#iap_item" && t.gameObject.activeInHierarchy);
         }
 
+        static int Sent(GameFixture game)
+        {
+            lock (game.Server.Requests) return game.Server.Requests.Count;
+        }
+
+        // The served packages (op_client_conf: 10, 50 and 100 gems on sale) at the store's prices, after the served
+        // promotion (op_iap_promote: 2,500 gems, the store's 240-gem product, with six bonuses, five shown)
+        [Fact]
+        public void IapShowsTheServedPackagesAndPromotionAtTheStorePrice()
+        {
+            Transform promote = OpenIap();
+            try
+            {
+                Assert.StartsWith("2001#2002#", promote.name);
+                Assert.Equal("$19.99", promote.Find("promote_buy_btn/buy_btn_desc").GetComponent<UILabel>().text);
+                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack", "Speed Up 8 Hours", "Research Speed Up 30 Min" },
+                    promote.GetComponentsInChildren<UILabel>().Where(l => l.name == "iap_onsale_name_lb").Select(l => l.text).ToArray());
+                Transform[] items = GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("#iap_item")).ToArray();
+                Assert.Equal(new[] { "10gems9#iap_item", "50gems9#iap_item", "100gems9#iap_item" }, items.Select(t => t.name).ToArray());
+                Assert.Equal("$0.99", items[0].Find("iap_buy_btn/iap_gem_info/buy_btn_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("Iap");
+            }
+        }
+
+        // A tap on a package's buy button: the store answers unpaid (the user cancelled), nothing reaches the server
+        // and Iap stays as it was
         [Fact]
         public void APurchaseTheStoreAnswersUnpaidSendsNothingToTheServer()
         {
-            Transform item = OpenIap();
-            RuntimePlatform platform = Application.platform;
-            Application.platform = RuntimePlatform.Android;
+            OpenIap();
             try
             {
-                int before;
-                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
-                Transform button = item.Find("iap_buy_btn");
-                MsgManager.Broadcast(MsgHelper.Action("Iap", "action_iap_buy_btn"), new Hashtable { { "button", button } });
+                int before = Sent(m_game);
+                Assert.True(UICamera.Click(Package("50gems9").Find("iap_buy_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => IapPurchase.GetLastErrorCode() == 10110, 5f));
                 PlayerLoop.RunFrames(10);
                 lock (m_game.Server.Requests)
@@ -66,7 +83,6 @@ namespace Game.Tests
             }
             finally
             {
-                Application.platform = platform;
                 m_game.Close("Iap");
             }
         }
@@ -74,15 +90,12 @@ namespace Game.Tests
         [Fact]
         public void APaidPurchaseIsCheckedByTheServerBeforeItCounts()
         {
-            Transform item = OpenIap();
-            RuntimePlatform platform = Application.platform;
-            Application.platform = RuntimePlatform.Android;
+            OpenIap();
             GoogleIAB.TestOnlySetPaid(true);
             try
             {
-                int before;
-                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("Iap", "action_iap_buy_btn"), new Hashtable { { "button", item.Find("iap_buy_btn") } });
+                int before = Sent(m_game);
+                Assert.True(UICamera.Click(Package("10gems9").Find("iap_buy_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => IapPurchase.GetLastErrorCode() == 0, 10f), "code " + IapPurchase.GetLastErrorCode());
                 lock (m_game.Server.Requests)
                     Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "gem_recharge");
@@ -90,26 +103,8 @@ namespace Game.Tests
             finally
             {
                 GoogleIAB.TestOnlySetPaid(false);
-                Application.platform = platform;
                 m_game.Close("Iap");
             }
-        }
-
-        // The promotion the server serves for a while (op_iap_promote, as the game asks it with getdata iap_promote):
-        // one themed package of 2,500 gems (the store's 240-gem product) with 250 gems, two 1-hour speed-ups and five
-        // food packs on top.
-        internal const string c_promote = @"{ ""promote"": { ""promote_theme"": { ""instant_id"": 2001, ""starttime"": 1700000000,
-            ""endtime"": 2000000000, ""ui_useful"": [], ""project_list"": [ { ""project_id"": 2002, ""ui_style"": ""default"",
-            ""gems"": 2500, ""flag"": 0, ""starttime"": 1700000000, ""endtime"": 2000000000,
-            ""localization"": { ""1"": { ""name"": ""Lord's Chest"", ""desc"": ""Gems, speed-ups and food."" } },
-            ""bonus"": [ [1, 0, 250, 0, 1], [0, 3, 2, 0, 50], [0, 6, 5, 0, 20] ] } ] } } }";
-
-        // Serves the promotion (or none) and asks for it as the game's refresh does, until the game holds it.
-        void ServePromote(bool on)
-        {
-            m_game.Server.PutTable("op_iap_promote", System.Text.Json.Nodes.JsonNode.Parse(on ? c_promote : @"{ ""promote"": {} }"));
-            NetProtocol.AsyncRequest(IapPromoteModel.RequestIapPromote());
-            Assert.True(PlayerLoop.RunUntil(() => IapPromoteModel.HasIapPromote() == on, 10f));
         }
 
         static string[] BonusNames(string plugin, string label)
@@ -117,23 +112,20 @@ namespace Game.Tests
             return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == label).Select(l => l.text).ToArray();
         }
 
-        // The Iap list's promotion entry, its "more" button: IapMoreInformation shows the package's price and bonus; a
-        // purchase the store answers unpaid sends nothing to the server and leaves the window open.
+        // The promotion's "more" button (it has more bonuses than its row shows): IapMoreInformation shows the package's
+        // price and all its bonuses; a purchase the store answers unpaid sends nothing and leaves the window open.
         [Fact]
         public void IapMoreInformationShowsThePromotionAndAnUnpaidPurchaseSendsNothing()
         {
-            ServePromote(true);
-            RuntimePlatform platform = Application.platform;
             try
             {
                 OpenMoreInformation();
                 Assert.Equal("$19.99", Label("IapMoreInformation", "buy_btn_desc"));
-                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack" }, BonusNames("IapMoreInformation", "iap_onsale_name_lb"));
+                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack", "Speed Up 8 Hours", "Research Speed Up 30 Min", "Lucky Coin" },
+                    BonusNames("IapMoreInformation", "iap_onsale_name_lb"));
 
-                Application.platform = RuntimePlatform.Android;
-                int before;
-                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("IapMoreInformation", "action_buy_btn"), new Hashtable());
+                int before = Sent(m_game);
+                Assert.True(UICamera.Click(GameObject.Find("IapMoreInformation_uiwindow/buy_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => IapPurchase.GetLastErrorCode() == 10110, 5f));
                 PlayerLoop.RunFrames(10);
                 lock (m_game.Server.Requests)
@@ -143,10 +135,8 @@ namespace Game.Tests
             }
             finally
             {
-                Application.platform = platform;
                 m_game.Close("IapMoreInformation");
                 m_game.Close("Iap");
-                ServePromote(false);
             }
         }
 
@@ -155,41 +145,33 @@ namespace Game.Tests
         [Fact]
         public void APaidPromotionOpensIapPurchaseSuccessWithItsBonus()
         {
-            ServePromote(true);
-            RuntimePlatform platform = Application.platform;
             try
             {
                 OpenMoreInformation();
-                Application.platform = RuntimePlatform.Android;
                 GoogleIAB.TestOnlySetPaid(true);
-                int before;
-                lock (m_game.Server.Requests) before = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("IapMoreInformation", "action_buy_btn"), new Hashtable());
+                int before = Sent(m_game);
+                Assert.True(UICamera.Click(GameObject.Find("IapMoreInformation_uiwindow/buy_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("IapPurchaseSuccess_uiwindow"), 10f), "code " + IapPurchase.GetLastErrorCode());
                 PlayerLoop.RunFrames(5);
                 lock (m_game.Server.Requests)
                     Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "gem_recharge");
                 Assert.False(Program.IsOpen("IapMoreInformation_uiwindow"));
-                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack" }, BonusNames("IapPurchaseSuccess", "iap_onsale_name_desc"));
+                Assert.Contains("Lucky Coin", BonusNames("IapPurchaseSuccess", "iap_onsale_name_desc"));
             }
             finally
             {
                 GoogleIAB.TestOnlySetPaid(false);
-                Application.platform = platform;
                 m_game.Close("IapPurchaseSuccess");
                 m_game.Close("IapMoreInformation");
                 m_game.Close("Iap");
-                ServePromote(false);
             }
         }
 
-        // The Iap list's entry of the served promotion (named after its instance and project), its "more" button.
+        // The served promotion's row in Iap, its "more" button.
         void OpenMoreInformation()
         {
-            OpenIap();
-            Transform promote = GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true)
-                .First(t => t.name.StartsWith("2001#2002#") && t.name.EndsWith("theme_item"));
-            MsgManager.Broadcast(MsgHelper.Action("Iap", "action_more_btn"), new Hashtable { { "button", promote.Find("default_more_btn") } });
+            Transform more = OpenIap().Find("default_more_btn/more_btn");
+            Assert.True(UICamera.Click(more));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("IapMoreInformation_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
         }

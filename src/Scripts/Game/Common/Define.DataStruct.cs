@@ -494,8 +494,8 @@ public enum BUTTON_TYPE
     MAIN_FREE = 39,
     MAIN_CONFIRM = 40,
     MAIL_DETAIL_COLLECT = 41,
-    // the shop window's own buttons
-    SHOP = 42,
+    // the shop window: its menu button in MainMetro ("btn_type", read as menuItem.MENU_TYPE.ITEMS)
+    SHOP = 1,
 }
 
 //每个业务接口解析返回数据的接口,是客户端同服务器数据交互的包装。

@@ -1,7 +1,7 @@
-// Buttons of the main screen's HUD ("btn_type")
+// Buttons of the main screen's HUD ("btn_type", read by MainMetro as menuItem.MENU_TYPE)
 public enum HUD_BTN_TYPE
 {
-    MORE = 0,
+    MORE = 4,
 }
 
 // Items of the more window (their ids)
