@@ -375,6 +375,29 @@ namespace Game.Tests
             }
         }
 
+        // A regular event's goal the server reports reached (svr_event_reward_window, not served to the player at start):
+        // PopTipsCtl queues EventRewardTip, which shows the goal and the player's score
+        [Fact]
+        public void AReachedEventGoalPopsEventRewardTip()
+        {
+            m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(@"[ { ""event_id"": 1, ""event_type"": 0, ""reward_type"": 0,
+                ""num"": 1000, ""score_get"": 1200, ""window_option"": 0, ""score_list"": [1000, 2000], ""reward"": [] } ]"));
+            try
+            {
+                NetProtocol.AsyncRequest(EventModel.RequestAllEventInfo());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
+                PlayerLoop.RunFrames(5);
+                string[] labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Goal reached: 1000 points", labels);
+                Assert.Contains("1,200", labels);
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_event_reward_window", new JsonArray());
+                m_game.Close("EventRewardTip");
+            }
+        }
+
         // ThemeEvent's history button opens ThemeEventHistory: it asks the server (theme_event_history_info_get) and
         // lists the served past events with their titles
         [Fact]
