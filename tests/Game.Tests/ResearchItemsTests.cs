@@ -71,6 +71,28 @@ namespace Game.Tests
             }
         }
 
+        // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' levels
+        // (Agriculture 1/3, the second 0/2), and a tap on Agriculture its detail: its level and the time its next takes.
+        [Fact]
+        public void ResearchCategoryAndTechTapsLeadToTheTechsDetail()
+        {
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            Assert.NotNull(window);
+            try
+            {
+                Assert.Equal(new[] { "Economy", "Military" }, Shown(window, "tech_type_meet_name_desc"));
+                Assert.True(UICamera.Click(Shown(window.transform, "1#research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "1/3", "0/2" }), 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "0#tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "time_info").SequenceEqual(new[] { "00:30:00" }), 10f));
+                Assert.Contains("1/3", Shown(window, "desc"));
+            }
+            finally
+            {
+                m_game.Close("Research");
+            }
+        }
+
         // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
         // (its view checks the action every second and closes once it is over) and shows the time left.
         [Fact]
@@ -233,6 +255,18 @@ namespace Game.Tests
             return null;
         }
 
+        // the part of that name under a row or window that shows (active in the hierarchy)
+        static GameObject Shown(Transform root, string name)
+        {
+            return root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        }
+
+        // the texts of the labels of that name that show under a window
+        static string[] Shown(GameObject window, string name)
+        {
+            return window.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
         static bool Under(Transform t, string window)
         {
             for (Transform p = t; p != null; p = p.parent)
@@ -271,9 +305,7 @@ namespace Game.Tests
                 Assert.EndsWith("Supply Chest", item.Find("name_desc").GetComponent<UILabel>().text);
                 Assert.Equal("Get Souls", Label("Get_uiwindow", "title"));
                 int sent = CountRequests("item_use", CHEST_ID.ToString());
-                System.Collections.Hashtable click = new System.Collections.Hashtable();
-                click.Add("button", item.Find("use_status/usel_chest_btn"));
-                MsgManager.Broadcast(MsgHelper.Action("Get", "action_usel_chest_btn"), click);
+                Assert.True(UICamera.Click(Shown(item, "usel_chest_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && CountRequests("item_use", CHEST_ID.ToString()) == sent + 1, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
                 Transform rows = GameObject.Find("OpenItem_uiwindow/get_moreitem_page/chest_list_root").transform;
@@ -301,9 +333,7 @@ namespace Game.Tests
                 Transform item = ListItem("Shop_uiwindow", Util.AddParam(3002) + "chest_item");
                 Assert.NotNull(item);
                 int sent = CountRequests("item_use", "3002");
-                System.Collections.Hashtable click = new System.Collections.Hashtable();
-                click.Add("button", item.Find("use_root/use_status/use_btn"));
-                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(UICamera.Click(Shown(item, "use_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && CountRequests("item_use", "3002") == sent + 1, 10f));
                 PlayerLoop.RunFrames(5);
                 string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
@@ -343,9 +373,7 @@ namespace Game.Tests
                 param.Add("Button", (int)ITEM_CATEGORY.CHEST);
                 Assert.NotNull(m_game.Open("Shop", param));
                 Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
-                System.Collections.Hashtable click = new System.Collections.Hashtable();
-                click.Add("button", item.Find("use_root/use_status/use_btn"));
-                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_use_btn"), click);
+                Assert.True(UICamera.Click(Shown(item, "use_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open " + opened);
@@ -416,15 +444,11 @@ namespace Game.Tests
             Assert.Equal(new Coord(125, 251), city);
             Assert.Equal("Kingdom #" + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
             Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
-            Transform button = window.transform.Find("bottom/submit_root/submit_buy_use_status/btn_root/buy_submit_btn");
-            Transform root = button.parent.parent.parent.parent.parent;
-            root.Find("cordinate/k_root/k_input/input_desc").GetComponent<UILabel>().text = svr_id.ToString();
-            root.Find("cordinate/x_root/x_input/input_desc").GetComponent<UILabel>().text = "600";
-            root.Find("cordinate/y_root/y_input/input_desc").GetComponent<UILabel>().text = "251";
+            // the tile's coordinates are in the inputs (the kingdom can't be changed for this item); x is typed off the map
+            Assert.Equal(new[] { "127", "253" }, new[] { "x_input", "y_input" }.Select(n => Shown(window.transform, n).GetComponent<UIInput>().value).ToArray());
+            Shown(window.transform, "x_input").GetComponent<UIInput>().value = "600";
             int sent = CountRequests("move_city_prepare_new", null);
-            System.Collections.Hashtable click = new System.Collections.Hashtable();
-            click.Add("button", button);
-            MsgManager.Broadcast(MsgHelper.Action("Itemlocationshift", "action_buy_submit_btn"), click);
+            Assert.True(UICamera.Click(Shown(window.transform, "buy_submit_btn")));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
             Assert.Equal("These coordinates are not on the map.", Label("Error_uiwindow", "normal_desc"));
             Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
