@@ -29,23 +29,11 @@ namespace Game.Tests
         }
 
 
-        // a list item's button under three parents, the top one named as the view names the item ("<item id>#item")
-        static Transform ItemButton(string name)
-        {
-            Transform button = new GameObject(name).transform;
-            for (int i = 0; i < 3; i++)
-            {
-                Transform child = new GameObject("child" + i).transform;
-                child.parent = button;
-                button = child;
-            }
-            return button;
-        }
-
-        // buys and uses an item from a list whose price asks first (PromptInfo), as its right button does
+        // buys and uses an item from a list by a tap on its row's buy button; its price asks first (PromptInfo)
         List<Dictionary<string, string>> BuyAndUse(string plugin, int item_id)
         {
-            MsgManager.Broadcast(MsgHelper.Action(plugin, "action_buy_use_btn"), new Hashtable { { "button", ItemButton(item_id + "#item") } });
+            GameObject row = GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>().Single(t => t.name == item_id + "#item").gameObject;
+            Assert.True(UICamera.Click(row.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_use_btn").gameObject));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
             return m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
         }

@@ -323,7 +323,8 @@ namespace Game.Tests
                 Transform[] all_trans = window.GetComponentsInChildren<Transform>(true);
                 Assert.False(all_trans.First(t => t.name == "send_btn").gameObject.activeSelf);
                 Assert.True(all_trans.First(t => t.name == "not_send_btn").gameObject.activeSelf);
-                Assert.Matches(@"^0/\d+$", System.Text.RegularExpressions.Regex.Replace(Label("PostNotice_uiwindow", "bg_root/text_desc"), @"\[[0-9a-fA-F]{6,8}\]|\[-\]", ""));
+                // nothing typed of the input's limit (the prefab's characterLimit), in white
+                Assert.Equal("[FFFFFF]0/500[-]", Label("PostNotice_uiwindow", "bg_root/text_desc"));
 
                 List<Dictionary<string, string>> all = m_game.Server.Requests;
                 int before;
@@ -401,17 +402,16 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(window);
-                List<Transform> items = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name.EndsWith("notification_list_item") && t.name != "notification_list_item" && t.gameObject.activeInHierarchy).ToList();
-                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text).ToList();
-                // the list makes only the items its view holds
-                Assert.NotEmpty(shown);
-                Assert.Equal(types.Take(shown.Count).Select(t => (string)names[t.ToString()]["name"]), shown);
+                // every served switch shows as a row, by name, the served state selected
+                List<Transform> items = window.GetComponentsInChildren<Transform>()
+                    .Where(t => t.name.EndsWith("notification_list_item") && t.name != "notification_list_item").ToList();
+                List<string> shown = items.Select(t => t.GetComponentsInChildren<UILabel>().First(l => l.name == "name_desc").text).ToList();
+                Assert.Equal(types.Select(t => (string)names[t.ToString()]["name"]), shown);
 
                 int on = types[0];
                 Transform item = items[0];
                 string[] buttons = { "close_btn", "open_text_btn", "open_sound_text_btn" };
-                Transform selected_btn = item.GetComponentsInChildren<Transform>(true).First(t => t.name == buttons[(int)flags[on]]);
+                Transform selected_btn = item.GetComponentsInChildren<Transform>().First(t => t.name == buttons[(int)flags[on]]);
                 Assert.NotEqual(0, (int)flags[on]);
                 Assert.True(selected_btn.Find("tab_selected_bg").gameObject.activeSelf);
 
@@ -421,15 +421,8 @@ namespace Game.Tests
                 {
                     before = all.Count;
                 }
-                // the prefab holds each switch four levels under its item (the Ctl reads the type from that item's name)
-                Transform at = item;
-                foreach (string level in new[] { "switch_status_root", "close_root", "close_btn_root", "close_btn" })
-                {
-                    Transform child = new GameObject(level).transform;
-                    child.parent = at;
-                    at = child;
-                }
-                Tap("NotificationSet", at);
+                // the switch off of the first row, where the prefab holds it (the Ctl reads the type from its row's name)
+                Assert.True(UICamera.Click(item.GetComponentsInChildren<Transform>().First(t => t.name == "close_btn").gameObject));
                 PlayerLoop.Run(2f);
                 Dictionary<string, string> sent;
                 lock (all)
