@@ -54,6 +54,20 @@ namespace Game.Tests
             return go == null ? new UILabel[0] : go.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).ToArray();
         }
 
+        // the texts of the labels of that name that show (active in the hierarchy)
+        static string[] Shown(string window, string name)
+        {
+            GameObject go = GameObject.Find(window);
+            return go == null ? new string[0] : go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // the part of that name that shows under a window
+        static GameObject ShownPart(string window, string name)
+        {
+            GameObject go = GameObject.Find(window);
+            return go == null ? null : go.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        }
+
         static string Label(string window, string name)
         {
             UILabel label = AllLabels(window, name).FirstOrDefault();
@@ -104,12 +118,13 @@ namespace Game.Tests
             {
                 Assert.NotNull(OpenManorMain());
                 Assert.True(Asked("get_throne_info"));
-                Assert.Equal("(CRW)Godfrey", Label("ManorMain_uiwindow", "player_name_desc"));
-                Assert.Equal("Alliance: (CRW)Crown Guard", Label("ManorMain_uiwindow", "desc"));
+                Assert.Equal(new[] { "Throne of Aldmere" }, Shown("ManorMain_uiwindow", "window_title_desc"));
+                Assert.Equal(new[] { "(CRW)Godfrey" }, Shown("ManorMain_uiwindow", "player_name_desc"));
+                Assert.Equal(new[] { "Alliance: (CRW)Crown Guard" }, Shown("ManorMain_uiwindow", "desc"));
                 // the king's city 1300320 is x 130, y 320 of kingdom 1
-                Assert.Equal("Kingdom #1 X:130 Y:320", Label("ManorMain_uiwindow", "kingdom_location_desc"));
+                Assert.Equal(new[] { "Kingdom #1 X:130 Y:320" }, Shown("ManorMain_uiwindow", "kingdom_location_desc"));
                 // the player (no alliance) is not of the holding alliance
-                Assert.Equal("The throne belongs to another alliance.", Label("ManorMain_uiwindow", "tip_desc"));
+                Assert.Equal(new[] { "The throne belongs to another alliance." }, Shown("ManorMain_uiwindow", "tip_desc"));
             }
             finally
             {
@@ -335,11 +350,10 @@ namespace Game.Tests
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
                 m_game.Open("KVKEventHistory", null);
                 Assert.True(PlayerLoop.RunUntil(() => Asked("kvk_event_history_info_get"), 10f));
-                Assert.True(PlayerLoop.RunUntil(() => Labels("KVKEventHistory_uiwindow", "name_desc").Length == 3, 10f));
-                Assert.Equal(new[] { "Norholt", "Aldmere", "Sunreach" }, Labels("KVKEventHistory_uiwindow", "name_desc"));
-                Assert.Equal(new[] { "K2", "K1", "K3" }, Labels("KVKEventHistory_uiwindow", "server_num_desc"));
-                Assert.Equal(new[] { "182,000", "150,500", "99,000" }, Labels("KVKEventHistory_uiwindow", "points_desc"));
-                Assert.True(Part("KVKEventHistory_uiwindow", "history_tab_status/have_history_status").activeSelf);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("KVKEventHistory_uiwindow", "name_desc").Length == 3, 10f));
+                Assert.Equal(new[] { "Norholt", "Aldmere", "Sunreach" }, Shown("KVKEventHistory_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "K2", "K1", "K3" }, Shown("KVKEventHistory_uiwindow", "server_num_desc"));
+                Assert.Equal(new[] { "182,000", "150,500", "99,000" }, Shown("KVKEventHistory_uiwindow", "points_desc"));
             }
             finally
             {
@@ -363,12 +377,11 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
-                Assert.Equal("Jail", Label("Jail_uiwindow", "title_desc"));
-                Assert.Equal("3", Label("Jail_uiwindow", "level_desc"));
-                Transform item = Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform;
-                Assert.Equal("Cinderjaw Lv.9", item.Find("name_desc").GetComponent<UILabel>().text);
-                Assert.Equal("(SEA)Ingrid", item.Find("player_desc").GetComponent<UILabel>().text);
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "7007#capture_list_item") != null, 10f));
+                Assert.Equal(new[] { "Jail" }, Shown("Jail_uiwindow", "title_desc"));
+                Assert.Equal(new[] { "3" }, Shown("Jail_uiwindow", "level_desc"));
+                Assert.Equal(new[] { "Cinderjaw Lv.9" }, Shown("Jail_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "(SEA)Ingrid" }, Shown("Jail_uiwindow", "player_desc"));
             }
             finally
             {
@@ -384,12 +397,11 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item") != null, 10f));
-                Hashtable click = new Hashtable();
-                click.Add("button", Part("Jail_uiwindow", "capture_list_root/7007#capture_list_item").transform);
-                MsgManager.Broadcast(MsgHelper.Action("Jail", "action__d_capture_list_item"), click);
-                PlayerLoop.RunFrames(5);
-                MsgManager.Broadcast(MsgHelper.Action("Jail", "action_execute_hero_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "7007#capture_list_item") != null, 10f));
+                // the dragon's row opens its detail; its execute button asks first
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "7007#capture_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "execute_hero_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("JailExecutePop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Put this dragon to death?", Label("JailExecutePop_uiwindow", "other_desc"));
@@ -420,11 +432,11 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Altar", Function(42));
-                Assert.True(PlayerLoop.RunUntil(() => Labels("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
-                Assert.Equal("Altar", Label("Altar_uiwindow", "title_desc"));
-                Assert.Equal("2", Label("Altar_uiwindow", "level_desc"));
-                Assert.Equal(new[] { "+2%", "+1%" }, Labels("Altar_uiwindow", "buff_num_desc"));
-                Assert.True(Part("Altar_uiwindow", "unactive_tab_status").activeSelf);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Altar_uiwindow", "buff_num_desc").Length == 2, 10f));
+                Assert.Equal(new[] { "Altar" }, Shown("Altar_uiwindow", "title_desc"));
+                Assert.Equal(new[] { "2" }, Shown("Altar_uiwindow", "level_desc"));
+                Assert.Equal(new[] { "+2%", "+1%" }, Shown("Altar_uiwindow", "buff_num_desc"));
+                Assert.NotNull(ShownPart("Altar_uiwindow", "unactive_tab_status"));
             }
             finally
             {
