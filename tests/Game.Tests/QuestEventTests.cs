@@ -18,6 +18,12 @@ namespace Game.Tests
             m_game = game;
         }
 
+        // the texts of the labels of that name that show (active in the hierarchy) under a window
+        static string[] Shown(string window, string name)
+        {
+            return GameObject.Find(window).GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
         static GameObject Child(GameObject root, string name)
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
@@ -71,6 +77,8 @@ namespace Game.Tests
                 Assert.Contains("60,000/100,000", labels);
                 MsgManager.Broadcast(MsgHelper.Action("Bounty", "action_bounty_info_root"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Bounty_uiwindow").Any(l => l.name == "bounty_star_num_desc" && l.text == "9"), 10f));
+                // the stars of each stage on the detail's progress bar
+                Assert.Equal(new[] { "(3)", "(6)", "(9)" }, Shown("Bounty_uiwindow", "label_desc"));
                 Assert.False(BountyModel.GetBountyDetail().m_finish);
             }
             finally
@@ -312,6 +320,10 @@ namespace Game.Tests
                 string[] labels = Program.Labels("ThemeEvent_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("1200", labels);
                 Assert.Contains("Kill a monster", labels);
+                // the goal tab: the player's points and the goals on the progress bar
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_goal_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(1,000)", "(2,000)" }), 10f));
+                Assert.Equal(new[] { "1,200" }, Shown("ThemeEvent_uiwindow", "cur_points_desc"));
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_reward_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow") && Program.Labels("ThemeEventRankRewards_uiwindow").Any(l => l.text == "Ranks 2-10"), 10f));
                 Assert.Contains("Rank 1", Program.Labels("ThemeEventRankRewards_uiwindow").Select(l => l.text));
@@ -431,6 +443,15 @@ namespace Game.Tests
                 Assert.True(Child(window, "empire_have_collect_status").activeSelf);
                 Assert.False(Child(window, "empire_no_collect_status").activeSelf);
                 Assert.False(Child(window, "no_empire_quest_status").activeSelf);
+                // the served quests to claim show as rows; a tap on one opens its detail with its reward, whose claim
+                // button sends quest_claim
+                Assert.Equal(new[] { "Lumber Mill level 2", "Build a Farm" }, Shown("Quest_uiwindow", "time_quest_name"));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "103#top_quest_to_claim_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "title_label").SequenceEqual(new[] { "Lumber Mill to level 2" }), 10f));
+                Assert.Equal(new[] { "x800" }, Shown("Quest_uiwindow", "item_num"));
+                var sent = m_game.Requests("quest_claim", () => UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "quest_detail_claim_btn").gameObject));
+                Assert.Single(sent);
+                Assert.Equal("103", sent[0]["key0"]);
             }
             finally
             {
