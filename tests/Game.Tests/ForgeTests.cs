@@ -28,12 +28,23 @@ namespace Game.Tests
             return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
-        // the labels of a list's items: the item views switch their "mat_root" tab on, which leaves the placeholder
-        // widgets beside it (in the prefab they lie under it) switched off, so they are read whether on or off
+        // the labels of that name under a window, hidden ones included
         static string[] ItemLabels(string plugin, string name)
         {
             GameObject window = GameObject.Find(plugin + WindowManager.WINDOW_END);
             return window == null ? new string[0] : window.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // the texts of the labels of that name that show (active in the hierarchy) under a window
+        static string[] Shown(string plugin, string name)
+        {
+            return GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // a tap on the part of that name that shows under a window
+        static bool Tap(string plugin, string name)
+        {
+            return UICamera.Click(GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name));
         }
 
         // a list item's button as the view names it ("<id>#..._item"), under `depth` parents when the Ctl reads an ancestor's name
@@ -96,16 +107,17 @@ namespace Game.Tests
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
             // Iron Ore of level 2 and 1, then Dragon Hide (display order, then the higher level first)
-            Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, ItemLabels("ForgeMatter", "name_desc").Take(3));
-            Assert.Equal(new[] { "1", "9", "2" }, ItemLabels("ForgeMatter", "num_desc").Take(3));
-            Assert.True(Opens("ForgeMatter", "action__d_material_mat_item", Button("4001#material_mat_item"), "ForgeMatterDetails"));
+            Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeMatter", "name_desc"));
+            Assert.Equal(new[] { "1", "9", "2" }, Shown("ForgeMatter", "num_desc"));
+            Assert.True(Tap("ForgeMatter", "4001#material_mat_item"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeMatterDetails_uiwindow"), 10f));
             Assert.Contains("Ore for the forge.", Labels("ForgeMatterDetails", "desc"));
             m_game.Close("ForgeMatterDetails");
             m_game.Close("ForgeMatter");
 
             Assert.True(Opens("Forge", "action_cystals_info_root", null, "ForgeMatter"));
-            Assert.Contains("Ruby Crystal", ItemLabels("ForgeMatter", "name_desc"));
-            Assert.Contains("5", ItemLabels("ForgeMatter", "num_desc"));
+            Assert.Equal(new[] { "Ruby Crystal" }, Shown("ForgeMatter", "name_desc"));
+            Assert.Equal(new[] { "5" }, Shown("ForgeMatter", "num_desc"));
             Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
             m_game.Close("ForgeFilter");
             m_game.Close("ForgeMatter");
@@ -120,11 +132,12 @@ namespace Game.Tests
             try
             {
                 // Dragon Hide: 2 owned, four make one
-                MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4011#crystal_mat_item") } });
+                Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeCompose", "name_desc"));
+                Assert.True(Tap("ForgeCompose", "0#4011#crystal_mat_item"));
                 Assert.Empty(m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
 
                 // Iron Ore: 9 owned
-                MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action__d__d_crystal_mat_item"), new Hashtable { { "button", Button("0#4001#crystal_mat_item") } });
+                Assert.True(Tap("ForgeCompose", "0#4001#crystal_mat_item"));
                 var sent = m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f);
                 Assert.Single(sent);
                 Assert.Equal("4001", sent[0]["key0"]);

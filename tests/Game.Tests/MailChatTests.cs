@@ -154,8 +154,10 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
                 // the conversation: one message from the other player (the others' side of the item)
-                Assert.Equal("Welcome, my lord", Label("MailDetail_uiwindow", "msg_desc"));
-                Assert.Equal("others_status_root", AllLabels("MailDetail_uiwindow").First(l => l.name == "msg_desc").transform.parent.name);
+                // the conversation's messages show, on the others' side: the welcome and the gift's wishes
+                UILabel[] shown = GameObject.Find("MailDetail_uiwindow").GetComponentsInChildren<UILabel>().Where(l => l.name == "msg_desc").ToArray();
+                Assert.Equal(new[] { "Welcome, my lord", "For your walls." }, shown.Select(l => l.text));
+                Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
                 m_game.Close("MailDetail");
 
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
