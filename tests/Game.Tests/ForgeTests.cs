@@ -28,13 +28,6 @@ namespace Game.Tests
             return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
-        // the labels of that name under a window, hidden ones included
-        static string[] ItemLabels(string plugin, string name)
-        {
-            GameObject window = GameObject.Find(plugin + WindowManager.WINDOW_END);
-            return window == null ? new string[0] : window.GetComponentsInChildren<UILabel>(true).Where(l => l.name == name).Select(l => l.text).ToArray();
-        }
-
         // the texts of the labels of that name that show (active in the hierarchy) under a window
         static string[] Shown(string plugin, string name)
         {
@@ -265,10 +258,15 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "0#slot_crystal_info/move_status/move_crystal_btn") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeRemoveCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                Assert.Contains("Crystal Tongs", ItemLabels("ForgeRemoveCrystal", "title_desc"));
-                sent = m_game.Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("ForgeRemoveCrystal", "action_use_item_btn"), new Hashtable { { "button", Button("218#item", 3) } }));
+                Assert.Contains("Crystal Tongs", Shown("ForgeRemoveCrystal", "title_desc"));
+                // none owned: its row's buy button asks for the gems first
+                Transform tongs = GameObject.Find("ForgeRemoveCrystal_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "218#remove_item_list_item");
+                Assert.True(UICamera.Click(tongs.GetComponentsInChildren<Transform>().First(t => t.name == "buy_use_item_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                sent = m_game.Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
                 Assert.Single(sent);
-                Assert.Equal(new[] { "40001", "0", "218" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key3"] });
+                // the tongs bought for their price (key2) and used at once
+                Assert.Equal(new[] { "40001", "0", ItemModel.GetItemNowPrice(218).ToString() }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
                 m_game.Close("ForgeRemoveCrystal");
 
                 // resolving asks first; its left button sends equip_destroy (the server keeps its data)

@@ -152,6 +152,28 @@ namespace Game.Tests
             }
         }
 
+        // the dragon's add exp button opens DragonAddExp on the dragon's level progress; its exp item is bought and used
+        [Fact]
+        public void DragonAddExpShowsTheDragonsProgressAndBuysAnExpItem()
+        {
+            Assert.NotNull(m_game.Open("Hero"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action_add_exp_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonAddExp_uiwindow"), 10f));
+                Assert.Equal("20/150", Label("DragonAddExp", "count_desc"));
+                var sent = BuyAndUse("DragonAddExp", 5001);
+                Assert.Single(sent);
+                Assert.Equal(new[] { "5001", "30" }, new[] { sent[0]["key0"], sent[0]["key2"] });
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("DragonAddExp");
+                m_game.Close("Hero");
+            }
+        }
+
         [Fact]
         public void HeroAddEnergyShowsTheDragonsEnergyAndBuysAnEnergyItem()
         {
