@@ -761,8 +761,8 @@ namespace Game.Tests
             {
                 m_game.Open("Mail");
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "5001#0#mail_list_item") } });
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "#9501#1#item") != null, 10f));
-                Transform gift = shown("MailDetail_uiwindow", "#9501#1#item");
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "#9501#1#mail_list_item") != null, 10f));
+                Transform gift = shown("MailDetail_uiwindow", "#9501#1#mail_list_item");
                 Assert.Equal("Alliance Banner", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_name_desc").text);
                 Assert.Equal("Tap to open the gift", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_lb").text);
 
