@@ -473,9 +473,7 @@ namespace Game.Tests
             Assert.Equal("Gathering Speed", Label("Buff_uiwindow", "buff_detail_page_title"));
             Assert.EndsWith("Gathering Boost", item.Find("name_desc").GetComponent<UILabel>().text);
             int sent = CountRequests("item_use", "3003");
-            System.Collections.Hashtable use = new System.Collections.Hashtable();
-            use.Add("button", item.Find("can_use_status/btn_root/use_btn"));
-            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_item_use_btn"), use);
+            Assert.True(UICamera.Click(Shown(item, "item_use_btn")));
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
             m_game.Close("Buff");
         }
