@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -9,23 +8,9 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Game")]
-    public class AllianceTests : System.IDisposable
+    public class AllianceTests
     {
         readonly GameFixture m_game;
-        readonly int m_max_windows;
-
-        // A window stays inactive while its Ctl waits for the server in action_open (its view shows it afterwards), and
-        // the window pool destroys inactive windows when it is full: WindowManager.WindowPreAddCallback all of them once
-        // it holds MAX_WINDOW_NUM (7), ObjectPool the least used ones. A window loaded meanwhile (the net Mask,
-        // AllianceJoin that AllianceRecommend opens) then destroys AllianceRecommend half-opened, and it never shows.
-        // Whether the pool is full depends on the tests that ran before, so these tests start with the idle windows
-        // removed (WindowManager.RemoveAllWindow, as on a scene change) and give the pool room while they run.
-        static void SetWindowPoolSize(int size)
-        {
-            WindowManager.MAX_WINDOW_NUM = size;
-            typeof(ObjectPool<string, Transform>).GetField("m_max_num", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(WindowManager.s_window_pool, size);
-        }
 
         static bool s_settled;
 
@@ -40,23 +25,6 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => false, 5f);
                 s_settled = true;
             }
-            Transform root = GameObject.Find("Main_uiwindow").transform.parent;
-            List<string> shown = new List<string>();
-            for (int i = 0; i < root.childCount; ++i)
-            {
-                if (root.GetChild(i).gameObject.activeSelf)
-                {
-                    shown.Add(root.GetChild(i).name);
-                }
-            }
-            WindowManager.RemoveAllWindow(shown);
-            m_max_windows = WindowManager.MAX_WINDOW_NUM;
-            SetWindowPoolSize(30);
-        }
-
-        public void Dispose()
-        {
-            SetWindowPoolSize(m_max_windows);
         }
 
         static string Label(string window, string name)
@@ -569,7 +537,11 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceMemberById(2001).m_alliance_position_id == 4, 10f));
 
-                // the kick asks first; its confirm sends the kick and the member leaves the list
+                // the kick asks first; its confirm sends the kick and the member leaves the list (the dialog closed on
+                // manage: the member is tapped again)
+                tap["button"] = Child(GameObject.Find("AllianceMember_uiwindow"), Util.AddParam(2001) + "member_list_item").transform;
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMember", "action__d_member_list_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_kick_btn"), new Hashtable());

@@ -32,6 +32,7 @@ public class WindowManager : Manager
     static List<string> m_only_main_ignore_window_list = null;
     static List<string> m_only_openwith_ignore_window_list = null;
     static List<string> m_can_action_ignore_list = null;//IsCanActionTweenPlay专用
+    static List<string> m_opening_window_list = new List<string>();//action_open未结束的窗口(等待应答时仍未显示)
 	
 	public static void Init()
 	{
@@ -39,6 +40,8 @@ public class WindowManager : Manager
 		s_window_pool.HandlePreAddCallback = new ObjectPool<string, Transform>.HandleAddFunc(WindowPreAddCallback);
 		s_window_pool.CanRemove = new ObjectPool<string, Transform>.MatchFunc(WindowCanRemove);
 		s_window_pool.HandleRemove = new ObjectPool<string, Transform>.HandleFunc(WindowRemove);
+		MsgManager.AddListener("window_action_open:begin", WindowOpenBegin);
+		MsgManager.AddListener("window_action_open:end", WindowOpenEnd);
 		s_root = ResourceManager.LoadInstantiate(s_root_name).transform;
         s_root.localPosition = s_root.localPosition + Vector3.up * 100;
         UICameraManeger.GetInstance().Init(s_root);
@@ -51,6 +54,7 @@ public class WindowManager : Manager
         }
         s_window_pool.Clear();
         window_size.Clear();
+        m_opening_window_list.Clear();
         UnityEngine.Object.DestroyImmediate(s_root.gameObject);
     }
 	/*
@@ -366,10 +370,23 @@ public class WindowManager : Manager
 
     static bool WindowCanRemove(string name, Transform trans)
     {
-        if (trans.gameObject.activeSelf || IsWhiteListWindow(name))
+        if (trans.gameObject.activeSelf || IsWhiteListWindow(name) || m_opening_window_list.Contains(name))
             return false;
 
         return true;
+    }
+
+    /*
+     * 窗口打开中(action_open等待应答时窗口还未显示)，不作为已关闭的窗口删除
+     * */
+    static void WindowOpenBegin(Hashtable param)
+    {
+        m_opening_window_list.Add(((Transform)param["trans"]).name);
+    }
+
+    static void WindowOpenEnd(Hashtable param)
+    {
+        m_opening_window_list.Remove(((Transform)param["trans"]).name);
     }
 
     static bool IsWhiteListWindow(string name)
