@@ -1,4 +1,6 @@
+using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -88,6 +90,78 @@ namespace Game.Tests
             lock (m_game.Server.Requests)
             {
                 Assert.Contains(m_game.Server.Requests, r => r["command"] == "apns_token" && r["key0"] == NotificationCtl.Token);
+            }
+        }
+
+        // a label of an open window, hidden parts included (the views switch tabs the placeholders don't hold)
+        static string Label(string window, string name)
+        {
+            GameObject go = GameObject.Find(window);
+            UILabel label = go == null ? null : go.GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.name == name);
+            return label == null ? null : label.text;
+        }
+
+        // WindowManager's pool destroys the closed windows when a window loads into it with seven held; a window whose
+        // open waits for the server stays hidden until its view shows the answer. With More, Setting, Debug and
+        // NotificationSet open over Main, Account asks for the account's state, and the net Mask it shows meanwhile
+        // loads into the full pool.
+        [Fact]
+        public void AWindowOpenedWhileThePoolIsFullShowsWhenItsAnswerComes()
+        {
+            string[] open = { "More", "Setting", "Debug", "NotificationSet" };
+            try
+            {
+                foreach (string window in open)
+                {
+                    Assert.NotNull(m_game.Open(window));
+                }
+                Assert.True(WindowManager.GetAllWindow().Count(t => t.gameObject.activeSelf) >= WindowManager.MAX_WINDOW_NUM);
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("Account_uiwindow", "account_desc") != null, 15f));
+            }
+            finally
+            {
+                m_game.Close("Account");
+                foreach (string window in open.Reverse())
+                {
+                    m_game.Close(window);
+                }
+            }
+        }
+
+        // Windows that ask nothing are opened and closed until the pool has destroyed the closed ones (the net Mask among
+        // them) and holds six again; ManorMain then asks for the throne's detail, and the Mask it shows meanwhile is the
+        // seventh window loaded.
+        [Fact]
+        public void AWindowOpenedAfterThePoolDestroyedTheClosedOnesShowsWhenItsAnswerComes()
+        {
+            string[] idle = { "Lord", "Hero", "VIP", "PlayerInfo", "Quest", "Task", "Hospital", "GuardTower", "WareHouse" };
+            int[] pos = { 0, 0, 0, 0, 0, 0, 43, 39, 21 };
+            for (int i = 0; i < idle.Length; i++)
+            {
+                if (WindowManager.s_window_pool.GetObjectSize() == WindowManager.MAX_WINDOW_NUM - 1 && !WindowManager.s_window_pool.ContainsKey("Mask_uiwindow"))
+                {
+                    break;
+                }
+                Hashtable param = new Hashtable();
+                if (pos[i] > 0)
+                {
+                    param.Add("building_pos", pos[i]);
+                    param.Add("function_idx", 1);
+                }
+                Assert.NotNull(m_game.Open(idle[i], param));
+                m_game.Close(idle[i]);
+                PlayerLoop.RunFrames(10);
+            }
+            Assert.Equal(WindowManager.MAX_WINDOW_NUM - 1, WindowManager.s_window_pool.GetObjectSize());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_open"), null);
+                Assert.True(PlayerLoop.RunUntil(() => Label("ManorMain_uiwindow", "window_title_desc") == "Throne of Aldmere", 10f));
+            }
+            finally
+            {
+                m_game.Close("ManorMain");
             }
         }
     }
