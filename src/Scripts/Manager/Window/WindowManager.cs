@@ -32,7 +32,7 @@ public class WindowManager : Manager
     static List<string> m_only_main_ignore_window_list = null;
     static List<string> m_only_openwith_ignore_window_list = null;
     static List<string> m_can_action_ignore_list = null;//IsCanActionTweenPlay专用
-    static List<string> m_opening_window_list = new List<string>();//action_open未结束的窗口(等待应答时仍未显示)
+    static List<Transform> m_opening_window_list = new List<Transform>();//action_open未结束的窗口(等待应答时仍未显示)
 	
 	public static void Init()
 	{
@@ -370,7 +370,7 @@ public class WindowManager : Manager
 
     static bool WindowCanRemove(string name, Transform trans)
     {
-        if (trans.gameObject.activeSelf || IsWhiteListWindow(name) || m_opening_window_list.Contains(name))
+        if (trans.gameObject.activeSelf || IsWhiteListWindow(name) || m_opening_window_list.Contains(trans))
             return false;
 
         return true;
@@ -381,12 +381,12 @@ public class WindowManager : Manager
      * */
     static void WindowOpenBegin(Hashtable param)
     {
-        m_opening_window_list.Add(((Transform)param["trans"]).name);
+        m_opening_window_list.Add((Transform)param["trans"]);
     }
 
     static void WindowOpenEnd(Hashtable param)
     {
-        m_opening_window_list.Remove(((Transform)param["trans"]).name);
+        m_opening_window_list.Remove((Transform)param["trans"]);
     }
 
     static bool IsWhiteListWindow(string name)
