@@ -372,7 +372,8 @@ namespace GameServerStandIn
         // elements it applies to; "set" writes fields (a value that is one placeholder keeps a number a number),
         // "remove" deletes the picked elements (or the field named by the path); "add" appends the element (arrays and
         // objects filled in part by part) to the array the path names; "when" applies the rule only to requests with those
-        // parameters (e.g. a chat send, cmd=1).
+        // parameters (e.g. a chat send, cmd=1); "from" picks the elements in that table instead, and the table becomes a
+        // copy of them (of the first, when the table is no list: the player or alliance a request asks for).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -423,7 +424,7 @@ namespace GameServerStandIn
 
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
-            JsonNode target = m_tables[table_name];
+            JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
             string path = rule["path"] != null ? Fill((string)rule["path"], values) : string.Empty;
             bool remove = rule["remove"] != null && (bool)rule["remove"];
             if (rule["find"] == null && remove)
@@ -478,6 +479,11 @@ namespace GameServerStandIn
             else
             {
                 picked.Add(target);
+            }
+            if (rule["from"] != null)
+            {
+                m_tables[table_name] = m_tables[table_name] is JsonArray ? new JsonArray(picked.Select(n => n.DeepClone()).ToArray()) : picked.FirstOrDefault()?.DeepClone() ?? new JsonObject();
+                return;
             }
             if (rule["set"] is JsonObject set)
             {
