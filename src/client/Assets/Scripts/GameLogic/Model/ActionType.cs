@@ -3,7 +3,7 @@ public class ActionType
 {
     public const int TYPE_BUILD_UPGRADE = (int)ACTION_TYPE.BUILD_UPGRADE;
     public const int BUILD = (int)ACTION_TYPE.BUILD_UPGRADE;
-    public const int EConstruct = (int)ACTION_TYPE.BUILD_UPGRADE;
+    public const int EConstruct = MainModel.ENUM_ACTION_RELATION.SELF;   // its callers pass it to GetActionDetail as the relation: the player's own building action
     public const int TRAIN = (int)ACTION_TYPE.TROOP_TRAIN;
     public const int TRAIN_CHARIOT = (int)ACTION_TYPE.CITY_WALL_TRAIN;
     public const int MARCH_REINFORCE = (int)ACTION_TYPE.REINFORCE;
