@@ -521,6 +521,28 @@ namespace Game.Tests
             }
         }
 
+        // PlayerInfo and AllianceDetails opened by id (as the chat, the members and the map open them) show the player and
+        // the alliance the server answers for that id.
+        [Fact]
+        public void PlayerInfoAndAllianceDetailsShowThePlayerAndAllianceAskedFor()
+        {
+            foreach (object[] player in new[] { new object[] { 2003, "Corliss", "Lv.17" }, new object[] { 1002, "Bertram", "Lv.9" } })
+            {
+                Hashtable param = new Hashtable();
+                param.Add("player_id", player[0]);
+                m_game.Open("PlayerInfo", param);
+                Assert.EndsWith((string)player[1], Label("PlayerInfo_uiwindow", "name_desc"));
+                Assert.Equal(player[2], Label("PlayerInfo_uiwindow", "level_desc"));
+                m_game.Close("PlayerInfo");
+            }
+            Hashtable alliance = new Hashtable();
+            alliance.Add("aid", 3001);
+            m_game.Open("AllianceDetails", alliance);
+            Assert.Equal("(IRW)Iron Wolves", Label("AllianceDetails_uiwindow", "alliance_name"));
+            Assert.Equal("Leader: (IRW)Brenna", Label("AllianceDetails_uiwindow", "alliance_leader_name"));
+            m_game.Close("AllianceDetails");
+        }
+
         void TapPosition(GameObject window, int pos)
         {
             Hashtable tap = new Hashtable();

@@ -121,14 +121,23 @@ namespace Game.Tests
         [Fact]
         public void TrainButtonSendsTheTrainingWithItsRealTime()
         {
-            m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
-            var train = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "300"))).Single();
-            Assert.Equal("0", train["key0"]);
-            Assert.Equal("300", train["key1"]);
-            Assert.Equal("2880", train["key2"]);   // 12 s * 300 / 1.25
-            Assert.Equal("360", train["key3"]);    // lord exp: the base 3,600 s at 10 s a point
-            Assert.False(Program.IsOpen("TrainTroops_uiwindow") && GameObject.Find("TrainTroops_uiwindow").activeSelf);
-            m_game.Close("TrainTroops");
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the action started
+            try
+            {
+                m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+                var train = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "300"))).Single();
+                Assert.Equal("0", train["key0"]);
+                Assert.Equal("300", train["key1"]);
+                Assert.Equal("2880", train["key2"]);   // 12 s * 300 / 1.25
+                Assert.Equal("360", train["key3"]);    // lord exp: the base 3,600 s at 10 s a point
+                Assert.False(Program.IsOpen("TrainTroops_uiwindow") && GameObject.Find("TrainTroops_uiwindow").activeSelf);
+            }
+            finally
+            {
+                m_game.Close("TrainTroops");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
         }
 
         [Fact]
@@ -178,6 +187,7 @@ namespace Game.Tests
         [Fact]
         public void HospitalHealHealsTheWoundedAtTheCampsSpeed()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the action started
             GameObject window = m_game.Open("HospitalHeal", Param("troop_id", 0));
             try
             {
@@ -197,6 +207,8 @@ namespace Game.Tests
                 m_game.Close("Resource");
                 m_game.Close("HospitalHeal");
                 m_game.Close("Hospital");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
             }
         }
 
@@ -226,6 +238,7 @@ namespace Game.Tests
         [Fact]
         public void CitywallTrainBuildsTheMostTheQueueAllowsAtTheWallsSpeed()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the action started
             GameObject window = m_game.Open("CitywallTrain", Param("troop_id", 0, "cur_status", 0));
             try
             {
@@ -243,6 +256,8 @@ namespace Game.Tests
             {
                 m_game.Close("CitywallTrain");
                 m_game.Close("Citywall");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
             }
         }
 
@@ -250,6 +265,7 @@ namespace Game.Tests
         [Fact]
         public void CitywallHealRepairsTheWoundedTraps()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the action started
             GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
             try
             {
@@ -270,6 +286,8 @@ namespace Game.Tests
             {
                 m_game.Close("CitywallHeal");
                 m_game.Close("Citywall");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
             }
         }
 
@@ -339,45 +357,55 @@ namespace Game.Tests
             }
         }
 
-        // One troop queue for all camps: while 50 riders train in the stables, the stables' Train shows them, a rider's
-        // training offers the speed-up (TroopTrainingPop), a swordsman's is refused, and the training can be cancelled.
+        // One troop queue for all camps: 50 riders trained in the stables are kept by the server (svr_action_list, with
+        // the time the request gives); Main's queue and the stables' Train show them, a rider's training offers the
+        // speed-up (TroopTrainingPop, whose gems go to the server for that training), a swordsman's is refused, and the
+        // training can be cancelled.
         [Fact]
         public void ATrainingCampFillsTheQueue()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
-            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9001"": {
-                ""basic"": [9001, 1001, 1250250, 0, 0, 0, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 4, 0, 0, 0, 0, 1, 1, 1, 0],
-                ""name_info"": { ""source"": ["""", """", """", """"], ""target"": ["""", """", """", """"] },
-                ""param"": { ""id"": 2, ""num"": 50 } } }"));
-            m_game.Reload();
             try
             {
+                m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
+                string id = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "50"))).Single()["reqno"];
+                m_game.Close("TrainTroops");
+                Transform row = Node(GameObject.Find("Main_uiwindow"), "main_progress_list/" + id + "#progress_list_item/progress/time_left_desc");
+                Assert.True(row.gameObject.activeInHierarchy);
+                Assert.StartsWith("00:16:", row.GetComponent<UILabel>().text);   // 20 s a rider
                 GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
                 Assert.True(Node(train, "training_item_tab").gameObject.activeSelf);
                 Assert.Equal("Troops: 50", Text(train, "training_item_tab/num_desc"));
-                Assert.StartsWith("00:1", Text(train, "training_item_tab/time_desc"));   // some 19 minutes left
-                // cancelling asks first; its confirm sends the training's action
-                MsgManager.Broadcast(MsgHelper.Action("Train", "action_item_cancel_btn"), new Hashtable());
-                PlayerLoop.RunFrames(5);
-                Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
-                m_game.Close("Error");
-                Assert.Equal("9001", m_game.Requests("troop_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable())).Single()["key0"]);
+                Assert.StartsWith("00:16:", Text(train, "training_item_tab/time_desc"));
                 m_game.Close("Train");
-
-                m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
-                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")), 0.7f));
-                GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
-                Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
-                Assert.Equal("19", Text(pop, "need_lb"));   // the time left priced at the served speed-ups
-                m_game.Close("TroopTrainingPop");
-                m_game.Close("TrainTroops");
 
                 m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
                 Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")), 0.7f));
                 Assert.Equal("Troops are already training.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
                 m_game.Close("Error");
                 m_game.Close("TrainTroops");
+
+                m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
+                Assert.Empty(m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "10")), 0.7f));
+                GameObject pop = GameObject.Find("TroopTrainingPop_uiwindow");
+                Assert.Equal("The camp is busy training. Speed it up?", Text(pop, "recommend_desc"));
+                MsgManager.Broadcast(MsgHelper.Action("TroopTrainingPop", "action_speed_up_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 5f));
+                var speed_up = m_game.Requests("gem_speed_up", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal(id, speed_up["key0"]);
+                // the server drops the training sped up, and keeps the one the pop then starts
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_action_list").AsObject().Count == 1 && m_game.Server.GetTable("svr_action_list")[id] == null, 5f));
+                m_game.Close("TrainTroops");
+
+                // cancelling asks first; its confirm sends the training's action, which the server drops
+                m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
+                MsgManager.Broadcast(MsgHelper.Action("Train", "action_item_cancel_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
+                m_game.Close("Error");
+                Assert.Single(m_game.Requests("troop_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable())));
+                Assert.Empty(m_game.Server.GetTable("svr_action_list").AsObject());
+                m_game.Close("Train");
             }
             finally
             {

@@ -128,17 +128,25 @@ namespace Game.Tests
             System.Collections.Concurrent.ConcurrentQueue<string> log = new System.Collections.Concurrent.ConcurrentQueue<string>();
             System.Action<string> old = m_game.Server.Log;
             m_game.Server.Log = s => log.Enqueue(s);
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the upgrade started
             try
             {
                 m_game.Open("BuildingDetail", AtPos(2));
                 MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_upgrade_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => log.Any(s => s.StartsWith("request building_upgrade")), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 5f));
+                // the farm, opened again, shows its upgrade under way
+                m_game.Open("BuildingDetail", AtPos(2));
+                PlayerLoop.Run(1.5f);
+                Assert.True(Active("BuildingDetail_uiwindow/in_upgrading_status_root"));
+                Assert.StartsWith("00:03:5", Text("BuildingDetail_uiwindow/in_upgrading_status_root/span_time/time_desc"));   // of the 4 minutes the request gives
             }
             finally
             {
                 m_game.Server.Log = old;
                 m_game.Close("BuildingDetail");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
             }
         }
 
