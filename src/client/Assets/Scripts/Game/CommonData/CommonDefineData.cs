@@ -282,9 +282,9 @@ public enum ACTION_TYPE
     RESEARCH_UPGRADE = RESEARCH,
     TRAIN = TROOP_TRAIN,
     TRAIN_TROOP = TROOP_TRAIN,
-    AT_TRAIN_TROOP = TROOP_TRAIN,
+    AT_TRAIN_TROOP = HEAL,       // HospitalModel finds the healing under way by it
     FORGIFY_TROOP = CITY_WALL_TRAIN,
-    AC_HEAL = HEAL,
+    AC_HEAL = MainModel.ENUM_ACTION_RELATION.SELF,    // the hospital passes it to GetActionDetail as the relation: its own healing
     REFINE = EQUIP_UPGRADE,
     REPAIR = FORT_REPAIR,
     MARCH_RALLY = RALLY_WAR,
