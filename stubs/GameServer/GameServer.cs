@@ -373,7 +373,8 @@ namespace GameServerStandIn
         // "remove" deletes the picked elements (or the field named by the path); "add" appends the element (arrays and
         // objects filled in part by part) to the array the path names; "when" applies the rule only to requests with those
         // parameters (e.g. a chat send, cmd=1); "from" picks the elements in that table instead, and the table becomes a
-        // copy of them (of the first, when the table is no list: the player or alliance a request asks for).
+        // copy of them (of the first, when the table is no list: the player or alliance a request asks for); "has" applies
+        // the rule only when the table holds that path (the action a speed-up item is used on).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -425,6 +426,10 @@ namespace GameServerStandIn
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
             JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
+            if (rule["has"] != null && Walk(target, Fill((string)rule["has"], values), false) == null)
+            {
+                return;
+            }
             string path = rule["path"] != null ? Fill((string)rule["path"], values) : string.Empty;
             bool remove = rule["remove"] != null && (bool)rule["remove"];
             if (rule["find"] == null && remove)
@@ -502,8 +507,8 @@ namespace GameServerStandIn
                         }
                         else if (parent is JsonArray parent_arr && int.TryParse(field, out idx) && idx >= 0 && idx < parent_arr.Count)
                         {
-                            // an element of an array, by its index (e.g. "base/2", the city's name)
-                            parent_arr[idx] = FillValue(kv.Value, values);
+                            // an element of an array, by its index (e.g. "base/2", the city's name); {value} is its value now
+                            parent_arr[idx] = FillValue(kv.Value, new Dictionary<string, string>(values) { ["value"] = ValueText(parent_arr[idx]) });
                         }
                     }
                 }
