@@ -75,25 +75,39 @@ namespace Game.Tests
             return map;
         }
 
+        // The text of the label at a path when it is shown (active in the hierarchy), else null.
+        static string Shown(GameObject window, string path)
+        {
+            Transform t = Node(window, path);
+            return t != null && t.gameObject.activeInHierarchy ? Text(window, path) : null;
+        }
+
+        // The barracks' rows, each named after its troop; the pikeman's is locked (it needs the barracks at level 10).
+        // A tap on the swordsman's row opens TrainTroops on it.
         [Fact]
         public void TrainListsTheCampsTroopsWithTheirCountsAndLocks()
         {
             GameObject window = m_game.Open("Train", Param("building_pos", 28, "function_idx", 0));
             try
             {
-                Assert.Equal("Barracks", Text(window, "title_desc"));
+                Assert.Equal("Barracks", Shown(window, "title_desc"));
                 Transform root = Node(window, "train_list_root");
                 List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
-                Assert.Equal(new[] { "0#item", "4#item" }, items);
-                Assert.Equal("Swordsman", Text(window, "train_list_root/0#item/troop_name_desc"));
-                Assert.Equal("120", Text(window, "train_list_root/0#item/item_own_lb"));
-                Assert.NotNull(Node(window, "train_list_root/0#item/normal_status"));
-                // the pikeman needs the barracks at level 10
-                Assert.Equal("Pikeman", Text(window, "train_list_root/4#item/troop_name_desc"));
-                Assert.NotNull(Node(window, "train_list_root/4#item/lock_status"));
+                Assert.Equal(new[] { "0#train_list_item", "4#train_list_item" }, items);
+                Assert.Equal("Swordsman", Shown(window, "0#train_list_item/troop_name_desc"));
+                Assert.Equal("120", Shown(window, "0#train_list_item/item_own_lb"));
+                Assert.True(Node(window, "0#train_list_item/normal_status").gameObject.activeInHierarchy);
+                Assert.Equal("Pikeman", Shown(window, "4#train_list_item/troop_name_desc"));
+                Assert.True(Node(window, "4#train_list_item/lock_status").gameObject.activeInHierarchy);
+
+                Assert.True(UICamera.Click(Node(window, "0#train_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TrainTroops_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Swordsman", Shown(GameObject.Find("TrainTroops_uiwindow"), "info_root/item_name"));
             }
             finally
             {
+                m_game.Close("TrainTroops");
                 m_game.Close("Train");
             }
         }
@@ -200,23 +214,50 @@ namespace Game.Tests
             }
         }
 
-        // The wall: 10 rolling logs of 500 places, 6 wounded of 300.
+        // The wall: 10 rolling logs of 500 places, 6 wounded of 300. A tap on the logs' row opens CitywallTrain on them.
         [Fact]
         public void CitywallListsItsTrapsAndTheirPlaces()
         {
             GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0));
             try
             {
-                Assert.Equal("City Wall", Text(window, "title_desc"));
-                Assert.Equal("Rolling Logs", Text(window, "0#item/fort_name_desc"));
-                Assert.Equal("10", Text(window, "0#item/item_own_lb"));
-                Assert.Equal("Boiling Oil", Text(window, "1#item/fort_name_desc"));
-                List<string> places = Descendants(window.transform).Where(t => t.name == "desc").Select(t => Text(t.gameObject, "")).ToList();
-                Assert.Contains("10/500", places);
-                Assert.Contains("6/300", places);
+                Assert.Equal("City Wall", Shown(window, "title_desc"));
+                Assert.Equal("Rolling Logs", Shown(window, "0#heal_list_item/fort_name_desc"));
+                Assert.Equal("10", Shown(window, "0#heal_list_item/item_own_lb"));
+                Assert.Equal("Boiling Oil", Shown(window, "1#heal_list_item/fort_name_desc"));
+                Assert.Equal("10/500", Shown(window, "train_progress_bar_status/desc"));
+
+                Assert.True(UICamera.Click(Node(window, "0#heal_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTrain_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallTrain_uiwindow"), "item_name"));
             }
             finally
             {
+                m_game.Close("CitywallTrain");
+                m_game.Close("Citywall");
+            }
+        }
+
+        // The wall's repair page: the 6 wounded logs of 300 places; a tap on their row opens CitywallHeal on them.
+        [Fact]
+        public void CitywallRepairPageOpensTheRepairOfAWoundedTrap()
+        {
+            GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0, "citywall_status", 1));
+            try
+            {
+                Assert.Equal("Rolling Logs", Shown(window, "0#heal_list_item/fort_name_desc"));
+                Assert.Equal("6", Shown(window, "0#heal_list_item/item_own_lb"));
+                Assert.Equal("6/300", Shown(window, "heal_progress_bar_status/desc"));
+
+                Assert.True(UICamera.Click(Node(window, "0#heal_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallHeal_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallHeal_uiwindow"), "title_lb"));
+            }
+            finally
+            {
+                m_game.Close("CitywallHeal");
                 m_game.Close("Citywall");
             }
         }

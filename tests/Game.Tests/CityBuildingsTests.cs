@@ -319,18 +319,26 @@ namespace Game.Tests
             }
         }
 
+        // the buildable buildings' rows, named after their building; a tap on the farm's opens BuildingDetail to build it
         [Fact]
         public void CreateBuildingListsTheBuildableBuildings()
         {
             m_game.Open("CreateBuilding", AtPos(20));
             try
             {
-                string[] names = LabelTexts("CreateBuilding_uiwindow", "building_name_desc");
+                string[] names = Program.Labels("CreateBuilding_uiwindow").Where(l => l.name == "building_name_desc" && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market", "Academy" }, names);
                 Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
+
+                Transform farm = GameObject.Find("CreateBuilding_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "2#building_list_item");
+                Assert.True(UICamera.Click(farm.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Farm", Text("BuildingDetail_uiwindow/full_screen_window_frame/window_title_desc"));
             }
             finally
             {
+                m_game.Close("BuildingDetail");
                 m_game.Close("CreateBuilding");
             }
         }

@@ -219,6 +219,50 @@ namespace Game.Tests
             }
         }
 
+        // A knight's row in KnightHall opens KnightDetail: its name and level show (its upgrade status beside the page,
+        // not over it), and its upgrade button opens KnightExp on the knight
+        [Fact]
+        public void KnightDetailShowsTheKnightAndItsUpgradeButtonOpensKnightExp()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("knight_id", 0);
+            GameObject window = m_game.Open("KnightDetail", param);
+            try
+            {
+                Assert.Equal(new[] { "Sir Aldwin" }, Label("KnightDetail_uiwindow", "knight_name"));
+                Assert.Equal(new[] { "Lv.2" }, Label("KnightDetail_uiwindow", "knight_level"));
+                Assert.True(UICamera.Click(Child(window, "knight_upgrade_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightExp_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("KnightExp");
+                m_game.Close("KnightDetail");
+            }
+        }
+
+        // A free post's assign button in KnightHall opens KnightAssign: the unassigned knight's row shows; a tap on its
+        // check box and on the assign button sends knight_assign with the knight and the post (Foreman, 1)
+        [Fact]
+        public void KnightAssignListsTheFreeKnightsAndAssignsTheCheckedOne()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("pos_id", 1);
+            GameObject window = m_game.Open("KnightAssign", param);
+            try
+            {
+                Assert.Equal(new[] { "Sir Edric" }, Label("KnightAssign_uiwindow", "item_name_desc"));
+                Assert.True(UICamera.Click(Child(window, "3#items_list_item").transform.Find("item_check_box_btn").gameObject));
+                var assign = m_game.Requests("knight_assign", () => Assert.True(UICamera.Click(Child(window, "assign_btn")))).Single();
+                Assert.Equal("3", assign["key0"]);
+                Assert.Equal("1", assign["key1"]);
+            }
+            finally
+            {
+                m_game.Close("KnightAssign");
+            }
+        }
+
         // the texts of a window's active labels of that name
         static string[] Label(string window, string name)
         {

@@ -190,27 +190,32 @@ namespace Game.Tests
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
-                Assert.Equal(new[] { "4" }, ChangeAvatar("3#4#item"));
+                Assert.Equal(new[] { "4" }, ChangeAvatar("3#4#player_avatar_change_list_item"));
                 Assert.Equal(4L, (long)m_game.Server.GetTable("svr_player")["avatar"]);
                 Assert.True(PlayerLoop.RunUntil(() => PlayerModel.GetSelfPlayerDetail().m_player_icon_id == 4, 10f));
             }
             finally
             {
-                ChangeAvatar("0#1#item");
+                ChangeAvatar("0#1#player_avatar_change_list_item");
                 m_game.Close("PlayerAvatarChange");
                 m_game.Close("Lord");
             }
         }
 
-        // opens the icon list from the Lord's icon, picks an icon ("<index>#<icon id>#item") and uses the change item
+        // opens the icon list from the Lord's icon, taps an icon's row ("<index>#<icon id>#player_avatar_change_list_item",
+        // shown selected then) and uses the change item
         string[] ChangeAvatar(string icon)
         {
             MsgManager.Broadcast(MsgHelper.Action("Lord", "action_player_icon_btn"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerAvatarChange_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
             // the served range of player icons: 1 to 6
-            Assert.Equal(6, GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>(true).Count(t => t.name.EndsWith("#item")));
-            MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action__d__d_player_avatar_change_list_item"), new Hashtable { { "button", new GameObject(icon).transform } });
+            Transform[] rows = GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("#player_avatar_change_list_item")).ToArray();
+            Assert.Equal(6, rows.Length);
+            Transform row = rows.Single(t => t.name == icon);
+            Assert.True(UICamera.Click(row.gameObject));
+            PlayerLoop.RunFrames(5);
+            Assert.True(row.Find("selected_tab").gameObject.activeInHierarchy);
             return m_game.Requests("player_avatar_change", () => MsgManager.Broadcast(MsgHelper.Action("PlayerAvatarChange", "action_use_btn"), new Hashtable())).Select(r => r["key0"]).ToArray();
         }
 

@@ -65,7 +65,7 @@ namespace Game.Tests
 
         List<Transform> MoreItems()
         {
-            Transform root = GameObject.Find("More_uiwindow").transform.Find("item_list_root");
+            Transform root = GameObject.Find("More_uiwindow").transform.Find("more_page/item_dyn_list_panel/item_list_root");
             List<Transform> items = new List<Transform>();
             foreach (Transform t in root)
             {
@@ -114,8 +114,10 @@ namespace Game.Tests
         public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
         {
             OpenMore();
+            // the entries are rows "<index>#item": a tap on Settings' reaches action__d_item
             Transform settings = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Settings");
-            Tap("More", settings);
+            Assert.True(settings.Find("item_desc").gameObject.activeInHierarchy);
+            Assert.True(UICamera.Click(settings.gameObject));
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Setting_uiwindow"), 10f));

@@ -240,8 +240,8 @@ namespace Game.Tests
             }
         }
 
-        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); picking a bag sends trial_lucky_bag_normal
-        // and the picked bag shows the first served reward
+        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); a tap on a bag sends trial_lucky_bag_normal,
+        // the tapped bag shows the first served reward and another bag the second
         [Fact]
         public void SmallLuckyBagOpensAPickedBag()
         {
@@ -249,29 +249,32 @@ namespace Game.Tests
             Hashtable open = new Hashtable();
             open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
             GameObject window = m_game.Open("SmallLuckyBag", open);
-            GameObject bag = null;
             try
             {
                 Assert.NotNull(window);
                 Assert.Equal("Small Lucky Bag", Child(window, "title_desc").GetComponent<UILabel>().text);
                 int before = m_game.Server.Requests.Count;
-                bag = new GameObject(Util.AddParam(1) + "reward_item");
-                bag.transform.SetParent(window.transform);
-                Hashtable param = new Hashtable();
-                param.Add("button", bag.transform);
-                MsgManager.Broadcast(MsgHelper.Action("SmallLuckyBag", "action_can_collect_btn"), param);
+                Assert.True(UICamera.Click(Child(Child(window, Util.AddParam(1) + "reward_item"), "can_collect_btn")));
                 Assert.True(Sent(m_game, before, "trial_lucky_bag_normal"));
-                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("SmallLuckyBag_uiwindow").Any(l => l.name == "desc" && l.text == "5*Gems"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(Child(window, Util.AddParam(1) + "reward_item"), "desc") == "5*Gems", 10f));
+                Assert.Equal("1000*Gold", Shown(Child(window, Util.AddParam(0) + "reward_item"), "desc"));
             }
             finally
             {
                 m_game.Close("SmallLuckyBag");
-                Object.Destroy(bag);
             }
         }
 
+        // the text of a label under a part when it is shown (active in the hierarchy), else null
+        static string Shown(GameObject root, string name)
+        {
+            GameObject label = Child(root, name);
+            return label != null && label.activeInHierarchy ? label.GetComponent<UILabel>().text : null;
+        }
+
         // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
-        // lucky-gems bag (the second of the three served)
+        // lucky-gems bag (the second of the three served); a tap on a bag opens it (trial_lucky_bag_rage 2) and shows
+        // the lucky gems in it
         [Fact]
         public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
         {
@@ -287,6 +290,11 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 Assert.True(window.activeSelf);
+                GameObject bag = Child(window, Util.AddParam(3) + "reward_item");
+                Assert.Null(Shown(bag, "reward_info"));
+                var rage = m_game.Requests("trial_lucky_bag_rage", () => Assert.True(UICamera.Click(Child(bag, "uncollect_img")))).Single();
+                Assert.Equal("2", rage["key0"]);
+                Assert.Equal("* 50", Shown(bag, "reward_info"));
             }
             finally
             {

@@ -381,14 +381,13 @@ namespace Game.Tests
             Assert.Contains("North Province of Kingdom of Aldmere", texts);
             Assert.Contains("South Province of Kingdom of Aldmere", texts);
             Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
-            System.Collections.Hashtable pick = new System.Collections.Hashtable();
-            pick.Add("button", south);
-            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_" + south.name), pick);
+            Assert.True(south.Find("unselect_status").gameObject.activeInHierarchy);
+            Assert.True(UICamera.Click(south.gameObject));
             PlayerLoop.RunFrames(5);
-            Assert.True(south.Find("select_status").gameObject.activeSelf);
+            Assert.True(south.Find("select_status").gameObject.activeInHierarchy);
             int prepared = CountRequests("move_city_prepare_new", null);
             int moved = CountRequests("move_city_new", null);
-            MsgManager.Broadcast(MsgHelper.Action("ItemDimensionDoor", "action_submit_btn"), new System.Collections.Hashtable());
+            Assert.True(UICamera.Click(ListItem("ItemDimensionDoor_uiwindow", "submit_btn").gameObject));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
             Assert.Equal("Move your city to a random place in the chosen province?", Label("PromptInfo_uiwindow", "info_desc"));
             MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable());

@@ -64,6 +64,29 @@ namespace Game.Tests
             return GameObject.Find(path).GetComponent<UILabel>().text;
         }
 
+        // Main's coordinate button opens CoordJump on the city's place (125, 251 in kingdom 1), the jump button beside
+        // the coordinates; a tap on it (its page's form sends the coordinates) opens the world map there
+        [Fact]
+        public void CoordJumpShowsTheCitysPlaceAndItsJumpButtonOpensTheMapThere()
+        {
+            m_game.Open("CoordJump");
+            try
+            {
+                GameObject x = GameObject.Find("CoordJump_uiwindow/kindom_map_page/kindom_x_input/kindom_x_desc");
+                Assert.True(x.activeInHierarchy);
+                Assert.Equal("125", x.GetComponent<UILabel>().text);
+                Assert.Equal("251", Text("CoordJump_uiwindow/kindom_map_page/kindom_y_input/kindom_y_desc"));
+                GameObject jump = GameObject.Find("CoordJump_uiwindow/kindom_map_page/btn_root/kindom_jump_btn");
+                Assert.NotEmpty(m_game.Requests("map_get", () => Assert.True(UICamera.Click(jump)), 5f));
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            }
+            finally
+            {
+                m_game.Close("CoordJump");
+                BackToTheCity();
+            }
+        }
+
         [Fact]
         public void TheWorldButtonShowsTheServedTilesAndATapOpensTheTile()
         {
