@@ -485,7 +485,15 @@ namespace Game.Tests
                 Assert.NotNull(window);
                 GameObject recommend = Child(window, "recommend_task_list_item");
                 Assert.True(recommend.activeSelf);
-                Assert.Equal("Train your army", Child(recommend, "name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Train your army", Shown(recommend, "name_desc"));
+                Assert.True(Child(recommend, "finish_status").activeInHierarchy);
+                // the other tasks are rows "<task id>#task_list_item", their status beside their texts; one not done
+                // and with no guide takes no tap
+                GameObject farm = Child(window, Util.AddParam(1) + "task_list_item");
+                Assert.Equal("Grow your farms", Shown(farm, "name_desc"));
+                Assert.Equal("1/3", Shown(farm, "progress_desc"));
+                Assert.True(Child(farm, "warning_status").activeInHierarchy);
+                Assert.False(UICamera.Click(farm));
             }
             finally
             {
