@@ -148,8 +148,9 @@ namespace Game.Tests
             m_game.Open("Mail");
             try
             {
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "5001#0#mail_list_item") } });
+                // the rows "<index>#<mail id>#<display type>#mail_list_item", their texts shown; a tap reaches the row action
+                Assert.True(Item("Mail_uiwindow", "5001#0#mail_list_item").Find("content_lb").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5001#0#mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
@@ -158,11 +159,16 @@ namespace Game.Tests
                 Assert.Equal("others_status_root", AllLabels("MailDetail_uiwindow").First(l => l.name == "msg_desc").transform.parent.name);
                 m_game.Close("MailDetail");
 
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "5002#3#mail_list_item") } });
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5002#3#mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                // its rows "<index>#<mail id>#mail_list_item": a tap opens the mail
+                Transform system = Item("MailListInfo_uiwindow", "5002#mail_list_item");
+                Assert.True(system.Find("date_lb").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(system.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                m_game.Close("MailDetail");
                 m_game.Close("MailListInfo");
             }
             finally
