@@ -178,12 +178,19 @@ namespace Game.Tests
                 Transform root = Node(window, "heal_list_root");
                 List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
                 Assert.Equal(new[] { "0#troop_list_item", "2#troop_list_item" }, items);
-                Assert.Equal("Swordsman", Text(window, "0#troop_list_item/troop_name_desc"));
-                Assert.Equal("30", Text(window, "0#troop_list_item/item_own_lb"));
-                Assert.Equal("12", Text(window, "2#troop_list_item/item_own_lb"));
+                Assert.Equal("Swordsman", Shown(window, "0#troop_list_item/troop_name_desc"));
+                Assert.Equal("30", Shown(window, "0#troop_list_item/item_own_lb"));
+                Assert.Equal("12", Shown(window, "2#troop_list_item/item_own_lb"));
+
+                // a tap on the swordsmen's row opens their healing
+                Assert.True(UICamera.Click(Node(window, "0#troop_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HospitalHeal_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Swordsman", Shown(GameObject.Find("HospitalHeal_uiwindow"), "top_info/title_lb"));
             }
             finally
             {
+                m_game.Close("HospitalHeal");
                 m_game.Close("Hospital");
             }
         }
@@ -488,8 +495,8 @@ namespace Game.Tests
             GameObject window = m_game.Open("TotalTroop", Param("troop_brief_list", troops));
             try
             {
-                List<string> names = Descendants(window.transform).Where(t => t.name == "troop_name_desc").Select(t => Text(t.gameObject, "")).ToList();
-                List<string> counts = Descendants(window.transform).Where(t => t.name == "item_own_lb").Select(t => Text(t.gameObject, "")).ToList();
+                List<string> names = Descendants(window.transform).Where(t => t.name == "troop_name_desc" && t.gameObject.activeInHierarchy).Select(t => Text(t.gameObject, "")).ToList();
+                List<string> counts = Descendants(window.transform).Where(t => t.name == "item_own_lb" && t.gameObject.activeInHierarchy).Select(t => Text(t.gameObject, "")).ToList();
                 Assert.Equal(new[] { "Pikeman", "Swordsman", "Archer", "Rider" }, names);
                 Assert.Equal(new[] { "3", "20", "10", "5" }, counts);
             }
