@@ -482,9 +482,9 @@ namespace Game.Tests
             GameObject recommend = m_game.Open("AllianceRecommend", new Hashtable());
             try
             {
-                Hashtable tap = new Hashtable();
-                tap.Add("button", Child(recommend, Util.AddParam(3002) + "alliance_recommend_item").transform);
-                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action__d_alliance_recommend_item"), tap);
+                GameObject silver_oaks = Child(recommend, Util.AddParam(3002) + "alliance_recommend_item");
+                Assert.True(Child(silver_oaks, "alliance_name_desc").activeInHierarchy);
+                Assert.True(UICamera.Click(silver_oaks));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));

@@ -284,8 +284,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(new[] { "0#7001#0#report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
                 Assert.Equal("Battle Report", ItemLabel("Mail_uiwindow", "7001#0#report_list_item", "title_lb"));
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_report_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "7001#0#report_list_item") } });
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "7001#0#report_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 // the won attack: its title, the sides' names and the plunder, as ReportModel read them from the served report
