@@ -440,9 +440,8 @@ namespace Game.Tests
             Transform row = null;
             Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(3001) + Util.AddParam(0) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
             Assert.Equal("Gathering Speed", row.Find("name_desc").GetComponent<UILabel>().text);
-            System.Collections.Hashtable click = new System.Collections.Hashtable();
-            click.Add("button", row);
-            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_" + row.name), click);
+            Assert.True(row.Find("name_desc").gameObject.activeInHierarchy);
+            Assert.True(UICamera.Click(row.gameObject));
             Transform item = null;
             Assert.True(PlayerLoop.RunUntil(() => (item = ListItem("Buff_uiwindow", Util.AddParam(3003) + "buff_items_list_item")) != null, 10f));
             Assert.Equal("Gathering Speed", Label("Buff_uiwindow", "buff_detail_page_title"));
