@@ -523,9 +523,9 @@ namespace Game.Tests
 
         void TapPosition(GameObject window, int pos)
         {
-            Hashtable tap = new Hashtable();
-            tap.Add("button", Child(window, Util.AddParam(pos) + "pos_item").transform);
-            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action__d_pos_item"), tap);
+            GameObject item = Child(window, Util.AddParam(pos) + "pos_item");
+            Assert.True(UICamera.Click(item));
+            Assert.True(Child(item, "select_sp").activeInHierarchy);
             MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_assign_btn"), new Hashtable());
         }
 
@@ -632,13 +632,14 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
                 GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
-                List<Transform> flags = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => Util.GetParamList(t.name).Count == 2 && t.parent != null && !t.parent.name.Contains("#")).ToList();
+                List<Transform> flags = window.GetComponentsInChildren<Transform>()
+                    .Where(t => t.name.EndsWith("#flag_change_list_item")).ToList();
                 Assert.Equal(12, flags.Count);
 
-                Hashtable tap = new Hashtable();
-                tap.Add("button", flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7))));
-                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action__d__d_flag_change_list_item"), tap);
+                Transform seventh = flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7)));
+                Assert.True(UICamera.Click(seventh.gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(seventh.Find("select_flag_tab").gameObject.activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action_buy_use_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_flag_id == 7, 10f));
             }
