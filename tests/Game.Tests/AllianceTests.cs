@@ -240,7 +240,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
                 List<Transform> items = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name.EndsWith("alliance_language_item")).ToList();
+                    .Where(t => t.name.EndsWith("#alliance_language_item")).ToList();
                 // the list makes the items its panel shows, in the languages' order
                 string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
                 Assert.True(items.Count >= 3);
@@ -251,9 +251,8 @@ namespace Game.Tests
                 }
 
                 Transform item = items.First(t => t.name.StartsWith(Util.AddParam(2)));
-                Hashtable click = new Hashtable();
-                click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
-                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
+                Assert.True(UICamera.Click(item.Find("item_click_btn").gameObject));
+                Assert.True(item.Find("selected_bg").gameObject.activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
                 PlayerLoop.RunFrames(5);

@@ -110,6 +110,31 @@ namespace Game.Tests
             }
         }
 
+        // Setting's change button opens SettingSelectLanguage on the offered languages, the player's marked; a tap on
+        // another language's row marks it instead
+        [Fact]
+        public void SettingSelectLanguageMarksTheTappedLanguage()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("callback", MsgHelper.Action("Setting", "action_open"));
+            param.Add("callback_param", new Hashtable());
+            GameObject window = m_game.Open("SettingSelectLanguage", param);
+            try
+            {
+                Transform[] rows = window.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("#language_item")).ToArray();
+                Assert.Equal("English", rows[0].Find("language_lb").GetComponent<UILabel>().text);
+                Assert.True(rows[0].Find("selected_bg").gameObject.activeInHierarchy);
+                Transform deutsch = rows.Single(t => t.Find("language_lb").GetComponent<UILabel>().text == "Deutsch");
+                Assert.True(UICamera.Click(deutsch.gameObject));
+                Assert.True(deutsch.Find("selected_bg").gameObject.activeInHierarchy);
+                Assert.False(rows[0].Find("selected_bg").gameObject.activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("SettingSelectLanguage");
+            }
+        }
+
         [Fact]
         public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
         {

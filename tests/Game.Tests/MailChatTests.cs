@@ -145,6 +145,8 @@ namespace Game.Tests
         [Fact]
         public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
         {
+            // opening a mail marks it read on the server: the mails are put back afterwards
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
             m_game.Open("Mail");
             try
             {
@@ -174,6 +176,11 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_total_list", saved);
+                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
+                int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
+                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
+                PlayerLoop.Run(1f);
             }
         }
 
