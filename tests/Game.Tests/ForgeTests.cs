@@ -143,7 +143,10 @@ namespace Game.Tests
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
             Assert.Equal("Armour", Label("ForgeScrollsStore", "name_desc"));
-            Assert.True(Opens("ForgeScrollsStore", "action__d_series_list_item", Button("4001#series_list_item"), "ForgeScrollsDesign"));
+            // the series are rows "<series id>#series_list_item": a tap opens the series' designs
+            Transform armour = GameObject.Find("ForgeScrollsStore_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4001#series_list_item");
+            Assert.True(UICamera.Click(armour.gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
             // buying the plate's scroll costs its served 80 gems
@@ -242,7 +245,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeHeroInlaySelectCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
-                MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action__d_crystal_list_item"), new Hashtable { { "button", Button("4021#crystal_list_item") } });
+                Transform crystal = GameObject.Find("ForgeHeroInlaySelectCrystal_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4021#crystal_list_item");
+                Assert.True(UICamera.Click(crystal.gameObject));
+                Assert.True(crystal.Find("tab_selected_bg").gameObject.activeInHierarchy);
                 var sent = m_game.Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
