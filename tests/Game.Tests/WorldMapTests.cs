@@ -598,8 +598,8 @@ namespace Game.Tests
 
                 int sent = m_game.Server.Requests.Count;
                 Transform item = labels.First(l => l.name == "source_desc").transform.parent.parent;
-                Assert.Equal("0#9801#item", item.name);
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action__d__d_attack_list_item"), new Hashtable { { "button", item } });
+                Assert.Equal("0#9801#attack_list_item", item.name);
+                Assert.True(UICamera.Click(item.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
                 PlayerLoop.RunFrames(10);
                 Dictionary<string, string> detail = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_war_info");
