@@ -208,7 +208,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
                 List<Transform> items = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name.EndsWith("alliance_language_item")).ToList();
+                    .Where(t => t.name.EndsWith("#alliance_language_item")).ToList();
                 // the list makes the items its panel shows, in the languages' order
                 string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
                 Assert.True(items.Count >= 3);
@@ -219,9 +219,8 @@ namespace Game.Tests
                 }
 
                 Transform item = items.First(t => t.name.StartsWith(Util.AddParam(2)));
-                Hashtable click = new Hashtable();
-                click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
-                MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
+                Assert.True(UICamera.Click(item.Find("item_click_btn").gameObject));
+                Assert.True(item.Find("selected_bg").gameObject.activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
                 PlayerLoop.RunFrames(5);
@@ -450,9 +449,9 @@ namespace Game.Tests
             GameObject recommend = m_game.Open("AllianceRecommend", new Hashtable());
             try
             {
-                Hashtable tap = new Hashtable();
-                tap.Add("button", Child(recommend, Util.AddParam(3002) + "alliance_recommend_item").transform);
-                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action__d_alliance_recommend_item"), tap);
+                GameObject silver_oaks = Child(recommend, Util.AddParam(3002) + "alliance_recommend_item");
+                Assert.True(Child(silver_oaks, "alliance_name_desc").activeInHierarchy);
+                Assert.True(UICamera.Click(silver_oaks));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
@@ -513,9 +512,9 @@ namespace Game.Tests
 
         void TapPosition(GameObject window, int pos)
         {
-            Hashtable tap = new Hashtable();
-            tap.Add("button", Child(window, Util.AddParam(pos) + "pos_item").transform);
-            MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action__d_pos_item"), tap);
+            GameObject item = Child(window, Util.AddParam(pos) + "pos_item");
+            Assert.True(UICamera.Click(item));
+            Assert.True(Child(item, "select_sp").activeInHierarchy);
             MsgManager.Broadcast(MsgHelper.Action("AllianceManagePosition", "action_assign_btn"), new Hashtable());
         }
 
@@ -626,13 +625,14 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
                 GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
-                List<Transform> flags = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => Util.GetParamList(t.name).Count == 2 && t.parent != null && !t.parent.name.Contains("#")).ToList();
+                List<Transform> flags = window.GetComponentsInChildren<Transform>()
+                    .Where(t => t.name.EndsWith("#flag_change_list_item")).ToList();
                 Assert.Equal(12, flags.Count);
 
-                Hashtable tap = new Hashtable();
-                tap.Add("button", flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7))));
-                MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action__d__d_flag_change_list_item"), tap);
+                Transform seventh = flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7)));
+                Assert.True(UICamera.Click(seventh.gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(seventh.Find("select_flag_tab").gameObject.activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceChangeFlag", "action_buy_use_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetSelfAlliance().m_flag_id == 7, 10f));
             }

@@ -65,7 +65,7 @@ namespace Game.Tests
 
         List<Transform> MoreItems()
         {
-            Transform root = GameObject.Find("More_uiwindow").transform.Find("item_list_root");
+            Transform root = GameObject.Find("More_uiwindow").transform.Find("more_page/item_dyn_list_panel/item_list_root");
             List<Transform> items = new List<Transform>();
             foreach (Transform t in root)
             {
@@ -132,12 +132,39 @@ namespace Game.Tests
             }
         }
 
+        // Setting's change button opens SettingSelectLanguage on the offered languages, the player's marked; a tap on
+        // another language's row marks it instead
+        [Fact]
+        public void SettingSelectLanguageMarksTheTappedLanguage()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("callback", MsgHelper.Action("Setting", "action_open"));
+            param.Add("callback_param", new Hashtable());
+            GameObject window = m_game.Open("SettingSelectLanguage", param);
+            try
+            {
+                Transform[] rows = window.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("#language_item")).ToArray();
+                Assert.Equal("English", rows[0].Find("language_lb").GetComponent<UILabel>().text);
+                Assert.True(rows[0].Find("selected_bg").gameObject.activeInHierarchy);
+                Transform deutsch = rows.Single(t => t.Find("language_lb").GetComponent<UILabel>().text == "Deutsch");
+                Assert.True(UICamera.Click(deutsch.gameObject));
+                Assert.True(deutsch.Find("selected_bg").gameObject.activeInHierarchy);
+                Assert.False(rows[0].Find("selected_bg").gameObject.activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("SettingSelectLanguage");
+            }
+        }
+
         [Fact]
         public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
         {
             OpenMore();
+            // the entries are rows "<index>#item": a tap on Settings' reaches action__d_item
             Transform settings = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Settings");
-            Tap("More", settings);
+            Assert.True(settings.Find("item_desc").gameObject.activeInHierarchy);
+            Assert.True(UICamera.Click(settings.gameObject));
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Setting_uiwindow"), 10f));

@@ -145,11 +145,14 @@ namespace Game.Tests
         [Fact]
         public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
         {
+            // opening a mail marks it read on the server: the mails are put back afterwards
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
             m_game.Open("Mail");
             try
             {
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "5001#0#mail_list_item") } });
+                // the rows "<index>#<mail id>#<display type>#mail_list_item", their texts shown; a tap reaches the row action
+                Assert.True(Item("Mail_uiwindow", "5001#0#mail_list_item").Find("content_lb").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5001#0#mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
@@ -160,16 +163,26 @@ namespace Game.Tests
                 Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
                 m_game.Close("MailDetail");
 
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "5002#3#mail_list_item") } });
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5002#3#mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                // its rows "<index>#<mail id>#mail_list_item": a tap opens the mail
+                Transform system = Item("MailListInfo_uiwindow", "5002#mail_list_item");
+                Assert.True(system.Find("date_lb").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(system.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                m_game.Close("MailDetail");
                 m_game.Close("MailListInfo");
             }
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_total_list", saved);
+                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
+                int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
+                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
+                PlayerLoop.Run(1f);
             }
         }
 
@@ -280,8 +293,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(new[] { "0#7001#0#report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
                 Assert.Equal("Battle Report", ItemLabel("Mail_uiwindow", "7001#0#report_list_item", "title_lb"));
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_report_list_item"),
-                    new Hashtable { { "button", Item("Mail_uiwindow", "7001#0#report_list_item") } });
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "7001#0#report_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 // the won attack: its title, the sides' names and the plunder, as ReportModel read them from the served report

@@ -248,8 +248,8 @@ namespace Game.Tests
             }
         }
 
-        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); picking a bag sends trial_lucky_bag_normal
-        // and the picked bag shows the first served reward
+        // DragonTrial's lucky bag icon opens SmallLuckyBag (common status); a tap on a bag sends trial_lucky_bag_normal,
+        // the tapped bag shows the first served reward and another bag the second
         [Fact]
         public void SmallLuckyBagOpensAPickedBag()
         {
@@ -257,29 +257,32 @@ namespace Game.Tests
             Hashtable open = new Hashtable();
             open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
             GameObject window = m_game.Open("SmallLuckyBag", open);
-            GameObject bag = null;
             try
             {
                 Assert.NotNull(window);
                 Assert.Equal("Small Lucky Bag", Child(window, "title_desc").GetComponent<UILabel>().text);
                 int before = m_game.Server.Requests.Count;
-                bag = new GameObject(Util.AddParam(1) + "reward_item");
-                bag.transform.SetParent(window.transform);
-                Hashtable param = new Hashtable();
-                param.Add("button", bag.transform);
-                MsgManager.Broadcast(MsgHelper.Action("SmallLuckyBag", "action_can_collect_btn"), param);
+                Assert.True(UICamera.Click(Child(Child(window, Util.AddParam(1) + "reward_item"), "can_collect_btn")));
                 Assert.True(Sent(m_game, before, "trial_lucky_bag_normal"));
-                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("SmallLuckyBag_uiwindow").Any(l => l.name == "desc" && l.text == "5*Gems"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(Child(window, Util.AddParam(1) + "reward_item"), "desc") == "5*Gems", 10f));
+                Assert.Equal("1000*Gold", Shown(Child(window, Util.AddParam(0) + "reward_item"), "desc"));
             }
             finally
             {
                 m_game.Close("SmallLuckyBag");
-                Object.Destroy(bag);
             }
         }
 
+        // the text of a label under a part when it is shown (active in the hierarchy), else null
+        static string Shown(GameObject root, string name)
+        {
+            GameObject label = Child(root, name);
+            return label != null && label.activeInHierarchy ? label.GetComponent<UILabel>().text : null;
+        }
+
         // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
-        // lucky-gems bag (the second of the three served)
+        // lucky-gems bag (the second of the three served); a tap on a bag opens it (trial_lucky_bag_rage 2) and shows
+        // the lucky gems in it
         [Fact]
         public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
         {
@@ -295,6 +298,11 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 Assert.True(window.activeSelf);
+                GameObject bag = Child(window, Util.AddParam(3) + "reward_item");
+                Assert.Null(Shown(bag, "reward_info"));
+                var rage = m_game.Requests("trial_lucky_bag_rage", () => Assert.True(UICamera.Click(Child(bag, "uncollect_img")))).Single();
+                Assert.Equal("2", rage["key0"]);
+                Assert.Equal("* 50", Shown(bag, "reward_info"));
             }
             finally
             {
@@ -521,7 +529,15 @@ namespace Game.Tests
                 Assert.NotNull(window);
                 GameObject recommend = Child(window, "recommend_task_list_item");
                 Assert.True(recommend.activeSelf);
-                Assert.Equal("Train your army", Child(recommend, "name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("Train your army", Shown(recommend, "name_desc"));
+                Assert.True(Child(recommend, "finish_status").activeInHierarchy);
+                // the other tasks are rows "<task id>#task_list_item", their status beside their texts; one not done
+                // and with no guide takes no tap
+                GameObject farm = Child(window, Util.AddParam(1) + "task_list_item");
+                Assert.Equal("Grow your farms", Shown(farm, "name_desc"));
+                Assert.Equal("1/3", Shown(farm, "progress_desc"));
+                Assert.True(Child(farm, "warning_status").activeInHierarchy);
+                Assert.False(UICamera.Click(farm));
             }
             finally
             {

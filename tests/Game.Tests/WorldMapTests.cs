@@ -64,6 +64,29 @@ namespace Game.Tests
             return GameObject.Find(path).GetComponent<UILabel>().text;
         }
 
+        // Main's coordinate button opens CoordJump on the city's place (125, 251 in kingdom 1), the jump button beside
+        // the coordinates; a tap on it (its page's form sends the coordinates) opens the world map there
+        [Fact]
+        public void CoordJumpShowsTheCitysPlaceAndItsJumpButtonOpensTheMapThere()
+        {
+            m_game.Open("CoordJump");
+            try
+            {
+                GameObject x = GameObject.Find("CoordJump_uiwindow/kindom_map_page/kindom_x_input/kindom_x_desc");
+                Assert.True(x.activeInHierarchy);
+                Assert.Equal("125", x.GetComponent<UILabel>().text);
+                Assert.Equal("251", Text("CoordJump_uiwindow/kindom_map_page/kindom_y_input/kindom_y_desc"));
+                GameObject jump = GameObject.Find("CoordJump_uiwindow/kindom_map_page/btn_root/kindom_jump_btn");
+                Assert.NotEmpty(m_game.Requests("map_get", () => Assert.True(UICamera.Click(jump)), 5f));
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            }
+            finally
+            {
+                m_game.Close("CoordJump");
+                BackToTheCity();
+            }
+        }
+
         [Fact]
         public void TheWorldButtonShowsTheServedTilesAndATapOpensTheTile()
         {
@@ -575,8 +598,8 @@ namespace Game.Tests
 
                 int sent = m_game.Server.Requests.Count;
                 Transform item = labels.First(l => l.name == "source_desc").transform.parent.parent;
-                Assert.Equal("0#9801#item", item.name);
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action__d__d_attack_list_item"), new Hashtable { { "button", item } });
+                Assert.Equal("0#9801#attack_list_item", item.name);
+                Assert.True(UICamera.Click(item.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
                 PlayerLoop.RunFrames(10);
                 Dictionary<string, string> detail = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_war_info");
