@@ -257,21 +257,27 @@ namespace Game.Tests
             }
         }
 
-        // The world map's reinforce button opens Consulate on its page: the embassy (position 35) holds no allied troops, of 20,000 (buff 199).
+        // The world map's reinforce button opens Consulate on its page: the embassy (position 35) holds Bertram's 80 troops
+        // (svr_p_action_list, stationed), of 20,000 (buff 199); its all troops button sums them up in TotalTroop.
         [Fact]
-        public void ConsulateShowsTheEmbassysRoomForAllies()
+        public void ConsulateShowsTheEmbassysReinforcementsAndTheirTroops()
         {
             Hashtable param = new Hashtable();
             param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
             try
             {
                 m_game.Open("Consulate", param);
-                Assert.True(PlayerLoop.RunUntil(() => Label("Consulate_uiwindow", "no_desc") == "No allied troops are stationed here.", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Consulate_uiwindow", "lb").Contains("Allied troops: 80/20000"), 10f));
                 Assert.Equal("Embassy", Label("Consulate_uiwindow", "title_desc"));
-                Assert.Equal(new[] { "Allied troops: 0/20000" }, Labels("Consulate_uiwindow", "lb").Distinct().ToArray());
+                MsgManager.Broadcast(MsgHelper.Action("Consulate", "action_all_troop_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TotalTroop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Swordsman", "Archer" }, Labels("TotalTroop_uiwindow", "troop_name_desc"));
+                Assert.Equal(new[] { "50", "30" }, Labels("TotalTroop_uiwindow", "item_own_lb"));
             }
             finally
             {
+                m_game.Close("TotalTroop");
                 m_game.Close("Consulate");
             }
         }

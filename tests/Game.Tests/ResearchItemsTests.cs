@@ -378,6 +378,7 @@ namespace Game.Tests
             param.Add("callback_param", cparam);
             Assert.NotNull(m_game.Open("ItemDimensionDoor", param));
             string[] texts = Program.Labels("ItemDimensionDoor_uiwindow").Select(l => l.text).ToArray();
+            Assert.Equal("Dimension Door", Label("ItemDimensionDoor_uiwindow", "title_desc"));
             Assert.Contains("North Province of Kingdom of Aldmere", texts);
             Assert.Contains("South Province of Kingdom of Aldmere", texts);
             Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
@@ -398,8 +399,8 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
         }
 
-        // The map tile's move button opens Itemlocationshift (move item 1, the tile's coordinates): it shows where the city
-        // stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
+        // The map tile's move button opens Itemlocationshift (move item 1, the Teleport, the tile's coordinates): it shows where
+        // the city stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
         // price); coordinates off the map are refused with their error and nothing is sent.
         [Fact]
         public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
@@ -415,7 +416,8 @@ namespace Game.Tests
             Coord city = CityModel.GetCurrCoord();
             Assert.Equal(new Coord(125, 251), city);
             Assert.Equal("Kingdom #" + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
-            Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
+            Assert.Equal("Teleport", Label("Itemlocationshift_uiwindow", "title_desc"));
+            Assert.Equal("2,000", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
             Transform button = window.transform.Find("bottom/submit_root/submit_buy_use_status/btn_root/buy_submit_btn");
             Transform root = button.parent.parent.parent.parent.parent;
             root.Find("cordinate/k_root/k_input/input_desc").GetComponent<UILabel>().text = svr_id.ToString();

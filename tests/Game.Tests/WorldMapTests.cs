@@ -80,6 +80,7 @@ namespace Game.Tests
                 Assert.Equal("Aldric", Text(page + "player_name_desc"));
                 Assert.Equal("Lv.12 Aldric's Keep", Text(page + "city_name_desc"));
                 Assert.Equal("K:1 X:125 Y:251", Text(page + "city_location_desc"));
+                Assert.Equal("Power: 48,250", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "force_num_desc" && l.gameObject.activeInHierarchy).text);
             }
             finally
             {
@@ -87,33 +88,18 @@ namespace Game.Tests
             }
         }
 
-        // Another lord's city: its tile's attack button opens MarchSelect (with no War Hall it says so first); the march
-        // of the chosen troops goes to the server with the march time the distance and the slowest troop give, and the
-        // server's answer shows it on the map as an arrow to the target
+        // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
+        // march); the march of the chosen troops goes to the server with the march time the distance and the slowest
+        // troop give, and the server's answer shows it on the map as an arrow to the target
         [Fact]
         public void AMarchFromMarchSelectReachesTheServerAndShowsOnTheMap()
         {
-            JsonNode city = m_game.Server.GetTable("svr_city_list");
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 OpenWorldMap();
                 Tap("127,251");
                 Assert.Equal("Bertram", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
-                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal("Build a War Hall first.", Text("Error_uiwindow/normal_desc"));
-                Assert.False(Program.IsOpen("MarchSelect_uiwindow"));
-                m_game.Close("Error");
-
-                // a War Hall (building function 6) in the city, brought by the map's next answer
-                BackToTheCity();
-                JsonNode with_hall = city.DeepClone();
-                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
-                m_game.Server.PutTable("svr_city_list", with_hall);
-                OpenWorldMap();
-                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) == 1, 10f));
-                Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -147,62 +133,65 @@ namespace Game.Tests
             }
             finally
             {
-                m_game.Server.PutTable("svr_city_list", city);
                 m_game.Server.PutTable("svr_action_list", actions);
                 BringTheServersTables();
             }
         }
 
-        // the tile's other march buttons check what the march needs before they open their windows
+        // the tile's march buttons check what the march needs before they open their windows: a city without a War Hall
+        // (building function 6) nor the Scouting research (62), and a player in no alliance
         [Fact]
         public void TheTilesMarchButtonsAskForWhatTheMarchNeeds()
         {
             JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode research = m_game.Server.GetTable("svr_research");
             try
             {
-                JsonNode with_hall = city.DeepClone();
-                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
-                m_game.Server.PutTable("svr_city_list", with_hall);
+                JsonNode without_hall = city.DeepClone();
+                without_hall[0]["building"].AsObject().Remove("8001");
+                m_game.Server.PutTable("svr_city_list", without_hall);
+                JsonNode without_scouting = research.DeepClone();
+                without_scouting.AsObject().Remove("62");
+                m_game.Server.PutTable("svr_research", without_scouting);
                 OpenWorldMap();
-                var checks = new[] {
-                    new[] { "scout_btn", "Research Scouting first." },          // research 62
-                    new[] { "rally_war_btn", "Join an alliance first." },
-                };
-                foreach (string[] check in checks)
-                {
-                    Tap("127,251");
-                    MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_" + check[0]), new Hashtable());
-                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f), check[0]);
-                    Assert.Equal(check[1], Program.Labels("Error_uiwindow").First(l => l.name == "normal_desc" || l.name == "two_button_desc" && l.text != "").text);
-                    m_game.Close("Error");
-                    m_game.Close("WorldmapTile");
-                }
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) == 0 && ResearchModel.GetLevel(62) == 0, 10f));
+                AsksFor("attack_btn", "Build a War Hall first.");
+                AsksFor("scout_btn", "Research Scouting first.");
+
+                // the served War Hall again: a rally needs an alliance
+                m_game.Server.PutTable("svr_city_list", city);
+                BackToTheCity();
+                OpenWorldMap();
+                Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) > 0, 10f));
+                AsksFor("rally_war_btn", "Join an alliance first.");
                 Assert.False(Program.IsOpen("MarchScout_uiwindow") || Program.IsOpen("MarchSelect_uiwindow") || Program.IsOpen("RallyTime_uiwindow"));
             }
             finally
             {
                 m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_research", research);
                 BringTheServersTables();
             }
         }
 
-        // the tile's scout button (with the scouting research and a War Hall): MarchScout shows the gold a scout of the tile's level costs
+        void AsksFor(string button, string error)
+        {
+            Tap("127,251");
+            MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_" + button), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f), button);
+            Assert.Equal(error, Program.Labels("Error_uiwindow").First(l => l.name == "normal_desc" || l.name == "two_button_desc" && l.text != "").text);
+            m_game.Close("Error");
+            m_game.Close("WorldmapTile");
+        }
+
+        // the tile's scout button (with the served scouting research and War Hall): MarchScout shows the gold a scout of the tile's level costs
         // and the time the scout's speed gives; its scout button sends the scout to the server
         [Fact]
         public void AScoutFromMarchScoutReachesTheServer()
         {
-            JsonNode research = m_game.Server.GetTable("svr_research");
-            JsonNode city = m_game.Server.GetTable("svr_city_list");
             try
             {
-                JsonNode with_scouting = research.DeepClone();
-                with_scouting["62"] = 1;
-                m_game.Server.PutTable("svr_research", with_scouting);
-                JsonNode with_hall = city.DeepClone();
-                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
-                m_game.Server.PutTable("svr_city_list", with_hall);
                 OpenWorldMap();
-                Assert.True(PlayerLoop.RunUntil(() => ResearchModel.GetLevel(62) == 1, 10f));
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_scout_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchScout_uiwindow"), 10f));
@@ -220,9 +209,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MarchScout");
-                m_game.Server.PutTable("svr_research", research);
-                m_game.Server.PutTable("svr_city_list", city);
-                BringTheServersTables();
+                BackToTheCity();
             }
         }
 
@@ -329,18 +316,14 @@ namespace Game.Tests
             }
         }
 
-        // the tile's rally button (in an alliance, with a War Hall and the served Embassy): RallyTime offers the gathering times
+        // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
         // (game_rally_war); set, it hands the rally to MarchSelect
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
-            JsonNode city = m_game.Server.GetTable("svr_city_list");
             JsonNode player = m_game.Server.GetTable("svr_player");
             try
             {
-                JsonNode with_halls = city.DeepClone();
-                with_halls[0]["building"]["8001"] = new JsonArray(8001, 1);
-                m_game.Server.PutTable("svr_city_list", with_halls);
                 JsonNode in_alliance = player.DeepClone();
                 in_alliance["aid"] = 8001;
                 m_game.Server.PutTable("svr_player", in_alliance);
@@ -359,7 +342,6 @@ namespace Game.Tests
             {
                 m_game.Close("MarchSelect");
                 m_game.Close("RallyTime");
-                m_game.Server.PutTable("svr_city_list", city);
                 m_game.Server.PutTable("svr_player", player);
                 BringTheServersTables();
             }
@@ -446,19 +428,12 @@ namespace Game.Tests
             }
         }
 
-        // the War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
+        // the served War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
         [Fact]
         public void RallyFieldShowsTheMarchQueuesAndSize()
         {
-            JsonNode city = m_game.Server.GetTable("svr_city_list");
             try
             {
-                JsonNode with_hall = city.DeepClone();
-                with_hall[0]["building"]["8001"] = new JsonArray(8001, 1);
-                m_game.Server.PutTable("svr_city_list", with_hall);
-                OpenWorldMap();
-                BackToTheCity();
-                Assert.Equal(1, BuildingModel.GetMaxLevelByFunction(6));
                 m_game.Open("RallyField", new Hashtable { { "building_pos", 8001 }, { "function_idx", 1 } });
                 Assert.Equal("2", Text("RallyField_uiwindow/march_num_item/desc"));     // buff 44
                 Assert.Equal("200", Text("RallyField_uiwindow/troops_num_item/desc"));  // buff 48
@@ -466,24 +441,16 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("RallyField");
-                m_game.Server.PutTable("svr_city_list", city);
-                BringTheServersTables();
             }
         }
 
-        // the Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
+        // the served Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
         // SetGemMine with its gem rate, the workers the player's gems allow and the gems they bring; digging goes to the server
         [Fact]
         public void GemMineListsItsVeinsAndADigReachesTheServer()
         {
-            JsonNode city = m_game.Server.GetTable("svr_city_list");
             try
             {
-                JsonNode with_mine = city.DeepClone();
-                with_mine[0]["building"]["64"] = new JsonArray(64, 1);
-                m_game.Server.PutTable("svr_city_list", with_mine);
-                BringTheServersTables();
-                Assert.Equal(1, BuildingModel.GetMaxLevel(64));
                 m_game.Open("GemMine", new Hashtable { { "building_pos", 64 }, { "function_idx", 1 } });
                 List<UILabel> labels = Program.Labels("GemMine_uiwindow");
                 Assert.Equal(new[] { "Shallow Vein", "Deep Vein" }, labels.Where(l => l.name == "gem_mine_name_desc").Select(l => l.text));
@@ -510,8 +477,6 @@ namespace Game.Tests
             {
                 m_game.Close("SetGemMine");
                 m_game.Close("GemMine");
-                m_game.Server.PutTable("svr_city_list", city);
-                BringTheServersTables();
             }
         }
 

@@ -292,6 +292,7 @@ public class ActionModel
                 {
                     return true;
                 }
+                return false;
             }
             else
             {
