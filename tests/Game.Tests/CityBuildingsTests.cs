@@ -174,6 +174,70 @@ namespace Game.Tests
             }
         }
 
+        // A tap on each served building opens its pop with its function's button (Config/building_block_pop_config), and
+        // the button opens the building's window on it: position, button, window, a label the window shows ("" for none).
+        [Fact]
+        public void ATapOnEachBuildingOpensItsPopAndItsWindow()
+        {
+            string[][] buildings = {
+                new[] { "28", "Train", "Train", "Barracks" },
+                new[] { "25", "Train", "Train", "Range" },
+                new[] { "36", "Defense", "Citywall", "" },
+                new[] { "39", "Watch", "GuardTower", "Watchtower" },
+                new[] { "43", "Heal", "Hospital", "Hospital" },
+                new[] { "8", "Forge", "Forge", "Forge" },
+                new[] { "48", "Research", "Research", "Academy" },
+                new[] { "8001", "Rallies", "RallyField", "War Hall" },
+                new[] { "64", "Gems", "GemMine", "Gem Mine" },
+                new[] { "63", "Events", "Event", "Dragon Hunt" },
+                new[] { "35", "Reinforcements", "Consulate", "Allied troops: 80/20000" },
+                new[] { "42", "Sacrifice", "Altar", "" },
+            };
+            foreach (string[] building in buildings)
+            {
+                string window = building[2] + "_uiwindow";
+                try
+                {
+                    Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/" + building[0] + "#place/scale_root/block_mesh_collider")), building[0]);
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f), building[0]);
+                    PlayerLoop.RunFrames(40);
+                    Assert.Contains(building[1], LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
+                    MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(window) && !Program.IsOpen("BuildingBlockPop_uiwindow"), 10f), window);
+                    if (building[3] != "")
+                    {
+                        Assert.True(PlayerLoop.RunUntil(() => Program.Labels(window).Any(l => l.text == building[3] && l.gameObject.activeInHierarchy), 10f), window + ": " + building[3]);
+                    }
+                }
+                finally
+                {
+                    m_game.Close(building[2]);
+                    m_game.Close("BuildingBlockPop");
+                }
+            }
+        }
+
+        // Main's attack and reinforce buttons open GuardTower on the served watchtower (position 39) on their page.
+        [Fact]
+        public void MainsAttackAndReinforceButtonsOpenTheWatchtower()
+        {
+            foreach (string button in new[] { "action_attack_btn", "action_reinforce_btn" })
+            {
+                try
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Main", button), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GuardTower_uiwindow"), 10f), button);
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal("Watchtower", Text("GuardTower_uiwindow/guard_tower_page/title_desc"));
+                    Assert.Equal("3", Text("GuardTower_uiwindow/guard_tower_page/level_desc"));
+                }
+                finally
+                {
+                    m_game.Close("GuardTower");
+                }
+            }
+        }
+
         // what the pop's function button sends for a building
         static Hashtable Function(int pos)
         {
@@ -435,10 +499,14 @@ namespace Game.Tests
         [Fact]
         public void CastleRewardListsTheCastleTasksRewardsAndCollectCloses()
         {
-            // PopTips opens it with a finished castle task (style 1): task 1001 gives 20,000 food and 15,000 wood, and
-            // 100 troops in a section of their own; the list shows the rows top down, all within its view
+            // PopTips opens it after the login with the served finished castle task (svr_task's finished_task, style 1):
+            // task 1001 gives 20,000 food and 15,000 wood, and 100 troops in a section of their own; the list shows the
+            // rows top down, all within its view
+            m_game.Close("CastleReward");
+            TaskDetail task = Assert.Single(TaskModel.GetCompleteTask());
+            Assert.Equal(1, task.m_style);
             Hashtable param = new Hashtable();
-            param.Add("task_detail", TaskModel.GetTaskDetail(1001));
+            param.Add("task_detail", task);
             param.Add("need_delay", false);
             GameObject window = m_game.Open("CastleReward", param);
             try

@@ -69,14 +69,21 @@ namespace Game.Tests
             }
         }
 
-        // the dragon button switches the scene: SceneManager's current scene is DragonScene, its view stands in the
-        // scene with the dragon and its camera, and Main is closed; switching back to the main scene reopens Main
+        // the served dragon lair (building 62, position 62): a tap opens its pop (Dragon, Skills) and its dragon button switches
+        // the scene: SceneManager's current scene is DragonScene, its view stands in the scene with the dragon and its
+        // camera, and Main is closed; switching back to the main scene reopens Main
         [Fact]
-        public void TheDragonSceneOpensAndTheMainSceneComesBack()
+        public void TheDragonLairOpensTheDragonSceneAndTheMainSceneComesBack()
         {
             try
             {
-                MdUtil.SwitchToDargonScene();
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/62#place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                string[] buttons = Program.Labels("BuildingBlockPop_uiwindow").Where(l => l.name == "function_status").Select(l => l.text).ToArray();
+                Assert.Contains("Dragon", buttons);
+                Assert.Contains("Skills", buttons);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Object.FindObjectsOfType<DragonSceneView>().Length > 0, 20f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("DragonScene", SceneManager.GetCurScene());

@@ -194,6 +194,27 @@ namespace Game.Tests
             PlayerLoop.RunFrames(5);
         }
 
+        // The VIP page's activate and add-point buttons list the served items of their functions (47: an activation,
+        // 10024: VIP points) with their names and prices.
+        [Fact]
+        public void VipsActivateAndAddPointPagesListTheirItems()
+        {
+            m_game.Open("VIP", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("VIP", "action_main_page_active_vip_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("VIP", "active_item_title") == "VIP Activation (1 Day)", 10f));
+                Assert.Contains("300", Program.Labels("VIP_uiwindow").Where(l => l.name == "gems_cost_lb" && l.gameObject.activeInHierarchy).Select(l => l.text));
+                MsgManager.Broadcast(MsgHelper.Action("VIP", "action_main_page_add_vip_point_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("VIP", "point_item_title") == "VIP Points x500", 10f));
+                Assert.Contains("100", Program.Labels("VIP_uiwindow").Where(l => l.name == "gems_cost_lb" && l.gameObject.activeInHierarchy).Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("VIP");
+            }
+        }
+
         // At the last level of the VIP stage (level 3), the VIP page's unlock button offers the level's unlock item
         // (game_vip_new): the player has none, so it costs its price in gems; buying and using it asks the server.
         [Fact]

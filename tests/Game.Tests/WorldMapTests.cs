@@ -250,6 +250,12 @@ namespace Game.Tests
                 Assert.Equal("Goblin Raiders Lv.2", Text(info + "monster_name_desc"));   // doc_tile 301, the tile's level
                 Assert.Equal("K:1 X:123 Y:251", Text(info + "monster_location_desc"));
                 Assert.Equal("50.00%", Text(info + "monster_hp_progress_bar/monster_hp_value_desc")); // 5000 of 10000
+                // the dragon's energy against the monster's cost (10): nothing thrown, and the map is not asked for again
+                // and again (the served reinforcement in the city is no change)
+                int sent = m_game.Server.Requests.Count;
+                PlayerLoop.RunFrames(90);
+                Assert.Equal("40/100", Text("MapMonster_uiwindow/monster_page/hero_energy_progress_bar/hero_energy_desc"));
+                Assert.True(m_game.Server.Requests.Skip(sent).Count(r => r["command"] == "map_get") < 2);
                 MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_monster_icon"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MonsterHelp_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
@@ -586,7 +592,8 @@ namespace Game.Tests
         }
 
         // an idol's tile button (WorldmapTile's idol button sends the idol's place): MapIdol asks the server for the idol's
-        // state; the idols are not open on the served kingdom, so it shows their inactive page
+        // state (svr_idol_detail_info: unoccupied and protected until its end time), shows its inactive page and the time
+        // left, and asks no more while the time runs
         [Fact]
         public void MapIdolAsksForTheIdolsState()
         {
@@ -597,6 +604,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "get_idol_info"), 10f));
                 Assert.Equal(Const.MAP_IDOL_POS_LIST[0].ToString(), m_game.Server.Requests.Skip(sent).First(r => r["command"] == "get_idol_info")["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MapIdol_uiwindow").Any(l => l.name == "unactive_detail_desc"), 10f));
+                PlayerLoop.RunFrames(90);
+                Assert.Single(m_game.Server.Requests.Skip(sent), r => r["command"] == "get_idol_info");
+                Assert.EndsWith("s", Program.Labels("MapIdol_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy).text);
             }
             finally
             {
