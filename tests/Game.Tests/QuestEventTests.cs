@@ -520,14 +520,19 @@ namespace Game.Tests
                 m_game.Close("TaskEncourage");
             }
         }
-            // Event needs its building (63) in the city: the served city has none, so it says so and stays closed
+        // Event needs its building (63) in the city: without the served Event Center it says so and stays closed
         [Fact]
         public void EventWithoutItsBuildingSaysSoAndStaysClosed()
         {
-            Assert.False(BuildingModel.HasBuilding(63));
-            MsgManager.Broadcast(MsgHelper.Action("Event", "action_open"), new Hashtable());
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode no_center = city.DeepClone();
+            no_center[0]["building"].AsObject().Remove("63");
+            m_game.Server.PutTable("svr_city_list", no_center);
             try
             {
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                Assert.True(PlayerLoop.RunUntil(() => !BuildingModel.HasBuilding(63), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Event", "action_open"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 Assert.Contains("Build the Event Center to take part in events.", Program.Labels("Error_uiwindow").Select(l => l.text));
                 PlayerLoop.RunFrames(5);
@@ -535,8 +540,11 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Server.PutTable("svr_city_list", city);
                 m_game.Close("Error");
                 m_game.Close("Event");
+                NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false));
+                PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
     }
