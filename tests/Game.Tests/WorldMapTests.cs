@@ -270,6 +270,31 @@ namespace Game.Tests
             }
         }
 
+        // the monster's attack button (with the served War Hall) sends the dragon to it, with the time the dragon's
+        // flying speed gives (basic factor 62: distance 2 / 100 * 6000 s)
+        [Fact]
+        public void TheDragonsAttackOnTheMonsterReachesTheServer()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Dictionary<string, string> attack = Assert.Single(m_game.Requests("march_dragon_attack",
+                    () => MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_hero_attack_btn"), new Hashtable())));
+                Assert.Equal("1230251", attack["key1"]);
+                Assert.Equal("120", attack["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MapMonster_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MapMonster");
+                BackToTheCity();
+            }
+        }
+
         // a tap on a served monster nest's cell opens MapNest: its name, level and place, nobody holds it, and the player
         // (in no alliance) is told to join one to gather there
         [Fact]

@@ -6,7 +6,7 @@ public class MarchSelectModel
     // march types of MarchSelectParam.m_march_type, as MARCH_TYPE
     public static class MarchType
     {
-        public const int GATHER = (int)MARCH_TYPE.OCCUPY;
+        public const int GATHER = (int)MARCH_TYPE.DRAGON_ATTACK;
     }
 
     // march targets of the MarchSelect window ("type"), as MARCH_TYPE
