@@ -406,6 +406,7 @@ namespace Game.Tests
             param.Add("callback_param", cparam);
             Assert.NotNull(m_game.Open("ItemDimensionDoor", param));
             string[] texts = Program.Labels("ItemDimensionDoor_uiwindow").Select(l => l.text).ToArray();
+            Assert.Equal("Dimension Door", Label("ItemDimensionDoor_uiwindow", "title_desc"));
             Assert.Contains("North Province of Kingdom of Aldmere", texts);
             Assert.Contains("South Province of Kingdom of Aldmere", texts);
             Transform south = ListItem("ItemDimensionDoor_uiwindow", Util.AddParam(2) + "province_item");
@@ -425,8 +426,8 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
         }
 
-        // The map tile's move button opens Itemlocationshift (move item 1, the tile's coordinates): it shows where the city
-        // stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
+        // The map tile's move button opens Itemlocationshift (move item 1, the Teleport, the tile's coordinates): it shows where
+        // the city stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
         // price); coordinates off the map are refused with their error and nothing is sent.
         [Fact]
         public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
@@ -442,7 +443,8 @@ namespace Game.Tests
             Coord city = CityModel.GetCurrCoord();
             Assert.Equal(new Coord(125, 251), city);
             Assert.Equal("Kingdom #" + svr_id + " X:125 Y:251", Label("Itemlocationshift_uiwindow", "cur_pos"));
-            Assert.Equal("1", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
+            Assert.Equal("Teleport", Label("Itemlocationshift_uiwindow", "title_desc"));
+            Assert.Equal("2,000", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
             // the tile's coordinates are in the inputs (the kingdom can't be changed for this item); x is typed off the map
             Assert.Equal(new[] { "127", "253" }, new[] { "x_input", "y_input" }.Select(n => Shown(window.transform, n).GetComponent<UIInput>().value).ToArray());
             Shown(window.transform, "x_input").GetComponent<UIInput>().value = "600";
