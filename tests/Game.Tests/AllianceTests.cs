@@ -716,6 +716,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { "(1,000)", "(5,000)" }, mission.GetComponentsInChildren<UILabel>().Where(l => l.name == "label_desc").Select(l => l.text).ToArray());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
+                // its view button opens EventReward on the mission's rank rewards, a row a rank range
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_view_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventReward_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                UILabel[] shown = GameObject.Find("EventReward_uiwindow").GetComponentsInChildren<UILabel>();
+                Assert.Equal(new[] { "Rank 1", "Ranks 2-10" }, shown.Where(l => l.name == "rank_desc").Select(l => l.text).ToArray());
+                Assert.Equal(new[] { "*1000", "*500" }, shown.Where(l => l.name == "num_desc").Select(l => l.text).ToArray());
+                m_game.Close("EventReward");
                 m_game.Close("AllianceMission");
 
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
@@ -738,6 +746,7 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("EventReward");
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceAssistance");
                 LeaveTheAlliance();
