@@ -13,6 +13,7 @@ public class UserLinkerModel {
 		s_old_host = string.Empty;
 		s_old_port = 0;
 		s_cur_bak_idx = 0;
+		MsgManager.RemoveListener(MsgHelper.Action("data", "action_svr_user_link_update"), NetworkChanged);
 		MsgManager.AddListener(MsgHelper.Action("system", "load_over"), LoadOver);
 	}
 

@@ -65,6 +65,7 @@ public class DataManager
         s_basic_database.Clear();
         s_basic_module_database.Clear();
         s_local_database.Clear();
+        s_login_over = false;
     }
 
     public static bool LoginOver
