@@ -462,7 +462,7 @@ public class SocketNet : MonoBehaviour
 		foreach (var i in m_session_hash)
 		{
 			var param = i.Value;
-			var end_time = param.m_begin_time + param.m_time_out;
+			var end_time = param.m_begin_time + (long)param.m_time_out;
 			if (end_time < TimerManager.GameTime())
 			{
 				m_delete_seq_list.Add(param);
