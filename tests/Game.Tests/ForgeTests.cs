@@ -310,7 +310,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode more = scrolls.DeepClone();
             more["4002"] = System.Text.Json.Nodes.JsonNode.Parse(@"{ ""num"": 1, ""get_time"": 1796900000 }");
             m_game.Server.PutTable("svr_scrolls_new", more);
-            Reload();
+            m_game.Reload();
             try
             {
                 Assert.NotNull(OpenForge());
@@ -326,16 +326,8 @@ namespace Game.Tests
                 m_game.Close("ForgeScrollsStore");
                 m_game.Close("Forge");
                 m_game.Server.PutTable("svr_scrolls_new", scrolls);
-                Reload();
+                m_game.Reload();
             }
-        }
-
-        // the served tables reach the game with the answers of its login: it reloads and logs in again (its login
-        // finishes after Main shows again, and a request sent meanwhile would time out)
-        void Reload()
-        {
-            m_game.Reload();
-            PlayerLoop.Run(5f);
         }
 
         [Fact]

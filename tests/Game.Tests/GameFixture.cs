@@ -35,8 +35,8 @@ namespace Game.Tests
 
         public bool WaitForMain(float seconds = 90f)
         {
-            // a reload destroys the windows at the end of its frame, and DataManager.LoginOver stays set: the login is
-            // over when its window has gone (after the socket's reconnect, which drops any request under way)
+            // a reload destroys the windows at the end of its frame and starts a new login (DataManager.LoginOver unset);
+            // the login is over when its window has gone
             PlayerLoop.RunFrame();
             return PlayerLoop.RunUntil(() => DataManager.LoginOver && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Login_uiwindow"), seconds);
         }

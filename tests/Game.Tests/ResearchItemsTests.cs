@@ -27,24 +27,13 @@ namespace Game.Tests
                 + "\"name_info\":{\"source\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"],\"target\":[\"Aldric\",\"Aldric's Keep\",\"\",\"\"]},"
                 + "\"param\":{\"id\":101,\"target_lv\":2}}}";
             m_game.Server.PutTable("svr_action_list", JsonNode.Parse(action));
-            Refresh();
-        }
-
-        // A reload, and the socket's reconnect that the login's server address asks for once the login is over (it drops
-        // the requests then under way), so that requests sent next get their answers.
-        void Refresh()
-        {
-            MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
-            Assert.True(m_game.WaitForMain());
-            PlayerLoop.RunUntil(() => SocketNet.needReconnect, 2f);
-            Assert.True(PlayerLoop.RunUntil(() => !SocketNet.needReconnect, 30f));
-            PlayerLoop.RunFrames(10);
+            m_game.Reload();
         }
 
         void ClearActions()
         {
             m_game.Server.PutTable("svr_action_list", new JsonObject());
-            Refresh();
+            m_game.Reload();
         }
 
         static string Label(string window, string path_end)
@@ -201,7 +190,7 @@ namespace Game.Tests
         // chest's answer loads RewardShow right after ItemChestDetail, which is still inactive until its open runs.
         void KeepingTheBagAndRewards(System.Action act)
         {
-            Refresh();
+            m_game.Reload();
             JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
             JsonNode bag = m_game.Server.GetTable("svr_bag");
             JsonNode buff = m_game.Server.GetTable("svr_buff");
@@ -214,7 +203,7 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_reward_window_new", rewards);
                 m_game.Server.PutTable("svr_bag", bag);
                 m_game.Server.PutTable("svr_buff", buff);
-                Refresh();
+                m_game.Reload();
             }
         }
 
@@ -337,7 +326,7 @@ namespace Game.Tests
                 JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
                 buff[209] = batch;
                 m_game.Server.PutTable("svr_buff", buff);
-                Refresh();
+                m_game.Reload();
                 System.Collections.Hashtable param = new System.Collections.Hashtable();
                 param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
                 param.Add("Button", (int)ITEM_CATEGORY.CHEST);
@@ -466,7 +455,7 @@ namespace Game.Tests
                 JsonNode bag = m_game.Server.GetTable("svr_bag");
                 bag["item_list"]["835"] = 2;
                 m_game.Server.PutTable("svr_bag", bag);
-                Refresh();
+                m_game.Reload();
                 GameObject window = m_game.Open("GetViolentModel");
                 Assert.NotNull(window);
                 Assert.Equal("Owned: 2", Label("GetViolentModel_uiwindow", "own_desc"));
