@@ -224,6 +224,7 @@ namespace Game.Tests
         [Fact]
         public void ForgePackListsTheServedEquipmentAndItsDetailSendsItsRequests()
         {
+            System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
             try
@@ -268,10 +269,13 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Error");
+                m_game.Close("RewardShow");
                 m_game.Close("ForgeRemoveCrystal");
                 m_game.Close("ForgeHeroInlaySelectCrystal");
                 m_game.Close("ForgePack");
                 m_game.Close("Forge");
+                // equip_destroy's reward would come again with every login
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
             }
         }
 

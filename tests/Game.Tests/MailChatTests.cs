@@ -145,6 +145,7 @@ namespace Game.Tests
         [Fact]
         public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
         {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_detail_list");
             m_game.Open("Mail");
             try
             {
@@ -168,6 +169,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_detail_list", saved);
             }
         }
 

@@ -46,10 +46,13 @@ namespace Game.Tests
                 Assert.Equal("Your city grows from the Bronze Age into the Iron Age.", Child(window, "new_hand_desc").GetComponent<UILabel>().text);
                 MsgManager.Broadcast(MsgHelper.Action("GuideWarning", "action_continue_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+                // the callback runs the city's age change to its end: the camera's zoom, age_upgrade, then AgeEffect
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AgeEffect_uiwindow") && !Program.IsOpen("Mask_uiwindow"), 20f));
             }
             finally
             {
                 m_game.Close("GuideWarning");
+                m_game.Close("AgeEffect");
             }
         }
 
