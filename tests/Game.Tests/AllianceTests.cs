@@ -221,6 +221,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.Log = log;
+                m_game.Close("AllianceJoin");
                 m_game.Close("AllianceCreate");
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
