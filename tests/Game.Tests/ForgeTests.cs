@@ -233,6 +233,7 @@ namespace Game.Tests
         [Fact]
         public void ForgePackListsTheServedEquipmentAndItsDetailSendsItsRequests()
         {
+            System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
             try
@@ -284,10 +285,13 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Error");
+                m_game.Close("RewardShow");
                 m_game.Close("ForgeRemoveCrystal");
                 m_game.Close("ForgeHeroInlaySelectCrystal");
                 m_game.Close("ForgePack");
                 m_game.Close("Forge");
+                // equip_destroy's reward would come again with every login
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
             }
         }
 
@@ -326,7 +330,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode more = scrolls.DeepClone();
             more["4002"] = System.Text.Json.Nodes.JsonNode.Parse(@"{ ""num"": 1, ""get_time"": 1796900000 }");
             m_game.Server.PutTable("svr_scrolls_new", more);
-            Reload();
+            m_game.Reload();
             try
             {
                 Assert.NotNull(OpenForge());
@@ -342,16 +346,8 @@ namespace Game.Tests
                 m_game.Close("ForgeScrollsStore");
                 m_game.Close("Forge");
                 m_game.Server.PutTable("svr_scrolls_new", scrolls);
-                Reload();
+                m_game.Reload();
             }
-        }
-
-        // the served tables reach the game with the answers of its login: it reloads and logs in again (its login
-        // finishes after Main shows again, and a request sent meanwhile would time out)
-        void Reload()
-        {
-            m_game.Reload();
-            PlayerLoop.Run(5f);
         }
 
         [Fact]

@@ -145,8 +145,9 @@ namespace Game.Tests
         [Fact]
         public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
         {
-            // opening a mail marks it read on the server: the mails are put back afterwards
+            // opening a mail marks it read on the server and rewrites its detail: both are put back afterwards
             JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
             m_game.Open("Mail");
             try
             {
@@ -178,6 +179,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
                 m_game.Server.PutTable("svr_mail_total_list", saved);
                 NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
                 int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
