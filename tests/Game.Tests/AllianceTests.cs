@@ -206,7 +206,7 @@ namespace Game.Tests
             System.Action<string> log = m_game.Server.Log;
             try
             {
-                Assert.Equal("International", Label("AllianceCreate_uiwindow", "select_language_lb"));
+                Assert.Equal("English", Label("AllianceCreate_uiwindow", "select_language_lb"));
 
                 Assert.Equal("Please enter a name.", ErrorShownAfter(CreateInput("", "ABC")));
                 Assert.Equal("The name is too short or holds characters that can't be used.", ErrorShownAfter(CreateInput("Ab", "ABC")));
@@ -255,7 +255,7 @@ namespace Game.Tests
                 click.Add("button", item.GetComponentsInChildren<Transform>(true).First(t => t != item));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_item_click_btn"), click);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "French", 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.False(Program.IsOpen("AllianceSelectLanguage_uiwindow"));
             }

@@ -1,6 +1,6 @@
 //-----------------------------------------
 //            动态预制体加载中
-// 挂在父节点上，下一帧把预制体实例加到父节点下并回调，然后移除自己
+// 挂在父节点上，把预制体实例加到父节点下并回调(调用者随即从对象池取用)，然后移除自己
 //-----------------------------------------
 
 using UnityEngine;
@@ -10,7 +10,7 @@ public class DynamicLoadPrefab : MonoBehaviour
 	public string m_path;
 	public Callback<GameObject> m_call_back;
 
-	void Start()
+	public void Load()
 	{
 		GameObject obj = ResourceManager.LoadInstantiate(m_path);
 		if (obj != null)

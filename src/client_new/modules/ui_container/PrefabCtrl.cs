@@ -22,6 +22,7 @@ public class PrefabCtrl
 		DynamicLoadPrefab loader = parent.gameObject.AddComponent<DynamicLoadPrefab>();
 		loader.m_path = path;
 		loader.m_call_back = call_back;
+		loader.Load();
 	}
 
 	/*
