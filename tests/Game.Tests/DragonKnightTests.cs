@@ -51,6 +51,58 @@ namespace Game.Tests
             Assert.Equal(0, KnightModel.KnightExpToLevel(99));
             Assert.Equal(1, KnightModel.KnightExpToLevel(100));
         }
+        // EventCtl's enter button opens DragonTrial: the monster's animations are in the served asset list, so it leaves its
+        // loading; a tap on the monster attacks it (its life falls), and leaving the window sends the attacks (trial_attack)
+        [Fact]
+        public void DragonTrialAttacksTheMonsterAndSendsTheAttacks()
+        {
+            System.Text.Json.Nodes.JsonNode trial = m_game.Server.GetTable("svr_trial");
+            GameObject window = m_game.Open("DragonTrial", null, 30f);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == "100%"), 10f));
+                var attack = m_game.Requests("trial_attack", () =>
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_trial_bg"), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == "75%"), 5f));
+                    MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_back_btn"), new Hashtable());
+                }).First();
+                Assert.Equal("0", attack["key0"]);
+                Assert.Equal("1", attack["key1"]);
+            }
+            finally
+            {
+                m_game.Close("DragonTrial");
+                m_game.Server.PutTable("svr_trial", trial);
+                ConfigUtil.ModifyField(ConfigType.DRAGON_TRIAL_ATTACK, new JSONObject(0));
+            }
+        }
+
+        // DragonUpgrade's skill button opens DragonSkill: its tree shows the served dragon skills (game_dragon_show_skill) with
+        // their points, its monster tab the monster skills (game_dragon_show_skill_monster)
+        [Fact]
+        public void DragonSkillShowsTheDragonAndMonsterSkillTrees()
+        {
+            GameObject window = m_game.Open("DragonSkill");
+            try
+            {
+                Assert.NotNull(window);
+                Assert.Equal(new[] { "Fierce Roar", "War Cry", "Harvest Wings" },
+                    Program.Labels("DragonSkill_uiwindow").Where(l => l.name == "tech_name_desc").Select(l => l.text));
+                Assert.Equal(new[] { "2/3", "1/3", "0/3" },
+                    Program.Labels("DragonSkill_uiwindow").Where(l => l.name == "tech_level_desc").Select(l => l.text));
+                MsgManager.Broadcast(MsgHelper.Action("DragonSkill", "action_monster_skill_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Hunter's Fang", "Forager" },
+                    Program.Labels("DragonSkill_uiwindow").Where(l => l.name == "tech_name_desc").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("DragonSkill");
+            }
+        }
+
             // the dragon building's pop opens DragonPop: the served player has its dragon, so it shows the unlocked page
         [Fact]
         public void DragonPopShowsTheUnlockedDragon()

@@ -388,7 +388,7 @@ namespace Game.Tests
                 Assert.True(Sent(m_game, before, "theme_event_history_info_get"));
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "title_lb").GetComponent<UILabel>().text == "Event History", 10f));
                 Assert.False(Child(window, "no_event_list_lb").activeSelf);
-                Assert.Equal(new[] { "Harvest Festival" }, ThemeEventModel.GetHistoryEventBriefList().Select(b => b.m_name));
+                Assert.Equal(new[] { "Harvest Festival" }, Program.Labels("ThemeEventHistory_uiwindow").Where(l => l.name == "event_title_desc").Select(l => l.text));
             }
             finally
             {
@@ -438,6 +438,31 @@ namespace Game.Tests
             }
         }
 
+        // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest); a quest's start
+        // button sends quest_start with the tab's type and the quest's index
+        [Fact]
+        public void QuestDailyTabListsTheDailyQuestsAndStartsOne()
+        {
+            GameObject window = m_game.Open("Quest");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action_daily_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                GameObject item = Child(window, Util.AddParam(0) + "time_quest_normal_item");
+                Assert.Equal("Scout the Roads", Child(item, "quest_name").GetComponent<UILabel>().text);
+                Assert.Equal("00:10:00", Child(item, "time_cost").GetComponent<UILabel>().text);
+                Hashtable tap = new Hashtable();
+                tap.Add("button", item.transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn"));
+                var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();
+                Assert.Equal("1", start["key0"]);
+                Assert.Equal("0", start["key1"]);
+            }
+            finally
+            {
+                m_game.Close("Quest");
+            }
+        }
+
         // a quest to claim is offered only once its prequel is claimed (102 waits for 101), in recommend order
         [Fact]
         public void QuestsToClaimWaitForTheirPrequelAndFollowTheRecommendOrder()
@@ -465,6 +490,23 @@ namespace Game.Tests
                 m_game.Close("Lottery");
             }
         }
+        // Lottery's draw sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
+        [Fact]
+        public void LotteryDrawSpinsToTheServedPrize()
+        {
+            m_game.Open("Lottery");
+            try
+            {
+                var spin = m_game.Requests("lottery_spin", () => MsgManager.Broadcast(MsgHelper.Action("Lottery", "action_normal_draw_btn"), new Hashtable())).Single();
+                Assert.Equal("1", spin["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Lottery_uiwindow").Any(l => l.name == "prize_selected_name_lb" && l.text == "You won Gold x10000!"), 20f));
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+            }
+        }
+
             // MainCtl's task button opens Task: the first task of the served display order is the recommended one
         [Fact]
         public void TaskOpensWithTheRecommendedTaskFirst()
@@ -481,6 +523,28 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("Task");
+            }
+        }
+
+        // Task's recommended task (train troops) leads to its quest guide (107, op_guide's quest_guide_config): QuestGuide
+        // opens and Task closes
+        [Fact]
+        public void TaskRecommendedTaskOpensItsQuestGuide()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("task_status", TaskModel.GetTaskNotiStatus());
+            m_game.Open("Task", param);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Task", "action_recommend_task_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("QuestGuide_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("Task_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
                 m_game.Close("Task");
             }
         }
