@@ -521,6 +521,31 @@ namespace Game.Tests
             }
         }
 
+        // Alliance's list button opens AllianceListInfo: all alliances (svr_alliance_list), and on its tabs the friendly
+        // and the hostile ones (svr_alliance_friend, svr_alliance_hostile, by the relations of svr_diplomacy_list)
+        [Fact]
+        public void AllianceListInfoTabsListTheServedAlliances()
+        {
+            m_game.Open("AllianceListInfo", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks", "(BRV)Black Ravens" }), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_friendly_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(GST)Golden Stags" }), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceListInfo");
+            }
+        }
+
+        static string[] Names()
+        {
+            return Program.Labels("AllianceListInfo_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).ToArray();
+        }
+
         void TapPosition(GameObject window, int pos)
         {
             Hashtable tap = new Hashtable();
