@@ -76,6 +76,7 @@ namespace Game.Tests
                 m_game.Close("DragonTrial");
                 m_game.Server.PutTable("svr_trial", trial);
                 ConfigUtil.ModifyField(ConfigType.DRAGON_TRIAL_ATTACK, new JSONObject(0));
+                m_game.Requests("all_event_get", () => NetProtocol.AsyncRequest(EventModel.RequestAllEventInfo()));
             }
         }
 

@@ -248,6 +248,7 @@ namespace Game.Tests
             Assert.True(TrialServed());
             Hashtable open = new Hashtable();
             open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            System.Text.Json.Nodes.JsonNode trial = m_game.Server.GetTable("svr_trial");
             GameObject window = m_game.Open("SmallLuckyBag", open);
             GameObject bag = null;
             try
@@ -267,7 +268,17 @@ namespace Game.Tests
             {
                 m_game.Close("SmallLuckyBag");
                 Object.Destroy(bag);
+                PutTrialBack(trial);
             }
+        }
+
+        // the lucky bags send all the monster's attacks (trial_attack), which the server keeps, and the game keeps the
+        // count it sent: both go back, and the game asks for the trial again
+        void PutTrialBack(System.Text.Json.Nodes.JsonNode trial)
+        {
+            m_game.Server.PutTable("svr_trial", trial);
+            ConfigUtil.ModifyField(ConfigType.DRAGON_TRIAL_ATTACK, new JSONObject(0));
+            m_game.Requests("all_event_get", () => NetProtocol.AsyncRequest(EventModel.RequestAllEventInfo()));
         }
 
         // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
@@ -282,6 +293,7 @@ namespace Game.Tests
             Assert.Equal(3, data.m_bag_num);
             Hashtable open = new Hashtable();
             open.Add("callback", MsgHelper.Action("DragonTrial", "action_lucky_bag_collect_callback"));
+            System.Text.Json.Nodes.JsonNode trial = m_game.Server.GetTable("svr_trial");
             GameObject window = m_game.Open("BigLuckyBag", open);
             try
             {
@@ -291,6 +303,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("BigLuckyBag");
+                PutTrialBack(trial);
             }
         }
 
