@@ -57,6 +57,8 @@ namespace Game.Tests
         public void DragonTrialAttacksTheMonsterAndSendsTheAttacks()
         {
             System.Text.Json.Nodes.JsonNode trial = m_game.Server.GetTable("svr_trial");
+            // from a fresh login: after the Forge tests the open action is not answered (cause not found)
+            m_game.Reload();
             GameObject window = m_game.Open("DragonTrial", null, 30f);
             try
             {
