@@ -174,7 +174,7 @@ namespace Game.Tests
             System.Action<string> log = m_game.Server.Log;
             try
             {
-                Assert.Equal("International", Label("AllianceCreate_uiwindow", "select_language_lb"));
+                Assert.Equal("English", Label("AllianceCreate_uiwindow", "select_language_lb"));
 
                 Assert.Equal("Please enter a name.", ErrorShownAfter(CreateInput("", "ABC")));
                 Assert.Equal("The name is too short or holds characters that can't be used.", ErrorShownAfter(CreateInput("Ab", "ABC")));
@@ -223,7 +223,7 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(item.Find("item_click_btn").gameObject));
                 Assert.True(item.Find("selected_bg").gameObject.activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceSelectLanguage", "action_confrm_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "German", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceCreate_uiwindow", "select_language_lb") == "French", 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.False(Program.IsOpen("AllianceSelectLanguage_uiwindow"));
             }
@@ -509,6 +509,31 @@ namespace Game.Tests
             Assert.Equal("(IRW)Iron Wolves", Label("AllianceDetails_uiwindow", "alliance_name"));
             Assert.Equal("Leader: (IRW)Brenna", Label("AllianceDetails_uiwindow", "alliance_leader_name"));
             m_game.Close("AllianceDetails");
+        }
+
+        // Alliance's list button opens AllianceListInfo: all alliances (svr_alliance_list), and on its tabs the friendly
+        // and the hostile ones (svr_alliance_friend, svr_alliance_hostile, by the relations of svr_diplomacy_list)
+        [Fact]
+        public void AllianceListInfoTabsListTheServedAlliances()
+        {
+            m_game.Open("AllianceListInfo", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks", "(BRV)Black Ravens" }), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_friendly_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(GST)Golden Stags" }), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceListInfo");
+            }
+        }
+
+        static string[] Names()
+        {
+            return Program.Labels("AllianceListInfo_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).ToArray();
         }
 
         void TapPosition(GameObject window, int pos)
