@@ -418,6 +418,8 @@ namespace Game.Tests
         {
             m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(@"[ { ""event_id"": 1, ""event_type"": 0, ""reward_type"": 0,
                 ""num"": 1000, ""score_get"": 1200, ""window_option"": 0, ""score_list"": [1000, 2000], ""reward"": [] } ]"));
+            // the pops come one at a time: the finished castle task's reward that the login popped is dismissed first
+            m_game.Close("CastleReward");
             try
             {
                 NetProtocol.AsyncRequest(EventModel.RequestAllEventInfo());
