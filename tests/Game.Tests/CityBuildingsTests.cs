@@ -528,9 +528,13 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(window);
-                UILabel[] rows = Program.Labels("CastleReward_uiwindow").Where(l => l.gameObject.activeInHierarchy)
+                System.Func<UILabel[]> shown = () => Program.Labels("CastleReward_uiwindow").Where(l => l.gameObject.activeInHierarchy)
                     .OrderByDescending(l => l.transform.parent.localPosition.y).ToArray();
-                Assert.Equal(new[] { "Rewards", "Food", "Wood", "Troops", "Swordsman" }, rows.Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
+                string[] names = { "Rewards", "Food", "Wood", "Troops", "Swordsman" };
+                // the list places its rows as it fills them, a frame or more after the open
+                PlayerLoop.RunUntil(() => shown().Where(l => l.name == "name_desc").Select(l => l.text).SequenceEqual(names), 5f);
+                UILabel[] rows = shown();
+                Assert.Equal(names, rows.Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
                 Assert.Equal(new[] { "x 20,000", "x 15,000", "x 100" }, rows.Where(l => l.name == "num_desc").Select(l => l.text).ToArray());
                 Hashtable collect = new Hashtable();
                 collect.Add("button", window.transform);

@@ -41,6 +41,7 @@ public class MusicManager : Manager
     public static void UnInit()
     {
         m_playing_hash.Clear();
+        m_cur_prominent_music_num = 0;  // the prominent sounds' coroutines go with the manager's object
     }
 
     /// <summary>
