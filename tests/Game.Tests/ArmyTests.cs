@@ -438,6 +438,45 @@ namespace Game.Tests
             }
         }
 
+        // The same march's speed-up button in the March list (four levels under its row, as MarchCtl climbs back to the
+        // row), tapped, opens SpeedUp on its speed-up items; a tap on an item the player has none of buys and uses it.
+        [Fact]
+        public void AnOwnMarchsSpeedUpButtonOpensSpeedUpWhoseItemIsBoughtAndUsed()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9101"": {
+                ""basic"": [9101, 1001, 1250251, 0, 1002, 1250260, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": [""Aldric"", ""Aldric's Keep"", """", """"], ""target"": [""Bertram"", ""Bertram's Hold"", """", """"] },
+                ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
+            m_game.Reload();
+            try
+            {
+                GameObject march = m_game.Open("March", new Hashtable());
+                Assert.True(UICamera.Click(Descendants(march.transform).Single(t => t.name == "speed_up_btn" && t.gameObject.activeInHierarchy).gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject speed_up = GameObject.Find("SpeedUp_uiwindow");
+                Assert.Equal(new[] { "Speed Up 1 Min", "Speed Up 5 Min", "Speed Up 1 Hour", "Speed Up 8 Hours" },
+                    speed_up.GetComponentsInChildren<UILabel>().Where(l => l.name == "title").Select(l => l.text));
+                Assert.StartsWith("00:1", speed_up.GetComponentsInChildren<UILabel>().Single(l => l.name == "progress_bar").text);   // some 19 minutes to go
+
+                Transform row = Descendants(speed_up.transform).Single(t => t.name == Util.AddParam(2) + "speedup_list_item");
+                Assert.True(UICamera.Click(Descendants(row).Single(t => t.name == "buy_and_use_item_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                Assert.Equal("2", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("SpeedUp");
+                m_game.Close("March");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
+
         // The troops of the marches a window sums up (the consulate's reinforcements, a rally), as the march's troop
         // list parses: highest tier first, then by category.
         [Fact]
