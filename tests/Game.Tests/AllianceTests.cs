@@ -427,20 +427,11 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 GameObject store = GameObject.Find("AllianceStore_uiwindow");
                 Transform item = Child(store, Util.AddParam(6001) + Util.AddParam(0) + "alliance_shop_item").transform;
-                Assert.Equal("Alliance Banner", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "name_desc").text);
-                Assert.Equal("500", item.GetComponentsInChildren<UILabel>(true).First(l => l.name == "no_buy_item_price").text);
+                Assert.Equal("Alliance Banner", item.GetComponentsInChildren<UILabel>().First(l => l.name == "name_desc").text);
+                Assert.Equal("500", item.GetComponentsInChildren<UILabel>().First(l => l.name == "no_buy_item_price").text);
 
                 // the buy button sits four levels under the item in the prefab
-                Transform button = item;
-                for (int i = 0; i < 4; ++i)
-                {
-                    Transform level = new GameObject(i == 3 ? "loyalty_buy_btn" : "level" + i).transform;
-                    level.parent = button;
-                    button = level;
-                }
-                Hashtable click = new Hashtable();
-                click.Add("button", button);
-                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_loyalty_buy_btn"), click);
+                Assert.True(UICamera.Click(item.GetComponentsInChildren<Transform>().Single(t => t.name == "loyalty_buy_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 GameObject buy = GameObject.Find("AllianceStoreBuy_uiwindow");
