@@ -417,6 +417,16 @@ namespace Game.Tests
                 m_game.Open("Bookmark", new Hashtable { { "re_pos", true } });
                 string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Aldric", "Bertram" }, names);
+                // in edit mode, a tap on Bertram's edit button (six levels under his row, as BookmarkCtl climbs back to it)
+                // opens BookmarkRename on his bookmark
+                MsgManager.Broadcast(MsgHelper.Action("Bookmark", "action_footer_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Transform row = GameObject.Find("Bookmark_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name.EndsWith("#bookmark_item") && t.name.Contains("1270251"));
+                Assert.True(UICamera.Click(row.GetComponentsInChildren<Transform>().Single(t => t.name == "item_edit_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Bertram", Program.Labels("BookmarkRename_uiwindow").First(l => l.name == "input_lb").text);
+                m_game.Close("BookmarkRename");
                 m_game.Close("Bookmark");
             }
             finally
