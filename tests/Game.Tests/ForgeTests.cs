@@ -153,11 +153,14 @@ namespace Game.Tests
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
             // buying the plate's scroll costs its served 80 gems
-            var sent = m_game.Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
+            // the design's buttons lie under its row (four and three levels), as ForgeScrollsDesignCtl climbs back to it
+            Transform plate = GameObject.Find("ForgeScrollsDesign_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4002#scrolls_equip_item");
+            var sent = m_game.Requests("buy_scroll_new", () => Assert.True(UICamera.Click(plate.GetComponentsInChildren<Transform>().Single(t => t.name == "get_scrolls_btn").gameObject)));
             Assert.Single(sent);
             Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
             // a design's detail button shows its equipment
-            Assert.True(Opens("ForgeScrollsDesign", "action_scrolls_detail_btn", Button("4002#scrolls_equip_item", 3), "ForgeScrollsDetail"));
+            Assert.True(UICamera.Click(plate.GetComponentsInChildren<Transform>().Single(t => t.name == "scrolls_detail_btn").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
             Assert.Equal("Ember Plate", Label("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
             m_game.Close("ForgeScrollsDesign");
