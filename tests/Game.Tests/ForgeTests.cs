@@ -176,7 +176,9 @@ namespace Game.Tests
             Assert.Contains("Ember Helm", Labels("ForgeScrollsForge", "name_desc"));
             // the helm takes two Iron Ore and two Dragon Hide; the owned level-2 Iron Ore goes first: levels 1-1-1-2
             Assert.Equal(new[] { "60%", "30%", "10%", "0%", "0%", "0%" }, Labels("ForgeScrollsForge", "desc"));
-            Assert.True(Opens("ForgeScrollsForge", "action_detail_btn", Button("4001#scrolls_equip_item", 2), "ForgeScrollsDetail"));
+            // the helm's detail button, two levels under its row (as ForgeScrollsForgeCtl climbs back to it), tapped
+            Assert.True(Tap("ForgeScrollsForge", "detail_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
             Assert.Equal("Ember Helm", Label("ForgeScrollsDetail", "name_desc"));
             Assert.Contains("Iron Ore", Labels("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
@@ -189,7 +191,8 @@ namespace Game.Tests
         {
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
-            Assert.True(Opens("ForgeScrollsForge", "action_normal_can_forge_btn", Button("4001#scrolls_equip_item", 3), "ForgeForgingDetails"));
+            Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
             Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
             Assert.Equal("500", Label("ForgeForgingDetails", "gold_num_desc"));
 
