@@ -168,6 +168,25 @@ namespace Game.Tests
             m_game.Close("Forge");
         }
 
+        // the store's bag tab lists the owned scrolls; the helm's discard button (two levels under its row, as
+        // ForgeScrollsStoreCtl climbs back to it), tapped and confirmed, sends the scroll's dismissal
+        [Fact]
+        public void ForgeScrollsStoresBagDiscardsTheTappedScroll()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsStore", "action_bag_group_btn"), new Hashtable());
+            PlayerLoop.RunFrames(10);
+            Assert.Contains("Ember Helm", Shown("ForgeScrollsStore", "name_desc"));
+            Assert.True(Tap("ForgeScrollsStore", "discard_all_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+            var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
+            Assert.Equal("4001", Assert.Single(sent)["key0"]);
+            m_game.Close("Error");
+            m_game.Close("ForgeScrollsStore");
+            m_game.Close("Forge");
+        }
+
         [Fact]
         public void ForgeScrollsForgeShowsTheChancesOfTheBestOwnedMaterialsAndTheScrollDetail()
         {
