@@ -156,14 +156,36 @@ namespace Game.Tests
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
             // buying the plate's scroll costs its served 80 gems
-            var sent = m_game.Requests("buy_scroll_new", () => MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsDesign", "action_get_scrolls_btn"), new Hashtable { { "button", Button("4002#scrolls_equip_item", 4) } }));
+            // the design's buttons lie under its row (four and three levels), as ForgeScrollsDesignCtl climbs back to it
+            Transform plate = GameObject.Find("ForgeScrollsDesign_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4002#scrolls_equip_item");
+            var sent = m_game.Requests("buy_scroll_new", () => Assert.True(UICamera.Click(plate.GetComponentsInChildren<Transform>().Single(t => t.name == "get_scrolls_btn").gameObject)));
             Assert.Single(sent);
             Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
             // a design's detail button shows its equipment
-            Assert.True(Opens("ForgeScrollsDesign", "action_scrolls_detail_btn", Button("4002#scrolls_equip_item", 3), "ForgeScrollsDetail"));
+            Assert.True(UICamera.Click(plate.GetComponentsInChildren<Transform>().Single(t => t.name == "scrolls_detail_btn").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
             Assert.Equal("Ember Plate", Label("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
             m_game.Close("ForgeScrollsDesign");
+            m_game.Close("ForgeScrollsStore");
+            m_game.Close("Forge");
+        }
+
+        // the store's bag tab lists the owned scrolls; the helm's discard button (two levels under its row, as
+        // ForgeScrollsStoreCtl climbs back to it), tapped and confirmed, sends the scroll's dismissal
+        [Fact]
+        public void ForgeScrollsStoresBagDiscardsTheTappedScroll()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsStore", "action_bag_group_btn"), new Hashtable());
+            PlayerLoop.RunFrames(10);
+            Assert.Contains("Ember Helm", Shown("ForgeScrollsStore", "name_desc"));
+            Assert.True(Tap("ForgeScrollsStore", "discard_all_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+            var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
+            Assert.Equal("4001", Assert.Single(sent)["key0"]);
+            m_game.Close("Error");
             m_game.Close("ForgeScrollsStore");
             m_game.Close("Forge");
         }
@@ -176,7 +198,9 @@ namespace Game.Tests
             Assert.Contains("Ember Helm", Labels("ForgeScrollsForge", "name_desc"));
             // the helm takes two Iron Ore and two Dragon Hide; the owned level-2 Iron Ore goes first: levels 1-1-1-2
             Assert.Equal(new[] { "60%", "30%", "10%", "0%", "0%", "0%" }, Labels("ForgeScrollsForge", "desc"));
-            Assert.True(Opens("ForgeScrollsForge", "action_detail_btn", Button("4001#scrolls_equip_item", 2), "ForgeScrollsDetail"));
+            // the helm's detail button, two levels under its row (as ForgeScrollsForgeCtl climbs back to it), tapped
+            Assert.True(Tap("ForgeScrollsForge", "detail_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
             Assert.Equal("Ember Helm", Label("ForgeScrollsDetail", "name_desc"));
             Assert.Contains("Iron Ore", Labels("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
@@ -189,7 +213,8 @@ namespace Game.Tests
         {
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
-            Assert.True(Opens("ForgeScrollsForge", "action_normal_can_forge_btn", Button("4001#scrolls_equip_item", 3), "ForgeForgingDetails"));
+            Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
             Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
             Assert.Equal("500", Label("ForgeForgingDetails", "gold_num_desc"));
 
