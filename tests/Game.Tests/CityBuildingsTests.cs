@@ -518,13 +518,17 @@ namespace Game.Tests
             // PopTips opens it after the login with the served finished castle task (svr_task's finished_task, style 1):
             // task 1001 gives 20,000 food and 15,000 wood, and 100 troops in a section of their own; the list shows the
             // rows top down, all within its view
-            m_game.Close("CastleReward");
             TaskDetail task = Assert.Single(TaskModel.GetCompleteTask());
             Assert.Equal(1, task.m_style);
-            Hashtable param = new Hashtable();
-            param.Add("task_detail", task);
-            param.Add("need_delay", false);
-            GameObject window = m_game.Open("CastleReward", param);
+            GameObject window = GameObject.Find("CastleReward_uiwindow");
+            if (window == null)
+            {
+                // another test has closed the login's pop: opened again as PopTips opens it
+                Hashtable param = new Hashtable();
+                param.Add("task_detail", task);
+                param.Add("need_delay", false);
+                window = m_game.Open("CastleReward", param);
+            }
             try
             {
                 Assert.NotNull(window);
