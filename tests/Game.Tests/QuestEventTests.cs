@@ -689,5 +689,38 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
+
+        // MailDetail's brief of an event that is over opens Event on its history, which asks the server for it
+        // (event_history_info_get) and lists the served past solo event's ranked players; a tap on one opens
+        // EventReward on SOLO_ONE: the player's name, the rank and that rank's reward
+        [Fact]
+        public void EventHistoryPlayerOpensEventRewardOnThatRanksReward()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
+            param.Add("event_type", (int)FEType.FE_Solo);
+            param.Add("top", true);
+            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_HISTORY_TAB);
+            try
+            {
+                var asked = m_game.Requests("event_history_info_get", () => m_game.Open("Event", param));
+                Assert.Equal("0", asked.Single()["key0"]);
+                GameObject window = GameObject.Find("Event_uiwindow");
+                Assert.Equal(new[] { "(IRW)Brenna", "(IRW)Corliss" }, window.GetComponentsInChildren<UILabel>()
+                    .Where(l => l.name == "name_desc" && l.transform.parent.name.EndsWith("player_item")).Select(l => l.text).ToArray());
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(0) + Util.AddParam(1) + "player_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventReward_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Corliss" }, Shown("EventReward_uiwindow", "player_name"));
+                Assert.Equal(new[] { "Rank 2" }, Shown("EventReward_uiwindow", "rank_desc"));
+                Assert.Equal(new[] { "Gems", "Supply Chest" }, Shown("EventReward_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "*800", "*1" }, Shown("EventReward_uiwindow", "num_desc"));
+            }
+            finally
+            {
+                m_game.Close("EventReward");
+                m_game.Close("Event");
+            }
+        }
     }
 }
