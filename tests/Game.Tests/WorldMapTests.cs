@@ -452,7 +452,7 @@ namespace Game.Tests
 
                 m_game.Open("Bookmark", new Hashtable { { "re_pos", true } });
                 string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
-                Assert.Equal(new[] { "Aldric", "Bertram" }, names);
+                Assert.Equal(new[] { "Aldric", "Bertram", "Goblin Raiders" }, names);
                 // in edit mode, a tap on Bertram's edit button (six levels under his row, as BookmarkCtl climbs back to it)
                 // opens BookmarkRename on his bookmark
                 MsgManager.Broadcast(MsgHelper.Action("Bookmark", "action_footer_edit_btn"), new Hashtable());
@@ -689,6 +689,38 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("CoordJump");
+            }
+        }
+
+        // Main's bookmark button: in edit mode (the footer's edit button) a tap on the served Goblin Raiders bookmark's row
+        // selects it, and the footer's delete button sends it to the server; the list then holds only the player's city
+        [Fact]
+        public void ABookmarkSelectedInEditModeIsDeleted()
+        {
+            JsonNode bookmarks = m_game.Server.GetTable("svr_bookmark_list");
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_bookmark_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bookmark_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform window = GameObject.Find("Bookmark_uiwindow").transform;
+                Assert.True(UICamera.Click(window.Find("footer_normal_status/footer_edit_btn").gameObject));
+                PlayerLoop.RunFrames(10);
+                Transform row = window.GetComponentsInChildren<Transform>().Single(t => t.name == "1#1230251#1#bookmark_item");
+                Assert.True(UICamera.Click(row.gameObject));
+                PlayerLoop.RunFrames(10);
+                Assert.True(row.Find("edit_status/select_status").gameObject.activeInHierarchy);
+                List<Dictionary<string, string>> sent = m_game.Requests("bookmark_del", () => Assert.True(UICamera.Click(window.Find("footer_edit_status/footer_delete_btn").gameObject)));
+                Assert.Equal("1230251", Assert.Single(sent)["key0"]);
+                Assert.Equal("1", sent[0]["key1"]);
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Aldric" }, Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray());
+            }
+            finally
+            {
+                m_game.Close("Bookmark");
+                m_game.Server.PutTable("svr_bookmark_list", bookmarks);
+                BringTheServersTables();
             }
         }
     }
