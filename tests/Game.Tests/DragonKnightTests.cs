@@ -342,5 +342,33 @@ namespace Game.Tests
             }
             return null;
         }
+
+        // KnightDetail's upgrade button opens KnightExp on Sir Aldwin: the served knight exp items show as rows (the
+        // Knight Tome owned, the Great Knight Tome for sale), and a tap on the Knight Tome's use button uses it on him
+        [Fact]
+        public void KnightExpListsTheExpItemsAndItsUseButtonUsesOneOnTheKnight()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("knight_id", 0);
+            GameObject detail = m_game.Open("KnightDetail", param);
+            try
+            {
+                Assert.True(UICamera.Click(Child(detail, "knight_upgrade_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightExp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Knight Tome", "Great Knight Tome" }, Label("KnightExp_uiwindow", "exp_item_name_desc"));
+                Assert.Equal(new[] { "100" }, Label("KnightExp_uiwindow", "price_desc"));
+                GameObject use = Child(Child(GameObject.Find("KnightExp_uiwindow"), "1101#item"), "use_btn");
+                Assert.True(use.activeInHierarchy);
+                var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(use)));
+                Assert.Equal("1101", Assert.Single(sent)["key0"]);
+                Assert.Equal("0", sent[0]["key1"]);
+            }
+            finally
+            {
+                m_game.Close("KnightExp");
+                m_game.Close("KnightDetail");
+            }
+        }
     }
 }

@@ -507,5 +507,29 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RewardShow_uiwindow"), 10f));
             });
         }
+
+        // Resource opened on food as Main's resource bar opens it: every tab's icon shows beside its status, the served
+        // Food Pack (one in the bag) shows in the food list, and a tap on its use button sends item_use for it
+        [Fact]
+        public void ResourceListsTheFoodPackAndItsUseButtonUsesIt()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("resource_id", 1);
+            GameObject window = m_game.Open("Resource", param);
+            try
+            {
+                Assert.True(window.transform.Find("btn_group/food_tab/icon_sp").gameObject.activeInHierarchy);
+                Assert.True(window.transform.Find("btn_group/iron_tab/icon_sp").gameObject.activeInHierarchy);
+                Transform item = ListItem("Resource_uiwindow", "6#10#item");
+                Assert.Equal(new[] { "Food Pack" }, Shown(window, "title_lb"));
+                Assert.Equal(new[] { "You own: 1" }, Shown(window, "own_desc"));
+                var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn"))));
+                Assert.Equal("6", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("Resource");
+            }
+        }
     }
 }
