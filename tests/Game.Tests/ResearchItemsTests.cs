@@ -509,7 +509,8 @@ namespace Game.Tests
         }
 
         // Resource opened on food as Main's resource bar opens it: every tab's icon shows beside its status, the served
-        // Food Pack (one in the bag) shows in the food list, and a tap on its use button sends item_use for it
+        // Food Pack (one in the bag) shows in the food list, a tap on its use button sends item_use for it, and a tap on the
+        // stone tab lists the Stone Pack
         [Fact]
         public void ResourceListsTheFoodPackAndItsUseButtonUsesIt()
         {
@@ -525,6 +526,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { "You own: 1" }, Shown(window, "own_desc"));
                 var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn"))));
                 Assert.Equal("6", Assert.Single(sent)["key0"]);
+                // the stone tab lists the Stone Pack, for sale
+                Assert.True(UICamera.Click(window.transform.Find("btn_group/stone_tab").gameObject));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Stone Pack" }, Shown(window, "title_lb"));
+                Assert.Equal(new[] { "10" }, Shown(window, "gem_num"));
             }
             finally
             {
