@@ -165,6 +165,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
+			// as Unity does, the object asked is searched whatever its active flags; its children only if active (or asked)
+			var own = Find(type); if (own != null) return own;
 			foreach (var g in SelfAndChildren(includeInactive)) { var c = g.Find(type); if (c != null) return c; }
 			// a placeholder has the widget the real prefab holds somewhere below: it is made on the object asked
 			return IsPlaceholder && (includeInactive || ActiveChain) ? FindOrMake(type) : null;

@@ -407,14 +407,16 @@ namespace Game.Tests
                 // the dragon's row opens its detail; its execute button asks first
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "7007#capture_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                // the dragon's model, loaded while the new window was held inactive, found its Animation and stands looping
+                Assert.Equal(WrapMode.Loop, ShownPart("Jail_uiwindow", "DragonModel").GetComponent<Animation>().wrapMode);
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "execute_hero_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("JailExecutePop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Put this dragon to death?", Label("JailExecutePop_uiwindow", "other_desc"));
-                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => Part("JailExecutePop_uiwindow", b + "/desc").GetComponent<UILabel>().text).ToArray());
+                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => ShownPart("JailExecutePop_uiwindow", b).transform.Find("desc").GetComponent<UILabel>().text).ToArray());
 
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
-                MsgManager.Broadcast(MsgHelper.Action("JailExecutePop", "action_right_btn"), new Hashtable());
+                Assert.True(UICamera.Click(ShownPart("JailExecutePop_uiwindow", "right_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Asked("dragon_kill"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("JailExecutePop_uiwindow"), 10f));
