@@ -689,5 +689,34 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
+        // A member's tap on the alliance event's row in Event (opened from the Event Center) shows its detail page with its
+        // goals on the progress bar and the alliance's points (the bar's slider is the child MyOffsetProgress reads)
+        [Fact]
+        public void TheAllianceEventsDetailShowsItsGoalsOnTheProgressBar()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
+                m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
+                GameObject row = null;
+                Assert.True(PlayerLoop.RunUntil(() => (row = GameObject.Find("Event_uiwindow").GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "1000#event_list_item")) != null, 10f));
+                Assert.True(UICamera.Click(row));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
+                Assert.Equal(new[] { "(1,000)", "(5,000)" }, Shown("Event_uiwindow", "label_desc"));
+            }
+            finally
+            {
+                m_game.Close("Event");
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+            }
+        }
     }
 }
