@@ -176,16 +176,18 @@ namespace Game.Tests
             }
         }
 
-        // ManorMain's bonus item opens ManorBonus with the throne's buffs.
+        // ManorMain's bonus item tapped opens ManorBonus with the throne's buffs and its holding alliance (al_info_get).
         [Fact]
         public void ManorBonusShowsTheThronesBuffs()
         {
             try
             {
                 OpenManorMain();
-                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_bonus_item"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
-                Assert.Equal(new[] { "+10%", "+5%" }, Labels("ManorBonus_uiwindow", "buff_num"));
+                Assert.True(UICamera.Click(ShownPart("ManorMain_uiwindow", "manor_bonus_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
+                Assert.Equal(new[] { "+10%", "+5%" }, Shown("ManorBonus_uiwindow", "buff_num"));
+                Assert.Equal(new[] { "Held by [CRW]Crown Guard" }, Shown("ManorBonus_uiwindow", "title"));
+                Assert.Equal(new[] { "Leader: Godfrey" }, Shown("ManorBonus_uiwindow", "chancellor_lb"));
             }
             finally
             {
