@@ -164,5 +164,30 @@ namespace Game.Tests
                 m_game.Close("ManorMain");
             }
         }
+
+        // Debug (registered; nothing in the scripts opens it): its basic info tab shows the player's ids, its log button
+        // switches to the log tab with its two log types, and a type tapped is unchecked
+        [Fact]
+        public void DebugShowsThePlayerAndItsLogTypesTakeATap()
+        {
+            GameObject window = m_game.Open("Debug", new Hashtable());
+            System.Func<string, Transform[]> shown = name => window.GetComponentsInChildren<Transform>().Where(t => t.name == name).ToArray();
+            System.Func<string, string[]> texts = name => window.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => texts("uid_desc").SequenceEqual(new[] { "1001" }), 10f));
+                Assert.Equal(new[] { "Aldric" }, texts("uname_desc"));
+                Assert.True(UICamera.Click(shown("log_group_btn")[0].gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => texts("type_item_lb").SequenceEqual(new[] { "DEBUG", "CB" }), 10f));
+                Assert.Empty(texts("uid_desc"));
+                Assert.True(UICamera.Click(shown("1#type_item")[0].gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => shown("unchecked_status").Length == 1 && shown("unchecked_status")[0].parent.name == "1#type_item", 10f));
+                Assert.Equal(new[] { "0#type_item" }, shown("checked_status").Select(t => t.parent.name).ToArray());
+            }
+            finally
+            {
+                m_game.Close("Debug");
+            }
+        }
     }
 }
