@@ -176,16 +176,18 @@ namespace Game.Tests
             }
         }
 
-        // ManorMain's bonus item opens ManorBonus with the throne's buffs.
+        // ManorMain's bonus item tapped opens ManorBonus with the throne's buffs and its holding alliance (al_info_get).
         [Fact]
         public void ManorBonusShowsTheThronesBuffs()
         {
             try
             {
                 OpenManorMain();
-                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_bonus_item"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
-                Assert.Equal(new[] { "+10%", "+5%" }, Labels("ManorBonus_uiwindow", "buff_num"));
+                Assert.True(UICamera.Click(ShownPart("ManorMain_uiwindow", "manor_bonus_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ManorBonus_uiwindow", "buff_num").Length > 0, 10f));
+                Assert.Equal(new[] { "+10%", "+5%" }, Shown("ManorBonus_uiwindow", "buff_num"));
+                Assert.Equal(new[] { "Held by [CRW]Crown Guard" }, Shown("ManorBonus_uiwindow", "title"));
+                Assert.Equal(new[] { "Leader: Godfrey" }, Shown("ManorBonus_uiwindow", "chancellor_lb"));
             }
             finally
             {
@@ -407,14 +409,16 @@ namespace Game.Tests
                 // the dragon's row opens its detail; its execute button asks first
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "7007#capture_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                // the dragon's model, loaded while the new window was held inactive, found its Animation and stands looping
+                Assert.Equal(WrapMode.Loop, ShownPart("Jail_uiwindow", "DragonModel").GetComponent<Animation>().wrapMode);
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "execute_hero_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("JailExecutePop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Put this dragon to death?", Label("JailExecutePop_uiwindow", "other_desc"));
-                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => Part("JailExecutePop_uiwindow", b + "/desc").GetComponent<UILabel>().text).ToArray());
+                Assert.Equal(new[] { "Cancel", "Execute" }, new[] { "left_btn", "right_btn" }.Select(b => ShownPart("JailExecutePop_uiwindow", b).transform.Find("desc").GetComponent<UILabel>().text).ToArray());
 
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
-                MsgManager.Broadcast(MsgHelper.Action("JailExecutePop", "action_right_btn"), new Hashtable());
+                Assert.True(UICamera.Click(ShownPart("JailExecutePop_uiwindow", "right_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Asked("dragon_kill"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("JailExecutePop_uiwindow"), 10f));
