@@ -605,5 +605,43 @@ namespace Game.Tests
                 m_game.Close("Altar");
             }
         }
+
+        // The embassy's reinforcements show as rows (Consulate's layout): a tap on Bertram's row opens its detail page with
+        // his troops, its mail button writes to him, and its recall button, confirmed, sends the troops' repatriation.
+        [Fact]
+        public void ConsulateRowsOpenTheReinforcementsDetailAndRecallIt()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            try
+            {
+                m_game.Open("Consulate", param);
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Consulate_uiwindow", "0#troop_item") != null, 10f));
+                Assert.Equal(new[] { "Embassy" }, Shown("Consulate_uiwindow", "title_desc"));
+                Assert.Equal(new[] { "Owner: Bertram" }, Shown("Consulate_uiwindow", "item_troop_owner"));
+                Assert.Equal(new[] { "Troops: 80" }, Shown("Consulate_uiwindow", "item_troop_num"));
+                Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "troop_list_item_mail_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Bertram" }, Shown("MailWrite_uiwindow", "to_display"));
+                m_game.Close("MailWrite");
+
+                Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "0#troop_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Consulate_uiwindow", "name_desc").SequenceEqual(new[] { "Swordsman", "Archer" }), 10f));
+                Assert.Equal(new[] { "Bertram" }, Shown("Consulate_uiwindow", "troop_derail_troop_owner"));
+                Assert.Empty(Shown("Consulate_uiwindow", "item_troop_owner"));
+                Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "recall_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                var sent = m_game.Requests("repatriate", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new Hashtable()));
+                Assert.Equal(ConsulateModel.GetReinforceList()[0].m_action_id.ToString(), Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("MailWrite");
+                m_game.Close("Consulate");
+            }
+        }
     }
 }
