@@ -272,8 +272,8 @@ namespace Game.Tests
                 GameObject window = m_game.Open("AllianceMember", param);
                 Assert.NotNull(window);
                 PlayerLoop.RunFrames(10);
-                // the list shows the positions' titles and under each its members (the panel shows the first ones)
-                List<UILabel> labels = window.GetComponentsInChildren<UILabel>(false).ToList();
+                // the list shows the positions' titles and under each its members, from the top (the panel shows the first ones)
+                List<UILabel> labels = window.GetComponentsInChildren<UILabel>(false).OrderByDescending(l => l.transform.position.y).ToList();
                 Assert.Equal("Leader", labels.First(l => l.name == "pos_desc").text);
                 Assert.Equal("1/1", labels.First(l => l.name == "population").text);
                 Assert.Equal("Brenna", labels.First(l => l.name == "name_desc").text);
@@ -828,6 +828,42 @@ namespace Game.Tests
                 m_game.Close("AllianceRecommend");
                 m_game.Close("Alliance");
                 m_game.Close("AllianceThemeEvent");
+            }
+        }
+
+        // AllianceMember's layout: every position's title and member shows as a row (N#member_list_item); a tap on
+        // Corliss's row opens AllianceMemberDialog with the buttons of a member who manages no one, and its view button
+        // asks the server for Corliss and shows him in PlayerInfo.
+        [Fact]
+        public void AllianceMemberRowsOpenTheMembersDialogAndItsViewButtonShowsThePlayer()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMember_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                GameObject window = GameObject.Find("AllianceMember_uiwindow");
+                List<UILabel> shown = window.GetComponentsInChildren<UILabel>(false).OrderByDescending(l => l.transform.position.y).ToList();
+                Assert.Equal(new[] { "Leader", "Officer", "Elite", "Veteran", "Member" }, shown.Where(l => l.name == "pos_desc").Select(l => l.text));
+                Assert.Equal(new[] { "Brenna", "Corliss", "Oswin", "Aldric" }, shown.Where(l => l.name == "name_desc").Select(l => l.text));
+
+                GameObject corliss = window.GetComponentsInChildren<Transform>(false).First(t => t.name == Util.AddParam(2003) + "member_list_item").gameObject;
+                Assert.True(UICamera.Click(corliss));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                GameObject dialog = GameObject.Find("AllianceMemberDialog_uiwindow");
+                Assert.False(Child(dialog, "manage_root").activeSelf);
+                GameObject view = dialog.GetComponentsInChildren<Transform>(false).First(t => t.name == "view_player_btn").gameObject;
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(view)));
+                Assert.Equal("2003", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[IRW]Corliss", 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
             }
         }
     }

@@ -30,7 +30,7 @@ public class DynamicItemPool
 	}
 
 	/*
-	 * 取一个名为item_name的项，池里没有时复制样本
+	 * 取一个名为item_name的项(显示着，量得出大小)，池里没有时复制样本
 	 * */
 	public Transform GetItem(string item_name)
 	{
@@ -41,6 +41,7 @@ public class DynamicItemPool
 				Transform item = m_free_list[i];
 				m_free_list.RemoveAt(i);
 				item.name = item_name;
+				item.gameObject.SetActive(true);
 				return item;
 			}
 		}
@@ -62,6 +63,7 @@ public class DynamicItemPool
 		Transform new_item = obj.transform;
 		new_item.parent = m_root;
 		new_item.localScale = sample.transform.localScale;
+		obj.SetActive(true);
 		m_item_name_hash[new_item] = item_name;
 		return new_item;
 	}
