@@ -689,5 +689,32 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
+
+        // ThemeEventContribution's layout: the members who scored show as rows (N#member_item) with their ranks; a tap on
+        // Bertram's row asks the server for him and shows him in PlayerInfo.
+        [Fact]
+        public void ThemeEventContributionRowsOpenTheMembersInfo()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            m_game.Open("ThemeEvent", param);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_contribution_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventContribution_uiwindow") && Shown("ThemeEventContribution_uiwindow", "name_desc").Length == 2, 10f));
+                Assert.Equal(new[] { "Bertram", "Aldric" }, Shown("ThemeEventContribution_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "1", "2" }, Shown("ThemeEventContribution_uiwindow", "rank_desc"));
+                GameObject bertram = Child(GameObject.Find("ThemeEventContribution_uiwindow"), Util.AddParam(1002) + "member_item");
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(bertram)));
+                Assert.Equal("1002", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text.EndsWith("Bertram")), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("ThemeEventContribution");
+                m_game.Close("ThemeEvent");
+            }
+        }
     }
 }
