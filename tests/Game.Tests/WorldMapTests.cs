@@ -691,5 +691,33 @@ namespace Game.Tests
                 m_game.Close("CoordJump");
             }
         }
+
+        // MapIdol's layout: the second idol (held by Iron Wolves) shows its rank tab's rows (N#rank_item) under the
+        // player's own row; a tap on Silver Oaks' row asks the server for the alliance and shows it in AllianceDetails.
+        [Fact]
+        public void MapIdolRankRowsOpenTheAlliancesDetails()
+        {
+            m_game.Open("MapIdol", new Hashtable { { "map_pos", Const.MAP_IDOL_POS_LIST[1] } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MapIdol_uiwindow").Any(l => l.name == "title_desc" && l.text == "Statue of Dusk" && l.gameObject.activeInHierarchy), 10f));
+                GameObject window = GameObject.Find("MapIdol_uiwindow");
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "rank_tab_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                System.Func<string, string[]> shown = name => window.GetComponentsInChildren<UILabel>().Where(l => l.name == name).OrderByDescending(l => l.transform.position.y).Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks" }, shown("item_name_desc"));
+                Assert.Equal(new[] { "5200", "3100" }, shown("item_point_desc"));
+
+                GameObject oaks = window.GetComponentsInChildren<Transform>().First(t => t.name == Util.AddParam(3002) + "rank_item").gameObject;
+                var asked = m_game.Requests("al_info_get", () => Assert.True(UICamera.Click(oaks)));
+                Assert.Equal("3002", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceDetails_uiwindow").Any(l => l.name == "alliance_name" && l.text == "(SOK)Silver Oaks"), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceDetails");
+                m_game.Close("MapIdol");
+            }
+        }
     }
 }
