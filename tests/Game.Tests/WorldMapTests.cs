@@ -712,6 +712,16 @@ namespace Game.Tests
                 var asked = m_game.Requests("al_info_get", () => Assert.True(UICamera.Click(oaks)));
                 Assert.Equal("3002", Assert.Single(asked)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceDetails_uiwindow").Any(l => l.name == "alliance_name" && l.text == "(SOK)Silver Oaks"), 10f));
+                m_game.Close("AllianceDetails");
+                m_game.Close("MapIdol");
+
+                // the third idol has lapsed: it opens on its participants, whose rows open the alliance's details too
+                m_game.Open("MapIdol", new Hashtable { { "map_pos", Const.MAP_IDOL_POS_LIST[2] } });
+                Assert.True(PlayerLoop.RunUntil(() => window.GetComponentsInChildren<Transform>().Any(t => t.name == Util.AddParam(3001) + "participants_item"), 10f));
+                Assert.Equal(new[] { "(SOK)Silver Oaks", "(IRW)Iron Wolves" }, shown("item_name_desc"));
+                GameObject wolves = window.GetComponentsInChildren<Transform>().First(t => t.name == Util.AddParam(3001) + "participants_item").gameObject;
+                asked = m_game.Requests("al_info_get", () => Assert.True(UICamera.Click(wolves)));
+                Assert.Equal("3001", Assert.Single(asked)["key0"]);
             }
             finally
             {
