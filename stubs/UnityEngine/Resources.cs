@@ -162,7 +162,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component.</summary>
+		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component, an array of paths for a list of them.</summary>
 		static void SetFields(Component c, System.Text.Json.JsonElement fields)
 		{
 			foreach (var f in fields.EnumerateObject())
@@ -172,6 +172,14 @@ namespace UnityEngine
 				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
 				// a reference to another component: the path of its part under this one
 				else if (f.Value.ValueKind == System.Text.Json.JsonValueKind.String) info.SetValue(c, c.transform.Find(f.Value.GetString())?.GetComponent(info.FieldType));
+				// a list of references (a tab group's tabs): the paths of their parts under this one
+				else if (f.Value.EnumerateArray().Any(e => e.ValueKind == System.Text.Json.JsonValueKind.String))
+				{
+					var list = (System.Collections.IList)Activator.CreateInstance(info.FieldType);
+					Type item = info.FieldType.GetGenericArguments()[0];
+					foreach (var e in f.Value.EnumerateArray()) list.Add(item == typeof(Transform) ? c.transform.MakePath(e.GetString()) : (object)c.transform.MakePath(e.GetString()).GetComponent(item));
+					info.SetValue(c, list);
+				}
 				else
 				{
 					float[] v = f.Value.EnumerateArray().Select(e => e.GetSingle()).ToArray();

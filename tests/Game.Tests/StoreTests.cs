@@ -234,5 +234,58 @@ namespace Game.Tests
             Assert.Equal("VIP Level 3", Label("VIP", "main_page_title"));
             m_game.Close("VIP");
         }
+
+        static Transform Shown(GameObject window, string name)
+        {
+            return window.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name && t.gameObject.activeInHierarchy);
+        }
+
+        static string ShownText(GameObject window, string name)
+        {
+            Transform t = Shown(window, name);
+            return t == null ? null : t.GetComponent<UILabel>().text;
+        }
+
+        // as the quest page's VIP entry opens it: the served player is at VIP level 3, the last of stage I (a level's stage
+        // is its game_vip_new a[1], counted from 1); a tap on the level 3 icon opens its detail page in place of the main page
+        [Fact]
+        public void VipsLevelIconOpensItsDetailPageInPlaceOfTheMainPage()
+        {
+            GameObject vip = m_game.Open("VIP", new Hashtable());
+            try
+            {
+                Assert.Equal("Stage I", ShownText(vip, "cur_vip_stage_desc"));
+                Assert.True(UICamera.Click(Shown(vip, "3#select_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 3", 5f));
+                Assert.Null(Shown(vip, "main_page_title"));
+                Assert.Equal("Not active", ShownText(vip, "detail_vip_not_active_lb"));
+            }
+            finally
+            {
+                m_game.Close("VIP");
+            }
+        }
+
+        // The activate page's row: its buy button (under the row's tab root) buys and uses the row's item once confirmed
+        [Fact]
+        public void VipsActivationRowBuysAndUsesItsItem()
+        {
+            GameObject vip = m_game.Open("VIP", new Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(vip, "main_page_active_vip_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "active_item_title") == "VIP Activation (1 Day)", 5f));
+                Assert.Null(Shown(vip, "main_page_title"));
+                Assert.True(UICamera.Click(Shown(vip, "active_item_buy_use_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 5f));
+                var buy = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("9001", buy["key0"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("VIP");
+            }
+        }
     }
 }
