@@ -325,5 +325,32 @@ namespace Game.Tests
             // nothing to download for age 0: it closes itself after three seconds
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AgeEffect_uiwindow"), 15f));
         }
+
+        // Hero's equipment slots: a tap on the empty head slot (1#equipment_item) opens HeroSelectEquip on the packed Ember
+        // Helm's row; a tap on the row selects it, and the wear button puts it on the head
+        [Fact]
+        public void HerosHeadSlotOpensHeroSelectEquipWhoseRowAndWearButtonPutOnTheHelm()
+        {
+            GameObject hero = m_game.Open("Hero");
+            try
+            {
+                Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "1#equipment_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject select = GameObject.Find("HeroSelectEquip_uiwindow");
+                Transform row = select.GetComponentsInChildren<Transform>().Single(t => t.name == "40001#equip_item");
+                Assert.Equal("Ember Helm", row.GetComponentsInChildren<UILabel>().Single(l => l.name == "equip_name_desc").text);
+                Assert.True(UICamera.Click(row));
+                PlayerLoop.RunFrames(5);
+                Transform wear = select.GetComponentsInChildren<Transform>().First(t => t.name == "wear_btn");
+                var sent = m_game.Requests("put_on_equip", () => Assert.True(UICamera.Click(wear))).Single();
+                Assert.Equal(new[] { "40001", "1" }, new[] { sent["key0"], sent["key1"] });
+            }
+            finally
+            {
+                m_game.Close("HeroSelectEquip");
+                m_game.Close("Hero");
+            }
+        }
     }
 }
