@@ -654,5 +654,42 @@ namespace Game.Tests
                 m_game.WaitForMain(20f);
             }
         }
+
+        // Bertram's attack on the city (put in svr_p_action_list for this test: nothing marches on it in the served data)
+        // shows as a row of the watchtower's incoming attacks; a tap on the row opens its detail page with what the
+        // tower's level 3 sees, and the page's back button brings the list back.
+        [Fact]
+        public void GuardTowerIncomingAttackRowOpensItsDetailPage()
+        {
+            System.Text.Json.Nodes.JsonNode incoming = m_game.Server.GetTable("svr_p_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_p_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9201"": {
+                ""basic"": [9201, 1002, 1250260, 0, 1001, 1250251, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": [""Bertram"", ""Bertram's Hold"", """", """"], ""target"": [""Aldric"", ""Aldric's Keep"", """", """"] },
+                ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
+            m_game.Reload();
+            GameObject window = m_game.Open("GuardTower", AtPos(39));
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("GuardTower_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                GameObject row = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "9201#incoming_attack_list_item").gameObject;
+                Assert.True(row.activeInHierarchy);
+                Assert.Equal(new[] { "K:1 X:125 Y:251" }, shown("item_to_xy_desc"));
+                Assert.True(UICamera.Click(row));
+                Assert.True(PlayerLoop.RunUntil(() => shown("to_xy_desc").Length == 1, 5f));
+                Assert.Equal(new[] { "Unknown Lord" }, shown("source_name"));
+                Assert.Equal(new[] { "K:1 X:125 Y:251" }, shown("to_xy_desc"));
+                Assert.False(row.activeInHierarchy);
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "incoming_attack_detail_page_back_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => row.activeInHierarchy && shown("to_xy_desc").Length == 0, 5f));
+            }
+            finally
+            {
+                m_game.Close("GuardTower");
+                m_game.Server.PutTable("svr_p_action_list", incoming ?? new System.Text.Json.Nodes.JsonObject());
+                m_game.Reload();
+            }
+        }
     }
 }
