@@ -691,5 +691,33 @@ namespace Game.Tests
                 m_game.Reload();
             }
         }
+
+        // Castle's overview lists the five resources' production rows; a tap on gold's opens the production page with its
+        // bonuses (the served base 500/h), and the page's back button brings the overview back.
+        [Fact]
+        public void CastleProductionRowOpensItsBonusPage()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "Gold Production", "Food Production", "Wood Production", "Stone Production", "Iron Production" }, shown("production_title_desc"));
+                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "0#production_detail").gameObject;
+                Assert.True(UICamera.Click(gold));
+                Assert.True(PlayerLoop.RunUntil(() => shown("production_resource_title_desc").Length == 1, 5f));
+                Assert.Equal(new[] { "Gold" }, shown("production_resource_title_desc"));
+                Assert.Contains("500/h", shown("desc"));
+                Assert.Empty(shown("production_title_desc"));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "production_page_back_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => shown("production_title_desc").Length == 5 && shown("production_resource_title_desc").Length == 0, 5f));
+            }
+            finally
+            {
+                m_game.Close("Castle");
+            }
+        }
     }
 }
