@@ -605,5 +605,34 @@ namespace Game.Tests
                 m_game.Close("Altar");
             }
         }
+
+        // A tap on Rank's power row asks the rank server for that ranking (svr_player_rank) and shows its page: the
+        // player's own rank and the ranked lords; a tap on a lord's row opens PlayerInfo on that lord.
+        [Fact]
+        public void RankRowOpensItsRankingAndALordsRowHisInfo()
+        {
+            GameObject window = m_game.Open("Rank", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                GameObject power = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "1#rank_item" && t.gameObject.activeInHierarchy).gameObject;
+                var sent = m_game.Requests("rank", () => Assert.True(UICamera.Click(power)));
+                Assert.Equal("1", sent.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
+                Assert.Equal(new[] { "(CRW)Godfrey", "(IRW)Brenna", "(IRW)Corliss", "Aldric", "Bertram" }, Shown("Rank_uiwindow", "kingdom_detail_list_player_name"));
+                Assert.Equal(new[] { "Your rank: 4" }, Shown("Rank_uiwindow", "details_rank_lable"));
+                Assert.Empty(Shown("Rank_uiwindow", "kingdom_list_type"));
+
+                GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "2001#rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;
+                var info = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(brenna)));
+                Assert.Equal("2001", info.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerInfo_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("Rank");
+            }
+        }
     }
 }

@@ -527,12 +527,12 @@ public class Const
 		SVR_RALLY_HISTORY = 7,
 	}
 
-	// ids of the basic factors of GameData
+	// ids of the basic factors of GameData (ids no other factor uses: 1 is the loyalty per help, 2 BasicFactorIndex.SLOT)
 	public enum BasicFactor
 	{
-		FACTOR_RANK_MAX_LIST = 1,
-		FACTOR_RANK_REQUEST = 2,
-		FACTOR_RANK_DRAG_SHOW = 3,
+		FACTOR_RANK_MAX_LIST = 151,
+		FACTOR_RANK_REQUEST = 152,
+		FACTOR_RANK_DRAG_SHOW = 153,
 	}
 
 	public enum ShowTroopType
