@@ -689,5 +689,56 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
+
+        // A tap on one of Lottery's best prizes (Brenna's Food) pops its detail up beside it
+        [Fact]
+        public void LotteryBestPrizeTapShowsItsDetail()
+        {
+            GameObject window = m_game.Open("Lottery", new Hashtable());
+            try
+            {
+                Assert.Empty(Shown("Lottery_uiwindow", "item_name"));
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(1) + "best_prize_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "item_name").Length == 1, 5f));
+                Assert.Equal(new[] { "Food" }, Shown("Lottery_uiwindow", "item_name"));
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+            }
+        }
+
+        // A lucky point campaign (served for this test: the served lottery is the daily one) lists its goals on the goal
+        // reward page; the claim button of the goal reached (100 of the player's 150 points) sends its claim and marks it
+        // claimed, the goal not reached (300) shows no claim.
+        [Fact]
+        public void LotteryCampaignGoalClaimSendsItsClaim()
+        {
+            JsonNode lottery = m_game.Server.GetTable("svr_daily_lottery");
+            JsonNode campaign = JsonNode.Parse(lottery.ToJsonString());
+            campaign["common_info"]["lottery_type"] = 2;
+            campaign["campain_info"] = JsonNode.Parse(@"{ ""start_time"": 1796800000, ""end_time"": 1900000000, ""lucky_point"": 150, ""claimed_goal"": [],
+                ""lucky_point_goal"": { ""0"": { ""point"": 100, ""reward_list"": [[3, 0, 5000]] }, ""1"": { ""point"": 300, ""reward_list"": [[1, 0, 10]] } } }");
+            m_game.Server.PutTable("svr_daily_lottery", campaign);
+            m_game.Reload();
+            GameObject window = m_game.Open("Lottery", new Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Child(window, "activity_goal_reward_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "lucky_point_lb").Length == 2, 5f));
+                GameObject reached = Child(window, Util.AddParam(0) + "lucky_point_goal_item");
+                Assert.False(Child(Child(window, Util.AddParam(1) + "lucky_point_goal_item"), "lucky_point_claim_btn").activeInHierarchy);
+                var claim = m_game.Requests("lottery_event_claim", () => Assert.True(UICamera.Click(Child(reached, "lucky_point_claim_btn"))));
+                Assert.Equal("0", claim.Single()["key0"]);
+                Assert.True(Child(reached, "lucky_point_claimed_status").activeInHierarchy);
+                Assert.False(Child(reached, "lucky_point_claim_btn").activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+                m_game.Server.PutTable("svr_daily_lottery", lottery);
+                m_game.Reload();
+            }
+        }
     }
 }
