@@ -719,5 +719,34 @@ namespace Game.Tests
                 m_game.Close("Castle");
             }
         }
+
+        // Castle's troops row opens its troops page, the served troops and traps as rows; a tap on the archers' row opens
+        // TroopDetail on them, one on the rolling logs' CitywallTroopDetail.
+        [Fact]
+        public void CastleTroopsRowListsTheTroopsAndARowOpensItsDetail()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, GameObject> part = name => window.GetComponentsInChildren<Transform>(true).Last(t => t.name == name).gameObject;
+                Assert.True(UICamera.Click(part("overview_troops_item")));
+                Assert.True(PlayerLoop.RunUntil(() => part("1#troop_list_item").activeInHierarchy, 5f));
+                Assert.Equal(new[] { "Swordsman", "Archer", "Rider", "Rolling Logs" }, Program.Labels("Castle_uiwindow")
+                    .Where(l => (l.name == "troop_name_desc" || l.name == "fort_name_desc") && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray());
+                Assert.True(UICamera.Click(part("1#troop_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopDetail_uiwindow"), 5f));
+                m_game.Close("TroopDetail");
+                Assert.True(UICamera.Click(part("0#fort_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTroopDetail_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Close("TroopDetail");
+                m_game.Close("CitywallTroopDetail");
+                m_game.Close("Castle");
+            }
+        }
     }
 }
