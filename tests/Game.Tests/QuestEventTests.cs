@@ -708,11 +708,12 @@ namespace Game.Tests
             }
         }
 
-        // A lucky point campaign (served for this test: the served lottery is the daily one) lists its goals on the goal
-        // reward page; the claim button of the goal reached (100 of the player's 150 points) sends its claim and marks it
+        // A lucky point campaign (served for this test: the served lottery is the daily one): its draw spins to the served
+        // prize and shows it on the prize page, whose claim button brings the wheel back; the goal reward page lists its
+        // goals, and the claim button of the goal reached (100 of the player's 150 points) sends its claim and marks it
         // claimed, the goal not reached (300) shows no claim.
         [Fact]
-        public void LotteryCampaignGoalClaimSendsItsClaim()
+        public void LotteryCampaignDrawAndGoalClaim()
         {
             JsonNode lottery = m_game.Server.GetTable("svr_daily_lottery");
             JsonNode campaign = JsonNode.Parse(lottery.ToJsonString());
@@ -724,6 +725,13 @@ namespace Game.Tests
             GameObject window = m_game.Open("Lottery", new Hashtable());
             try
             {
+                var spin = m_game.Requests("lottery_spin", () => Assert.True(UICamera.Click(Child(window, "activity_draw_btn"))));
+                Assert.Equal("2", spin.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "prize_neme_lb").Length == 1, 20f));
+                Assert.Equal(new[] { "x10000" }, Shown("Lottery_uiwindow", "prize_number_lb"));
+                Assert.True(UICamera.Click(Child(window, "prize_claim_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Child(window, "prize_page").activeInHierarchy, 5f));
+
                 Assert.True(UICamera.Click(Child(window, "activity_goal_reward_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "lucky_point_lb").Length == 2, 5f));
                 GameObject reached = Child(window, Util.AddParam(0) + "lucky_point_goal_item");
