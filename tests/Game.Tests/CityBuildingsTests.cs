@@ -748,5 +748,31 @@ namespace Game.Tests
                 m_game.Close("Castle");
             }
         }
+
+        // Castle's buildings row opens the list of the city's buildings by kind, and its back button brings the overview back
+        [Fact]
+        public void CastleBuildingsRowListsTheCitysBuildings()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                System.Func<string, GameObject> part = name => window.GetComponentsInChildren<Transform>(true).Last(t => t.name == name).gameObject;
+                Assert.True(UICamera.Click(part("overview_building_item")));
+                Assert.True(PlayerLoop.RunUntil(() => shown("building_desc").Length > 0, 5f));
+                Assert.Contains("Farm", shown("building_desc"));
+                Assert.Contains("Academy", shown("building_desc"));
+                Assert.Empty(shown("production_title_desc"));
+                Assert.True(UICamera.Click(part("building_list_back_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => shown("building_desc").Length == 0 && shown("production_title_desc").Length == 5, 5f));
+            }
+            finally
+            {
+                m_game.Close("Castle");
+            }
+        }
     }
 }
