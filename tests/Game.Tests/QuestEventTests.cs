@@ -560,14 +560,14 @@ namespace Game.Tests
                 m_game.Close("Lottery");
             }
         }
-        // Lottery's draw sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
+        // Lottery's draw button sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
         [Fact]
         public void LotteryDrawSpinsToTheServedPrize()
         {
-            m_game.Open("Lottery");
+            GameObject window = m_game.Open("Lottery");
             try
             {
-                var spin = m_game.Requests("lottery_spin", () => MsgManager.Broadcast(MsgHelper.Action("Lottery", "action_normal_draw_btn"), new Hashtable())).Single();
+                var spin = m_game.Requests("lottery_spin", () => Assert.True(UICamera.Click(Child(window, "normal_draw_btn")))).Single();
                 Assert.Equal("1", spin["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Lottery_uiwindow").Any(l => l.name == "prize_selected_name_lb" && l.text == "You won Gold x10000!"), 20f));
             }
