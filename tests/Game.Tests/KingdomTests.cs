@@ -451,22 +451,22 @@ namespace Game.Tests
         }
     
 
-        // Rank lists each ranking's champion (svr_player_champion); its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
+        // Rank lists each ranking's champion (svr_player_champion); a tap on its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
         [Fact]
         public void RankListsTheChampionOfEachRanking()
         {
             try
             {
                 m_game.Open("Rank", new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
-                Assert.Equal(new[] { "Power", "Kills" }, Labels("Rank_uiwindow", "kingdom_list_type"));
-                Assert.Equal(new[] { "2,500,000", "18,000" }, Labels("Rank_uiwindow", "kingdom_list_points"));
-                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Labels("Rank_uiwindow", "kingdom_list_rank"));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                Assert.Equal(new[] { "Power", "Kills" }, Shown("Rank_uiwindow", "kingdom_list_type"));
+                Assert.Equal(new[] { "2,500,000", "18,000" }, Shown("Rank_uiwindow", "kingdom_list_points"));
+                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Shown("Rank_uiwindow", "kingdom_list_rank"));
 
-                MsgManager.Broadcast(MsgHelper.Action("Rank", "action_alliance_group_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
-                Assert.Equal(new[] { "Alliance Power" }, Labels("Rank_uiwindow", "alliance_list_type"));
-                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Labels("Rank_uiwindow", "alliance_list_rank"));
+                Assert.True(UICamera.Click(Part("Rank_uiwindow", "rank_page/alliance_group_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
+                Assert.Equal(new[] { "Alliance Power" }, Shown("Rank_uiwindow", "alliance_list_type"));
+                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Shown("Rank_uiwindow", "alliance_list_rank"));
             }
             finally
             {
