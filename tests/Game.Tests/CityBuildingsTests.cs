@@ -654,5 +654,125 @@ namespace Game.Tests
                 m_game.WaitForMain(20f);
             }
         }
+
+        // Bertram's attack on the city (put in svr_p_action_list for this test: nothing marches on it in the served data)
+        // shows as a row of the watchtower's incoming attacks; a tap on the row opens its detail page with what the
+        // tower's level 3 sees, and the page's back button brings the list back.
+        [Fact]
+        public void GuardTowerIncomingAttackRowOpensItsDetailPage()
+        {
+            System.Text.Json.Nodes.JsonNode incoming = m_game.Server.GetTable("svr_p_action_list");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.PutTable("svr_p_action_list", System.Text.Json.Nodes.JsonNode.Parse(@"{ ""9201"": {
+                ""basic"": [9201, 1002, 1250260, 0, 1001, 1250251, 0, " + (now - 60) + ", 1200, " + (now + 1140) + @", 12, 0, 0, 0, 0, 1, 1, 1, 0],
+                ""name_info"": { ""source"": [""Bertram"", ""Bertram's Hold"", """", """"], ""target"": [""Aldric"", ""Aldric's Keep"", """", """"] },
+                ""param"": { ""troop"": [100], ""troop_num"": 100, ""target_wild_type"": 7 } } }"));
+            m_game.Reload();
+            GameObject window = m_game.Open("GuardTower", AtPos(39));
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("GuardTower_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                GameObject row = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "9201#incoming_attack_list_item").gameObject;
+                Assert.True(row.activeInHierarchy);
+                Assert.Equal(new[] { "K:1 X:125 Y:251" }, shown("item_to_xy_desc"));
+                Assert.True(UICamera.Click(row));
+                Assert.True(PlayerLoop.RunUntil(() => shown("to_xy_desc").Length == 1, 5f));
+                Assert.Equal(new[] { "Unknown Lord" }, shown("source_name"));
+                Assert.Equal(new[] { "K:1 X:125 Y:251" }, shown("to_xy_desc"));
+                Assert.False(row.activeInHierarchy);
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "incoming_attack_detail_page_back_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => row.activeInHierarchy && shown("to_xy_desc").Length == 0, 5f));
+            }
+            finally
+            {
+                m_game.Close("GuardTower");
+                m_game.Server.PutTable("svr_p_action_list", incoming ?? new System.Text.Json.Nodes.JsonObject());
+                m_game.Reload();
+            }
+        }
+
+        // Castle's overview lists the five resources' production rows; a tap on gold's opens the production page with its
+        // bonuses (the served base 500/h), and the page's back button brings the overview back.
+        [Fact]
+        public void CastleProductionRowOpensItsBonusPage()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "Gold Production", "Food Production", "Wood Production", "Stone Production", "Iron Production" }, shown("production_title_desc"));
+                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "0#production_detail").gameObject;
+                Assert.True(UICamera.Click(gold));
+                Assert.True(PlayerLoop.RunUntil(() => shown("production_resource_title_desc").Length == 1, 5f));
+                Assert.Equal(new[] { "Gold" }, shown("production_resource_title_desc"));
+                Assert.Contains("500/h", shown("desc"));
+                Assert.Empty(shown("production_title_desc"));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "production_page_back_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => shown("production_title_desc").Length == 5 && shown("production_resource_title_desc").Length == 0, 5f));
+            }
+            finally
+            {
+                m_game.Close("Castle");
+            }
+        }
+
+        // Castle's troops row opens its troops page, the served troops and traps as rows; a tap on the archers' row opens
+        // TroopDetail on them, one on the rolling logs' CitywallTroopDetail.
+        [Fact]
+        public void CastleTroopsRowListsTheTroopsAndARowOpensItsDetail()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, GameObject> part = name => window.GetComponentsInChildren<Transform>(true).Last(t => t.name == name).gameObject;
+                Assert.True(UICamera.Click(part("overview_troops_item")));
+                Assert.True(PlayerLoop.RunUntil(() => part("1#troop_list_item").activeInHierarchy, 5f));
+                Assert.Equal(new[] { "Swordsman", "Archer", "Rider", "Rolling Logs" }, Program.Labels("Castle_uiwindow")
+                    .Where(l => (l.name == "troop_name_desc" || l.name == "fort_name_desc") && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray());
+                Assert.True(UICamera.Click(part("1#troop_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopDetail_uiwindow"), 5f));
+                m_game.Close("TroopDetail");
+                Assert.True(UICamera.Click(part("0#fort_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTroopDetail_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Close("TroopDetail");
+                m_game.Close("CitywallTroopDetail");
+                m_game.Close("Castle");
+            }
+        }
+
+        // Castle's buildings row opens the list of the city's buildings by kind, and its back button brings the overview back
+        [Fact]
+        public void CastleBuildingsRowListsTheCitysBuildings()
+        {
+            Hashtable param = AtPos(1);
+            param.Add("function_idx", 1);
+            GameObject window = m_game.Open("Castle", param);
+            try
+            {
+                System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
+                    .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+                System.Func<string, GameObject> part = name => window.GetComponentsInChildren<Transform>(true).Last(t => t.name == name).gameObject;
+                Assert.True(UICamera.Click(part("overview_building_item")));
+                Assert.True(PlayerLoop.RunUntil(() => shown("building_desc").Length > 0, 5f));
+                Assert.Contains("Farm", shown("building_desc"));
+                Assert.Contains("Academy", shown("building_desc"));
+                Assert.Empty(shown("production_title_desc"));
+                Assert.True(UICamera.Click(part("building_list_back_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => shown("building_desc").Length == 0 && shown("production_title_desc").Length == 5, 5f));
+            }
+            finally
+            {
+                m_game.Close("Castle");
+            }
+        }
     }
 }

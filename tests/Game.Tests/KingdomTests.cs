@@ -455,22 +455,22 @@ namespace Game.Tests
         }
     
 
-        // Rank lists each ranking's champion (svr_player_champion); its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
+        // Rank lists each ranking's champion (svr_player_champion); a tap on its alliance button lists the alliances' (svr_alliance_champion, rank types from 100).
         [Fact]
         public void RankListsTheChampionOfEachRanking()
         {
             try
             {
                 m_game.Open("Rank", new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
-                Assert.Equal(new[] { "Power", "Kills" }, Labels("Rank_uiwindow", "kingdom_list_type"));
-                Assert.Equal(new[] { "2,500,000", "18,000" }, Labels("Rank_uiwindow", "kingdom_list_points"));
-                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Labels("Rank_uiwindow", "kingdom_list_rank"));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                Assert.Equal(new[] { "Power", "Kills" }, Shown("Rank_uiwindow", "kingdom_list_type"));
+                Assert.Equal(new[] { "2,500,000", "18,000" }, Shown("Rank_uiwindow", "kingdom_list_points"));
+                Assert.Equal(new[] { "Top: (CRW)Godfrey", "Top: Hilda" }, Shown("Rank_uiwindow", "kingdom_list_rank"));
 
-                MsgManager.Broadcast(MsgHelper.Action("Rank", "action_alliance_group_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Labels("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
-                Assert.Equal(new[] { "Alliance Power" }, Labels("Rank_uiwindow", "alliance_list_type"));
-                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Labels("Rank_uiwindow", "alliance_list_rank"));
+                Assert.True(UICamera.Click(Part("Rank_uiwindow", "rank_page/alliance_group_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "alliance_list_type").Length > 0, 10f));
+                Assert.Equal(new[] { "Alliance Power" }, Shown("Rank_uiwindow", "alliance_list_type"));
+                Assert.Equal(new[] { "Top: (CRW)Crown Guard" }, Shown("Rank_uiwindow", "alliance_list_rank"));
             }
             finally
             {
@@ -645,6 +645,35 @@ namespace Game.Tests
                 m_game.Close("Error");
                 m_game.Close("MailWrite");
                 m_game.Close("Consulate");
+            }
+        }
+
+        // A tap on Rank's power row asks the rank server for that ranking (svr_player_rank) and shows its page: the
+        // player's own rank and the ranked lords; a tap on a lord's row opens PlayerInfo on that lord.
+        [Fact]
+        public void RankRowOpensItsRankingAndALordsRowHisInfo()
+        {
+            GameObject window = m_game.Open("Rank", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
+                GameObject power = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "1#rank_item" && t.gameObject.activeInHierarchy).gameObject;
+                var sent = m_game.Requests("rank", () => Assert.True(UICamera.Click(power)));
+                Assert.Equal("1", sent.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
+                Assert.Equal(new[] { "(CRW)Godfrey", "(IRW)Brenna", "(IRW)Corliss", "Aldric", "Bertram" }, Shown("Rank_uiwindow", "kingdom_detail_list_player_name"));
+                Assert.Equal(new[] { "Your rank: 4" }, Shown("Rank_uiwindow", "details_rank_lable"));
+                Assert.Empty(Shown("Rank_uiwindow", "kingdom_list_type"));
+
+                GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "2001#rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;
+                var info = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(brenna)));
+                Assert.Equal("2001", info.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerInfo_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("Rank");
             }
         }
     }

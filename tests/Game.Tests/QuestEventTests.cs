@@ -560,14 +560,14 @@ namespace Game.Tests
                 m_game.Close("Lottery");
             }
         }
-        // Lottery's draw sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
+        // Lottery's draw button sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
         [Fact]
         public void LotteryDrawSpinsToTheServedPrize()
         {
-            m_game.Open("Lottery");
+            GameObject window = m_game.Open("Lottery");
             try
             {
-                var spin = m_game.Requests("lottery_spin", () => MsgManager.Broadcast(MsgHelper.Action("Lottery", "action_normal_draw_btn"), new Hashtable())).Single();
+                var spin = m_game.Requests("lottery_spin", () => Assert.True(UICamera.Click(Child(window, "normal_draw_btn")))).Single();
                 Assert.Equal("1", spin["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Lottery_uiwindow").Any(l => l.name == "prize_selected_name_lb" && l.text == "You won Gold x10000!"), 20f));
             }
@@ -777,6 +777,65 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("ThemeEventContribution");
                 m_game.Close("ThemeEvent");
+            }
+        }
+
+        // A tap on one of Lottery's best prizes (Brenna's Food) pops its detail up beside it
+        [Fact]
+        public void LotteryBestPrizeTapShowsItsDetail()
+        {
+            GameObject window = m_game.Open("Lottery", new Hashtable());
+            try
+            {
+                Assert.Empty(Shown("Lottery_uiwindow", "item_name"));
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(1) + "best_prize_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "item_name").Length == 1, 5f));
+                Assert.Equal(new[] { "Food" }, Shown("Lottery_uiwindow", "item_name"));
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+            }
+        }
+
+        // A lucky point campaign (served for this test: the served lottery is the daily one): its draw spins to the served
+        // prize and shows it on the prize page, whose claim button brings the wheel back; the goal reward page lists its
+        // goals, and the claim button of the goal reached (100 of the player's 150 points) sends its claim and marks it
+        // claimed, the goal not reached (300) shows no claim.
+        [Fact]
+        public void LotteryCampaignDrawAndGoalClaim()
+        {
+            JsonNode lottery = m_game.Server.GetTable("svr_daily_lottery");
+            JsonNode campaign = JsonNode.Parse(lottery.ToJsonString());
+            campaign["common_info"]["lottery_type"] = 2;
+            campaign["campain_info"] = JsonNode.Parse(@"{ ""start_time"": 1796800000, ""end_time"": 1900000000, ""lucky_point"": 150, ""claimed_goal"": [],
+                ""lucky_point_goal"": { ""0"": { ""point"": 100, ""reward_list"": [[3, 0, 5000]] }, ""1"": { ""point"": 300, ""reward_list"": [[1, 0, 10]] } } }");
+            m_game.Server.PutTable("svr_daily_lottery", campaign);
+            m_game.Reload();
+            GameObject window = m_game.Open("Lottery", new Hashtable());
+            try
+            {
+                var spin = m_game.Requests("lottery_spin", () => Assert.True(UICamera.Click(Child(window, "activity_draw_btn"))));
+                Assert.Equal("2", spin.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "prize_neme_lb").Length == 1, 20f));
+                Assert.Equal(new[] { "x10000" }, Shown("Lottery_uiwindow", "prize_number_lb"));
+                Assert.True(UICamera.Click(Child(window, "prize_claim_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Child(window, "prize_page").activeInHierarchy, 5f));
+
+                Assert.True(UICamera.Click(Child(window, "activity_goal_reward_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "lucky_point_lb").Length == 2, 5f));
+                GameObject reached = Child(window, Util.AddParam(0) + "lucky_point_goal_item");
+                Assert.False(Child(Child(window, Util.AddParam(1) + "lucky_point_goal_item"), "lucky_point_claim_btn").activeInHierarchy);
+                var claim = m_game.Requests("lottery_event_claim", () => Assert.True(UICamera.Click(Child(reached, "lucky_point_claim_btn"))));
+                Assert.Equal("0", claim.Single()["key0"]);
+                Assert.True(Child(reached, "lucky_point_claimed_status").activeInHierarchy);
+                Assert.False(Child(reached, "lucky_point_claim_btn").activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("Lottery");
+                m_game.Server.PutTable("svr_daily_lottery", lottery);
+                m_game.Reload();
             }
         }
     }
