@@ -423,5 +423,50 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
             }
         }
+
+        static bool Shows(string plugin, string path)
+        {
+            Transform part = Part(plugin, path);
+            return part != null && part.gameObject.activeInHierarchy;
+        }
+
+        // ForgeMatter's filter button opens ForgeFilter on the buff attributes; a tap on a row switches it off, the
+        // filter button hands the choice back to the crystals, which show that a filter is on
+        [Fact]
+        public void ForgeFilterSwitchesATappedAttributeOffAndHandsTheChoiceBackToTheCrystals()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_cystals_info_root", null, "ForgeMatter"));
+            try
+            {
+                Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
+                Assert.Equal(new[] { "Attack", "Output" }, Shown("ForgeFilter", "name_desc"));
+                Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_selected_bg"));
+                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_unselect_bg"));
+                Assert.False(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "1#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_unselect_bg"));
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.Equal(new[] { DocmData.GetLabel(48101) }, Shown("ForgeMatter", "filter_status_desc"));
+
+                // all chosen again, as the served data has it
+                Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "select_all_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.Equal(new[] { DocmData.GetLabel(48102) }, Shown("ForgeMatter", "filter_status_desc"));
+            }
+            finally
+            {
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgeMatter");
+                m_game.Close("Forge");
+            }
+        }
     }
 }
