@@ -468,5 +468,50 @@ namespace Game.Tests
                 m_game.Close("Forge");
             }
         }
+
+        // ForgeScrollsForge's forge button opens the helm's details: a tap on a material slot lists the owned materials of
+        // its kind, a tap on one puts it in the slot (the chances follow its level), a tap on a quality shows its buffs,
+        // and the forge button sends the chosen materials
+        [Fact]
+        public void ForgeForgingDetailsPutsATappedMaterialInTheTappedSlotAndForgesWithIt()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+            Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
+            try
+            {
+                Assert.True(Tap("ForgeForgingDetails", "0#forge_material_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeForgingDetails", "0#forge_material_btn/tab_selected_bg"));
+                // the owned Iron Ore, less those in the slots: the level-2 one is in slot 0, a level-1 one in slot 1
+                Assert.Equal(new[] { "Lv.2 Iron Ore 0", "Lv.1 Iron Ore 8" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
+                Assert.True(Tap("ForgeForgingDetails", "4001#material_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Lv.2 Iron Ore 1", "Lv.1 Iron Ore 7" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
+                Assert.Equal(new[] { "80%", "20%", "0%", "0%", "0%", "0%" }, Shown("ForgeForgingDetails", "desc"));
+
+                Assert.True(Tap("ForgeForgingDetails", "1#equip_quality_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeForgingDetails", "1#equip_quality_btn/tab_selected_bg"));
+                Assert.Equal(new[] { "+100" }, Shown("ForgeForgingDetails", "num_desc").Where(n => n.StartsWith("+")));
+
+                Assert.True(Tap("ForgeForgingDetails", "forging_details_help_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                Assert.Equal("Forging", Shown("HelpInfo", "title").FirstOrDefault());
+                m_game.Close("HelpInfo");
+
+                var sent = m_game.Requests("compose_equip", () => Assert.True(Tap("ForgeForgingDetails", "forging_btn")), 4f);
+                Assert.Equal("4001:4001:4011:4011", Assert.Single(sent)["key2"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("ForgeForgingDetails");
+                m_game.Close("ForgeScrollsForge");
+                m_game.Close("Forge");
+            }
+        }
     }
 }
