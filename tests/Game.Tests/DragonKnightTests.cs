@@ -342,5 +342,46 @@ namespace Game.Tests
             }
             return null;
         }
+
+        // DragonSkill as DragonUpgrade opens it: Harvest Wings needs 3 points in War Cry (1 learned) and 1 in Fierce Roar (2),
+        // so it shows locked and a tap on it opens HeroSkillAdd with the one requirement not met; the tab buttons switch
+        // the trees and the reset and help buttons open their windows
+        [Fact]
+        public void DragonSkillShowsALockedSkillsMissingRequirementAndItsButtonsTakeATap()
+        {
+            GameObject window = m_game.Open("DragonSkill", new Hashtable());
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(Child(Child(window, "2#tech_item"), "lock_status").activeInHierarchy);
+                Assert.False(Child(Child(window, "1#tech_item"), "lock_status").activeInHierarchy);
+                Assert.True(UICamera.Click(Child(window, "2#tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
+                Assert.Equal(new[] { "Harvest Wings" }, Label("HeroSkillAdd_uiwindow", "right_title"));
+                Assert.Equal(new[] { "Needs 2 points in War Cry" }, Label("HeroSkillAdd_uiwindow", "not_have_lb"));
+                m_game.Close("HeroSkillAdd");
+
+                Assert.True(UICamera.Click(Child(window, "monster_skill_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Hunter's Fang", "Forager" }, Label("DragonSkill_uiwindow", "tech_name_desc"));
+                Assert.True(UICamera.Click(Child(window, "skill_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Fierce Roar", "War Cry", "Harvest Wings" }, Label("DragonSkill_uiwindow", "tech_name_desc"));
+
+                Assert.True(UICamera.Click(Child(Child(window, "hero_skill_tree_scroll_view"), "reset_skill_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroResetSkill_uiwindow"), 10f));
+                m_game.Close("HeroResetSkill");
+                Assert.True(UICamera.Click(Child(window, "help_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                Assert.Equal(new[] { "Dragon Skills" }, Label("HelpInfo_uiwindow", "title"));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("HeroResetSkill");
+                m_game.Close("HeroSkillAdd");
+                m_game.Close("DragonSkill");
+            }
+        }
     }
 }
