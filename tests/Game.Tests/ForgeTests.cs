@@ -513,5 +513,32 @@ namespace Game.Tests
                 m_game.Close("Forge");
             }
         }
+
+        // the store's filter button: ForgeFilter hands its choice to ForgeScrollsDesign, which lists the designs whose
+        // buffs have a chosen attribute (the helm's and the plate's are Attack) above its filter bar
+        [Fact]
+        public void ForgeFilterFromTheStoreOpensTheDesignsOfTheChosenAttributes()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            try
+            {
+                Assert.True(Opens("ForgeScrollsStore", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "1#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Ember Plate", "Ember Helm" }, Shown("ForgeScrollsDesign", "name_desc").Where(n => n.StartsWith("Ember")));
+            }
+            finally
+            {
+                EquipmentModel.ResetScrollFilterList();
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgeScrollsDesign");
+                m_game.Close("ForgeScrollsStore");
+                m_game.Close("Forge");
+            }
+        }
     }
 }
