@@ -515,7 +515,8 @@ namespace Game.Tests
         }
 
         // the store's filter button: ForgeFilter hands its choice to ForgeScrollsDesign, which lists the designs whose
-        // buffs have a chosen attribute (the helm's and the plate's are Attack) above its filter bar
+        // buffs have a chosen attribute (the helm's and the plate's are Attack) above its filter bar, whose button opens the
+        // filter again
         [Fact]
         public void ForgeFilterFromTheStoreOpensTheDesignsOfTheChosenAttributes()
         {
@@ -530,6 +531,11 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal(new[] { "Ember Plate", "Ember Helm" }, Shown("ForgeScrollsDesign", "name_desc").Where(n => n.StartsWith("Ember")));
+                // the filter bar's button opens the filter again, its close button closes it
+                Assert.True(Tap("ForgeScrollsDesign", "set_filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.True(Tap("ForgeFilter", "close_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
             }
             finally
             {
