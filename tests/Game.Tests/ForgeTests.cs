@@ -546,5 +546,32 @@ namespace Game.Tests
                 m_game.Close("Forge");
             }
         }
+
+        // the pack's filter: with Attack switched off the Ember Helm (an Attack buff) leaves the pack, which says it is empty
+        [Fact]
+        public void ForgeFilterFromThePackHidesTheEquipmentOfAnAttributeSwitchedOff()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
+            try
+            {
+                Assert.Contains("Ember Helm", Shown("ForgePack", "name_desc"));
+                Assert.True(Opens("ForgePack", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.DoesNotContain("Ember Helm", Shown("ForgePack", "name_desc"));
+                Assert.Equal(new[] { DocmData.GetLabel(49282) }, Shown("ForgePack", "no_equip_desc"));
+            }
+            finally
+            {
+                EquipmentModel.need_reset_equip_pack_filter = true;
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgePack");
+                m_game.Close("Forge");
+            }
+        }
     }
 }
