@@ -423,5 +423,155 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
             }
         }
+
+        static bool Shows(string plugin, string path)
+        {
+            Transform part = Part(plugin, path);
+            return part != null && part.gameObject.activeInHierarchy;
+        }
+
+        // ForgeMatter's filter button opens ForgeFilter on the buff attributes; a tap on a row switches it off, the
+        // filter button hands the choice back to the crystals, which show that a filter is on
+        [Fact]
+        public void ForgeFilterSwitchesATappedAttributeOffAndHandsTheChoiceBackToTheCrystals()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_cystals_info_root", null, "ForgeMatter"));
+            try
+            {
+                Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
+                Assert.Equal(new[] { "Attack", "Output" }, Shown("ForgeFilter", "name_desc"));
+                Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_selected_bg"));
+                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_unselect_bg"));
+                Assert.False(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "1#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_unselect_bg"));
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.Equal(new[] { DocmData.GetLabel(48101) }, Shown("ForgeMatter", "filter_status_desc"));
+
+                // all chosen again, as the served data has it
+                Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "select_all_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.Equal(new[] { DocmData.GetLabel(48102) }, Shown("ForgeMatter", "filter_status_desc"));
+            }
+            finally
+            {
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgeMatter");
+                m_game.Close("Forge");
+            }
+        }
+
+        // ForgeScrollsForge's forge button opens the helm's details: a tap on a material slot lists the owned materials of
+        // its kind, a tap on one puts it in the slot (the chances follow its level), a tap on a quality shows its buffs,
+        // and the forge button sends the chosen materials
+        [Fact]
+        public void ForgeForgingDetailsPutsATappedMaterialInTheTappedSlotAndForgesWithIt()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+            Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
+            try
+            {
+                Assert.True(Tap("ForgeForgingDetails", "0#forge_material_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeForgingDetails", "0#forge_material_btn/tab_selected_bg"));
+                // the owned Iron Ore, less those in the slots: the level-2 one is in slot 0, a level-1 one in slot 1
+                Assert.Equal(new[] { "Lv.2 Iron Ore 0", "Lv.1 Iron Ore 8" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
+                Assert.True(Tap("ForgeForgingDetails", "4001#material_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Lv.2 Iron Ore 1", "Lv.1 Iron Ore 7" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
+                Assert.Equal(new[] { "80%", "20%", "0%", "0%", "0%", "0%" }, Shown("ForgeForgingDetails", "desc"));
+
+                Assert.True(Tap("ForgeForgingDetails", "1#equip_quality_btn"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Shows("ForgeForgingDetails", "1#equip_quality_btn/tab_selected_bg"));
+                Assert.Equal(new[] { "+100" }, Shown("ForgeForgingDetails", "num_desc").Where(n => n.StartsWith("+")));
+
+                Assert.True(Tap("ForgeForgingDetails", "forging_details_help_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                Assert.Equal("Forging", Shown("HelpInfo", "title").FirstOrDefault());
+                m_game.Close("HelpInfo");
+
+                var sent = m_game.Requests("compose_equip", () => Assert.True(Tap("ForgeForgingDetails", "forging_btn")), 4f);
+                Assert.Equal("4001:4001:4011:4011", Assert.Single(sent)["key2"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("ForgeForgingDetails");
+                m_game.Close("ForgeScrollsForge");
+                m_game.Close("Forge");
+            }
+        }
+
+        // the store's filter button: ForgeFilter hands its choice to ForgeScrollsDesign, which lists the designs whose
+        // buffs have a chosen attribute (the helm's and the plate's are Attack) above its filter bar, whose button opens the
+        // filter again
+        [Fact]
+        public void ForgeFilterFromTheStoreOpensTheDesignsOfTheChosenAttributes()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+            try
+            {
+                Assert.True(Opens("ForgeScrollsStore", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "1#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Ember Plate", "Ember Helm" }, Shown("ForgeScrollsDesign", "name_desc").Where(n => n.StartsWith("Ember")));
+                // the filter bar's button opens the filter again, its close button closes it
+                Assert.True(Tap("ForgeScrollsDesign", "set_filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                Assert.True(Tap("ForgeFilter", "close_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+            }
+            finally
+            {
+                EquipmentModel.ResetScrollFilterList();
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgeScrollsDesign");
+                m_game.Close("ForgeScrollsStore");
+                m_game.Close("Forge");
+            }
+        }
+
+        // the pack's filter: with Attack switched off the Ember Helm (an Attack buff) leaves the pack, which says it is empty
+        [Fact]
+        public void ForgeFilterFromThePackHidesTheEquipmentOfAnAttributeSwitchedOff()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
+            try
+            {
+                Assert.Contains("Ember Helm", Shown("ForgePack", "name_desc"));
+                Assert.True(Opens("ForgePack", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.DoesNotContain("Ember Helm", Shown("ForgePack", "name_desc"));
+                Assert.Equal(new[] { DocmData.GetLabel(49282) }, Shown("ForgePack", "no_equip_desc"));
+            }
+            finally
+            {
+                EquipmentModel.need_reset_equip_pack_filter = true;
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgePack");
+                m_game.Close("Forge");
+            }
+        }
     }
 }
