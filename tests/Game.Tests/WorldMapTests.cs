@@ -664,7 +664,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MapIdol_uiwindow").Any(l => l.name == "unactive_detail_desc"), 10f));
                 PlayerLoop.RunFrames(90);
                 Assert.Single(m_game.Server.Requests.Skip(sent), r => r["command"] == "get_idol_info");
-                Assert.EndsWith("s", Program.Labels("MapIdol_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy).text);
+                Assert.Matches(@"\d+[dhms]$", Program.Labels("MapIdol_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy).text);
             }
             finally
             {
