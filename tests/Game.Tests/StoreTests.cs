@@ -197,7 +197,7 @@ namespace Game.Tests
             }
         }
 
-        // At the last level of the VIP stage (level 3), the VIP page's unlock button offers the level's unlock item
+        // At the last level of the VIP stage (level 10), the VIP page's unlock button offers the level's unlock item
         // (game_vip_new): the player has none, so it costs its price in gems; buying and using it asks the server.
         [Fact]
         public void UnlockVipStagePopOffersTheLevelsUnlockItemAtItsPrice()
@@ -230,8 +230,8 @@ namespace Game.Tests
         public void VipShowsTheServedVipLevel()
         {
             Assert.NotNull(m_game.Open("VIP", new Hashtable()));
-            // svr_player: vip_level 3; game_vip_new serves six levels
-            Assert.Equal("VIP Level 3", Label("VIP", "main_page_title"));
+            // svr_player: vip_level 10; game_vip_new serves two stages of ten levels
+            Assert.Equal("VIP Level 10", Label("VIP", "main_page_title"));
             m_game.Close("VIP");
         }
 
@@ -246,8 +246,8 @@ namespace Game.Tests
             return t == null ? null : t.GetComponent<UILabel>().text;
         }
 
-        // as the quest page's VIP entry opens it: the served player is at VIP level 3, the last of stage I (a level's stage
-        // is its game_vip_new a[1], counted from 1); a tap on the level 3 icon opens its detail page in place of the main page
+        // as the quest page's VIP entry opens it: the served player is at VIP level 10, the last of stage I (a level's stage
+        // is its game_vip_new a[1], counted from 1); a tap on the level 10 icon opens its detail page in place of the main page
         [Fact]
         public void VipsLevelIconOpensItsDetailPageInPlaceOfTheMainPage()
         {
@@ -255,8 +255,8 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("Stage I", ShownText(vip, "cur_vip_stage_desc"));
-                Assert.True(UICamera.Click(Shown(vip, "3#select_btn")));
-                Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 3", 5f));
+                Assert.True(UICamera.Click(Shown(vip, "10#select_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 10", 5f));
                 Assert.Null(Shown(vip, "main_page_title"));
                 Assert.Equal("Not active", ShownText(vip, "detail_vip_not_active_lb"));
             }
@@ -285,6 +285,34 @@ namespace Game.Tests
             {
                 m_game.Close("PromptInfo");
                 m_game.Close("VIP");
+            }
+        }
+
+        // A player of stage II (game_vip_new: ten levels a stage, as VIPCtl counts a level icon's level from its stage):
+        // VIP level 14 on its main page, and a tap on the stage's fourth level icon opens level 14's detail page
+        [Fact]
+        public void VipsSecondStageCountsItsLevelsFromEleven()
+        {
+            System.Text.Json.Nodes.JsonNode served = m_game.Server.GetTable("svr_player");
+            System.Text.Json.Nodes.JsonNode player = served.DeepClone();
+            player["vip_stage"] = 2;
+            player["vip_level"] = 14;
+            player["vip_point"] = 18500;
+            m_game.Server.PutTable("svr_player", player);
+            m_game.Reload();
+            try
+            {
+                GameObject vip = m_game.Open("VIP", new Hashtable());
+                Assert.Equal("Stage II", ShownText(vip, "cur_vip_stage_desc"));
+                Assert.Equal("VIP Level 14", ShownText(vip, "main_page_title"));
+                Assert.True(UICamera.Click(Shown(vip, "4#select_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 14", 5f));
+            }
+            finally
+            {
+                m_game.Close("VIP");
+                m_game.Server.PutTable("svr_player", served);
+                m_game.Reload();
             }
         }
     }
