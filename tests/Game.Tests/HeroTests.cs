@@ -352,5 +352,26 @@ namespace Game.Tests
                 m_game.Close("Hero");
             }
         }
+
+        // Hero's skill-point button is the Hero window's way to the dragon's skill tree (HeroCtl.action_skill_point_btn; the
+        // Hero window's own skill-tree page is never opened): a tap opens DragonSkill on the served dragon skills
+        [Fact]
+        public void HerosSkillPointButtonOpensTheDragonsSkillTree()
+        {
+            GameObject hero = m_game.Open("Hero", new Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "skill_point_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonSkill_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Fierce Roar", "War Cry", "Harvest Wings" },
+                    Program.Labels("DragonSkill_uiwindow").Where(l => l.name == "tech_name_desc" && l.gameObject.activeInHierarchy).Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("DragonSkill");
+                m_game.Close("Hero");
+            }
+        }
     }
 }
