@@ -830,5 +830,25 @@ namespace Game.Tests
                 m_game.Close("AllianceThemeEvent");
             }
         }
+
+        // A tap on an alliance's row in AllianceListInfo opens AllianceDetails on it.
+        [Fact]
+        public void AllianceListInfoRowTappedOpensItsAllianceDetails()
+        {
+            GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
+                Assert.True(UICamera.Click(Child(window, "1#alliacne_info_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
+            }
+            finally
+            {
+                m_game.Close("AllianceDetails");
+                m_game.Close("AllianceListInfo");
+            }
+        }
     }
 }

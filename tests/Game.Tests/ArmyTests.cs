@@ -584,5 +584,58 @@ namespace Game.Tests
                 }
             }
         }
+
+        // TrainTroops as its prefab lays it out: a tap on a resource's row opens Resource on it, and the train button,
+        // tapped, sends the number its input shows (its form's num_lb).
+        [Fact]
+        public void TrainTroopsRowsAndTrainButtonTakeATap()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            GameObject window = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Need: 36K", Shown(window, "1#requirement_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "1#requirement_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+                m_game.Close("Resource");
+
+                var train = m_game.Requests("troop_train", () => UICamera.Click(Node(window, "train_btn").gameObject)).Single();
+                Assert.Equal("540", train["key1"]);
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("TrainTroops");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
+
+        // HospitalHeal likewise: a tap on a resource's row opens Resource, the heal button sends the wounded its input shows.
+        [Fact]
+        public void HospitalHealRowsAndHealButtonTakeATap()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            GameObject window = m_game.Open("HospitalHeal", Param("troop_id", 0));
+            try
+            {
+                Assert.Equal("Need: 1.2K", Shown(window, "0#resource_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "0#resource_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+                m_game.Close("Resource");
+
+                var heal = m_game.Requests("troop_heal", () => UICamera.Click(Node(window, "heal_btn").gameObject)).Single();
+                Assert.Equal("30", heal["key1"]);
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("HospitalHeal");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
     }
 }

@@ -508,7 +508,7 @@ namespace Game.Tests
             }
         }
 
-        // the served Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
+        // the served Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a tap on a vein opens
         // SetGemMine with its gem rate, the workers the player's gems allow and the gems they bring; digging goes to the server
         [Fact]
         public void GemMineListsItsVeinsAndADigReachesTheServer()
@@ -520,8 +520,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Shallow Vein", "Deep Vein" }, labels.Where(l => l.name == "gem_mine_name_desc").Select(l => l.text));
                 Assert.Equal(new[] { "1 day", "3 days" }, labels.Where(l => l.name == "dig_time_lb").Select(l => l.text));
 
+                // the mine is free, and says so beside its status (not hidden by it)
+                Assert.Equal("Mining is free.", labels.Single(l => l.name == "info_top_free_desc" && l.gameObject.activeInHierarchy).text);
+
                 Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "0#gem_mine_list_item");
-                MsgManager.Broadcast(MsgHelper.Action("GemMine", "action_0#gem_mine_list_item"), new Hashtable { { "button", vein } });
+                Assert.True(UICamera.Click(vein.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SetGemMine_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 string root = "SetGemMine_uiwindow/gem_mine_item_basic_root/";
