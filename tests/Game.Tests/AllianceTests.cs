@@ -850,5 +850,35 @@ namespace Game.Tests
                 m_game.Close("AllianceListInfo");
             }
         }
+
+        // GiftSelectMember as the shop opens it for a gift: a member's select box tapped chooses them, and the next
+        // button, tapped, opens GiftWishesPost for the chosen member.
+        [Fact]
+        public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                param.Add("gift_id", 6001);
+                param.Add("num", 1);
+                param.Add("type", GIFT_TYPES.GIFT);
+                GameObject window = m_game.Open("GiftSelectMember", param);
+                GameObject corliss = Child(window, "2003#member_list_item");
+                Assert.True(UICamera.Click(corliss.transform.Find("item_select_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Child(corliss, "item_select_box_selected_sp").activeInHierarchy);
+                Assert.True(UICamera.Click(Child(window, "gift_select_status").transform.Find("next_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftWishesPost_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("GiftWishesPost");
+                m_game.Close("GiftSelectMember");
+                LeaveTheAlliance();
+            }
+        }
     }
 }

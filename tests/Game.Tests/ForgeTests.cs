@@ -266,7 +266,7 @@ namespace Game.Tests
                 Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
 
                 // the helm's detail (level 2): its served buff, its quality's buff, the crystal in its first slot
-                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action__d_equip_pack_item"), new Hashtable { { "button", Part("ForgePack", "40001#equip_pack_item") } });
+                Assert.True(Tap("ForgePack", "40001#equip_pack_item"));
                 Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Length > 0, 10f));
                 Assert.Equal("Ember Helm", Program.Labels("ForgePack_uiwindow").Single(l => l.name == "title" && l.transform.parent.parent.name == "forge_equip_details_page").text);
                 Assert.Equal(new[] { "Quality Uncommon", "Troop Might +200", "Quality bonus Uncommon", "Troop Might +200", "Crystal 1 Common" },

@@ -605,5 +605,24 @@ namespace Game.Tests
                 m_game.Close("Altar");
             }
         }
+
+        // A tap on a held title's row in ManorTitle opens PlayerInfo on its holder.
+        [Fact]
+        public void ManorTitleHeldTitleTappedOpensItsHolder()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_loyola_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("ManorTitle_uiwindow", "7001#honor_brief_list_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("ManorTitle_uiwindow", "7001#honor_brief_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "Aldric", 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                CloseManor();
+            }
+        }
     }
 }

@@ -651,5 +651,24 @@ namespace Game.Tests
             }
             Assert.Equal("FreeMap", SceneManager.GetCurScene());
         }
+
+        // The main screen's resource bar: its items are named "[<resource id>]resouce_item"; a tap on the food opens
+        // Resource on food (MainCtl reads the id in the brackets).
+        [Fact]
+        public void MainResourceItemTappedOpensResourceOnIt()
+        {
+            Transform food = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[1]resouce_item");
+            Assert.Equal("48K", food.GetComponent<UILabel>().text);
+            try
+            {
+                Assert.True(UICamera.Click(food.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+            }
+        }
     }
 }

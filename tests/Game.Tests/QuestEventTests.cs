@@ -689,5 +689,28 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => BuildingModel.HasBuilding(63), 10f);
             }
         }
+
+        // A tap on a past event in ThemeEventHistory shows its ranking (svr_theme_event_history_list's result): the
+        // player's place first, then the top players; a tap on a player's row opens PlayerInfo on them.
+        [Fact]
+        public void ThemeEventHistoryEventTappedShowsItsRankingAndAPlayerTappedOpensPlayerInfo()
+        {
+            GameObject window = m_game.Open("ThemeEventHistory", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "5001#event_list_item") != null, 10f));
+                Assert.True(UICamera.Click(Child(window, "5001#event_list_item")));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Aldric", "(IRW)Brenna", "Bertram", "(IRW)Corliss" }, window.GetComponentsInChildren<UILabel>()
+                    .Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
+                Assert.True(UICamera.Click(Child(window, "1002#rank_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "Bertram"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("ThemeEventHistory");
+            }
+        }
     }
 }

@@ -351,6 +351,12 @@ public static class Util
 		List<string> param_list = new List<string>();
 		if (string.IsNullOrEmpty(name))
 			return param_list;
+		// 方括号里的参数： [3]reward_item
+		while (name.StartsWith("[") && name.IndexOf(']') > 0)
+		{
+			param_list.Add(name.Substring(1, name.IndexOf(']') - 1));
+			name = name.Substring(name.IndexOf(']') + 1);
+		}
 		string[] parts = name.Split(new string[] { PARAM_SPLIT }, StringSplitOptions.None);
 		for (int i = 0; i < parts.Length - 1; ++i)
 		{
