@@ -880,5 +880,37 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
+
+        // Alliance's main page: its items, tapped, open the alliance's windows (the reports, the store) and pages (the
+        // help page, which hides the main page).
+        [Fact]
+        public void AllianceMainPageItemsTappedOpenTheirWindowsAndPages()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(UICamera.Click(Child(window, "alliance_report_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceReports_uiwindow"), 10f));
+                m_game.Close("AllianceReports");
+                Assert.True(UICamera.Click(Child(window, "alliance_store_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                m_game.Close("AllianceStore");
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+
+                Assert.True(UICamera.Click(Child(window, "alliance_help_list_item")));
+                PlayerLoop.RunFrames(10);
+                Assert.True(Child(window, "alliance_help_page_title").activeInHierarchy);
+                Assert.Equal("Alliance Help", Label("Alliance_uiwindow", "alliance_help_page_title"));
+                Assert.False(Child(window, "alliance_name_lb").activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("AllianceReports");
+                m_game.Close("AllianceStore");
+                LeaveTheAlliance();
+            }
+        }
     }
 }
