@@ -912,5 +912,26 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
+
+        // A tap on an alliance report's row opens Report on it.
+        [Fact]
+        public void AllianceReportsRowTappedOpensTheReport()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                GameObject window = m_game.Open("AllianceReports", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, Util.AddParam(0) + "alliance_report_list_item") != null, 10f));
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(0) + "alliance_report_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Report");
+                m_game.Close("AllianceReports");
+                LeaveTheAlliance();
+            }
+        }
     }
 }
