@@ -933,5 +933,31 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
+
+        // AllianceMission's history tab lists the members by their event points; a tap on a member's row opens
+        // PlayerInfo on them.
+        [Fact]
+        public void AllianceMissionHistoryRowTappedOpensTheMember()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                GameObject window = m_game.Open("AllianceMission", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "2001#history_list_item") != null, 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject brenna = Child(window, "2001#history_list_item");
+                Assert.Equal("Brenna", Child(brenna, "name_desc").GetComponent<UILabel>().text);
+                Assert.True(Child(brenna, "num_desc").activeInHierarchy);
+                Assert.True(UICamera.Click(brenna));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "[IRW]Brenna"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("AllianceMission");
+                LeaveTheAlliance();
+            }
+        }
     }
 }
