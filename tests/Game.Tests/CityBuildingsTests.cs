@@ -654,5 +654,26 @@ namespace Game.Tests
                 m_game.WaitForMain(20f);
             }
         }
+
+        // The castle's upgrade lacks iron: its requirement row offers a way to get more, whose button (four levels under
+        // the row, BuildingDetailCtl reads the requirement from the row's name) opens Resource.
+        [Fact]
+        public void BuildingDetailLackingResourcesGuideButtonTappedOpensResource()
+        {
+            GameObject window = m_game.Open("BuildingDetail", AtPos(1));
+            try
+            {
+                Transform guide = window.GetComponentsInChildren<Transform>().Single(t => t.name == "guide_btn");
+                Assert.StartsWith("3#4#", guide.parent.parent.parent.parent.name);
+                Assert.True(UICamera.Click(guide.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("BuildingDetail");
+            }
+        }
     }
 }
