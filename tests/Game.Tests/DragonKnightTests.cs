@@ -342,5 +342,30 @@ namespace Game.Tests
             }
             return null;
         }
+
+        // DragonShardBuy as the Dragon Trial opens it: the shard item's buy button (two levels under its row,
+        // DragonShardBuyCtl reads the item from the row's name), tapped and confirmed, buys and uses the shards.
+        [Fact]
+        public void DragonShardBuyButtonTappedBuysTheShards()
+        {
+            GameObject window = m_game.Open("DragonShardBuy", new Hashtable { { "callback", MsgHelper.Action("DragonTrial", "action_get_dragonshard_btn_callback") } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => window.GetComponentsInChildren<Transform>().Any(t => t.name == "buy_use_btn"), 10f));
+                Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_use_btn");
+                Assert.Equal("8301#item", buy.parent.parent.name);
+                // the price asks first (PromptInfo), then the purchase goes out
+                Assert.True(UICamera.Click(buy.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("8301", sent["key0"]);
+                Assert.Equal("50", sent["key2"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("DragonShardBuy");
+            }
+        }
     }
 }
