@@ -577,12 +577,10 @@ namespace Game.Tests
                 Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1001#items_list_item");
                 Assert.Equal("40", entry.GetComponentsInChildren<UILabel>().First(l => l.name == "need_lb").text);
 
-                // its buy button (three levels under the item) asks first (the served reminder is 0 gems); the answer
+                // its buy button (three levels under the item), tapped, asks first (the served reminder is 0 gems); the answer
                 // buys it from the server at its sale price
                 Transform button = entry.Find("status_root/buy_item_status/buy_btn");
-                Hashtable buy = new Hashtable();
-                buy.Add("button", button);
-                MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn"), buy);
+                Assert.True(UICamera.Click(button.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("Spend gems to buy this item?", LabelTexts("PromptInfo_uiwindow", "info_desc"));
