@@ -694,5 +694,29 @@ namespace Game.Tests
                 m_game.Close("CoordJump");
             }
         }
+
+        // MarchEffect as the tile's march boost button opens it: the served March Boost (8101) comes from its row
+        // prefab; its buy button (three levels under the row, MarchEffectCtl reads the item from the row's name),
+        // tapped and confirmed, buys and uses it.
+        [Fact]
+        public void MarchEffectBuyButtonTappedBuysTheBoost()
+        {
+            GameObject window = m_game.Open("MarchEffect", new Hashtable { { "status", 0 } });
+            try
+            {
+                Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_btn");
+                Assert.StartsWith("0#8101#", buy.parent.parent.parent.name);
+                Assert.True(UICamera.Click(buy.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("8101", sent["key0"]);
+                Assert.Equal("100", sent["key2"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("MarchEffect");
+            }
+        }
     }
 }
