@@ -367,5 +367,29 @@ namespace Game.Tests
                 m_game.Close("DragonShardBuy");
             }
         }
+
+        // KnightSelect as MarchSelect's knight button opens it: a tap on Sir Edric's check box chooses him, and the
+        // add-exp button on his exp bar (three levels under his row, KnightSelectCtl reads the knight from the row's
+        // name) opens KnightExp.
+        [Fact]
+        public void KnightSelectRowsTakeTheirTaps()
+        {
+            GameObject window = m_game.Open("KnightSelect", new Hashtable { { "select_knight_id", 0 }, { "select_knight_callback", MsgHelper.Action("MarchSelect", "action_select_knight_callback") } });
+            try
+            {
+                Transform edric = window.GetComponentsInChildren<Transform>().Single(t => t.name == "3#items_list_item");
+                Assert.True(UICamera.Click(edric.Find("item_check_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(edric.Find("item_check_box_btn/item_check_box_selected_sp").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(edric.GetComponentsInChildren<Transform>().Single(t => t.name == "add_exp_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightExp_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("KnightExp");
+                m_game.Close("KnightSelect");
+            }
+        }
     }
 }
