@@ -673,5 +673,33 @@ namespace Game.Tests
                 m_game.Close("BuildingDetail");
             }
         }
+
+        // Edit's small decorations: a tap on the Stone Fountains' row settles one on the city (one is left to place);
+        // cancelling the edit puts it back.
+        [Fact]
+        public void EditDecorationRowTappedSettlesOne()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_small_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                Transform fountains = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "0#building_list_item");
+                Assert.Equal("x2", fountains.Find("item_lv_num").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(fountains.gameObject));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal("1", Text("Edit_uiwindow/free_edit_page/tab_root/small_tab_btn/quest_num_root/uncomplete_build_desc"));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
+            }
+        }
     }
 }
