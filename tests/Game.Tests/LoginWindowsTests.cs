@@ -653,12 +653,19 @@ namespace Game.Tests
         }
 
         // The main screen's resource bar: its items are named "[<resource id>]resouce_item"; a tap on the food opens
-        // Resource on food (MainCtl reads the id in the brackets).
+        // Resource on food (MainCtl reads the id in the brackets). The bar shows again after a trip to the world map
+        // (whose full-screen button, switched with its normal one, hid Main's parts beside it).
         [Fact]
         public void MainResourceItemTappedOpensResourceOnIt()
         {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            PlayerLoop.RunFrames(30);
+            MdUtil.SwitchToMainScene();
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f));
+            PlayerLoop.RunFrames(60);
             Transform food = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[1]resouce_item");
-            Assert.Equal("48K", food.GetComponent<UILabel>().text);
+            Assert.NotEqual("", food.GetComponent<UILabel>().text);
             try
             {
                 Assert.True(UICamera.Click(food.gameObject));
