@@ -866,5 +866,134 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
+
+        // A tap on an alliance's row in AllianceListInfo opens AllianceDetails on it.
+        [Fact]
+        public void AllianceListInfoRowTappedOpensItsAllianceDetails()
+        {
+            GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
+                Assert.True(UICamera.Click(Child(window, "1#alliacne_info_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
+            }
+            finally
+            {
+                m_game.Close("AllianceDetails");
+                m_game.Close("AllianceListInfo");
+            }
+        }
+
+        // GiftSelectMember as the shop opens it for a gift: a member's select box tapped chooses them, and the next
+        // button, tapped, opens GiftWishesPost for the chosen member.
+        [Fact]
+        public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Hashtable param = new Hashtable();
+                param.Add("aid", 3001);
+                param.Add("newhand_alliance", false);
+                param.Add("gift_id", 6001);
+                param.Add("num", 1);
+                param.Add("type", GIFT_TYPES.GIFT);
+                GameObject window = m_game.Open("GiftSelectMember", param);
+                GameObject corliss = Child(window, "2003#member_list_item");
+                Assert.True(UICamera.Click(corliss.transform.Find("item_select_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Child(corliss, "item_select_box_selected_sp").activeInHierarchy);
+                Assert.True(UICamera.Click(Child(window, "gift_select_status").transform.Find("next_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftWishesPost_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("GiftWishesPost");
+                m_game.Close("GiftSelectMember");
+                LeaveTheAlliance();
+            }
+        }
+
+        // Alliance's main page: its items, tapped, open the alliance's windows (the reports, the store) and pages (the
+        // help page, which hides the main page).
+        [Fact]
+        public void AllianceMainPageItemsTappedOpenTheirWindowsAndPages()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(UICamera.Click(Child(window, "alliance_report_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceReports_uiwindow"), 10f));
+                m_game.Close("AllianceReports");
+                Assert.True(UICamera.Click(Child(window, "alliance_store_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                m_game.Close("AllianceStore");
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+
+                Assert.True(UICamera.Click(Child(window, "alliance_help_list_item")));
+                PlayerLoop.RunFrames(10);
+                Assert.True(Child(window, "alliance_help_page_title").activeInHierarchy);
+                Assert.Equal("Alliance Help", Label("Alliance_uiwindow", "alliance_help_page_title"));
+                Assert.False(Child(window, "alliance_name_lb").activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("AllianceReports");
+                m_game.Close("AllianceStore");
+                LeaveTheAlliance();
+            }
+        }
+
+        // A tap on an alliance report's row opens Report on it.
+        [Fact]
+        public void AllianceReportsRowTappedOpensTheReport()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                GameObject window = m_game.Open("AllianceReports", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, Util.AddParam(0) + "alliance_report_list_item") != null, 10f));
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(0) + "alliance_report_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Report");
+                m_game.Close("AllianceReports");
+                LeaveTheAlliance();
+            }
+        }
+
+        // AllianceMission's history tab lists the members by their event points; a tap on a member's row opens
+        // PlayerInfo on them.
+        [Fact]
+        public void AllianceMissionHistoryRowTappedOpensTheMember()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                GameObject window = m_game.Open("AllianceMission", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "2001#history_list_item") != null, 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject brenna = Child(window, "2001#history_list_item");
+                Assert.Equal("Brenna", Child(brenna, "name_desc").GetComponent<UILabel>().text);
+                Assert.True(Child(brenna, "num_desc").activeInHierarchy);
+                Assert.True(UICamera.Click(brenna));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "[IRW]Brenna"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("AllianceMission");
+                LeaveTheAlliance();
+            }
+        }
     }
 }

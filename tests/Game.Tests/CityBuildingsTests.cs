@@ -577,12 +577,10 @@ namespace Game.Tests
                 Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1001#items_list_item");
                 Assert.Equal("40", entry.GetComponentsInChildren<UILabel>().First(l => l.name == "need_lb").text);
 
-                // its buy button (three levels under the item) asks first (the served reminder is 0 gems); the answer
+                // its buy button (three levels under the item), tapped, asks first (the served reminder is 0 gems); the answer
                 // buys it from the server at its sale price
                 Transform button = entry.Find("status_root/buy_item_status/buy_btn");
-                Hashtable buy = new Hashtable();
-                buy.Add("button", button);
-                MsgManager.Broadcast(MsgHelper.Action("LevelUpItem", "action_buy_btn"), buy);
+                Assert.True(UICamera.Click(button.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("Spend gems to buy this item?", LabelTexts("PromptInfo_uiwindow", "info_desc"));
@@ -772,6 +770,55 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Castle");
+            }
+        }
+
+        // The castle's upgrade lacks iron: its requirement row offers a way to get more, whose button (four levels under
+        // the row, BuildingDetailCtl reads the requirement from the row's name) opens Resource.
+        [Fact]
+        public void BuildingDetailLackingResourcesGuideButtonTappedOpensResource()
+        {
+            GameObject window = m_game.Open("BuildingDetail", AtPos(1));
+            try
+            {
+                Transform guide = window.GetComponentsInChildren<Transform>().Single(t => t.name == "guide_btn");
+                Assert.StartsWith("3#4#", guide.parent.parent.parent.parent.name);
+                Assert.True(UICamera.Click(guide.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("BuildingDetail");
+            }
+        }
+
+        // Edit's small decorations: a tap on the Stone Fountains' row settles one on the city (one is left to place);
+        // cancelling the edit puts it back.
+        [Fact]
+        public void EditDecorationRowTappedSettlesOne()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_small_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                Transform fountains = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "0#building_list_item");
+                Assert.Equal("x2", fountains.Find("item_lv_num").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(fountains.gameObject));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal("1", Text("Edit_uiwindow/free_edit_page/tab_root/small_tab_btn/quest_num_root/uncomplete_build_desc"));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
             }
         }
     }

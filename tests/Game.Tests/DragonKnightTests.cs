@@ -411,5 +411,54 @@ namespace Game.Tests
                 m_game.Close("DragonSkill");
             }
         }
+
+        // DragonShardBuy as the Dragon Trial opens it: the shard item's buy button (two levels under its row,
+        // DragonShardBuyCtl reads the item from the row's name), tapped and confirmed, buys and uses the shards.
+        [Fact]
+        public void DragonShardBuyButtonTappedBuysTheShards()
+        {
+            GameObject window = m_game.Open("DragonShardBuy", new Hashtable { { "callback", MsgHelper.Action("DragonTrial", "action_get_dragonshard_btn_callback") } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => window.GetComponentsInChildren<Transform>().Any(t => t.name == "buy_use_btn"), 10f));
+                Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_use_btn");
+                Assert.Equal("8301#item", buy.parent.parent.name);
+                // the price asks first (PromptInfo), then the purchase goes out
+                Assert.True(UICamera.Click(buy.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("8301", sent["key0"]);
+                Assert.Equal("50", sent["key2"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("DragonShardBuy");
+            }
+        }
+
+        // KnightSelect as MarchSelect's knight button opens it: a tap on Sir Edric's check box chooses him, and the
+        // add-exp button on his exp bar (three levels under his row, KnightSelectCtl reads the knight from the row's
+        // name) opens KnightExp.
+        [Fact]
+        public void KnightSelectRowsTakeTheirTaps()
+        {
+            GameObject window = m_game.Open("KnightSelect", new Hashtable { { "select_knight_id", 0 }, { "select_knight_callback", MsgHelper.Action("MarchSelect", "action_select_knight_callback") } });
+            try
+            {
+                Transform edric = window.GetComponentsInChildren<Transform>().Single(t => t.name == "3#items_list_item");
+                Assert.True(UICamera.Click(edric.Find("item_check_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(edric.Find("item_check_box_btn/item_check_box_selected_sp").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(edric.GetComponentsInChildren<Transform>().Single(t => t.name == "add_exp_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightExp_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("KnightExp");
+                m_game.Close("KnightSelect");
+            }
+        }
     }
 }

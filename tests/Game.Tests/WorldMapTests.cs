@@ -508,7 +508,7 @@ namespace Game.Tests
             }
         }
 
-        // the served Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a vein opens
+        // the served Gem Mine's function (the building pop's button): GemMine lists the veins of the mine's level; a tap on a vein opens
         // SetGemMine with its gem rate, the workers the player's gems allow and the gems they bring; digging goes to the server
         [Fact]
         public void GemMineListsItsVeinsAndADigReachesTheServer()
@@ -520,8 +520,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Shallow Vein", "Deep Vein" }, labels.Where(l => l.name == "gem_mine_name_desc").Select(l => l.text));
                 Assert.Equal(new[] { "1 day", "3 days" }, labels.Where(l => l.name == "dig_time_lb").Select(l => l.text));
 
+                // the mine is free, and says so beside its status (not hidden by it)
+                Assert.Equal("Mining is free.", labels.Single(l => l.name == "info_top_free_desc" && l.gameObject.activeInHierarchy).text);
+
                 Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "0#gem_mine_list_item");
-                MsgManager.Broadcast(MsgHelper.Action("GemMine", "action_0#gem_mine_list_item"), new Hashtable { { "button", vein } });
+                Assert.True(UICamera.Click(vein.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SetGemMine_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 string root = "SetGemMine_uiwindow/gem_mine_item_basic_root/";
@@ -759,6 +762,30 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceDetails");
                 m_game.Close("MapIdol");
+            }
+        }
+
+        // MarchEffect as the tile's march boost button opens it: the served March Boost (8101) comes from its row
+        // prefab; its buy button (three levels under the row, MarchEffectCtl reads the item from the row's name),
+        // tapped and confirmed, buys and uses it.
+        [Fact]
+        public void MarchEffectBuyButtonTappedBuysTheBoost()
+        {
+            GameObject window = m_game.Open("MarchEffect", new Hashtable { { "status", 0 } });
+            try
+            {
+                Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_btn");
+                Assert.StartsWith("0#8101#", buy.parent.parent.parent.name);
+                Assert.True(UICamera.Click(buy.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.Equal("8101", sent["key0"]);
+                Assert.Equal("100", sent["key2"]);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("MarchEffect");
             }
         }
     }
