@@ -779,5 +779,33 @@ namespace Game.Tests
                 m_game.Close("ThemeEvent");
             }
         }
-    }
+
+        // Event's list, opened from the Event Center, shows each served event once with only its own status: the alliance
+        // event and the two theme events (Dragon Hunt, the alliance's); the row of the kingdom event, not served, stays
+        // hidden (shown again, it held the labels of the row it was before: a second Dragon Hunt). A tap on Dragon Hunt's
+        // theme status opens ThemeEvent
+        [Fact]
+        public void EventListShowsEachServedEventOnceAndItsThemeRowOpensThemeEvent()
+        {
+            m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "name_desc").Contains("Dragon Hunt"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform root = Child(GameObject.Find("Event_uiwindow"), "event_list_root").transform;
+                List<Transform> rows = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i))
+                    .Where(t => t.gameObject.activeInHierarchy && t.name.EndsWith("event_list_item")).ToList();
+                Assert.Equal(new[] { "1000#event_list_item normal_event_status", "1000#event_list_item theme_event_status", "999#event_list_item theme_event_status" },
+                    rows.Select(r => r.name + " " + string.Join(",", new[] { "normal_event_status", "theme_event_status" }.Where(s => r.Find(s).gameObject.activeSelf))).OrderBy(s => s).ToArray());
+                Assert.Equal(new[] { "Alliance Muster", "Dragon Hunt" }, Shown("Event_uiwindow", "name_desc").Where(t => t != "").OrderBy(t => t).ToArray());
+                Assert.True(UICamera.Click(rows.Single(r => r.name == "999#event_list_item").Find("theme_event_status").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEvent_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEvent");
+                m_game.Close("Event");
+            }
+        }
+}
 }

@@ -148,11 +148,8 @@ public partial class DynamicScrollObjList
         {
             return;
         }
+        // a row its view hid (m_ui_container[trans].active = false: an event not served) stays hidden
         item_tran.localPosition = pos;
-        if (!item_tran.gameObject.activeSelf)
-        {
-            item_tran.gameObject.SetActive(true);
-        }
         SetAllDragContents(item_tran);
         if (idx < m_first_idx)
         {
