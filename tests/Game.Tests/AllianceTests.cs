@@ -746,8 +746,8 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
                 // the served request (svr_al_assist_list): Brenna lacks 5,000 food and 2,000 stone; another member may send
-                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item") != null, 10f));
-                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "1204056#3806#1#transport_item");
+                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "1280254#5#1#transport_item") != null, 10f));
+                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "1280254#5#1#transport_item");
                 Assert.True(request.activeInHierarchy);
                 Assert.Equal("Brenna", request.transform.Find("name_desc").GetComponent<UILabel>().text);
                 Assert.Equal(new[] { "5K", "-", "2K", "-", "-" }, Enumerable.Range(0, 5)
@@ -866,5 +866,35 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
-    }
+
+        // The members' cities are served near the player's (x*10000+y, as CityModel decodes them): a tap on Corliss's row in
+        // AllianceMember, then on the dialog's reinforce button, opens MarchSelect on the troops to send (the march range
+        // error, 10185, showed for every member when their cities lay off the map)
+        [Fact]
+        public void AMembersReinforceButtonOpensMarchSelectWithinMarchRange()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMember_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                GameObject corliss = GameObject.Find("AllianceMember_uiwindow").GetComponentsInChildren<Transform>(false).First(t => t.name == Util.AddParam(2003) + "member_list_item").gameObject;
+                Assert.True(UICamera.Click(corliss));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                GameObject reinforce = GameObject.Find("AllianceMemberDialog_uiwindow").GetComponentsInChildren<Transform>(false).First(t => t.name == "reinforce_btn").gameObject;
+                Assert.True(UICamera.Click(reinforce));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow") && Program.Labels("MarchSelect_uiwindow").Any(l => l.name == "item_name"), 10f));
+                Assert.False(Program.IsOpen("Error_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("MarchSelect");
+                m_game.Close("Error");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+}
 }

@@ -13,7 +13,7 @@ public enum kErrorCode
     kNewHandProcectedInRelief = 10203,
     kMarchLimit = 10204,
     kAlreadyInEscort = 10205,
-    kWithOutMarchDistance = 10206,
+    kWithOutMarchDistance = 10185,
 }
 
 // Kinds of the ViewTileDialog window ("type"), as MARCH_TYPE
@@ -25,19 +25,19 @@ public enum kViewTileDialogType
 // March types of the march windows ("type"), as MARCH_TYPE
 public enum kMarchType
 {
-    kEscort = (int)MARCH_TYPE.DRAGON_ESCORT,
+    kEscort = (int)MARCH_TYPE.REINFORCE,
 }
 
 // Buff ids of the march buffs (BuffModel.GetTotalBuff)
 public enum kBuffType
 {
-    kAllMarchDistance = 1001,
+    kAllMarchDistance = 188,
 }
 
 // Basic factor ids (GameData.GetBasicFactor)
 public enum kBasicFactor
 {
-    kMarchDistance = 126,
+    kMarchDistance = 81,
 }
 
 // Action types of the actions (ActionModel.GetActionDetailList)
