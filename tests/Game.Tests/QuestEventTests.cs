@@ -560,15 +560,19 @@ namespace Game.Tests
                 m_game.Close("Lottery");
             }
         }
-        // Lottery's draw button sends lottery_spin; the wheel stops on the served result (index 5: 10,000 gold) and shows it
+        // Lottery's draw button sends lottery_spin with the tickets a draw takes (basic factor 43: one of the three in the
+        // bag); the wheel stops on the served result (index 5: 10,000 gold) and shows it
         [Fact]
         public void LotteryDrawSpinsToTheServedPrize()
         {
             GameObject window = m_game.Open("Lottery");
             try
             {
+                Assert.Equal(new[] { "Tickets: 3/1" }, Shown("Lottery_uiwindow", "normal_require_lb"));
                 var spin = m_game.Requests("lottery_spin", () => Assert.True(UICamera.Click(Child(window, "normal_draw_btn")))).Single();
                 Assert.Equal("1", spin["key0"]);
+                Assert.Equal("252", spin["key2"]);
+                Assert.Equal("1", spin["key3"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Lottery_uiwindow").Any(l => l.name == "prize_selected_name_lb" && l.text == "You won Gold x10000!"), 20f));
             }
             finally

@@ -67,5 +67,26 @@ namespace Game.Tests
                 }
             }
         }
+
+        // Bounty's help button (as Main's bounty button opens it) opens HelpInfo on the served help of the bounty (doc_help 47)
+        [Fact]
+        public void BountyHelpButtonShowsTheServedHelp()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_bounty_info_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bounty_uiwindow"), 10f));
+            try
+            {
+                GameObject window = GameObject.Find("Bounty" + WindowManager.WINDOW_END);
+                Assert.True(UICamera.Click(window.transform.Find("help_info_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                Assert.Equal(new[] { "Bounty" }, Program.Labels("HelpInfo_uiwindow")
+                    .Where(l => l.name == "title" && l.gameObject.activeInHierarchy).Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("Bounty");
+            }
+        }
     }
 }

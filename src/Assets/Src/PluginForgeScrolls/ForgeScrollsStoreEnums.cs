@@ -2,7 +2,7 @@
 public enum LearnWayType
 {
     TYPE_SERIES_BOX = 13,
-    TYPE_SERIES_THEME = 14,
+    TYPE_SERIES_THEME = 40,
 }
 
 // Kinds of the Error window ("status": 0 a plain message, 3 a message with a button)

@@ -1,7 +1,7 @@
 // Help ids of the HelpInfo window ("src_type")
 public enum HELP_INFO_TYPE
 {
-    PROMOTE = 6,
+    PROMOTE = 24,
     INFO_VIP = 7,
-    HITYPE_FORGE_BAG = 8,
+    HITYPE_FORGE_BAG = 38,
 }
