@@ -893,5 +893,50 @@ namespace Game.Tests
                 m_game.Close("Event");
             }
         }
+
+        // A member's tap on the alliance theme event's row in Event opens AllianceThemeEvent on its event page (the served
+        // event's title, description and scoring); a tap on the goals tab shows the alliance's points on the progress bar
+        // and hides the event page, the contribution tab lists the members who scored, and a tap on a member asks the
+        // server for that player
+        [Fact]
+        public void AllianceThemeEventShowsItsPagesAndAMembersTapAsksForThePlayer()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
+                m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
+                GameObject row = null;
+                Assert.True(PlayerLoop.RunUntil(() => (row = Child(GameObject.Find("Event_uiwindow"), "1000#event_list_item")) != null && row.activeInHierarchy, 10f));
+                Assert.True(UICamera.Click(row.transform.Find("theme_event_status").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceThemeEvent_uiwindow") && Shown("AllianceThemeEvent_uiwindow", "event_info_desc").Length == 1, 10f));
+                GameObject window = GameObject.Find("AllianceThemeEvent_uiwindow");
+                Assert.Equal(new[] { "Train a soldier", "Alliance Muster" }, Shown("AllianceThemeEvent_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "Train troops together to score points." }, Shown("AllianceThemeEvent_uiwindow", "event_info_desc"));
+                Assert.True(UICamera.Click(Child(window, "goal_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(5,000)", "(10,000)" }), 10f));
+                Assert.Equal(new[] { "5,200" }, Shown("AllianceThemeEvent_uiwindow", "cur_points_desc"));
+                Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "event_info_desc"));
+                Assert.True(UICamera.Click(Child(window, "contribution_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "name_desc").Contains("Bertram"), 10f));
+                Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "label_desc"));
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(Child(window, "1002#member_item"))));
+                Assert.Equal("1002", asked.Single()["key0"]);
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("AllianceThemeEvent");
+                m_game.Close("Event");
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+            }
+        }
     }
 }
