@@ -637,5 +637,31 @@ namespace Game.Tests
                 m_game.Reload();
             }
         }
+
+        // CitywallHeal likewise: a tap on the wood's row opens Resource, the heal button sends the logs its input shows.
+        [Fact]
+        public void CitywallHealRowsAndHealButtonTakeATap()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                Assert.Equal("Need: 120", Shown(window, "0#resource_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "0#resource_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+                m_game.Close("Resource");
+
+                var heal = m_game.Requests("dead_fort_heal", () => UICamera.Click(Node(window, "heal_btn").gameObject)).Single();
+                Assert.Equal("6", heal["key1"]);
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("CitywallHeal");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
     }
 }
