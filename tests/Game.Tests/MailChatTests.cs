@@ -378,5 +378,33 @@ namespace Game.Tests
                 m_game.Close("Chat");
             }
         }
+
+        // ReportDetail shows each side's title beside its kill counts (the status tabs stand under a parent of their
+        // own), and the defender's row within the list's panel.
+        [Fact]
+        public void ReportDetailShowsBothSidesTitlesAndTroops()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "7001#0#report_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ReportDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                List<UILabel> shown = AllLabels("ReportDetail_uiwindow").Where(l => l.gameObject.activeInHierarchy).ToList();
+                Assert.Equal(new[] { "Attacker: Aldric", "Defender: Bertram" }, shown.Where(l => l.name == "attkers_title_user").Select(l => l.text));
+                Assert.Equal(new[] { "80", "20" }, shown.Where(l => l.name == "attacker_survived").Select(l => l.text));
+                Assert.Equal(new[] { "40", "0", "20" }, shown.Where(l => l.name == "title_desc").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("ReportDetail");
+                m_game.Close("Report");
+                m_game.Close("Mail");
+            }
+        }
     }
 }
