@@ -88,5 +88,28 @@ namespace Game.Tests
                 m_game.Close("Bounty");
             }
         }
+
+        [Fact]
+        public void HelpButtonsShowTheirWindowsHelp()
+        {
+            var windows = new[] { ("Lord", "skill_help_btn", "Ruler Skills"), ("Quest", "daily_help_btn", "Daily Quests"),
+                ("ForgeCompose", "help_info_btn", "Compose"), ("ForgeScrollsStore", "help_info_btn", "Scroll Chests") };
+            foreach (var (name, button, title) in windows)
+            {
+                GameObject window = m_game.Open(name, new Hashtable());
+                try
+                {
+                    Assert.True(UICamera.Click(window.transform.Find(button).gameObject));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                    Assert.Equal(new[] { title }, Program.Labels("HelpInfo_uiwindow")
+                        .Where(l => l.name == "title" && l.gameObject.activeInHierarchy).Select(l => l.text));
+                }
+                finally
+                {
+                    m_game.Close("HelpInfo");
+                    m_game.Close(name);
+                }
+            }
+        }
     }
 }
