@@ -134,8 +134,9 @@ namespace UnityEngine
 			var c = Find(type);
 			// an abstract widget asked of a placeholder is made as the one the prefabs hold (NGUI's basic sprite is a UISprite)
 			if (c == null && IsPlaceholder && type == typeof(UIBasicSprite)) type = typeof(UISprite);
+			// never the game's RewardForm: it marks a reward icon, and the game adds it itself where it sets a reward
 			if (c == null && IsPlaceholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type)
-				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
+				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type.FullName != "RewardForm")
 				c = AddComponent(type);
 			return c;
 		}

@@ -209,7 +209,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 GameObject window = GameObject.Find("AllianceSelectLanguage_uiwindow");
                 List<Transform> items = window.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name.EndsWith("#alliance_language_item")).ToList();
+                    .Where(t => t.name.EndsWith("]alliance_language_item")).ToList();
                 // the list makes the items its panel shows, in the languages' order
                 string[] languages = { "English", "Deutsch", "Français", "Português", "Español", "Русский", "中文" };
                 Assert.True(items.Count >= 3);
@@ -643,7 +643,7 @@ namespace Game.Tests
                 Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
                 GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
                 List<Transform> flags = window.GetComponentsInChildren<Transform>()
-                    .Where(t => t.name.EndsWith("#flag_change_list_item")).ToList();
+                    .Where(t => t.name.EndsWith("]flag_change_list_item")).ToList();
                 Assert.Equal(12, flags.Count);
 
                 Transform seventh = flags.First(t => t.name.StartsWith(Util.AddParam(6) + Util.AddParam(7)));
@@ -746,8 +746,8 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
                 // the served request (svr_al_assist_list): Brenna lacks 5,000 food and 2,000 stone; another member may send
-                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "1280254#5#1#transport_item") != null, 10f));
-                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "1280254#5#1#transport_item");
+                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceAssistance_uiwindow"), "[1280254][5][1]transport_item") != null, 10f));
+                GameObject request = Child(GameObject.Find("AllianceAssistance_uiwindow"), "[1280254][5][1]transport_item");
                 Assert.True(request.activeInHierarchy);
                 Assert.Equal("Brenna", request.transform.Find("name_desc").GetComponent<UILabel>().text);
                 Assert.Equal(new[] { "5K", "-", "2K", "-", "-" }, Enumerable.Range(0, 5)
@@ -780,9 +780,9 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Mail");
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "5001#0#mail_list_item") } });
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "#9501#1#mail_list_item") != null, 10f));
-                Transform gift = shown("MailDetail_uiwindow", "#9501#1#mail_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "[5001][0]mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "][9501][1]mail_list_item") != null, 10f));
+                Transform gift = shown("MailDetail_uiwindow", "][9501][1]mail_list_item");
                 Assert.Equal("Alliance Banner", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_name_desc").text);
                 Assert.Equal("Tap to open the gift", gift.GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_lb").text);
 
@@ -831,7 +831,7 @@ namespace Game.Tests
             }
         }
 
-        // AllianceMember's layout: every position's title and member shows as a row (N#member_list_item); a tap on
+        // AllianceMember's layout: every position's title and member shows as a row ([N]member_list_item); a tap on
         // Corliss's row opens AllianceMemberDialog with the buttons of a member who manages no one, and its view button
         // asks the server for Corliss and shows him in PlayerInfo.
         [Fact]
@@ -875,7 +875,7 @@ namespace Game.Tests
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
-                Assert.True(UICamera.Click(Child(window, "1#alliacne_info_item")));
+                Assert.True(UICamera.Click(Child(window, "[1]alliacne_info_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("(SOK)Silver Oaks", Label("AllianceDetails_uiwindow", "alliance_name"));
@@ -902,7 +902,7 @@ namespace Game.Tests
                 param.Add("num", 1);
                 param.Add("type", GIFT_TYPES.GIFT);
                 GameObject window = m_game.Open("GiftSelectMember", param);
-                GameObject corliss = Child(window, "2003#member_list_item");
+                GameObject corliss = Child(window, "[2003]member_list_item");
                 Assert.True(UICamera.Click(corliss.transform.Find("item_select_box_btn").gameObject));
                 PlayerLoop.RunFrames(5);
                 Assert.True(Child(corliss, "item_select_box_selected_sp").activeInHierarchy);
@@ -980,9 +980,9 @@ namespace Game.Tests
             {
                 GameObject window = m_game.Open("AllianceMission", new Hashtable());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Child(window, "2001#history_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[2001]history_list_item") != null, 10f));
                 PlayerLoop.RunFrames(5);
-                GameObject brenna = Child(window, "2001#history_list_item");
+                GameObject brenna = Child(window, "[2001]history_list_item");
                 Assert.Equal("Brenna", Child(brenna, "name_desc").GetComponent<UILabel>().text);
                 Assert.True(Child(brenna, "num_desc").activeInHierarchy);
                 Assert.True(UICamera.Click(brenna));

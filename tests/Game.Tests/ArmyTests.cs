@@ -92,15 +92,15 @@ namespace Game.Tests
             {
                 Assert.Equal("Barracks", Shown(window, "title_desc"));
                 Transform root = Node(window, "train_list_root");
-                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
-                Assert.Equal(new[] { "0#train_list_item", "4#train_list_item" }, items);
-                Assert.Equal("Swordsman", Shown(window, "0#train_list_item/troop_name_desc"));
-                Assert.Equal("120", Shown(window, "0#train_list_item/item_own_lb"));
-                Assert.True(Node(window, "0#train_list_item/normal_status").gameObject.activeInHierarchy);
-                Assert.Equal("Pikeman", Shown(window, "4#train_list_item/troop_name_desc"));
-                Assert.True(Node(window, "4#train_list_item/lock_status").gameObject.activeInHierarchy);
+                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("]")).ToList();
+                Assert.Equal(new[] { "[0]train_list_item", "[4]train_list_item" }, items);
+                Assert.Equal("Swordsman", Shown(window, "[0]train_list_item/troop_name_desc"));
+                Assert.Equal("120", Shown(window, "[0]train_list_item/item_own_lb"));
+                Assert.True(Node(window, "[0]train_list_item/normal_status").gameObject.activeInHierarchy);
+                Assert.Equal("Pikeman", Shown(window, "[4]train_list_item/troop_name_desc"));
+                Assert.True(Node(window, "[4]train_list_item/lock_status").gameObject.activeInHierarchy);
 
-                Assert.True(UICamera.Click(Node(window, "0#train_list_item").gameObject));
+                Assert.True(UICamera.Click(Node(window, "[0]train_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TrainTroops_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Swordsman", Shown(GameObject.Find("TrainTroops_uiwindow"), "info_root/item_name"));
@@ -185,14 +185,14 @@ namespace Game.Tests
                 Assert.Equal("Hospital", Text(window, "title_desc"));
                 Assert.Equal("42/2,000", Text(window, "progress_bar/Label"));
                 Transform root = Node(window, "heal_list_root");
-                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("#")).ToList();
-                Assert.Equal(new[] { "0#troop_list_item", "2#troop_list_item" }, items);
-                Assert.Equal("Swordsman", Shown(window, "0#troop_list_item/troop_name_desc"));
-                Assert.Equal("30", Shown(window, "0#troop_list_item/item_own_lb"));
-                Assert.Equal("12", Shown(window, "2#troop_list_item/item_own_lb"));
+                List<string> items = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.Contains("]")).ToList();
+                Assert.Equal(new[] { "[0]troop_list_item", "[2]troop_list_item" }, items);
+                Assert.Equal("Swordsman", Shown(window, "[0]troop_list_item/troop_name_desc"));
+                Assert.Equal("30", Shown(window, "[0]troop_list_item/item_own_lb"));
+                Assert.Equal("12", Shown(window, "[2]troop_list_item/item_own_lb"));
 
                 // a tap on the swordsmen's row opens their healing
-                Assert.True(UICamera.Click(Node(window, "0#troop_list_item").gameObject));
+                Assert.True(UICamera.Click(Node(window, "[0]troop_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HospitalHeal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Swordsman", Shown(GameObject.Find("HospitalHeal_uiwindow"), "top_info/title_lb"));
@@ -241,12 +241,12 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("City Wall", Shown(window, "title_desc"));
-                Assert.Equal("Rolling Logs", Shown(window, "0#heal_list_item/fort_name_desc"));
-                Assert.Equal("10", Shown(window, "0#heal_list_item/item_own_lb"));
-                Assert.Equal("Boiling Oil", Shown(window, "1#heal_list_item/fort_name_desc"));
+                Assert.Equal("Rolling Logs", Shown(window, "[0]heal_list_item/fort_name_desc"));
+                Assert.Equal("10", Shown(window, "[0]heal_list_item/item_own_lb"));
+                Assert.Equal("Boiling Oil", Shown(window, "[1]heal_list_item/fort_name_desc"));
                 Assert.Equal("10/500", Shown(window, "train_progress_bar_status/desc"));
 
-                Assert.True(UICamera.Click(Node(window, "0#heal_list_item").gameObject));
+                Assert.True(UICamera.Click(Node(window, "[0]heal_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTrain_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallTrain_uiwindow"), "item_name"));
@@ -265,11 +265,11 @@ namespace Game.Tests
             GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0, "citywall_status", 1));
             try
             {
-                Assert.Equal("Rolling Logs", Shown(window, "0#heal_list_item/fort_name_desc"));
-                Assert.Equal("6", Shown(window, "0#heal_list_item/item_own_lb"));
+                Assert.Equal("Rolling Logs", Shown(window, "[0]heal_list_item/fort_name_desc"));
+                Assert.Equal("6", Shown(window, "[0]heal_list_item/item_own_lb"));
                 Assert.Equal("6/300", Shown(window, "heal_progress_bar_status/desc"));
 
-                Assert.True(UICamera.Click(Node(window, "0#heal_list_item").gameObject));
+                Assert.True(UICamera.Click(Node(window, "[0]heal_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallHeal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallHeal_uiwindow"), "title_lb"));
@@ -320,7 +320,7 @@ namespace Game.Tests
                 Assert.Equal("Rolling Logs", Text(window, "title_lb"));
                 Assert.Equal("6", Text(window, "short_input/num_lb"));
                 Assert.Equal("00:00:22", Text(window, "time_lb"));
-                Assert.Equal("Need: 120", Text(window, "0#resource_item/need_desc"));
+                Assert.Equal("Need: 120", Text(window, "[0]resource_item/need_desc"));
 
                 Assert.Empty(m_game.Requests("dead_fort_heal", () => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "0")), 0.7f));
                 Assert.Equal("Choose how many troops to train.", Text(GameObject.Find("Error_uiwindow"), "normal_desc"));
@@ -391,7 +391,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("1", Text(window, "in_coming_num_desc"));
-                Transform item = Descendants(window.transform).Single(t => t.name == "9201#incoming_attack_list_item");
+                Transform item = Descendants(window.transform).Single(t => t.name == "[9201]incoming_attack_list_item");
                 Assert.Equal("K:1 X:125 Y:251", Text(item.gameObject, "from_info/item_to_xy_desc"));   // the player's city
                 Assert.Equal(new[] { "Unknown Lord", "Unknown", "Unknown", "Unknown" },
                     new[] { "source_name", "alliance_info/desc", "arrival_info/desc", "troops_info/desc" }.Select(p => Text(item.gameObject, p)));
@@ -418,7 +418,7 @@ namespace Game.Tests
                 m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
                 string id = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "50"))).Single()["reqno"];
                 m_game.Close("TrainTroops");
-                Transform row = Node(GameObject.Find("Main_uiwindow"), "main_progress_list/" + id + "#progress_list_item/progress/time_left_desc");
+                Transform row = Node(GameObject.Find("Main_uiwindow"), "main_progress_list/[" + id + "]progress_list_item/progress/time_left_desc");
                 Assert.True(row.gameObject.activeInHierarchy);
                 Assert.StartsWith("00:16:", row.GetComponent<UILabel>().text);   // 20 s a rider
                 GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
@@ -483,7 +483,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null && !Program.IsOpen("Cloud_uiwindow"), 30f));
                 PlayerLoop.RunFrames(30);
                 GameObject march = m_game.Open("March", new Hashtable());   // as Main's march button
-                Transform item = Descendants(march.transform).First(t => t.name == "9101#12#march_item");
+                Transform item = Descendants(march.transform).First(t => t.name == "[9101][12]march_item");
                 // the item's position button, three levels under it (as MarchCtl climbs back to the item)
                 Transform button = item.Find("location_root/location_status/march_list_pos_btn");
                 MsgManager.Broadcast(MsgHelper.Action("March", "action_march_list_pos_btn"), Param("button", button));
@@ -594,8 +594,8 @@ namespace Game.Tests
             GameObject window = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
             try
             {
-                Assert.Equal("Need: 36K", Shown(window, "1#requirement_item/need_desc"));
-                Assert.True(UICamera.Click(Node(window, "1#requirement_item").gameObject));
+                Assert.Equal("Need: 36K", Shown(window, "[1]requirement_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "[1]requirement_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
                 m_game.Close("Resource");
@@ -620,8 +620,8 @@ namespace Game.Tests
             GameObject window = m_game.Open("HospitalHeal", Param("troop_id", 0));
             try
             {
-                Assert.Equal("Need: 1.2K", Shown(window, "0#resource_item/need_desc"));
-                Assert.True(UICamera.Click(Node(window, "0#resource_item").gameObject));
+                Assert.Equal("Need: 1.2K", Shown(window, "[0]resource_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "[0]resource_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
                 m_game.Close("Resource");
@@ -646,8 +646,8 @@ namespace Game.Tests
             GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
             try
             {
-                Assert.Equal("Need: 120", Shown(window, "0#resource_item/need_desc"));
-                Assert.True(UICamera.Click(Node(window, "0#resource_item").gameObject));
+                Assert.Equal("Need: 120", Shown(window, "[0]resource_item/need_desc"));
+                Assert.True(UICamera.Click(Node(window, "[0]resource_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
                 m_game.Close("Resource");

@@ -40,7 +40,7 @@ namespace Game.Tests
             return Program.Labels(window).Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
-        // a list item, named "<type>#<id>#..." by the view
+        // a list item, named "[<type>][<id>]..." by the view
         static Transform Item(Transform list, string prefix)
         {
             for (int i = 0; i < list.childCount; i++)
@@ -72,10 +72,10 @@ namespace Game.Tests
                 // farm 3 -> 4: 240 s, food and wood 100 x 4 x 4, castle 4
                 Assert.Equal("00:04:00", Text("BuildingDetail_uiwindow/can_upgrade_status_root/upgrade_btn/time_info"));
                 Transform list = GameObject.Find("BuildingDetail_uiwindow/require_info_root/require_list_root").transform;
-                Transform food = Item(list, "3#1#");
+                Transform food = Item(list, "[3][1]");
                 Assert.Equal("Need: 1,600", food.Find("need_desc").GetComponents<UILabel>()[0].text);
                 Assert.Equal("48,000", food.Find("own_tab_root/meeted_status_root/desc").GetComponents<UILabel>()[0].text);
-                Assert.NotNull(Item(list, "7#1#"));
+                Assert.NotNull(Item(list, "[7][1]"));
             }
             finally
             {
@@ -154,7 +154,7 @@ namespace Game.Tests
         public void ATapOnTheFarmOpensItsPopAndItsProductionInResourceBuild()
         {
             // a tap on the farm where it stands in the city opens the pop over it
-            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/2#place/scale_root/block_mesh_collider")));
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[2]place/scale_root/block_mesh_collider")));
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
@@ -206,7 +206,7 @@ namespace Game.Tests
                 string window = building[2] + "_uiwindow";
                 try
                 {
-                    Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/" + building[0] + "#place/scale_root/block_mesh_collider")), building[0]);
+                    Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[" + building[0] + "]place/scale_root/block_mesh_collider")), building[0]);
                     Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f), building[0]);
                     PlayerLoop.RunFrames(40);
                     Assert.Contains(building[1], LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
@@ -402,7 +402,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market", "Academy" }, names);
                 Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
 
-                Transform farm = GameObject.Find("CreateBuilding_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "2#building_list_item");
+                Transform farm = GameObject.Find("CreateBuilding_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[2]building_list_item");
                 Assert.True(UICamera.Click(farm.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
@@ -494,14 +494,14 @@ namespace Game.Tests
         public void ThePopOpensAgainOnAnotherBuildingAfterItClosed()
         {
             // a closed window gives its UI camera back; the next tap's pop must take one again
-            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/2#place/scale_root/block_mesh_collider")));
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[2]place/scale_root/block_mesh_collider")));
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(40);
                 m_game.Close("BuildingBlockPop");
                 Assert.False(Program.IsOpen("BuildingBlockPop_uiwindow"));
-                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/1#place/scale_root/block_mesh_collider")));
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[1]place/scale_root/block_mesh_collider")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(40);
                 Assert.Contains("Castle", LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
@@ -574,7 +574,7 @@ namespace Game.Tests
                 Assert.Equal("Quarry Plans", Text("LevelUpItem_uiwindow/window_title_desc"));
                 Assert.Equal("0", Text("LevelUpItem_uiwindow/own_desc"));
                 Assert.Equal("Need: 1", Text("LevelUpItem_uiwindow/need_desc"));
-                Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1001#items_list_item");
+                Transform entry = GameObject.Find("LevelUpItem_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1001]items_list_item");
                 Assert.Equal("40", entry.GetComponentsInChildren<UILabel>().First(l => l.name == "need_lb").text);
 
                 // its buy button (three levels under the item), tapped, asks first (the served reminder is 0 gems); the answer
@@ -671,7 +671,7 @@ namespace Game.Tests
             {
                 System.Func<string, string[]> shown = name => Program.Labels("GuardTower_uiwindow")
                     .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
-                GameObject row = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "9201#incoming_attack_list_item").gameObject;
+                GameObject row = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[9201]incoming_attack_list_item").gameObject;
                 Assert.True(row.activeInHierarchy);
                 Assert.Equal(new[] { "K:1 X:125 Y:251" }, shown("item_to_xy_desc"));
                 Assert.True(UICamera.Click(row));
@@ -703,7 +703,7 @@ namespace Game.Tests
                 System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
                     .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Gold Production", "Food Production", "Wood Production", "Stone Production", "Iron Production" }, shown("production_title_desc"));
-                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "0#production_detail").gameObject;
+                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[0]production_detail").gameObject;
                 Assert.True(UICamera.Click(gold));
                 Assert.True(PlayerLoop.RunUntil(() => shown("production_resource_title_desc").Length == 1, 5f));
                 Assert.Equal(new[] { "Gold" }, shown("production_resource_title_desc"));
@@ -730,13 +730,13 @@ namespace Game.Tests
             {
                 System.Func<string, GameObject> part = name => window.GetComponentsInChildren<Transform>(true).Last(t => t.name == name).gameObject;
                 Assert.True(UICamera.Click(part("overview_troops_item")));
-                Assert.True(PlayerLoop.RunUntil(() => part("1#troop_list_item").activeInHierarchy, 5f));
+                Assert.True(PlayerLoop.RunUntil(() => part("[1]troop_list_item").activeInHierarchy, 5f));
                 Assert.Equal(new[] { "Swordsman", "Archer", "Rider", "Rolling Logs" }, Program.Labels("Castle_uiwindow")
                     .Where(l => (l.name == "troop_name_desc" || l.name == "fort_name_desc") && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray());
-                Assert.True(UICamera.Click(part("1#troop_list_item")));
+                Assert.True(UICamera.Click(part("[1]troop_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopDetail_uiwindow"), 5f));
                 m_game.Close("TroopDetail");
-                Assert.True(UICamera.Click(part("0#fort_list_item")));
+                Assert.True(UICamera.Click(part("[0]fort_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTroopDetail_uiwindow"), 5f));
             }
             finally
@@ -782,7 +782,7 @@ namespace Game.Tests
             try
             {
                 Transform guide = window.GetComponentsInChildren<Transform>().Single(t => t.name == "guide_btn");
-                Assert.StartsWith("3#4#", guide.parent.parent.parent.parent.name);
+                Assert.StartsWith("[3][4]", guide.parent.parent.parent.parent.name);
                 Assert.True(UICamera.Click(guide.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
                 Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
@@ -806,7 +806,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(20);
                 MsgManager.Broadcast(MsgHelper.Action("Edit", "action_small_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(20);
-                Transform fountains = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "0#building_list_item");
+                Transform fountains = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[0]building_list_item");
                 Assert.Equal("x2", fountains.Find("item_lv_num").GetComponent<UILabel>().text);
                 Assert.True(UICamera.Click(fountains.gameObject));
                 PlayerLoop.RunFrames(20);

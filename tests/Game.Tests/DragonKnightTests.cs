@@ -132,7 +132,7 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/62#place/scale_root/block_mesh_collider")));
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[62]place/scale_root/block_mesh_collider")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(40);
                 string[] buttons = Program.Labels("BuildingBlockPop_uiwindow").Where(l => l.name == "function_status").Select(l => l.text).ToArray();
@@ -249,7 +249,7 @@ namespace Game.Tests
         [Fact]
         public void KnightHallFromItsBuildingShowsTheKnightsAndTheirPosts()
         {
-            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/33#place/scale_root/block_mesh_collider")));
+            Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[33]place/scale_root/block_mesh_collider")));
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
@@ -314,7 +314,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal(new[] { "Sir Edric" }, Label("KnightAssign_uiwindow", "item_name_desc"));
-                Assert.True(UICamera.Click(Child(window, "3#items_list_item").transform.Find("item_check_box_btn").gameObject));
+                Assert.True(UICamera.Click(Child(window, "[3]items_list_item").transform.Find("item_check_box_btn").gameObject));
                 var assign = m_game.Requests("knight_assign", () => Assert.True(UICamera.Click(Child(window, "assign_btn")))).Single();
                 Assert.Equal("3", assign["key0"]);
                 Assert.Equal("1", assign["key1"]);
@@ -358,7 +358,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(new[] { "Knight Tome", "Great Knight Tome" }, Label("KnightExp_uiwindow", "exp_item_name_desc"));
                 Assert.Equal(new[] { "100" }, Label("KnightExp_uiwindow", "price_desc"));
-                GameObject use = Child(Child(GameObject.Find("KnightExp_uiwindow"), "1101#item"), "use_btn");
+                GameObject use = Child(Child(GameObject.Find("KnightExp_uiwindow"), "[1101]item"), "use_btn");
                 Assert.True(use.activeInHierarchy);
                 var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(use)));
                 Assert.Equal("1101", Assert.Single(sent)["key0"]);
@@ -381,9 +381,9 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(window);
-                Assert.True(Child(Child(window, "2#tech_item"), "lock_status").activeInHierarchy);
-                Assert.False(Child(Child(window, "1#tech_item"), "lock_status").activeInHierarchy);
-                Assert.True(UICamera.Click(Child(window, "2#tech_item")));
+                Assert.True(Child(Child(window, "[2]tech_item"), "lock_status").activeInHierarchy);
+                Assert.False(Child(Child(window, "[1]tech_item"), "lock_status").activeInHierarchy);
+                Assert.True(UICamera.Click(Child(window, "[2]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
                 Assert.Equal(new[] { "Harvest Wings" }, Label("HeroSkillAdd_uiwindow", "right_title"));
                 Assert.Equal(new[] { "Needs 2 points in War Cry" }, Label("HeroSkillAdd_uiwindow", "not_have_lb"));
@@ -422,7 +422,7 @@ namespace Game.Tests
             {
                 Assert.True(PlayerLoop.RunUntil(() => window.GetComponentsInChildren<Transform>().Any(t => t.name == "buy_use_btn"), 10f));
                 Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_use_btn");
-                Assert.Equal("8301#item", buy.parent.parent.name);
+                Assert.Equal("[8301]item", buy.parent.parent.name);
                 // the price asks first (PromptInfo), then the purchase goes out
                 Assert.True(UICamera.Click(buy.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
@@ -446,7 +446,7 @@ namespace Game.Tests
             GameObject window = m_game.Open("KnightSelect", new Hashtable { { "select_knight_id", 0 }, { "select_knight_callback", MsgHelper.Action("MarchSelect", "action_select_knight_callback") } });
             try
             {
-                Transform edric = window.GetComponentsInChildren<Transform>().Single(t => t.name == "3#items_list_item");
+                Transform edric = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[3]items_list_item");
                 Assert.True(UICamera.Click(edric.Find("item_check_box_btn").gameObject));
                 PlayerLoop.RunFrames(5);
                 Assert.True(edric.Find("item_check_box_btn/item_check_box_selected_sp").gameObject.activeInHierarchy);

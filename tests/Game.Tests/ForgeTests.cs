@@ -40,7 +40,7 @@ namespace Game.Tests
             return UICamera.Click(GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name));
         }
 
-        // a list item's button as the view names it ("<id>#..._item"), under `depth` parents when the Ctl reads an ancestor's name
+        // a list item's button as the view names it ("[<id>]..._item"), under `depth` parents when the Ctl reads an ancestor's name
         static Transform Button(string name, int depth = 0)
         {
             Transform button = new GameObject(name).transform;
@@ -102,7 +102,7 @@ namespace Game.Tests
             // Iron Ore of level 2 and 1, then Dragon Hide (display order, then the higher level first)
             Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeMatter", "name_desc"));
             Assert.Equal(new[] { "1", "9", "2" }, Shown("ForgeMatter", "num_desc"));
-            Assert.True(Tap("ForgeMatter", "4001#material_mat_item"));
+            Assert.True(Tap("ForgeMatter", "[4001]material_mat_item"));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeMatterDetails_uiwindow"), 10f));
             Assert.Contains("Ore for the forge.", Labels("ForgeMatterDetails", "desc"));
             m_game.Close("ForgeMatterDetails");
@@ -126,11 +126,11 @@ namespace Game.Tests
             {
                 // Dragon Hide: 2 owned, four make one
                 Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeCompose", "name_desc"));
-                Assert.True(Tap("ForgeCompose", "0#4011#crystal_mat_item"));
+                Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));
                 Assert.Empty(m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
 
                 // Iron Ore: 9 owned
-                Assert.True(Tap("ForgeCompose", "0#4001#crystal_mat_item"));
+                Assert.True(Tap("ForgeCompose", "[0][4001]crystal_mat_item"));
                 var sent = m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f);
                 Assert.Single(sent);
                 Assert.Equal("4001", sent[0]["key0"]);
@@ -149,15 +149,15 @@ namespace Game.Tests
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
             Assert.Equal("Armour", Label("ForgeScrollsStore", "name_desc"));
-            // the series are rows "<series id>#series_list_item": a tap opens the series' designs
-            Transform armour = GameObject.Find("ForgeScrollsStore_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4001#series_list_item");
+            // the series are rows "[<series id>]series_list_item": a tap opens the series' designs
+            Transform armour = GameObject.Find("ForgeScrollsStore_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[4001]series_list_item");
             Assert.True(UICamera.Click(armour.gameObject));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
             // buying the plate's scroll costs its served 80 gems
             // the design's buttons lie under its row (four and three levels), as ForgeScrollsDesignCtl climbs back to it
-            Transform plate = GameObject.Find("ForgeScrollsDesign_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4002#scrolls_equip_item");
+            Transform plate = GameObject.Find("ForgeScrollsDesign_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[4002]scrolls_equip_item");
             var sent = m_game.Requests("buy_scroll_new", () => Assert.True(UICamera.Click(plate.GetComponentsInChildren<Transform>().Single(t => t.name == "get_scrolls_btn").gameObject)));
             Assert.Single(sent);
             Assert.Equal(new[] { "4002", "80" }, new[] { sent[0]["key0"], sent[0]["key1"] });
@@ -227,7 +227,7 @@ namespace Game.Tests
             m_game.Close("ForgeScrollsForge");
         }
 
-        // a part of an open window by the end of its path ("1#slot_crystal_info/inlay_status/inlay_crystal_btn")
+        // a part of an open window by the end of its path ("[1]slot_crystal_info/inlay_status/inlay_crystal_btn")
         static Transform Part(string plugin, string path)
         {
             string[] names = path.Split('/');
@@ -266,18 +266,18 @@ namespace Game.Tests
                 Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
 
                 // the helm's detail (level 2): its served buff, its quality's buff, the crystal in its first slot
-                Assert.True(Tap("ForgePack", "40001#equip_pack_item"));
+                Assert.True(Tap("ForgePack", "[40001]equip_pack_item"));
                 Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Length > 0, 10f));
                 Assert.Equal("Ember Helm", Program.Labels("ForgePack_uiwindow").Single(l => l.name == "title" && l.transform.parent.parent.name == "forge_equip_details_page").text);
                 Assert.Equal(new[] { "Quality Uncommon", "Troop Might +200", "Quality bonus Uncommon", "Troop Might +200", "Crystal 1 Common" },
                     Rows("ForgePack", "equip_buff_list_root", "quality_title_lb", "quality_name_lb", "name_desc", "num_desc"));
 
                 // slot 1 is empty: its inlay button offers the owned crystals
-                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_inlay_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "1#slot_crystal_info/inlay_status/inlay_crystal_btn") } });
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_inlay_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "[1]slot_crystal_info/inlay_status/inlay_crystal_btn") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeHeroInlaySelectCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("5", Labels("ForgeHeroInlaySelectCrystal", "num_desc"));
-                Transform crystal = GameObject.Find("ForgeHeroInlaySelectCrystal_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "4021#crystal_list_item");
+                Transform crystal = GameObject.Find("ForgeHeroInlaySelectCrystal_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[4021]crystal_list_item");
                 Assert.True(UICamera.Click(crystal.gameObject));
                 Assert.True(crystal.Find("tab_selected_bg").gameObject.activeInHierarchy);
                 var sent = m_game.Requests("crystal_insert", () => MsgManager.Broadcast(MsgHelper.Action("ForgeHeroInlaySelectCrystal", "action_ok_resolve_equip"), new Hashtable()));
@@ -286,12 +286,12 @@ namespace Game.Tests
                 m_game.Close("ForgeHeroInlaySelectCrystal");
 
                 // slot 0 holds a level-1 crystal: every remover (level 3 and up) may take it; the served one is the level-3 tongs
-                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "0#slot_crystal_info/move_status/move_crystal_btn") } });
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "[0]slot_crystal_info/move_status/move_crystal_btn") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeRemoveCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Contains("Crystal Tongs", Shown("ForgeRemoveCrystal", "title_desc"));
                 // none owned: its row's buy button asks for the gems first
-                Transform tongs = GameObject.Find("ForgeRemoveCrystal_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "218#remove_item_list_item");
+                Transform tongs = GameObject.Find("ForgeRemoveCrystal_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[218]remove_item_list_item");
                 Assert.True(UICamera.Click(tongs.GetComponentsInChildren<Transform>().First(t => t.name == "buy_use_item_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 sent = m_game.Requests("crystal_remove", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
@@ -333,7 +333,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "No other scrolls." },
                     Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
 
-                Assert.True(UICamera.Click(Part("ForgeScrollsBag", "4001#srolls_bag_item").gameObject));
+                Assert.True(UICamera.Click(Part("ForgeScrollsBag", "[4001]srolls_bag_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Ember Helm", Label("ForgeScrollsDetail", "name_desc"));
@@ -414,7 +414,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("Bertram", Label("PlayerInfo", "name_desc"));
-                Assert.True(Opens("PlayerInfo", "action__d_equipment_item", Button("1#equipment_item"), "ForgeOthersEquipBrief"));
+                Assert.True(Opens("PlayerInfo", "action__d_equipment_item", Button("[1]equipment_item"), "ForgeOthersEquipBrief"));
                 Assert.Equal("Ember Helm", Label("ForgeOthersEquipBrief", "equip_title_desc"));
             }
             finally
@@ -442,11 +442,11 @@ namespace Game.Tests
                 Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
                 Assert.Equal(new[] { "Attack", "Output" }, Shown("ForgeFilter", "name_desc"));
                 Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_selected_bg"));
-                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                Assert.True(Tap("ForgeFilter", "[0]filter_list_item"));
                 PlayerLoop.RunFrames(5);
-                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_unselect_bg"));
-                Assert.False(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
-                Assert.True(Shows("ForgeFilter", "1#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "[0]filter_list_item/can_select_status/tab_unselect_bg"));
+                Assert.False(Shows("ForgeFilter", "[0]filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "[1]filter_list_item/can_select_status/tab_selected_bg"));
                 Assert.True(Shows("ForgeFilter", "select_all_btn/can_select_status/tab_unselect_bg"));
                 Assert.True(Tap("ForgeFilter", "filter_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
@@ -456,7 +456,7 @@ namespace Game.Tests
                 Assert.True(Opens("ForgeMatter", "action_filter_btn", null, "ForgeFilter"));
                 Assert.True(Tap("ForgeFilter", "select_all_btn"));
                 PlayerLoop.RunFrames(5);
-                Assert.True(Shows("ForgeFilter", "0#filter_list_item/can_select_status/tab_selected_bg"));
+                Assert.True(Shows("ForgeFilter", "[0]filter_list_item/can_select_status/tab_selected_bg"));
                 Assert.True(Tap("ForgeFilter", "filter_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
                 Assert.Equal(new[] { DocmData.GetLabel(48102) }, Shown("ForgeMatter", "filter_status_desc"));
@@ -481,19 +481,19 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
             try
             {
-                Assert.True(Tap("ForgeForgingDetails", "0#forge_material_btn"));
+                Assert.True(Tap("ForgeForgingDetails", "[0]forge_material_btn"));
                 PlayerLoop.RunFrames(5);
-                Assert.True(Shows("ForgeForgingDetails", "0#forge_material_btn/tab_selected_bg"));
+                Assert.True(Shows("ForgeForgingDetails", "[0]forge_material_btn/tab_selected_bg"));
                 // the owned Iron Ore, less those in the slots: the level-2 one is in slot 0, a level-1 one in slot 1
                 Assert.Equal(new[] { "Lv.2 Iron Ore 0", "Lv.1 Iron Ore 8" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
-                Assert.True(Tap("ForgeForgingDetails", "4001#material_item"));
+                Assert.True(Tap("ForgeForgingDetails", "[4001]material_item"));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal(new[] { "Lv.2 Iron Ore 1", "Lv.1 Iron Ore 7" }, Rows("ForgeForgingDetails", "matter_list_root", "name_desc", "level_desc", "num_desc").Where(r => r.Length > 0));
                 Assert.Equal(new[] { "80%", "20%", "0%", "0%", "0%", "0%" }, Shown("ForgeForgingDetails", "desc"));
 
-                Assert.True(Tap("ForgeForgingDetails", "1#equip_quality_btn"));
+                Assert.True(Tap("ForgeForgingDetails", "[1]equip_quality_btn"));
                 PlayerLoop.RunFrames(5);
-                Assert.True(Shows("ForgeForgingDetails", "1#equip_quality_btn/tab_selected_bg"));
+                Assert.True(Shows("ForgeForgingDetails", "[1]equip_quality_btn/tab_selected_bg"));
                 Assert.Equal(new[] { "+100" }, Shown("ForgeForgingDetails", "num_desc").Where(n => n.StartsWith("+")));
 
                 Assert.True(Tap("ForgeForgingDetails", "forging_details_help_btn"));
@@ -525,7 +525,7 @@ namespace Game.Tests
             try
             {
                 Assert.True(Opens("ForgeScrollsStore", "action_filter_btn", null, "ForgeFilter"));
-                Assert.True(Tap("ForgeFilter", "1#filter_list_item"));
+                Assert.True(Tap("ForgeFilter", "[1]filter_list_item"));
                 PlayerLoop.RunFrames(5);
                 Assert.True(Tap("ForgeFilter", "filter_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
@@ -557,7 +557,7 @@ namespace Game.Tests
             {
                 Assert.Contains("Ember Helm", Shown("ForgePack", "name_desc"));
                 Assert.True(Opens("ForgePack", "action_filter_btn", null, "ForgeFilter"));
-                Assert.True(Tap("ForgeFilter", "0#filter_list_item"));
+                Assert.True(Tap("ForgeFilter", "[0]filter_list_item"));
                 PlayerLoop.RunFrames(5);
                 Assert.True(Tap("ForgeFilter", "filter_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));

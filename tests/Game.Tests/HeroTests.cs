@@ -32,7 +32,7 @@ namespace Game.Tests
         // buys and uses an item from a list by a tap on its row's buy button; its price asks first (PromptInfo)
         List<Dictionary<string, string>> BuyAndUse(string plugin, int item_id)
         {
-            GameObject row = GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>().Single(t => t.name == item_id + "#item").gameObject;
+            GameObject row = GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<Transform>().Single(t => t.name == "[" + item_id + "]item").gameObject;
             Assert.True(UICamera.Click(row.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_use_btn").gameObject));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
             return m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
@@ -200,19 +200,19 @@ namespace Game.Tests
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
-                Assert.Equal(new[] { "4" }, ChangeAvatar("3#4#player_avatar_change_list_item"));
+                Assert.Equal(new[] { "4" }, ChangeAvatar("[3][4]player_avatar_change_list_item"));
                 Assert.Equal(4L, (long)m_game.Server.GetTable("svr_player")["avatar"]);
                 Assert.True(PlayerLoop.RunUntil(() => PlayerModel.GetSelfPlayerDetail().m_player_icon_id == 4, 10f));
             }
             finally
             {
-                ChangeAvatar("0#1#player_avatar_change_list_item");
+                ChangeAvatar("[0][1]player_avatar_change_list_item");
                 m_game.Close("PlayerAvatarChange");
                 m_game.Close("Lord");
             }
         }
 
-        // opens the icon list from the Lord's icon, taps an icon's row ("<index>#<icon id>#player_avatar_change_list_item",
+        // opens the icon list from the Lord's icon, taps an icon's row ("[<index>][<icon id>]player_avatar_change_list_item",
         // shown selected then) and uses the change item
         string[] ChangeAvatar(string icon)
         {
@@ -220,7 +220,7 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerAvatarChange_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
             // the served range of player icons: 1 to 6
-            Transform[] rows = GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("#player_avatar_change_list_item")).ToArray();
+            Transform[] rows = GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("]player_avatar_change_list_item")).ToArray();
             Assert.Equal(6, rows.Length);
             Transform row = rows.Single(t => t.name == icon);
             Assert.True(UICamera.Click(row.gameObject));
@@ -259,12 +259,12 @@ namespace Game.Tests
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
-                // the skill tree's slot of show position 0 ("<show position>#tech_item") shows the served skill; a tap opens it
+                // the skill tree's slot of show position 0 ("[<show position>]tech_item") shows the served skill; a tap opens it
                 MsgManager.Broadcast(MsgHelper.Action("Lord", "action_skill_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Labels("Lord", "tech_name_desc").Length > 0, 10f));
                 Assert.Equal(new[] { "Iron Will" }, Labels("Lord", "tech_name_desc"));
                 Assert.Equal(new[] { "0/5" }, Labels("Lord", "tech_level_desc"));
-                Assert.True(UICamera.Click(GameObject.Find("Lord_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "0#tech_item").gameObject));
+                Assert.True(UICamera.Click(GameObject.Find("Lord_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[0]tech_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
                 Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
                 Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
@@ -312,7 +312,7 @@ namespace Game.Tests
             // as PopTipsHelper opens it when the lord levels up (the model's level is still 12)
             Assert.NotNull(m_game.Open("HeroUpgrade"));
             Assert.Equal("13", Label("HeroUpgrade", "rate_desc"));
-            Assert.Equal(2, GameObject.Find("HeroUpgrade_uiwindow").GetComponentsInChildren<Transform>().Count(t => t.name.EndsWith("#heroupgrade_list_item")));
+            Assert.Equal(2, GameObject.Find("HeroUpgrade_uiwindow").GetComponentsInChildren<Transform>().Count(t => t.name.EndsWith("]heroupgrade_list_item")));
             m_game.Close("HeroUpgrade");
         }
 
@@ -326,7 +326,7 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AgeEffect_uiwindow"), 15f));
         }
 
-        // Hero's equipment slots: a tap on the empty head slot (1#equipment_item) opens HeroSelectEquip on the packed Ember
+        // Hero's equipment slots: a tap on the empty head slot ([1]equipment_item) opens HeroSelectEquip on the packed Ember
         // Helm's row; a tap on the row selects it, and the wear button puts it on the head
         [Fact]
         public void HerosHeadSlotOpensHeroSelectEquipWhoseRowAndWearButtonPutOnTheHelm()
@@ -334,11 +334,11 @@ namespace Game.Tests
             GameObject hero = m_game.Open("Hero");
             try
             {
-                Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "1#equipment_item")));
+                Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "[1]equipment_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 GameObject select = GameObject.Find("HeroSelectEquip_uiwindow");
-                Transform row = select.GetComponentsInChildren<Transform>().Single(t => t.name == "40001#equip_item");
+                Transform row = select.GetComponentsInChildren<Transform>().Single(t => t.name == "[40001]equip_item");
                 Assert.Equal("Ember Helm", row.GetComponentsInChildren<UILabel>().Single(l => l.name == "equip_name_desc").text);
                 Assert.True(UICamera.Click(row));
                 PlayerLoop.RunFrames(5);

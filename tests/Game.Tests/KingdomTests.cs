@@ -146,8 +146,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Crown Guard", "Sea Wolves", "Oak Riders" }, ManorModel.GetManorRankList().Select(r => r.m_al_name).ToArray());
                 // the rows, placed in the scroll view's box (its layout file), each named by its alliance; the holder's row is lit
                 Assert.Equal(new[] { "(CRW)Crown Guard", "(SEA)Sea Wolves", "(OAK)Oak Riders" }, Labels("ManorRank_uiwindow", "rank_name_desc"));
-                Assert.Equal("02:00:00", Part("ManorRank_uiwindow", "rank_detail_list_root/7003#rank_item/rank_score_desc").GetComponent<UILabel>().text);
-                Assert.True(Part("ManorRank_uiwindow", "rank_detail_list_root/7001#rank_item/highlight_bg").activeSelf);
+                Assert.Equal("02:00:00", Part("ManorRank_uiwindow", "rank_detail_list_root/[7003]rank_item/rank_score_desc").GetComponent<UILabel>().text);
+                Assert.True(Part("ManorRank_uiwindow", "rank_detail_list_root/[7001]rank_item/highlight_bg").activeSelf);
             }
             finally
             {
@@ -209,10 +209,10 @@ namespace Game.Tests
                 Assert.Equal(new[] { 7003, 7004 }, ManorModel.GetTitleList((int)ManorTitleType.Traitor).Select(t => t.m_id).ToArray());
                 Assert.Equal("Aldric", ManorModel.GetTitle(7001).m_occupy_player_name);
                 // the loyal side's rows, placed in the list panel's box (its layout file): the Duke held by Aldric, the Marshal free
-                Transform duke = Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/7001#honor_brief_list_item").transform;
+                Transform duke = Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/[7001]honor_brief_list_item").transform;
                 Assert.Equal("Duke", duke.Find("honor_name_desc").GetComponent<UILabel>().text);
                 Assert.Equal("Aldric", duke.Find("have_assign_status/player_name_desc").GetComponent<UILabel>().text);
-                Assert.True(Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/7002#honor_brief_list_item/not_assign_status").activeSelf);
+                Assert.True(Part("ManorTitle_uiwindow", "title_page/honor_brief_list_root/[7002]honor_brief_list_item/not_assign_status").activeSelf);
             }
             finally
             {
@@ -232,9 +232,9 @@ namespace Game.Tests
                 OpenManorMain();
                 m_game.Close("ManorMain");
                 m_game.Open("ManorAwardTitle", param);
-                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item") != null, 10f));
-                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item"));
-                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item").transform;
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item") != null, 10f));
+                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item"));
+                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item").transform;
                 Assert.Equal("Duke", duke.Find("dismiss_status/honor_name_desc").GetComponent<UILabel>().text);
                 Assert.Equal("Aldric", duke.Find("dismiss_status/player_name_desc").GetComponent<UILabel>().text);
             }
@@ -385,7 +385,7 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "7007#capture_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
                 Assert.Equal(new[] { "Jail" }, Shown("Jail_uiwindow", "title_desc"));
                 Assert.Equal(new[] { "3" }, Shown("Jail_uiwindow", "level_desc"));
                 Assert.Equal(new[] { "Cinderjaw Lv.9" }, Shown("Jail_uiwindow", "name_desc"));
@@ -405,9 +405,9 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "7007#capture_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
                 // the dragon's row opens its detail; its execute button asks first
-                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "7007#capture_list_item")));
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
                 // the dragon's model, loaded while the new window was held inactive, found its Animation and stands looping
                 Assert.Equal(WrapMode.Loop, ShownPart("Jail_uiwindow", "DragonModel").GetComponent<Animation>().wrapMode);
@@ -548,9 +548,9 @@ namespace Game.Tests
             try
             {
                 m_game.Open("ManorAwardTitle", param);
-                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item") != null, 10f));
                 Hashtable entitle = new Hashtable();
-                entitle.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7002#honor_list_item/entitle_status").transform);
+                entitle.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item/entitle_status").transform);
                 MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_entitle_btn"), entitle);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
@@ -559,7 +559,7 @@ namespace Game.Tests
 
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
                 Hashtable dismiss = new Hashtable();
-                dismiss.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/7001#honor_list_item/dismiss_status").transform);
+                dismiss.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item/dismiss_status").transform);
                 MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_dismiss_btn"), dismiss);
                 Assert.True(PlayerLoop.RunUntil(() => Asked("throne_dismiss_title"), 10f));
                 lock (m_game.Server.Requests)
@@ -571,7 +571,7 @@ namespace Game.Tests
                 // the window reopens on the list: the Duke's shown row (the list's pool keeps hidden rows under their old names)
                 // is free to give, its entitle part shown, not its dismiss part
                 System.Func<Transform> duke = () => Part("ManorAwardTitle_uiwindow", "honor_list_root").transform.Cast<Transform>()
-                    .FirstOrDefault(t => t.name == "7001#honor_list_item" && t.gameObject.activeSelf);
+                    .FirstOrDefault(t => t.name == "[7001]honor_list_item" && t.gameObject.activeSelf);
                 Assert.True(PlayerLoop.RunUntil(() => duke() != null && duke().Find("entitle_status").gameObject.activeSelf, 10f));
                 Assert.False(duke().Find("dismiss_status").gameObject.activeSelf);
                 Assert.Equal("Duke", duke().Find("entitle_status/honor_name_desc").GetComponent<UILabel>().text);
@@ -620,7 +620,7 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Consulate", param);
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Consulate_uiwindow", "0#troop_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Consulate_uiwindow", "[0]troop_item") != null, 10f));
                 Assert.Equal(new[] { "Embassy" }, Shown("Consulate_uiwindow", "title_desc"));
                 Assert.Equal(new[] { "Owner: Bertram" }, Shown("Consulate_uiwindow", "item_troop_owner"));
                 Assert.Equal(new[] { "Troops: 80" }, Shown("Consulate_uiwindow", "item_troop_num"));
@@ -630,7 +630,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Bertram" }, Shown("MailWrite_uiwindow", "to_display"));
                 m_game.Close("MailWrite");
 
-                Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "0#troop_item")));
+                Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "[0]troop_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Consulate_uiwindow", "name_desc").SequenceEqual(new[] { "Swordsman", "Archer" }), 10f));
                 Assert.Equal(new[] { "Bertram" }, Shown("Consulate_uiwindow", "troop_derail_troop_owner"));
                 Assert.Empty(Shown("Consulate_uiwindow", "item_troop_owner"));
@@ -657,7 +657,7 @@ namespace Game.Tests
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_list_type").Length == 2, 10f));
-                GameObject power = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "1#rank_item" && t.gameObject.activeInHierarchy).gameObject;
+                GameObject power = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[1]rank_item" && t.gameObject.activeInHierarchy).gameObject;
                 var sent = m_game.Requests("rank", () => Assert.True(UICamera.Click(power)));
                 Assert.Equal("1", sent.Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
@@ -665,7 +665,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Your rank: 4" }, Shown("Rank_uiwindow", "details_rank_lable"));
                 Assert.Empty(Shown("Rank_uiwindow", "kingdom_list_type"));
 
-                GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "2001#rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;
+                GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[2001]rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;
                 var info = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(brenna)));
                 Assert.Equal("2001", info.Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerInfo_uiwindow"), 10f));
@@ -685,8 +685,8 @@ namespace Game.Tests
             {
                 OpenManorMain();
                 MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_loyola_item"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("ManorTitle_uiwindow", "7001#honor_brief_list_item") != null, 10f));
-                Assert.True(UICamera.Click(ShownPart("ManorTitle_uiwindow", "7001#honor_brief_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("ManorTitle_uiwindow", "[7001]honor_brief_list_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("ManorTitle_uiwindow", "[7001]honor_brief_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "Aldric", 10f));
             }
             finally

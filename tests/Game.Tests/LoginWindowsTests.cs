@@ -143,7 +143,7 @@ namespace Game.Tests
             GameObject window = m_game.Open("SettingSelectLanguage", param);
             try
             {
-                Transform[] rows = window.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("#language_item")).ToArray();
+                Transform[] rows = window.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("]language_item")).ToArray();
                 Assert.Equal("English", rows[0].Find("language_lb").GetComponent<UILabel>().text);
                 Assert.True(rows[0].Find("selected_bg").gameObject.activeInHierarchy);
                 Transform deutsch = rows.Single(t => t.Find("language_lb").GetComponent<UILabel>().text == "Deutsch");
@@ -161,7 +161,7 @@ namespace Game.Tests
         public void MoreOpensSettingsAndTheSettingsShowTheLanguageAndVersion()
         {
             OpenMore();
-            // the entries are rows "<index>#item": a tap on Settings' reaches action__d_item
+            // the entries are rows "[<index>]item": a tap on Settings' reaches action__d_item
             Transform settings = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Settings");
             Assert.True(settings.Find("item_desc").gameObject.activeInHierarchy);
             Assert.True(UICamera.Click(settings.gameObject));

@@ -21,7 +21,7 @@ namespace Game.Tests
             PlayerLoop.RunFrames(30);
         }
 
-        // The label named name under the list item whose name ends with item (e.g. "5001#0#mail_list_item").
+        // The label named name under the list item whose name ends with item (e.g. "[5001][0]mail_list_item").
         static string ItemLabel(string window, string item, string name)
         {
             UILabel label = Program.Labels(window).FirstOrDefault(l => l.name == name && l.transform.parent.name.EndsWith(item));
@@ -31,7 +31,7 @@ namespace Game.Tests
         static List<string> Items(string window, string suffix)
         {
             GameObject go = GameObject.Find(window);
-            return go.GetComponentsInChildren<Transform>(false).Where(t => t.name.EndsWith(suffix) && t.name.Contains("#"))
+            return go.GetComponentsInChildren<Transform>(false).Where(t => t.name.EndsWith(suffix) && t.name.Contains("]"))
                 .Select(t => t.name).ToList();
         }
 
@@ -60,10 +60,10 @@ namespace Game.Tests
             m_game.Open("Mail");
             try
             {
-                Assert.Equal(new[] { "0#5001#0#mail_list_item", "1#5002#3#mail_list_item" }, Items("Mail_uiwindow", "mail_list_item"));
-                Assert.Equal("Bertram", ItemLabel("Mail_uiwindow", "5001#0#mail_list_item", "title_lb"));
-                Assert.Equal("Welcome, my lord", ItemLabel("Mail_uiwindow", "5001#0#mail_list_item", "content_lb"));
-                Assert.Equal("Your city grows", ItemLabel("Mail_uiwindow", "5002#3#mail_list_item", "content_lb"));
+                Assert.Equal(new[] { "[0][5001][0]mail_list_item", "[1][5002][3]mail_list_item" }, Items("Mail_uiwindow", "mail_list_item"));
+                Assert.Equal("Bertram", ItemLabel("Mail_uiwindow", "[5001][0]mail_list_item", "title_lb"));
+                Assert.Equal("Welcome, my lord", ItemLabel("Mail_uiwindow", "[5001][0]mail_list_item", "content_lb"));
+                Assert.Equal("Your city grows", ItemLabel("Mail_uiwindow", "[5002][3]mail_list_item", "content_lb"));
                 // the unread count on the mail tab is the server's
                 Assert.Equal("1", Program.Labels("Mail_uiwindow").First(l => l.name == "new_num_lb" && l.transform.parent.parent.name == "mail_tab_btn").text);
             }
@@ -84,7 +84,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
                 PlayerLoop.RunFrames(3);
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
-                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "5002#3#mail_list_item") } });
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "[5002][3]mail_list_item") } });
                 PlayerLoop.RunFrames(3);
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_readed_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => (int)m_game.Server.GetTable("svr_mail_total_list")["entries"][1]["head_mail"]["read"] == 1, 10f));
@@ -93,7 +93,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
                 PlayerLoop.RunFrames(3);
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
-                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "5001#0#mail_list_item") } });
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "[5001][0]mail_list_item") } });
                 PlayerLoop.RunFrames(3);
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_delete_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray().Count == 1, 10f));
@@ -151,9 +151,9 @@ namespace Game.Tests
             m_game.Open("Mail");
             try
             {
-                // the rows "<index>#<mail id>#<display type>#mail_list_item", their texts shown; a tap reaches the row action
-                Assert.True(Item("Mail_uiwindow", "5001#0#mail_list_item").Find("content_lb").gameObject.activeInHierarchy);
-                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5001#0#mail_list_item").gameObject));
+                // the rows "[<index>][<mail id>][<display type>]mail_list_item", their texts shown; a tap reaches the row action
+                Assert.True(Item("Mail_uiwindow", "[5001][0]mail_list_item").Find("content_lb").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Bertram", Label("MailDetail_uiwindow", "mail_page_title"));
@@ -164,12 +164,12 @@ namespace Game.Tests
                 Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
                 m_game.Close("MailDetail");
 
-                Assert.True(UICamera.Click(Item("Mail_uiwindow", "5002#3#mail_list_item").gameObject));
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5002][3]mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
-                // its rows "<index>#<mail id>#mail_list_item": a tap opens the mail
-                Transform system = Item("MailListInfo_uiwindow", "5002#mail_list_item");
+                // its rows "[<index>][<mail id>]mail_list_item": a tap opens the mail
+                Transform system = Item("MailListInfo_uiwindow", "[5002]mail_list_item");
                 Assert.True(system.Find("date_lb").gameObject.activeInHierarchy);
                 Assert.True(UICamera.Click(system.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
@@ -268,11 +268,11 @@ namespace Game.Tests
             m_game.Open("BlackList");
             try
             {
-                Assert.Equal(new[] { "1003#black_list_item" }, Items("BlackList_uiwindow", "black_list_item"));
+                Assert.Equal(new[] { "[1003]black_list_item" }, Items("BlackList_uiwindow", "black_list_item"));
                 Assert.Equal("Grimwald", Label("BlackList_uiwindow", "player_name_desc"));
                 Assert.True(BlackListModel.IsInBlackList(1003));
 
-                Transform button = Item("BlackList_uiwindow", "1003#black_list_item").Find("unblock_btn");
+                Transform button = Item("BlackList_uiwindow", "[1003]black_list_item").Find("unblock_btn");
                 MsgManager.Broadcast(MsgHelper.Action("BlackList", "action_unblock_btn"), new Hashtable { { "button", button } });
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_blacklist").AsArray().Count == 0, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => BlackListModel.GetBlackListBriefList().Count == 0, 10f));
@@ -293,9 +293,9 @@ namespace Game.Tests
             {
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
-                Assert.Equal(new[] { "0#7001#0#report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
-                Assert.Equal("Battle Report", ItemLabel("Mail_uiwindow", "7001#0#report_list_item", "title_lb"));
-                Assert.True(UICamera.Click(Item("Mail_uiwindow", "7001#0#report_list_item").gameObject));
+                Assert.Equal(new[] { "[0][7001][0]report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
+                Assert.Equal("Battle Report", ItemLabel("Mail_uiwindow", "[7001][0]report_list_item", "title_lb"));
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 // the won attack: its title, the sides' names and the plunder, as ReportModel read them from the served report
@@ -359,7 +359,7 @@ namespace Game.Tests
             try
             {
                 Transform icon = GameObject.Find("Chat_uiwindow").GetComponentsInChildren<Transform>(true)
-                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("1002#"));
+                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
                 // the icon's click handler sends this (OnClickHandle: the window's action named after the button)
                 MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), new Hashtable { { "button", icon } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
@@ -389,7 +389,7 @@ namespace Game.Tests
             {
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
-                Assert.True(UICamera.Click(Item("Mail_uiwindow", "7001#0#report_list_item").gameObject));
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ReportDetail_uiwindow"), 10f));

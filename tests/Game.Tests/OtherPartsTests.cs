@@ -180,9 +180,9 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(shown("log_group_btn")[0].gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => texts("type_item_lb").SequenceEqual(new[] { "DEBUG", "CB" }), 10f));
                 Assert.Empty(texts("uid_desc"));
-                Assert.True(UICamera.Click(shown("1#type_item")[0].gameObject));
-                Assert.True(PlayerLoop.RunUntil(() => shown("unchecked_status").Length == 1 && shown("unchecked_status")[0].parent.name == "1#type_item", 10f));
-                Assert.Equal(new[] { "0#type_item" }, shown("checked_status").Select(t => t.parent.name).ToArray());
+                Assert.True(UICamera.Click(shown("[1]type_item")[0].gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => shown("unchecked_status").Length == 1 && shown("unchecked_status")[0].parent.name == "[1]type_item", 10f));
+                Assert.Equal(new[] { "[0]type_item" }, shown("checked_status").Select(t => t.parent.name).ToArray());
             }
             finally
             {

@@ -495,7 +495,7 @@ namespace Game.Tests
                 // the served quests to claim show as rows; a tap on one opens its detail with its reward, whose claim
                 // button sends quest_claim
                 Assert.Equal(new[] { "Lumber Mill level 2", "Build a Farm" }, Shown("Quest_uiwindow", "time_quest_name"));
-                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "103#top_quest_to_claim_item").gameObject));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "[103]top_quest_to_claim_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "title_label").SequenceEqual(new[] { "Lumber Mill to level 2" }), 10f));
                 Assert.Equal(new[] { "x800" }, Shown("Quest_uiwindow", "item_num"));
                 var sent = m_game.Requests("quest_claim", () => UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "quest_detail_claim_btn").gameObject));
@@ -595,7 +595,7 @@ namespace Game.Tests
                 Assert.True(recommend.activeSelf);
                 Assert.Equal("Train your army", Shown(recommend, "name_desc"));
                 Assert.True(Child(recommend, "finish_status").activeInHierarchy);
-                // the other tasks are rows "<task id>#task_list_item", their status beside their texts; one not done
+                // the other tasks are rows "[<task id>]task_list_item", their status beside their texts; one not done
                 // and with no guide takes no tap
                 GameObject farm = Child(window, Util.AddParam(1) + "task_list_item");
                 Assert.Equal("Grow your farms", Shown(farm, "name_desc"));
@@ -739,7 +739,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
                 m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
                 GameObject row = null;
-                Assert.True(PlayerLoop.RunUntil(() => (row = GameObject.Find("Event_uiwindow").GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "1000#event_list_item")) != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => (row = GameObject.Find("Event_uiwindow").GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "[1000]event_list_item")) != null, 10f));
                 Assert.True(UICamera.Click(row));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
                 Assert.Equal(new[] { "(1,000)", "(5,000)" }, Shown("Event_uiwindow", "label_desc"));
@@ -757,7 +757,7 @@ namespace Game.Tests
             }
         }
 
-        // ThemeEventContribution's layout: the members who scored show as rows (N#member_item) with their ranks; a tap on
+        // ThemeEventContribution's layout: the members who scored show as rows ([N]member_item) with their ranks; a tap on
         // Bertram's row asks the server for him and shows him in PlayerInfo.
         [Fact]
         public void ThemeEventContributionRowsOpenTheMembersInfo()
@@ -851,12 +851,12 @@ namespace Game.Tests
             GameObject window = m_game.Open("ThemeEventHistory", new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => Child(window, "5001#event_list_item") != null, 10f));
-                Assert.True(UICamera.Click(Child(window, "5001#event_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[5001]event_list_item") != null, 10f));
+                Assert.True(UICamera.Click(Child(window, "[5001]event_list_item")));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(new[] { "Aldric", "(IRW)Brenna", "Bertram", "(IRW)Corliss" }, window.GetComponentsInChildren<UILabel>()
                     .Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
-                Assert.True(UICamera.Click(Child(window, "1002#rank_list_item")));
+                Assert.True(UICamera.Click(Child(window, "[1002]rank_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "Bertram"), 10f));
             }
             finally
@@ -881,10 +881,10 @@ namespace Game.Tests
                 Transform root = Child(GameObject.Find("Event_uiwindow"), "event_list_root").transform;
                 List<Transform> rows = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i))
                     .Where(t => t.gameObject.activeInHierarchy && t.name.EndsWith("event_list_item")).ToList();
-                Assert.Equal(new[] { "1000#event_list_item normal_event_status", "1000#event_list_item theme_event_status", "999#event_list_item theme_event_status" },
+                Assert.Equal(new[] { "[1000]event_list_item normal_event_status", "[1000]event_list_item theme_event_status", "[999]event_list_item theme_event_status" },
                     rows.Select(r => r.name + " " + string.Join(",", new[] { "normal_event_status", "theme_event_status" }.Where(s => r.Find(s).gameObject.activeSelf))).OrderBy(s => s).ToArray());
                 Assert.Equal(new[] { "Alliance Muster", "Dragon Hunt" }, Shown("Event_uiwindow", "name_desc").Where(t => t != "").OrderBy(t => t).ToArray());
-                Assert.True(UICamera.Click(rows.Single(r => r.name == "999#event_list_item").Find("theme_event_status").gameObject));
+                Assert.True(UICamera.Click(rows.Single(r => r.name == "[999]event_list_item").Find("theme_event_status").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEvent_uiwindow"), 10f));
             }
             finally
@@ -908,7 +908,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
                 m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
                 GameObject row = null;
-                Assert.True(PlayerLoop.RunUntil(() => (row = Child(GameObject.Find("Event_uiwindow"), "1000#event_list_item")) != null && row.activeInHierarchy, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => (row = Child(GameObject.Find("Event_uiwindow"), "[1000]event_list_item")) != null && row.activeInHierarchy, 10f));
                 Assert.True(UICamera.Click(row.transform.Find("theme_event_status").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceThemeEvent_uiwindow") && Shown("AllianceThemeEvent_uiwindow", "event_info_desc").Length == 1, 10f));
                 GameObject window = GameObject.Find("AllianceThemeEvent_uiwindow");
@@ -921,7 +921,7 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(Child(window, "contribution_tab_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "name_desc").Contains("Bertram"), 10f));
                 Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "label_desc"));
-                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(Child(window, "1002#member_item"))));
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(Child(window, "[1002]member_item"))));
                 Assert.Equal("1002", asked.Single()["key0"]);
             }
             finally

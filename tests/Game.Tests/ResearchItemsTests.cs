@@ -70,9 +70,9 @@ namespace Game.Tests
             try
             {
                 Assert.Equal(new[] { "Economy", "Military" }, Shown(window, "tech_type_meet_name_desc"));
-                Assert.True(UICamera.Click(Shown(window.transform, "1#research_list_item")));
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "1/3", "0/2" }), 10f));
-                Assert.True(UICamera.Click(Shown(window.transform, "0#tech_item")));
+                Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "time_info").SequenceEqual(new[] { "00:30:00" }), 10f));
                 Assert.Contains("1/3", Shown(window, "desc"));
             }
@@ -521,7 +521,7 @@ namespace Game.Tests
             {
                 Assert.True(window.transform.Find("btn_group/food_tab/icon_sp").gameObject.activeInHierarchy);
                 Assert.True(window.transform.Find("btn_group/iron_tab/icon_sp").gameObject.activeInHierarchy);
-                Transform item = ListItem("Resource_uiwindow", "6#10#item");
+                Transform item = ListItem("Resource_uiwindow", "[6][10]item");
                 Assert.Equal(new[] { "Food Pack" }, Shown(window, "title_lb"));
                 Assert.Equal(new[] { "You own: 1" }, Shown(window, "own_desc"));
                 var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn"))));

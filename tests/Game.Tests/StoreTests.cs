@@ -29,12 +29,12 @@ namespace Game.Tests
             MsgManager.Broadcast(MsgHelper.Action("Main", "action_gems_info_root"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Iap_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
-            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name.StartsWith("2001#2002#") && t.gameObject.activeInHierarchy);
+            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name.StartsWith("[2001][2002]") && t.gameObject.activeInHierarchy);
         }
 
         static Transform Package(string product)
         {
-            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == product + "#iap_item" && t.gameObject.activeInHierarchy);
+            return GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "[" + product + "]iap_item" && t.gameObject.activeInHierarchy);
         }
 
         static int Sent(GameFixture game)
@@ -50,12 +50,12 @@ namespace Game.Tests
             Transform promote = OpenIap();
             try
             {
-                Assert.StartsWith("2001#2002#", promote.name);
+                Assert.StartsWith("[2001][2002]", promote.name);
                 Assert.Equal("$19.99", promote.Find("promote_buy_btn/buy_btn_desc").GetComponent<UILabel>().text);
                 Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack", "Speed Up 8 Hours", "Research Speed Up 30 Min" },
                     promote.GetComponentsInChildren<UILabel>().Where(l => l.name == "iap_onsale_name_lb").Select(l => l.text).ToArray());
-                Transform[] items = GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("#iap_item")).ToArray();
-                Assert.Equal(new[] { "10gems9#iap_item", "50gems9#iap_item", "100gems9#iap_item" }, items.Select(t => t.name).ToArray());
+                Transform[] items = GameObject.Find("Iap_uiwindow").GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("]iap_item")).ToArray();
+                Assert.Equal(new[] { "[10gems9]iap_item", "[50gems9]iap_item", "[100gems9]iap_item" }, items.Select(t => t.name).ToArray());
                 Assert.Equal("$0.99", items[0].Find("iap_buy_btn/iap_gem_info/buy_btn_desc").GetComponent<UILabel>().text);
             }
             finally
@@ -255,7 +255,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("Stage I", ShownText(vip, "cur_vip_stage_desc"));
-                Assert.True(UICamera.Click(Shown(vip, "10#select_btn")));
+                Assert.True(UICamera.Click(Shown(vip, "[10]select_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 10", 5f));
                 Assert.Null(Shown(vip, "main_page_title"));
                 Assert.Equal("Not active", ShownText(vip, "detail_vip_not_active_lb"));
@@ -305,7 +305,7 @@ namespace Game.Tests
                 GameObject vip = m_game.Open("VIP", new Hashtable());
                 Assert.Equal("Stage II", ShownText(vip, "cur_vip_stage_desc"));
                 Assert.Equal("VIP Level 14", ShownText(vip, "main_page_title"));
-                Assert.True(UICamera.Click(Shown(vip, "4#select_btn")));
+                Assert.True(UICamera.Click(Shown(vip, "[4]select_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 14", 5f));
             }
             finally

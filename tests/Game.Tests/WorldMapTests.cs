@@ -457,7 +457,7 @@ namespace Game.Tests
                 // opens BookmarkRename on his bookmark
                 MsgManager.Broadcast(MsgHelper.Action("Bookmark", "action_footer_edit_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
-                Transform row = GameObject.Find("Bookmark_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name.EndsWith("#bookmark_item") && t.name.Contains("1270251"));
+                Transform row = GameObject.Find("Bookmark_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name.EndsWith("]bookmark_item") && t.name.Contains("1270251"));
                 Assert.True(UICamera.Click(row.GetComponentsInChildren<Transform>().Single(t => t.name == "item_edit_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -523,7 +523,7 @@ namespace Game.Tests
                 // the mine is free, and says so beside its status (not hidden by it)
                 Assert.Equal("Mining is free.", labels.Single(l => l.name == "info_top_free_desc" && l.gameObject.activeInHierarchy).text);
 
-                Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "0#gem_mine_list_item");
+                Transform vein = GameObject.Find("GemMine_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0]gem_mine_list_item");
                 Assert.True(UICamera.Click(vein.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SetGemMine_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -607,7 +607,7 @@ namespace Game.Tests
 
                 int sent = m_game.Server.Requests.Count;
                 Transform item = labels.First(l => l.name == "source_desc").transform.parent.parent;
-                Assert.Equal("0#9801#attack_list_item", item.name);
+                Assert.Equal("[0][9801]attack_list_item", item.name);
                 Assert.True(UICamera.Click(item.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -617,7 +617,7 @@ namespace Game.Tests
                 labels = Program.Labels("RallyWar_uiwindow");
                 Assert.Equal("Attacking Bertram's Hold", labels.First(l => l.name == "city_name_desc").text);
                 Assert.Equal("K:1 X:127 Y:251", labels.First(l => l.name == "city_crood_desc").text);
-                Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "1#-1#assist_list_item");
+                Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
                 Assert.True(slot.Find("lock_status").gameObject.activeSelf);
 
                 MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
@@ -709,7 +709,7 @@ namespace Game.Tests
                 Transform window = GameObject.Find("Bookmark_uiwindow").transform;
                 Assert.True(UICamera.Click(window.Find("footer_normal_status/footer_edit_btn").gameObject));
                 PlayerLoop.RunFrames(10);
-                Transform row = window.GetComponentsInChildren<Transform>().Single(t => t.name == "1#1230251#1#bookmark_item");
+                Transform row = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[1][1230251][1]bookmark_item");
                 Assert.True(UICamera.Click(row.gameObject));
                 PlayerLoop.RunFrames(10);
                 Assert.True(row.Find("edit_status/select_status").gameObject.activeInHierarchy);
@@ -727,7 +727,7 @@ namespace Game.Tests
             }
         }
 
-        // MapIdol's layout: the second idol (held by Iron Wolves) shows its rank tab's rows (N#rank_item) under the
+        // MapIdol's layout: the second idol (held by Iron Wolves) shows its rank tab's rows ([N]rank_item) under the
         // player's own row; a tap on Silver Oaks' row asks the server for the alliance and shows it in AllianceDetails.
         [Fact]
         public void MapIdolRankRowsOpenTheAlliancesDetails()
@@ -775,7 +775,7 @@ namespace Game.Tests
             try
             {
                 Transform buy = window.GetComponentsInChildren<Transform>().Single(t => t.name == "buy_btn");
-                Assert.StartsWith("0#8101#", buy.parent.parent.parent.name);
+                Assert.StartsWith("[0][8101]", buy.parent.parent.parent.name);
                 Assert.True(UICamera.Click(buy.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();

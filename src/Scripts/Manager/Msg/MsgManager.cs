@@ -166,9 +166,8 @@ public class MsgManager
 		{
 			return;
 		}
-		// 动态列表项 "<参数>#<名>" 的点击：action_<参数>#<名> -> action__d_<名>，每个参数一个 "_d"（action_1#2#<名> -> action__d__d_<名>）
-		// 参数也可写在方括号里：action_[1]<名> -> action__d_<名>
-		int param_end = Math.Max(action.LastIndexOf(Util.PARAM_SPLIT), action.LastIndexOf(']'));
+		// 动态列表项 "[<参数>]<名>" 的点击：action_[<参数>]<名> -> action__d_<名>，每个参数一个 "_d"（action_[1][2]<名> -> action__d__d_<名>）
+		int param_end = action.LastIndexOf(']');
 		if (param_end >= 0 && action.StartsWith("action_"))
 		{
 			string name = action.Substring(param_end + 1);

@@ -302,16 +302,16 @@ public class ObjInstantian
 		return false;
 	}
 
-	// 名字为样本名，或带参数前缀的样本名 eg: 3#1001#reward_item, [3]reward_item
+	// 名字为样本名，或带参数前缀的样本名 eg: [3][1001]reward_item
 	static string GetBaseName(string name)
 	{
-		int index = Mathf.Max(name.LastIndexOf(Util.PARAM_SPLIT), name.LastIndexOf(']'));
+		int index = name.LastIndexOf(']');
 		return index < 0 ? name : name.Substring(index + 1);
 	}
 
 	static bool IsNameOf(Transform trans, string sample_name)
 	{
-		return trans.name == sample_name || trans.name.EndsWith(Util.PARAM_SPLIT + sample_name) || trans.name.EndsWith("]" + sample_name);
+		return trans.name == sample_name || trans.name.EndsWith("]" + sample_name);
 	}
 
 	// 父节点下未用的同类项，没有时复制样本

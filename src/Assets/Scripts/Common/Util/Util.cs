@@ -10,8 +10,6 @@ using System.Security.Cryptography;
  * */
 public static class Util
 {
-	// 节点名里参数的分隔符 eg: 1001#2#event_list_item
-	public const string PARAM_SPLIT = "#";
 	// 地块类型无效（MapCreater.GetTileTypeByPos 坐标不合法时返回）
 	public const int EmptyTileType = -1;
 
@@ -326,10 +324,10 @@ public static class Util
 	#endregion
 
 	#region 参数名
-	// 把参数拼到节点名前面： AddParam(id) + "list_item"
+	// 把参数拼到节点名前面： AddParam(id) + "list_item" -> "[id]list_item"
 	public static string AddParam(this object param)
 	{
-		return Convert.ToString(param) + PARAM_SPLIT;
+		return "[" + Convert.ToString(param) + "]";
 	}
 
 	public static string AddParamList(List<object> param_list)
@@ -356,11 +354,6 @@ public static class Util
 		{
 			param_list.Add(name.Substring(1, name.IndexOf(']') - 1));
 			name = name.Substring(name.IndexOf(']') + 1);
-		}
-		string[] parts = name.Split(new string[] { PARAM_SPLIT }, StringSplitOptions.None);
-		for (int i = 0; i < parts.Length - 1; ++i)
-		{
-			param_list.Add(parts[i]);
 		}
 		return param_list;
 	}
