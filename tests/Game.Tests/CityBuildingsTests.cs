@@ -703,7 +703,7 @@ namespace Game.Tests
                 System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
                     .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Gold Production", "Food Production", "Wood Production", "Stone Production", "Iron Production" }, shown("production_title_desc"));
-                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[0]production_detail").gameObject;
+                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[0]production_detail" && t.parent.parent.name == "[1]production_detail").gameObject;
                 Assert.True(UICamera.Click(gold));
                 Assert.True(PlayerLoop.RunUntil(() => shown("production_resource_title_desc").Length == 1, 5f));
                 Assert.Equal(new[] { "Gold" }, shown("production_resource_title_desc"));

@@ -102,12 +102,10 @@ public class JSONObject
         TextParser parser = new TextParser(text);
         if (!parser.ParseRoot(this))
         {
+            // a text that is not JSON (an account field "[mail][password]..." too) is kept as a string
             Reset();
-            if (!parser.IsContainer())
-            {
-                type = Type.STRING;
-                m_str = text;
-            }
+            type = Type.STRING;
+            m_str = text;
         }
     }
 
@@ -903,14 +901,6 @@ public class JSONObject
             {
                 return false;
             }
-        }
-
-        // 文本是否为json对象或数组
-        public bool IsContainer()
-        {
-            m_pos = 0;
-            SkipStart();
-            return m_pos < m_text.Length && (m_text[m_pos] == '{' || m_text[m_pos] == '[');
         }
 
         private void SkipStart()
