@@ -454,7 +454,8 @@ namespace Game.Tests
                 string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Aldric", "Bertram", "Goblin Raiders" }, names);
                 // in edit mode, a tap on Bertram's edit button (six levels under his row, as BookmarkCtl climbs back to it)
-                // opens BookmarkRename on his bookmark
+                // opens BookmarkRename on his bookmark; a name typed and saved goes to the server (the save button reads the
+                // input's label beside it)
                 MsgManager.Broadcast(MsgHelper.Action("Bookmark", "action_footer_edit_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
                 Transform row = GameObject.Find("Bookmark_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name.EndsWith("]bookmark_item") && t.name.Contains("1270251"));
@@ -462,7 +463,13 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("Bertram", Program.Labels("BookmarkRename_uiwindow").First(l => l.name == "input_lb").text);
-                m_game.Close("BookmarkRename");
+                Transform rename = GameObject.Find("BookmarkRename_uiwindow").transform;
+                rename.Find("input_bar").GetComponent<UIInput>().value = "Bertram's keep";
+                sent = m_game.Server.Requests.Count;
+                Assert.True(UICamera.Click(rename.Find("confirm_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "bookmark_updt"), 10f));
+                Assert.Equal("Bertram's keep", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "bookmark_updt")["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BookmarkRename_uiwindow"), 10f));
                 m_game.Close("Bookmark");
             }
             finally
