@@ -371,7 +371,8 @@ namespace Game.Tests
         }
 
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
-        // (game_rally_war); set, it hands the rally to MarchSelect
+        // (game_rally_war), a row each; the third row's box picks an hour, and set, it hands the rally to MarchSelect, whose
+        // march sends the rally with that hour to gather
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
@@ -388,9 +389,22 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyTime_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(4, Program.Labels("RallyTime_uiwindow").Count(l => l.name == "time_desc"));
-                MsgManager.Broadcast(MsgHelper.Action("RallyTime", "action_set_btn"), new Hashtable());
+                Transform window = GameObject.Find("RallyTime_uiwindow").transform;
+                Transform row = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[2]time_item");
+                Assert.Equal("1h", row.Find("time_desc").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(row.Find("select_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(row.Find("select_box_btn/select_sp").gameObject.activeSelf);
+                Assert.True(UICamera.Click(window.Find("rally_time_page/set_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_attack"), 10f));
+                Assert.Equal("3600", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_attack")["key4"]);
             }
             finally
             {
