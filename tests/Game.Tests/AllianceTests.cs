@@ -342,6 +342,32 @@ namespace Game.Tests
             }
         }
 
+        // The comment page's send button opens PostNotice: a typed text shows on the input's label, counts against its
+        // limit and enables send, whose form sends it to the alliance's wall.
+        [Fact]
+        public void PostNoticeSendsTheTypedTextToTheWall()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_comment_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PostNotice_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform window = GameObject.Find("PostNotice_uiwindow").transform;
+                window.Find("alliancedescription_scroll_view/text_box").GetComponent<UIInput>().value = "Meet at the wall.";
+                Assert.Equal("[FFFFFF]17/500[-]", Label("PostNotice_uiwindow", "text_desc"));
+                Assert.True(window.Find("send_btn").gameObject.activeSelf);
+                List<Dictionary<string, string>> sent = m_game.Requests("al_wall_msg_add", () => UICamera.Click(window.Find("send_btn").gameObject));
+                Assert.Equal("Meet at the wall.", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("PostNotice_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PostNotice");
+                LeaveTheAlliance();
+            }
+        }
+
         string ErrorShownAfterRenaming(string name)
         {
             Hashtable input = new Hashtable();
