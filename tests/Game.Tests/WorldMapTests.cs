@@ -415,7 +415,8 @@ namespace Game.Tests
             }
         }
 
-        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
+        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so; 5,000 food
+        // typed in its row's input and submitted go to the server with the transport
         [Fact]
         public void TransportSelectOffersTheCitysResources()
         {
@@ -433,6 +434,19 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
+                m_game.Close("Error");
+                Transform window = GameObject.Find("TransportSelect_uiwindow").transform;
+                UIInput food = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[1]resource_list_item").Find("item_input").GetComponent<UIInput>();
+                food.value = "5000";
+                food.Submit();
+                Assert.Equal("43K", labels.First(l => l.name == "food_desc").text);
+                int sent = m_game.Server.Requests.Count;
+                Assert.True(UICamera.Click(window.Find("select_resources_page/transport_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "transport"), 10f));
+                Dictionary<string, string> transport = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "transport");
+                Assert.Equal("1270251", transport["key1"]);
+                Assert.Equal("0:5000:0:0:0", transport["key2"]); // by resource id, gold first
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("TransportSelect_uiwindow"), 10f));
             }
             finally
             {
