@@ -914,7 +914,8 @@ namespace Game.Tests
         }
 
         // GiftSelectMember as the shop opens it for a gift: a member's select box tapped chooses them, and the next
-        // button, tapped, opens GiftWishesPost for the chosen member.
+        // button, tapped, opens GiftWishesPost for the chosen member; a wish typed there counts against its input's limit
+        // and its send button gives the gift with it.
         [Fact]
         public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
         {
@@ -934,9 +935,20 @@ namespace Game.Tests
                 Assert.True(Child(corliss, "item_select_box_selected_sp").activeInHierarchy);
                 Assert.True(UICamera.Click(Child(window, "gift_select_status").transform.Find("next_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftWishesPost_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("[FFFFFF]19/100[-]", Label("GiftWishesPost_uiwindow", "text_desc"));
+                Transform wishes = GameObject.Find("GiftWishesPost_uiwindow").transform.Find("wishes_page");
+                UIInput input = wishes.Find("text_box").GetComponent<UIInput>();
+                input.OnClick();
+                input.value = "For the walls.";
+                Assert.Equal("[FFFFFF]14/100[-]", Label("GiftWishesPost_uiwindow", "text_desc"));
+                List<Dictionary<string, string>> sent = m_game.Requests("give_gift", () => UICamera.Click(wishes.Find("send_btn").gameObject));
+                Assert.Equal("For the walls.", Assert.Single(sent)["key1"]);
+                Assert.Equal("2003", sent[0]["key2"]);
             }
             finally
             {
+                UICamera.selectedObject = null;
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();
