@@ -342,6 +342,32 @@ namespace Game.Tests
             }
         }
 
+        // The comment page's send button opens PostNotice: a typed text shows on the input's label, counts against its
+        // limit and enables send, whose form sends it to the alliance's wall.
+        [Fact]
+        public void PostNoticeSendsTheTypedTextToTheWall()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_comment_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PostNotice_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform window = GameObject.Find("PostNotice_uiwindow").transform;
+                window.Find("alliancedescription_scroll_view/text_box").GetComponent<UIInput>().value = "Meet at the wall.";
+                Assert.Equal("[FFFFFF]17/500[-]", Label("PostNotice_uiwindow", "text_desc"));
+                Assert.True(window.Find("send_btn").gameObject.activeSelf);
+                List<Dictionary<string, string>> sent = m_game.Requests("al_wall_msg_add", () => UICamera.Click(window.Find("send_btn").gameObject));
+                Assert.Equal("Meet at the wall.", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("PostNotice_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PostNotice");
+                LeaveTheAlliance();
+            }
+        }
+
         string ErrorShownAfterRenaming(string name)
         {
             Hashtable input = new Hashtable();
@@ -888,7 +914,8 @@ namespace Game.Tests
         }
 
         // GiftSelectMember as the shop opens it for a gift: a member's select box tapped chooses them, and the next
-        // button, tapped, opens GiftWishesPost for the chosen member.
+        // button, tapped, opens GiftWishesPost for the chosen member; a wish typed there counts against its input's limit
+        // and its send button gives the gift with it.
         [Fact]
         public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
         {
@@ -908,9 +935,20 @@ namespace Game.Tests
                 Assert.True(Child(corliss, "item_select_box_selected_sp").activeInHierarchy);
                 Assert.True(UICamera.Click(Child(window, "gift_select_status").transform.Find("next_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftWishesPost_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("[FFFFFF]19/100[-]", Label("GiftWishesPost_uiwindow", "text_desc"));
+                Transform wishes = GameObject.Find("GiftWishesPost_uiwindow").transform.Find("wishes_page");
+                UIInput input = wishes.Find("text_box").GetComponent<UIInput>();
+                input.OnClick();
+                input.value = "For the walls.";
+                Assert.Equal("[FFFFFF]14/100[-]", Label("GiftWishesPost_uiwindow", "text_desc"));
+                List<Dictionary<string, string>> sent = m_game.Requests("give_gift", () => UICamera.Click(wishes.Find("send_btn").gameObject));
+                Assert.Equal("For the walls.", Assert.Single(sent)["key1"]);
+                Assert.Equal("2003", sent[0]["key2"]);
             }
             finally
             {
+                UICamera.selectedObject = null;
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();

@@ -371,7 +371,8 @@ namespace Game.Tests
         }
 
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
-        // (game_rally_war); set, it hands the rally to MarchSelect
+        // (game_rally_war), a row each; the third row's box picks an hour, and set, it hands the rally to MarchSelect, whose
+        // march sends the rally with that hour to gather
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
@@ -388,9 +389,22 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyTime_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal(4, Program.Labels("RallyTime_uiwindow").Count(l => l.name == "time_desc"));
-                MsgManager.Broadcast(MsgHelper.Action("RallyTime", "action_set_btn"), new Hashtable());
+                Transform window = GameObject.Find("RallyTime_uiwindow").transform;
+                Transform row = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[2]time_item");
+                Assert.Equal("1h", row.Find("time_desc").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(row.Find("select_box_btn").gameObject));
+                PlayerLoop.RunFrames(5);
+                Assert.True(row.Find("select_box_btn/select_sp").gameObject.activeSelf);
+                Assert.True(UICamera.Click(window.Find("rally_time_page/set_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                int sent = m_game.Server.Requests.Count;
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_attack"), 10f));
+                Assert.Equal("3600", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_attack")["key4"]);
             }
             finally
             {
@@ -401,7 +415,8 @@ namespace Game.Tests
             }
         }
 
-        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so
+        // the tile's transport button: TransportSelect offers the city's served resources; sending none says so; 5,000 food
+        // typed in its row's input and submitted go to the server with the transport
         [Fact]
         public void TransportSelectOffersTheCitysResources()
         {
@@ -419,6 +434,19 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
+                m_game.Close("Error");
+                Transform window = GameObject.Find("TransportSelect_uiwindow").transform;
+                UIInput food = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[1]resource_list_item").Find("item_input").GetComponent<UIInput>();
+                food.value = "5000";
+                food.Submit();
+                Assert.Equal("43K", labels.First(l => l.name == "food_desc").text);
+                int sent = m_game.Server.Requests.Count;
+                Assert.True(UICamera.Click(window.Find("select_resources_page/transport_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "transport"), 10f));
+                Dictionary<string, string> transport = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "transport");
+                Assert.Equal("1270251", transport["key1"]);
+                Assert.Equal("0:5000:0:0:0", transport["key2"]); // by resource id, gold first
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("TransportSelect_uiwindow"), 10f));
             }
             finally
             {
@@ -454,7 +482,8 @@ namespace Game.Tests
                 string[] names = Program.Labels("Bookmark_uiwindow").Where(l => l.name.EndsWith("_item_name")).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Aldric", "Bertram", "Goblin Raiders" }, names);
                 // in edit mode, a tap on Bertram's edit button (six levels under his row, as BookmarkCtl climbs back to it)
-                // opens BookmarkRename on his bookmark
+                // opens BookmarkRename on his bookmark; a name typed and saved goes to the server (the save button reads the
+                // input's label beside it)
                 MsgManager.Broadcast(MsgHelper.Action("Bookmark", "action_footer_edit_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
                 Transform row = GameObject.Find("Bookmark_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name.EndsWith("]bookmark_item") && t.name.Contains("1270251"));
@@ -462,7 +491,13 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("Bertram", Program.Labels("BookmarkRename_uiwindow").First(l => l.name == "input_lb").text);
-                m_game.Close("BookmarkRename");
+                Transform rename = GameObject.Find("BookmarkRename_uiwindow").transform;
+                rename.Find("input_bar").GetComponent<UIInput>().value = "Bertram's keep";
+                sent = m_game.Server.Requests.Count;
+                Assert.True(UICamera.Click(rename.Find("confirm_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "bookmark_updt"), 10f));
+                Assert.Equal("Bertram's keep", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "bookmark_updt")["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BookmarkRename_uiwindow"), 10f));
                 m_game.Close("Bookmark");
             }
             finally
