@@ -5,8 +5,8 @@ public class GameConstDefine
     public enum KNIGHT_ASSIGN_STATUS
     {
         NO_POS_TO_FIGHT = 0,
-        ASSIGNED = 1,
-        MARCH = 2,
+        ASSIGNED = 2,
+        MARCH = 1,
     }
 
     public enum BUFF_TYPE

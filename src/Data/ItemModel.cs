@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class ItemModel
 {
     // items of the location shift window
-    public const int MAP_ITEM_ID_1 = (int)ITEM_ID.BASE_EXACT_MOVE;
+    public const int MAP_ITEM_ID_1 = (int)ITEM_ID.RETURN_NEW_HAND_KINDOM;
     public const int MAP_ITEM_ID_2 = (int)ITEM_ID.TIME_LIMIT_MOVE_CITY;
     public const int MAP_ITEM_ID_CHANGE_SVR_ONLY_TO_CITY = (int)ITEM_ID.MOVE_CITY_ON_SVR;
     public const int MAP_ITEM_ID_CHANGE_SVR_ONLY_TO_WILD = (int)ITEM_ID.NEW_HAND_MOVE_CITY_ON_SVR;

@@ -282,7 +282,7 @@ namespace Game.Tests
         }
 
         // Traps built at once: 200 (fewer than the 490 free places and what wood and stone pay for); time: 10 s a
-        // trap over the wall build speed (+10%).
+        // trap over the wall build speed (+10%). A second build while the first runs pops the busy wall (building 36).
         [Fact]
         public void CitywallTrainBuildsTheMostTheQueueAllowsAtTheWallsSpeed()
         {
@@ -299,9 +299,16 @@ namespace Game.Tests
                 Assert.Equal("100", train["key1"]);
                 Assert.Equal("910", train["key2"]);    // 10 s * 100 / 1.1
                 Assert.Equal("100", train["key3"]);    // lord exp: 1,000 s at 10 s a point
+
+                window = m_game.Open("CitywallTrain", Param("troop_id", 0, "cur_status", 0));
+                MsgManager.Broadcast(MsgHelper.Action("CitywallTrain", "action_train_btn"), Param("num_lb", "100"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopTrainingPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("The City Wall is busy building traps.", Text(GameObject.Find("TroopTrainingPop_uiwindow"), "recommend_desc"));
             }
             finally
             {
+                m_game.Close("TroopTrainingPop");
                 m_game.Close("CitywallTrain");
                 m_game.Close("Citywall");
                 m_game.Server.PutTable("svr_action_list", actions);

@@ -16,7 +16,8 @@ namespace Game.Tests
             m_game = game;
         }
 
-        // MarchSelect's call button opens KnightCall: it lists the served knights that are assigned
+        // MarchSelect's call button opens KnightCall: it lists the served knights that hold a post (status 2: Lady Maren, the
+        // Alchemist), not those out (1); its call button calls the checked one back from its post (knight_assign, post 0)
         [Fact]
         public void KnightCallListsTheAssignedKnights()
         {
@@ -27,7 +28,11 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 string[] names = Program.Labels("KnightCall_uiwindow").Where(l => l.name == "item_name_desc").Select(l => l.text).ToArray();
-                Assert.Equal(new[] { "Sir Aldwin", "Sir Corwin" }, names);
+                Assert.Equal(new[] { "Lady Maren" }, names);
+                Assert.Equal(new[] { "Post: Alchemist" }, Label("KnightCall_uiwindow", "item_position_desc"));
+                var call = m_game.Requests("knight_assign", () => Assert.True(UICamera.Click(Child(window, "call_btn")))).Single();
+                Assert.Equal("1", call["key0"]);
+                Assert.Equal("0", call["key1"]);
             }
             finally
             {

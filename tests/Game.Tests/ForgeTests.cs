@@ -381,6 +381,7 @@ namespace Game.Tests
             // as ForgeScrollsForgeCtl opens it while an equipment is being forged
             Assert.NotNull(m_game.Open("ForgeForgingFinish", new Hashtable { { "gem_cost", 1250 }, { "action_callback", MsgHelper.Action("ForgeScrollsForge", "action_speed_up_callback") } }));
             Assert.Equal("1,250", Label("ForgeForgingFinish", "gem_num_desc"));
+            Assert.Equal("Finish Forging", Label("ForgeForgingFinish", "title_desc"));    // its own title, not ForgeFilter's
             m_game.Close("ForgeForgingFinish");
         }
 

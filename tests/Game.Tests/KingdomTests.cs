@@ -435,6 +435,34 @@ namespace Game.Tests
             }
         }
 
+        // A captured dragon's mail button opens MailWrite to its owner (Ingrid, uid 7007: the address can't be edited), and
+        // the mail goes to her by her uid (mail_send_by_id, a player's mail: type 0), not to the support address.
+        [Fact]
+        public void JailsMailButtonWritesToTheDragonsOwner()
+        {
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "mail_owner_btn") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "mail_owner_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Ingrid" }, Shown("MailWrite_uiwindow", "to_display"));
+                ShownPart("MailWrite_uiwindow", "content_input").GetComponent<UIInput>().value = "Release my dragon";
+                var sent = m_game.Requests("mail_send_by_id", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable())).Single();
+                Assert.Equal("0", sent["key0"]);
+                Assert.Equal("7007", sent["key1"]);
+                Assert.Equal("Release my dragon", sent["key3"]);
+            }
+            finally
+            {
+                m_game.Close("MailWrite");
+                m_game.Close("Jail");
+            }
+        }
+
         // The altar (position 42, level 2) shows the boosts an execution would give at its level (game_building 42's b3), none running.
         [Fact]
         public void AltarShowsItsBoostsAtItsLevel()

@@ -164,15 +164,20 @@ namespace Game.Tests
                 Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
                 m_game.Close("MailDetail");
 
+                // the system mail's row, list and detail are titled System (MAIL_MAIN_LIST_TITLE_LABEL.REPORT)
+                Assert.Equal("System", Item("Mail_uiwindow", "[5002][3]mail_list_item").Find("title_lb").GetComponent<UILabel>().text);
                 Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5002][3]mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                Assert.Equal("System", Label("MailListInfo_uiwindow", "title_lb"));
                 // its rows "[<index>][<mail id>]mail_list_item": a tap opens the mail
                 Transform system = Item("MailListInfo_uiwindow", "[5002]mail_list_item");
                 Assert.True(system.Find("date_lb").gameObject.activeInHierarchy);
                 Assert.True(UICamera.Click(system.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("System", Label("MailDetail_uiwindow", "from_content_lb"));
                 m_game.Close("MailDetail");
                 m_game.Close("MailListInfo");
             }

@@ -60,8 +60,9 @@ namespace Game.Tests
             }
         }
 
-        // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' levels
-        // (Agriculture 1/3, the second 0/2), and a tap on Agriculture its detail: its level and the time its next takes.
+        // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' names and
+        // levels (Agriculture 1/3, Masonry 0/2), and a tap on Agriculture its detail: its level and the time its next takes;
+        // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id).
         [Fact]
         public void ResearchCategoryAndTechTapsLeadToTheTechsDetail()
         {
@@ -72,12 +73,18 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Economy", "Military" }, Shown(window, "tech_type_meet_name_desc"));
                 Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "1/3", "0/2" }), 10f));
+                Assert.Equal(new[] { "Agriculture", "Masonry" }, Shown(window, "tech_name_desc"));
                 Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "time_info").SequenceEqual(new[] { "00:30:00" }), 10f));
                 Assert.Contains("1/3", Shown(window, "desc"));
+                Assert.True(UICamera.Click(Shown(window.transform, "research_help_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Agriculture", Label("HelpInfo_uiwindow", "title"));
             }
             finally
             {
+                m_game.Close("HelpInfo");
                 m_game.Close("Research");
             }
         }
@@ -417,7 +424,8 @@ namespace Game.Tests
 
         // The map tile's move button opens Itemlocationshift (move item 1, the Teleport, the tile's coordinates): it shows where
         // the city stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
-        // price); coordinates off the map are refused with their error and nothing is sent.
+        // price); coordinates off the map are refused with their error and nothing is sent; the tile's own coordinates, in
+        // the player's own kingdom, move the city there once confirmed (the Teleport is not a kingdom-change item).
         [Fact]
         public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
         {
@@ -443,7 +451,17 @@ namespace Game.Tests
             Assert.Equal("These coordinates are not on the map.", Label("Error_uiwindow", "normal_desc"));
             Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
             m_game.Close("Error");
-            m_game.Close("Itemlocationshift");
+
+            Shown(window.transform, "x_input").GetComponent<UIInput>().value = "127";
+            int moved = CountRequests("move_city_new", null);
+            Assert.True(UICamera.Click(Shown(window.transform, "buy_submit_btn")));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+            MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => CountRequests("move_city_new", null) == moved + 1, 15f));
+            var move = m_game.Server.Requests.Last(r => r["command"] == "move_city_new");
+            Assert.Equal("1", move["key0"]);
+            Assert.Equal(CityModel.CoordToId(new Coord(127, 253)).ToString(), move["key5"]);
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Itemlocationshift_uiwindow"), 10f));
         }
 
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's

@@ -446,14 +446,14 @@ public class Const
 	// label ids of DocmData
 	public enum MAIL_MAIN_LIST_TITLE_LABEL
 	{
-		REPORT = 1,
-		WORLD_INVITE = 2,
+		REPORT = 112,
+		WORLD_INVITE = 46054,
 	}
 
 	public enum MAIL_SECOND_LIST_TITLE_LABEL
 	{
-		WORLD_INVITE_INFO = 3,
-		ATTACK_INVITE_INFO = 4,
+		WORLD_INVITE_INFO = 46091,
+		ATTACK_INVITE_INFO = 46092,
 	}
 
 	public enum WORLD_CONTENT_COLOR_LABEL

@@ -19,7 +19,7 @@ public class DataTable
     // 城墙训练界面使用的定义
     public enum BUILDING_ID
     {
-        CITY_WALL = global::BUILDING_ID.DEFENSE_IRON,
+        CITY_WALL = 36,
     }
 
     public enum ACTION_CATEGORY
