@@ -540,9 +540,8 @@ namespace Game.Tests
                 UILabel[] rows = shown();
                 Assert.Equal(names, rows.Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
                 Assert.Equal(new[] { "x 20,000", "x 15,000", "x 100" }, rows.Where(l => l.name == "num_desc").Select(l => l.text).ToArray());
-                Hashtable collect = new Hashtable();
-                collect.Add("button", window.transform);
-                MsgManager.Broadcast(MsgHelper.Action("CastleReward", "action_collect_btn"), collect);
+                // the collect button: the Ctl plays the rewards' collect effect from where it lies
+                Assert.True(UICamera.Click(window.transform.Find("collect_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("CastleReward_uiwindow"), 10f));
             }
             finally

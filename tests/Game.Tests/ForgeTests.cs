@@ -155,6 +155,9 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
             Assert.Equal("Armour", Label("ForgeScrollsDesign", "title"));
             Assert.Contains("Ember Plate", Labels("ForgeScrollsDesign", "name_desc"));
+            // each design shows one of its require states: the Lv.3 helm can be forged, the Lv.20 plate needs the forge at Lv.20
+            Assert.Equal(new[] { "Requires forge Lv.20" }, Shown("ForgeScrollsDesign", "dragon_lv_not_meet_status"));
+            Assert.Single(Shown("ForgeScrollsDesign", "max_quality_lb"));
             // buying the plate's scroll costs its served 80 gems
             // the design's buttons lie under its row (four and three levels), as ForgeScrollsDesignCtl climbs back to it
             Transform plate = GameObject.Find("ForgeScrollsDesign_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[4002]scrolls_equip_item");

@@ -232,9 +232,9 @@ namespace Game.Tests
                 OpenManorMain();
                 m_game.Close("ManorMain");
                 m_game.Open("ManorAwardTitle", param);
-                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item") != null, 10f));
-                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item"));
-                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item").transform;
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7001]honor_list_item") != null, 10f));
+                Assert.NotNull(Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7002]honor_list_item"));
+                Transform duke = Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7001]honor_list_item").transform;
                 Assert.Equal("Duke", duke.Find("dismiss_status/honor_name_desc").GetComponent<UILabel>().text);
                 Assert.Equal("Aldric", duke.Find("dismiss_status/player_name_desc").GetComponent<UILabel>().text);
             }
@@ -548,19 +548,16 @@ namespace Game.Tests
             try
             {
                 m_game.Open("ManorAwardTitle", param);
-                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item") != null, 10f));
-                Hashtable entitle = new Hashtable();
-                entitle.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/[7002]honor_list_item/entitle_status").transform);
-                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_entitle_btn"), entitle);
+                Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7002]honor_list_item") != null, 10f));
+                // the rows' buttons lie under their status parts, below the row whose name the Ctl climbs back to
+                Assert.True(UICamera.Click(Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7002]honor_list_item/entitle_status/entitle_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("That lord already holds a title.", Label("Error_uiwindow", "normal_desc"));
                 m_game.Close("Error");
 
                 lock (m_game.Server.Requests) m_game.Server.Requests.Clear();
-                Hashtable dismiss = new Hashtable();
-                dismiss.Add("button", Part("ManorAwardTitle_uiwindow", "honor_list_root/[7001]honor_list_item/dismiss_status").transform);
-                MsgManager.Broadcast(MsgHelper.Action("ManorAwardTitle", "action_dismiss_btn"), dismiss);
+                Assert.True(UICamera.Click(Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7001]honor_list_item/dismiss_status/dismiss_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Asked("throne_dismiss_title"), 10f));
                 lock (m_game.Server.Requests)
                 {
@@ -570,7 +567,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !ManorModel.GetTitle(7001).m_has_occupy, 10f));
                 // the window reopens on the list: the Duke's shown row (the list's pool keeps hidden rows under their old names)
                 // is free to give, its entitle part shown, not its dismiss part
-                System.Func<Transform> duke = () => Part("ManorAwardTitle_uiwindow", "honor_list_root").transform.Cast<Transform>()
+                System.Func<Transform> duke = () => Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root").transform.Cast<Transform>()
                     .FirstOrDefault(t => t.name == "[7001]honor_list_item" && t.gameObject.activeSelf);
                 Assert.True(PlayerLoop.RunUntil(() => duke() != null && duke().Find("entitle_status").gameObject.activeSelf, 10f));
                 Assert.False(duke().Find("dismiss_status").gameObject.activeSelf);

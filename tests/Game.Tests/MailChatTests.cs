@@ -272,10 +272,11 @@ namespace Game.Tests
                 Assert.Equal("Grimwald", Label("BlackList_uiwindow", "player_name_desc"));
                 Assert.True(BlackListModel.IsInBlackList(1003));
 
-                Transform button = Item("BlackList_uiwindow", "[1003]black_list_item").Find("unblock_btn");
-                MsgManager.Broadcast(MsgHelper.Action("BlackList", "action_unblock_btn"), new Hashtable { { "button", button } });
+                Assert.True(UICamera.Click(Item("BlackList_uiwindow", "[1003]black_list_item").Find("unblock_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_blacklist").AsArray().Count == 0, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => BlackListModel.GetBlackListBriefList().Count == 0, 10f));
+                // the list lies in the page that shows when someone is blocked: nobody left, it hides
+                Assert.True(PlayerLoop.RunUntil(() => Items("BlackList_uiwindow", "black_list_item").Count == 0, 10f));
             }
             finally
             {
