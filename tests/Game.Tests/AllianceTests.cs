@@ -234,6 +234,28 @@ namespace Game.Tests
             }
         }
 
+        // A tap on another recommended alliance's select button (under its row, whose name AllianceRecommendCtl reads)
+        // selects it: its row is marked, and the join button asks to join that one.
+        [Fact]
+        public void AllianceRecommendJoinsTheAllianceTappedOn()
+        {
+            try
+            {
+                GameObject window = m_game.Open("AllianceRecommend", new Hashtable());
+                System.Func<string, Transform> row = name => window.GetComponentsInChildren<Transform>().Single(t => t.name == name);
+                Assert.True(UICamera.Click(row("[3002]alliance_recommend_item").Find("alliance_recommend_select_click")));
+                PlayerLoop.RunFrames(5);
+                Assert.True(row("[3002]alliance_recommend_item").Find("selected_bg").gameObject.activeSelf);
+                Assert.False(row("[3001]alliance_recommend_item").Find("selected_bg").gameObject.activeSelf);
+                var sent = m_game.Requests("al_join", () => MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable()));
+                Assert.Equal("3002", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                LeaveTheAlliance();
+            }
+        }
+
         // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)...
         void JoinTheFirstRecommendedAlliance()
         {

@@ -126,26 +126,24 @@ namespace Game.Tests
                 ClearActions();
             }
         }
-        // Buying in the Shop (after the gem confirmation) sends item_buy with the item and its price to the server.
+        // Buying in the Shop (its row's buy button, then the gem confirmation) sends item_buy with the item and its price to the server.
         [Fact]
         public void ShopBuySendsTheItemAndItsPriceToTheServer()
         {
-            System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
-            System.Action<string> log = m_game.Server.Log;
-            m_game.Server.Log = s => { lock (requests) requests.Add(s); };
+            GameObject shop = m_game.Open("Shop");
             try
             {
-                Assert.NotNull(m_game.Open("Shop"));
-                System.Collections.Hashtable param = new System.Collections.Hashtable();
-                param.Add("item_id", 3);
-                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_buy_btn_callback"), param);
-                Assert.True(PlayerLoop.RunUntil(() => { lock (requests) return requests.Any(r => r.StartsWith("request item_buy")); }, 10f));
-                Assert.Equal(50, ItemModel.GetItemNowPrice(3));
-                m_game.Close("Shop");
+                // the row's buy button (under its row, whose name ShopCtl reads) asks to confirm the gems first
+                Assert.True(UICamera.Click(shop.GetComponentsInChildren<Transform>().Single(t => t.name == "[8]normal_item").Find("buy_root/buy_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                Assert.Equal("Spend gems to buy this item?", Program.Labels("PromptInfo_uiwindow").Single(l => l.name == "info_desc").text);
+                var sent = m_game.Requests("item_buy", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable()));
+                Assert.Equal(new[] { "8", "100" }, new[] { Assert.Single(sent)["key0"], sent[0]["key1"] });
             }
             finally
             {
-                m_game.Server.Log = log;
+                m_game.Close("PromptInfo");
+                m_game.Close("Shop");
             }
         }
         // The quests' help button opens HelpInfo on the help text of the quests (doc_help 10): its title and its paragraphs.
