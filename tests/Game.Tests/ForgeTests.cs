@@ -201,6 +201,11 @@ namespace Game.Tests
             Assert.Contains("Ember Helm", Labels("ForgeScrollsForge", "name_desc"));
             // the helm takes two Iron Ore and two Dragon Hide; the owned level-2 Iron Ore goes first: levels 1-1-1-2
             Assert.Equal(new[] { "60%", "30%", "10%", "0%", "0%", "0%" }, Labels("ForgeScrollsForge", "desc"));
+            // the buffs shown are the best quality's (Fine); a quality's button (two levels under the row's quality part, as
+            // ForgeScrollsForgeCtl climbs back to the row) shows that quality's
+            Assert.Equal("Fine", Label("ForgeScrollsForge", "num_lb"));
+            Assert.True(Tap("ForgeScrollsForge", "[1]equip_item_quality_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Label("ForgeScrollsForge", "num_lb") == "Common", 5f));
             // the helm's detail button, two levels under its row (as ForgeScrollsForgeCtl climbs back to it), tapped
             Assert.True(Tap("ForgeScrollsForge", "detail_btn"));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDetail_uiwindow"), 10f));
