@@ -188,6 +188,40 @@ namespace Game.Tests
             }
         }
 
+        // MailListInfo in edit mode: a mail's select button (four levels under its row, as MailListInfoCtl climbs back to
+        // it) marks the mail, and the delete button deletes the marked mails on the server.
+        [Fact]
+        public void MailListInfoDeletesTheMailSelectedInEditMode()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
+            m_game.Open("Mail");
+            try
+            {
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5002][3]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("MailListInfo", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Transform mail = Item("MailListInfo_uiwindow", "[5002]mail_list_item");
+                Assert.True(UICamera.Click(mail.Find("normal_mail_status/item_move_root/edit_status/mail_item_select_click_under")));
+                PlayerLoop.RunFrames(5);
+                Assert.True(mail.Find("edit_mail_status/choice_tab_selected_bg").gameObject.activeSelf);
+                var sent = m_game.Requests("mail_del", () => MsgManager.Broadcast(MsgHelper.Action("MailListInfo", "action_mail_delete_btn"), new Hashtable()));
+                Assert.Equal("0:5002", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("MailListInfo");
+                m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
+                m_game.Server.PutTable("svr_mail_total_list", saved);
+                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
+                int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
+                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
+                PlayerLoop.Run(1f);
+            }
+        }
+
         // what the view wrote in a label (a placeholder prefab may hold it in a node a tab hid)
         // The node at a path of names under t, among its existing children (no placeholder made), or null.
         static Transform Child(Transform t, string path)
