@@ -137,7 +137,11 @@ namespace UnityEngine
 			// never the game's RewardForm: it marks a reward icon, and the game adds it itself where it sets a reward
 			if (c == null && IsPlaceholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type)
 				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type.FullName != "RewardForm")
+			{
 				c = AddComponent(type);
+				// a sprite renderer of art that doesn't ship holds a blank sprite, as the art's prefab holds its sprite
+				if (c is SpriteRenderer sr) sr.sprite = new Sprite();
+			}
 			return c;
 		}
 

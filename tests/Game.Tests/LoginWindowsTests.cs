@@ -109,6 +109,29 @@ namespace Game.Tests
             }
         }
 
+        // A tap on MainMetro's more button, a part no layout holds (its prefab's OnClickHandle on it), reaches
+        // action_main_more_btn and opens More: the placeholder never makes the game's RewardForm, which would open RewardDialog
+        [Fact]
+        public void ATapOnAButtonNoLayoutHoldsRunsItsAction()
+        {
+            GameObject more = GameObject.Find("MainMetro_uiwindow").transform.Find("main_more_btn").gameObject;
+            if (more.GetComponent<OnClickHandle>() == null)
+            {
+                more.AddComponent<OnClickHandle>();
+            }
+            try
+            {
+                Assert.True(UICamera.Click(more));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("More_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("RewardDialog_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("RewardDialog");
+                m_game.Close("More");
+            }
+        }
+
         [Fact]
         public void MoreListsTheShownEntriesInDisplayOrder()
         {

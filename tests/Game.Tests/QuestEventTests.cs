@@ -631,6 +631,38 @@ namespace Game.Tests
             }
         }
 
+        // the recommended task's guide (107) points at the barracks ([25]place, found by the name BaseGuideUtil writes):
+        // its tap area stands over the building with the arrow beside it, and a tap on it opens the barracks' pop
+        [Fact]
+        public void TheQuestGuidesStepOnABuildingPointsAtItAndATapOpensIt()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("task_status", TaskModel.GetTaskNotiStatus());
+            m_game.Open("Task", param);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Task", "action_recommend_task_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("QuestGuide_uiwindow"), 10f));
+                GameObject window = GameObject.Find("QuestGuide_uiwindow");
+                GameObject fake = Child(window, "fake_click_button");
+                Assert.True(PlayerLoop.RunUntil(() => fake.activeInHierarchy && fake.GetComponent<BoxCollider>().size != Vector3.zero, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "arrow_root").transform.localPosition != Vector3.zero, 5f));
+                // the button's prefab holds its OnClickHandle (the placeholder doesn't)
+                if (fake.GetComponent<OnClickHandle>() == null)
+                {
+                    fake.AddComponent<OnClickHandle>();
+                }
+                Assert.True(UICamera.Click(fake));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("BuildingBlockPop");
+                m_game.Close("QuestGuide");
+                m_game.Close("Task");
+            }
+        }
+
         // a task's progress stops at its target; a finished task waits to be claimed, an unfinished one is doing
         [Fact]
         public void TaskProgressIsCappedAndAFinishedTaskWaitsToBeClaimed()
