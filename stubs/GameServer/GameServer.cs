@@ -187,13 +187,31 @@ namespace GameServerStandIn
                 if (Directory.Exists(entry))
                 {
                     ClientResponse rsp = new ClientResponse();
-                    foreach (string file in Directory.GetFiles(entry, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                    // another language's document (document_german.bytes.txt) holds only its translated entries: the
+                    // English document's tables, its own entries over theirs
+                    string english = System.Text.RegularExpressions.Regex.Replace(entry, "document_[a-z]+\\.bytes\\.txt$", "document_english.bytes.txt");
+                    foreach (string file in Directory.GetFiles(Directory.Exists(english) ? english : entry, "*.json").OrderBy(f => f, StringComparer.Ordinal))
                     {
+                        JsonNode table = ReadJson(file);
+                        JsonObject own = english != entry ? ReadJson(Path.Combine(entry, Path.GetFileName(file))) as JsonObject : null;
+                        if (own != null)
+                        {
+                            JsonObject merged = new JsonObject();
+                            foreach (JsonProperty p in JsonDocument.Parse(table.ToJsonString()).RootElement.EnumerateObject())
+                            {
+                                merged[p.Name] = JsonNode.Parse(p.Value.GetRawText());
+                            }
+                            foreach (KeyValuePair<string, JsonNode> kv in own)
+                            {
+                                merged[kv.Key] = kv.Value?.DeepClone();
+                            }
+                            table = merged;
+                        }
                         TableDomData tdd = new TableDomData();
                         tdd.table_name = Path.GetFileNameWithoutExtension(file);
                         tdd.updt_type = 0;
                         tdd.dom_type = 1;       // json text
-                        tdd.dom_data = Encoding.UTF8.GetBytes(ReadJson(file).ToJsonString());
+                        tdd.dom_data = Encoding.UTF8.GetBytes(table.ToJsonString());
                         rsp.table_dom_data.Add(tdd);
                     }
                     using (MemoryStream ms = new MemoryStream())
