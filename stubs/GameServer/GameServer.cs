@@ -6,7 +6,8 @@
 //    reads it) and files under Data/files/.
 // The static data (LoginCtl.LoadStaticFiles) ships as JSON: each folder Data/static/<file>/ holds one <table>.json a
 // table, and the server builds <file> from it at start as the client reads it (a raw ClientResponse whose
-// table_dom_data are the tables as json text); a plain file Data/static/<file> is served as it is. The table op_meta
+// table_dom_data are the tables as json text; another language's document holds only its translated entries, laid over
+// the English document's tables); a plain file Data/static/<file> is served as it is. The table op_meta
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
 // beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the

@@ -258,6 +258,28 @@ namespace Game.Tests
             m_game.Close("AllianceRecommend");
         }
 
+        // The main page's comment button asks for the alliance's wall (al_wall_msg_get) and shows the served messages
+        // under the page's title
+        [Fact]
+        public void AlliancesCommentPageShowsTheWallsMessages()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);   // the join's answers refresh the main page first
+                Transform button = GameObject.Find("Alliance_uiwindow").transform.Find("alliance_main_page/alliance_comment_list_item");
+                Assert.True(UICamera.Click(button.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "content_lb") != null, 10f));
+                Assert.Equal("Comments", Label("Alliance_uiwindow", "alliance_comment_page_title"));
+                Assert.Equal(new[] { "Brenna", "Corliss" }, Program.Labels("Alliance_uiwindow").Where(l => l.name == "champion_name_desc").Select(l => l.text));
+                Assert.Equal("Welcome to the Iron Wolves! Ask for help on every build.", Label("Alliance_uiwindow", "content_lb"));
+            }
+            finally
+            {
+                LeaveTheAlliance();
+            }
+        }
+
         // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
         // members and shows them under their positions, highest position first, then by power.
         [Fact]

@@ -435,6 +435,32 @@ namespace Game.Tests
             }
         }
 
+        // A captured dragon's release button asks in PromptInfo to release it (not to execute it).
+        [Fact]
+        public void JailsReleaseButtonAsksToReleaseTheDragon()
+        {
+            try
+            {
+                m_game.Open("Jail", Function(59));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Jail", "action_release_hero_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                string[] prompt = Program.Labels("PromptInfo_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Release Dragon", prompt);
+                Assert.Contains("Release this dragon? It goes back to its lord.", prompt);
+                Assert.Contains("Release", prompt);
+                Assert.DoesNotContain(prompt, t => t.Contains("Execut"));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("Jail");
+            }
+        }
+
         // The altar (position 42, level 2) shows the boosts an execution would give at its level (game_building 42's b3), none running.
         [Fact]
         public void AltarShowsItsBoostsAtItsLevel()

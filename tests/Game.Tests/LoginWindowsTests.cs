@@ -322,6 +322,35 @@ namespace Game.Tests
             }
         }
 
+        // SettingSelectLanguage's confirm on Deutsch reloads the game into Main in German (its loading texts and
+        // document); switching back to English the same way brings the English texts again.
+        [Fact]
+        public void ALanguageSwitchReloadsIntoMainInThatLanguage()
+        {
+            try
+            {
+                SwitchLanguage(1);
+                Assert.Equal("[Welt] Bertram", Label("Main_uiwindow", "chat2/chat_name"));
+            }
+            finally
+            {
+                SwitchLanguage(0);
+            }
+            Assert.Equal("[World] Bertram", Label("Main_uiwindow", "chat2/chat_name"));
+        }
+
+        void SwitchLanguage(int id)
+        {
+            m_game.Open("SettingSelectLanguage", new Hashtable());
+            Transform row = GameObject.Find("SettingSelectLanguage_uiwindow").GetComponentsInChildren<Transform>()
+                .Single(t => t.name == Util.AddParam(id) + "language_item");
+            Assert.True(UICamera.Click(row.gameObject));
+            MsgManager.Broadcast(MsgHelper.Action("SettingSelectLanguage", "action_confrm_btn"), new Hashtable());
+            PlayerLoop.RunFrames(5);
+            Assert.True(m_game.WaitForMain());
+            Assert.Equal(id, ConfigUtil.GetIntField(ConfigType.LANGUAGE));
+        }
+
         // Rate: the gem picture is the largest gem pack not above the served rating reward (svr_login.rating_gem);
         // rating sends rating_reward_collect with that reward and closes the window.
         [Fact]

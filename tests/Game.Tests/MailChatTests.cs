@@ -168,11 +168,18 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Your city grows", Label("MailListInfo_uiwindow", "content_lb"));
+                // its title: the sender doc_mail names for the mail's doc id (doc_guider)
+                Assert.Equal("Royal Steward", Label("MailListInfo_uiwindow", "mail_page_title"));
                 // its rows "[<index>][<mail id>]mail_list_item": a tap opens the mail
                 Transform system = Item("MailListInfo_uiwindow", "[5002]mail_list_item");
                 Assert.True(system.Find("date_lb").gameObject.activeInHierarchy);
                 Assert.True(UICamera.Click(system.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                // its delete button asks to confirm the delete
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_delete_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Contains("Delete this mail?", Program.Labels("Error_uiwindow").Select(l => l.text));
+                m_game.Close("Error");
                 m_game.Close("MailDetail");
                 m_game.Close("MailListInfo");
             }
@@ -184,6 +191,46 @@ namespace Game.Tests
                 NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
                 int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
                 PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
+                PlayerLoop.Run(1f);
+            }
+        }
+
+        // A player's mail (Bertram's conversation), starred, can't be deleted and says so; its block button asks to
+        // block the player.
+        [Fact]
+        public void APlayersStarredMailSaysItCantBeDeletedAndItsBlockButtonAsksToBlock()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            m_game.Open("Mail");
+            try
+            {
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_mail_mark_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_mail_delete_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Contains("Starred mails can't be deleted. Unstar it first.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                m_game.Close("Error");
+
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_block_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 5f));
+                PlayerLoop.RunFrames(5);
+                List<string> prompt = Program.Labels("PromptInfo_uiwindow").Select(l => l.text).ToList();
+                Assert.Contains("Block Player", prompt);
+                Assert.Contains("Block this player? You will no longer see their mails and chat.", prompt);
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_mail_mark_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("Error");
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
+                m_game.Server.PutTable("svr_mail_total_list", saved);
+                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
                 PlayerLoop.Run(1f);
             }
         }

@@ -326,6 +326,26 @@ namespace Game.Tests
             }
         }
 
+        // ThemeEvent's send button, for a player in no alliance, says to join one first
+        [Fact]
+        public void ThemeEventsSendButtonOutOfAnAllianceSaysToJoinOne()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("back_event_list", true);
+            m_game.Open("ThemeEvent", param);
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Contains("Join an alliance first.", Program.Labels("Error_uiwindow").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("ThemeEvent");
+            }
+        }
+
         // Main's theme event button opens ThemeEvent: it asks for the events (all_event_get) and shows the served
         // event (svr_theme_event_list), the player's score and how points are scored; its rank reward button opens
         // ThemeEventRankRewards with the event's rank rewards (a single rank, then a range)

@@ -129,6 +129,12 @@ namespace Game.Tests
                 List<string> troops = Program.Labels("MarchSelect_uiwindow").Where(l => l.name == "item_name").Select(l => l.text).ToList();
                 Assert.Equal(new[] { "Swordsman", "Archer", "Rider" }, troops);
 
+                // with no troops chosen, the march can't go and says so
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                Assert.Contains("Choose the troops to send first.", Program.Labels("Error_uiwindow").Select(l => l.text));
+                m_game.Close("Error");
+
                 // quick select fills the march up to its size (200) from the served troops, then the march goes
                 int sent = m_game.Server.Requests.Count;
                 MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
@@ -152,6 +158,8 @@ namespace Game.Tests
                 List<UILabel> labels = Program.Labels("March_uiwindow");
                 Assert.Equal("Aldric's Marches", labels.First(l => l.name == "march_list_page_title").text);
                 Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
+                Assert.Equal(new[] { "Attack" }, labels.Where(l => l.name == "march_list_type").Select(l => l.text));
+                Assert.Equal(new[] { "Marching" }, labels.Where(l => l.name == "march_list_status").Select(l => l.text));
                 m_game.Close("March");
             }
             finally
