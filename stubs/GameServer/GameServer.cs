@@ -6,7 +6,8 @@
 //    reads it) and files under Data/files/.
 // The static data (LoginCtl.LoadStaticFiles) ships as JSON: each folder Data/static/<file>/ holds one <table>.json a
 // table, and the server builds <file> from it at start as the client reads it (a raw ClientResponse whose
-// table_dom_data are the tables as json text); a plain file Data/static/<file> is served as it is. The table op_meta
+// table_dom_data are the tables as json text; another language's document holds only its translated entries, laid over
+// the English document's tables); a plain file Data/static/<file> is served as it is. The table op_meta
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
 // beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
@@ -187,13 +188,31 @@ namespace GameServerStandIn
                 if (Directory.Exists(entry))
                 {
                     ClientResponse rsp = new ClientResponse();
-                    foreach (string file in Directory.GetFiles(entry, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                    // another language's document (document_german.bytes.txt) holds only its translated entries: the
+                    // English document's tables, its own entries over theirs
+                    string english = System.Text.RegularExpressions.Regex.Replace(entry, "document_[a-z]+\\.bytes\\.txt$", "document_english.bytes.txt");
+                    foreach (string file in Directory.GetFiles(Directory.Exists(english) ? english : entry, "*.json").OrderBy(f => f, StringComparer.Ordinal))
                     {
+                        JsonNode table = ReadJson(file);
+                        JsonObject own = english != entry ? ReadJson(Path.Combine(entry, Path.GetFileName(file))) as JsonObject : null;
+                        if (own != null)
+                        {
+                            JsonObject merged = new JsonObject();
+                            foreach (JsonProperty p in JsonDocument.Parse(table.ToJsonString()).RootElement.EnumerateObject())
+                            {
+                                merged[p.Name] = JsonNode.Parse(p.Value.GetRawText());
+                            }
+                            foreach (KeyValuePair<string, JsonNode> kv in own)
+                            {
+                                merged[kv.Key] = kv.Value?.DeepClone();
+                            }
+                            table = merged;
+                        }
                         TableDomData tdd = new TableDomData();
                         tdd.table_name = Path.GetFileNameWithoutExtension(file);
                         tdd.updt_type = 0;
                         tdd.dom_type = 1;       // json text
-                        tdd.dom_data = Encoding.UTF8.GetBytes(ReadJson(file).ToJsonString());
+                        tdd.dom_data = Encoding.UTF8.GetBytes(table.ToJsonString());
                         rsp.table_dom_data.Add(tdd);
                     }
                     using (MemoryStream ms = new MemoryStream())
