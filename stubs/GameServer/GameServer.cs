@@ -374,7 +374,10 @@ namespace GameServerStandIn
         // objects filled in part by part) to the array the path names; "when" applies the rule only to requests with those
         // parameters (e.g. a chat send, cmd=1); "from" picks the elements in that table instead, and the table becomes a
         // copy of them (of the first, when the table is no list: the player or alliance a request asks for); "has" applies
-        // the rule only when the table holds that path (the action a speed-up item is used on).
+        // the rule only when the table holds that path (the action a speed-up item is used on). "find" with no "where"
+        // picks every element; "count" writes the number picked into that field (a list's counters); "from" with "set"
+        // sets the node the path names in the table with the first element picked lending its values ({from:basic/2},
+        // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -454,7 +457,7 @@ namespace GameServerStandIn
                 list?.Add(FillValue(rule["add"], values));
                 return;
             }
-            target = Walk(target, path, true);
+            target = Walk(target, rule["from"] != null ? Fill((string)rule["pick"] ?? string.Empty, values) : path, true);
             List<JsonNode> picked = new List<JsonNode>();
             if (rule["find"] != null)
             {
@@ -468,7 +471,7 @@ namespace GameServerStandIn
                 for (int i = array.Count - 1; i >= 0; --i)
                 {
                     JsonNode field = Walk(array[i], where ?? string.Empty, false);
-                    if (field != null && ValueText(field) == equals)
+                    if (where == null || (field != null && ValueText(field) == equals))
                     {
                         if (remove)
                         {
@@ -476,7 +479,7 @@ namespace GameServerStandIn
                         }
                         else
                         {
-                            picked.Add(array[i]);
+                            picked.Insert(0, array[i]);
                         }
                     }
                 }
@@ -485,7 +488,27 @@ namespace GameServerStandIn
             {
                 picked.Add(target);
             }
-            if (rule["from"] != null)
+            if (rule["count"] != null)
+            {
+                // the number of elements picked, written into the field of the node the path names
+                if (target is JsonObject count_in)
+                {
+                    count_in[Fill((string)rule["count"], values)] = picked.Count;
+                }
+                return;
+            }
+            if (rule["from"] != null && rule["set"] != null)
+            {
+                // the first element picked lends its fields ({from:basic/2}) to what is set in the node the path names
+                if (picked.Count == 0)
+                {
+                    return;
+                }
+                values = new Dictionary<string, string>(values);
+                Flatten(picked[0], "from:", values);
+                picked = new List<JsonNode> { Walk(m_tables[table_name], path, true) };
+            }
+            else if (rule["from"] != null)
             {
                 m_tables[table_name] = m_tables[table_name] is JsonArray ? new JsonArray(picked.Select(n => n.DeepClone()).ToArray()) : picked.FirstOrDefault()?.DeepClone() ?? new JsonObject();
                 return;
@@ -503,7 +526,8 @@ namespace GameServerStandIn
                         int idx;
                         if (parent is JsonObject parent_obj)
                         {
-                            parent_obj[field] = FillValue(kv.Value, values);
+                            // {value}: the field's value now (0 when it has none: a count that starts)
+                            parent_obj[field] = FillValue(kv.Value, new Dictionary<string, string>(values) { ["value"] = parent_obj[field] != null ? ValueText(parent_obj[field]) : "0" });
                         }
                         else if (parent is JsonArray parent_arr && int.TryParse(field, out idx) && idx >= 0 && idx < parent_arr.Count)
                         {
@@ -512,6 +536,29 @@ namespace GameServerStandIn
                         }
                     }
                 }
+            }
+        }
+
+        // The values under node by their paths (prefix + "basic/2"), as placeholders.
+        private static void Flatten(JsonNode node, string prefix, Dictionary<string, string> values)
+        {
+            if (node is JsonObject obj)
+            {
+                foreach (var kv in obj)
+                {
+                    Flatten(kv.Value, prefix + kv.Key + "/", values);
+                }
+            }
+            else if (node is JsonArray array)
+            {
+                for (int i = 0; i < array.Count; ++i)
+                {
+                    Flatten(array[i], prefix + i + "/", values);
+                }
+            }
+            if (node != null)
+            {
+                values[prefix.TrimEnd('/', ':')] = ValueText(node);
             }
         }
 
@@ -599,6 +646,11 @@ namespace GameServerStandIn
                     if (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
                     {
                         return JsonValue.Create(d);
+                    }
+                    if (text.StartsWith("{", StringComparison.Ordinal) || text.StartsWith("[", StringComparison.Ordinal))
+                    {
+                        // "#{from}": a whole element as it is
+                        return JsonNode.Parse(text);
                     }
                     return JsonValue.Create(text);
                 }

@@ -542,13 +542,13 @@ namespace Game.Tests
         public void TheLeaderMovesAnOfficerThroughAllianceMemberDialogAndAllianceManagePosition()
         {
             JoinTheFirstRecommendedAlliance();
-            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("svr_al_member_list");
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
             System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
             player["alpos"] = 6;
             m_game.Server.PutTable("svr_player", player);
             System.Text.Json.Nodes.JsonNode led = members.DeepClone();
             led[0]["alpos"] = 5;
-            m_game.Server.PutTable("svr_al_member_list", led);
+            m_game.Server.PutTable("al_members", led);
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
@@ -592,7 +592,7 @@ namespace Game.Tests
             }
             finally
             {
-                m_game.Server.PutTable("svr_al_member_list", members);
+                m_game.Server.PutTable("al_members", members);
                 m_game.Close("Error");
                 m_game.Close("PromptInfo");
                 m_game.Close("AllianceManagePosition");
