@@ -181,14 +181,24 @@ namespace Game.Tests
                 Assert.Equal("The tag must be 3 letters or digits.", ErrorShownAfter(CreateInput("Iron Wolves", "AB")));
 
                 m_game.Server.Log = s => { lock (commands) commands.Add(s); };
-                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Iron Wolves", "IRW"));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Oak Shields", "OKS"));
                 Assert.True(PlayerLoop.RunUntil(() => { lock (commands) return commands.Any(c => c.StartsWith("request al_create")); }, 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.False(Program.IsOpen("AllianceCreate_uiwindow"));
+                // the player leads the new alliance: Alliance shows it
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_name_lb") == "(OKS)Oak Shields", 10f));
+                Assert.Equal("Leader: Aldric", Label("Alliance_uiwindow", "alliance_leader_lb"));
+                Assert.False(Program.IsOpen("AllianceRecommend_uiwindow"));
             }
             finally
             {
                 m_game.Server.Log = log;
+                if (UserData.GetAllianceId() != 0)
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                    PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                }
+                m_game.Close("AllianceLeave");
                 m_game.Close("AllianceJoin");
                 m_game.Close("AllianceCreate");
                 m_game.Close("AllianceRecommend");
@@ -451,6 +461,14 @@ namespace Game.Tests
                 Assert.Equal("920,000", Label("AllianceDetails_uiwindow", "force_lb"));
                 Assert.Equal("21", Label("AllianceDetails_uiwindow", "member_num_lb"));
                 Assert.Equal("Neutral", Label("AllianceDetails_uiwindow", "alliance_diplomacy"));
+
+                // its members are Silver Oaks' (al_member_get by the alliance asked); its leader's button shows Corwin
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_show_members_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceMember_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).SequenceEqual(new[] { "Corwin", "Ysolde" }), 10f));
+                m_game.Close("AllianceMember");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_leader_detail_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[SOK]Corwin", 10f));
+                m_game.Close("PlayerInfo");
 
                 MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_diplomacy_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDiplomacy_uiwindow"), 10f));

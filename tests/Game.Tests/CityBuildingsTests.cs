@@ -562,6 +562,7 @@ namespace Game.Tests
             Assert.False(plans.m_meeted);
             Assert.Equal(6, quarry.m_build_status);
             Assert.Equal(3 + 1 + 40, quarry.m_building_gem_cost);
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             m_game.Open("BuildingDetail", AtPos(4));
             try
             {
@@ -588,12 +589,17 @@ namespace Game.Tests
                 var bought = sent.First(r => r["command"] == "item_buy");
                 Assert.Equal("1001", bought["key0"]);
                 Assert.Equal("40", bought["key1"]);
+                // the server keeps the bought item in the bag: LevelUpItem counts it, has what is needed and closes
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("LevelUpItem_uiwindow"), 10f));
+                Assert.Equal(1, ItemModel.GetItemOwn(1001));
             }
             finally
             {
+                m_game.Server.PutTable("svr_bag", bag);
                 m_game.Close("PromptInfo");
                 m_game.Close("LevelUpItem");
                 m_game.Close("BuildingDetail");
+                m_game.Reload();
             }
         }
 

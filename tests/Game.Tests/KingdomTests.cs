@@ -617,6 +617,7 @@ namespace Game.Tests
         {
             Hashtable param = new Hashtable();
             param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
+            System.Text.Json.Nodes.JsonNode reinforcements = m_game.Server.GetTable("svr_p_action_list");
             try
             {
                 m_game.Open("Consulate", param);
@@ -637,11 +638,16 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(ShownPart("Consulate_uiwindow", "recall_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
+                long action_id = ConsulateModel.GetReinforceList()[0].m_action_id;
                 var sent = m_game.Requests("repatriate", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new Hashtable()));
-                Assert.Equal(ConsulateModel.GetReinforceList()[0].m_action_id.ToString(), Assert.Single(sent)["key0"]);
+                Assert.Equal(action_id.ToString(), Assert.Single(sent)["key0"]);
+                // the troops leave the embassy
+                Assert.True(PlayerLoop.RunUntil(() => ConsulateModel.GetReinforceList().Count == 0, 10f));
             }
             finally
             {
+                m_game.Server.PutTable("svr_p_action_list", reinforcements);
+                m_game.Reload();
                 m_game.Close("Error");
                 m_game.Close("MailWrite");
                 m_game.Close("Consulate");

@@ -99,6 +99,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray().Count == 1, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 1, 10f));
                 Assert.Equal(5002, MailModel.GetMainMailList().m_mail_brief_list[0].m_id);
+                // the counters follow the list: one mail, none unread
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "total_message_desc" && l.text == "Total: 1"), 10f));
+                Assert.Equal("New: 0", Program.Labels("Mail_uiwindow").First(l => l.name == "new_message_desc").text);
             }
             finally
             {

@@ -152,6 +152,9 @@ namespace Game.Tests
                 List<UILabel> labels = Program.Labels("March_uiwindow");
                 Assert.Equal("Aldric's Marches", labels.First(l => l.name == "march_list_page_title").text);
                 Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
+                // the march the server keeps holds its target (Bertram's city, from the map) and its troops
+                Assert.Equal(new[] { "Target: Bertram's Hold" }, labels.Where(l => l.name == "march_list_target").Select(l => l.text));
+                Assert.Equal(new[] { "Troops: 200" }, labels.Where(l => l.name == "march_list_troop_num").Select(l => l.text));
                 m_game.Close("March");
             }
             finally
