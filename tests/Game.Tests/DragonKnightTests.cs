@@ -304,24 +304,34 @@ namespace Game.Tests
         }
 
         // A free post's assign button in KnightHall opens KnightAssign: the unassigned knight's row shows; a tap on its
-        // check box and on the assign button sends knight_assign with the knight and the post (Foreman, 1)
+        // check box and on the assign button sends knight_assign with the knight and the post (Foreman, 1); KnightHall
+        // then shows the knight at the post
         [Fact]
         public void KnightAssignListsTheFreeKnightsAndAssignsTheCheckedOne()
         {
-            Hashtable param = new Hashtable();
-            param.Add("pos_id", 1);
-            GameObject window = m_game.Open("KnightAssign", param);
+            System.Text.Json.Nodes.JsonNode knights = m_game.Server.GetTable("svr_knight_list");
+            GameObject hall = m_game.Open("KnightHall", new Hashtable());
             try
             {
+                MsgManager.Broadcast(MsgHelper.Action("KnightHall", "action_position_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Child(hall, "[1]position_item").transform.Find("normal_item/no_pos_icon").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("KnightAssign_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("KnightAssign_uiwindow");
                 Assert.Equal(new[] { "Sir Edric" }, Label("KnightAssign_uiwindow", "item_name_desc"));
                 Assert.True(UICamera.Click(Child(window, "[3]items_list_item").transform.Find("item_check_box_btn").gameObject));
                 var assign = m_game.Requests("knight_assign", () => Assert.True(UICamera.Click(Child(window, "assign_btn")))).Single();
                 Assert.Equal("3", assign["key0"]);
                 Assert.Equal("1", assign["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => Label("KnightHall_uiwindow", "knight_name_lv_desc").Contains("Lv.1 Sir Edric"), 10f));
             }
             finally
             {
                 m_game.Close("KnightAssign");
+                m_game.Close("KnightHall");
+                m_game.Server.PutTable("svr_knight_list", knights);
+                m_game.Reload();
             }
         }
 

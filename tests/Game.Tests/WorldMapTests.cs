@@ -516,6 +516,7 @@ namespace Game.Tests
         [Fact]
         public void GemMineListsItsVeinsAndADigReachesTheServer()
         {
+            JsonNode gem_mine = m_game.Server.GetTable("svr_gem_mine");
             try
             {
                 m_game.Open("GemMine", new Hashtable { { "building_pos", 64 }, { "function_idx", 1 } });
@@ -542,11 +543,16 @@ namespace Game.Tests
                 Assert.Equal("86400", dig["key1"]);
                 Assert.Equal("0", dig["key2"]);
                 Assert.Equal("1", dig["key3"]);
+                // the server keeps the dig: GemMine shows it and its time left
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("GemMine_uiwindow").Any(l => l.name == "info_top_digging_desc" && l.gameObject.activeInHierarchy), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(Program.Labels("GemMine_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy).text, @"^2[34]:\d\d:\d\d$"), 5f));
             }
             finally
             {
                 m_game.Close("SetGemMine");
                 m_game.Close("GemMine");
+                m_game.Server.PutTable("svr_gem_mine", gem_mine);
+                m_game.Reload();
             }
         }
 
