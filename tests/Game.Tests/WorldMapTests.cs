@@ -374,11 +374,14 @@ namespace Game.Tests
         }
 
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
-        // (game_rally_war); set, it hands the rally to MarchSelect
+        // (game_rally_war); set, it hands the rally to MarchSelect, whose rally the server keeps: RallyWar lists it and
+        // its locked slot opens RallyLock
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
             JsonNode player = m_game.Server.GetTable("svr_player");
+            JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
+            JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
             try
             {
                 JsonNode in_alliance = player.DeepClone();
@@ -394,12 +397,35 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("RallyTime", "action_set_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+
+                // the rally goes to the server, which keeps it in the alliance's actions: RallyWar lists it, its detail
+                // (rally_war_info) shows its target, and a locked slot opens RallyLock
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Dictionary<string, string> rally = m_game.Requests("rally_attack", () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())).Single();
+                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
+                BackToTheCity();
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform item = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][" + rally["reqno"] + "]attack_list_item");
+                Assert.True(UICamera.Click(item.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc" && l.text == "Attacking Bertram's Hold"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
             }
             finally
             {
+                m_game.Close("RallyLock");
+                m_game.Close("RallyWar");
                 m_game.Close("MarchSelect");
                 m_game.Close("RallyTime");
                 m_game.Server.PutTable("svr_player", player);
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
+                m_game.Server.PutTable("svr_rally_war_info", rally_info);
                 BringTheServersTables();
             }
         }
