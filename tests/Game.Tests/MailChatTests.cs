@@ -353,6 +353,35 @@ namespace Game.Tests
                 m_game.Close("Mail");
             }
         }
+
+        // Mail's report page in edit mode: all selected and deleted, the report leaves the list the server keeps and sends
+        // back, and the page's counters follow
+        [Fact]
+        public void DeletingTheReportEmptiesTheReportPage()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_report_total_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "[0][7001][0]report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_edit_btn"), new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_all_report_select_click_under"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                var sent = m_game.Requests("report_del", () => MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_delete_btn"), new Hashtable()));
+                Assert.Equal("1:7001", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => ReportModel.GetMainReportList().m_report_brief_list.Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "total_message_desc" && l.text == "Total: 0" && l.gameObject.activeInHierarchy), 10f));
+                Assert.Empty(Items("Mail_uiwindow", "report_list_item"));
+            }
+            finally
+            {
+                m_game.Close("Mail");
+                m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.Reload();
+            }
+        }
     
 
         [Fact]
