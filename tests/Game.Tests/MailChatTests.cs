@@ -99,6 +99,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray().Count == 1, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 1, 10f));
                 Assert.Equal(5002, MailModel.GetMainMailList().m_mail_brief_list[0].m_id);
+                // the counters follow the list: one mail, none unread
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "total_message_desc" && l.text == "Total: 1"), 10f));
+                Assert.Equal("New: 0", Program.Labels("Mail_uiwindow").First(l => l.name == "new_message_desc").text);
             }
             finally
             {
@@ -435,6 +438,35 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
+            }
+        }
+
+        // Mail's report page in edit mode: all selected and deleted, the report leaves the list the server keeps and sends
+        // back, and the page's counters follow
+        [Fact]
+        public void DeletingTheReportEmptiesTheReportPage()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_report_total_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "[0][7001][0]report_list_item" }, Items("Mail_uiwindow", "report_list_item"));
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_edit_btn"), new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_all_report_select_click_under"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                var sent = m_game.Requests("report_del", () => MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_delete_btn"), new Hashtable()));
+                Assert.Equal("1:7001", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => ReportModel.GetMainReportList().m_report_brief_list.Count == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "total_message_desc" && l.text == "Total: 0" && l.gameObject.activeInHierarchy), 10f));
+                Assert.Empty(Items("Mail_uiwindow", "report_list_item"));
+            }
+            finally
+            {
+                m_game.Close("Mail");
+                m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.Reload();
             }
         }
     

@@ -160,6 +160,9 @@ namespace Game.Tests
                 Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
                 Assert.Equal(new[] { "Attack" }, labels.Where(l => l.name == "march_list_type").Select(l => l.text));
                 Assert.Equal(new[] { "Marching" }, labels.Where(l => l.name == "march_list_status").Select(l => l.text));
+                // the march the server keeps holds its target (Bertram's city, from the map) and its troops
+                Assert.Equal(new[] { "Target: Bertram's Hold" }, labels.Where(l => l.name == "march_list_target").Select(l => l.text));
+                Assert.Equal(new[] { "Troops: 200" }, labels.Where(l => l.name == "march_list_troop_num").Select(l => l.text));
                 m_game.Close("March");
             }
             finally
@@ -380,11 +383,13 @@ namespace Game.Tests
 
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
         // (game_rally_war), a row each; the third row's box picks an hour, and set, it hands the rally to MarchSelect, whose
-        // march sends the rally with that hour to gather
+        // rally (with that hour to gather) the server keeps: RallyWar lists it and its locked slot opens RallyLock
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
             JsonNode player = m_game.Server.GetTable("svr_player");
+            JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
+            JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
             try
             {
                 JsonNode in_alliance = player.DeepClone();
@@ -406,19 +411,36 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(window.Find("rally_time_page/set_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyTime_uiwindow"), 10f));
+
+                // the rally goes to the server, which keeps it in the alliance's actions: RallyWar lists it, its detail
+                // (rally_war_info) shows its target, and a locked slot opens RallyLock
                 PlayerLoop.RunFrames(10);
-                int sent = m_game.Server.Requests.Count;
                 MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
-                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_attack"), 10f));
-                Assert.Equal("3600", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "rally_attack")["key4"]);
+                Dictionary<string, string> rally = m_game.Requests("rally_attack", () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())).Single();
+                Assert.Equal("3600", rally["key4"]);
+                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
+                BackToTheCity();
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform item = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][" + rally["reqno"] + "]attack_list_item");
+                Assert.True(UICamera.Click(item.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc" && l.text == "Attacking Bertram's Hold"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
             }
             finally
             {
+                m_game.Close("RallyLock");
+                m_game.Close("RallyWar");
                 m_game.Close("MarchSelect");
                 m_game.Close("RallyTime");
                 m_game.Server.PutTable("svr_player", player);
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
+                m_game.Server.PutTable("svr_rally_war_info", rally_info);
                 BringTheServersTables();
             }
         }
@@ -556,6 +578,7 @@ namespace Game.Tests
         [Fact]
         public void GemMineListsItsVeinsAndADigReachesTheServer()
         {
+            JsonNode gem_mine = m_game.Server.GetTable("svr_gem_mine");
             try
             {
                 m_game.Open("GemMine", new Hashtable { { "building_pos", 64 }, { "function_idx", 1 } });
@@ -582,11 +605,16 @@ namespace Game.Tests
                 Assert.Equal("86400", dig["key1"]);
                 Assert.Equal("0", dig["key2"]);
                 Assert.Equal("1", dig["key3"]);
+                // the server keeps the dig: GemMine shows it and its time left
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("GemMine_uiwindow").Any(l => l.name == "info_top_digging_desc" && l.gameObject.activeInHierarchy), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(Program.Labels("GemMine_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy).text, @"^2[34]:\d\d:\d\d$"), 5f));
             }
             finally
             {
                 m_game.Close("SetGemMine");
                 m_game.Close("GemMine");
+                m_game.Server.PutTable("svr_gem_mine", gem_mine);
+                m_game.Reload();
             }
         }
 
