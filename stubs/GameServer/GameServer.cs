@@ -9,7 +9,7 @@
 // table_dom_data are the tables as json text); a plain file Data/static/<file> is served as it is. The table op_meta
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
-// beat's) carries all of them as they are now, and a request of a command listed in writes.json first changes the
+// beat's, and but a request's for another player or alliance, a "from" rule's: only what it asks for) carries all of them as they are now, and a request of a command listed in writes.json first changes the
 // tables in memory as its rule says (a mail marked read or deleted, a name changed). Tables server.json lists in "sent_on"
 // go only with the answers to the commands named there (the mail list with mail_get), as a real server sends them. server.json "errors" (or Errors) answers a command
 // with a ret_code and no tables, e.g. {"init": 40001} for a failed login.
@@ -322,6 +322,11 @@ namespace GameServerStandIn
                     string json = kv.Value.ToJsonString();
                     List<string> sent_on;
                     if (m_sent_on.TryGetValue(kv.Key, out sent_on) && !sent_on.Contains(cmd))
+                    {
+                        continue;
+                    }
+                    // a request for another player or alliance (a "from" rule) is answered with what it asks for alone
+                    if (m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null) && !from_rules.Any(r => (string)r["table"] == kv.Key))
                     {
                         continue;
                     }

@@ -867,6 +867,41 @@ namespace Game.Tests
             }
         }
 
+        // AllianceMemberDialog's reinforce button on Corliss opens MarchSelect for him: it asks the server for Corliss
+        // (player_info_get, answered with him alone) and lists the troops with no exception thrown meanwhile
+        [Fact]
+        public void ReinforceFromAllianceMemberDialogOpensMarchSelectForTheMember()
+        {
+            JoinTheFirstRecommendedAlliance();
+            List<string> thrown = new List<string>();
+            Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMember_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                GameObject window = GameObject.Find("AllianceMember_uiwindow");
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(false).First(t => t.name == Util.AddParam(2003) + "member_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                GameObject reinforce = GameObject.Find("AllianceMemberDialog_uiwindow").GetComponentsInChildren<Transform>(false).First(t => t.name == "reinforce_btn").gameObject;
+                Application.logMessageReceived += on_log;
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(reinforce)));
+                Assert.Equal("2003", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Swordsman", "Archer", "Rider" }, Program.Labels("MarchSelect_uiwindow").Where(l => l.name == "item_name").Select(l => l.text));
+                lock (thrown) Assert.Empty(thrown);
+            }
+            finally
+            {
+                Application.logMessageReceived -= on_log;
+                m_game.Close("MarchSelect");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
+                LeaveTheAlliance();
+            }
+        }
+
         // A tap on an alliance's row in AllianceListInfo opens AllianceDetails on it.
         [Fact]
         public void AllianceListInfoRowTappedOpensItsAllianceDetails()

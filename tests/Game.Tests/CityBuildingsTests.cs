@@ -401,12 +401,15 @@ namespace Game.Tests
                 string[] names = Program.Labels("CreateBuilding_uiwindow").Where(l => l.name == "building_name_desc" && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Farm", "Lumber Mill", "Quarry", "Mine", "Warehouse", "House", "Hotel", "Market", "Academy" }, names);
                 Assert.Contains("350", LabelTexts("CreateBuilding_uiwindow", "gems_num_desc"));
+                // nine civil buildings of the twelve places the served buff 82 gives: the farm's detail offers to build it
+                Assert.Contains("Civil Buildings (9/12)", LabelTexts("CreateBuilding_uiwindow", "civil_title_lb"));
 
                 Transform farm = GameObject.Find("CreateBuilding_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[2]building_list_item");
                 Assert.True(UICamera.Click(farm.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingDetail_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Farm", Text("BuildingDetail_uiwindow/full_screen_window_frame/window_title_desc"));
+                Assert.DoesNotContain("You have the most buildings of this kind.", Program.Labels("BuildingDetail_uiwindow").Where(l => l.gameObject.activeInHierarchy).Select(l => l.text));
             }
             finally
             {
@@ -703,11 +706,12 @@ namespace Game.Tests
                 System.Func<string, string[]> shown = name => Program.Labels("Castle_uiwindow")
                     .Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "Gold Production", "Food Production", "Wood Production", "Stone Production", "Iron Production" }, shown("production_title_desc"));
-                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[0]production_detail").gameObject;
+                GameObject gold = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[0]production_detail" && t.GetComponents<OnClickHandle>().Length > 0).gameObject;
                 Assert.True(UICamera.Click(gold));
                 Assert.True(PlayerLoop.RunUntil(() => shown("production_resource_title_desc").Length == 1, 5f));
                 Assert.Equal(new[] { "Gold" }, shown("production_resource_title_desc"));
                 Assert.Contains("500/h", shown("desc"));
+                Assert.Equal(new[] { "500/h" }, shown("total_production_desc"));
                 Assert.Empty(shown("production_title_desc"));
                 Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "production_page_back_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => shown("production_title_desc").Length == 5 && shown("production_resource_title_desc").Length == 0, 5f));

@@ -82,6 +82,28 @@ namespace Game.Tests
             }
         }
 
+        // GetViolentModel as DragonTrial's rage button opens it for a player without the rage item (835): its pop shows its
+        // background, the gem button in place of the use button (a tab of their own), and the gem button opens Iap
+        [Fact]
+        public void GetViolentModelShowsItsPopAndItsGemButtonOpensIap()
+        {
+            GameObject window = m_game.Open("GetViolentModel", new Hashtable());
+            try
+            {
+                Transform bg = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "bg");
+                Assert.True(bg.gameObject.activeInHierarchy);
+                Assert.NotNull(bg.GetComponent<UITexture>());
+                GameObject gem = window.GetComponentsInChildren<Transform>().Single(t => t.name == "go_gem_btn").gameObject;
+                Assert.True(UICamera.Click(gem));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Iap_uiwindow") && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("Iap");
+                m_game.Close("GetViolentModel");
+            }
+        }
+
         // DragonUpgrade's skill button opens DragonSkill: its tree shows the served dragon skills (game_dragon_show_skill) with
         // their points, its monster tab the monster skills (game_dragon_show_skill_monster)
         [Fact]

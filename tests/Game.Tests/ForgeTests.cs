@@ -117,6 +117,34 @@ namespace Game.Tests
             m_game.Close("Forge");
         }
 
+        // a crystal's details after a material's: its page shows the crystal's name alone, the material page's name
+        // (under its own page) hidden with it
+        [Fact]
+        public void ForgeMatterDetailsOfACrystalAfterAMaterialShowsTheCrystalAlone()
+        {
+            Assert.NotNull(OpenForge());
+            try
+            {
+                Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
+                Assert.True(Tap("ForgeMatter", "[4001]material_mat_item"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeMatterDetails_uiwindow"), 10f));
+                m_game.Close("ForgeMatterDetails");
+                m_game.Close("ForgeMatter");
+                Assert.True(Opens("Forge", "action_cystals_info_root", null, "ForgeMatter"));
+                Assert.True(UICamera.Click(GameObject.Find("ForgeMatter_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.EndsWith("_mat_item") && t.GetComponentsInChildren<UILabel>().Any(l => l.text == "Ruby Crystal")).gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeMatterDetails_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(Shown("ForgeMatterDetails", "name_desc"), t => t.Contains("Ruby Crystal"));
+                Assert.DoesNotContain(Shown("ForgeMatterDetails", "name_desc"), t => t.Contains("Iron Ore"));
+            }
+            finally
+            {
+                m_game.Close("ForgeMatterDetails");
+                m_game.Close("ForgeMatter");
+                m_game.Close("Forge");
+            }
+        }
+
         [Fact]
         public void ForgeComposeSendsAMaterialOfFourOrMoreAndRefusesFewer()
         {

@@ -324,19 +324,10 @@ namespace Game.Tests
                 Transform bonus = GameObject.Find("ReportBonus_uiwindow").transform;
                 Assert.True(bonus.Find("report_bonus_page/normal_root/mail_btn").gameObject.activeInHierarchy);
                 Assert.False(bonus.Find("report_bonus_page/alliance_root").gameObject.activeSelf);
-                // scrolled down to it, the row marks where the sides' research bonuses differ (attack 20 to 5, defence
-                // 0 to 15) and shows "-" where they are equal (life 10, the dragon, equipment and other bonuses)
-                UIDraggableCamera list = bonus.GetComponentsInChildren<UIDraggableCamera>(true).Single();
-                list.Press(true);
-                Transform row = null;
-                for (int i = 0; i < 10 && row == null; i++)
-                {
-                    list.Drag(new Vector2(0, 40));
-                    PlayerLoop.RunFrames(3);
-                    row = bonus.GetComponentsInChildren<Transform>(false).SingleOrDefault(t => t.name == "report_bonus_detail_item" && Child(t, "attack_root") != null);
-                }
+                // shown as the page opens (within its list panel), the row marks where the sides' research bonuses differ
+                // (attack 20 to 5, defence 0 to 15) and shows "-" where they are equal (life 10, the dragon, equipment and other bonuses)
+                Transform row = bonus.GetComponentsInChildren<Transform>(false).SingleOrDefault(t => t.name == "report_bonus_detail_item" && Child(t, "attack_root") != null);
                 Assert.NotNull(row);
-                list.Press(false);
                 Assert.Equal(new[] { "attack_root", "defense_root" }, new[] { "attack_root", "life_root", "defense_root" }
                     .Where(pos => Child(row, pos + "/0_slot_root/icon_status") != null));
                 Assert.Equal("-", Child(row, "life_root/0_slot_root/lb_status/lb").GetComponent<UILabel>().text);

@@ -148,6 +148,27 @@ namespace Game.Tests
                 m_game.Server.Log = log;
             }
         }
+        // The Shop's My items, misc tab: one row for each owned item (the bag's Dimension Door 0, Lucky Coin 8, Knight
+        // Tome 1101), as the dynamic list places its rows by the item template's height
+        [Fact]
+        public void ShopMyItemsListsEachOwnedItemOnce()
+        {
+            GameObject shop = m_game.Open("Shop");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_my_item_group_btn"), new System.Collections.Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_misc_group_btn"), new System.Collections.Hashtable());
+                PlayerLoop.RunFrames(10);
+                Transform list = shop.GetComponentsInChildren<Transform>().First(t => t.name == "items_my_normal_list_root");
+                Assert.Equal(new[] { "[0]normal_item", "[8]normal_item", "[1101]normal_item" },
+                    list.GetComponentsInChildren<Transform>().Where(t => t.parent == list).Select(t => t.name));
+            }
+            finally
+            {
+                m_game.Close("Shop");
+            }
+        }
         // The quests' help button opens HelpInfo on the help text of the quests (doc_help 10): its title and its paragraphs.
         [Fact]
         public void HelpInfoShowsTheServedHelpOfItsSource()

@@ -144,6 +144,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>(), a => a.gameObject.activeInHierarchy);
+                // its footprint's texture (worldmap_footprint's own) laid from the bottom along the march
+                UITexture footprint = GameObject.Find("WorldMap_scene").GetComponentsInChildren<UITexture>(true).Single(t => t.name == "worldmap_footprint");
+                Assert.Equal(UIBasicSprite.Pivot.Bottom, footprint.pivot);
 
                 // the Main screen's march button: March lists the march, its troops and its target's place
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 public class GameBaseData
 {
-    // 资源类型与资源产量信息（[产量, 消耗, 容量]）的下标
+    // 资源类型与资源产量信息的下标（[1] 最终产量，CastleModel 读的 [0]-[12] 之后 [13] 消耗、[14] 容量）
     public class Resource
     {
         public const int TYPE_MONEY = (int)RESOURCE_ID.GOLD;
@@ -11,9 +11,9 @@ public class GameBaseData
         public const int TYPE_STONE = (int)RESOURCE_ID.STRONE;
         public const int TYPE_ORE = (int)RESOURCE_ID.ORE;
 
-        public const int IDX_PRODUCTION = 0;
-        public const int IDX_UPKEEP = 1;
-        public const int IDX_CAPACITY = 2;
+        public const int IDX_PRODUCTION = 1;
+        public const int IDX_UPKEEP = 13;
+        public const int IDX_CAPACITY = 14;
     }
 
     public class Action
