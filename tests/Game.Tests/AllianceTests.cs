@@ -424,6 +424,31 @@ namespace Game.Tests
             }
         }
 
+        // AllianceStore's catalog tab opens on its combat catalog: the combat items of the shop the alliance may stock
+        // (the War Horn) at their loyalty price.
+        [Fact]
+        public void AllianceStoresCatalogListsTheCombatItemsItMayStock()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_catalog_tab_btn"), new Hashtable());
+                GameObject store = GameObject.Find("AllianceStore_uiwindow");
+                string row = Util.AddParam(7101) + Util.AddParam(0) + "member_catalog_list_item";
+                Assert.True(PlayerLoop.RunUntil(() => Child(store, row) != null, 10f));
+                GameObject item = Child(store, row);
+                Assert.Equal("War Horn", Child(item, "name_desc").GetComponent<UILabel>().text);
+                Assert.Equal("1,000", Child(item, "funds_desc").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("AllianceStore");
+                LeaveTheAlliance();
+            }
+        }
+
         string ErrorShownAfterConfirmingTheRelation()
         {
             MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
@@ -641,6 +666,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeFlag_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Flag", Label("AllianceChangeFlag_uiwindow", "title_lb"));
+                Assert.Equal("200", Label("AllianceChangeFlag_uiwindow", "gem_lb"));   // basic factor 46
                 GameObject window = GameObject.Find("AllianceChangeFlag_uiwindow");
                 List<Transform> flags = window.GetComponentsInChildren<Transform>()
                     .Where(t => t.name.EndsWith("]flag_change_list_item")).ToList();
@@ -940,6 +966,12 @@ namespace Game.Tests
                 Assert.True(Child(window, "alliance_help_page_title").activeInHierarchy);
                 Assert.Equal("Alliance Help", Label("Alliance_uiwindow", "alliance_help_page_title"));
                 Assert.False(Child(window, "alliance_name_lb").activeInHierarchy);
+                // the served help request (svr_al_action_list: Brenna's farm) and the day's loyalty (basic factor 30)
+                Assert.Equal("Loyalty today: 0/1,000", Label("Alliance_uiwindow", "loyalty_lb"));
+                GameObject help = Child(window, Util.AddParam(7001) + "alliance_help_item");
+                Assert.True(help.activeInHierarchy);
+                Assert.Equal(new[] { "Brenna", "Upgrade to Lv.4 Farm", "Helped: 2/5" }, new[] { "name_desc", "help_info", "count_desc" }
+                    .Select(n => Child(help, n).GetComponent<UILabel>().text).ToArray());
             }
             finally
             {

@@ -358,15 +358,17 @@ namespace Game.Tests
             }
         }
 
+        // the served march on the city (Bertram's attack, svr_p_action_list) is the watchtower's one incoming attack
         [Fact]
-        public void GuardTowerShowsNoMarchesComing()
+        public void GuardTowerShowsTheServedAttackComing()
         {
             GameObject window = m_game.Open("GuardTower", Param("building_pos", 39, "function_idx", 0));
             try
             {
                 Assert.Equal("Watchtower", Text(window, "guard_tower_page/title_desc"));
-                Assert.Equal("0", Text(window, "in_coming_num_desc"));
+                Assert.Equal("1", Text(window, "in_coming_num_desc"));
                 Assert.Equal("0", Text(window, "reinforce_num_desc"));
+                Assert.Single(window.GetComponentsInChildren<Transform>(), t => t.name == "[9201]incoming_attack_list_item");
             }
             finally
             {

@@ -225,6 +225,36 @@ namespace Game.Tests
             }
         }
 
+        // The Event Center's pop offers its events, its gift and the dragon trial: the gift's button opens RegularsGift on
+        // the served trial gift, the trial's (the trial is on and the dragon home) DragonTrial.
+        [Fact]
+        public void TheEventCentersPopOpensTheGiftAndTheDragonTrial()
+        {
+            try
+            {
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[63]place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Assert.Equal(new[] { "Upgrade", "Events", "Gift", "Dragon Trial" }, LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_2_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RegularsGift_uiwindow") && !Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                Assert.Equal(new[] { "Gems *30" }, LabelTexts("RegularsGift_uiwindow", "collect_num"));
+                m_game.Close("RegularsGift");
+
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[63]place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_3_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonTrial_uiwindow"), 30f));
+            }
+            finally
+            {
+                m_game.Close("DragonTrial");
+                m_game.Close("RegularsGift");
+                m_game.Close("BuildingBlockPop");
+            }
+        }
+
         // Main's attack and reinforce buttons open GuardTower on the served watchtower (position 39) on their page.
         [Fact]
         public void MainsAttackAndReinforceButtonsOpenTheWatchtower()

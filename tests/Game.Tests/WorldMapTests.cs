@@ -143,7 +143,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_target_city_id == 1270251), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
-                Assert.Single(GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>(), a => a.gameObject.activeInHierarchy);
+                // the march's arrow beside that of Bertram's served attack on the city
+                Assert.Equal(2, GameObject.Find("WorldMap_scene").GetComponentsInChildren<WorldMapArrow>().Count(a => a.gameObject.activeInHierarchy));
 
                 // the Main screen's march button: March lists the march, its troops and its target's place
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
@@ -416,6 +417,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Food", "Wood", "Stone", "Iron", "Gold" }, labels.Where(l => l.name == "item_name_desc").Select(l => l.text));
                 Assert.Equal("48K", labels.First(l => l.name == "food_desc").text);
                 Assert.Equal("12.5K", labels.First(l => l.name == "gold_desc").text);
+                // the load chosen of what a transport carries (buff 105, TRANSPORT_LIMIT)
+                Assert.Equal("0/100K", labels.First(l => l.name == "desc" && l.transform.parent.name == "load_progress_bar").text);
                 MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
