@@ -783,14 +783,16 @@ namespace Game.Tests
             JoinTheFirstRecommendedAlliance();
             try
             {
-                Hashtable param = new Hashtable();
-                param.Add("aid", 3001);
-                param.Add("newhand_alliance", false);
-                param.Add("gift_id", 6001);
-                param.Add("num", 1);
-                param.Add("type", GIFT_TYPES.GIFT);
-                GameObject window = m_game.Open("GiftSelectMember", param);
-                Assert.NotNull(window);
+                // the Alliance Banner (a gift, 10064) in the shop's own misc items: its use button
+                GameObject shop = m_game.Open("Shop");
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_my_item_group_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_misc_group_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Transform banner = shop.GetComponentsInChildren<Transform>().Single(t => t.name == "[6001]normal_item");
+                Assert.True(UICamera.Click(banner.Find("use_root/can_use_status/use_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftSelectMember_uiwindow"), 10f));
+                GameObject window = GameObject.Find("GiftSelectMember_uiwindow");
                 PlayerLoop.RunFrames(5);
                 Assert.True(Child(window, "member_page").activeInHierarchy);
                 Assert.False(Child(window, "empty_page").activeInHierarchy);
@@ -818,6 +820,7 @@ namespace Game.Tests
             {
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
+                m_game.Close("Shop");
                 LeaveTheAlliance();
             }
         }

@@ -166,7 +166,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Shop", "action_misc_group_btn"), new System.Collections.Hashtable());
                 PlayerLoop.RunFrames(10);
                 Transform list = shop.GetComponentsInChildren<Transform>().First(t => t.name == "items_my_normal_list_root");
-                Assert.Equal(new[] { "[0]normal_item", "[8]normal_item", "[1101]normal_item" },
+                Assert.Equal(new[] { "[0]normal_item", "[8]normal_item", "[1101]normal_item", "[6001]normal_item" },
                     list.GetComponentsInChildren<Transform>().Where(t => t.parent == list).Select(t => t.name));
             }
             finally
