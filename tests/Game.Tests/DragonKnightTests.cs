@@ -23,6 +23,7 @@ namespace Game.Tests
         {
             Hashtable param = new Hashtable();
             param.Add("call_knight_callback", MsgHelper.Action("MarchSelect", "action_call_knight_callback"));
+            System.Text.Json.Nodes.JsonNode knights = m_game.Server.GetTable("svr_knight_list");
             GameObject window = m_game.Open("KnightCall", param);
             try
             {
@@ -37,6 +38,8 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("KnightCall");
+                m_game.Server.PutTable("svr_knight_list", knights);
+                m_game.Reload();
             }
         }
 

@@ -601,6 +601,8 @@ namespace Game.Tests
             param.Add("page_state", 0);
             try
             {
+                OpenManorMain();
+                m_game.Close("ManorMain");
                 m_game.Open("ManorAwardTitle", param);
                 Assert.True(PlayerLoop.RunUntil(() => Part("ManorAwardTitle_uiwindow", "honor_list_panel/honor_list_root/[7002]honor_list_item") != null, 10f));
                 // the rows' buttons lie under their status parts, below the row whose name the Ctl climbs back to
