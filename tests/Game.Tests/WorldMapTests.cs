@@ -168,6 +168,11 @@ namespace Game.Tests
                 // the march the server keeps holds its target (Bertram's city, from the map) and its troops
                 Assert.Equal(new[] { "Target: Bertram's Hold" }, labels.Where(l => l.name == "march_list_target").Select(l => l.text));
                 Assert.Equal(new[] { "Troops: 200" }, labels.Where(l => l.name == "march_list_troop_num").Select(l => l.text));
+                // the row's place button opens TroopPop on the march
+                Transform pos = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_pos_btn");
+                Assert.True(UICamera.Click(pos.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 10f));
+                m_game.Close("TroopPop");
                 m_game.Close("March");
             }
             finally
