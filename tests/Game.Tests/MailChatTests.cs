@@ -194,12 +194,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
-                m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
-                m_game.Server.PutTable("svr_mail_total_list", saved);
-                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
-                int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
-                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
-                PlayerLoop.Run(1f);
+                PutTheMailsBack(saved, saved_detail);
             }
         }
 
@@ -228,13 +223,19 @@ namespace Game.Tests
             {
                 m_game.Close("MailListInfo");
                 m_game.Close("Mail");
-                m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
-                m_game.Server.PutTable("svr_mail_total_list", saved);
-                NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
-                int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
-                PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
-                PlayerLoop.Run(1f);
+                PutTheMailsBack(saved, saved_detail);
             }
+        }
+
+        // the served mails as they were, in the game's mail list too
+        void PutTheMailsBack(JsonNode saved, JsonNode saved_detail)
+        {
+            m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
+            m_game.Server.PutTable("svr_mail_total_list", saved);
+            NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
+            int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
+            PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
+            PlayerLoop.Run(1f);
         }
 
         // A player's mail (Bertram's conversation), starred, can't be deleted and says so; its block button asks to

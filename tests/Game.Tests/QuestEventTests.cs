@@ -630,29 +630,8 @@ namespace Game.Tests
         }
 
         // Task's recommended task (train troops) leads to its quest guide (107, op_guide's quest_guide_config): QuestGuide
-        // opens and Task closes
-        [Fact]
-        public void TaskRecommendedTaskOpensItsQuestGuide()
-        {
-            Hashtable param = new Hashtable();
-            param.Add("task_status", TaskModel.GetTaskNotiStatus());
-            m_game.Open("Task", param);
-            try
-            {
-                MsgManager.Broadcast(MsgHelper.Action("Task", "action_recommend_task_list_item"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("QuestGuide_uiwindow"), 10f));
-                PlayerLoop.RunFrames(5);
-                Assert.False(Program.IsOpen("Task_uiwindow"));
-            }
-            finally
-            {
-                m_game.Close("QuestGuide");
-                m_game.Close("Task");
-            }
-        }
-
-        // the recommended task's guide (107) points at the barracks ([25]place, found by the name BaseGuideUtil writes):
-        // its tap area stands over the building with the arrow beside it, and a tap on it opens the barracks' pop
+        // opens and Task closes; the guide points at the barracks ([25]place, found by the name BaseGuideUtil writes): its
+        // tap area stands over the building with the arrow beside it, and a tap on it opens the barracks' pop
         [Fact]
         public void TheQuestGuidesStepOnABuildingPointsAtItAndATapOpensIt()
         {
@@ -664,14 +643,11 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Task", "action_recommend_task_list_item"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("QuestGuide_uiwindow"), 10f));
                 GameObject window = GameObject.Find("QuestGuide_uiwindow");
+                PlayerLoop.RunFrames(5);
+                Assert.False(Program.IsOpen("Task_uiwindow"));
                 GameObject fake = Child(window, "fake_click_button");
                 Assert.True(PlayerLoop.RunUntil(() => fake.activeInHierarchy && fake.GetComponent<BoxCollider>().size != Vector3.zero, 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "arrow_root").transform.localPosition != Vector3.zero, 5f));
-                // the button's prefab holds its OnClickHandle (the placeholder doesn't)
-                if (fake.GetComponent<OnClickHandle>() == null)
-                {
-                    fake.AddComponent<OnClickHandle>();
-                }
                 Assert.True(UICamera.Click(fake));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
             }
