@@ -10,7 +10,7 @@
 // the English document's tables); a plain file Data/static/<file> is served as it is. The table op_meta
 // lists them (package static_files, md5, size) with the server's own url, so the client's AssetUpdateManager fetches them.
 // It does no game rules. The player's tables are the files Data/tables/<table_name>.json; every answer (but a heart
-// beat's, and but a request's for another player or alliance, a "from" rule's: only what it asks for) carries all of them as they are now, and a request of a command listed in writes.json first changes the
+// beat's, and but a request's for another player or alliance, a copying "from" rule's: only what it asks for) carries all of them as they are now, and a request of a command listed in writes.json first changes the
 // tables in memory as its rule says (a mail marked read or deleted, a name changed). Tables server.json lists in "sent_on"
 // go only with the answers to the commands named there (the mail list with mail_get), as a real server sends them. server.json "errors" (or Errors) answers a command
 // with a ret_code and no tables, e.g. {"init": 40001} for a failed login.
@@ -336,16 +336,17 @@ namespace GameServerStandIn
 
                 ApplyWrites(cmd, param);
 
+                // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
+                // asks for alone
+                JsonArray alone = m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null && r["set"] == null) ? from_rules : null;
                 foreach (var kv in m_tables)
                 {
-                    string json = kv.Value.ToJsonString();
                     List<string> sent_on;
                     if (m_sent_on.TryGetValue(kv.Key, out sent_on) && !sent_on.Contains(cmd))
                     {
                         continue;
                     }
-                    // a request for another player or alliance (a "from" rule) is answered with what it asks for alone
-                    if (m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null) && !from_rules.Any(r => (string)r["table"] == kv.Key))
+                    if (alone != null && !alone.Any(r => (string)r["table"] == kv.Key))
                     {
                         continue;
                     }
@@ -353,7 +354,7 @@ namespace GameServerStandIn
                     tdd.table_name = kv.Key;
                     tdd.updt_type = 0;      // whole table
                     tdd.dom_type = 1;       // json text
-                    tdd.dom_data = Encoding.UTF8.GetBytes(json);
+                    tdd.dom_data = Encoding.UTF8.GetBytes(kv.Value.ToJsonString());
                     tdd.seq = rsp.svr_seq;
                     rsp.table_dom_data.Add(tdd);
                 }

@@ -397,6 +397,15 @@ namespace Game.Tests
             }
         }
 
+        // The jail (position 59) and its captured dragon's detail, opened by a tap on its row.
+        void OpenTheCapturedDragon()
+        {
+            m_game.Open("Jail", Function(59));
+            Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
+            Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
+            Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+        }
+
         // A captured dragon's execute button asks in JailExecutePop; its right button sends dragon_kill, which takes the dragon out of the jail.
         [Fact]
         public void JailExecutePopAsksThenPutsTheDragonToDeath()
@@ -404,11 +413,8 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
             try
             {
-                m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
                 // the dragon's row opens its detail; its execute button asks first
-                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
-                Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                OpenTheCapturedDragon();
                 // the dragon's model, loaded while the new window was held inactive, found its Animation and stands looping
                 Assert.Equal(WrapMode.Loop, ShownPart("Jail_uiwindow", "DragonModel").GetComponent<Animation>().wrapMode);
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "execute_hero_btn")));
@@ -442,9 +448,7 @@ namespace Game.Tests
         {
             try
             {
-                m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
-                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
+                OpenTheCapturedDragon();
                 Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "mail_owner_btn") != null, 10f));
                 Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "mail_owner_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
@@ -469,10 +473,7 @@ namespace Game.Tests
         {
             try
             {
-                m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
-                Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
-                Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
+                OpenTheCapturedDragon();
                 MsgManager.Broadcast(MsgHelper.Action("Jail", "action_release_hero_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
