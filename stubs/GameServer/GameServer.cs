@@ -44,6 +44,8 @@ namespace GameServerStandIn
         // server.json "sent_on": table -> the commands whose answers carry it (a list the client asks for and keeps, and
         // empties when it comes again, e.g. the mail list on mail_get); the other tables go with every answer
         private readonly Dictionary<string, List<string>> m_sent_on = new Dictionary<string, List<string>>();
+        // server.json "sent_once": tables of news the server gives once (a window to pop): emptied once an answer carries them
+        private readonly List<string> m_sent_once = new List<string>();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -152,6 +154,12 @@ namespace GameServerStandIn
                     {
                         m_sent_on[kv.Key] = kv.Value.AsArray().Select(n => (string)n).ToList();
                     }
+                }
+
+                m_sent_once.Clear();
+                if (conf["sent_once"] is JsonArray sent_once)
+                {
+                    m_sent_once.AddRange(sent_once.Select(n => (string)n));
                 }
 
                 string table_dir = Path.Combine(DataDir, "tables");
@@ -357,6 +365,13 @@ namespace GameServerStandIn
                     tdd.dom_data = Encoding.UTF8.GetBytes(kv.Value.ToJsonString());
                     tdd.seq = rsp.svr_seq;
                     rsp.table_dom_data.Add(tdd);
+                }
+                foreach (string once in m_sent_once)
+                {
+                    if (rsp.table_dom_data.Any(t => t.table_name == once))
+                    {
+                        m_tables[once] = new JsonArray();
+                    }
                 }
                 Log("request " + cmd + " (service " + req.service_type + ", seq " + req.seq + ") -> " + m_tables.Count + " tables");
             }
