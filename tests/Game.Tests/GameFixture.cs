@@ -31,6 +31,19 @@ namespace Game.Tests
             {
                 throw new InvalidOperationException("the game did not log in to the Main window");
             }
+            CloseLoginTips();
+        }
+
+        // The event goals served with the login (svr_event_reward_window) pop their tips one after the other; the player
+        // closes each with its close button
+        public void CloseLoginTips()
+        {
+            foreach (string tip in new[] { "ThemeEventRewardTip", "EventRewardTip" })
+            {
+                PlayerLoop.RunUntil(() => Program.IsOpen(tip + WindowManager.WINDOW_END), 15f);
+                UICamera.Click(GameObject.Find(tip + WindowManager.WINDOW_END + "/close_btn"));
+                PlayerLoop.RunFrames(5);
+            }
         }
 
         public bool WaitForMain(float seconds = 90f)

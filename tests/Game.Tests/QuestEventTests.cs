@@ -1,9 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GamePlayer;
 using UnityEngine;
+using GameServer = GameServerStandIn.GameServer;
 using Xunit;
 
 namespace Game.Tests
@@ -399,59 +401,32 @@ namespace Game.Tests
             }
         }
 
-        // PopTipsCtl opens ThemeEventRewardTip with a theme event goal the player reached: the event's title, the goal
-        // and the player's score; OK closes it
+        // The event goals the server reports with the login (svr_event_reward_window, given once): PopTipsCtl pops the
+        // theme event's tip (its title, the goal reached, the player's score), then, once it is closed, the regular event's
         [Fact]
-        public void ThemeEventRewardTipShowsTheGoalReached()
+        public void TheEventRewardTipsPopAfterTheLogin()
         {
-            EventRewardTipDetail tip = new EventRewardTipDetail();
-            tip.Init();
-            tip.m_event_type = ThemeEventType.THEMEEVENT;
-            tip.m_reward_type = 0;
-            tip.m_reached_goal = 1000;
-            tip.m_score = 1200;
-            tip.m_goal_list.Add(1000);
-            tip.m_goal_list.Add(2000);
-            Hashtable param = new Hashtable();
-            param.Add("reward_tip_list", new List<EventRewardTipDetail> { tip });
-            GameObject window = m_game.Open("ThemeEventRewardTip", param);
+            m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DefaultDataDir(), "tables", "svr_event_reward_window.json"))));
+            m_game.Reload();
             try
             {
-                Assert.NotNull(window);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRewardTip_uiwindow"), 15f));
                 string[] labels = Program.Labels("ThemeEventRewardTip_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("Theme Event", labels);
                 Assert.Contains("Goal reached: 1000 points", labels);
                 Assert.Contains("1,200", labels);
-                MsgManager.Broadcast(MsgHelper.Action("ThemeEventRewardTip", "action_ok_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+                Assert.True(UICamera.Click(GameObject.Find("ThemeEventRewardTip_uiwindow/close_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
+                PlayerLoop.RunFrames(5);
+                labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
+                Assert.Contains("Goal reached: 1000 points", labels);
+                Assert.Contains("1,500", labels);
+                Assert.True(UICamera.Click(GameObject.Find("EventRewardTip_uiwindow/close_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("EventRewardTip_uiwindow"), 10f));
             }
             finally
             {
                 m_game.Close("ThemeEventRewardTip");
-            }
-        }
-
-        // A regular event's goal the server reports reached (svr_event_reward_window, not served to the player at start):
-        // PopTipsCtl queues EventRewardTip, which shows the goal and the player's score
-        [Fact]
-        public void AReachedEventGoalPopsEventRewardTip()
-        {
-            m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(@"[ { ""event_id"": 1, ""event_type"": 0, ""reward_type"": 0,
-                ""num"": 1000, ""score_get"": 1200, ""window_option"": 0, ""score_list"": [1000, 2000], ""reward"": [] } ]"));
-            // the pops come one at a time: the finished castle task's reward that the login popped is dismissed first
-            m_game.Close("CastleReward");
-            try
-            {
-                NetProtocol.AsyncRequest(EventModel.RequestAllEventInfo());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
-                PlayerLoop.RunFrames(5);
-                string[] labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
-                Assert.Contains("Goal reached: 1000 points", labels);
-                Assert.Contains("1,200", labels);
-            }
-            finally
-            {
-                m_game.Server.PutTable("svr_event_reward_window", new JsonArray());
                 m_game.Close("EventRewardTip");
             }
         }
