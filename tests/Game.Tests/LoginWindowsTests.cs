@@ -354,9 +354,13 @@ namespace Game.Tests
             {
                 SwitchLanguage(1);
                 Assert.Equal("[Welt] Bertram", Label("Main_uiwindow", "chat2/chat_name"));
+                // More's entries too, on the way to the settings
+                OpenMore();
+                Assert.Equal("Einstellungen", Label("More_uiwindow", MoreItems()[0].name + "/item_desc"));
             }
             finally
             {
+                m_game.Close("More");
                 SwitchLanguage(0);
             }
             Assert.Equal("[World] Bertram", Label("Main_uiwindow", "chat2/chat_name"));
