@@ -224,32 +224,6 @@ namespace Game.Tests
             }
         }
 
-        // PopTipsCtl opens DragonChallengerReward with the challenger reward the server showed: the reward's name; its
-        // open button uses the item (item_use)
-        [Fact]
-        public void DragonChallengerRewardShowsTheRewardAndUsesIt()
-        {
-            RewardShowBrief brief = new RewardShowBrief();
-            brief.Init();
-            brief.m_is_valid = true;
-            brief.m_reward_list = DataUtil.ParseRewardList(new JSONObject("[[0, 5001, 1]]"));
-            Hashtable param = new Hashtable();
-            param.Add("reward_brief", brief);
-            GameObject window = m_game.Open("DragonChallengerReward", param);
-            try
-            {
-                Assert.NotNull(window);
-                Assert.Equal("Dragon Treat", Child(window, "reward_desc").GetComponent<UILabel>().text);
-                int before = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("DragonChallengerReward", "action_open_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "item_use" && r["key0"] == "5001"), 10f));
-            }
-            finally
-            {
-                m_game.Close("DragonChallengerReward");
-            }
-        }
-
         // PopTipsCtl pops DragonUpgrade when the dragon can level up: the next level and the level's served rewards
         // (game_dragon_level_up 5: gems first); its OK button collects them (dragon_level_up with the current level)
         [Fact]

@@ -339,6 +339,45 @@ namespace Game.Tests
             }
         }
 
+        // the dragon's attack on the served elite monster (Goblin Warlord, server type 9): the server's answer shows the
+        // challenger reward (svr_reward_window_new type 19), so PopTipsCtl pops DragonChallengerReward with the reward's
+        // name; its open button uses the item (item_use) and OpenItem shows what the chest gave
+        [Fact]
+        public void TheDragonsAttackOnTheEliteMonsterPopsTheChallengerReward()
+        {
+            try
+            {
+                OpenWorldMap();
+                // the pops come one at a time: what the login popped is dismissed first
+                m_game.Close("CastleReward");
+                m_game.Close("ThemeEventRewardTip");
+                m_game.Close("EventRewardTip");
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,253").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Challenger: Aldric", Text("MapMonster_uiwindow/monster_page/monster_info/challenger_name_desc"));
+                Dictionary<string, string> attack = Assert.Single(m_game.Requests("march_dragon_attack",
+                    () => MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_hero_attack_btn"), new Hashtable())));
+                Assert.Equal("1230253", attack["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonChallengerReward_uiwindow"), 15f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("DragonChallengerReward_uiwindow");
+                Assert.Equal("Supply Chest", window.GetComponentsInChildren<UILabel>().Single(l => l.name == "reward_desc").text);
+                Dictionary<string, string> use = Assert.Single(m_game.Requests("item_use",
+                    () => Assert.True(UICamera.Click(window.transform.Find("can_collect_tab/open_btn").gameObject))));
+                Assert.Equal("3001", use["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && !Program.IsOpen("DragonChallengerReward_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("OpenItem");
+                m_game.Close("DragonChallengerReward");
+                m_game.Close("MapMonster");
+                BackToTheCity();
+            }
+        }
+
         // a tap on a served monster nest's cell opens MapNest: its name, level and place, nobody holds it, and the player
         // (in no alliance) is told to join one to gather there
         [Fact]

@@ -103,6 +103,7 @@ public class OpenItemCtl : WindowBaseCtl
         else if (status == 3)
         {
             AddParam(hash_param, "chest_id", m_chest_id);
+            RenderView(hash_param);
             MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open_oneitem_page"), new Hashtable());
         }
         else if(status == 4)
