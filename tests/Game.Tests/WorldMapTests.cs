@@ -350,8 +350,6 @@ namespace Game.Tests
                 OpenWorldMap();
                 // the pops come one at a time: what the login popped is dismissed first
                 m_game.Close("CastleReward");
-                m_game.Close("ThemeEventRewardTip");
-                m_game.Close("EventRewardTip");
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,253").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
