@@ -433,6 +433,29 @@ namespace Game.Tests
             }
         }
 
+        // the served report's target (wild type 0, at 125,260) is named by the ground the map has there: its header
+        // names the place with doc_tile's name of that ground type
+        [Fact]
+        public void AReportsHeaderNamesTheGroundOfItsTarget()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Grassland", Label("Report_uiwindow", "describe_desc4"));
+                Assert.Equal("K:1 X:125 Y:260", Label("Report_uiwindow", "common_pos"));
+            }
+            finally
+            {
+                m_game.Close("Report");
+                m_game.Close("Mail");
+            }
+        }
+
         // Mail's report page in edit mode: all selected and deleted, the report leaves the list the server keeps and sends
         // back, and the page's counters follow
         [Fact]
