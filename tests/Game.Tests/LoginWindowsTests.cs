@@ -589,38 +589,6 @@ namespace Game.Tests
             }
         }
 
-        // The shield after a move to another kingdom (an action of type 49, buff 246): CountDown, opened with no
-        // parameters as the move does, counts its time down and closes when it is over.
-        [Fact]
-        public void CountDownShowsTheShieldTimeLeftAndClosesWhenItEnds()
-        {
-            JsonNode saved = m_game.Server.GetTable("svr_action_list");
-            long now = TimerManager.GameTime();
-            m_game.Server.PutTable("svr_action_list", JsonNode.Parse("{\"1001\":{\"basic\":[1001,1001,1250251,0,0,0,0," + (now - 60) + ",90,"
-                + (now + 25) + ",49,0,0,0,0,0,1,1,0],\"name_info\":{\"source\":[\"\",\"\",\"\",\"\"],\"target\":[\"\",\"\",\"\",\"\"]},\"param\":{}}}"));
-            try
-            {
-                m_game.Reload();
-                Assert.True(ActionModel.CountDownBuffActive());
-                MsgManager.Broadcast(MsgHelper.Action("CountDown", "action_open"), null);
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 10f));
-                long left = 25 - (TimerManager.GameTime() - now);
-                string shown = Label("CountDown_uiwindow", "normal_desc");
-                Assert.Matches("^Your peace shield ends in 00:00:[0-2][0-9]$", shown);
-                Assert.InRange(int.Parse(shown.Substring(shown.Length - 2)), left - 2, left + 1);
-                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("CountDown_uiwindow"), 40f));
-            }
-            finally
-            {
-                m_game.Close("CountDown");
-                m_game.Server.PutTable("svr_action_list", saved);
-                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
-                PlayerLoop.RunFrames(5);
-                m_game.WaitForMain();
-                PlayerLoop.Run(3f);     // the login's last answers (and their masks) settle
-            }
-        }
-
         // Account, opened as a mail's account link opens it, asks the account service for the account's status: never
         // bound, it shows the account page. Its create button opens AccountInput's register page, whose mail check refuses
         // a bad address before anything is sent; its help opens AccountPop's tips page.

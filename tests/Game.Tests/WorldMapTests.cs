@@ -569,6 +569,53 @@ namespace Game.Tests
             }
         }
 
+        // the server map's second kingdom (Brightvale, 2), entered from its cell: a tile's move button opens Itemlocationshift
+        // with the Kingdom Teleport (item 333, one in the bag); the move, confirmed, reaches the server, which keeps the shield
+        // it starts (an action of type 49, eight hours), and CountDown opens on the shield's time left
+        [Fact]
+        public void AMoveToAnotherKingdomOpensCountDownOnTheShieldsTimeLeft()
+        {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && GameObject.Find("ServerMap_scene") != null, 20f));
+                PlayerLoop.Run(3f);     // the kingdoms' list (svr_get) comes and the map lays its cells out again
+                GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "252,500" && t.parent.name == "world_map").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("ServerMap", "action_block_click"), new Hashtable { { "block", cell } });
+                PlayerLoop.Run(1f);     // the camera moves onto the kingdom, then Main offers to enter it
+                Transform enter = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "kindom_enter_btn");
+                Assert.True(UICamera.Click(enter.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetMapSvrId() == 2 && GameObject.Find("WorldMap_scene") != null, 20f));
+                PlayerLoop.RunFrames(30);
+                m_game.Close("WorldmapTile");
+                Tap("251,601");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_move_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Itemlocationshift_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                GameObject window = GameObject.Find("Itemlocationshift_uiwindow");
+                Assert.Equal("Kingdom Teleport", Text("Itemlocationshift_uiwindow/title_desc"));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "buy_submit_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 15f));
+                var move = m_game.Server.Requests.Last(r => r["command"] == "move_city_new");
+                Assert.Equal(new[] { "333", "2", "2510601" }, new[] { move["key0"], move["key4"], move["key5"] });
+                PlayerLoop.RunFrames(10);
+                string shown = Program.Labels("CountDown_uiwindow").Single(l => l.name == "normal_desc").text;
+                Assert.Matches("^Your peace shield ends in (08:00:00|07:59:[0-5][0-9])$", shown);
+            }
+            finally
+            {
+                m_game.Close("CountDown");
+                m_game.Server.PutTable("svr_action_list", actions);
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => MapModel.GetMapSvrId() == UserData.GetServerId() && SceneManager.GetCurScene() == "WorldMap", 20f);
+                PlayerLoop.RunFrames(30);
+                BackToTheCity();
+            }
+        }
+
         // the served War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
         [Fact]
         public void RallyFieldShowsTheMarchQueuesAndSize()
