@@ -433,7 +433,7 @@ namespace Game.Tests
             int moved = CountRequests("move_city_new", null);
             Assert.True(UICamera.Click(ListItem("ItemDimensionDoor_uiwindow", "submit_btn").gameObject));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
-            Assert.Equal("Move your city to a random place in the chosen province?", Label("PromptInfo_uiwindow", "info_desc"));
+            Assert.Equal("Move your city to the place chosen?", Label("PromptInfo_uiwindow", "info_desc"));
             MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("move_city_new", null) == moved + 1, 15f));
             Assert.Equal(prepared + 1, CountRequests("move_city_prepare_new", null));
