@@ -141,11 +141,11 @@ namespace Game.Tests
             try
             {
                 // the row's buy button (under its row, whose name ShopCtl reads) asks to confirm the gems first
-                Assert.True(UICamera.Click(shop.GetComponentsInChildren<Transform>().Single(t => t.name == "[8]normal_item").Find("buy_root/buy_btn")));
+                Assert.True(UICamera.Click(shop.GetComponentsInChildren<Transform>().Single(t => t.name == "[0]normal_item").Find("buy_root/buy_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 Assert.Equal("Spend gems to buy this item?", Program.Labels("PromptInfo_uiwindow").Single(l => l.name == "info_desc").text);
                 var sent = m_game.Requests("item_buy", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable()));
-                Assert.Equal(new[] { "8", "100" }, new[] { Assert.Single(sent)["key0"], sent[0]["key1"] });
+                Assert.Equal(new[] { "0", "1000" }, new[] { Assert.Single(sent)["key0"], sent[0]["key1"] });
             }
             finally
             {
@@ -153,8 +153,8 @@ namespace Game.Tests
                 m_game.Close("Shop");
             }
         }
-        // The Shop's My items, misc tab: one row for each owned item (the bag's Dimension Door 0, Lucky Coin 8, Knight
-        // Tome 1101), as the dynamic list places its rows by the item template's height
+        // The Shop's My items, misc tab: one row for each owned item (the bag's Dimension Door 0, Kingdom Teleport 333,
+        // Lucky Coin 8, Knight Tome 1101), as the dynamic list places its rows by the item template's height
         [Fact]
         public void ShopMyItemsListsEachOwnedItemOnce()
         {
@@ -166,7 +166,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Shop", "action_misc_group_btn"), new System.Collections.Hashtable());
                 PlayerLoop.RunFrames(10);
                 Transform list = shop.GetComponentsInChildren<Transform>().First(t => t.name == "items_my_normal_list_root");
-                Assert.Equal(new[] { "[0]normal_item", "[8]normal_item", "[1101]normal_item", "[6001]normal_item" },
+                Assert.Equal(new[] { "[0]normal_item", "[333]normal_item", "[8]normal_item", "[1101]normal_item", "[6001]normal_item" },
                     list.GetComponentsInChildren<Transform>().Where(t => t.parent == list).Select(t => t.name));
             }
             finally
