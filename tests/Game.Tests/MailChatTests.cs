@@ -393,6 +393,9 @@ namespace Game.Tests
                 Assert.Equal("Attack Successful", Label("Report_uiwindow", "report_detial_title_lb"));
                 Assert.Equal("Aldric", Label("Report_uiwindow", "attack_name"));
                 Assert.Equal("Bertram", Label("Report_uiwindow", "defender_name"));
+                // the target (wild type 0, at 125,260) is named by the ground the map has there (doc_tile)
+                Assert.Equal("Grassland", Label("Report_uiwindow", "describe_desc4"));
+                Assert.Equal("K:1 X:125 Y:260", Label("Report_uiwindow", "common_pos"));
                 Assert.Equal(new[] { "1.2K", "3K", "2.5K", "-", "-" },
                     new[] { "gold_lb", "food_lb", "wood_lb", "rock_lb", "roal_lb" }.Select(n => Label("Report_uiwindow", n)));
                 MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
@@ -429,29 +432,6 @@ namespace Game.Tests
             }
             finally
             {
-                m_game.Close("Mail");
-            }
-        }
-
-        // the served report's target (wild type 0, at 125,260) is named by the ground the map has there: its header
-        // names the place with doc_tile's name of that ground type
-        [Fact]
-        public void AReportsHeaderNamesTheGroundOfItsTarget()
-        {
-            m_game.Open("Mail");
-            try
-            {
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
-                PlayerLoop.RunFrames(10);
-                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
-                PlayerLoop.RunFrames(5);
-                Assert.Equal("Grassland", Label("Report_uiwindow", "describe_desc4"));
-                Assert.Equal("K:1 X:125 Y:260", Label("Report_uiwindow", "common_pos"));
-            }
-            finally
-            {
-                m_game.Close("Report");
                 m_game.Close("Mail");
             }
         }
