@@ -134,9 +134,10 @@ namespace UnityEngine
 			var c = Find(type);
 			// an abstract widget asked of a placeholder is made as the one the prefabs hold (NGUI's basic sprite is a UISprite)
 			if (c == null && IsPlaceholder && type == typeof(UIBasicSprite)) type = typeof(UISprite);
-			// never the game's RewardForm: it marks a reward icon, and the game adds it itself where it sets a reward
+			// never the game's RewardForm: it marks a reward icon, and the game adds it itself where it sets a reward; nor its
+			// Form: it marks the part whose inputs a tap under it sends, which the prefab (or its layout) holds
 			if (c == null && IsPlaceholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type)
-				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type.FullName != "RewardForm")
+				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type.FullName != "RewardForm" && type.FullName != "Form")
 			{
 				c = AddComponent(type);
 				// a sprite renderer of art that doesn't ship holds a blank sprite, as the art's prefab holds its sprite
