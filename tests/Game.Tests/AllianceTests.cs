@@ -372,6 +372,42 @@ namespace Game.Tests
             }
         }
 
+        // A leader's notice board: its edit button and its editing buttons (save, cancel) switch as one group under a
+        // parent of their own, so the rest of the page stays shown; save sends the notice typed.
+        [Fact]
+        public void AllianceNoticeBoardSwitchesItsEditButtonsAndSavesTheTypedNotice()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Oak Shields", "OKS"));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.CanManageAlliance() && Program.IsOpen("Alliance_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_edit_notice_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceNoticeBoard_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject window = GameObject.Find("AllianceNoticeBoard_uiwindow");
+                GameObject text_box = Child(window, "itme_text_box"), edit = Child(window, "desc_edit_button"), editing = Child(window, "edit_partent");
+                Assert.True(edit.activeInHierarchy && text_box.activeInHierarchy);
+                Assert.False(editing.activeInHierarchy);
+
+                Assert.True(UICamera.Click(edit));
+                PlayerLoop.RunFrames(5);
+                Assert.True(editing.activeInHierarchy && text_box.activeInHierarchy);
+                Assert.False(edit.activeInHierarchy);
+                UIInput input = text_box.GetComponent<UIInput>();
+                input.value = "Gather at dawn.";
+                input.Submit();
+                List<Dictionary<string, string>> sent = m_game.Requests("al_notice_change", () => UICamera.Click(Child(window, "desc_save_button")));
+                Assert.Equal("Gather at dawn.", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("AllianceNoticeBoard");
+                m_game.Close("AllianceCreate");
+                LeaveTheAlliance();
+            }
+        }
+
         // The description button opens AllianceDescription with the served description; a saved one is sent and shown.
         [Fact]
         public void AllianceDescriptionShowsTheDescriptionAndSavesANewOne()

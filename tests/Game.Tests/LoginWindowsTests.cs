@@ -51,6 +51,14 @@ namespace Game.Tests
             PlayerLoop.RunFrames(10);
         }
 
+        // Types into an input as the player does: its value, then the keyboard's Done.
+        static void Type(Transform input, string text)
+        {
+            UIInput field = input.GetComponent<UIInput>();
+            field.value = text;
+            field.Submit();
+        }
+
         JsonNode Static(string file, string table)
         {
             return JsonNode.Parse(File.ReadAllText(Path.Combine(m_game.Server.DataDir, "static", file, table + ".json")));
@@ -595,7 +603,8 @@ namespace Game.Tests
 
         // Account, opened as a mail's account link opens it, asks the account service for the account's status: never
         // bound, it shows the account page. Its create button opens AccountInput's register page, whose mail check refuses
-        // a bad address before anything is sent; its help opens AccountPop's tips page.
+        // a bad address typed before anything is sent; its help opens AccountPop's tips page. The register button sends
+        // what is typed on its own page (the other pages hold inputs of the same names).
         [Fact]
         public void AccountShowsTheServedStatusAndItsInputChecksTheMail()
         {
@@ -613,12 +622,14 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Register Account", Label("AccountInput_uiwindow", "window_title_desc"));
-                Hashtable input = new Hashtable();
-                input.Add("mail_input", "aldric");
-                input.Add("password_input", "keep1234");
-                input.Add("password_enter_input", "keep1234");
+                Transform page = GameObject.Find("AccountInput_uiwindow").transform.Find("regist_page");
+                Type(page.Find("regist_mail_input_root/mail_input"), "aldric");
+                Type(page.Find("regist_password_input_root/password_input"), "keep1234");
+                Type(page.Find("password_enter_input_root/password_enter_input"), "keep1234");
+                Transform regist = page.Find("create_btn_tab_group/can_create_tab_status/regist_btn");
+                Assert.True(regist.gameObject.activeInHierarchy);
                 int sent = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_regist_btn"), input);
+                Assert.True(UICamera.Click(regist.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Please enter a valid email address.", Label("Error_uiwindow", "normal_desc"));
@@ -634,11 +645,11 @@ namespace Game.Tests
 
                 // a valid address is registered with the account service (the native crypt_compress keeps it) and
                 // AccountPop shows the service's answer
-                input["mail_input"] = "aldric@example.com";
-                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_regist_btn"), input);
+                Type(page.Find("regist_mail_input_root/mail_input"), "aldric@example.com");
+                Assert.True(UICamera.Click(regist.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow") && !Program.IsOpen("AccountInput_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                Assert.Contains(m_game.Server.Requests.ToList().Skip(sent), r => r["command"] == "register");
+                Assert.Contains(m_game.Server.Requests.ToList().Skip(sent), r => r["command"] == "register" && r["key0"] == "aldric@example.com");
                 Assert.Equal("A mail was sent to aldric@example.com.", Label("AccountPop_uiwindow", "tips_desc"));
             }
             finally
