@@ -372,7 +372,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("Change City Name", Text("EditName_uiwindow/change_name_title"));
-                Assert.Equal("Aldric's Keep", Text("EditName_uiwindow/change_name_input"));
+                Assert.Equal("Aldric's Keep", Text("EditName_uiwindow/change_name_input/label"));
 
                 MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", ""));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
@@ -384,7 +384,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("EditName_uiwindow"), 5f));
 
                 m_game.Open("EditName", CityRename());
-                Assert.Equal("Northwatch", Text("EditName_uiwindow/change_name_input"));
+                Assert.Equal("Northwatch", Text("EditName_uiwindow/change_name_input/label"));
                 MsgManager.Broadcast(MsgHelper.Action("EditName", "action_use_btn"), Name("label", "Northwatch"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
                 Assert.Contains("That is the name already.", Program.Labels("Error_uiwindow").Select(l => l.text));

@@ -81,7 +81,7 @@ namespace Game.Tests
         public void HeroChangeNameRenamesTheDragonOnTheServerAndRefusesTheSameName()
         {
             Assert.NotNull(m_game.Open("HeroChangeName"));
-            Assert.Equal("Ember", Label("HeroChangeName", "change_name_input"));
+            Assert.Equal("Ember", Label("HeroChangeName", "label"));
 
             // the same name: the error window, no request
             MsgManager.Broadcast(MsgHelper.Action("HeroChangeName", "action_use_btn"), new Hashtable { { "label", "Ember" } });
