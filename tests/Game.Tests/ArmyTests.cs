@@ -432,7 +432,7 @@ namespace Game.Tests
                 Assert.StartsWith("00:16:", row.GetComponent<UILabel>().text);   // 20 s a rider
                 GameObject train = m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
                 Assert.True(Node(train, "training_item_tab").gameObject.activeSelf);
-                Assert.Equal("Troops: 50", Text(train, "training_item_tab/num_desc"));
+                Assert.Equal("x50", Text(train, "training_item_tab/num_desc"));
                 Assert.StartsWith("00:16:", Text(train, "training_item_tab/time_desc"));
                 m_game.Close("Train");
 
@@ -458,7 +458,7 @@ namespace Game.Tests
                 m_game.Open("Train", Param("building_pos", 26, "function_idx", 0));
                 MsgManager.Broadcast(MsgHelper.Action("Train", "action_item_cancel_btn"), new Hashtable());
                 PlayerLoop.RunFrames(5);
-                Assert.Equal("Cancel the training now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
+                Assert.Equal("Cancel it now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
                 m_game.Close("Error");
                 Assert.Single(m_game.Requests("troop_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable())));
                 Assert.Empty(m_game.Server.GetTable("svr_action_list").AsObject());
@@ -507,6 +507,11 @@ namespace Game.Tests
 
                 MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_cancel_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeUnlockEquipGride_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                // the recall prompt offers the recall item (306) at its price
+                List<UILabel> offer = Program.Labels("ForgeUnlockEquipGride_uiwindow");
+                Assert.Equal(new[] { "Recall", "Recall Order", "100" }, new[] { "window_title_desc", "name_desc" }.Select(n => offer.First(l => l.name == n).text)
+                    .Concat(offer.Where(l => l.name == "desc" && l.transform.parent.name == "gem_num").Select(l => l.text)));
                 m_game.Close("ForgeUnlockEquipGride");
                 // the recall item's use calls back the march's recall
                 var recall = m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_recall_use_gem_succ_callback"), Param("action_id", 9101L))).Single();

@@ -464,6 +464,7 @@ namespace Game.Tests
             {
                 // half the farm's next build time (240 s)
                 Assert.Equal("00:02:00", Text("Destroy_uiwindow/time_left_lb"));
+                Assert.Equal("100", Text("Destroy_uiwindow/gem_num_lb"));   // the demolisher's price (item 9)
 
                 // a refused removal leaves the window open and calls nobody back
                 m_game.Server.Errors["building_remove"] = 10113;
@@ -598,6 +599,9 @@ namespace Game.Tests
             m_game.Open("BuildingDetail", AtPos(4));
             try
             {
+                // the plans are an item the game shows (game_item a3): their row offers the guide
+                Transform row = GameObject.Find("BuildingDetail_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][1001][0]item");
+                Assert.True(row.Find("guide_tab_root/guide_status/have_guide_status_root").gameObject.activeInHierarchy);
                 // the requirement's guide button sends its item to action_buy_item_btn
                 Hashtable item = new Hashtable();
                 item.Add("item_id", 1001);

@@ -214,6 +214,7 @@ namespace Game.Tests
             Assert.Contains("Ember Helm", Shown("ForgeScrollsStore", "name_desc"));
             Assert.True(Tap("ForgeScrollsStore", "discard_all_btn"));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+            Assert.Equal("Discard all of these scrolls?", Label("Error", "must_desc"));
             var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
             Assert.Equal("4001", Assert.Single(sent)["key0"]);
             m_game.Close("Error");
@@ -253,10 +254,13 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
             Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
             Assert.Equal("500", Label("ForgeForgingDetails", "gold_num_desc"));
+            // the helm's hour (game_dragon: the level-1 materials' time factor 1)
+            Assert.Equal("01:00:00", Label("ForgeForgingDetails", "time_desc"));
 
             var sent = m_game.Requests("compose_equip", () => MsgManager.Broadcast(MsgHelper.Action("ForgeForgingDetails", "action_forging_btn"), new Hashtable()), 4f);
             Assert.Single(sent);
             Assert.Equal("4001", sent[0]["key0"]);
+            Assert.Equal("3600", sent[0]["key3"]);
             Assert.Equal("4002:4001:4011:4011", sent[0]["key2"]);
             // forging closes the details and the Forge
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
@@ -289,6 +293,29 @@ namespace Game.Tests
         {
             return Part(plugin, root).Cast<Transform>().Where(t => t.gameObject.activeSelf).OrderByDescending(t => t.localPosition.y)
                 .Select(t => string.Join(" ", t.GetComponentsInChildren<UILabel>(true).Where(l => labels.Contains(l.name) && l.text.Length > 0).Select(l => l.text))).ToArray();
+        }
+
+        // a tap on the Forge (position 8) opens its pop with its forge and its inlay page (Config/building_block_pop_config):
+        // the Inlay button opens the Forge on its equipment, materials and crystals (status 1)
+        [Fact]
+        public void ForgesPopOffersItsInlayPage()
+        {
+            try
+            {
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[8]place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Assert.Equal(new[] { "Upgrade", "Forge", "Inlay" }, Shown("BuildingBlockPop", "function_status"));
+                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_2_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Forge_uiwindow") && !Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                Assert.True(Part("Forge", "inlay_status_root").gameObject.activeInHierarchy);
+                Assert.False(Part("Forge", "base_status_root").gameObject.activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("Forge");
+                m_game.Close("BuildingBlockPop");
+            }
         }
 
         [Fact]
@@ -325,7 +352,8 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "[0]slot_crystal_info/move_status/move_crystal_btn") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeRemoveCrystal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                Assert.Contains("Crystal Tongs", Shown("ForgeRemoveCrystal", "title_desc"));
+                Assert.Equal(new[] { "Crystal Tongs", "Fine Crystal Tongs", "Master Crystal Tongs", "Grand Crystal Tongs" },
+                    GameObject.Find("ForgeRemoveCrystal_uiwindow").GetComponentsInChildren<UILabel>().Where(l => l.name == "title_desc" && l.transform.parent.name.StartsWith("[2")).Select(l => l.text));
                 // none owned: its row's buy button asks for the gems first
                 Transform tongs = GameObject.Find("ForgeRemoveCrystal_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[218]remove_item_list_item");
                 Assert.True(UICamera.Click(tongs.GetComponentsInChildren<Transform>().First(t => t.name == "buy_use_item_btn").gameObject));
@@ -339,6 +367,7 @@ namespace Game.Tests
                 // resolving asks first; its left button sends equip_destroy (the server keeps its data)
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_resolve_equip_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal(new[] { "Destroy", "Cancel" }, new[] { Label("Error", "left_btn"), Label("Error", "right_btn") });
                 sent = m_game.Requests("equip_destroy", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal("40001", sent[0]["key0"]);
@@ -433,8 +462,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 var sent = m_game.Requests("add_equip_grid", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
                 Assert.Single(sent);
-                // no item owned: gems buy four slots
-                Assert.Equal(new[] { "4", "0" }, new[] { sent[0]["key1"], sent[0]["key2"] });
+                // no item owned: gems buy four slots, at the item's price while the bag has its first slots (game_init_data)
+                Assert.Equal(new[] { "100", "4", "0" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
             }
             finally
             {

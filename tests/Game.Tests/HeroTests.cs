@@ -268,6 +268,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
                 Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
                 Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
+                // the served lord skill points (svr_buff 204) above those spent: the add button shows
+                Assert.Equal("3", Label("HeroSkillAdd", "point_desc"));
+                Assert.True(GameObject.Find("HeroSkillAdd_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "have_status" && t.parent.name == "skill_normal_btn_status_root"));
 
                 var sent = m_game.Requests("lord_skill_upgrade_new", () => MsgManager.Broadcast(MsgHelper.Action("HeroSkillAdd", "action_add_skill_btn"), new Hashtable()));
                 Assert.Single(sent);

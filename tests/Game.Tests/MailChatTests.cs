@@ -88,6 +88,8 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(3);
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_readed_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => (int)m_game.Server.GetTable("svr_mail_total_list")["entries"][1]["head_mail"]["read"] == 1, 10f));
+                // the Tip says so (doc_tips 179)
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Tip_uiwindow").Any(l => l.name == "content_desc" && l.text.Trim() == "Marked as read."), 10f));
 
                 // delete: edit, tick the first mail, delete; the list comes back from the server with one mail
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());

@@ -272,6 +272,7 @@ namespace Game.Tests
                 Assert.True(Sent(m_game, before, "trial_lucky_bag_normal"));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(Child(window, Util.AddParam(1) + "reward_item"), "desc") == "5*Gems", 10f));
                 Assert.Equal("1000*Gold", Shown(Child(window, Util.AddParam(0) + "reward_item"), "desc"));
+                Assert.Equal("1000*Food", Shown(Child(window, Util.AddParam(2) + "reward_item"), "desc"));
             }
             finally
             {
@@ -445,9 +446,16 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "title_lb").GetComponent<UILabel>().text == "Event History", 10f));
                 Assert.False(Child(window, "no_event_list_lb").activeSelf);
                 Assert.Equal(new[] { "Harvest Festival" }, Program.Labels("ThemeEventHistory_uiwindow").Where(l => l.name == "event_title_desc").Select(l => l.text));
+                // the past event's ranking, then its rank rewards (its reward.rank_reward)
+                Assert.True(UICamera.Click(Child(window, Util.AddParam(5001) + "event_list_item")));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEventHistory", "action_rank_reward_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Rank 1", "Ranks 2-10" }, Shown("ThemeEventRankRewards_uiwindow", "rank_desc"));
             }
             finally
             {
+                m_game.Close("ThemeEventRankRewards");
                 m_game.Close("ThemeEventHistory");
             }
         }
@@ -516,6 +524,7 @@ namespace Game.Tests
                 GameObject item = Child(window, Util.AddParam(0) + "time_quest_normal_item");
                 Assert.Equal("Scout the Roads", Child(item, "quest_name").GetComponent<UILabel>().text);
                 Assert.Equal("00:10:00", Child(item, "time_cost").GetComponent<UILabel>().text);
+                Assert.Equal("50", Child(window, "time_quest_refresh_gem_num").GetComponent<UILabel>().text);   // the refresh item's (126) price
                 Hashtable tap = new Hashtable();
                 tap.Add("button", item.transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn"));
                 var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();

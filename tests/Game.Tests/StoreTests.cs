@@ -255,8 +255,13 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("Stage I", ShownText(vip, "cur_vip_stage_desc"));
+                Assert.Equal("Logged in 3 days in a row", ShownText(vip, "continous_days_desc"));   // svr_daily_login
                 Assert.True(UICamera.Click(Shown(vip, "[10]select_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 10", 5f));
+                // level 10's bonuses (game_vip_new's b)
+                Assert.Equal(new[] { "Construction Speed +20%", "Research Speed +12%" }, vip.GetComponentsInChildren<Transform>()
+                    .Where(t => t.name.EndsWith("]item") && t.Find("buff_bonus_desc") != null)
+                    .Select(t => t.Find("detail_list_item_desc").GetComponent<UILabel>().text + " " + t.Find("buff_bonus_desc").GetComponent<UILabel>().text));
                 Assert.Null(Shown(vip, "main_page_title"));
                 Assert.Equal("Not active", ShownText(vip, "detail_vip_not_active_lb"));
             }

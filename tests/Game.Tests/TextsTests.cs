@@ -89,6 +89,61 @@ namespace Game.Tests
             }
         }
 
+        static string[] Shown(string window, string name)
+        {
+            return Program.Labels(window + WindowManager.WINDOW_END).Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+        }
+
+        // Texts read for what their callers do: Account's switch pop (as its switch button opens it) switches on its left
+        // button; KnightDetail of the knight on a post (Lady Maren, as KnightHall's row opens it) says she is on it;
+        // ChatPop's transport button for Bertram, in no alliance of the player's, says why it refuses
+        [Fact]
+        public void PromptsAndStatusesReadForWhatTheirCallersDo()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Account_uiwindow") && Shown("Account", "account_desc").Length > 0, 15f));
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_change_account_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow") && Shown("AccountPop", "lb").Length == 2, 10f));
+                Assert.Equal(new[] { "left_btn Switch", "right_btn Cancel" }, Program.Labels("AccountPop_uiwindow")
+                    .Where(l => l.name == "lb" && l.gameObject.activeInHierarchy).Select(l => l.transform.parent.name + " " + l.text).OrderBy(s => s));
+            }
+            finally
+            {
+                m_game.Close("AccountPop");
+                m_game.Close("Account");
+            }
+
+            m_game.Open("KnightDetail", Param("knight_id", 1));
+            try
+            {
+                Assert.Equal(new[] { "Status: On a post" }, Shown("KnightDetail", "item_status_desc"));
+            }
+            finally
+            {
+                m_game.Close("KnightDetail");
+            }
+
+            GameObject chat = m_game.Open("Chat", Param("status", 0));
+            try
+            {
+                Transform icon = chat.GetComponentsInChildren<Transform>(true)
+                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), Param("button", icon));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal(new[] { "This player isn't in your alliance." }, Shown("Error", "normal_desc"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("ChatPop");
+                m_game.Close("Chat");
+            }
+        }
+
         [Fact]
         public void HelpButtonsShowTheirWindowsHelp()
         {
