@@ -50,8 +50,11 @@ namespace Game.Tests
         [Fact]
         public void LordShowsThePlayer()
         {
-            // MainCtl opens it with no parameters
+            // MainCtl opens it with no parameters: on the skills, as the lord has skill points to spend (svr_buff 204); its
+            // profile tab shows the player
             Assert.NotNull(m_game.Open("Lord"));
+            MsgManager.Broadcast(MsgHelper.Action("Lord", "action_profile_tab_btn"), new Hashtable());
+            PlayerLoop.RunFrames(5);
             Assert.Equal("Aldric", Label("Lord", "name_desc"));
             Assert.Contains("48,250", Labels("Lord", "desc"));
             m_game.Close("Lord");
