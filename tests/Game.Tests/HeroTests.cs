@@ -50,8 +50,11 @@ namespace Game.Tests
         [Fact]
         public void LordShowsThePlayer()
         {
-            // MainCtl opens it with no parameters
+            // MainCtl opens it with no parameters: on the skills, as the lord has skill points to spend (svr_buff 204); its
+            // profile tab shows the player
             Assert.NotNull(m_game.Open("Lord"));
+            MsgManager.Broadcast(MsgHelper.Action("Lord", "action_profile_tab_btn"), new Hashtable());
+            PlayerLoop.RunFrames(5);
             Assert.Equal("Aldric", Label("Lord", "name_desc"));
             Assert.Contains("48,250", Labels("Lord", "desc"));
             m_game.Close("Lord");
@@ -268,6 +271,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSkillAdd_uiwindow"), 10f));
                 Assert.Equal("Iron Will", Label("HeroSkillAdd", "right_title"));
                 Assert.Equal("0/5", Label("HeroSkillAdd", "progress_bar"));
+                // the served lord skill points (svr_buff 204) above those spent: the add button shows
+                Assert.Equal("3", Label("HeroSkillAdd", "point_desc"));
+                Assert.True(GameObject.Find("HeroSkillAdd_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "have_status" && t.parent.name == "skill_normal_btn_status_root"));
 
                 var sent = m_game.Requests("lord_skill_upgrade_new", () => MsgManager.Broadcast(MsgHelper.Action("HeroSkillAdd", "action_add_skill_btn"), new Hashtable()));
                 Assert.Single(sent);
