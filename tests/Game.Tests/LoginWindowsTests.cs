@@ -88,7 +88,8 @@ namespace Game.Tests
         }
 
         // MainMetro's items and more buttons: the window they open (Shop, More) marks its menu button selected while it
-        // is open (btn_type: the menu's index) and unmarks it when it closes
+        // is open (btn_type: the menu's index) and unmarks it when it closes; full-screen, it leaves MainMetro's world
+        // button shown again as it closes
         [Fact]
         public void TheItemsAndMoreButtonsAreSelectedWhileTheirWindowIsOpen()
         {
@@ -100,12 +101,14 @@ namespace Game.Tests
                 {
                     MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_" + menu[0]), new Hashtable());
                     Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(menu[1] + "_uiwindow") && selected.activeSelf, 10f), menu[0]);
+                    PlayerLoop.Run(1f);     // its open ends: from then it counts as full-screen
                 }
                 finally
                 {
                     m_game.Close(menu[1]);
                 }
                 Assert.True(PlayerLoop.RunUntil(() => !selected.activeSelf, 5f), menu[0]);
+                Assert.True(PlayerLoop.RunUntil(() => metro.Find("main_map_root/world_map_btn").gameObject.activeInHierarchy, 5f), menu[0]);
             }
         }
 
@@ -630,6 +633,12 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Help", Label("AccountPop_uiwindow", "window_title_desc"));
                 Assert.Equal("Contact Support", Label("AccountPop_uiwindow", "enter_btn/desc"));
+                // the switch button's question shows on the chose page alone: the tips page's texts go with their page
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_change_account_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Switch Account", Label("AccountPop_uiwindow", "window_title_desc"));
+                Assert.Null(Label("AccountPop_uiwindow", "tips_desc"));
+                Assert.Null(Label("AccountPop_uiwindow", "enter_btn/desc"));
                 m_game.Close("AccountPop");
 
                 // a valid address is registered with the account service (the native crypt_compress keeps it) and

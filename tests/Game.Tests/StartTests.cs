@@ -32,6 +32,26 @@ namespace Game.Tests
             Assert.Equal("350", Label("Main_uiwindow", "gem_num_lb"));
         }
 
+        // Main's status groups switch under parents of their own: the VIP label stays through the user info's updates
+        // (its VIP status switched beside it), and the task button (its task status switched beside it) opens Task
+        [Fact]
+        public void MainKeepsTheVipLabelAndTheTaskButtonThroughTheirStatusSwitches()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_update_user_info"), null);
+            PlayerLoop.RunFrames(2);
+            Assert.Equal("VIP 10", Label("Main_uiwindow", "vip_lv_desc"));
+            Transform task = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "task_btn");
+            try
+            {
+                Assert.True(task != null && UICamera.Click(task.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Task_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("Task");
+            }
+        }
+
         [Fact]
         public void LoginErrorOpensTheErrorWindowThenAReloadLogsIn()
         {

@@ -50,11 +50,11 @@ namespace Game.Tests
             BackToTheCity();
         }
 
-        // a tap on a cell, as WorldMapCamera sends a hit on it
+        // a tap on a cell: its MapBlockControl sends the map's block click
         static void Tap(string cell_name)
         {
             GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == cell_name).gameObject;
-            MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+            Assert.True(UICamera.Click(cell));
             PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f);
             PlayerLoop.RunFrames(20);
         }
@@ -597,7 +597,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(30);
                 Assert.Equal(new Coord(250, 500), ServerModel.GetTileBySvrId(1).m_tile_coord);
                 GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "250,500").gameObject;
-                MsgManager.Broadcast(MsgHelper.Action("ServerMap", "action_block_click"), new Hashtable { { "block", cell } });
+                Assert.True(UICamera.Click(cell));
                 Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "kindom_enter_root"), 10f));
             }
             finally
@@ -724,8 +724,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Rally Wars", Text("RallyWar_uiwindow/war_page/window_top_root/window_title_desc"));
-                Assert.NotNull(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/no_war_status"));
-                Assert.Null(GameObject.Find("RallyWar_uiwindow/war_page/attack_tab_status/have_war_status"));
+                Assert.NotNull(GameObject.Find("RallyWar_uiwindow/war_page/war_tab_group/attack_tab_status/no_war_status"));
+                Assert.Null(GameObject.Find("RallyWar_uiwindow/war_page/war_tab_group/attack_tab_status/have_war_status"));
             }
             finally
             {
