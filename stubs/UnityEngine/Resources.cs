@@ -162,12 +162,15 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component, an array of paths for a list of them.</summary>
+		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component, an array of paths for a list of them, a text (a label's) as it reads.</summary>
 		static void SetFields(Component c, System.Text.Json.JsonElement fields)
 		{
 			foreach (var f in fields.EnumerateObject())
 			{
 				var info = c.GetType().GetField(f.Name);
+				// a text the prefab holds: the string itself
+				var text = info == null ? c.GetType().GetProperty(f.Name) : null;
+				if (text != null && text.PropertyType == typeof(string)) text.SetValue(c, f.Value.GetString());
 				if (info == null) continue;
 				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
 				// a reference to another component: the path of its part under this one

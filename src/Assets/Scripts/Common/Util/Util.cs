@@ -349,10 +349,10 @@ public static class Util
 		List<string> param_list = new List<string>();
 		if (string.IsNullOrEmpty(name))
 			return param_list;
-		// 方括号里的参数： [3]reward_item
-		while (name.StartsWith("[") && name.IndexOf(']') > 0)
+		// 方括号里的参数： [3]reward_item, resource_item[0]
+		while (name.IndexOf('[') >= 0 && name.IndexOf(']') > name.IndexOf('['))
 		{
-			param_list.Add(name.Substring(1, name.IndexOf(']') - 1));
+			param_list.Add(name.Substring(name.IndexOf('[') + 1, name.IndexOf(']') - name.IndexOf('[') - 1));
 			name = name.Substring(name.IndexOf(']') + 1);
 		}
 		return param_list;
