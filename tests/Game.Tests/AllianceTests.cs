@@ -476,9 +476,10 @@ namespace Game.Tests
                 GameObject store = GameObject.Find("AllianceStore_uiwindow");
                 Transform item = Child(store, Util.AddParam(6001) + Util.AddParam(0) + "alliance_shop_item").transform;
                 Assert.Equal("Alliance Banner", item.GetComponentsInChildren<UILabel>().First(l => l.name == "name_desc").text);
-                Assert.Equal("500", item.GetComponentsInChildren<UILabel>().First(l => l.name == "no_buy_item_price").text);
+                Assert.Equal("500", item.GetComponentsInChildren<UILabel>().First(l => l.name == "can_buy_item_price").text);
+                Assert.DoesNotContain(item.GetComponentsInChildren<UILabel>(), l => l.name == "no_buy_item_price");
 
-                // the buy button sits four levels under the item in the prefab
+                // the buy button sits four levels under the item in the prefab, on the tab shown to a player with the loyalty
                 Assert.True(UICamera.Click(item.GetComponentsInChildren<Transform>().Single(t => t.name == "loyalty_buy_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStoreBuy_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
@@ -826,7 +827,9 @@ namespace Game.Tests
         }
 
         // The main page's missions open AllianceMission (it asks for the events first), its members' tab asks the
-        // server for the members; the assistance item opens AllianceAssistance, which asks for the assists.
+        // server for the members; the assistance item opens AllianceAssistance, which asks for the assists; on its request
+        // tab a resource typed in its input is sent by the send button (the footer's send and can't-send buttons a tab
+        // group of their own, which the page's status SetTab leaves shown).
         [Fact]
         public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
         {
@@ -877,6 +880,16 @@ namespace Game.Tests
                     Assert.Contains("al_member_get", commands);
                     Assert.Contains("al_assist_get", commands);
                 }
+
+                GameObject assistance = GameObject.Find("AllianceAssistance_uiwindow");
+                Assert.True(UICamera.Click(Child(assistance, "request_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.False(request.activeInHierarchy);
+                UIInput food = assistance.transform.Find("page_root/request_page_tab/request_scroll_view/status_root/can_send_status/resource_item[0]/input").GetComponent<UIInput>();
+                food.value = "10";
+                food.Submit();
+                var sent = m_game.Requests("al_assist_send", () => Assert.True(UICamera.Click(Child(assistance, "send_btn")))).Single();
+                Assert.Equal("10000:0:0:0:0", sent["key1"]);
             }
             finally
             {
@@ -1082,7 +1095,7 @@ namespace Game.Tests
         }
 
         // Alliance's main page: its items, tapped, open the alliance's windows (the reports, the store) and pages (the
-        // help page, which hides the main page).
+        // help page, which hides the main page; a request's help button there sends al_help).
         [Fact]
         public void AllianceMainPageItemsTappedOpenTheirWindowsAndPages()
         {
@@ -1110,6 +1123,9 @@ namespace Game.Tests
                 Assert.True(help.activeInHierarchy);
                 Assert.Equal(new[] { "Brenna", "Upgrade to Lv.4 Farm", "Helped: 2/5" }, new[] { "name_desc", "help_info", "count_desc" }
                     .Select(n => Child(help, n).GetComponent<UILabel>().text).ToArray());
+                // its help button, three levels under the row, helps that request
+                var helped = m_game.Requests("al_help", () => Assert.True(UICamera.Click(Child(help, "alliance_item_help_btn")))).Single();
+                Assert.Equal("7001", helped["key0"]);
             }
             finally
             {

@@ -60,7 +60,8 @@ namespace Game.Tests
             Assert.Equal(1, KnightModel.KnightExpToLevel(100));
         }
         // EventCtl's enter button opens DragonTrial: the monster's animations are in the served asset list, so it leaves its
-        // loading; a tap on the monster attacks it (its life falls), and leaving the window sends the attacks (trial_attack)
+        // loading; a tap on the monster attacks it (its life falls, the shards it cost come off the count), and leaving the
+        // window sends the attacks (trial_attack)
         [Fact]
         public void DragonTrialAttacksTheMonsterAndSendsTheAttacks()
         {
@@ -76,6 +77,8 @@ namespace Game.Tests
                 {
                     MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_trial_bg"), new Hashtable());
                     Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == "75%"), 5f));
+                    // the shards left still show beside the attack's cost
+                    Assert.Contains(Program.Labels("DragonTrial_uiwindow"), l => l.name == "dragonshard_own_desc" && l.text == "8" && l.gameObject.activeInHierarchy);
                     MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_back_btn"), new Hashtable());
                 }).First();
                 Assert.Equal("0", attack["key0"]);
@@ -248,8 +251,8 @@ namespace Game.Tests
         }
 
         // A tap on the knight hall (position 33) opens its pop; its Knights button opens KnightHall on the knights, most
-        // exp first, the assigned one at its post; the Posts tab shows the served posts, the knight's salary and the
-        // post's buff at the knight's level (1% a level: Lv.4 gives +4%)
+        // exp first, the assigned one at its post; the Posts tab shows the served posts in place of the knights, the
+        // knight's salary and the post's buff at the knight's level (1% a level: Lv.4 gives +4%)
         [Fact]
         public void KnightHallFromItsBuildingShowsTheKnightsAndTheirPosts()
         {
@@ -263,7 +266,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("Knight Hall", Label("KnightHall_uiwindow", "title_desc").Single());
                 Assert.Equal("Knights (4)", Label("KnightHall_uiwindow", "tab_selected_bg").Single());
-                Transform heroes = GameObject.Find("KnightHall_uiwindow/hero_list_panel/hero_list_root").transform;
+                Transform heroes = GameObject.Find("KnightHall_uiwindow/general_position_root_tab_group/general_tab/hero_list_panel/hero_list_root").transform;
                 string[] names = Enumerable.Range(0, heroes.childCount).Select(i => heroes.GetChild(i)).Where(t => t.gameObject.activeSelf)
                     .Select(t => t.Find("item_name").GetComponent<UILabel>().text).ToArray();
                 Assert.Equal(new[] { "Lady Maren", "Sir Aldwin", "Sir Edric", "Sir Corwin" }, names);
@@ -271,6 +274,7 @@ namespace Game.Tests
 
                 MsgManager.Broadcast(MsgHelper.Action("KnightHall", "action_position_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);
+                Assert.Empty(Label("KnightHall_uiwindow", "item_name"));
                 Assert.Equal(new[] { "Foreman", "Marshal" }, Label("KnightHall_uiwindow", "name_desc"));
                 Assert.Equal("Alchemist", Label("KnightHall_uiwindow", "pos_name_desc").Single());
                 Assert.Equal("Lv.4 Lady Maren", Label("KnightHall_uiwindow", "knight_name_lv_desc").Single());

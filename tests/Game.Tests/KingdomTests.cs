@@ -169,6 +169,8 @@ namespace Game.Tests
                 Assert.Equal("Current tax: 10%", Label("ManorTax_uiwindow", "tex_level_desc"));
                 Assert.Equal("Only the king can set the tax.", Label("ManorTax_uiwindow", "tex_tips_desc"));
                 Assert.True(Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/1_tex_item/cant_select_sp").activeSelf);
+                // a rate's box takes no tap from him
+                Assert.False(UICamera.Click(Part("ManorTax_uiwindow", "throne_tax_page/tex_root/item_list_root/0_tex_item/select_box_btn")));
             }
             finally
             {
@@ -329,7 +331,8 @@ namespace Game.Tests
             }
         }
 
-        // Main's idol guide button opens MapManorGuide with the idols' and the kingdom's throne pictures.
+        // Main's idol guide button opens MapManorGuide with the idols' and the kingdom's throne pictures; a place's
+        // coordinates (its label's "K: , X: , Y: ") tapped open the world map there.
         [Fact]
         public void MapManorGuideOpensFromMain()
         {
@@ -342,10 +345,20 @@ namespace Game.Tests
                 {
                     Assert.NotNull(Part("MapManorGuide_uiwindow", part));
                 }
+                var asked = m_game.Requests("map_get", () => Assert.True(UICamera.Click(Part("MapManorGuide_uiwindow", "P2/lb_root/lb_btn"))), 5f);
+                Assert.Contains(asked, r => r["key0"] == "220,230,620,630");
+                Assert.False(Program.IsOpen("MapManorGuide_uiwindow"));
             }
             finally
             {
                 m_game.Close("MapManorGuide");
+                m_game.Close("WorldmapTile");
+                if (SceneManager.GetCurScene() != "FreeMap")
+                {
+                    MdUtil.SwitchToMainScene();
+                    PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+                    PlayerLoop.RunFrames(60);
+                }
             }
         }
 

@@ -82,8 +82,9 @@ namespace Game.Tests
                 Assert.Contains("60,000/100,000", labels);
                 MsgManager.Broadcast(MsgHelper.Action("Bounty", "action_bounty_info_root"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Bounty_uiwindow").Any(l => l.name == "bounty_star_num_desc" && l.text == "9"), 10f));
-                // the stars of each stage on the detail's progress bar
+                // the stars of each stage on the detail's progress bar; the main page's goals are gone with their page
                 Assert.Equal(new[] { "(3)", "(6)", "(9)" }, Shown("Bounty_uiwindow", "label_desc"));
+                Assert.DoesNotContain("Stockpile", Shown("Bounty_uiwindow", "name_desc"));
                 Assert.False(BountyModel.GetBountyDetail().m_finish);
             }
             finally
@@ -366,9 +367,10 @@ namespace Game.Tests
                 string[] labels = Program.Labels("ThemeEvent_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("1200", labels);
                 Assert.Contains("Kill a monster", labels);
-                // the goal tab: the player's points and the goals on the progress bar
+                // the goal tab: the player's points and the goals on the progress bar, not the event page's scoring
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_goal_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(1,000)", "(2,000)" }), 10f));
+                Assert.DoesNotContain("Kill a monster", Shown("ThemeEvent_uiwindow", "name_desc"));
                 Assert.Equal(new[] { "1,200" }, Shown("ThemeEvent_uiwindow", "cur_points_desc"));
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_reward_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow") && Program.Labels("ThemeEventRankRewards_uiwindow").Any(l => l.text == "Ranks 2-10"), 10f));

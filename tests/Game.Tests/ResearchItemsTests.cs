@@ -52,10 +52,14 @@ namespace Game.Tests
                 Assert.NotNull(go);
                 Assert.Equal(UserData.GetGems().ToString(), Label("Research_uiwindow", "gem_num_desc"));
                 Assert.Matches("^00:(29|30):[0-9][0-9]$", Label("Research_uiwindow", "researching_progress_bar"));
-                m_game.Close("Research");
+                // in its category's tree the tech under research shows its researching status, the techs after it theirs
+                Assert.True(UICamera.Click(Shown(go.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(go, "tech_name_desc").SequenceEqual(new[] { "Agriculture", "Masonry" }), 10f));
+                Assert.NotNull(Shown(Shown(go.transform, "[0]tech_item").transform, "researching_sp"));
             }
             finally
             {
+                m_game.Close("Research");
                 ClearActions();
             }
         }
