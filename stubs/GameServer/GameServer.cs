@@ -346,7 +346,7 @@ namespace GameServerStandIn
 
                 // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
                 // asks for alone
-                JsonArray alone = m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null && r["set"] == null) ? from_rules : null;
+                JsonArray alone = m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null && r["set"] == null && r["add"] == null) ? from_rules : null;
                 foreach (var kv in m_tables)
                 {
                     List<string> sent_on;
@@ -417,7 +417,9 @@ namespace GameServerStandIn
         // the rule only when the table holds that path (the action a speed-up item is used on). "find" with no "where"
         // picks every element; "count" writes the number picked into that field (a list's counters); "from" with "set"
         // sets the node the path names in the table with the first element picked lending its values ({from:basic/2},
-        // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in).
+        // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in); "from" with
+        // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
+        // another parameter ({uid}: a request about the player himself).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
@@ -432,7 +434,7 @@ namespace GameServerStandIn
                 {
                     continue;
                 }
-                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || param[kv.Key] != (string)kv.Value))
+                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || param[kv.Key] != Fill((string)kv.Value, param)))
                 {
                     continue;
                 }
@@ -483,7 +485,7 @@ namespace GameServerStandIn
                 parent?.Remove(slash < 0 ? path : path.Substring(slash + 1));
                 return;
             }
-            if (rule["add"] != null)
+            if (rule["add"] != null && rule["from"] == null)
             {
                 // append the filled element to the array the path names (made when missing)
                 int slash = path.LastIndexOf('/');
@@ -537,15 +539,21 @@ namespace GameServerStandIn
                 }
                 return;
             }
-            if (rule["from"] != null && rule["set"] != null)
+            if (rule["from"] != null && (rule["set"] != null || rule["add"] != null))
             {
                 // the first element picked lends its fields ({from:basic/2}) to what is set in the node the path names
+                // (or to what is added to the array it names)
                 if (picked.Count == 0)
                 {
                     return;
                 }
                 values = new Dictionary<string, string>(values);
                 Flatten(picked[0], "from:", values);
+                if (rule["add"] != null)
+                {
+                    ApplyRule(table_name, new JsonObject { ["path"] = rule["path"]?.DeepClone(), ["add"] = rule["add"].DeepClone() }, values);
+                    return;
+                }
                 picked = new List<JsonNode> { Walk(m_tables[table_name], path, true) };
             }
             else if (rule["from"] != null)
