@@ -169,6 +169,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceCreateShowsTheLanguageChecksNameAndTagThenSendsTheRequest()
         {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
             m_game.Open("AllianceCreate", new Hashtable());
             List<string> commands = new List<string>();
             System.Action<string> log = m_game.Server.Log;
@@ -189,9 +190,15 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_name_lb") == "(OKS)Oak Shields", 10f));
                 Assert.Equal("Leader: Aldric", Label("Alliance_uiwindow", "alliance_leader_lb"));
                 Assert.False(Program.IsOpen("AllianceRecommend_uiwindow"));
+                // its members: the leader
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceMember_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).SequenceEqual(new[] { "Aldric" }), 10f));
+                Assert.Equal(6, AllianceModel.GetAllianceMemberById(1001).m_alliance_position_id);
             }
             finally
             {
+                m_game.Server.PutTable("al_members", members);
+                m_game.Close("AllianceMember");
                 m_game.Server.Log = log;
                 if (UserData.GetAllianceId() != 0)
                 {
@@ -245,10 +252,12 @@ namespace Game.Tests
         }
 
         // A tap on another recommended alliance's select button (under its row, whose name AllianceRecommendCtl reads)
-        // selects it: its row is marked, and the join button asks to join that one.
+        // selects it: its row is marked, and the join button asks to join that one; the server keeps the join: the
+        // Alliance window shows Silver Oaks, and its members hold the player.
         [Fact]
         public void AllianceRecommendJoinsTheAllianceTappedOn()
         {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
             try
             {
                 GameObject window = m_game.Open("AllianceRecommend", new Hashtable());
@@ -259,10 +268,17 @@ namespace Game.Tests
                 Assert.False(row("[3001]alliance_recommend_item").Find("selected_bg").gameObject.activeSelf);
                 var sent = m_game.Requests("al_join", () => MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable()));
                 Assert.Equal("3002", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_name_lb") == "(SOK)Silver Oaks", 10f));
+                Assert.Equal("Leader: Corwin", Label("Alliance_uiwindow", "alliance_leader_lb"));
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceMember_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).OrderBy(n => n)
+                    .SequenceEqual(new[] { "Aldric", "Corwin", "Ysolde" }), 10f));
             }
             finally
             {
+                m_game.Close("AllianceMember");
                 LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
             }
         }
 
@@ -397,10 +413,11 @@ namespace Game.Tests
         }
 
         // The comment page's send button opens PostNotice: a typed text shows on the input's label, counts against its
-        // limit and enables send, whose form sends it to the alliance's wall.
+        // limit and enables send, whose form sends it to the alliance's wall; the wall then shows it under the player's name.
         [Fact]
         public void PostNoticeSendsTheTypedTextToTheWall()
         {
+            System.Text.Json.Nodes.JsonNode wall = m_game.Server.GetTable("svr_wall_msg");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -414,9 +431,12 @@ namespace Game.Tests
                 List<Dictionary<string, string>> sent = m_game.Requests("al_wall_msg_add", () => UICamera.Click(window.Find("send_btn").gameObject));
                 Assert.Equal("Meet at the wall.", Assert.Single(sent)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("PostNotice_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Alliance_uiwindow").Any(l => l.name == "content_lb" && l.text == "Meet at the wall."), 10f));
+                Assert.Equal(new[] { "Brenna", "Corliss", "Aldric" }, Program.Labels("Alliance_uiwindow").Where(l => l.name == "champion_name_desc").Select(l => l.text));
             }
             finally
             {
+                m_game.Server.PutTable("svr_wall_msg", wall);
                 m_game.Close("PostNotice");
                 LeaveTheAlliance();
             }
@@ -888,12 +908,14 @@ namespace Game.Tests
         }
 
         // A gift an ally sent in a mail conversation (the served 5001 with Bertram): tapping it opens GiftAnim, whose box
-        // tapped asks the server to collect it (mail_reward_collect), then GiftOpenSuc shows the gift's wishes, received.
+        // tapped asks the server to collect it (mail_reward_collect), then GiftOpenSuc shows the gift's wishes, received;
+        // the conversation, opened again, shows it opened.
         [Fact]
         public void AGiftInAMailConversationOpensGiftAnimThenGiftOpenSuc()
         {
             System.Func<string, string, Transform> shown = (window, suffix) => GameObject.Find(window).GetComponentsInChildren<Transform>(false)
                 .FirstOrDefault(t => t.name.EndsWith(suffix));
+            System.Text.Json.Nodes.JsonNode conversations = m_game.Server.GetTable("mail_details");
             try
             {
                 m_game.Open("Mail");
@@ -915,9 +937,18 @@ namespace Game.Tests
                 Assert.Equal("For your walls.", Label("GiftOpenSuc_uiwindow", "wishes_lb"));
                 Assert.Equal("Gift received", Label("GiftOpenSuc_uiwindow", "receive_lb"));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("GiftAnim_uiwindow"), 10f));
+
+                m_game.Close("GiftOpenSuc");
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
+                m_game.Open("Mail");
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action__d__d__d_mail_list_item"), new Hashtable { { "button", shown("Mail_uiwindow", "[5001][0]mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && shown("MailDetail_uiwindow", "][9501][1]mail_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => shown("MailDetail_uiwindow", "][9501][1]mail_list_item").GetComponentsInChildren<UILabel>(true).First(l => l.name == "gift_lb").text == "Gift opened", 10f));
             }
             finally
             {
+                m_game.Server.PutTable("mail_details", conversations);
                 m_game.Close("GiftOpenSuc");
                 m_game.Close("GiftAnim");
                 m_game.Close("MailDetail");

@@ -473,7 +473,8 @@ namespace Game.Tests
 
         // The player's own march (svr_action_list: 100 troops attacking Bertram's city, some 19 minutes to go): on the
         // world map its position button in the March list opens TroopPop, the owner's page with its
-        // detail, speed-up and cancel buttons; cancelling asks for the recall item, and the recall goes to the server.
+        // detail, speed-up and cancel buttons; cancelling asks for the recall item, and the recall goes to the server, which
+        // turns the march back.
         [Fact]
         public void AnOwnMarchsPositionOpensTroopPopOnTheWorldMap()
         {
@@ -511,6 +512,10 @@ namespace Game.Tests
                 // the recall item's use calls back the march's recall
                 var recall = m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("TroopPop", "action_recall_use_gem_succ_callback"), Param("action_id", 9101L))).Single();
                 Assert.Equal(new[] { "9101", "306" }, new[] { "key0", "key1" }.Select(k => recall[k]));
+                // the recalled march turns back: March lists it returning
+                m_game.Close("March");
+                march = m_game.Open("March", new Hashtable());
+                Assert.Equal(new[] { "Returning" }, march.GetComponentsInChildren<UILabel>().Where(l => l.name == "march_list_status").Select(l => l.text));
             }
             finally
             {

@@ -174,6 +174,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeScrollsStoreShowsTheServedSeriesAndOpensItsDesigns()
         {
+            System.Text.Json.Nodes.JsonNode scrolls = m_game.Server.GetTable("svr_scrolls_new");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
             Assert.Equal("Armour", Label("ForgeScrollsStore", "name_desc"));
@@ -198,8 +199,14 @@ namespace Game.Tests
             Assert.Equal("Ember Plate", Label("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
             m_game.Close("ForgeScrollsDesign");
+            // the bought scroll is in the bag; the plate asks for a dragon of level 20 (the served dragon's is 5)
+            Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
+            Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "Ember Plate" },
+                Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
+            m_game.Close("ForgeScrollsBag");
             m_game.Close("ForgeScrollsStore");
             m_game.Close("Forge");
+            m_game.PutBack("svr_scrolls_new", scrolls);
         }
 
         // the store's bag tab lists the owned scrolls; the helm's discard button (two levels under its row, as
@@ -207,6 +214,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeScrollsStoresBagDiscardsTheTappedScroll()
         {
+            System.Text.Json.Nodes.JsonNode scrolls = m_game.Server.GetTable("svr_scrolls_new");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
             MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsStore", "action_bag_group_btn"), new Hashtable());
@@ -216,9 +224,11 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
             var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
             Assert.Equal("4001", Assert.Single(sent)["key0"]);
+            Assert.True(PlayerLoop.RunUntil(() => !Shown("ForgeScrollsStore", "name_desc").Contains("Ember Helm"), 10f));
             m_game.Close("Error");
             m_game.Close("ForgeScrollsStore");
             m_game.Close("Forge");
+            m_game.PutBack("svr_scrolls_new", scrolls);
         }
 
         [Fact]
@@ -247,6 +257,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeForgingDetailsForgesTheEquipmentWithTheChosenMaterials()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -261,6 +272,29 @@ namespace Game.Tests
             // forging closes the details and the Forge
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
             m_game.Close("ForgeScrollsForge");
+            try
+            {
+                // the server keeps the forging: the Forge shows it, and the forge button offers to finish it first
+                Assert.NotNull(OpenForge());
+                Assert.True(Shows("Forge", "forge_main_page/forging_equip_info_root"));
+                Assert.Equal("Forging Ember Helm", Label("Forge", "action_desc"));
+                Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+                Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingFinish_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ForgeForgingFinish", "action_speed_up_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                Assert.Single(m_game.Requests("gem_speed_up", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())));
+                // finished, it leaves the Forge
+                Assert.True(PlayerLoop.RunUntil(() => !Shows("Forge", "forge_main_page/forging_equip_info_root"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("ForgeForgingFinish");
+                m_game.Close("ForgeScrollsForge");
+                m_game.Close("Forge");
+                m_game.PutBack("svr_action_list", actions);
+            }
         }
 
         // a part of an open window by the end of its path ("[1]slot_crystal_info/inlay_status/inlay_crystal_btn")
@@ -295,6 +329,7 @@ namespace Game.Tests
         public void ForgePackListsTheServedEquipmentAndItsDetailSendsItsRequests()
         {
             System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
+            System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
             try
@@ -320,6 +355,8 @@ namespace Game.Tests
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "4021", "1" }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
                 m_game.Close("ForgeHeroInlaySelectCrystal");
+                // the helm holds it in slot 1 (the second crystal's buffs listed)
+                Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Contains("Crystal 2"), 10f));
 
                 // slot 0 holds a level-1 crystal: every remover (level 3 and up) may take it; the served one is the level-3 tongs
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_move_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "[0]slot_crystal_info/move_status/move_crystal_btn") } });
@@ -335,6 +372,7 @@ namespace Game.Tests
                 // the tongs bought for their price (key2) and used at once
                 Assert.Equal(new[] { "40001", "0", ItemModel.GetItemNowPrice(218).ToString() }, new[] { sent[0]["key0"], sent[0]["key1"], sent[0]["key2"] });
                 m_game.Close("ForgeRemoveCrystal");
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgePack", "quality_title_lb").SequenceEqual(new[] { "Quality", "Quality bonus", "Crystal 2" }), 10f));
 
                 // resolving asks first; its left button sends equip_destroy (the server keeps its data)
                 MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_resolve_equip_btn"), new Hashtable());
@@ -342,6 +380,8 @@ namespace Game.Tests
                 sent = m_game.Requests("equip_destroy", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
                 Assert.Single(sent);
                 Assert.Equal("40001", sent[0]["key0"]);
+                // the pack holds no equipment any more
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgePack", "no_equip_desc").SequenceEqual(new[] { "No equipment of this kind." }), 10f));
             }
             finally
             {
@@ -353,6 +393,7 @@ namespace Game.Tests
                 m_game.Close("Forge");
                 // equip_destroy's reward would come again with every login
                 m_game.Server.PutTable("svr_reward_window_new", rewards);
+                m_game.PutBack("svr_equip", equips);
             }
         }
 
@@ -383,34 +424,6 @@ namespace Game.Tests
             }
         }
 
-        // a scroll whose equipment asks for a higher dragon level than the served dragon's (5) can't be forged, owned materials or not
-        [Fact]
-        public void ForgeScrollsBagListsAScrollAboveTheDragonsLevelAmongThoseItCannotForge()
-        {
-            System.Text.Json.Nodes.JsonNode scrolls = m_game.Server.GetTable("svr_scrolls_new");
-            System.Text.Json.Nodes.JsonNode more = scrolls.DeepClone();
-            more["4002"] = System.Text.Json.Nodes.JsonNode.Parse(@"{ ""num"": 1, ""get_time"": 1796900000 }");
-            m_game.Server.PutTable("svr_scrolls_new", more);
-            m_game.Reload();
-            try
-            {
-                Assert.NotNull(OpenForge());
-                Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
-                Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
-                // the plate asks for a dragon of level 20 (the helm for level 3)
-                Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "Ember Plate" },
-                    Rows("ForgeScrollsBag", "srolls_bag_list_root", "desc", "name_desc"));
-            }
-            finally
-            {
-                m_game.Close("ForgeScrollsBag");
-                m_game.Close("ForgeScrollsStore");
-                m_game.Close("Forge");
-                m_game.Server.PutTable("svr_scrolls_new", scrolls);
-                m_game.Reload();
-            }
-        }
-
         [Fact]
         public void ForgeForgingFinishShowsTheGemCostOfTheSpeedUp()
         {
@@ -424,6 +437,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeUnlockEquipGrideOffersTheBagSlotsItemAndBuysSlots()
         {
+            System.Text.Json.Nodes.JsonNode grid = m_game.Server.GetTable("svr_equip_gride");
             // as ForgeForgingDetailsCtl opens it when the forge bag is full
             Assert.NotNull(m_game.Open("ForgeUnlockEquipGride"));
             try
@@ -433,13 +447,15 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 var sent = m_game.Requests("add_equip_grid", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
                 Assert.Single(sent);
-                // no item owned: gems buy four slots
+                // no item owned: gems buy four slots, which the bag then has
                 Assert.Equal(new[] { "4", "0" }, new[] { sent[0]["key1"], sent[0]["key2"] });
+                Assert.True(PlayerLoop.RunUntil(() => EquipmentModel.GetPlayerGridLimit() == 24, 10f));
             }
             finally
             {
                 m_game.Close("PromptInfo");
                 m_game.Close("ForgeUnlockEquipGride");
+                m_game.PutBack("svr_equip_gride", grid);
             }
         }
 
@@ -512,6 +528,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeForgingDetailsPutsATappedMaterialInTheTappedSlotAndForgesWithIt()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -548,6 +565,7 @@ namespace Game.Tests
                 m_game.Close("ForgeForgingDetails");
                 m_game.Close("ForgeScrollsForge");
                 m_game.Close("Forge");
+                m_game.PutBack("svr_action_list", actions);
             }
         }
 

@@ -62,6 +62,14 @@ namespace Game.Tests
             Assert.True(WaitForMain());
         }
 
+        // A served table put back as it was (a test's writes undone); the next answer that carries it (a plain login_get, or
+        // the command it is sent with) brings it to the game.
+        public void PutBack(string table, System.Text.Json.Nodes.JsonNode saved, string command = "login_get")
+        {
+            Server.PutTable(table, saved);
+            Requests(command, () => NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, command, 0, false, false, false, false, false)));
+        }
+
         // Opens a window the way the game's callers do, and runs frames until it stands in the scene.
         public GameObject Open(string plugin, Hashtable param = null, float seconds = 10f)
         {

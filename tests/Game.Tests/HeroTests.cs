@@ -107,6 +107,7 @@ namespace Game.Tests
         [Fact]
         public void HeroSelectEquipOffersThePackedHelmForTheEmptyHeadAndWearsIt()
         {
+            System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
             Assert.NotNull(m_game.Open("Hero"));
             try
             {
@@ -119,11 +120,20 @@ namespace Game.Tests
                 Assert.Single(sent);
                 Assert.Equal(new[] { "40001", "1" }, new[] { sent[0]["key0"], sent[0]["key1"] });
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
+                // the head slot offered again: the helm is worn there, and the choice is to take it off
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action__d_equipment_item"), new Hashtable { { "pos", 1 } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroSelectEquip_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform select = GameObject.Find("HeroSelectEquip_uiwindow").transform;
+                Transform row = select.GetComponentsInChildren<Transform>().Single(t => t.name == "[40001]equip_item");
+                Assert.True(row.GetComponentsInChildren<Transform>(true).First(t => t.name == "wear_status").gameObject.activeInHierarchy);
+                Assert.True(select.GetComponentsInChildren<Transform>(true).First(t => t.name == "equip_put_off_tab_status").gameObject.activeInHierarchy);
             }
             finally
             {
                 m_game.Close("HeroSelectEquip");
                 m_game.Close("Hero");
+                m_game.PutBack("svr_equip", equips);
             }
         }
 
@@ -331,6 +341,7 @@ namespace Game.Tests
         [Fact]
         public void HerosHeadSlotOpensHeroSelectEquipWhoseRowAndWearButtonPutOnTheHelm()
         {
+            System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
             GameObject hero = m_game.Open("Hero");
             try
             {
@@ -350,6 +361,7 @@ namespace Game.Tests
             {
                 m_game.Close("HeroSelectEquip");
                 m_game.Close("Hero");
+                m_game.PutBack("svr_equip", equips);
             }
         }
 

@@ -467,10 +467,11 @@ namespace Game.Tests
             }
         }
 
-        // A captured dragon's release button asks in PromptInfo to release it (not to execute it).
+        // A captured dragon's release button asks in PromptInfo to release it (not to execute it); released, it leaves the jail.
         [Fact]
         public void JailsReleaseButtonAsksToReleaseTheDragon()
         {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
             try
             {
                 OpenTheCapturedDragon();
@@ -482,11 +483,15 @@ namespace Game.Tests
                 Assert.Contains("Release this dragon? It goes back to its lord.", prompt);
                 Assert.Contains("Release", prompt);
                 Assert.DoesNotContain(prompt, t => t.Contains("Execut"));
+                Assert.Equal("7007", m_game.Requests("dragon_release", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
             }
             finally
             {
                 m_game.Close("PromptInfo");
                 m_game.Close("Jail");
+                m_game.PutBack("svr_city_list", city);
+                PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 1, 10f);
             }
         }
 
@@ -592,7 +597,7 @@ namespace Game.Tests
     
 
         // ManorAwardTitle for a lord who holds a title: entitling him again says he holds one; dismissing his title sends
-        // throne_dismiss_title and the title is free again.
+        // throne_dismiss_title and the title is free again; given again (throne_dub_title), he holds it.
         [Fact]
         public void ManorAwardTitleGivesOneTitleALordAndDismissesIt()
         {
@@ -629,6 +634,11 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => duke() != null && duke().Find("entitle_status").gameObject.activeSelf, 10f));
                 Assert.False(duke().Find("dismiss_status").gameObject.activeSelf);
                 Assert.Equal("Duke", duke().Find("entitle_status/honor_name_desc").GetComponent<UILabel>().text);
+
+                Assert.True(UICamera.Click(duke().Find("entitle_status/entitle_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Asked("throne_dub_title"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => duke() != null && duke().Find("dismiss_status").gameObject.activeSelf, 10f));
+                Assert.Equal("Aldric", duke().Find("dismiss_status/player_name_desc").GetComponent<UILabel>().text);
             }
             finally
             {

@@ -421,6 +421,7 @@ namespace Game.Tests
         [Fact]
         public void PostNoticeRefusesAnEmptyMessageAndSendsAWrittenOne()
         {
+            JsonNode wall = m_game.Server.GetTable("svr_wall_msg");   // the server keeps the message posted
             GameObject window = m_game.Open("PostNotice");
             try
             {
@@ -461,6 +462,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("PostNotice");
+                m_game.Server.PutTable("svr_wall_msg", wall);
             }
         }
 

@@ -379,6 +379,7 @@ namespace Game.Tests
         [Fact]
         public void AReportOpensFromTheMailsReportPageWithItsBattleDetailAndBonus()
         {
+            JsonNode saved = m_game.Server.GetTable("svr_report_total_list");
             m_game.Open("Mail");
             try
             {
@@ -429,10 +430,17 @@ namespace Game.Tests
                     new[] { 1, 2, 3 }.Select(c => Child(row, pos + "/" + c + "_slot_root/lb_status/lb").GetComponent<UILabel>().text)));
                 m_game.Close("ReportBonus");
                 m_game.Close("Report");
+                // opened, the report is read: the report page, opened again, counts no new one
+                m_game.Close("Mail");
+                m_game.Open("Mail");
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "new_message_desc" && l.text == "New: 0" && l.gameObject.activeInHierarchy), 10f));
             }
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.Reload();
             }
         }
 

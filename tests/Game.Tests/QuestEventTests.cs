@@ -480,6 +480,7 @@ namespace Game.Tests
         [Fact]
         public void QuestOpensOnTheEmpireTabWithQuestsToClaim()
         {
+            JsonNode quests = m_game.Server.GetTable("svr_quest");
             GameObject window = m_game.Open("Quest");
             try
             {
@@ -496,18 +497,22 @@ namespace Game.Tests
                 var sent = m_game.Requests("quest_claim", () => UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "quest_detail_claim_btn").gameObject));
                 Assert.Single(sent);
                 Assert.Equal("103", sent[0]["key0"]);
+                // claimed, it is no more among those to claim
+                Assert.True(PlayerLoop.RunUntil(() => QuestModel.GetQuestList().m_finish_list.Select(q => q.m_name).SequenceEqual(new[] { "Build a Farm" }), 10f));
             }
             finally
             {
                 m_game.Close("Quest");
+                m_game.PutBack("svr_quest", quests);
             }
         }
 
         // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest); a quest's start
-        // button sends quest_start with the tab's type and the quest's index
+        // button sends quest_start with the tab's type and the quest's index, and the quest shows running
         [Fact]
         public void QuestDailyTabListsTheDailyQuestsAndStartsOne()
         {
+            JsonNode quests = m_game.Server.GetTable("svr_time_quest");
             GameObject window = m_game.Open("Quest");
             try
             {
@@ -521,10 +526,13 @@ namespace Game.Tests
                 var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();
                 Assert.Equal("1", start["key0"]);
                 Assert.Equal("0", start["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").Contains("Scout the Roads"), 10f));
+                Assert.True(Child(window, Util.AddParam(0) + "time_quest_ongoing_item").activeInHierarchy);
             }
             finally
             {
                 m_game.Close("Quest");
+                m_game.PutBack("svr_time_quest", quests, "all_event_get");
             }
         }
 

@@ -304,7 +304,7 @@ namespace Game.Tests
 
         // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
         // with the player's three; its use button opens OpenItem, which sends item_use for the chest and lists the
-        // rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each.
+        // rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each, and the two chests left.
         [Fact]
         public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
         {
@@ -327,7 +327,7 @@ namespace Game.Tests
                 string[] shown = Enumerable.Range(0, rows.childCount).Select(i => rows.GetChild(i)).Where(r => r.gameObject.activeInHierarchy)
                     .Select(r => r.Find("reward_name").GetComponent<UILabel>().text + " " + r.Find("reward_lv").GetComponent<UILabel>().text).ToArray();
                 Assert.Equal(new[] { "Food * 5000", "Wood * 3000" }, shown);
-                Assert.Equal("Chests left: 3", Label("OpenItem_uiwindow", "chest_left_desc"));
+                Assert.Equal("Chests left: 2", Label("OpenItem_uiwindow", "chest_left_desc"));
                 m_game.Close("OpenItem");
                 m_game.Close("Get");
             });
@@ -488,6 +488,7 @@ namespace Game.Tests
         [Fact]
         public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             Assert.NotNull(m_game.Open("Buff"));
             Transform row = null;
             Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(3001) + Util.AddParam(0) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
@@ -502,6 +503,7 @@ namespace Game.Tests
             Assert.True(UICamera.Click(Shown(item, "item_use_btn")));
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
             m_game.Close("Buff");
+            m_game.PutBack("svr_bag", bag);
         }
 
         // The dragon trial's rage button opens GetViolentModel when the rage mode is off: with rage potions (item 835) in
@@ -551,6 +553,7 @@ namespace Game.Tests
         [Fact]
         public void ResourceListsTheFoodPackAndItsUseButtonUsesIt()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             System.Collections.Hashtable param = new System.Collections.Hashtable();
             param.Add("resource_id", 1);
             GameObject window = m_game.Open("Resource", param);
@@ -572,6 +575,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Resource");
+                m_game.PutBack("svr_bag", bag);
             }
         }
     }

@@ -168,10 +168,11 @@ namespace Game.Tests
                 // the march the server keeps holds its target (Bertram's city, from the map) and its troops
                 Assert.Equal(new[] { "Target: Bertram's Hold" }, labels.Where(l => l.name == "march_list_target").Select(l => l.text));
                 Assert.Equal(new[] { "Troops: 200" }, labels.Where(l => l.name == "march_list_troop_num").Select(l => l.text));
-                // the row's place button opens TroopPop on the march
+                // the row's place button opens TroopPop on the march, whose owner the server filled in
                 Transform pos = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_pos_btn");
                 Assert.True(UICamera.Click(pos.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("TroopPop_uiwindow").Any(l => l.name == "owner_desc" && l.text == "Owner: Aldric"), 10f));
                 m_game.Close("TroopPop");
                 m_game.Close("March");
             }
@@ -577,6 +578,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "bookmark_updt"), 10f));
                 Assert.Equal("Bertram's keep", m_game.Server.Requests.Skip(sent).First(r => r["command"] == "bookmark_updt")["key1"]);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BookmarkRename_uiwindow"), 10f));
+                // the list holds the bookmark renamed
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Bookmark_uiwindow").Any(l => l.name.EndsWith("_item_name") && l.text == "Bertram's keep"), 10f));
                 m_game.Close("Bookmark");
             }
             finally
