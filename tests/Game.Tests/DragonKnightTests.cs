@@ -362,6 +362,7 @@ namespace Game.Tests
         [Fact]
         public void KnightExpListsTheExpItemsAndItsUseButtonUsesOneOnTheKnight()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");   // the tome used leaves the bag
             Hashtable param = new Hashtable();
             param.Add("knight_id", 0);
             GameObject detail = m_game.Open("KnightDetail", param);
@@ -382,6 +383,7 @@ namespace Game.Tests
             {
                 m_game.Close("KnightExp");
                 m_game.Close("KnightDetail");
+                m_game.PutBack("svr_bag", bag);
             }
         }
 

@@ -346,6 +346,7 @@ namespace Game.Tests
         [Fact]
         public void TheDragonsAttackOnTheEliteMonsterPopsTheChallengerReward()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");   // the chest used leaves the bag
             try
             {
                 OpenWorldMap();
@@ -374,6 +375,7 @@ namespace Game.Tests
                 m_game.Close("DragonChallengerReward");
                 m_game.Close("MapMonster");
                 BackToTheCity();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
