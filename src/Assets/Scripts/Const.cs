@@ -352,14 +352,14 @@ public class Const
 		ALLIANCE = 1,
 		REPORT = 2,
 		SYSTEM = 3,
-		MULTI_MAIL = 4,
-		FOLLOW_US_INVITE = 5,
-		OPEN_THE_DOOR = 6,
-		RESPONSE_ALLIANCE = 7,
-		WORLD_INVITE = 8,
-		ALLIANCE_INVITE = 9,
+		MULTI_MAIL = 6,
+		FOLLOW_US_INVITE = 7,
+		OPEN_THE_DOOR = 8,
+		RESPONSE_ALLIANCE = 11,
+		WORLD_INVITE = 9,
+		ALLIANCE_INVITE = 5,
 		SYSTEM_SEND = 10,
-		ENCOURAGE = 11,
+		ENCOURAGE = 4,
 	}
 
 	public enum MAIL_OP_TYPE
@@ -416,7 +416,7 @@ public class Const
 
 	public enum PU_EVENT_TYPE
 	{
-		MULTIPLE = 1,
+		MULTIPLE = 999,
 	}
 
 	public enum MAIL_JUMP_TYPE
