@@ -403,10 +403,13 @@ namespace Game.Tests
         }
 
         // The event goals the server reports with the login (svr_event_reward_window, given once): PopTipsCtl pops the
-        // theme event's tip (its title, the goal reached, the player's score), then, once it is closed, the regular event's
+        // theme event's tip (its title, the goal reached, the player's score); its claim button fetches mail list 5 and
+        // opens MailDetail on the tip's event mail (type 999: its texts, the theme event's title and points, its reward),
+        // whose collect button claims it; once the tip is gone the regular event's pops
         [Fact]
         public void TheEventRewardTipsPopAfterTheLogin()
         {
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
             m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DefaultDataDir(), "tables", "svr_event_reward_window.json"))));
             m_game.Reload();
             try
@@ -416,7 +419,19 @@ namespace Game.Tests
                 Assert.Contains("Theme Event", labels);
                 Assert.Contains("Goal reached: 1000 points", labels);
                 Assert.Contains("1,200", labels);
-                Assert.True(UICamera.Click(GameObject.Find("ThemeEventRewardTip_uiwindow/close_btn")));
+                Assert.True(UICamera.Click(GameObject.Find("ThemeEventRewardTip_uiwindow/bottom_btn_status_root/go_to_claim_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Dragon Hunt: goal reached" }, Shown("MailDetail_uiwindow", "title_content_lb"));
+                Assert.Equal(new[] { "You reached 1000 points in Dragon Hunt. Here is your reward." }, Shown("MailDetail_uiwindow", "mail_detail_text"));
+                Assert.Equal(new[] { "Dragon Hunt" }, Shown("MailDetail_uiwindow", "event_title_desc"));
+                Assert.Equal(new[] { "1,200" }, Shown("MailDetail_uiwindow", "point_desc"));
+                Assert.Equal(new[] { "Gems * 50" }, Shown("MailDetail_uiwindow", "desc"));
+                GameObject mail = GameObject.Find("MailDetail_uiwindow");
+                var sent = m_game.Requests("mail_reward_collect", () => UICamera.Click(Child(mail, "collect_btn")));
+                Assert.Equal("5003", Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Child(mail, "have_no_collect_status").activeInHierarchy && !Child(mail, "have_collect_status").activeSelf, 5f));
+                m_game.Close("MailDetail");
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
                 PlayerLoop.RunFrames(5);
                 labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
@@ -427,8 +442,10 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("MailDetail");
                 m_game.Close("ThemeEventRewardTip");
                 m_game.Close("EventRewardTip");
+                m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
             }
         }
 
