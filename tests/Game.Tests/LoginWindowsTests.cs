@@ -651,6 +651,29 @@ namespace Game.Tests
             }
         }
 
+        // An account whose login has run out (op_account_status 3: its password changed elsewhere): Account asks for its
+        // status, and the Error that opens on it reloads the game at its ok; the game logs in again into Main.
+        [Fact]
+        public void AnAccountWhoseLoginRanOutReloadsTheGameIntoMain()
+        {
+            JsonNode status = m_game.Server.GetTable("op_account_status");
+            m_game.Server.PutTable("op_account_status", JsonNode.Parse("{\"status\": 3}"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 15f));
+                PlayerLoop.RunFrames(5);
+                Assert.NotEmpty(m_game.Requests("init", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new Hashtable())));
+                Assert.True(m_game.WaitForMain());
+            }
+            finally
+            {
+                m_game.Server.PutTable("op_account_status", status);
+                m_game.Close("Error");
+                m_game.Close("Account");
+            }
+        }
+
         // The world button switches the scene under the Cloud (MdUtil): the cloud covers the switch, the city scene is
         // closed, and the cloud goes once the world map and Main have opened; back to the city the same way.
         [Fact]

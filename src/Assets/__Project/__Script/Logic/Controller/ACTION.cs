@@ -15,7 +15,7 @@ public class ACTION
 
 	public const string ACTION_LOGIN_CANCEL_CALLBACK = "action_login_cancel_callback";
 
-	public const string RELOAD = "action_reload";
+	public const string RELOAD = "reload";
 
 	public const string ACTION_NEW_GAME_BTN_CALLBACK = "action_new_game_btn_callback";
 
