@@ -140,6 +140,22 @@ namespace Game.Tests
             }
         }
 
+        // While Chat is open, DataRefreshCtl's timer asks the chat server for new messages CHAT_MIN_INTERVAL seconds after
+        // each answer (timed refreshes hold back only under maintenance or a forced update)
+        [Fact]
+        public void ChatAsksForNewMessagesAgainAfterItsInterval()
+        {
+            try
+            {
+                Assert.NotEmpty(m_game.Requests("chat", () => m_game.Open("Chat", new Hashtable { { "status", 0 } })));
+                Assert.NotEmpty(m_game.Requests("chat", () => { }, Const.CHAT_MIN_INTERVAL));
+            }
+            finally
+            {
+                m_game.Close("Chat");
+            }
+        }
+
         static Transform Item(string window, string suffix)
         {
             return GameObject.Find(window).GetComponentsInChildren<Transform>(false).First(t => t.name.EndsWith(suffix));

@@ -12,11 +12,12 @@ public enum RequestType
     meta = 108,
 }
 
-// Maintain states of MaintainInfo.m_status, as MAINTAIN_STATUS
+// Maintain states of MaintainInfo.m_status, as MAINTAIN_STATUS, in which DataRefreshCtl's timers hold back: under
+// maintenance no request goes (as NetProtocol sends none); with a forced update only the maintain check ("update") goes
 public static class Statu
 {
-    public const int normal = (int)MAINTAIN_STATUS.NORMAL;
-    public const int close = (int)MAINTAIN_STATUS.MAINTAINING;
+    public const int normal = (int)MAINTAIN_STATUS.MAINTAINING;
+    public const int close = (int)MAINTAIN_STATUS.FORCE_UPDATE;
 }
 
 // Time quest types of QuestModel (TYPE_DAILY_QUEST, TYPE_ALLIANCE_QUEST, TYPE_VIP_QUEST)
