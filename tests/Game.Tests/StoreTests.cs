@@ -167,6 +167,32 @@ namespace Game.Tests
             }
         }
 
+        // IapPromote, a Lua plugin whose window is IapPromotedefault_uiwindow, opened as GameStart's CheckPopIapWindow
+        // opens it: its buy button goes to the store, which answers unpaid (nothing counts, the window stays), and its
+        // close button closes it.
+        [Fact]
+        public void IapPromotesBuyIsAnsweredUnpaidAndItsCloseClosesIt()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("IapPromote", "action_open"));
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("IapPromotedefault_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Buy for $19.99", Label("IapPromotedefault", "buy_btn_desc"));
+                var log = m_game.Requests("operate_log", () => UICamera.Click(GameObject.Find("IapPromotedefault_uiwindow/buy_btn")));
+                Assert.Contains(log, r => r["key0"].Contains("purchaseFailedCallBack"));
+                Assert.DoesNotContain(log, r => r["key0"].Contains("PURCHASE_SUCCESS"));
+                Assert.True(Program.IsOpen("IapPromotedefault_uiwindow"));
+
+                Assert.True(UICamera.Click(GameObject.Find("IapPromotedefault_uiwindow/close_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("IapPromotedefault_uiwindow"), 5f));
+            }
+            finally
+            {
+                m_game.Close("IapPromote");
+            }
+        }
+
         // The served promotion's row in Iap, its "more" button.
         void OpenMoreInformation()
         {

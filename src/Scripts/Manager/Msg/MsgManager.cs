@@ -181,6 +181,12 @@ public class MsgManager
 		}
 
 		Plugin plugin = PluginManager.GetPlugin(plugin_name);
+		// 气泡窗口上的点击："<插件名>default:action_<按钮>"
+		if (plugin == null && plugin_name.EndsWith("default"))
+		{
+			plugin_name = plugin_name.Substring(0, plugin_name.Length - "default".Length);
+			plugin = PluginManager.GetPlugin(plugin_name);
+		}
 		if (plugin == null)
 		{
 			return;
