@@ -465,13 +465,14 @@ namespace Game.Tests
                 // half the farm's next build time (240 s)
                 Assert.Equal("00:02:00", Text("Destroy_uiwindow/time_left_lb"));
 
-                // a refused removal leaves the window open and calls nobody back
+                // a refused removal leaves the window open, calls nobody back, and the net Mask it showed goes
                 m_game.Server.Errors["building_remove"] = 10113;
                 MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => log.Any(s => s.StartsWith("request building_remove")), 10f));
                 PlayerLoop.RunFrames(20);
                 Assert.True(Program.IsOpen("Destroy_uiwindow"));
                 Assert.Equal(0, removed);
+                Assert.False(Program.IsOpen("Mask_uiwindow"));
                 m_game.Close("Error");
 
                 m_game.Server.Errors.Remove("building_remove");

@@ -128,6 +128,8 @@ public class MsgManager
 		{
 			// 回调里可能增删监听，遍历副本
 			Listener[] listeners = list.ToArray();
+			// 回调可能改动参数(如清空)，转发的消息带广播时的参数
+			Hashtable forward_param = param == null ? null : (Hashtable)param.Clone();
 			for (int i = 0; i < listeners.Length; i++)
 			{
 				Listener listener = listeners[i];
@@ -141,7 +143,7 @@ public class MsgManager
 				}
 				else if (listener.m_action != null)
 				{
-					Broadcast(listener.m_action, param, listener.m_force);
+					Broadcast(listener.m_action, forward_param == null ? null : (Hashtable)forward_param.Clone(), listener.m_force);
 				}
 			}
 		}
