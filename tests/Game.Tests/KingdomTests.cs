@@ -26,7 +26,7 @@ namespace Game.Tests
             m_game.Server.Log = s => { lock (requests) requests.Add(s); };
             try
             {
-                Assert.NotNull(m_game.Open("Rank", new Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_rank_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => { lock (requests) return requests.Any(r => r.StartsWith("request rank ")); }, 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.True(Program.IsOpen("Rank_uiwindow"));

@@ -605,6 +605,13 @@ public class MainCtl : WindowBaseCtl
         yield return false;
     }
 
+    public IEnumerator action_main_rank_btn(Hashtable hash_param)
+    {
+        ClearParam(hash_param);
+        RenderView(hash_param);
+        yield return false;
+    }
+
     public IEnumerator action_task_btn(Hashtable hash_param)
     {
         if (is_action_task_btn_doing == true)
