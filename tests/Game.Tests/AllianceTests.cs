@@ -716,7 +716,7 @@ namespace Game.Tests
         }
 
         // The main page's reports open AllianceReports: it asks the server for the alliance's reports and lists them
-        // with who attacked whom.
+        // with who attacked whom. Its incoming tab asks for the incoming ones (2; "all" is 0).
         [Fact]
         public void AllianceReportsListsTheServedAllianceReports()
         {
@@ -734,6 +734,9 @@ namespace Game.Tests
                 // the row shows, placed in the list panel's box (its layout file)
                 Assert.True(item.activeInHierarchy);
                 Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
+
+                var incoming = m_game.Requests("al_report_get", () => MsgManager.Broadcast(MsgHelper.Action("AllianceReports", "action_report_incomming_btn"), new Hashtable())).Single();
+                Assert.Equal("2", incoming["key0"]);
             }
             finally
             {
