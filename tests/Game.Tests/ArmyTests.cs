@@ -258,10 +258,12 @@ namespace Game.Tests
             }
         }
 
-        // The wall's repair page: the 6 wounded logs of 300 places; a tap on their row opens CitywallHeal on them.
+        // The wall's repair page: the 6 wounded logs of 300 places; a tap on their row opens CitywallHeal on them. A repair
+        // of one (4 s) shows on the page; the wall closed before it ends stays closed when it ends.
         [Fact]
         public void CitywallRepairPageOpensTheRepairOfAWoundedTrap()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the action started
             GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0, "citywall_status", 1));
             try
             {
@@ -273,11 +275,19 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallHeal_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallHeal_uiwindow"), "title_lb"));
+
+                Assert.Equal("4", m_game.Requests("dead_fort_heal", () => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "1"))).Single()["key2"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "training_item_tab/num_desc") == "Troops: 1", 5f));
+                m_game.Close("Citywall");
+                PlayerLoop.Run(6f);
+                Assert.False(Program.IsOpen("Citywall_uiwindow"));
             }
             finally
             {
                 m_game.Close("CitywallHeal");
                 m_game.Close("Citywall");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
             }
         }
 

@@ -107,14 +107,8 @@ public class UITransform
 
 	public bool active
 	{
-		get { return m_trans.gameObject.activeSelf; }
-		set
-		{
-			if (m_trans.gameObject.activeSelf != value)
-			{
-				m_trans.gameObject.SetActive(value);
-			}
-		}
+		get { return NGUITools.GetActive(m_trans.gameObject); }
+		set { NGUITools.SetActive(m_trans.gameObject, value); }
 	}
 
 	public bool selfActive
