@@ -112,7 +112,7 @@ namespace UnityEngine
 				foreach (var c in cur.m_children) if (!c.m_destroyed && c.name == part) { next = c; break; }
 				if (next == null)
 				{
-					cur.m_children.RemoveAll(c => c.m_speculative);
+					cur.m_children.RemoveAll(c => c.m_speculative && c.name == "item");	// one the game renamed is the game's
 					var g = new GameObject(part);
 					g.m_placeholder = true;
 					g.layer = cur.gameObject.layer;

@@ -163,7 +163,16 @@ namespace Game.Tests
                 string[] buttons = LabelTexts("BuildingBlockPop_uiwindow", "function_status");
                 Assert.Contains("Upgrade", buttons);
                 Assert.Contains("Production", buttons);
-                MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_1_btn"), new Hashtable());
+                // the function's button, the status's part the view names (its prefab's OnClickHandle on it), takes the first tap
+                Transform button = GameObject.Find("BuildingBlockPop_uiwindow").GetComponentsInChildren<Transform>()
+                    .FirstOrDefault(t => t.name == "building_function_1_btn" && t.parent.name == "function_status");
+                Assert.NotNull(button);
+                Assert.DoesNotContain(button.GetComponents<Component>(), c => c is UITexture);     // not the status's icon
+                if (button.GetComponent<OnClickHandle>() == null)
+                {
+                    button.gameObject.AddComponent<OnClickHandle>();
+                }
+                Assert.True(UICamera.Click(button.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ResourceBuild_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.False(Program.IsOpen("BuildingBlockPop_uiwindow"));
@@ -179,6 +188,49 @@ namespace Game.Tests
             {
                 m_game.Close("ResourceBuild");
                 m_game.Close("BuildingBlockPop");
+            }
+        }
+
+        // The pop shows its info and move buttons beside the function buttons; the info button opens HelpInfo on the farm
+        [Fact]
+        public void TheFarmsPopShowsItsInfoAndMoveButtonsAndInfoOpensItsHelp()
+        {
+            try
+            {
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[2]place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Transform pop = GameObject.Find("BuildingBlockPop_uiwindow").transform;
+                Assert.True(pop.Find("building_move_btn").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(pop.Find("building_information_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Farm" }, LabelTexts("HelpInfo_uiwindow", "title"));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("BuildingBlockPop");
+            }
+        }
+
+        // BuildingDetail's help button opens HelpInfo on the building (its position sent along, as the city's updates
+        // refresh the help on it): the castle's levels
+        [Fact]
+        public void BuildingDetailsHelpButtonOpensHelpInfoOnTheBuilding()
+        {
+            m_game.Open("BuildingDetail", AtPos(1));
+            try
+            {
+                Assert.True(UICamera.Click(GameObject.Find("BuildingDetail_uiwindow/building_help_info_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Castle" }, LabelTexts("HelpInfo_uiwindow", "title"));
+            }
+            finally
+            {
+                m_game.Close("HelpInfo");
+                m_game.Close("BuildingDetail");
             }
         }
 

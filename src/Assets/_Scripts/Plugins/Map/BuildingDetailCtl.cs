@@ -499,6 +499,7 @@ public class BuildingDetailCtl : WindowBaseCtl
                 { "src_type", 1000 },
                 { "id", (long)m_building_detail.m_id },
                 { "lv", m_building_detail.m_level },
+                { "building_pos", m_building_detail.m_pos_id },
             };
             MsgManager.Broadcast(MsgHelper.Action("HelpInfo", "action_open"), hash_table);
         }
@@ -636,6 +637,7 @@ public class BuildingDetailCtl : WindowBaseCtl
             { "src_type", 1000 },
             { "id", (long)m_building_detail.m_id },
             { "lv", m_building_detail.m_level },
+            { "building_pos", m_building_detail.m_pos_id },
         };
         MsgManager.Broadcast(MsgHelper.Action("HelpInfo", "action_open"), hash_table);
         yield break;
