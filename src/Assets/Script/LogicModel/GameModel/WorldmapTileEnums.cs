@@ -27,7 +27,7 @@ public static class MapTileType
     public const int CITY = (int)SVR_WILD_TYPE.CITY;
     public const int RESOURCE = (int)SVR_WILD_TYPE.RESOURCE_STATION;
     public const int NEST = (int)SVR_WILD_TYPE.MONSTER_NEST;
-    public const int VILLAGE = (int)SVR_WILD_TYPE.TRIBLE;
+    public const int VILLAGE = (int)SVR_WILD_TYPE.THRONE;
     public const int CAMP = (int)SVR_WILD_TYPE.CAMP;
     public const int IDOL = (int)SVR_WILD_TYPE.IDOL;
     public const int RUIN = 13;
