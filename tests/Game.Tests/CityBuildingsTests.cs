@@ -551,7 +551,7 @@ namespace Game.Tests
             // PopTips opens it after the login with the served finished castle task (svr_task's finished_task, style 1):
             // task 1001 gives 20,000 food and 15,000 wood, and 100 troops in a section of their own; the list shows the
             // rows top down, all within its view
-            TaskDetail task = Assert.Single(TaskModel.GetCompleteTask());
+            TaskDetail task = TaskModel.GetCompleteTask().Single(t => t.m_style == 1);
             Assert.Equal(1, task.m_style);
             GameObject window = GameObject.Find("CastleReward_uiwindow");
             if (window == null)

@@ -34,14 +34,16 @@ namespace Game.Tests
             CloseLoginTips();
         }
 
-        // The event goals served with the login (svr_event_reward_window) pop their tips one after the other; the player
-        // closes each with its close button
+        // The news served with the first login pop one after the other: the finished task (TaskEncourage), the bounty's
+        // node reached (BountyReward), the rating (Rate), the event goals (svr_event_reward_window); the player closes each
+        // with its button
         public void CloseLoginTips()
         {
-            foreach (string tip in new[] { "ThemeEventRewardTip", "EventRewardTip" })
+            foreach (string tip in new[] { "TaskEncourage/ok_btn", "BountyReward/close_btn", "Rate/close_btn", "ThemeEventRewardTip/close_btn", "EventRewardTip/close_btn" })
             {
-                PlayerLoop.RunUntil(() => Program.IsOpen(tip + WindowManager.WINDOW_END), 15f);
-                UICamera.Click(GameObject.Find(tip + WindowManager.WINDOW_END + "/close_btn"));
+                string window = tip.Substring(0, tip.IndexOf('/')) + WindowManager.WINDOW_END;
+                PlayerLoop.RunUntil(() => Program.IsOpen(window), 15f);
+                UICamera.Click(GameObject.Find(window + tip.Substring(tip.IndexOf('/'))));
                 PlayerLoop.RunFrames(5);
             }
         }
