@@ -312,6 +312,33 @@ namespace Game.Tests
             }
         }
 
+        // The main page's gift button asks for the alliance's gifts (al_gift_get) and lists the served ones: an unopened
+        // gift by its name with its time left, an opened mission gift with what it gave and its points
+        [Fact]
+        public void AlliancesGiftPageListsTheServedGifts()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);   // the join's answers refresh the main page first
+                Assert.NotEmpty(m_game.Requests("al_gift_get", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable())));
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                Transform unopened = Child(window, "[9101][0]alliance_gift_item").transform;
+                Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/gift_title_lb").GetComponent<UILabel>().text);
+                Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("time_left").GetComponent<UILabel>().text);   // till 1900000000
+                Transform opened = Child(window, "[9102][1]alliance_gift_item").transform;
+                Assert.True(opened.gameObject.activeInHierarchy);
+                Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_title_lb").GetComponent<UILabel>().text);
+                Assert.Equal("Food x5000", opened.Find("alliance_gift_list_clear_status/gift_reward_lb").GetComponent<UILabel>().text);
+                Assert.Equal("Gift points: 150", opened.Find("alliance_gift_list_clear_status/gift_point_lb").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                LeaveTheAlliance();
+            }
+        }
+
         // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
         // members and shows them under their positions, highest position first, then by power.
         [Fact]

@@ -144,8 +144,10 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(20);
                 // Crown Guard holds it now (3600 s before, since 1796900000), Sea Wolves held it 7200 s, Oak Riders 5400 s
                 Assert.Equal(new[] { "Crown Guard", "Sea Wolves", "Oak Riders" }, ManorModel.GetManorRankList().Select(r => r.m_al_name).ToArray());
-                // the rows, placed in the scroll view's box (its layout file), each named by its alliance; the holder's row is lit
-                Assert.Equal(new[] { "(CRW)Crown Guard", "(SEA)Sea Wolves", "(OAK)Oak Riders" }, Labels("ManorRank_uiwindow", "rank_name_desc"));
+                // the rows, placed in the scroll view's box (its layout file) from the top, each named by its alliance (a window
+                // opened again reuses its rows in another order); the holder's row is lit
+                Assert.Equal(new[] { "(CRW)Crown Guard", "(SEA)Sea Wolves", "(OAK)Oak Riders" },
+                    AllLabels("ManorRank_uiwindow", "rank_name_desc").Where(l => l.text != "").OrderByDescending(l => l.transform.position.y).Select(l => l.text));
                 Assert.Equal("02:00:00", Part("ManorRank_uiwindow", "rank_detail_list_root/[7003]rank_item/rank_score_desc").GetComponent<UILabel>().text);
                 Assert.True(Part("ManorRank_uiwindow", "rank_detail_list_root/[7001]rank_item/highlight_bg").activeSelf);
             }
@@ -751,6 +753,38 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("PlayerInfo");
+                CloseManor();
+            }
+        }
+
+        // The lords and alliances the throne's windows name are served: ManorMain's king (Godfrey) and the Traitor's holder
+        // in ManorTitle (Ingrid) open PlayerInfo on them, a past holder's row in ManorRank (Oak Riders) AllianceDetails.
+        [Fact]
+        public void TheThronesKingTitleHolderAndPastHolderOpenTheirInfo()
+        {
+            try
+            {
+                OpenManorMain();
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_player_icon"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[CRW]Godfrey", 10f));
+                m_game.Close("PlayerInfo");
+
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_traitor_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("ManorTitle_uiwindow", "[7003]honor_brief_list_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("ManorTitle_uiwindow", "[7003]honor_brief_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[SEA]Ingrid", 10f));
+                m_game.Close("PlayerInfo");
+                m_game.Close("ManorTitle");
+
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_manor_rank_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("ManorRank_uiwindow", "[7002]rank_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("ManorRank_uiwindow", "[7002]rank_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceDetails_uiwindow", "alliance_name") == "(OAK)Oak Riders", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceDetails");
                 m_game.Close("PlayerInfo");
                 CloseManor();
             }

@@ -126,6 +126,68 @@ namespace Game.Tests
             }
         }
 
+        // the first login's news (svr_news, sent once): a finished task pops TaskEncourage, the bounty's node reached
+        // BountyReward, the rating switch Rate with its gems; served again, a login pops each once, the next login none
+        [Fact]
+        public void TheFirstLoginsNewsPopTheirWindowsOnce()
+        {
+            try
+            {
+                m_game.Server.PutTable("svr_news", JsonNode.Parse(File.ReadAllText(Path.Combine(m_game.Server.DataDir, "tables", "svr_news.json"))));
+                m_game.Reload();
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TaskEncourage_uiwindow") && Shown("TaskEncourage_uiwindow", "task_encourage_desc").Length > 0, 15f));
+                Assert.Equal(new[] { "Your army grows." }, Shown("TaskEncourage_uiwindow", "task_encourage_desc"));
+                Assert.True(UICamera.Click(GameObject.Find("TaskEncourage_uiwindow/ok_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BountyReward_uiwindow"), 15f));
+                Assert.Equal(new[] { "Gems x10", "Stockpile" }, Shown("BountyReward_uiwindow", "name_desc"));
+                Assert.True(UICamera.Click(GameObject.Find("BountyReward_uiwindow/close_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Rate_uiwindow"), 15f));
+                Assert.Equal("100gems", Child(GameObject.Find("Rate_uiwindow"), "gem_icon").GetComponent<UISprite>().spriteName);
+                Assert.True(UICamera.Click(GameObject.Find("Rate_uiwindow/close_btn")));
+                m_game.Close("CastleReward");
+
+                m_game.Reload();
+                PlayerLoop.Run(5f);
+                Assert.False(Program.IsOpen("TaskEncourage_uiwindow") || Program.IsOpen("BountyReward_uiwindow") || Program.IsOpen("Rate_uiwindow"));
+            }
+            finally
+            {
+                foreach (string window in new[] { "TaskEncourage", "BountyReward", "Rate", "CastleReward" })
+                {
+                    m_game.Close(window);
+                }
+            }
+        }
+
+        // New Game, on AccountInput's change page (where a login whose account is gone lands), confirmed in AccountPop: the
+        // login starts again with init key4=1, answered with a player whose guide is not done, so NewHandGuide leads him
+        [Fact]
+        public void ANewGameStartsTheNewHandGuide()
+        {
+            JsonNode login = m_game.Server.GetTable("svr_login");
+            try
+            {
+                m_game.Server.Errors["init"] = 1004;
+                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow"), 60f));
+                m_game.Server.Errors.Remove("init");
+                MsgManager.Broadcast(MsgHelper.Action("AccountInput", "action_new_game_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow"), 10f));
+                List<Dictionary<string, string>> init = m_game.Requests("init", () => MsgManager.Broadcast(MsgHelper.Action("AccountPop", "action_left_btn"), new Hashtable()), 10f);
+                Assert.Equal("1", Assert.Single(init)["key4"]);
+                Assert.True(m_game.WaitForMain());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 30f));
+            }
+            finally
+            {
+                // the guide answers the game's requests itself while it runs: the served player comes back with a login
+                m_game.Server.Errors.Remove("init");
+                m_game.Server.PutTable("svr_login", login);
+                m_game.Reload();
+            }
+            Assert.False(GuideModel.IsGuideing());
+        }
+
         // the new-hand guide: the served player has done stage 2 (guide_flag), so nothing guides it; a player who has
         // not, and meets its trigger (a building of function 15 at level 1), is led by NewHandGuide through the stage's
         // served steps (op_guide guid_config, captions from doc_guide); the last step sends guide_finish_stage, the

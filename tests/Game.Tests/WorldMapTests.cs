@@ -586,6 +586,83 @@ namespace Game.Tests
             }
         }
 
+        // CoordJump's jump to the place typed in its inputs: the map opens there on the place's tile (WorldmapTile)
+        void JumpTo(int x, int y)
+        {
+            GameObject jump = m_game.Open("CoordJump");
+            foreach (string[] coord in new[] { new[] { "kindom_x_input", x.ToString() }, new[] { "kindom_y_input", y.ToString() } })
+            {
+                UIInput input = jump.transform.Find("kindom_map_page/" + coord[0]).GetComponent<UIInput>();
+                input.value = coord[1];
+                input.Submit();
+            }
+            Assert.True(UICamera.Click(jump.transform.Find("kindom_map_page/btn_root/kindom_jump_btn").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && MapModel.GetTile(new Coord(x, y)).m_is_valid, 20f));
+            PlayerLoop.RunFrames(20);
+        }
+
+        // the served farmland beside the city (125,253, server type 2), jumped to: its tile shows the resource page with the
+        // food it holds; its occupy button opens MarchSelect, whose gather goes to the server (march_occupy)
+        [Fact]
+        public void AGatherFromTheFarmlandsTileReachesTheServer()
+        {
+            try
+            {
+                JumpTo(125, 253);
+                Assert.Equal("Lv.3 Farmland", Text("WorldmapTile_uiwindow/resource_station_page/resource_name_desc"));
+                Assert.Equal("20,000", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "supply_num_desc" && l.gameObject.activeInHierarchy).text);
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_occupy_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Dictionary<string, string> gather = Assert.Single(m_game.Requests("march_occupy",
+                    () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())));
+                Assert.Equal("1250253", gather["key1"]);
+            }
+            finally
+            {
+                m_game.Close("MarchSelect");
+                JumpTo(125, 251);
+                BackToTheCity();
+            }
+        }
+
+        // the throne's place jumped to (250,600): WorldmapTile shows the served throne (server type 8) on its manor page
+        // with its name and king; its buttons open ManorRank (its holders), ManorMain and ManorOccupy
+        [Fact]
+        public void TheThronesTileShowsItsKingAndOpensTheThronesWindows()
+        {
+            try
+            {
+                JumpTo(250, 600);
+                Assert.Equal("Throne of Aldmere", Text("WorldmapTile_uiwindow/manor_page/manor_name_desc"));
+                Assert.Equal("King: (CRW)Godfrey", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "king_desc" && l.gameObject.activeInHierarchy).text);
+                Assert.True(UICamera.Click(GameObject.Find("WorldmapTile_uiwindow/manor_page/detail_info/manor_info_status_root/control_time_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorRank_uiwindow").Any(l => l.name == "rank_name_desc" && l.text == "(CRW)Crown Guard"), 10f));
+                m_game.Close("ManorRank");
+
+                Tap("250,600");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_manor_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorMain_uiwindow").Any(l => l.name == "window_title_desc" && l.text == "Throne of Aldmere"), 10f));
+                m_game.Close("ManorMain");
+
+                Tap("250,600");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_encamped_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorOccupy_uiwindow").Any(l => l.name == "target_crood_desc" && l.text == "K:1 X:250 Y:600"), 10f));
+            }
+            finally
+            {
+                foreach (string window in new[] { "ManorRank", "ManorMain", "ManorOccupy" })
+                {
+                    m_game.Close(window);
+                }
+                // the map back on the city's place, where the world button shows it to the other tests
+                JumpTo(125, 251);
+                BackToTheCity();
+            }
+        }
+
         // the HUD's server map button: ServerMap shows the served kingdom's cell; a tap on it offers to enter the kingdom
         [Fact]
         public void TheServerMapShowsTheServedKingdom()
