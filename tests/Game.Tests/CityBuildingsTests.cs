@@ -860,5 +860,32 @@ namespace Game.Tests
                 m_game.WaitForMain(20f);
             }
         }
+
+        // Edit's pick up all, then the castle's row: the castle settles on a free spot and stands selected there
+        // (the settled block is tapped again at its new spot), its name shown for the move.
+        [Fact]
+        public void EditPickedUpCastleSettlesSelected()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_pick_up_all_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                Transform castle = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[0]building_list_item");
+                Assert.True(UICamera.Click(castle.gameObject));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal("Castle  Lv.5", Text("Edit_uiwindow/free_edit_page/edit_info_root/building_name_desc"));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
+            }
+        }
     }
 }

@@ -424,6 +424,9 @@ public class FreeMapView : SceneBaseView {
                 EditModel.AddDecorationUseById((int)map["building_id"]);
                 EditModel.AddSpaceList(m_obj_handle.m_obj_info);
                 m_obj_handle.m_obj_info.m_id = ori_pos_id;
+            } else {
+                // 新位置
+                EditModel.AddSpaceList(m_obj_handle.m_obj_info);
             }
             ResetMoveValue();
             var temp_hash = new Hashtable();
