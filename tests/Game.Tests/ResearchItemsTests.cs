@@ -62,7 +62,8 @@ namespace Game.Tests
 
         // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' names and
         // levels (Agriculture 1/3, Masonry 0/2), and a tap on Agriculture its detail: its level and the time its next takes;
-        // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id).
+        // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id); the detail's
+        // back button shows the tree again with each tech once.
         [Fact]
         public void ResearchCategoryAndTechTapsLeadToTheTechsDetail()
         {
@@ -81,6 +82,10 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Agriculture", Label("HelpInfo_uiwindow", "title"));
+                m_game.Close("HelpInfo");
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_detail_back_btn"), new System.Collections.Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Agriculture", "Masonry" }, Shown(window, "tech_name_desc"));
             }
             finally
             {
@@ -485,6 +490,7 @@ namespace Game.Tests
 
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
         // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
+        // Back on the list, the Duke title's row opens its detail with its boost alone.
         [Fact]
         public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
         {
@@ -501,6 +507,13 @@ namespace Game.Tests
             int sent = CountRequests("item_use", "3003");
             Assert.True(UICamera.Click(Shown(item, "item_use_btn")));
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
+            PlayerLoop.RunFrames(10);
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_buff_detail_page_back_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(7001) + Util.AddParam(2) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
+            Assert.True(UICamera.Click(row.gameObject));
+            PlayerLoop.RunFrames(10);
+            Assert.Equal(new[] { "Troop Attack" }, Shown(GameObject.Find("Buff_uiwindow"), "boost_name_desc"));
+            Assert.Empty(Shown(GameObject.Find("Buff_uiwindow"), "info_desc"));
             m_game.Close("Buff");
         }
 

@@ -146,7 +146,7 @@ public class ObjInstantian
 	}
 
 	/*
-	 * 多种样本的列表：在已有项之后接着排need_num个obj_index类的项(obj_index为0时从头排)
+	 * 多种样本的列表：从头排need_num个obj_index类的项
 	 * */
 	public void GopInstantiate(int need_num, ref List<Transform> need_list, int obj_index, bool re_position = true)
 	{
@@ -158,11 +158,8 @@ public class ObjInstantian
 		{
 			return;
 		}
-		if (obj_index == 0)
-		{
-			ReturnAllItem();
-			m_gop_offset = 0;
-		}
+		ReturnAllItem();
+		m_gop_offset = 0;
 		Item type = m_item_type_list[obj_index];
 		int line_num = Mathf.Max(1, type.m_line_num);
 		GameObject sample = m_type_sample_list[obj_index];
@@ -230,6 +227,15 @@ public class ObjInstantian
 	 * */
 	public void ReturnAllItem()
 	{
+		// 用过的项(包括被移到别的父节点下的)收回到列表父节点下
+		for (int i = 0; i < m_item_list.Count; i++)
+		{
+			if (m_item_list[i] != null)
+			{
+				m_item_list[i].gameObject.SetActive(false);
+				m_item_list[i].parent = m_parent;
+			}
+		}
 		m_item_list.Clear();
 		if (m_parent == null)
 		{
