@@ -156,10 +156,13 @@ namespace Game.Tests
 
         // the served dragon lair (building 62, position 62): a tap opens its pop (Dragon, Skills) and its dragon button switches
         // the scene: SceneManager's current scene is DragonScene, its view stands in the scene with the dragon and its
-        // camera, and Main is closed; switching back to the main scene reopens Main
+        // camera, and Main is closed; Hero's back button switches back to the main scene and reopens Main, and the closed
+        // scene takes no later update (the cloud's close, a player update) as if it were open
         [Fact]
         public void TheDragonLairOpensTheDragonSceneAndTheMainSceneComesBack()
         {
+            System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + stack); };
             try
             {
                 Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[62]place/scale_root/block_mesh_collider")));
@@ -180,10 +183,21 @@ namespace Game.Tests
                 Assert.Equal(12, dragon.layer);
                 DragonSceneCamera camera = view.GetComponentsInChildren<DragonSceneCamera>(true).Single();
                 Assert.Equal((1 << 11) | (1 << 12), camera.GetComponent<Camera>().cullingMask);
+                Application.logMessageReceived += on_log;
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action_back_btn"), new Hashtable());
+                Assert.True(m_game.WaitForMain(30f));
+                Assert.Equal("FreeMap", SceneManager.GetCurScene());
+                MsgManager.Broadcast("data:action_svr_player_update", new Hashtable());
+                PlayerLoop.RunFrames(10);
+                lock (thrown) Assert.Empty(thrown);
             }
             finally
             {
-                MdUtil.SwitchToMainScene();
+                Application.logMessageReceived -= on_log;
+                if (SceneManager.GetCurScene() == "DragonScene")
+                {
+                    MdUtil.SwitchToMainScene();
+                }
             }
             Assert.True(m_game.WaitForMain(30f));
         }

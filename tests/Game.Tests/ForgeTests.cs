@@ -148,6 +148,8 @@ namespace Game.Tests
         [Fact]
         public void ForgeComposeSendsAMaterialOfFourOrMoreAndRefusesFewer()
         {
+            System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + stack); };
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
             try
@@ -163,9 +165,20 @@ namespace Game.Tests
                 Assert.Single(sent);
                 Assert.Equal("4001", sent[0]["key0"]);
                 Assert.Equal("0", sent[0]["key1"]);
+
+                // Dragon Hide again (its next level is not owned): its get button opens Get, whose close refreshes the page
+                Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));
+                Assert.True(Opens("ForgeCompose", "action_get_crystal_btn", null, "Get"));
+                Application.logMessageReceived += on_log;
+                m_game.Close("Get");
+                PlayerLoop.RunFrames(10);
+                lock (thrown) Assert.Empty(thrown);
+                Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeCompose", "name_desc"));
             }
             finally
             {
+                Application.logMessageReceived -= on_log;
+                m_game.Close("Get");
                 m_game.Close("ForgeCompose");
                 m_game.Close("Forge");
             }

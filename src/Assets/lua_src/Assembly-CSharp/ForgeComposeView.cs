@@ -148,8 +148,11 @@ public class ForgeComposeView : WindowBaseView
 
         if( m_target_matter_tran == null )
         {
-            int preview_idx = (int)hash_param[ "preview_idx" ];
-            m_crystal_mat_list_panel_inst.PreviewIndex( preview_idx );
+            if( hash_param.ContainsKey("preview_idx" ) == true)
+            {
+                int preview_idx = (int)hash_param[ "preview_idx" ];
+                m_crystal_mat_list_panel_inst.PreviewIndex( preview_idx );
+            }
         }
         else if( !m_crystal_mat_list_panel_inst.CanLookVertical( m_target_matter_tran, 0.0f ) )
         {

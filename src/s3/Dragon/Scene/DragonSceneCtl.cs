@@ -66,6 +66,10 @@ public class DragonSceneCtl : SceneBaseCtl {
     }
 
     public IEnumerator action_update_sceneinfo(Hashtable hash_param) {
+        //场景已关闭
+        if (!gameObject.activeSelf) {
+            yield break;
+        }
         //神龙鱼的开启状态
         bool need_show_dragon = false;
         if (DragonModel.IsSelfDragonUnlock()) {
