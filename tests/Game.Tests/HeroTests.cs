@@ -200,13 +200,13 @@ namespace Game.Tests
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
-                Assert.Equal(new[] { "4" }, ChangeAvatar("[3][4]player_avatar_change_list_item"));
+                Assert.Equal(new[] { "4" }, ChangeAvatar("[4][4]player_avatar_change_list_item"));
                 Assert.Equal(4L, (long)m_game.Server.GetTable("svr_player")["avatar"]);
                 Assert.True(PlayerLoop.RunUntil(() => PlayerModel.GetSelfPlayerDetail().m_player_icon_id == 4, 10f));
             }
             finally
             {
-                ChangeAvatar("[0][1]player_avatar_change_list_item");
+                ChangeAvatar("[1][1]player_avatar_change_list_item");
                 m_game.Close("PlayerAvatarChange");
                 m_game.Close("Lord");
             }
@@ -219,9 +219,11 @@ namespace Game.Tests
             MsgManager.Broadcast(MsgHelper.Action("Lord", "action_player_icon_btn"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerAvatarChange_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
-            // the served range of player icons: 1 to 6
+            // the served range of player icons: 0 to 5; the player's icon is shown selected
             Transform[] rows = GameObject.Find("PlayerAvatarChange_uiwindow").GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("]player_avatar_change_list_item")).ToArray();
             Assert.Equal(6, rows.Length);
+            int using_id = PlayerModel.GetSelfPlayerDetail().m_player_icon_id;
+            Assert.Equal(new[] { Util.AddParam(using_id) + Util.AddParam(using_id) + "player_avatar_change_list_item" }, rows.Where(t => t.Find("selected_tab").gameObject.activeInHierarchy).Select(t => t.name));
             Transform row = rows.Single(t => t.name == icon);
             Assert.True(UICamera.Click(row.gameObject));
             PlayerLoop.RunFrames(5);
