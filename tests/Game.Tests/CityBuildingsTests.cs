@@ -255,6 +255,19 @@ namespace Game.Tests
             }
         }
 
+        // The city's people come out of its buildings a few seconds after they stand: the castle's, the house's and the
+        // resource buildings' workers (named after the function type, the resource workers all after the farm's).
+        [Fact]
+        public void PeopleComeOutOfTheCitysBuildings()
+        {
+            Transform people = GameObject.Find("FreeMap_scene").GetComponentsInChildren<Transform>(true).Single(t => t.name == "map_people_root");
+            string castle = "p_" + (int)BUILDING_FUNCTION_TYPE.CASTLE + "_1";
+            string house = "p_" + (int)BUILDING_FUNCTION_TYPE.HOUSE + "_1";
+            string worker = "p_" + (int)BUILDING_FUNCTION_TYPE.FARM + "_1";
+            System.Func<string, bool> came = name => Enumerable.Range(0, people.childCount).Any(i => people.GetChild(i).name.StartsWith(name));
+            Assert.True(PlayerLoop.RunUntil(() => came(castle) && came(house) && came(worker), 15f));
+        }
+
         // Main's attack and reinforce buttons open GuardTower on the served watchtower (position 39) on their page.
         [Fact]
         public void MainsAttackAndReinforceButtonsOpenTheWatchtower()

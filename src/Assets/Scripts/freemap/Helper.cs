@@ -6,12 +6,13 @@ public class Helper
 	// 每 5 帧处理一次
 	public const int FRAME_INTERVAL_5 = 5;
 
-	public const int TYPE_BUILDING_VILLA = 400;
-	public const int TYPE_BUILDING_HOUSE = 401;
-	public const int TYPE_BUILDING_RECYLE = 402;
-	public const int TYPE_BUILDING_FOOD_403 = 403;	// 农田
-	public const int TYPE_BUILDING_FOOD_404 = 404;	// 石矿
-	public const int TYPE_BUILDING_FOOD_405 = 405;	// 伐木场
-	public const int TYPE_BUILDING_FOOD_406 = 406;	// 铁矿
-	public const int TYPE_BUILDING_FORGE = 407;
+	// BUILDING_FUNCTION_TYPE 的值(游戏建筑表的功能类型)
+	public const int TYPE_BUILDING_VILLA = (int)BUILDING_FUNCTION_TYPE.CASTLE;
+	public const int TYPE_BUILDING_HOUSE = (int)BUILDING_FUNCTION_TYPE.HOUSE;
+	public const int TYPE_BUILDING_RECYLE = 402;	// 本作没有
+	public const int TYPE_BUILDING_FOOD_403 = (int)BUILDING_FUNCTION_TYPE.FARM;	// 农田
+	public const int TYPE_BUILDING_FOOD_404 = (int)BUILDING_FUNCTION_TYPE.QUARRY;	// 石矿
+	public const int TYPE_BUILDING_FOOD_405 = (int)BUILDING_FUNCTION_TYPE.LUMBERMILL;	// 伐木场
+	public const int TYPE_BUILDING_FOOD_406 = (int)BUILDING_FUNCTION_TYPE.MINE;	// 铁矿
+	public const int TYPE_BUILDING_FORGE = (int)BUILDING_FUNCTION_TYPE.BLACKSMITH;
 }
