@@ -469,6 +469,7 @@ namespace Game.Tests
         [Fact]
         public void TappingAPlayerInTheChatOpensChatPop()
         {
+            System.Text.Json.Nodes.JsonNode blacklist = m_game.Server.GetTable("svr_blacklist");
             m_game.Open("Chat", new Hashtable { { "status", 0 } });
             try
             {
@@ -485,11 +486,34 @@ namespace Game.Tests
                 Assert.DoesNotContain(pop.GetComponentsInChildren<Transform>(true), t => t.name == "ally_status" && t.gameObject.activeSelf);
                 Assert.True(outside.GetComponentsInChildren<Transform>(true).First(t => t.name == "add_block_tab_status").gameObject.activeSelf);
                 Assert.DoesNotContain(outside.GetComponentsInChildren<Transform>(true), t => t.name == "remove_block_tab_status" && t.gameObject.activeSelf);
-                m_game.Close("ChatPop");
+                // the block button closes the pop and asks first; the prompt's ok blocks Bertram. The window pool is full
+                // (seven, as after a while of play), so the prompt's load removes the windows closed by then
+                foreach (string other in new[] { "More", "Setting", "Lord", "Buff", "Mail" })
+                {
+                    if (WindowManager.s_window_pool.GetObjectSize() >= WindowManager.MAX_WINDOW_NUM)
+                    {
+                        break;
+                    }
+                    if (!WindowManager.s_window_pool.ContainsKey(other + WindowManager.WINDOW_END))
+                    {
+                        m_game.Open(other);
+                        m_game.Close(other);
+                    }
+                }
+                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_add_block_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                var blocked = m_game.Requests("blackuser_add", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
+                Assert.Equal("1002", Assert.Single(blocked)["key0"]);
+                Assert.Equal("Bertram", blocked[0]["key1"]);
             }
             finally
             {
+                m_game.Close("PromptInfo");
+                m_game.Close("ChatPop");
                 m_game.Close("Chat");
+                m_game.Server.PutTable("svr_blacklist", blacklist);
+                m_game.Reload();
             }
         }
 
