@@ -413,6 +413,36 @@ namespace Game.Tests
             });
         }
 
+        // OpenItemMulti's "Open one" (batch buff 2) sends item_use for one chest and OpenItem shows what the answer gave.
+        [Fact]
+        public void OpenItemMultisOpenOneShowsTheChestsRewardsInOpenItem()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
+                buff[209] = 2;
+                m_game.Server.PutTable("svr_buff", buff);
+                m_game.Reload();
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
+                Assert.True(UICamera.Click(Shown(item, "use_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                int sent = CountRequests("item_use", CHEST_ID.ToString());
+                System.Collections.Hashtable open = new System.Collections.Hashtable();
+                open.Add("button", GameObject.Find("OpenItemMulti_uiwindow").transform.Find("open_single_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("OpenItemMulti", "action_open_single_btn"), open);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && !Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                Assert.Equal(sent + 1, CountRequests("item_use", CHEST_ID.ToString()));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                m_game.Close("OpenItem");
+                m_game.Close("Shop");
+            });
+        }
+
         // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province) of the
         // player's kingdom (doc_world 1), the first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
         // move_city_new to that province.

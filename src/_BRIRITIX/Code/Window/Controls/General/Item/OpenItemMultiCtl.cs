@@ -113,6 +113,7 @@ public class OpenItemMultiCtl : WindowBaseCtl
 				next_param.Add("call_back", (string)hash_param["call_back"]);
                 next_param.Add("status", 2);
                 MusicManager.Play(((Enum_Music)Enum.Parse(typeof(Enum_Music), "Open_Chest")).ToString(), true, 1.0f);
+                MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open"), next_param);
                 MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open_oneitem_page"), next_param);
                 break;
             case 1:
