@@ -307,6 +307,19 @@ namespace Game.Tests
             }
         }
 
+        // The city's people come out of its buildings a few seconds after they stand: the castle's, the house's and the
+        // resource buildings' workers (named after the function type, the resource workers all after the farm's).
+        [Fact]
+        public void PeopleComeOutOfTheCitysBuildings()
+        {
+            Transform people = GameObject.Find("FreeMap_scene").GetComponentsInChildren<Transform>(true).Single(t => t.name == "map_people_root");
+            string castle = "p_" + (int)BUILDING_FUNCTION_TYPE.CASTLE + "_1";
+            string house = "p_" + (int)BUILDING_FUNCTION_TYPE.HOUSE + "_1";
+            string worker = "p_" + (int)BUILDING_FUNCTION_TYPE.FARM + "_1";
+            System.Func<string, bool> came = name => Enumerable.Range(0, people.childCount).Any(i => people.GetChild(i).name.StartsWith(name));
+            Assert.True(PlayerLoop.RunUntil(() => came(castle) && came(house) && came(worker), 15f));
+        }
+
         // Main's attack and reinforce buttons open GuardTower on the served watchtower (position 39) on their page.
         [Fact]
         public void MainsAttackAndReinforceButtonsOpenTheWatchtower()
@@ -907,6 +920,33 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(fountains.gameObject));
                 PlayerLoop.RunFrames(20);
                 Assert.Equal("1", Text("Edit_uiwindow/free_edit_page/tab_root/small_tab_btn/quest_num_root/uncomplete_build_desc"));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
+            }
+        }
+
+        // Edit's pick up all, then the castle's row: the castle settles on a free spot and stands selected there
+        // (the settled block is tapped again at its new spot), its name shown for the move.
+        [Fact]
+        public void EditPickedUpCastleSettlesSelected()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_pick_up_all_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                Transform castle = GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[0]building_list_item");
+                Assert.True(UICamera.Click(castle.gameObject));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal("Castle  Lv.5", Text("Edit_uiwindow/free_edit_page/edit_info_root/building_name_desc"));
             }
             finally
             {

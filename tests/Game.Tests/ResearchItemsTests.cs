@@ -66,7 +66,8 @@ namespace Game.Tests
 
         // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' names and
         // levels (Agriculture 1/3, Masonry 0/2), and a tap on Agriculture its detail: its level and the time its next takes;
-        // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id).
+        // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id); the detail's
+        // back button shows the tree again with each tech once.
         [Fact]
         public void ResearchCategoryAndTechTapsLeadToTheTechsDetail()
         {
@@ -85,6 +86,10 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HelpInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Agriculture", Label("HelpInfo_uiwindow", "title"));
+                m_game.Close("HelpInfo");
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_detail_back_btn"), new System.Collections.Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Agriculture", "Masonry" }, Shown(window, "tech_name_desc"));
             }
             finally
             {
@@ -412,6 +417,36 @@ namespace Game.Tests
             });
         }
 
+        // OpenItemMulti's "Open one" (batch buff 2) sends item_use for one chest and OpenItem shows what the answer gave.
+        [Fact]
+        public void OpenItemMultisOpenOneShowsTheChestsRewardsInOpenItem()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
+                buff[209] = 2;
+                m_game.Server.PutTable("svr_buff", buff);
+                m_game.Reload();
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
+                Assert.True(UICamera.Click(Shown(item, "use_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                int sent = CountRequests("item_use", CHEST_ID.ToString());
+                System.Collections.Hashtable open = new System.Collections.Hashtable();
+                open.Add("button", GameObject.Find("OpenItemMulti_uiwindow").transform.Find("open_single_btn"));
+                MsgManager.Broadcast(MsgHelper.Action("OpenItemMulti", "action_open_single_btn"), open);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItem_uiwindow") && !Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                Assert.Equal(sent + 1, CountRequests("item_use", CHEST_ID.ToString()));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                m_game.Close("OpenItem");
+                m_game.Close("Shop");
+            });
+        }
+
         // The Shop's use of the dimension door (item 0) opens ItemDimensionDoor on the served provinces (doc_province) of the
         // player's kingdom (doc_world 1), the first chosen; choosing the second and confirming the move (PromptInfo) sends move_city_prepare_new and then
         // move_city_new to that province.
@@ -489,6 +524,7 @@ namespace Game.Tests
 
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
         // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
+        // Back on the list, the Duke title's row opens its detail with its boost alone.
         [Fact]
         public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
         {
@@ -506,6 +542,13 @@ namespace Game.Tests
             int sent = CountRequests("item_use", "3003");
             Assert.True(UICamera.Click(Shown(item, "item_use_btn")));
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("item_use", "3003") == sent + 1, 10f));
+            PlayerLoop.RunFrames(10);
+            MsgManager.Broadcast(MsgHelper.Action("Buff", "action_buff_detail_page_back_btn"), new System.Collections.Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(7001) + Util.AddParam(2) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
+            Assert.True(UICamera.Click(row.gameObject));
+            PlayerLoop.RunFrames(10);
+            Assert.Equal(new[] { "Troop Attack" }, Shown(GameObject.Find("Buff_uiwindow"), "boost_name_desc"));
+            Assert.Empty(Shown(GameObject.Find("Buff_uiwindow"), "info_desc"));
             m_game.Close("Buff");
             m_game.PutBack("svr_bag", bag);
         }
