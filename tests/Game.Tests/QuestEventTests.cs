@@ -911,7 +911,7 @@ namespace Game.Tests
         // A member's tap on the alliance theme event's row in Event opens AllianceThemeEvent on its event page (the served
         // event's title, description and scoring); a tap on the goals tab shows the alliance's points on the progress bar
         // and hides the event page, the contribution tab lists the members who scored, and a tap on a member asks the
-        // server for that player
+        // server for that player. ThemeEvent's alliance tab, for him, keeps its progress bar beside its status group
         [Fact]
         public void AllianceThemeEventShowsItsPagesAndAMembersTapAsksForThePlayer()
         {
@@ -937,9 +937,14 @@ namespace Game.Tests
                 Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "label_desc"));
                 var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(Child(window, "[1002]member_item"))));
                 Assert.Equal("1002", asked.Single()["key0"]);
+                Assert.True(UICamera.Click(Child(GameObject.Find("Event_uiwindow"), "[999]event_list_item").transform.Find("theme_event_status").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEvent_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_alliance_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("ThemeEvent_uiwindow/theme_tab_root/alliance_root/point_progress_bar") != null, 10f));
             }
             finally
             {
+                m_game.Close("ThemeEvent");
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceThemeEvent");
                 m_game.Close("Event");

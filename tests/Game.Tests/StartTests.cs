@@ -33,13 +33,17 @@ namespace Game.Tests
         }
 
         // Main's status groups switch under parents of their own: the VIP label stays through the user info's updates
-        // (its VIP status switched beside it), and the task button (its task status switched beside it) opens Task
+        // (its VIP status switched beside it), the buff icon's tween root through the icons' (the buff status beside it),
+        // and the task button (its task status switched beside it) opens Task
         [Fact]
         public void MainKeepsTheVipLabelAndTheTaskButtonThroughTheirStatusSwitches()
         {
             MsgManager.Broadcast(MsgHelper.Action("Main", "action_update_user_info"), null);
             PlayerLoop.RunFrames(2);
             Assert.Equal("VIP 10", Label("Main_uiwindow", "vip_lv_desc"));
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_update_icon_status"), null);
+            PlayerLoop.RunFrames(2);
+            Assert.NotNull(GameObject.Find("Main_uiwindow/buff_info_root/buff_tween_root"));
             Transform task = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "task_btn");
             try
             {

@@ -112,8 +112,9 @@ namespace Game.Tests
         }
 
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
-        // march); the march of the chosen troops goes to the server with the march time the distance and the slowest
-        // troop give, and the server's answer shows it on the map as an arrow to the target
+        // march; the dragon's icon shows in the march queue beside its select status group); the march of the chosen
+        // troops goes to the server with the march time the distance and the slowest troop give, and the server's answer
+        // shows it on the map as an arrow to the target
         [Fact]
         public void AMarchFromMarchSelectReachesTheServerAndShowsOnTheMap()
         {
@@ -128,6 +129,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 List<string> troops = Program.Labels("MarchSelect_uiwindow").Where(l => l.name == "item_name").Select(l => l.text).ToList();
                 Assert.Equal(new[] { "Swordsman", "Archer", "Rider" }, troops);
+                Assert.Contains(GameObject.Find("MarchSelect_uiwindow").GetComponentsInChildren<Transform>(), t => t.name == "dragon_bg_icon");
 
                 // with no troops chosen, the march can't go and says so
                 MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable());
@@ -746,9 +748,9 @@ namespace Game.Tests
         }
 
         // the Main screen's rally button with the player's rally served (svr_al_action_list): RallyWar lists it; its detail
-        // (rally_war_info: svr_rally_war_info) shows the target and the locked slots; a slot's lock button opens RallyLock with
-        // the slot items' gem prices (items 303, 304); the leader holds a private slot already, so buying one says so; a public
-        // slot is bought from the server (rally_buy_slot), and the detail asks for the rally again
+        // (rally_war_info: svr_rally_war_info) shows its title, the target and the locked slots; a slot's lock button opens
+        // RallyLock with the slot items' gem prices (items 303, 304); the leader holds a private slot already, so buying one
+        // says so; a public slot is bought from the server (rally_buy_slot), and the detail asks for the rally again
         [Fact]
         public void RallyLockOffersTheSlotsOfTheRallysDetail()
         {
@@ -784,6 +786,7 @@ namespace Game.Tests
                 labels = Program.Labels("RallyWar_uiwindow");
                 Assert.Equal("Attacking Bertram's Hold", labels.First(l => l.name == "city_name_desc").text);
                 Assert.Equal("K:1 X:127 Y:251", labels.First(l => l.name == "city_crood_desc").text);
+                Assert.Contains(labels, l => l.name == "window_title_desc" && l.text == "Rally Wars");
                 Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
                 Assert.True(slot.Find("lock_status").gameObject.activeSelf);
 
