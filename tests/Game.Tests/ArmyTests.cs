@@ -277,7 +277,7 @@ namespace Game.Tests
                 Assert.Equal("Rolling Logs", Shown(GameObject.Find("CitywallHeal_uiwindow"), "title_lb"));
 
                 Assert.Equal("4", m_game.Requests("dead_fort_heal", () => MsgManager.Broadcast(MsgHelper.Action("CitywallHeal", "action_heal_btn"), Param("num_lb", "1"))).Single()["key2"]);
-                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "training_item_tab/num_desc") == "Troops: 1", 5f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "training_item_tab/num_desc") == "x1", 5f));
                 m_game.Close("Citywall");
                 PlayerLoop.Run(6f);
                 Assert.False(Program.IsOpen("Citywall_uiwindow"));
