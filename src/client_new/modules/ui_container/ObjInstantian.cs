@@ -29,7 +29,6 @@ public class ObjInstantian
 
 	List<Item> m_item_type_list = null;
 	List<GameObject> m_type_sample_list = new List<GameObject>();
-	float m_gop_offset = 0;
 
 	List<Transform> m_item_list = new List<Transform>();    // 正在用的列表项
 
@@ -101,7 +100,6 @@ public class ObjInstantian
 		m_item_type_list = item_list;
 		m_type_sample_list.Clear();
 		m_item_list.Clear();
-		m_gop_offset = 0;
 		for (int i = 0; i < item_list.Count; i++)
 		{
 			Transform sample = parent.Find(item_list[i].m_name);
@@ -159,7 +157,6 @@ public class ObjInstantian
 			return;
 		}
 		ReturnAllItem();
-		m_gop_offset = 0;
 		Item type = m_item_type_list[obj_index];
 		int line_num = Mathf.Max(1, type.m_line_num);
 		GameObject sample = m_type_sample_list[obj_index];
@@ -179,12 +176,11 @@ public class ObjInstantian
 			{
 				int row = i / line_num;
 				int col = i % line_num;
-				item.localPosition = new Vector3(col * width, -m_gop_offset - row * type.m_height, 0);
+				item.localPosition = new Vector3(col * width, -row * type.m_height, 0);
 			}
 			m_item_list.Add(item);
 			need_list.Add(item);
 		}
-		m_gop_offset += ((need_num + line_num - 1) / line_num) * type.m_height;
 	}
 
 	/*
@@ -257,7 +253,6 @@ public class ObjInstantian
 	public void Clear()
 	{
 		m_item_list.Clear();
-		m_gop_offset = 0;
 		if (m_parent == null)
 		{
 			return;
