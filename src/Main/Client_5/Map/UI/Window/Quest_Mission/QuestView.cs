@@ -176,6 +176,7 @@ public class QuestView : WindowBaseView
             m_tween.Play(true);
         }
 
+        m_ui_container["quest_list_page"].active = true;
         m_ui_container["quest_detail_page"].active = false;
 
         int status = (int)map["status"];
