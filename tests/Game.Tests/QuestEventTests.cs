@@ -588,6 +588,7 @@ namespace Game.Tests
                 Assert.Equal("103", sent[0]["key0"]);
                 // claimed, it is no more among those to claim
                 Assert.True(PlayerLoop.RunUntil(() => QuestModel.GetQuestList().m_finish_list.Select(q => q.m_name).SequenceEqual(new[] { "Build a Farm" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").SequenceEqual(new[] { "Build a Farm" }), 10f));
                 // a detail's back button brings the list back
                 Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "[101]top_quest_to_claim_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "quest_detail_page").activeInHierarchy, 10f));
