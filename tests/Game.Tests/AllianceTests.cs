@@ -98,7 +98,8 @@ namespace Game.Tests
         }
 
         // AllianceRecommend picks the first recommended alliance; its join button asks the server to join it, and with
-        // the player in it the main Alliance window opens; AllianceLeave's confirm leaves it again.
+        // the player in it the main Alliance window opens; AllianceLeave's confirm leaves it again, and the server takes him out
+        // of its members.
         [Fact]
         public void JoiningTheFirstRecommendedAllianceThenLeavingIt()
         {
@@ -133,9 +134,17 @@ namespace Game.Tests
                     Assert.Contains(requests, r => r.StartsWith("request al_join "));
                     Assert.Contains(requests, r => r.StartsWith("request al_leave "));
                 }
+                // the server has taken him out of its members too: the alliance's member list no more shows him
+                Hashtable alliance = new Hashtable();
+                alliance.Add("aid", 3001);
+                m_game.Open("AllianceDetails", alliance);
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDetails", "action_show_members_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceMember_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).SequenceEqual(new[] { "Brenna", "Corliss", "Oswin" }), 10f));
             }
             finally
             {
+                m_game.Close("AllianceMember");
+                m_game.Close("AllianceDetails");
                 m_game.Server.Log = log;
                 if (UserData.GetAllianceId() != 0)
                 {
@@ -693,9 +702,14 @@ namespace Game.Tests
             }
             Hashtable alliance = new Hashtable();
             alliance.Add("aid", 3001);
-            m_game.Open("AllianceDetails", alliance);
+            GameObject details = m_game.Open("AllianceDetails", alliance);
             Assert.Equal("(IRW)Iron Wolves", Label("AllianceDetails_uiwindow", "alliance_name"));
             Assert.Equal("Leader: (IRW)Brenna", Label("AllianceDetails_uiwindow", "alliance_leader_name"));
+            // its stars (al_star 2): two full, the third empty
+            Transform level = Child(details, "alliance_level_root").transform;
+            Assert.True(level.gameObject.activeSelf);
+            Assert.False(level.Find("[1]star_root/no_star").gameObject.activeSelf);
+            Assert.False(level.Find("[2]star_root/star").gameObject.activeSelf);
             m_game.Close("AllianceDetails");
         }
 
