@@ -553,6 +553,36 @@ namespace Game.Tests
             }
         }
 
+        // A ranking's detail searched (Rank's search button: action_get_detail) shows the players the server answers with.
+        [Fact]
+        public void RankDetailSearchedShowsThePlayersFound()
+        {
+            System.Text.Json.Nodes.JsonNode rank = m_game.Server.GetTable("svr_player_rank");
+            try
+            {
+                m_game.Open("Rank", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Rank_uiwindow", "[1]rank_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Rank_uiwindow", "[1]rank_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
+
+                System.Text.Json.Nodes.JsonNode found = rank.DeepClone();
+                while (found["rank_list"].AsArray().Count > 1)
+                {
+                    found["rank_list"].AsArray().RemoveAt(1);
+                }
+                m_game.Server.PutTable("svr_player_rank", found);
+                Part("Rank_uiwindow", "rank_detail_page/search_input_bar").GetComponent<UIInput>().value = "Godfrey";
+                Assert.True(UICamera.Click(Part("Rank_uiwindow", "rank_detail_page/search_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 1, 10f));
+                Assert.Equal(new[] { "(CRW)Godfrey" }, Shown("Rank_uiwindow", "kingdom_detail_list_player_name"));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_player_rank", rank);
+                m_game.Close("Rank");
+            }
+        }
+
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile.
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()

@@ -385,6 +385,8 @@ public class RankCtl : WindowBaseCtl
 		AddParam(map, "total_page", m_total_page);
 		AddParam(map, "rank_detail", rank_detail);
 		AddParam(map, "search_match", m_search_match);
+		AddParam(map, "newhand_alliance", AllianceModel.GetSelfAlliance().m_for_newhand);
+		AddParam(map, "requesting", false);
 		RenderView(map);
 	}
 
