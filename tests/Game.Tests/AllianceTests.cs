@@ -719,6 +719,28 @@ namespace Game.Tests
             }
         }
 
+        // A search that finds no hostile alliance empties AllianceListInfo's list; the search cleared lists them again.
+        [Fact]
+        public void AllianceListInfoListsAgainAfterASearchFoundNone()
+        {
+            GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
+                window.transform.Find("member_input_item").GetComponent<UIInput>().value = "zzz";
+                Assert.True(UICamera.Click(window.transform.Find("search_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 0, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_input_clear_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceListInfo");
+            }
+        }
+
         static string[] Names()
         {
             return Program.Labels("AllianceListInfo_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).ToArray();

@@ -134,6 +134,7 @@ public class AllianceListInfoView : WindowBaseView
             if (m_alliance_info_list.Count > 0)
             {
                 m_ui_container["no_list_lb"].active = false;
+                m_ui_container["member_tab"].active = true;
 					m_alliance_instantobj_list.SetLayerMaxIdx(m_alliance_info_list.Count, re_pos, false);
             }
             else
@@ -166,6 +167,7 @@ public class AllianceListInfoView : WindowBaseView
             if (m_alliance_info_list.Count > 0)
             {
                 m_ui_container["no_list_lb"].active = false;
+                m_ui_container["member_tab"].active = true;
 					m_alliance_instantobj_list.SetLayerMaxIdx(m_alliance_info_list.Count, re_pos, false);
             }
             else
@@ -198,6 +200,7 @@ public class AllianceListInfoView : WindowBaseView
             if (m_alliance_info_list.Count > 0)
             {
                 m_ui_container["no_list_lb"].active = false;
+                m_ui_container["member_tab"].active = true;
 					m_alliance_instantobj_list.SetLayerMaxIdx(m_alliance_info_list.Count, re_pos, false);
             }
             else
