@@ -608,14 +608,16 @@ namespace Game.Tests
             PlayerLoop.RunFrames(20);
         }
 
-        // the served farmland beside the city (125,253, server type 2), jumped to: its tile shows the resource page with the
-        // food it holds; its occupy button opens MarchSelect, whose gather goes to the server (march_occupy)
+        // the served farmland beside the city (125,253, server type 2), its cell tapped: its tile shows the resource page
+        // with the food it holds; its occupy button opens MarchSelect, whose gather goes to the server (march_occupy)
         [Fact]
         public void AGatherFromTheFarmlandsTileReachesTheServer()
         {
             try
             {
-                JumpTo(125, 253);
+                OpenWorldMap();
+                Tap("125,253");
+                Assert.True(Program.IsOpen("WorldmapTile_uiwindow"));
                 Assert.Equal("Lv.3 Farmland", Text("WorldmapTile_uiwindow/resource_station_page/resource_name_desc"));
                 Assert.Equal("20,000", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "supply_num_desc" && l.gameObject.activeInHierarchy).text);
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_occupy_btn"), new Hashtable());
@@ -630,7 +632,6 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MarchSelect");
-                JumpTo(125, 251);
                 BackToTheCity();
             }
         }

@@ -5,19 +5,20 @@ using System.Collections.Generic;
 
 public class MapModel
 {
-    // server types of a world map tile (MapTileBase.m_server_type), as SVR_WILD_TYPE where they meet
+    // server types of a world map tile (MapTileBase.m_server_type), SVR_WILD_TYPE's: WorldmapTile shows 0, 1, 2, 8, 10, 11,
+    // WorldmapTileCtl.CheckTileType hands 3 and 9 to MapMonster, 4 and 6 to MapNest
     public enum ServerMapTileType
     {
         TILE = 0,
         CITY_TILE = 1,
+        SUPER_TILE = 2,
         MONSTER = 3,
         BEAST_TILE = 4,
-        WAR = 6,
+        VOLCANO_BEAST_TILE = 6,
         KING_TILE = 8,
         WORLD_BOSS_MONSTER = 9,
-        SUPER_TILE = 12,
-        MAILCITY_TILE = 13,
-        VOLCANO_BEAST_TILE = 14,
+        WAR = 10,
+        MAILCITY_TILE = 11,
     }
 
     // 已请求/制造/经过的地区[请求服务器+本地制造]
