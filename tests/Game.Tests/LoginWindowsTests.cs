@@ -696,6 +696,53 @@ namespace Game.Tests
             }
         }
 
+        // No sign-in succeeds: the account service refuses a login (AccountInput's login page, confirmed on AccountPop's
+        // warning) as an unknown account, so Error shows why and the game keeps its player, no account kept and no
+        // reload; a bind to that account (the binding page, confirmed on the chose page) is refused the same way.
+        [Fact]
+        public void TheAccountServiceRefusesALoginAndABind()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Account_uiwindow") && Label("Account_uiwindow", "account_desc") != null, 15f));
+                foreach (string page in new[] { "login", "binding" })
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Account", page == "login" ? "action_login_btn" : "action_bind_btn"), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    Transform form = GameObject.Find("AccountInput_uiwindow").transform.Find(page + "_page");
+                    Type(form.Find(page + "_mail_input_root/mail_input"), "aldric@example.com");
+                    Type(form.Find(page + "_password_input_root/password_input"), "keep1234");
+                    Assert.True(UICamera.Click(form.Find(page + "_tab_group/can_" + page + "_tab_status/" + page + "_btn").gameObject));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    string confirm = page == "login" ? "warning_page/left_btn" : "chose_page/btn_tab_group/unload_status/right_btn";
+                    List<Dictionary<string, string>> sent = m_game.Requests(page == "login" ? "login" : "binding_product",
+                        () => UICamera.Click(GameObject.Find("AccountPop_uiwindow").transform.Find(confirm).gameObject));
+                    Assert.Contains(sent, r => r["key0"] == "aldric@example.com");
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal(page == "login" ? "No account matches this email and password." : "The account could not be bound.",
+                        Label("Error_uiwindow", "normal_desc"));
+                    Assert.False(AccountUtil.HaveAccount());
+                    Assert.True(Program.IsOpen("Account_uiwindow"));
+                    m_game.Close("Error");
+                    m_game.Close("AccountPop");
+                    m_game.Close("AccountInput");
+                }
+            }
+            finally
+            {
+                AccountUtil.ClearAccount();
+                m_game.Close("Error");
+                m_game.Close("AccountPop");
+                m_game.Close("AccountInput");
+                m_game.Close("Account");
+                m_game.WaitForMain();
+            }
+        }
+
         // The world button switches the scene under the Cloud (MdUtil): the cloud covers the switch, the city scene is
         // closed, and the cloud goes once the world map and Main have opened; back to the city the same way.
         [Fact]
