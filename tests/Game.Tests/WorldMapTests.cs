@@ -636,7 +636,8 @@ namespace Game.Tests
         }
 
         // the throne's place jumped to (250,600): WorldmapTile shows the served throne (server type 8) on its manor page
-        // with its name and king; its buttons open ManorRank (its holders), ManorMain and ManorOccupy
+        // with its name and king, protected (its peace time: the holder's time, counting); its buttons open ManorRank (its
+        // holders), ManorMain and ManorOccupy
         [Fact]
         public void TheThronesTileShowsItsKingAndOpensTheThronesWindows()
         {
@@ -645,6 +646,10 @@ namespace Game.Tests
                 JumpTo(250, 600);
                 Assert.Equal("Throne of Aldmere", Text("WorldmapTile_uiwindow/manor_page/manor_name_desc"));
                 Assert.Equal("King: (CRW)Godfrey", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "king_desc" && l.gameObject.activeInHierarchy).text);
+                UILabel time = Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy);
+                Assert.Equal("peacetime_root", time.transform.parent.name);
+                Assert.StartsWith("Protected for ", time.text);
+                Assert.NotEqual("Protected for 00:00:00", time.text);
                 Assert.True(UICamera.Click(GameObject.Find("WorldmapTile_uiwindow/manor_page/detail_info/manor_info_status_root/control_time_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorRank_uiwindow").Any(l => l.name == "rank_name_desc" && l.text == "(CRW)Crown Guard"), 10f));
                 m_game.Close("ManorRank");
