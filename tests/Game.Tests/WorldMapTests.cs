@@ -649,8 +649,8 @@ namespace Game.Tests
                 Assert.Equal("King: (CRW)Godfrey", Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "king_desc" && l.gameObject.activeInHierarchy).text);
                 UILabel time = Program.Labels("WorldmapTile_uiwindow").Single(l => l.name == "time_desc" && l.gameObject.activeInHierarchy);
                 Assert.Equal("peacetime_root", time.transform.parent.name);
-                Assert.StartsWith("Protected for ", time.text);
-                Assert.NotEqual("Protected for 00:00:00", time.text);
+                Assert.StartsWith("Held for ", time.text);
+                Assert.NotEqual("Held for 00:00:00", time.text);
                 Assert.True(UICamera.Click(GameObject.Find("WorldmapTile_uiwindow/manor_page/detail_info/manor_info_status_root/control_time_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorRank_uiwindow").Any(l => l.name == "rank_name_desc" && l.text == "(CRW)Crown Guard"), 10f));
                 m_game.Close("ManorRank");
