@@ -468,6 +468,20 @@ namespace GameServerStandIn
             }
         }
 
+        // append the filled element to the array the path names in the node (made when missing)
+        private void Append(JsonNode target, string path, JsonNode add, Dictionary<string, string> values)
+        {
+            int slash = path.LastIndexOf('/');
+            JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), true)) as JsonObject;
+            string key = slash < 0 ? path : path.Substring(slash + 1);
+            if (path.Length > 0 && parent != null && !(parent[key] is JsonArray))
+            {
+                parent[key] = new JsonArray();
+            }
+            JsonArray list = path.Length == 0 ? target as JsonArray : parent?[key] as JsonArray;
+            list?.Add(FillValue(add, values));
+        }
+
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
             JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
@@ -487,16 +501,7 @@ namespace GameServerStandIn
             }
             if (rule["add"] != null && rule["from"] == null)
             {
-                // append the filled element to the array the path names (made when missing)
-                int slash = path.LastIndexOf('/');
-                JsonObject parent = (slash < 0 ? target : Walk(target, path.Substring(0, slash), true)) as JsonObject;
-                string key = slash < 0 ? path : path.Substring(slash + 1);
-                if (path.Length > 0 && parent != null && !(parent[key] is JsonArray))
-                {
-                    parent[key] = new JsonArray();
-                }
-                JsonArray list = path.Length == 0 ? target as JsonArray : parent?[key] as JsonArray;
-                list?.Add(FillValue(rule["add"], values));
+                Append(target, path, rule["add"], values);
                 return;
             }
             target = Walk(target, rule["from"] != null ? Fill((string)rule["pick"] ?? string.Empty, values) : path, true);
@@ -551,7 +556,7 @@ namespace GameServerStandIn
                 Flatten(picked[0], "from:", values);
                 if (rule["add"] != null)
                 {
-                    ApplyRule(table_name, new JsonObject { ["path"] = rule["path"]?.DeepClone(), ["add"] = rule["add"].DeepClone() }, values);
+                    Append(m_tables[table_name], Fill((string)rule["path"] ?? string.Empty, values), rule["add"], values);
                     return;
                 }
                 picked = new List<JsonNode> { Walk(m_tables[table_name], path, true) };
