@@ -1,5 +1,5 @@
 // Status of an equipment of the server (SvrEquipment.m_status).
 public class EquipmentStatus
 {
-	public const int eqs_wear = 1;
+	public const int eqs_wear = 2;
 }

@@ -23,7 +23,7 @@ public class Define
     // status of an equipment of the server
     public class EItemStatus
     {
-        public const int USING = 1;
+        public const int USING = 2;
     }
 
     // EquipmentModel's comparison of two buffs
