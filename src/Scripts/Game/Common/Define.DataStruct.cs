@@ -302,8 +302,8 @@ public enum BUFF_TYPE
     kHeroWeak = 220,
 
     // the buff display categories of the player's profile, first and last
-    ATTACK = 301,
-    HEAL_MAX = 306,
+    ATTACK = 0,
+    HEAL_MAX = 8,
 
     END = 500,
 
