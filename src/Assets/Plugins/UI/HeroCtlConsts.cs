@@ -30,5 +30,5 @@ public static class IDSeg
 // Quest guide types of the QuestGuide window ("quest_guide_type")
 public enum QuestGuideType
 {
-    FORGE_ADD_EQUIP = 154,
+    FORGE_ADD_EQUIP = 147,
 }
