@@ -24,7 +24,7 @@ public class DataTable
 
     public enum ACTION_CATEGORY
     {
-        TRAIN = global::ACTION_CATEGORY.TRAIN,
+        TRAIN = MainModel.ENUM_ACTION_RELATION.COUNT,
     }
 
     // 需求检查结果（DataUtil.GetRequireCheckResult）

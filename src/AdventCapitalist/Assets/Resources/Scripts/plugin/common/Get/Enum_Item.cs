@@ -3,8 +3,8 @@ public enum Enum_Item
 {
 	Crystal = 1,
 	Item_Directly_Gain = 2,
-	Normal_Chest = 3,
-	Advanced_Chest = 4,
-	Pet_Chest = 5,
+	Normal_Chest = ITEM_FUNCTION.ADD_EQUIP_CRYSTAL,
+	Advanced_Chest = ITEM_FUNCTION.ADD_EQUIP_MATERIAL,
+	Pet_Chest = ITEM_FUNCTION.MONSTER_CHEST,
 	Treasure = 6,
 }
