@@ -292,7 +292,8 @@ namespace Game.Tests
         }
 
         // Traps built at once: 200 (fewer than the 490 free places and what wood and stone pay for); time: 10 s a
-        // trap over the wall build speed (+10%). A second build while the first runs pops the busy wall (building 36).
+        // trap over the wall build speed (+10%). A second build while the first runs pops the busy wall (building 36) with
+        // the gems that speed the first up.
         [Fact]
         public void CitywallTrainBuildsTheMostTheQueueAllowsAtTheWallsSpeed()
         {
@@ -315,6 +316,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopTrainingPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("The City Wall is busy building traps.", Text(GameObject.Find("TroopTrainingPop_uiwindow"), "recommend_desc"));
+                Assert.NotEqual("0", Text(GameObject.Find("TroopTrainingPop_uiwindow"), "need_lb"));    // the gems of the build's time left
             }
             finally
             {

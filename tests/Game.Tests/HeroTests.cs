@@ -108,7 +108,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HeroSelectEquipOffersThePackedHelmForTheEmptyHeadAndWearsIt()
+        public void HeroSelectEquipOffersThePackedHelmForTheEmptyHeadAndWearsItAndTakesItOff()
         {
             System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
             Assert.NotNull(m_game.Open("Hero"));
@@ -131,6 +131,10 @@ namespace Game.Tests
                 Transform row = select.GetComponentsInChildren<Transform>().Single(t => t.name == "[40001]equip_item");
                 Assert.True(row.GetComponentsInChildren<Transform>(true).First(t => t.name == "wear_status").gameObject.activeInHierarchy);
                 Assert.True(select.GetComponentsInChildren<Transform>(true).First(t => t.name == "equip_put_off_tab_status").gameObject.activeInHierarchy);
+                // taking it off: the server keeps it off
+                var off = m_game.Requests("put_off_equip", () => MsgManager.Broadcast(MsgHelper.Action("HeroSelectEquip", "action_unload_btn"), new Hashtable()));
+                Assert.Equal("40001", Assert.Single(off)["key0"]);
+                Assert.Equal(0, (int)m_game.Server.GetTable("svr_equip")["40001"]["status"]);
             }
             finally
             {
@@ -370,6 +374,56 @@ namespace Game.Tests
                 m_game.Close("HeroSelectEquip");
                 m_game.Close("Hero");
                 m_game.PutBack("svr_equip", equips);
+            }
+        }
+
+        // Hero's empty body slot, with no plate in the pack: the prompt's Forge Equipment opens the equipment-making guide
+        // (147), whose tap area stands over the forge and opens it
+        [Fact]
+        public void HerosForgeEquipmentOnAnEmptySlotGuidesToTheForge()
+        {
+            GameObject hero = m_game.Open("Hero");
+            try
+            {
+                Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "[2]equipment_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide", "new_hand_desc") == "Tap the Forge to forge equipment.", 10f));
+                GameObject fake = GameObject.Find("QuestGuide_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "fake_click_button").gameObject;
+                Assert.True(PlayerLoop.RunUntil(() => fake.activeInHierarchy && fake.GetComponent<BoxCollider>().size != Vector3.zero, 10f));
+                Assert.True(UICamera.Click(fake));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Assert.Contains("Forge", Labels("BuildingBlockPop", "function_status"));
+            }
+            finally
+            {
+                m_game.Close("BuildingBlockPop");
+                m_game.Close("QuestGuide");
+                m_game.Close("PromptInfo");
+                m_game.Close("Hero");
+            }
+        }
+
+        // Hero's settings button opens PlayerInfo on the lord; its bonus tab lists the bonuses the profile shows
+        // (game_buff_func_info a9), under their category's title (a10)
+        [Fact]
+        public void PlayerInfosBonusTabListsTheLordsBonuses()
+        {
+            Assert.NotNull(m_game.Open("Hero"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Hero", "action_setting_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PlayerInfo_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("PlayerInfo", "action_buff_detail_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Contains("Food Protected", Labels("PlayerInfo", "name_desc"));
+                Assert.Contains("6,000", Labels("PlayerInfo", "data_desc"));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("Hero");
             }
         }
 

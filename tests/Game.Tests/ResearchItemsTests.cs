@@ -99,7 +99,8 @@ namespace Game.Tests
         }
 
         // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
-        // (its view checks the action every second and closes once it is over) and shows the time left.
+        // (its view checks the action every second and closes once it is over) and shows the time left; it offers the
+        // general speed-ups (function 10001) and the research's own (10048).
         [Fact]
         public void SpeedUpOpensFromResearchAndStaysOpenWhileTheActionRuns()
         {
@@ -112,6 +113,9 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => false, 3f);
                 Assert.True(Program.IsOpen("SpeedUp_uiwindow"));
                 Assert.Contains(Program.Labels("SpeedUp_uiwindow"), l => l.name == "progress_bar" && l.text != null && System.Text.RegularExpressions.Regex.IsMatch(l.text, "^00:(3[0-9]|4[0-9]):[0-9][0-9]$"));
+                string[] titles = Program.Labels("SpeedUp_uiwindow").Where(l => l.name == "title").Select(l => l.text).ToArray();
+                Assert.Contains("Speed Up 5 Min", titles);
+                Assert.Contains("Research Speed Up 30 Min", titles);
                 m_game.Close("SpeedUp");
                 m_game.Close("Research");
             }
@@ -312,13 +316,18 @@ namespace Game.Tests
         }
 
         // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
-        // with the player's three; its use button opens OpenItem, which sends item_use for the chest and lists the
-        // rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each, and the two chests left.
+        // with the player's three; without batch opening its use button opens OpenItem, which sends item_use for the chest
+        // and lists the rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each, and the two
+        // chests left.
         [Fact]
         public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
         {
             KeepingTheBagAndRewards(() =>
             {
+                JsonArray buff = m_game.Server.GetTable("svr_buff").AsArray();
+                buff[209] = 0;    // no batch opening: OpenItem opens one chest
+                m_game.Server.PutTable("svr_buff", buff);
+                m_game.Reload();
                 System.Collections.Hashtable param = new System.Collections.Hashtable();
                 param.Add("chest_type_status", 1);
                 param.Add("chest_type_list", new System.Collections.Generic.List<int> { 7, 5 });
@@ -338,6 +347,26 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Food * 5000", "Wood * 3000" }, shown);
                 Assert.Equal("Chests left: 2", Label("OpenItem_uiwindow", "chest_left_desc"));
                 m_game.Close("OpenItem");
+                m_game.Close("Get");
+            });
+        }
+
+        // With the served batch opening of advanced chests (209: two at once), Get's use of the Supply Chest (function
+        // 10031) opens OpenItemMulti, as the Shop's does
+        [Fact]
+        public void GetsUseOfTheSupplyChestOpensOpenItemMulti()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("chest_type_status", 1);
+                param.Add("chest_type_list", new System.Collections.Generic.List<int> { 7, 5 });
+                Assert.NotNull(m_game.Open("Get", param));
+                Assert.True(UICamera.Click(Shown(ListItem("Get_uiwindow", Util.AddParam(CHEST_ID) + "matter_list_item"), "usel_chest_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("OpenItemMulti_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Contains(Program.Labels("OpenItemMulti_uiwindow"), l => l.transform.parent.name == "open_muti_btn" && l.text == "Open 2");
+                m_game.Close("OpenItemMulti");
                 m_game.Close("Get");
             });
         }
