@@ -5,8 +5,8 @@ public class DragonStatus
     public const int DS_Normal = (int)DRAGON_STATUS.NORMAL;
     public const int IDLE = (int)DRAGON_STATUS.NORMAL;
     public const int MARCHING = (int)DRAGON_STATUS.MARCHING;
-    // an equipment worn by a marching dragon
-    public const int DISPATCH = (int)DRAGON_STATUS.MARCHING;
+    // an equipment's status when the dragon wears it (it goes with the dragon's marches)
+    public const int DISPATCH = Define.EItemStatus.USING;
     public const int INJURED = (int)DRAGON_STATUS.DEAD;
     public const int CAPTURED = (int)DRAGON_STATUS.BEING_ESCORT;
     public const int DRAGON_CAPTURE = (int)DRAGON_STATUS.BEING_ESCORT;
