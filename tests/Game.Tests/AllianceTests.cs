@@ -351,7 +351,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
                 Transform unopened = Child(window, "[9101][0]alliance_gift_item").transform;
                 Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/gift_title_lb").GetComponent<UILabel>().text);
-                Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("time_left").GetComponent<UILabel>().text);   // till 1900000000
+                Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("alliance_gift_list_open_status/gift_open_status/time_left").GetComponent<UILabel>().text);   // till 1900000000
                 Transform opened = Child(window, "[9102][1]alliance_gift_item").transform;
                 Assert.True(opened.gameObject.activeInHierarchy);
                 Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_title_lb").GetComponent<UILabel>().text);
