@@ -364,6 +364,29 @@ namespace Game.Tests
             }
         }
 
+        // A gift row's open and clear buttons (five and three levels under the row, as AllianceCtl reads its name) send
+        // their gift.
+        [Fact]
+        public void AGiftRowsOpenAndClearButtonsSendTheirGift()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable());
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
+                Assert.Equal("9101", Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))))["key0"]);
+                GameObject clear = Child(Child(window, "[9102][1]alliance_gift_item"), "alliance_gift_clear_btn");
+                Assert.Equal("9102", Assert.Single(m_game.Requests("al_gift_clear", () => Assert.True(UICamera.Click(clear))))["key0"]);
+            }
+            finally
+            {
+                LeaveTheAlliance();
+            }
+        }
+
         // The consulate's reinforce button opens the member list of the player's alliance: it asks the server for the
         // members and shows them under their positions, highest position first, then by power.
         [Fact]

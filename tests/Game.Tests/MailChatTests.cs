@@ -142,6 +142,26 @@ namespace Game.Tests
             }
         }
 
+        // A chat line shows its sender and time beside its message: the line's name, message and title statuses stand
+        // each under a parent of its own, so the message's SetTab leaves them shown.
+        [Fact]
+        public void AChatLineShowsItsSenderAndTime()
+        {
+            m_game.Open("Chat", new Hashtable { { "status", 0 } });
+            try
+            {
+                Transform line = GameObject.Find("Chat_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.StartsWith("[1002]") && t.name.EndsWith("world_chat_message_item"));
+                UILabel[] shown = line.GetComponentsInChildren<UILabel>();
+                Assert.Equal("Bertram", shown.Single(l => l.name == "name_desc").text);
+                Assert.EndsWith("d ago", shown.Single(l => l.name == "time_desc").text);
+                Assert.Contains("Well met, lords of the kingdom!", shown.Single(l => l.name == "msg_desc").text);
+            }
+            finally
+            {
+                m_game.Close("Chat");
+            }
+        }
+
         // While Chat is open, DataRefreshCtl's timer asks the chat server for new messages CHAT_MIN_INTERVAL seconds after
         // each answer (timed refreshes hold back only under maintenance or a forced update)
         [Fact]
@@ -540,6 +560,35 @@ namespace Game.Tests
                 m_game.Close("Chat");
                 m_game.Server.PutTable("svr_blacklist", blacklist);
                 m_game.Reload();
+            }
+        }
+
+        // A tap on the report's position (its label holds the Form that sends it) opens the world map there.
+        [Fact]
+        public void AReportsPositionTappedOpensTheWorldMap()
+        {
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                UILabel pos = Program.Labels("Report_uiwindow").First(l => l.name == "common_pos" && l.gameObject.activeInHierarchy);
+                Assert.Equal("K:1 X:125 Y:260", pos.text);
+                Assert.True(UICamera.Click(pos.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+                Assert.False(Program.IsOpen("Error_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("Report");
+                m_game.Close("Mail");
+                MdUtil.SwitchToMainScene();
+                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+                PlayerLoop.RunFrames(60);
             }
         }
 
