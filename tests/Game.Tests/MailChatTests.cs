@@ -434,7 +434,7 @@ namespace Game.Tests
                 Assert.Equal("Bertram", Label("Report_uiwindow", "defender_name"));
                 // the target (wild type 0, at 125,260) is named by the ground the map has there (doc_tile)
                 Assert.Equal("Grassland", Label("Report_uiwindow", "describe_desc4"));
-                Assert.Equal("K:1 X:125 Y:260", Label("Report_uiwindow", "common_pos"));
+                Assert.Equal("K:1 X:125 Y:260", AllLabels("Report_uiwindow").First(l => l.name == "common_pos" && l.gameObject.activeInHierarchy).text);
                 Assert.Equal(new[] { "1.2K", "3K", "2.5K", "-", "-" },
                     new[] { "gold_lb", "food_lb", "wood_lb", "rock_lb", "roal_lb" }.Select(n => Label("Report_uiwindow", n)));
                 MsgManager.Broadcast(MsgHelper.Action("Report", "action_battle_btn"), new Hashtable());
