@@ -351,12 +351,35 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
                 Transform unopened = Child(window, "[9101][0]alliance_gift_item").transform;
                 Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/gift_title_lb").GetComponent<UILabel>().text);
-                Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("time_left").GetComponent<UILabel>().text);   // till 1900000000
+                Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("alliance_gift_list_open_status/gift_open_status/time_left").GetComponent<UILabel>().text);   // till 1900000000
                 Transform opened = Child(window, "[9102][1]alliance_gift_item").transform;
                 Assert.True(opened.gameObject.activeInHierarchy);
                 Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_title_lb").GetComponent<UILabel>().text);
                 Assert.Equal("Food x5000", opened.Find("alliance_gift_list_clear_status/gift_reward_lb").GetComponent<UILabel>().text);
                 Assert.Equal("Gift points: 150", opened.Find("alliance_gift_list_clear_status/gift_point_lb").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                LeaveTheAlliance();
+            }
+        }
+
+        // A gift row's open and clear buttons (five and three levels under the row, as AllianceCtl reads its name) send
+        // their gift.
+        [Fact]
+        public void AGiftRowsOpenAndClearButtonsSendTheirGift()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable());
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
+                Assert.Equal("9101", Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))))["key0"]);
+                GameObject clear = Child(Child(window, "[9102][1]alliance_gift_item"), "alliance_gift_clear_btn");
+                Assert.Equal("9102", Assert.Single(m_game.Requests("al_gift_clear", () => Assert.True(UICamera.Click(clear))))["key0"]);
             }
             finally
             {
