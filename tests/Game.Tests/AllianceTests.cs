@@ -967,7 +967,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Alliance Missions", Label("AllianceMission_uiwindow", "window_title_desc"));
-                // the served alliance event (svr_event_list 1000, with all_event_get): its points and its goals on the bar
+                // the served alliance event (svr_event_list 0, with all_event_get): its points and its goals on the bar
                 GameObject mission = GameObject.Find("AllianceMission_uiwindow");
                 Assert.True(Child(mission, "have_mission_status").activeInHierarchy);
                 Assert.Equal("1,500", Label("AllianceMission_uiwindow", "cur_points"));

@@ -469,7 +469,8 @@ namespace Game.Tests
         // The event goals the server reports with the login (svr_event_reward_window, given once): PopTipsCtl pops the
         // theme event's tip (its title, the goal reached, the player's score); its claim button fetches mail list 5 and
         // opens MailDetail on the tip's event mail (type 999: its texts, the theme event's title and points, its reward),
-        // whose collect button claims it; once the tip is gone the regular event's pops
+        // whose collect button claims it and whose back button lists the event mails under their title; once the tip is
+        // gone the alliance event's pops, titled
         [Fact]
         public void TheEventRewardTipsPopAfterTheLogin()
         {
@@ -495,9 +496,17 @@ namespace Game.Tests
                 var sent = m_game.Requests("mail_reward_collect", () => UICamera.Click(Child(mail, "collect_btn")));
                 Assert.Equal("5003", Assert.Single(sent)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Child(mail, "have_no_collect_status").activeInHierarchy && !Child(mail, "have_collect_status").activeSelf, 5f));
+                // its back button opens the event mails' list (5), under its own title
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_mail_page_list_back_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Event Mail" }, Shown("MailListInfo_uiwindow", "mail_page_title"));
+                m_game.Close("MailListInfo");
                 m_game.Close("MailDetail");
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
                 PlayerLoop.RunFrames(5);
+                // the alliance event's tip (event_type 0) is titled
+                Assert.Equal(new[] { "Theme Event" }, Shown("EventRewardTip_uiwindow", "window_title_lb"));
                 labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("Goal reached: 1000 points", labels);
                 Assert.Contains("1,500", labels);
@@ -506,6 +515,7 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("MailListInfo");
                 m_game.Close("MailDetail");
                 m_game.Close("ThemeEventRewardTip");
                 m_game.Close("EventRewardTip");
@@ -815,9 +825,9 @@ namespace Game.Tests
             try
             {
                 var asked = m_game.Requests("event_history_info_get", () => m_game.Open("Event", param));
-                Assert.Equal("0", asked.Single()["key0"]);
+                Assert.Equal("1", asked.Single()["key0"]);
                 GameObject window = GameObject.Find("Event_uiwindow");
-                Assert.Equal(new[] { "(IRW)Brenna", "(IRW)Corliss" }, window.GetComponentsInChildren<UILabel>()
+                Assert.Equal(new[] { "Brenna", "Corliss" }, window.GetComponentsInChildren<UILabel>()
                     .Where(l => l.name == "name_desc" && l.transform.parent.name.EndsWith("player_item")).Select(l => l.text).ToArray());
                 Assert.True(UICamera.Click(Child(window, Util.AddParam(0) + Util.AddParam(1) + "player_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventReward_uiwindow"), 10f));
@@ -834,33 +844,29 @@ namespace Game.Tests
             }
         }
 
-        // A member's tap on the alliance event's row in Event (opened from the Event Center) shows its detail page with its
-        // goals on the progress bar and the alliance's points (the bar's slider is the child MyOffsetProgress reads)
+        // Event opened on the alliance event (FEType.FE_Alliance, 0, as the views read it), as MailDetail's event brief
+        // opens it: its title, texts, points, goals on the progress bar and members' points (it had none of them at 1000)
         [Fact]
-        public void TheAllianceEventsDetailShowsItsGoalsOnTheProgressBar()
+        public void TheAllianceEventsDetailShowsItsTitleTextsGoalsAndMembers()
         {
-            m_game.Open("AllianceRecommend", new Hashtable());
-            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Hashtable param = new Hashtable();
+            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
+            param.Add("event_type", (int)FEType.FE_Alliance);
+            param.Add("top", true);
+            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            m_game.Open("Event", param);
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
-                m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
-                GameObject row = null;
-                Assert.True(PlayerLoop.RunUntil(() => (row = GameObject.Find("Event_uiwindow").GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "[1000]event_list_item")) != null, 10f));
-                Assert.True(UICamera.Click(row));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
                 Assert.Equal(new[] { "(1,000)", "(5,000)" }, Shown("Event_uiwindow", "label_desc"));
+                Assert.Equal(new[] { "Alliance Event" }, Shown("Event_uiwindow", "window_title_desc"));
+                Assert.Equal(new[] { "Score points to win rewards." }, Shown("Event_uiwindow", "desc1"));
+                Assert.Equal(new[] { "Alliance Points" }, Shown("Event_uiwindow", "point_lb"));
+                Assert.Equal(new[] { "Brenna", "Aldric" }, Shown("Event_uiwindow", "name_desc"));
             }
             finally
             {
                 m_game.Close("Event");
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                PlayerLoop.RunFrames(10);
-                m_game.Close("AllianceLeave");
-                m_game.Close("Alliance");
-                m_game.Close("AllianceRecommend");
             }
         }
 
@@ -973,8 +979,8 @@ namespace Game.Tests
             }
         }
 
-        // Event's list, opened from the Event Center, shows each served event once with only its own status: the alliance
-        // event and the two theme events (Dragon Hunt, the alliance's); the row of the kingdom event, not served, stays
+        // Event's list, opened from the Event Center, shows each served event once with only its own status: the two theme
+        // events (Dragon Hunt, the alliance's; the alliance event, type 0, EventModel leaves to Alliance's missions); the row of the kingdom event, not served, stays
         // hidden (shown again, it held the labels of the row it was before: a second Dragon Hunt). A tap on Dragon Hunt's
         // theme status opens ThemeEvent
         [Fact]
@@ -988,7 +994,7 @@ namespace Game.Tests
                 Transform root = Child(GameObject.Find("Event_uiwindow"), "event_list_root").transform;
                 List<Transform> rows = Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i))
                     .Where(t => t.gameObject.activeInHierarchy && t.name.EndsWith("event_list_item")).ToList();
-                Assert.Equal(new[] { "[1000]event_list_item normal_event_status", "[1000]event_list_item theme_event_status", "[999]event_list_item theme_event_status" },
+                Assert.Equal(new[] { "[1000]event_list_item theme_event_status", "[999]event_list_item theme_event_status" },
                     rows.Select(r => r.name + " " + string.Join(",", new[] { "normal_event_status", "theme_event_status" }.Where(s => r.Find(s).gameObject.activeSelf))).OrderBy(s => s).ToArray());
                 Assert.Equal(new[] { "Alliance Muster", "Dragon Hunt" }, Shown("Event_uiwindow", "name_desc").Where(t => t != "").OrderBy(t => t).ToArray());
                 Assert.True(UICamera.Click(rows.Single(r => r.name == "[999]event_list_item").Find("theme_event_status").gameObject));

@@ -584,7 +584,7 @@ public class Const
 	// the mail list an invite mail is kept in
 	public class MailToId
 	{
-		public const int SYSTEM = (int)MAIL_MAIN_LIST_TYPE.SYSTEM;
+		public const int SYSTEM = (int)MAIL_MAIN_LIST_TYPE.WORLD_INVITE;
 	}
 
 	public enum ITEM_CID
