@@ -216,6 +216,32 @@ namespace Game.Tests
             }
         }
 
+        // Error opened again shows what its opener asks alone: after a mail delete's prompt (status 1) and a one-button notice,
+        // ForgePack's destroy prompt (two buttons) shows both its buttons and its own text only
+        [Fact]
+        public void EachErrorShowsItsOwnButtonsAndTextAfterAnother()
+        {
+            try
+            {
+                m_game.Open("Error", new Hashtable { { "status", 1 }, { "content", DocmData.GetErrorDesc(10140) } });
+                m_game.Close("Error");
+                GameObject error = m_game.Open("Error", new Hashtable { { "status", 0 }, { "content", DocmData.GetErrorDesc(10146) } });
+                Assert.Contains("center_btn", error.GetComponentsInChildren<Transform>().Select(t => t.name));
+                m_game.Close("Error");
+                m_game.Open("Error", new Hashtable { { "status", 0 }, { "content", DocmData.GetLabel(49215) }, { "button_num", 2 },
+                    { "left_btn_lb", DocmData.GetLabel(49216) }, { "right_btn_lb", DocmData.GetLabel(49217) } });
+                string[] shown = error.GetComponentsInChildren<Transform>().Select(t => t.name).ToArray();
+                Assert.Contains("left_btn", shown);
+                Assert.Contains("right_btn", shown);
+                Assert.DoesNotContain("center_btn", shown);
+                Assert.Equal(new[] { DocmData.GetLabel(49215) }, error.GetComponentsInChildren<UILabel>().Where(l => l.name.EndsWith("_desc")).Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("Error");
+            }
+        }
+
         // MailListInfo in edit mode: a mail's select button (four levels under its row, as MailListInfoCtl climbs back to
         // it) marks the mail, and the delete button deletes the marked mails on the server.
         [Fact]

@@ -281,13 +281,18 @@ namespace Game.Tests
             }
         }
 
-        // a tap on a served monster's cell opens MapMonster with its name, level, place and health; its icon opens MonsterHelp
+        // a tap on a served monster's cell opens MapMonster with its name, level, place and health (its bar shows, also after
+        // the elite monster's hid it); its icon opens MonsterHelp
         [Fact]
         public void AMonstersTileShowsItAndItsHelp()
         {
             try
             {
                 OpenWorldMap();
+                GameObject elite = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,253").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", elite }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                m_game.Close("MapMonster");
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
@@ -297,6 +302,7 @@ namespace Game.Tests
                 Assert.Equal("Goblin Raiders Lv.2", Text(info + "monster_name_desc"));   // doc_tile 301, the tile's level
                 Assert.Equal("K:1 X:123 Y:251", Text(info + "monster_location_desc"));
                 Assert.Equal("50.00%", Text(info + "monster_hp_progress_bar/monster_hp_value_desc")); // 5000 of 10000
+                Assert.True(GameObject.Find(info + "monster_hp_progress_bar").activeInHierarchy);
                 // the dragon's energy against the monster's cost (10): nothing thrown, and the map is not asked for again
                 // and again (the served reinforcement in the city is no change)
                 int sent = m_game.Server.Requests.Count;
@@ -517,7 +523,7 @@ namespace Game.Tests
                 Assert.Equal("0/100K", labels.First(l => l.name == "desc" && l.transform.parent.name == "load_progress_bar").text);
                 MsgManager.Broadcast(MsgHelper.Action("TransportSelect", "action_transport_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/normal_desc"));
+                Assert.Equal("Choose the resources to send.", Text("Error_uiwindow/error_tab_root/normal_tab/normal_desc"));
                 m_game.Close("Error");
                 Transform window = GameObject.Find("TransportSelect_uiwindow").transform;
                 UIInput food = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[1]resource_list_item").Find("item_input").GetComponent<UIInput>();

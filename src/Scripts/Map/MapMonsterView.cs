@@ -174,12 +174,14 @@ public class MapMonsterView : WindowBaseView
             }
             this.m_ui_container["monster_page"]["monster_info"]["challenger_name_desc"].text = DocmData.GetEscLabel(64047, p);
             this.m_ui_container["monster_page"]["monster_info"]["monster_hp_progress_bar"].active = false;
+            this.m_ui_container["monster_page"]["monster_info"]["elite_monster_hp_progress_bar"].active = true;
             this.m_ui_container["monster_page"]["monster_info"]["elite_monster_hp_progress_bar"].sliderValue = (float)monster_cur_hp * 1f / (float)monster_total_hp;
             this.m_ui_container["monster_page"]["monster_info"]["elite_monster_hp_progress_bar"]["elite_monster_hp_value_desc"].text = DocmData.GetEscLabel(69, num.ToString("0.00"));
         }
         else
         {
             this.m_ui_container["monster_page"]["monster_info"]["elite_monster_hp_progress_bar"].active = false;
+            this.m_ui_container["monster_page"]["monster_info"]["monster_hp_progress_bar"].active = true;
             this.m_ui_container["monster_page"]["monster_info"]["monster_hp_progress_bar"].sliderValue = (float)monster_cur_hp * 1f / (float)monster_total_hp;
             this.m_ui_container["monster_page"]["monster_info"]["monster_hp_progress_bar"]["monster_hp_value_desc"].text = DocmData.GetEscLabel(69, num.ToString("0.00"));
             this.m_ui_container["monster_page"]["monster_info"]["challenger_name_desc"].active = false;

@@ -53,6 +53,7 @@ public class ErrorView : WindowBaseView {
                 int button_num = (int)map["button_num"];
                 //一个按钮
                 if(button_num == 1) {
+                    m_ui_container["one_button_tab"].active = true;
                     m_ui_container["two_button_tab"].active = false;
                     string center_lb = (string)map["center_lb"];
                     if(!String.IsNullOrEmpty(center_lb)) {
@@ -62,6 +63,7 @@ public class ErrorView : WindowBaseView {
                 else
                 //两个按钮
                 {
+                    m_ui_container["two_button_tab"].active = true;
                     m_ui_container["one_button_tab"].active = false;
                     string left_lb = (string)map["left_lb"];
                     if(!String.IsNullOrEmpty(left_lb)) {
