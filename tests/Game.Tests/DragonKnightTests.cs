@@ -60,8 +60,8 @@ namespace Game.Tests
             Assert.Equal(1, KnightModel.KnightExpToLevel(100));
         }
         // EventCtl's enter button opens DragonTrial: the monster's animations are in the served asset list, so it leaves its
-        // loading; a tap on the monster attacks it (its life falls, the shards it cost come off the count), and leaving the
-        // window sends the attacks (trial_attack)
+        // loading; a tap on the monster attacks it (its life falls, the shards it cost come off the count, the fourth kills
+        // it), and leaving the window sends the attacks (trial_attack)
         [Fact]
         public void DragonTrialAttacksTheMonsterAndSendsTheAttacks()
         {
@@ -79,6 +79,12 @@ namespace Game.Tests
                     Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == "75%"), 5f));
                     // the shards left still show beside the attack's cost
                     Assert.Contains(Program.Labels("DragonTrial_uiwindow"), l => l.name == "dragonshard_own_desc" && l.text == "8" && l.gameObject.activeInHierarchy);
+                    // three more kill it: its dead animation (its Animator) brings its life to 0%
+                    foreach (string life in new[] { "50%", "25%", "0%" })
+                    {
+                        MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_trial_bg"), new Hashtable());
+                        Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == life), 5f));
+                    }
                     MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_back_btn"), new Hashtable());
                 }).First();
                 Assert.Equal("0", attack["key0"]);
