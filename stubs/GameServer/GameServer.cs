@@ -46,6 +46,12 @@ namespace GameServerStandIn
         private readonly Dictionary<string, List<string>> m_sent_on = new Dictionary<string, List<string>>();
         // server.json "sent_once": tables of news the server gives once (a window to pop): emptied once an answer carries them
         private readonly List<string> m_sent_once = new List<string>();
+        // server.json "actions": the tables of actions (id -> {basic: [..., 9: its end]}); an action whose end has passed is
+        // dropped, and the rules its request held with "ends" are applied then, with that request's values
+        private readonly List<string> m_actions = new List<string>();
+        private readonly List<KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>> m_ends = new List<KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>>();
+        // the tables this answer carries filtered ("only" rules: a search), the server's own left whole
+        private readonly Dictionary<string, JsonNode> m_only = new Dictionary<string, JsonNode>();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -160,6 +166,13 @@ namespace GameServerStandIn
                 if (conf["sent_once"] is JsonArray sent_once)
                 {
                     m_sent_once.AddRange(sent_once.Select(n => (string)n));
+                }
+
+                m_actions.Clear();
+                m_ends.Clear();
+                if (conf["actions"] is JsonArray actions)
+                {
+                    m_actions.AddRange(actions.Select(n => (string)n));
                 }
 
                 string table_dir = Path.Combine(DataDir, "tables");
@@ -342,7 +355,11 @@ namespace GameServerStandIn
                     return rsp;
                 }
 
+                m_only.Clear();
                 ApplyWrites(cmd, param);
+                // an action that ends at the request's own time (an instant one) has ended
+                long sent_time;
+                EndActions(param.ContainsKey("time") && long.TryParse(param["time"], out sent_time) ? Math.Max(sent_time, rsp.game_time) : rsp.game_time);
 
                 // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
                 // asks for alone
@@ -362,7 +379,8 @@ namespace GameServerStandIn
                     tdd.table_name = kv.Key;
                     tdd.updt_type = 0;      // whole table
                     tdd.dom_type = 1;       // json text
-                    tdd.dom_data = Encoding.UTF8.GetBytes(kv.Value.ToJsonString());
+                    JsonNode only;
+                    tdd.dom_data = Encoding.UTF8.GetBytes((m_only.TryGetValue(kv.Key, out only) ? only : kv.Value).ToJsonString());
                     tdd.seq = rsp.svr_seq;
                     rsp.table_dom_data.Add(tdd);
                 }
@@ -420,9 +438,10 @@ namespace GameServerStandIn
         // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in); "from" with
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
         // another parameter ({uid}: a request about the player himself).
-        private void ApplyWrites(string cmd, Dictionary<string, string> param)
+        private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
-            if (!(m_writes[cmd] is JsonArray rules))
+            rules = rules ?? m_writes[cmd] as JsonArray;
+            if (rules == null)
             {
                 return;
             }
@@ -434,8 +453,15 @@ namespace GameServerStandIn
                 {
                     continue;
                 }
-                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || param[kv.Key] != Fill((string)kv.Value, param)))
+                // a "when" value true: a parameter the request names, whatever its value (a name searched)
+                if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || (kv.Value.GetValueKind() != JsonValueKind.True && param[kv.Key] != Fill((string)kv.Value, param))))
                 {
+                    continue;
+                }
+                if (rule["ends"] != null)
+                {
+                    // applied when the action it names ends
+                    m_ends.Add(new KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>(Fill((string)rule["ends"], param), new KeyValuePair<JsonObject, Dictionary<string, string>>(rule, param)));
                     continue;
                 }
                 List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
@@ -468,6 +494,43 @@ namespace GameServerStandIn
             }
         }
 
+        // The actions whose end has passed go (a training done, a march arrived or back; a speed-up sets the end to 0),
+        // and the rules their requests held with "ends" are applied now with those requests' values; an action removed
+        // otherwise (cancelled) takes its "ends" rules with it.
+        private void EndActions(long now)
+        {
+            List<string> ended = new List<string>();
+            foreach (string name in m_actions)
+            {
+                if (m_tables.ContainsKey(name) && m_tables[name] is JsonObject actions)
+                {
+                    foreach (var kv in actions.ToList())
+                    {
+                        JsonNode end = Walk(kv.Value, "basic/9", false);
+                        long end_time;
+                        if (end != null && long.TryParse(ValueText(end), out end_time) && end_time <= now)
+                        {
+                            actions.Remove(kv.Key);
+                            ended.Add(kv.Key);
+                        }
+                    }
+                }
+            }
+            foreach (var pending in m_ends.ToList())
+            {
+                if (ended.Contains(pending.Key))
+                {
+                    JsonObject rule = (JsonObject)pending.Value.Key.DeepClone();
+                    rule.Remove("ends");
+                    ApplyWrites("end of " + pending.Key, pending.Value.Value, new JsonArray(rule));
+                }
+                if (!m_actions.Any(name => m_tables.ContainsKey(name) && m_tables[name] is JsonObject actions && actions.ContainsKey(pending.Key)))
+                {
+                    m_ends.Remove(pending);
+                }
+            }
+        }
+
         // append the filled element to the array the path names in the node (made when missing)
         private void Append(JsonNode target, string path, JsonNode add, Dictionary<string, string> values)
         {
@@ -485,6 +548,15 @@ namespace GameServerStandIn
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
             JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
+            if (rule["only"] != null)
+            {
+                // this answer's copy of the table, with only the elements picked (the server's own stays whole)
+                if (!m_only.ContainsKey(table_name))
+                {
+                    m_only[table_name] = target.DeepClone();
+                }
+                target = m_only[table_name];
+            }
             if (rule["has"] != null && Walk(target, Fill((string)rule["has"], values), false) == null)
             {
                 return;
@@ -515,10 +587,11 @@ namespace GameServerStandIn
                 }
                 string where = (string)rule["where"];
                 string equals = Fill((string)rule["equals"] ?? string.Empty, values);
+                string contains = rule["contains"] != null ? Fill((string)rule["contains"], values) : null;
                 for (int i = array.Count - 1; i >= 0; --i)
                 {
                     JsonNode field = Walk(array[i], where ?? string.Empty, false);
-                    if (where == null || (field != null && ValueText(field) == equals))
+                    if (where == null || (field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0 : ValueText(field) == equals)))
                     {
                         if (remove)
                         {
@@ -528,6 +601,10 @@ namespace GameServerStandIn
                         {
                             picked.Insert(0, array[i]);
                         }
+                    }
+                    else if (rule["only"] != null)
+                    {
+                        array.RemoveAt(i);
                     }
                 }
             }

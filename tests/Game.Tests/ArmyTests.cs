@@ -432,6 +432,7 @@ namespace Game.Tests
         public void ATrainingCampFillsTheQueue()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");   // the riders sped up join
             try
             {
                 m_game.Open("TrainTroops", Param("troop_id", 2, "cur_status", 0));
@@ -477,6 +478,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Server.PutTable("svr_city_list", city);
                 m_game.Reload();
             }
         }

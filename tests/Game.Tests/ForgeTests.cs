@@ -272,6 +272,7 @@ namespace Game.Tests
         public void ForgeForgingDetailsForgesTheEquipmentWithTheChosenMaterials()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");   // the helm finished joins
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -310,6 +311,7 @@ namespace Game.Tests
                 m_game.Close("ForgeForgingFinish");
                 m_game.Close("ForgeScrollsForge");
                 m_game.Close("Forge");
+                m_game.Server.PutTable("svr_equip", equips);
                 m_game.PutBack("svr_action_list", actions);
             }
         }
