@@ -97,6 +97,25 @@ namespace Game.Tests
             }
         }
 
+        // AllianceRecommend's more page lists the served alliances; a name searched there lists only the alliances so named
+        [Fact]
+        public void AllianceSearchListsOnlyTheAlliancesNamed()
+        {
+            GameObject window = m_game.Open("AllianceRecommend", new Hashtable());
+            try
+            {
+                Assert.Single(m_game.Requests("al_list_get", () => MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_more_btn"), new Hashtable())));
+                Child(window, "itme_search_input").GetComponent<UIInput>().value = "silver";
+                Assert.Equal("silver", m_game.Requests("al_list_get", () => UICamera.Click(Child(window, "itme_search_btn"))).Single()["key1"]);
+                Assert.Equal(new[] { "(SOK)Silver Oaks" }, Child(window, "more_alliance_items_list_root").GetComponentsInChildren<UILabel>()
+                    .Where(l => l.name == "alliance_name_desc").Select(l => l.text).ToArray());
+            }
+            finally
+            {
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
         // AllianceRecommend picks the first recommended alliance; its join button asks the server to join it, and with
         // the player in it the main Alliance window opens; AllianceLeave's confirm leaves it again, and the server takes him out
         // of its members.
@@ -857,6 +876,8 @@ namespace Game.Tests
 
                 var incoming = m_game.Requests("al_report_get", () => MsgManager.Broadcast(MsgHelper.Action("AllianceReports", "action_report_incomming_btn"), new Hashtable())).Single();
                 Assert.Equal("2", incoming["key0"]);
+                // Corliss's attack is outgoing: the incoming tab lists no row
+                Assert.DoesNotContain(GameObject.Find("AllianceReports_uiwindow").GetComponentsInChildren<Transform>(), t => t.name.EndsWith("alliance_report_list_item"));
             }
             finally
             {

@@ -483,6 +483,33 @@ namespace Game.Tests
             }
         }
 
+        // A training's end: a swordsman trained (10 s) joins the troops once his time has passed (the server drops the
+        // training), and the game then asks for no login_get beyond its timer's.
+        [Fact]
+        public void AnEndedTrainingJoinsItsTroopsWithoutFloodingTheServer()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            int before = m_game.Server.Requests.Count;
+            try
+            {
+                m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+                Assert.Equal("10", m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), Param("num_lb", "1"))).Single()["key2"]);
+                m_game.Close("TrainTroops");
+                PlayerLoop.Run(16f);
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetTroopNum(0) == 121, 15f));
+                Assert.Equal("Owned: 121", Text(m_game.Open("TroopDetail", Param("troop_id", 0)), "other_info_root/item_own_lb"));
+                lock (m_game.Server.Requests)
+                {
+                    Assert.True(m_game.Server.Requests.Skip(before).Count(r => r["command"] == "login_get") <= 1);
+                }
+            }
+            finally
+            {
+                m_game.Close("TroopDetail");
+                m_game.PutBack("svr_city_list", city);
+            }
+        }
+
         // The player's own march (svr_action_list: 100 troops attacking Bertram's city, some 19 minutes to go): on the
         // world map its position button in the March list opens TroopPop, the owner's page with its
         // detail, speed-up and cancel buttons; cancelling asks for the recall item, and the recall goes to the server, which

@@ -742,6 +742,7 @@ namespace Game.Tests
             // within it, yet a second is still priced (the one-minute speed-up, 1 gem)
             BuildingDetail farm = BuildingModel.GetBuildingDetailByPos(2);
             Assert.Equal(0, farm.m_build_status);
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");   // the farm upgraded is kept
             m_game.Open("BuildingDetail", AtPos(2));
             try
             {
@@ -758,6 +759,7 @@ namespace Game.Tests
             {
                 m_game.Close("BuildingDetail");
                 m_game.WaitForMain(20f);
+                m_game.PutBack("svr_city_list", city);
             }
         }
 

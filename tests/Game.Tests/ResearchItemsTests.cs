@@ -342,6 +342,28 @@ namespace Game.Tests
             });
         }
 
+        // With no Supply Chest left, Get's buy button opens OpenItem, which buys and opens one (item_buy_and_use) and
+        // lists the rewards its answer carries
+        [Fact]
+        public void GetsBuyOfAChestOpensItWithTheAnsweredRewards()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonNode bag = m_game.Server.GetTable("svr_bag");
+                bag["item_list"][CHEST_ID.ToString()] = 0;
+                m_game.PutBack("svr_bag", bag);
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("chest_type_status", 1);
+                param.Add("chest_type_list", new System.Collections.Generic.List<int> { 7, 5 });
+                Assert.NotNull(m_game.Open("Get", param));
+                Transform item = ListItem("Get_uiwindow", Util.AddParam(CHEST_ID) + "matter_list_item");
+                Assert.Single(m_game.Requests("item_buy_and_use", () => Assert.True(UICamera.Click(Shown(item, "buy_crystal_chest_btn")))));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                m_game.Close("OpenItem");
+                m_game.Close("Get");
+            });
+        }
+
         // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
         // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood);
         // a tap on a reward opens RewardDialog on it.

@@ -22,6 +22,18 @@ namespace Game.Tests
             return label == null ? null : label.text;
         }
 
+        // login_get and the update check go on their own timers: a chat answer leaves login_get's where it was (svr_login
+        // goes only with the answers that fetch it), and op_md5 has set the update check's
+        [Fact]
+        public void LoginGetAndTheUpdateCheckKeepTheirTimers()
+        {
+            PlayerLoop.Run(1f);
+            long run_time = TimerManager.GetTimer((int)RequestType.base_data).m_run_time;
+            Assert.Single(m_game.Requests("chat", () => NetProtocol.AsyncRequest(ChatModel.RequestGetMessage(true))));
+            Assert.Equal(run_time, TimerManager.GetTimer((int)RequestType.base_data).m_run_time);
+            Assert.NotNull(TimerManager.GetTimer((int)RequestType.maintain));
+        }
+
         [Fact]
         public void LoginOpensMainWithTheServedPlayer()
         {
