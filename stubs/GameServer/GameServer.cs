@@ -437,7 +437,9 @@ namespace GameServerStandIn
         // sets the node the path names in the table with the first element picked lending its values ({from:basic/2},
         // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in); "from" with
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
-        // another parameter ({uid}: a request about the player himself).
+        // another parameter ({uid}: a request about the player himself), or be true (any value: a name searched).
+        // "ends" holds the rule back until the action it names ends (see EndActions); "only" filters this answer's copy
+        // of the table to the elements picked (a search), "contains" picks those whose field holds the value.
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
