@@ -204,8 +204,7 @@ namespace Game.Tests
             {
                 JsonNode not_done = login.DeepClone();
                 not_done["guide_flag"] = new JsonArray(1);
-                m_game.Server.PutTable("svr_login", not_done);
-                MdUtil.RequestUpdate();
+                m_game.PutBack("svr_login", not_done);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 20f));
                 Assert.Equal(2, GuideModel.GetCurStageIndex());
                 GameObject window = GameObject.Find("NewHandGuide_uiwindow");
@@ -223,7 +222,7 @@ namespace Game.Tests
             {
                 m_game.Server.PutTable("svr_login", login);
                 m_game.Close("NewHandGuide");
-                MdUtil.RequestUpdate();
+                m_game.PutBack("svr_login", login);
                 PlayerLoop.RunUntil(() => !GuideModel.IsGuideing(), 20f);
             }
             Assert.True(m_game.WaitForMain(30f));
