@@ -49,7 +49,7 @@ namespace GameServerStandIn
         // server.json "actions": the tables of actions (id -> {basic: [..., 9: its end]}); an action whose end has passed is
         // dropped, and the rules its request held with "ends" are applied then, with that request's values
         private readonly List<string> m_actions = new List<string>();
-        private readonly List<KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>> m_ends = new List<KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>>();
+        private readonly List<(string action, JsonObject rule, Dictionary<string, string> values)> m_ends = new List<(string action, JsonObject rule, Dictionary<string, string> values)>();
         // the tables this answer carries filtered ("only" rules: a search), the server's own left whole
         private readonly Dictionary<string, JsonNode> m_only = new Dictionary<string, JsonNode>();
         private uint m_svr_seq = 0;
@@ -463,7 +463,7 @@ namespace GameServerStandIn
                 if (rule["ends"] != null)
                 {
                     // applied when the action it names ends
-                    m_ends.Add(new KeyValuePair<string, KeyValuePair<JsonObject, Dictionary<string, string>>>(Fill((string)rule["ends"], param), new KeyValuePair<JsonObject, Dictionary<string, string>>(rule, param)));
+                    m_ends.Add((Fill((string)rule["ends"], param), rule, param));
                     continue;
                 }
                 List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
@@ -520,13 +520,13 @@ namespace GameServerStandIn
             }
             foreach (var pending in m_ends.ToList())
             {
-                if (ended.Contains(pending.Key))
+                if (ended.Contains(pending.action))
                 {
-                    JsonObject rule = (JsonObject)pending.Value.Key.DeepClone();
+                    JsonObject rule = (JsonObject)pending.rule.DeepClone();
                     rule.Remove("ends");
-                    ApplyWrites("end of " + pending.Key, pending.Value.Value, new JsonArray(rule));
+                    ApplyWrites("end of " + pending.action, pending.values, new JsonArray(rule));
                 }
-                if (!m_actions.Any(name => m_tables.ContainsKey(name) && m_tables[name] is JsonObject actions && actions.ContainsKey(pending.Key)))
+                if (!m_actions.Any(name => m_tables.ContainsKey(name) && m_tables[name] is JsonObject actions && actions.ContainsKey(pending.action)))
                 {
                     m_ends.Remove(pending);
                 }
