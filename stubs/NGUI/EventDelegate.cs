@@ -1,9 +1,10 @@
 // Stand-in for NGUI: EventDelegate, a callback kept in the widgets' event lists (onChange, onSubmit,
-// onFinished, ...) and run by EventDelegate.Execute.
+// onFinished, ...) and run by EventDelegate.Execute: a callback set by code, or a script's method named as a prefab sets it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -11,15 +12,24 @@ public class EventDelegate
 	public bool oneShot = false;
 
 	Callback mCallback;
+	MonoBehaviour mTarget;
+	string mMethodName;
 
 	public EventDelegate() { }
 
 	public EventDelegate(Callback call) { mCallback = call; }
 
-	public bool isValid { get { return mCallback != null; } }
+	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
+
+	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
 
 	public bool Execute()
 	{
+		if (mCallback == null && isValid)
+		{
+			mTarget.GetType().GetMethod(mMethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(mTarget, null);
+			return true;
+		}
 		if (mCallback == null) return false;
 		mCallback();
 		return true;
@@ -33,7 +43,7 @@ public class EventDelegate
 		if (cb != null) return mCallback != null && mCallback.Equals(cb);
 		EventDelegate del = obj as EventDelegate;
 		if (del == null) return false;
-		return mCallback == null ? del.mCallback == null : mCallback.Equals(del.mCallback);
+		return mCallback == null ? del.mCallback == null && del.mTarget == mTarget && del.mMethodName == mMethodName : mCallback.Equals(del.mCallback);
 	}
 
 	public override int GetHashCode() { return mCallback != null ? mCallback.GetHashCode() : 0; }

@@ -162,7 +162,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component, an array of paths for a list of them, a text (a label's) as it reads.</summary>
+		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component, an array of paths for a list of them, an array of "Script.Method" for a list of callbacks, a text (a label's) as it reads.</summary>
 		static void SetFields(Component c, System.Text.Json.JsonElement fields)
 		{
 			foreach (var f in fields.EnumerateObject())
@@ -171,6 +171,8 @@ namespace UnityEngine
 				// a text the prefab holds: the string itself
 				var text = info == null ? c.GetType().GetProperty(f.Name) : null;
 				if (text != null && text.PropertyType == typeof(string)) text.SetValue(c, f.Value.GetString());
+				// a value the prefab keeps behind a property (a slider's value)
+				else if (text != null && f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) text.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), text.PropertyType));
 				if (info == null) continue;
 				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
 				// a reference to another component: the path of its part under this one
@@ -180,7 +182,8 @@ namespace UnityEngine
 				{
 					var list = (System.Collections.IList)Activator.CreateInstance(info.FieldType);
 					Type item = info.FieldType.GetGenericArguments()[0];
-					foreach (var e in f.Value.EnumerateArray()) list.Add(item == typeof(Transform) ? c.transform.MakePath(e.GetString()) : (object)c.transform.MakePath(e.GetString()).GetComponent(item));
+					// or of callbacks (a widget's onChange, onSubmit): "Script.Method", the script on the part or above it
+					foreach (var e in f.Value.EnumerateArray()) list.Add(item == typeof(Transform) ? c.transform.MakePath(e.GetString()) : !typeof(Component).IsAssignableFrom(item) ? Activator.CreateInstance(item, Callee(c.transform, e.GetString().Split('.')[0]), e.GetString().Split('.')[1]) : (object)c.transform.MakePath(e.GetString()).GetComponent(item));
 					info.SetValue(c, list);
 				}
 				else
@@ -189,6 +192,14 @@ namespace UnityEngine
 					info.SetValue(c, info.FieldType == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f));
 				}
 			}
+		}
+
+		/// <summary>The script of that name on the part or the nearest part above it (none made).</summary>
+		static Component Callee(Transform t, string script)
+		{
+			Type type = TypeFinder.Find(script);
+			for (; t != null; t = t.parent) if (t.gameObject.GetComponents(type).Length > 0) return t.gameObject.GetComponents(type)[0];
+			return null;
 		}
 
 		/// <summary>True when the folder of the path ships in a root with no asset in it (at most dot files).</summary>
