@@ -212,6 +212,13 @@ namespace Game.Tests
             Assert.Equal("Ember Plate", Label("ForgeScrollsDetail", "name_desc"));
             m_game.Close("ForgeScrollsDetail");
             m_game.Close("ForgeScrollsDesign");
+            // the store's bag tab lists both scrolls, each row with its own require state
+            MsgManager.Broadcast(MsgHelper.Action("ForgeScrollsStore", "action_bag_group_btn"), new Hashtable());
+            PlayerLoop.RunFrames(10);
+            Assert.Contains("Ember Plate", Shown("ForgeScrollsStore", "name_desc"));
+            Assert.Contains("Ember Helm", Shown("ForgeScrollsStore", "name_desc"));
+            Assert.Equal(new[] { "Requires forge Lv.20" }, Shown("ForgeScrollsStore", "dragon_lv_not_meet_status"));
+            Assert.Single(Shown("ForgeScrollsStore", "max_quality_lb"));
             // the bought scroll is in the bag; the plate asks for a dragon of level 20 (the served dragon's is 5)
             Assert.True(Opens("ForgeScrollsStore", "action_scrolls_bag_btn", null, "ForgeScrollsBag"));
             Assert.Equal(new[] { "Scrolls you can forge", "Ember Helm", "Scrolls you can't forge yet", "Ember Plate" },

@@ -594,11 +594,39 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "quest_detail_page").activeInHierarchy, 10f));
                 Assert.True(UICamera.Click(Child(window, "quest_detail_page_back_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").SequenceEqual(new[] { "Build a Farm" }), 10f));
+                // a row's own collect button (under the row, whose name QuestCtl reads) claims its quest
+                var collect = m_game.Requests("quest_claim", () => Assert.True(UICamera.Click(Child(Child(window, "[101]top_quest_to_claim_item"), "top_quest_collect_btn"))));
+                Assert.Equal("101", Assert.Single(collect)["key0"]);
             }
             finally
             {
                 m_game.Close("Quest");
                 m_game.PutBack("svr_quest", quests);
+            }
+        }
+
+        // a quest's detail shows only its tab's and status's parts: an empire quest's text is gone from a daily quest's
+        [Fact]
+        public void QuestDetailShowsOnlyTheTextOfItsQuestsStatus()
+        {
+            GameObject window = m_game.Open("Quest");
+            try
+            {
+                Assert.True(UICamera.Click(Child(window, "[103]top_quest_to_claim_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "normal_desc_label").Length == 1, 10f));
+                Assert.True(UICamera.Click(Child(window, "quest_detail_page_back_btn")));
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action_daily_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Hashtable tap = new Hashtable();
+                tap.Add("button", window.GetComponentsInChildren<Transform>().First(t => t.name == Util.AddParam(0) + "time_quest_normal_item"));
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action__d_time_quest_normal_item"), tap);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "daily_can_start_desc_label").SequenceEqual(new[] { "Scout the roads around the city." }), 10f));
+                Assert.Empty(Shown("Quest_uiwindow", "normal_desc_label"));
+            }
+            finally
+            {
+                m_game.Close("Quest");
             }
         }
 
@@ -930,6 +958,8 @@ namespace Game.Tests
                 Assert.Equal("2", spin.Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Lottery_uiwindow", "prize_neme_lb").Length == 1, 20f));
                 Assert.Equal(new[] { "x10000" }, Shown("Lottery_uiwindow", "prize_number_lb"));
+                // the draw hid the wheel's close button: the prize page has its own
+                Assert.True(Child(Child(window, "prize_page"), "close_btn").activeInHierarchy);
                 Assert.True(UICamera.Click(Child(window, "prize_claim_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => !Child(window, "prize_page").activeInHierarchy, 5f));
 

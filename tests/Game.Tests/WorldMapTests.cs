@@ -176,6 +176,13 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("TroopPop_uiwindow").Any(l => l.name == "owner_desc" && l.text == "Owner: Aldric"), 10f));
                 m_game.Close("TroopPop");
+                m_game.Close("WorldmapTile");
+                // the row's place (its Form sends the place label) opens the map there, on Bertram's city
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_location").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 10f));
                 m_game.Close("March");
             }
             finally
@@ -784,10 +791,17 @@ namespace Game.Tests
                 Assert.Equal("Gems: +20.00%", Text(root + "reward_rate"));
                 Assert.Equal("Workers: 5", Text(root + "worker_num"));        // the vein's most workers, as the player's gems allow
                 Assert.Equal("Gems expected: 6", Text(root + "expect_gem_num")); // 5 + 5 * 20%
+                // the input shows the workers the slider's change set; those typed (its submit) go with the dig
+                UIInput input = GameObject.Find("SetGemMine_uiwindow").GetComponentsInChildren<UIInput>().Single(i => i.name == "item_train_slider_input");
+                Assert.Equal("5", input.value);
+                input.value = "3";
+                input.Submit();
+                Assert.Equal("Workers: 3", Text(root + "worker_num"));
                 int sent = m_game.Server.Requests.Count;
                 MsgManager.Broadcast(MsgHelper.Action("SetGemMine", "action_start_to_dig_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "start_mining"), 10f));
                 Dictionary<string, string> dig = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "start_mining");
+                Assert.Equal("3", dig["key0"]);
                 Assert.Equal("86400", dig["key1"]);
                 Assert.Equal("0", dig["key2"]);
                 Assert.Equal("1", dig["key3"]);
