@@ -462,6 +462,18 @@ namespace GameServerStandIn
                 }
                 foreach (Dictionary<string, string> values in items)
                 {
+                    if (rule["every"] != null)
+                    {
+                        // once for each child of the node "every" names, its key as {every} (each conversation of mail_details)
+                        JsonNode every = Walk(m_tables[table_name], Fill((string)rule["every"], values), false);
+                        List<string> keys = every is JsonObject every_obj ? every_obj.Select(kv => kv.Key).ToList()
+                            : every is JsonArray every_arr ? Enumerable.Range(0, every_arr.Count).Select(i => i.ToString()).ToList() : new List<string>();
+                        foreach (string key in keys)
+                        {
+                            ApplyRule(table_name, rule, new Dictionary<string, string>(values) { ["every"] = key });
+                        }
+                        continue;
+                    }
                     ApplyRule(table_name, rule, values);
                 }
                 Log("write " + cmd + " -> " + table_name);
@@ -508,25 +520,33 @@ namespace GameServerStandIn
             List<JsonNode> picked = new List<JsonNode>();
             if (rule["find"] != null)
             {
-                JsonArray array = Walk(target, Fill((string)rule["find"], values), false) as JsonArray;
-                if (array == null)
+                JsonNode found = Walk(target, Fill((string)rule["find"], values), false);
+                JsonArray array = found as JsonArray;
+                // an object's values are its elements too (an action list by id), removed by their keys
+                List<string> keys = found is JsonObject found_obj ? found_obj.Select(kv => kv.Key).ToList() : null;
+                if (array == null && keys == null)
                 {
                     return;
                 }
                 string where = (string)rule["where"];
                 string equals = Fill((string)rule["equals"] ?? string.Empty, values);
-                for (int i = array.Count - 1; i >= 0; --i)
+                for (int i = (array != null ? array.Count : keys.Count) - 1; i >= 0; --i)
                 {
-                    JsonNode field = Walk(array[i], where ?? string.Empty, false);
+                    JsonNode element = array != null ? array[i] : found[keys[i]];
+                    JsonNode field = Walk(element, where ?? string.Empty, false);
                     if (where == null || (field != null && ValueText(field) == equals))
                     {
-                        if (remove)
+                        if (remove && array != null)
                         {
                             array.RemoveAt(i);
                         }
+                        else if (remove)
+                        {
+                            found.AsObject().Remove(keys[i]);
+                        }
                         else
                         {
-                            picked.Insert(0, array[i]);
+                            picked.Insert(0, element);
                         }
                     }
                 }
