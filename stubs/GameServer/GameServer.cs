@@ -419,7 +419,8 @@ namespace GameServerStandIn
         // sets the node the path names in the table with the first element picked lending its values ({from:basic/2},
         // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in); "from" with
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
-        // another parameter ({uid}: a request about the player himself).
+        // another parameter ({uid}: a request about the player himself). "every" runs the rule once for each child of the
+        // node it names ({every}: its key); "find" on an object picks its values (and "remove" deletes them by their keys).
         private void ApplyWrites(string cmd, Dictionary<string, string> param)
         {
             if (!(m_writes[cmd] is JsonArray rules))
