@@ -559,6 +559,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceStoreListsTheLoyaltyItemsAndAllianceStoreBuySendsThePurchase()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -594,6 +595,7 @@ namespace Game.Tests
                 m_game.Close("AllianceStoreBuy");
                 m_game.Close("AllianceStore");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -903,6 +905,7 @@ namespace Game.Tests
         [Fact]
         public void GiftSelectMemberShowsTheMembersAndGiftWishesPostSendsTheGift()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -945,6 +948,7 @@ namespace Game.Tests
                 m_game.Close("GiftSelectMember");
                 m_game.Close("Shop");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -955,6 +959,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
         {
+            System.Text.Json.Nodes.JsonNode assists = m_game.Server.GetTable("svr_al_assist_list");
             JoinTheFirstRecommendedAlliance();
             int asked;
             lock (m_game.Server.Requests)
@@ -1019,6 +1024,7 @@ namespace Game.Tests
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceAssistance");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_al_assist_list", assists);
             }
         }
 
@@ -1191,6 +1197,7 @@ namespace Game.Tests
         [Fact]
         public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -1224,6 +1231,7 @@ namespace Game.Tests
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 

@@ -204,6 +204,26 @@ namespace Game.Tests
             }
         }
 
+        // HospitalWoundedDetail's abandon takes the number chosen off that type's wounded: the Hospital it opens again
+        // shows the rest.
+        [Fact]
+        public void AbandoningWoundedLeavesTheRestInTheHospital()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            m_game.Open("HospitalWoundedDetail", Param("troop_id", 0));
+            try
+            {
+                m_game.Requests("hospital_troop_abandon", () => MsgManager.Broadcast(MsgHelper.Action("HospitalWoundedDetail", "action_abandon_btn"), Param("num_lb", "10")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Hospital_uiwindow") && Shown(GameObject.Find("Hospital_uiwindow"), "[0]troop_list_item/item_own_lb") == "20", 10f));
+            }
+            finally
+            {
+                m_game.Close("HospitalWoundedDetail");
+                m_game.Close("Hospital");
+                m_game.PutBack("svr_city_list", city);
+            }
+        }
+
         // Healing takes all the wounded the resources pay for; its time: 6 s a swordsman over the infantry speed buff.
         [Fact]
         public void HospitalHealHealsTheWoundedAtTheCampsSpeed()

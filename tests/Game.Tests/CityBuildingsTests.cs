@@ -516,6 +516,7 @@ namespace Game.Tests
         [Fact]
         public void DestroyShowsTheRemovalTimeAndSendsTheRemoval()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             System.Collections.Concurrent.ConcurrentQueue<string> log = new System.Collections.Concurrent.ConcurrentQueue<string>();
             System.Action<string> old = m_game.Server.Log;
             m_game.Server.Log = s => log.Enqueue(s);
@@ -553,6 +554,7 @@ namespace Game.Tests
                 MsgManager.RemoveListener("test:building_removed", on_removed);
                 m_game.Close("Error");
                 m_game.Close("Destroy");
+                m_game.PutBack("svr_action_list", actions);
             }
         }
 
@@ -738,6 +740,7 @@ namespace Game.Tests
         [Fact]
         public void TheFarmsInstantUpgradeSendsItsGemCost()
         {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
             // farm 3 -> 4 has its resources; instantly it costs its time beyond the free time (300 s) in gems: 240 s are
             // within it, yet a second is still priced (the one-minute speed-up, 1 gem)
             BuildingDetail farm = BuildingModel.GetBuildingDetailByPos(2);
@@ -758,6 +761,7 @@ namespace Game.Tests
             {
                 m_game.Close("BuildingDetail");
                 m_game.WaitForMain(20f);
+                m_game.PutBack("svr_city_list", city);
             }
         }
 

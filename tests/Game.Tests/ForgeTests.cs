@@ -148,6 +148,7 @@ namespace Game.Tests
         [Fact]
         public void ForgeComposeSendsAMaterialOfFourOrMoreAndRefusesFewer()
         {
+            System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
             System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
             Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + stack); };
             Assert.NotNull(OpenForge());
@@ -165,6 +166,8 @@ namespace Game.Tests
                 Assert.Single(sent);
                 Assert.Equal("4001", sent[0]["key0"]);
                 Assert.Equal("0", sent[0]["key1"]);
+                // four taken, one of the next level made: the page, refreshed, shows 2 of level 2 and 5 of level 1
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "2", "5", "2" }), 10f));
 
                 // Dragon Hide again (its next level is not owned): its get button opens Get, whose close refreshes the page
                 Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));
@@ -181,6 +184,7 @@ namespace Game.Tests
                 m_game.Close("Get");
                 m_game.Close("ForgeCompose");
                 m_game.Close("Forge");
+                m_game.PutBack("svr_material", materials);
             }
         }
 

@@ -271,6 +271,7 @@ namespace Game.Tests
         [Fact]
         public void HeroSkillAddShowsTheServedLordSkillAndSendsItsUpgrade()
         {
+            System.Text.Json.Nodes.JsonNode skills = m_game.Server.GetTable("svr_lord_skill");
             Assert.NotNull(m_game.Open("Lord"));
             try
             {
@@ -295,6 +296,7 @@ namespace Game.Tests
             {
                 m_game.Close("HeroSkillAdd");
                 m_game.Close("Lord");
+                m_game.PutBack("svr_lord_skill", skills);
             }
         }
 

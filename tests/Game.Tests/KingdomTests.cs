@@ -283,6 +283,7 @@ namespace Game.Tests
         [Fact]
         public void ConsulateShowsTheEmbassysReinforcementsAndTheirTroops()
         {
+            System.Text.Json.Nodes.JsonNode incoming = m_game.Server.GetTable("svr_p_action_list");
             Hashtable param = new Hashtable();
             param.Add("page_status", CONSULATE_PAGE.CONSULATE_PAGE);
             try
@@ -295,11 +296,16 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Equal(new[] { "Swordsman", "Archer" }, Labels("TotalTroop_uiwindow", "troop_name_desc"));
                 Assert.Equal(new[] { "50", "30" }, Labels("TotalTroop_uiwindow", "item_own_lb"));
+                m_game.Close("TotalTroop");
+                // its dismiss sends them all home (sendback_all_reinforce): it opens again holding none
+                m_game.Requests("sendback_all_reinforce", () => MsgManager.Broadcast(MsgHelper.Action("Consulate", "action_dismiss_btn_callback"), new Hashtable()));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("Consulate_uiwindow", "lb").Contains("Allied troops: 0/20000"), 10f));
             }
             finally
             {
                 m_game.Close("TotalTroop");
                 m_game.Close("Consulate");
+                m_game.PutBack("svr_p_action_list", incoming);
             }
         }
 

@@ -513,6 +513,7 @@ namespace Game.Tests
         [Fact]
         public void NotificationSetListsTheSwitchesAndTurnsOneOff()
         {
+            JsonNode login = m_game.Server.GetTable("svr_login");
             JsonArray flags = m_game.Server.GetTable("svr_login")["apns_switch"].AsArray();
             JsonNode names = Static("document_english.bytes.txt", "doc_notification_type");
             List<int> types = Enumerable.Range(1, flags.Count - 1).Where(t => t != 7).ToList();
@@ -554,6 +555,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("NotificationSet");
+                m_game.PutBack("svr_login", login);
             }
         }
 

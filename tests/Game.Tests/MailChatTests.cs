@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GamePlayer;
@@ -108,6 +109,8 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Mail");
+                m_game.Server.PutTable("mail_details", Served("mail_details"));
+                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
                 m_game.Server.PutTable("svr_mail_total_list", saved);
                 NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
                 PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 2, 10f);
@@ -248,12 +251,61 @@ namespace Game.Tests
         // the served mails as they were, in the game's mail list too
         void PutTheMailsBack(JsonNode saved, JsonNode saved_detail)
         {
+            m_game.Server.PutTable("mail_details", Served("mail_details"));
+            m_game.Server.PutTable("svr_stat", Served("svr_stat"));
             m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
             m_game.Server.PutTable("svr_mail_total_list", saved);
             NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
             int unread = saved["entries"].AsArray().Count(m => (int)m["head_mail"]["read"] == 0);
             PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count(m => m.m_unread_num > 0 || !m.m_has_read) == unread, 10f);
             PlayerLoop.Run(1f);
+        }
+
+        // a table as the server's data serves it
+        static JsonNode Served(string table)
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServerStandIn.GameServer.DefaultDataDir(), "tables", table + ".json")));
+        }
+
+        // A mail marked read counts no more on the mail tab (svr_stat follows the list) and shows read in its list, which
+        // comes from the conversations the server keeps; deleted there, it does not come back.
+        [Fact]
+        public void AMailReadThenDeletedStaysSoInTheCountAndItsList()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "[5002][3]mail_list_item") } });
+                PlayerLoop.RunFrames(3);
+                m_game.Requests("mail_read", () => MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_readed_btn"), new Hashtable()));
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_tab_btn"), new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_done_btn"), new Hashtable());
+                PlayerLoop.Run(1f);
+                Assert.DoesNotContain(Program.Labels("Mail_uiwindow"), l => l.name == "new_num_lb" && l.transform.parent.parent.name == "mail_tab_btn" && l.gameObject.activeInHierarchy);
+
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5002][3]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailListInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform mail = Item("MailListInfo_uiwindow", "[5002]mail_list_item");
+                Assert.True(mail.Find("normal_mail_status/no_unread_status").gameObject.activeInHierarchy);
+                MsgManager.Broadcast(MsgHelper.Action("MailListInfo", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.True(UICamera.Click(mail.Find("normal_mail_status/item_move_root/edit_status/mail_item_select_click_under")));
+                m_game.Requests("mail_del", () => MsgManager.Broadcast(MsgHelper.Action("MailListInfo", "action_mail_delete_btn"), new Hashtable()));
+                PlayerLoop.Run(1f);
+                Assert.False(Program.IsOpen("MailListInfo_uiwindow") && Items("MailListInfo_uiwindow", "[5002]mail_list_item").Count > 0);
+            }
+            finally
+            {
+                m_game.Close("MailListInfo");
+                m_game.Close("Mail");
+                PutTheMailsBack(saved, saved_detail);
+            }
         }
 
         // A player's mail (Bertram's conversation), starred, can't be deleted and says so; its block button asks to
@@ -340,6 +392,8 @@ namespace Game.Tests
         [Fact]
         public void MailWriteChecksTheAddressAndSendsTheMail()
         {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
             m_game.Open("Mail");
             try
             {
@@ -361,11 +415,16 @@ namespace Game.Tests
                 var req = m_game.Server.Requests.Last(r => r["command"] == "mail_send");
                 Assert.Equal("Bertram", req["key1"]);
                 Assert.Equal("Meet me at the river", req["key3"]);
+                // the conversation with Bertram holds it, on the player's side
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "Meet me at the river" && l.transform.parent.name == "self_status_root"), 10f));
             }
             finally
             {
+                m_game.Close("MailDetail");
                 m_game.Close("MailWrite");
                 m_game.Close("Mail");
+                PutTheMailsBack(saved, saved_detail);
             }
         }
 
@@ -458,6 +517,7 @@ namespace Game.Tests
             {
                 m_game.Close("Mail");
                 m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
                 m_game.Reload();
             }
         }
@@ -487,6 +547,7 @@ namespace Game.Tests
             {
                 m_game.Close("Mail");
                 m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
                 m_game.Reload();
             }
         }
@@ -548,6 +609,7 @@ namespace Game.Tests
         [Fact]
         public void ReportDetailShowsBothSidesTitlesAndTroops()
         {
+            JsonNode saved = m_game.Server.GetTable("svr_report_total_list");
             m_game.Open("Mail");
             try
             {
@@ -568,6 +630,8 @@ namespace Game.Tests
                 m_game.Close("ReportDetail");
                 m_game.Close("Report");
                 m_game.Close("Mail");
+                m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.PutBack("svr_stat", Served("svr_stat"));
             }
         }
     }

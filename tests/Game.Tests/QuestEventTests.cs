@@ -259,6 +259,7 @@ namespace Game.Tests
         [Fact]
         public void MysteryGiftCanBeCollectedOnceItsTimeIsOver()
         {
+            JsonNode quests = m_game.Server.GetTable("svr_time_quest");
             // the gift comes with the event request's answer after the login, as the trial does
             Assert.True(PlayerLoop.RunUntil(() => UserData.GetMysteryGift().m_is_valid, 15f));
             MsgManager.Broadcast(MsgHelper.Action("Main", "action_mystery_gift_root"), new Hashtable());
@@ -278,6 +279,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MysteryGift");
+                m_game.PutBack("svr_time_quest", quests, "all_event_get");
             }
         }
 
@@ -297,6 +299,7 @@ namespace Game.Tests
         [Fact]
         public void RegularsGiftShowsTheTrialGiftAndCollectsIt()
         {
+            JsonNode trial = m_game.Server.GetTable("svr_trial");
             Assert.True(TrialServed());
             GameObject window = m_game.Open("RegularsGift", new Hashtable());
             try
@@ -313,6 +316,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("RegularsGift");
+                m_game.PutBack("svr_trial", trial, "all_event_get");
             }
         }
 
@@ -473,6 +477,7 @@ namespace Game.Tests
         [Fact]
         public void TheEventRewardTipsPopAfterTheLogin()
         {
+            JsonNode details = m_game.Server.GetTable("mail_details");
             JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
             m_game.Server.PutTable("svr_event_reward_window", JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DefaultDataDir(), "tables", "svr_event_reward_window.json"))));
             m_game.Reload();
@@ -510,6 +515,7 @@ namespace Game.Tests
                 m_game.Close("ThemeEventRewardTip");
                 m_game.Close("EventRewardTip");
                 m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
+                m_game.Server.PutTable("mail_details", details);
             }
         }
 
@@ -546,6 +552,7 @@ namespace Game.Tests
         [Fact]
         public void ThemeEventScoreDonateShowsTheScoreAndDonatesToTheMember()
         {
+            JsonNode theme = m_game.Server.GetTable("svr_theme_event_list");
             Hashtable param = new Hashtable();
             param.Add("target_uid", 1250252);
             param.Add("total_score", 120);
@@ -562,6 +569,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("ThemeEventScoreDonate");
+                m_game.PutBack("svr_theme_event_list", theme, "all_event_get");
             }
         }
 
@@ -664,6 +672,7 @@ namespace Game.Tests
         [Fact]
         public void LotteryDrawSpinsToTheServedPrize()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             GameObject window = m_game.Open("Lottery");
             try
             {
@@ -677,6 +686,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Lottery");
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -916,6 +926,7 @@ namespace Game.Tests
         [Fact]
         public void LotteryCampaignDrawAndGoalClaim()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             JsonNode lottery = m_game.Server.GetTable("svr_daily_lottery");
             JsonNode campaign = JsonNode.Parse(lottery.ToJsonString());
             campaign["common_info"]["lottery_type"] = 2;
@@ -947,6 +958,7 @@ namespace Game.Tests
                 m_game.Close("Lottery");
                 m_game.Server.PutTable("svr_daily_lottery", lottery);
                 m_game.Reload();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 

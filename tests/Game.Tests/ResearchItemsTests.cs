@@ -453,6 +453,7 @@ namespace Game.Tests
         [Fact]
         public void ItemDimensionDoorListsTheProvincesAndMovesToTheChosenOne()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             System.Collections.Hashtable param = new System.Collections.Hashtable();
             param.Add("callback", MsgHelper.Action("Shop", "action_refresh"));
             System.Collections.Hashtable cparam = new System.Collections.Hashtable();
@@ -478,6 +479,7 @@ namespace Game.Tests
             Assert.Equal(prepared + 1, CountRequests("move_city_prepare_new", null));
             Assert.Equal("2", m_game.Server.Requests.Last(r => r["command"] == "move_city_new")["key6"]);
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ItemDimensionDoor_uiwindow"), 10f));
+            m_game.PutBack("svr_bag", bag);
         }
 
         // The map tile's move button opens Itemlocationshift (move item 1, the Teleport, the tile's coordinates): it shows where
@@ -487,6 +489,8 @@ namespace Game.Tests
         [Fact]
         public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
         {
+            JsonNode served_city = m_game.Server.GetTable("svr_city_list");
+            JsonNode player = m_game.Server.GetTable("svr_player");
             int svr_id = PlayerModel.GetSelfPlayerDetail().m_svr_id;
             System.Collections.Hashtable param = new System.Collections.Hashtable();
             param.Add("default_coord", new Coord(127, 253));
@@ -520,6 +524,8 @@ namespace Game.Tests
             Assert.Equal("1", move["key0"]);
             Assert.Equal(CityModel.CoordToId(new Coord(127, 253)).ToString(), move["key5"]);
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Itemlocationshift_uiwindow"), 10f));
+            m_game.Server.PutTable("svr_player", player);
+            m_game.PutBack("svr_city_list", served_city);
         }
 
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
@@ -558,6 +564,7 @@ namespace Game.Tests
         [Fact]
         public void GetViolentModelShowsTheRagePotionsAndItsUseSendsTheRageMode()
         {
+            JsonNode trial = m_game.Server.GetTable("svr_trial");
             KeepingTheBagAndRewards(() =>
             {
                 JsonNode bag = m_game.Server.GetTable("svr_bag");
@@ -573,6 +580,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("GetViolentModel", "action_go_to_use_btn"), click);
                 Assert.True(PlayerLoop.RunUntil(() => CountRequests("trial_rage_mode", null) == sent + 1 && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
             });
+            m_game.PutBack("svr_trial", trial, "all_event_get");
         }
 
         // Confirming the forge's resolve of an equipment (ForgePack's ok) sends equip_destroy; the materials its answer

@@ -228,6 +228,7 @@ namespace Game.Tests
         [Fact]
         public void UnlockVipStagePopOffersTheLevelsUnlockItemAtItsPrice()
         {
+            System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
             m_game.Open("VIP", new Hashtable());
             try
             {
@@ -248,6 +249,7 @@ namespace Game.Tests
             {
                 m_game.Close("UnlockVipStagePop");
                 m_game.Close("VIP");
+                m_game.PutBack("svr_player", player);
             }
         }
 

@@ -236,6 +236,7 @@ namespace Game.Tests
         [Fact]
         public void AScoutFromMarchScoutReachesTheServer()
         {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 OpenWorldMap();
@@ -256,6 +257,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MarchScout");
+                m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
             }
         }
@@ -502,6 +504,7 @@ namespace Game.Tests
         [Fact]
         public void TransportSelectOffersTheCitysResources()
         {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 OpenWorldMap();
@@ -535,6 +538,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("TransportSelect");
+                m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
             }
         }
@@ -613,6 +617,7 @@ namespace Game.Tests
         [Fact]
         public void AGatherFromTheFarmlandsTileReachesTheServer()
         {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 OpenWorldMap();
@@ -628,10 +633,15 @@ namespace Game.Tests
                 Dictionary<string, string> gather = Assert.Single(m_game.Requests("march_occupy",
                     () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())));
                 Assert.Equal("1250253", gather["key1"]);
+                // the server keeps the march: March lists it (an occupy, action type 13) marching
+                GameObject march = m_game.Open("March", new Hashtable());
+                Assert.Equal(new[] { "Marching" }, march.GetComponentsInChildren<UILabel>().Where(l => l.name == "march_list_status" && l.transform.parent.name.EndsWith("[13]march_item")).Select(l => l.text));
             }
             finally
             {
+                m_game.Close("March");
                 m_game.Close("MarchSelect");
+                m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
             }
         }
@@ -702,6 +712,7 @@ namespace Game.Tests
         [Fact]
         public void AMoveToAnotherKingdomOpensCountDownOnTheShieldsTimeLeft()
         {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
@@ -740,6 +751,7 @@ namespace Game.Tests
                 PlayerLoop.RunUntil(() => MapModel.GetMapSvrId() == UserData.GetServerId() && SceneManager.GetCurScene() == "WorldMap", 20f);
                 PlayerLoop.RunFrames(30);
                 BackToTheCity();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
