@@ -89,8 +89,10 @@ namespace Game.Tests
         public void MainOpensItsMenuWithTheUnreadMailCount()
         {
             Assert.True(Program.IsOpen("MainMetro_uiwindow"));
+            // the unread mails and reports (svr_stat, in step with their lists)
             JsonArray mails = m_game.Server.GetTable("svr_mail_total_list")["entries"].AsArray();
-            int unread = mails.Count(m => (int)m["head_mail"]["read"] == 0);
+            JsonArray reports = m_game.Server.GetTable("svr_report_total_list")["entries"].AsArray();
+            int unread = mails.Count(m => (int)m["head_mail"]["read"] == 0) + reports.Count(r => (int)r["head_report"]["read"] == 0);
             Assert.True(unread > 0);
             Assert.Equal(unread.ToString(), Label("MainMetro_uiwindow", "mail_num_root/new_mail_count_desc"));
         }
@@ -551,6 +553,11 @@ namespace Game.Tests
                 Assert.NotNull(sent);
                 Assert.Equal(on.ToString(), sent["key0"]);
                 Assert.Equal("0", sent["key1"]);
+                // kept: opened again, the row shows the switch off
+                m_game.Close("NotificationSet");
+                window = m_game.Open("NotificationSet");
+                item = window.GetComponentsInChildren<Transform>().First(t => t.name == Util.AddParam(on) + "notification_list_item");
+                Assert.True(item.GetComponentsInChildren<Transform>().First(t => t.name == "close_btn").Find("tab_selected_bg").gameObject.activeSelf);
             }
             finally
             {
