@@ -439,7 +439,9 @@ namespace GameServerStandIn
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
         // another parameter ({uid}: a request about the player himself), or be true (any value: a name searched).
         // "ends" holds the rule back until the action it names ends (see EndActions); "only" filters this answer's copy
-        // of the table to the elements picked (a search), "contains" picks those whose field holds the value.
+        // of the table to the elements picked (a search), "contains" picks those whose field holds the value. "every" runs
+        // the rule once for each child of the node it names ({every}: its key); "find" on an object picks its values (and
+        // "remove" deletes them by their keys).
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
@@ -490,6 +492,18 @@ namespace GameServerStandIn
                 }
                 foreach (Dictionary<string, string> values in items)
                 {
+                    if (rule["every"] != null)
+                    {
+                        // once for each child of the node "every" names, its key as {every} (each conversation of mail_details)
+                        JsonNode every = Walk(m_tables[table_name], Fill((string)rule["every"], values), false);
+                        List<string> keys = every is JsonObject every_obj ? every_obj.Select(kv => kv.Key).ToList()
+                            : every is JsonArray every_arr ? Enumerable.Range(0, every_arr.Count).Select(i => i.ToString()).ToList() : new List<string>();
+                        foreach (string key in keys)
+                        {
+                            ApplyRule(table_name, rule, new Dictionary<string, string>(values) { ["every"] = key });
+                        }
+                        continue;
+                    }
                     ApplyRule(table_name, rule, values);
                 }
                 Log("write " + cmd + " -> " + table_name);
@@ -582,26 +596,34 @@ namespace GameServerStandIn
             List<JsonNode> picked = new List<JsonNode>();
             if (rule["find"] != null)
             {
-                JsonArray array = Walk(target, Fill((string)rule["find"], values), false) as JsonArray;
-                if (array == null)
+                JsonNode found = Walk(target, Fill((string)rule["find"], values), false);
+                JsonArray array = found as JsonArray;
+                // an object's values are its elements too (an action list by id), removed by their keys
+                List<string> keys = found is JsonObject found_obj ? found_obj.Select(kv => kv.Key).ToList() : null;
+                if (array == null && keys == null)
                 {
                     return;
                 }
                 string where = (string)rule["where"];
                 string equals = Fill((string)rule["equals"] ?? string.Empty, values);
                 string contains = rule["contains"] != null ? Fill((string)rule["contains"], values) : null;
-                for (int i = array.Count - 1; i >= 0; --i)
+                for (int i = (array != null ? array.Count : keys.Count) - 1; i >= 0; --i)
                 {
-                    JsonNode field = Walk(array[i], where ?? string.Empty, false);
+                    JsonNode element = array != null ? array[i] : found[keys[i]];
+                    JsonNode field = Walk(element, where ?? string.Empty, false);
                     if (where == null || (field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0 : ValueText(field) == equals)))
                     {
-                        if (remove)
+                        if (remove && array != null)
                         {
                             array.RemoveAt(i);
                         }
+                        else if (remove)
+                        {
+                            found.AsObject().Remove(keys[i]);
+                        }
                         else
                         {
-                            picked.Insert(0, array[i]);
+                            picked.Insert(0, element);
                         }
                     }
                     else if (rule["only"] != null)

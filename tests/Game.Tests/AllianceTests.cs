@@ -601,6 +601,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceStoreListsTheLoyaltyItemsAndAllianceStoreBuySendsThePurchase()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -636,6 +637,7 @@ namespace Game.Tests
                 m_game.Close("AllianceStoreBuy");
                 m_game.Close("AllianceStore");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -947,6 +949,7 @@ namespace Game.Tests
         [Fact]
         public void GiftSelectMemberShowsTheMembersAndGiftWishesPostSendsTheGift()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -989,6 +992,7 @@ namespace Game.Tests
                 m_game.Close("GiftSelectMember");
                 m_game.Close("Shop");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -999,6 +1003,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
         {
+            System.Text.Json.Nodes.JsonNode assists = m_game.Server.GetTable("svr_al_assist_list");
             JoinTheFirstRecommendedAlliance();
             int asked;
             lock (m_game.Server.Requests)
@@ -1063,6 +1068,7 @@ namespace Game.Tests
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceAssistance");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_al_assist_list", assists);
             }
         }
 
@@ -1235,6 +1241,7 @@ namespace Game.Tests
         [Fact]
         public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -1268,6 +1275,7 @@ namespace Game.Tests
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 LeaveTheAlliance();
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
