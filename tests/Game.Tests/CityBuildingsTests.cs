@@ -740,12 +740,11 @@ namespace Game.Tests
         [Fact]
         public void TheFarmsInstantUpgradeSendsItsGemCost()
         {
-            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");   // the farm upgraded is kept
             // farm 3 -> 4 has its resources; instantly it costs its time beyond the free time (300 s) in gems: 240 s are
             // within it, yet a second is still priced (the one-minute speed-up, 1 gem)
             BuildingDetail farm = BuildingModel.GetBuildingDetailByPos(2);
             Assert.Equal(0, farm.m_build_status);
-            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");   // the farm upgraded is kept
             m_game.Open("BuildingDetail", AtPos(2));
             try
             {
