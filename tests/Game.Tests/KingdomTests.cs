@@ -400,7 +400,7 @@ namespace Game.Tests
             try
             {
                 m_game.Open("Jail", Function(59));
-                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7004]capture_list_item") != null, 10f));
                 Assert.Equal(new[] { "Jail" }, Shown("Jail_uiwindow", "title_desc"));
                 Assert.Equal(new[] { "3" }, Shown("Jail_uiwindow", "level_desc"));
                 Assert.Equal(new[] { "Cinderjaw Lv.9" }, Shown("Jail_uiwindow", "name_desc"));
@@ -416,8 +416,8 @@ namespace Game.Tests
         void OpenTheCapturedDragon()
         {
             m_game.Open("Jail", Function(59));
-            Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7007]capture_list_item") != null, 10f));
-            Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7007]capture_list_item")));
+            Assert.True(PlayerLoop.RunUntil(() => ShownPart("Jail_uiwindow", "[7004]capture_list_item") != null, 10f));
+            Assert.True(UICamera.Click(ShownPart("Jail_uiwindow", "[7004]capture_list_item")));
             Assert.True(PlayerLoop.RunUntil(() => Shown("Jail_uiwindow", "hero_name_level_desc").SequenceEqual(new[] { "Cinderjaw Lv.9" }), 10f));
         }
 
@@ -456,7 +456,7 @@ namespace Game.Tests
             }
         }
 
-        // A captured dragon's mail button opens MailWrite to its owner (Ingrid, uid 7007: the address can't be edited), and
+        // A captured dragon's mail button opens MailWrite to its owner (Ingrid, uid 7004: the address can't be edited), and
         // the mail goes to her by her uid (mail_send_by_id, a player's mail: type 0), not to the support address.
         [Fact]
         public void JailsMailButtonWritesToTheDragonsOwner()
@@ -472,7 +472,7 @@ namespace Game.Tests
                 ShownPart("MailWrite_uiwindow", "content_input").GetComponent<UIInput>().value = "Release my dragon";
                 var sent = m_game.Requests("mail_send_by_id", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable())).Single();
                 Assert.Equal("0", sent["key0"]);
-                Assert.Equal("7007", sent["key1"]);
+                Assert.Equal("7004", sent["key1"]);
                 Assert.Equal("Release my dragon", sent["key3"]);
             }
             finally
@@ -498,7 +498,7 @@ namespace Game.Tests
                 Assert.Contains("Release this dragon? It goes back to its lord.", prompt);
                 Assert.Contains("Release", prompt);
                 Assert.DoesNotContain(prompt, t => t.Contains("Execut"));
-                Assert.Equal("7007", m_game.Requests("dragon_release", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single()["key0"]);
+                Assert.Equal("7004", m_game.Requests("dragon_release", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => JailModel.GetJailBriefList().Count == 0, 10f));
             }
             finally
