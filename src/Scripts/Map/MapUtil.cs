@@ -21,11 +21,11 @@ public class MapUtil
 		MONSTER_TERRITORY = 4,	// 怪物巢穴
 		UNITED_TOMB = 5,		// 联合墓地
 		MANOR = 6,				// 领地
-		FIRE_IDOL = 7,			// 火焰神像
+		FIRE_IDOL = 11,			// 火焰神像 (SVR_WILD_TYPE.IDOL: WorldmapTile's idol page)
 		CITY_CAPTAIN = 8,		// 都城
 		DUI_CITY = 9,			// 据点
 		VIP_SMALL_CITY = 10,
-		VIP_MEDIUM_CITY = 11,
+		VIP_MEDIUM_CITY = 7,
 		VIP_LARGE_CITY = 12,
 	}
 
