@@ -129,8 +129,8 @@ public class MatterModel
 			ebb.m_min_num = val;
 			ebb.m_max_num = val;
 			ebb.m_type = GetListValue(buff, GameBaseData.Buff.IDX_TYPE);
-			DocmBaseData.BuffEquipFunc buff_desc = new DocmBaseData.BuffEquipFunc();
-			ebb.m_name = DocmData.TryBuffEquipFuncById(ebb.m_id, ref buff_desc) ? buff_desc.name : string.Empty;
+			ebb.m_name = BuffInfoModel.GetBuffName(ebb.m_id);
+			ebb.m_buff_equip_attr = BuffInfoModel.GetBuffEquipAttributeById(ebb.m_id);
 			list.Add(ebb);
 		}
 		return list;
@@ -326,7 +326,7 @@ public class MatterModel
 			bool keep = ebb_list == null || ebb_list.Count == 0;
 			for (int j = 0; !keep && j < ebb_list.Count; ++j)
 			{
-				keep = selected.Contains(ebb_list[j].m_id);
+				keep = selected.Contains(ebb_list[j].m_buff_equip_attr);
 			}
 			if (keep)
 				ret.Add(matter_list[i]);
