@@ -376,11 +376,11 @@ namespace Game.Tests
             {
                 Assert.Contains("Ember Helm", Labels("ForgePack", "name_desc"));
 
-                // the helm's detail (level 2): its served buff, its quality's buff, the crystal in its first slot
+                // the helm's detail (level 2): its served buff, its quality's buff, the crystal in its first slot with its buff
                 Assert.True(Tap("ForgePack", "[40001]equip_pack_item"));
                 Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Length > 0, 10f));
                 Assert.Equal("Ember Helm", Program.Labels("ForgePack_uiwindow").Single(l => l.name == "title" && l.transform.parent.parent.name == "forge_equip_details_page").text);
-                Assert.Equal(new[] { "Quality Uncommon", "Troop Might +200", "Quality bonus Uncommon", "Troop Might +200", "Crystal 1 Common" },
+                Assert.Equal(new[] { "Quality Uncommon", "Troop Might +200", "Quality bonus Uncommon", "Troop Might +200", "Crystal 1 Common", "Troop Might +50" },
                     Rows("ForgePack", "equip_buff_list_root", "quality_title_lb", "quality_name_lb", "name_desc", "num_desc"));
 
                 // slot 1 is empty: its inlay button offers the owned crystals

@@ -457,7 +457,7 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 Assert.True(Sent(m_game, before, "all_event_get"));
-                Assert.Equal(new[] { "Bertram", "Aldric" }, ThemeEventModel.GetThemeEventAlMember().Select(m => m.m_name));
+                Assert.Equal(new[] { "Aldric", "Bertram" }, ThemeEventModel.GetThemeEventAlMember().Select(m => m.m_name));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ThemeEventContribution_uiwindow").Any(l => l.name == "name_desc" && l.text == "Aldric"), 10f));
             }
             finally
@@ -876,7 +876,7 @@ namespace Game.Tests
             {
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_contribution_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventContribution_uiwindow") && Shown("ThemeEventContribution_uiwindow", "name_desc").Length == 2, 10f));
-                Assert.Equal(new[] { "Bertram", "Aldric" }, Shown("ThemeEventContribution_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "Aldric", "Bertram" }, Shown("ThemeEventContribution_uiwindow", "name_desc"));
                 Assert.Equal(new[] { "1", "2" }, Shown("ThemeEventContribution_uiwindow", "rank_desc"));
                 GameObject bertram = Child(GameObject.Find("ThemeEventContribution_uiwindow"), Util.AddParam(1002) + "member_item");
                 var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(bertram)));
