@@ -315,6 +315,71 @@ namespace Game.Tests
             m_game.Close("AllianceRecommend");
         }
 
+        // Each member AllianceMember lists (al_members) opens PlayerInfo on that member (his row, as the list shows it)
+        [Fact]
+        public void EachListedMemberOpensPlayerInfo()
+        {
+            foreach (var (aid, uid, name) in new[] { (3001, 2005, "[IRW]Oswin"), (3002, 2007, "[SOK]Ysolde") })
+            {
+                GameObject window = m_game.Open("AllianceMember", new Hashtable { { "aid", aid }, { "newhand_alliance", false } });
+                try
+                {
+                    Assert.True(UICamera.Click(Child(window, Util.AddParam(uid) + "member_list_item")));
+                    Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == name, 10f));
+                }
+                finally
+                {
+                    m_game.Close("PlayerInfo");
+                    m_game.Close("AllianceMember");
+                }
+            }
+        }
+
+        // A created alliance's leader: its name and tag changes cost basic factors 52 and 53's gems; its requests page
+        // lists Bertram's join request (svr_al_request_list), whose approval the server keeps (he joins the members, the
+        // list empties), and his member row leads to AllianceManagePosition
+        [Fact]
+        public void ACreatedAlliancesLeaderApprovesAJoinRequest()
+        {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members"), requests = m_game.Server.GetTable("svr_al_request_list");
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Oak Shields", "OKS"));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.CanManageAlliance() && Program.IsOpen("Alliance_uiwindow"), 10f));
+                foreach (var (button, price) in new[] { ("action_name_change_btn", "500"), ("action_nickname_change_btn", "300") })
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Alliance", button), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceChangeName_uiwindow").Any(l => l.name == "gem_lb" && l.gameObject.activeInHierarchy && l.text == price), 10f));
+                    m_game.Close("AllianceChangeName");
+                }
+
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_request_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[1002][Bertram]alliance_apply_item") != null, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action__d__d_alliance_apply_item"), new Hashtable { { "button", Child(window, "[1002][Bertram]alliance_apply_item").transform } });
+                Assert.Equal("1002", m_game.Requests("al_allow_join", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_approve_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceApplyList().Count == 0 && !Child(window, "[1002][Bertram]alliance_apply_item").activeInHierarchy, 10f));
+
+                GameObject list = m_game.Open("AllianceMember", new Hashtable { { "aid", 3100 }, { "newhand_alliance", false } });
+                Assert.True(UICamera.Click(Child(list, Util.AddParam(1002) + "member_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceManagePosition");
+                m_game.Close("AllianceMemberDialog");
+                m_game.Close("AllianceMember");
+                m_game.Close("AllianceChangeName");
+                m_game.Close("AllianceCreate");
+                LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
+                m_game.PutBack("svr_al_request_list", requests);
+            }
+        }
+
         // The main page's comment button asks for the alliance's wall (al_wall_msg_get) and shows the served messages
         // under the page's title
         [Fact]

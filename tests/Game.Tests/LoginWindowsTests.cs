@@ -745,6 +745,36 @@ namespace Game.Tests
 
         // The world button switches the scene under the Cloud (MdUtil): the cloud covers the switch, the city scene is
         // closed, and the cloud goes once the world map and Main have opened; back to the city the same way.
+        // A login whose account is unknown (init answered 1004) opens AccountInput's switch page before the login is over;
+        // a sign-in there refused by the account service (40019) shows why in Error, from the loading texts
+        [Fact]
+        public void ASignInRefusedBeforeTheLoginIsOverShowsWhy()
+        {
+            m_game.Server.Errors["init"] = 1004;
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("system", "reload"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow") && !DataManager.LoginOver, 60f));
+                m_game.Server.Errors.Remove("init");
+                PlayerLoop.RunFrames(5);
+                Transform page = GameObject.Find("AccountInput_uiwindow").transform.Find("change_page");
+                Type(page.Find("change_mail_input_root/mail_input"), "aldric@example.com");
+                Type(page.Find("change_password_input_root/password_input"), "keep1234");
+                Assert.True(UICamera.Click(page.Find("change_login_tab_group/can_change_tab_status/change_login_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("No account matches this email and password.", Label("Error_uiwindow", "normal_desc"));
+            }
+            finally
+            {
+                m_game.Server.Errors.Remove("init");
+                m_game.Close("Error");
+                AccountUtil.ClearAccount();     // the switch is given up: the login goes on with the served player
+                m_game.Close("AccountInput");
+                Assert.True(m_game.WaitForMain());
+            }
+        }
+
         [Fact]
         public void TheCloudCoversTheSwitchToTheWorldMapAndBack()
         {

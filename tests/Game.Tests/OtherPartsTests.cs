@@ -165,6 +165,27 @@ namespace Game.Tests
             }
         }
 
+        // The house's people carry the coins served in svr_random_reward_info (PeopleControl puts the collect icon on
+        // them); a tap on the icon collects them (claim_random_reward), which the server keeps
+        [Fact]
+        public void PeopleControlsCollectIconCollectsTheServedCoins()
+        {
+            System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_random_reward_info");
+            try
+            {
+                GameObject icon = null;
+                Assert.True(PlayerLoop.RunUntil(() => (icon = GameObject.Find("FreeMap_scene").GetComponentsInChildren<Transform>().Select(t => t.gameObject)
+                    .FirstOrDefault(g => g.name == "[0]collect_icon")) != null, 20f));
+                var sent = m_game.Requests("claim_random_reward", () => Assert.True(UICamera.Click(icon)));
+                Assert.Equal("0", sent.Single()["key0"]);
+                Assert.Equal(0, m_game.Server.GetTable("svr_random_reward_info").AsArray().Count);
+            }
+            finally
+            {
+                m_game.PutBack("svr_random_reward_info", rewards);
+            }
+        }
+
         // Debug (registered; nothing in the scripts opens it): its basic info tab shows the player's ids, its log button
         // switches to the log tab with its two log types, and a type tapped is unchecked
         [Fact]

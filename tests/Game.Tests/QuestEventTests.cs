@@ -435,6 +435,12 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(1,000)", "(2,000)" }), 10f));
                 Assert.DoesNotContain("Kill a monster", Shown("ThemeEvent_uiwindow", "name_desc"));
                 Assert.Equal(new[] { "1,200" }, Shown("ThemeEvent_uiwindow", "cur_points_desc"));
+                // the rank tab: when the ranking was updated, each rank's kingdom and the player's own rank
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "server_desc").Length == 4, 10f));
+                Assert.Equal(new[] { "K1", "K1", "K1", "K1" }, Shown("ThemeEvent_uiwindow", "server_desc"));
+                Assert.Equal(new[] { "3" }, Shown("ThemeEvent_uiwindow", "rank_desc"));
+                Assert.StartsWith("Last updated: 2026-", Shown("ThemeEvent_uiwindow", "refresh_time_desc").Single());
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_reward_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventRankRewards_uiwindow") && Program.Labels("ThemeEventRankRewards_uiwindow").Any(l => l.text == "Ranks 2-10"), 10f));
                 Assert.Contains("Rank 1", Program.Labels("ThemeEventRankRewards_uiwindow").Select(l => l.text));
@@ -632,6 +638,27 @@ namespace Game.Tests
             }
         }
 
+        // Quest's daily tab lists a finished daily quest to collect first; its collect button (under its row) sends
+        // quest_reward_collect with the tab's type and the quest's index
+        [Fact]
+        public void QuestDailyTabCollectsAFinishedQuest()
+        {
+            GameObject window = m_game.Open("Quest");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action_daily_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                GameObject item = Child(window, Util.AddParam(2) + "time_quest_ongoing_item");
+                Assert.True(item.activeInHierarchy);
+                var sent = m_game.Requests("quest_reward_collect", () => Assert.True(UICamera.Click(item.GetComponentsInChildren<Transform>().First(t => t.name == "quest_finish_collect_btn").gameObject)));
+                Assert.Equal(new[] { "1", "2" }, new[] { sent.Single()["key0"], sent.Single()["key1"] });
+            }
+            finally
+            {
+                m_game.Close("Quest");
+            }
+        }
+
         // a quest to claim is offered only once its prequel is claimed (102 waits for 101), in recommend order
         [Fact]
         public void QuestsToClaimWaitForTheirPrequelAndFollowTheRecommendOrder()
@@ -694,16 +721,18 @@ namespace Game.Tests
                 Assert.True(recommend.activeSelf);
                 Assert.Equal("Train your army", Shown(recommend, "name_desc"));
                 Assert.True(Child(recommend, "finish_status").activeInHierarchy);
-                // the other tasks are rows "[<task id>]task_list_item", their status beside their texts; one not done
-                // and with no guide takes no tap
+                // the other tasks are rows "[<task id>]task_list_item", their status beside their texts; one that can be
+                // done, with a guide for its condition, takes a tap that opens its quest guide
                 GameObject farm = Child(window, Util.AddParam(1) + "task_list_item");
                 Assert.Equal("Grow your farms", Shown(farm, "name_desc"));
                 Assert.Equal("1/3", Shown(farm, "progress_desc"));
-                Assert.True(Child(farm, "warning_status").activeInHierarchy);
-                Assert.False(UICamera.Click(farm));
+                Assert.True(Child(farm, "guide_status").activeInHierarchy);
+                Assert.True(UICamera.Click(farm));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("QuestGuide_uiwindow"), 10f));
             }
             finally
             {
+                m_game.Close("QuestGuide");
                 m_game.Close("Task");
             }
         }
@@ -1034,6 +1063,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEvent_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_alliance_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("ThemeEvent_uiwindow/theme_tab_root/alliance_root/point_progress_bar") != null, 10f));
+                // its alliance goals on the progress bar and the alliance's points
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(1,500)", "(3,000)" }), 10f));
+                Assert.Equal(new[] { "2,000" }, Shown("ThemeEvent_uiwindow", "cur_points_desc"));
             }
             finally
             {

@@ -144,6 +144,60 @@ namespace Game.Tests
             }
         }
 
+        // Each prompt asks its own question: MailWrite closed with its text typed asks to leave it (on Leave), a message's
+        // delete in MailDetail asks before deleting, TrainTroops' instant train asks to spend gems on the training
+        [Fact]
+        public void PromptsAskTheirOwnQuestion()
+        {
+            GameObject write = m_game.Open("MailWrite");
+            try
+            {
+                write.GetComponentsInChildren<UIInput>(true).First(i => i.name == "content_input").value = "hello";
+                MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_close_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Your text will be lost. Leave anyway?" }, Shown("Error", "recommend_desc"));
+                Assert.Equal(new[] { "Leave" }, Program.Labels("Error_uiwindow").Where(l => l.transform.parent.name == "ok_btn").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("MailWrite");
+            }
+
+            GameObject mail = m_game.Open("Mail");
+            try
+            {
+                Assert.True(UICamera.Click(mail.GetComponentsInChildren<Transform>().First(t => t.name == "[0][5001][0]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow") && GameObject.Find("MailDetail_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "[0][5001][1]mail_list_item"), 10f));
+                Transform message = GameObject.Find("MailDetail_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][5001][1]mail_list_item");
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_item_delete_btn"), Param("button", message.Find("item_delete_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Delete it? It cannot be recovered." }, Shown("Error", "recommend_desc"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
+            }
+
+            GameObject train = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_instant_train_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Spend gems to finish the training now?" }, Shown("PromptInfo", "info_desc"));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("TrainTroops");
+            }
+        }
+
         [Fact]
         public void HelpButtonsShowTheirWindowsHelp()
         {

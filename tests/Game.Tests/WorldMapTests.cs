@@ -530,11 +530,42 @@ namespace Game.Tests
                 Dictionary<string, string> transport = m_game.Server.Requests.Skip(sent).First(r => r["command"] == "transport");
                 Assert.Equal("1270251", transport["key1"]);
                 Assert.Equal("0:5000:0:0:0", transport["key2"]); // by resource id, gold first
+                Assert.Equal("110", transport["key0"]);     // the march's seconds at the transport's speed (basic factor 115)
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("TransportSelect_uiwindow"), 10f));
             }
             finally
             {
                 m_game.Close("TransportSelect");
+                BackToTheCity();
+            }
+        }
+
+        // MapManorGuide's idol places (as Main's idol guide button opens it) jump to the idol tiles: WorldmapTile shows the
+        // idol's page; ManorMain's king location leads to the king's city, whose page names Godfrey
+        [Fact]
+        public void TheIdolsAndTheKingsCityStandOnTheMap()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_manor_idol_guide_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapManorGuide_uiwindow"), 10f));
+                Assert.True(UICamera.Click(GameObject.Find("MapManorGuide_uiwindow/P2/lb_root/lb_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("WorldmapTile_uiwindow/idol_page/idol_name_desc") != null
+                    && Text("WorldmapTile_uiwindow/idol_page/idol_name_desc") == "Statue of Dusk", 20f));
+                Assert.Equal("K:1 X:221 Y:629", Text("WorldmapTile_uiwindow/idol_page/city_location_desc"));
+                m_game.Close("WorldmapTile");
+
+                m_game.Open("ManorMain", null);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("ManorMain_uiwindow").Any(l => l.name == "window_title_desc" && l.text == "Throne of Aldmere"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_kingdom_location_desc"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") != null
+                    && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Godfrey", 20f));
+                Assert.Equal("K:1 X:130 Y:320", Text("WorldmapTile_uiwindow/player_city_page/detail_info/city_location_desc"));
+            }
+            finally
+            {
+                m_game.Close("ManorMain");
+                m_game.Close("MapManorGuide");
                 BackToTheCity();
             }
         }
