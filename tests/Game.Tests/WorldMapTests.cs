@@ -566,6 +566,7 @@ namespace Game.Tests
             {
                 m_game.Close("ManorMain");
                 m_game.Close("MapManorGuide");
+                JumpTo(125, 251);   // the map back on the city's place for the other tests
                 BackToTheCity();
             }
         }
