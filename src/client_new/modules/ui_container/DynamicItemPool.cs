@@ -89,6 +89,12 @@ public class DynamicItemPool
 		{
 			return;
 		}
+		if (m_sample_hash.ContainsValue(item.gameObject))
+		{
+			// 样本只用来复制，不当列表项给出
+			item.gameObject.SetActive(false);
+			return;
+		}
 		GetItemName(item);
 		m_free_list.Add(item);
 		if (hide)
