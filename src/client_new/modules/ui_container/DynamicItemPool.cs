@@ -30,11 +30,11 @@ public class DynamicItemPool
 	}
 
 	/*
-	 * 取一个名为item_name的项(显示着，量得出大小)，池里没有时复制样本
+	 * 取一个名为item_name的项(显示着，量得出大小)，按放回的先后，池里没有时复制样本
 	 * */
 	public Transform GetItem(string item_name)
 	{
-		for (int i = m_free_list.Count - 1; i >= 0; i--)
+		for (int i = 0; i < m_free_list.Count; i++)
 		{
 			if (m_free_list[i] != null && GetItemName(m_free_list[i]) == item_name)
 			{
