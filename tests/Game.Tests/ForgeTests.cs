@@ -629,7 +629,19 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal(new[] { "Ember Plate", "Ember Helm" }, Shown("ForgeScrollsDesign", "name_desc").Where(n => n.StartsWith("Ember")));
-                // the filter bar's button opens the filter again, its close button closes it
+                // the filter bar's button opens the filter again: Attack off too empties the list, on again shows both rows
+                foreach (int count in new[] { 0, 2 })
+                {
+                    Assert.True(Tap("ForgeScrollsDesign", "set_filter_btn"));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                    Assert.True(Tap("ForgeFilter", "[0]filter_list_item"));
+                    PlayerLoop.RunFrames(5);
+                    Assert.True(Tap("ForgeFilter", "filter_btn"));
+                    Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal(count, Shown("ForgeScrollsDesign", "name_desc").Count(n => n.StartsWith("Ember")));
+                }
+                // its close button closes it
                 Assert.True(Tap("ForgeScrollsDesign", "set_filter_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeFilter_uiwindow"), 10f));
                 Assert.True(Tap("ForgeFilter", "close_btn"));
