@@ -676,19 +676,39 @@ namespace Game.Tests
             }
         }
 
-        // the HUD's server map button: ServerMap shows the served kingdom's cell; a tap on it offers to enter the kingdom
+        // MainMetro's map buttons are one SetTab group (main_map_root): the city shows the world button, and the server map
+        // button, hidden, takes no tap (the server map opens from the world, which makes the map cells' pool)
+        [Fact]
+        public void TheCityShowsTheWorldButtonAndNoServerMapButton()
+        {
+            Transform map_root = GameObject.Find("MainMetro_uiwindow").transform.Find("main_map_root");
+            Assert.True(map_root.Find("world_map_btn").gameObject.activeInHierarchy);
+            Assert.False(UICamera.Click(map_root.Find("server_map_btn").gameObject));
+        }
+
+        // the server map, opened from the world, shows the served kingdom's cell; a tap on it offers to enter the kingdom,
+        // and again once the kingdom was entered (the view looks the tapped cell up among the map's own cells)
         [Fact]
         public void TheServerMapShowsTheServedKingdom()
         {
             try
             {
-                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && GameObject.Find("ServerMap_scene") != null, 20f));
-                PlayerLoop.RunFrames(30);
-                Assert.Equal(new Coord(250, 500), ServerModel.GetTileBySvrId(1).m_tile_coord);
-                GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "250,500").gameObject;
-                Assert.True(UICamera.Click(cell));
-                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name == "kindom_enter_root"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+                for (int i = 0; i < 2; i++)
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && GameObject.Find("ServerMap_scene") != null, 20f));
+                    PlayerLoop.RunFrames(30);
+                    Assert.Equal(new Coord(250, 500), ServerModel.GetTileBySvrId(1).m_tile_coord);
+                    GameObject cell = GameObject.Find("ServerMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "250,500").gameObject;
+                    Assert.True(UICamera.Click(cell));
+                    Transform enter = null;
+                    Assert.True(PlayerLoop.RunUntil(() => (enter = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "kindom_enter_btn")) != null, 10f), "enter " + i);
+                    Assert.True(UICamera.Click(enter.gameObject));
+                    Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+                    PlayerLoop.RunFrames(30);
+                }
             }
             finally
             {
