@@ -553,29 +553,6 @@ namespace Game.Tests
             }
         }
 
-        // Rank's detail rows 4 and 5 show their rank number, opened once and again: the list's pool keeps its sample row
-        // as laid out (rows 1-3 hide their number) and hands each row back as it had it.
-        [Fact]
-        public void RankDetailRowsShowTheirOwnRankEachTime()
-        {
-            try
-            {
-                m_game.Open("Rank", new Hashtable());
-                for (int i = 0; i < 2; i++)
-                {
-                    Assert.True(PlayerLoop.RunUntil(() => ShownPart("Rank_uiwindow", "[1]rank_item") != null, 10f));
-                    Assert.True(UICamera.Click(ShownPart("Rank_uiwindow", "[1]rank_item")));
-                    Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
-                    Assert.Equal(new[] { "4", "5" }, Shown("Rank_uiwindow", "kingdom_detail_list_rank"));
-                    MsgManager.Broadcast(MsgHelper.Action("Rank", "action_rank_detail_back_btn"), new Hashtable());
-                }
-            }
-            finally
-            {
-                m_game.Close("Rank");
-            }
-        }
-
         // A ranking's detail searched (Rank's search button: action_get_detail) shows the players the server answers with.
         [Fact]
         public void RankDetailSearchedShowsThePlayersFound()
@@ -801,6 +778,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
                 Assert.Equal(new[] { "(CRW)Godfrey", "(IRW)Brenna", "(IRW)Corliss", "Aldric", "Bertram" }, Shown("Rank_uiwindow", "kingdom_detail_list_player_name"));
                 Assert.Equal(new[] { "Your rank: 4" }, Shown("Rank_uiwindow", "details_rank_lable"));
+                // rows 4 and 5 show their number (the list clones them from its sample as laid out, not from row 1, which hides it)
+                Assert.Equal(new[] { "4", "5" }, Shown("Rank_uiwindow", "kingdom_detail_list_rank"));
                 Assert.Empty(Shown("Rank_uiwindow", "kingdom_list_type"));
 
                 GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[2001]rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;

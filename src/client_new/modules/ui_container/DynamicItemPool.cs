@@ -30,11 +30,11 @@ public class DynamicItemPool
 	}
 
 	/*
-	 * 取一个名为item_name的项(显示着，量得出大小)，按放回的先后，池里没有时复制样本
+	 * 取一个名为item_name的项(显示着，量得出大小)，池里没有时复制样本
 	 * */
 	public Transform GetItem(string item_name)
 	{
-		for (int i = 0; i < m_free_list.Count; i++)
+		for (int i = m_free_list.Count - 1; i >= 0; i--)
 		{
 			if (m_free_list[i] != null && GetItemName(m_free_list[i]) == item_name)
 			{
@@ -96,10 +96,15 @@ public class DynamicItemPool
 			return;
 		}
 		GetItemName(item);
-		m_free_list.Add(item);
 		if (hide)
 		{
+			// 整批放回的(容器下的各项，按排列的次序)垫在池底，按原次序取回
+			m_free_list.Insert(0, item);
 			item.gameObject.SetActive(false);
+		}
+		else
+		{
+			m_free_list.Add(item);
 		}
 	}
 
