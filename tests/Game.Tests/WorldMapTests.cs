@@ -709,6 +709,8 @@ namespace Game.Tests
                     Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
                     PlayerLoop.RunFrames(30);
                 }
+                // the map back on the city's place, where the world button shows it to the other tests
+                JumpTo(125, 251);
             }
             finally
             {
