@@ -1015,7 +1015,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
                 m_game.Open("Event", new Hashtable { { "building_pos", 63 } });
                 GameObject row = null;
-                Assert.True(PlayerLoop.RunUntil(() => (row = Child(GameObject.Find("Event_uiwindow"), "[1000]event_list_item")) != null && row.activeInHierarchy, 10f));
+                // the alliance theme's row (1000), not the event of type 1000 named alike
+                Assert.True(PlayerLoop.RunUntil(() => (row = GameObject.Find("Event_uiwindow").GetComponentsInChildren<Transform>().Where(t => t.name == "theme_event_status" && t.parent.name == "[1000]event_list_item").Select(t => t.parent.gameObject).FirstOrDefault()) != null, 10f));
                 Assert.True(UICamera.Click(row.transform.Find("theme_event_status").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceThemeEvent_uiwindow") && Shown("AllianceThemeEvent_uiwindow", "event_info_desc").Length == 1, 10f));
                 GameObject window = GameObject.Find("AllianceThemeEvent_uiwindow");
