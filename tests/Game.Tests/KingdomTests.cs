@@ -784,6 +784,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").Length == 5, 10f));
                 Assert.Equal(new[] { "(CRW)Godfrey", "(IRW)Brenna", "(IRW)Corliss", "Aldric", "Bertram" }, Shown("Rank_uiwindow", "kingdom_detail_list_player_name"));
                 Assert.Equal(new[] { "Your rank: 4" }, Shown("Rank_uiwindow", "details_rank_lable"));
+                // rows 4 and 5 show their number (the list clones them from its sample as laid out, not from row 1, which hides it)
+                Assert.Equal(new[] { "4", "5" }, Shown("Rank_uiwindow", "kingdom_detail_list_rank"));
                 Assert.Empty(Shown("Rank_uiwindow", "kingdom_list_type"));
 
                 GameObject brenna = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "[2001]rank_kingdom_detail_list_item" && t.gameObject.activeInHierarchy).gameObject;

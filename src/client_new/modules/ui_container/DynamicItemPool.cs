@@ -89,11 +89,22 @@ public class DynamicItemPool
 		{
 			return;
 		}
+		if (m_sample_hash.ContainsValue(item.gameObject))
+		{
+			// 样本只用来复制，不当列表项给出
+			item.gameObject.SetActive(false);
+			return;
+		}
 		GetItemName(item);
-		m_free_list.Add(item);
 		if (hide)
 		{
+			// 整批放回的(容器下的各项，按排列的次序)垫在池底，按原次序取回
+			m_free_list.Insert(0, item);
 			item.gameObject.SetActive(false);
+		}
+		else
+		{
+			m_free_list.Add(item);
 		}
 	}
 
