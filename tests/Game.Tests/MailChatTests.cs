@@ -110,7 +110,7 @@ namespace Game.Tests
             {
                 m_game.Close("Mail");
                 m_game.Server.PutTable("mail_details", Served("mail_details"));
-                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
+                m_game.PutBack("svr_stat", Served("svr_stat"));
                 m_game.Server.PutTable("svr_mail_total_list", saved);
                 NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
                 PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 2, 10f);
@@ -298,7 +298,7 @@ namespace Game.Tests
         void PutTheMailsBack(JsonNode saved, JsonNode saved_detail)
         {
             m_game.Server.PutTable("mail_details", Served("mail_details"));
-            m_game.Server.PutTable("svr_stat", Served("svr_stat"));
+            m_game.PutBack("svr_stat", Served("svr_stat"));
             m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
             m_game.Server.PutTable("svr_mail_total_list", saved);
             NetProtocol.AsyncRequest(MailModel.RequestMainMailList(1));
@@ -563,7 +563,7 @@ namespace Game.Tests
             {
                 m_game.Close("Mail");
                 m_game.Server.PutTable("svr_report_total_list", saved);
-                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
+                m_game.PutBack("svr_stat", Served("svr_stat"));
                 m_game.Reload();
             }
         }
@@ -593,7 +593,7 @@ namespace Game.Tests
             {
                 m_game.Close("Mail");
                 m_game.Server.PutTable("svr_report_total_list", saved);
-                m_game.Server.PutTable("svr_stat", Served("svr_stat"));
+                m_game.PutBack("svr_stat", Served("svr_stat"));
                 m_game.Reload();
             }
         }
@@ -654,6 +654,7 @@ namespace Game.Tests
         [Fact]
         public void AReportsPositionTappedOpensTheWorldMap()
         {
+            JsonNode saved = m_game.Server.GetTable("svr_report_total_list");
             m_game.Open("Mail");
             try
             {
@@ -676,6 +677,8 @@ namespace Game.Tests
                 MdUtil.SwitchToMainScene();
                 PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
                 PlayerLoop.RunFrames(60);
+                m_game.Server.PutTable("svr_report_total_list", saved);
+                m_game.PutBack("svr_stat", Served("svr_stat"));
             }
         }
 
