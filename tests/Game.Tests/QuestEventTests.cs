@@ -629,6 +629,7 @@ namespace Game.Tests
         }
 
         // a quest's detail shows only its tab's and status's parts: an empire quest's text is gone from a daily quest's
+        // (one daily quest waits to be collected, so the others wait)
         [Fact]
         public void QuestDetailShowsOnlyTheTextOfItsQuestsStatus()
         {
@@ -644,7 +645,7 @@ namespace Game.Tests
                 Hashtable tap = new Hashtable();
                 tap.Add("button", window.GetComponentsInChildren<Transform>().First(t => t.name == Util.AddParam(0) + "time_quest_normal_item"));
                 MsgManager.Broadcast(MsgHelper.Action("Quest", "action__d_time_quest_normal_item"), tap);
-                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "daily_can_start_desc_label").SequenceEqual(new[] { "Scout the roads around the city." }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "daily_wait_desc_label").SequenceEqual(new[] { "Scout the roads around the city." }), 10f));
                 Assert.Empty(Shown("Quest_uiwindow", "normal_desc_label"));
             }
             finally
