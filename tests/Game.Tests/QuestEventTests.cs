@@ -294,7 +294,7 @@ namespace Game.Tests
         }
 
         // the event building's second button opens RegularsGift: the served trial gift (svr_trial), its reward and
-        // the time left; collecting sends trial_gift_collect
+        // the time left (a day from the login); collecting sends trial_gift_collect
         [Fact]
         public void RegularsGiftShowsTheTrialGiftAndCollectsIt()
         {
@@ -305,7 +305,7 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 Assert.Equal("Gems *30", Child(window, "collect_num").GetComponent<UILabel>().text);
-                Assert.StartsWith("Gone in: ", Child(window, "collect_time_desc").GetComponent<UILabel>().text);
+                Assert.Matches("^Gone in: \\d\\d:\\d\\d:\\d\\d$", Child(window, "collect_time_desc").GetComponent<UILabel>().text);
                 int before = m_game.Server.Requests.Count;
                 Hashtable param = new Hashtable();
                 param.Add("button", Child(window, "collect_num").transform);
