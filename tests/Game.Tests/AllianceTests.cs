@@ -600,6 +600,8 @@ namespace Game.Tests
             JoinTheFirstRecommendedAlliance();
             try
             {
+                PlayerLoop.Run(2f);   // the join's answers refresh the main page first; the send button is on the comment page
+                Assert.True(UICamera.Click(GameObject.Find("Alliance_uiwindow").transform.Find("alliance_main_page/alliance_comment_list_item").gameObject));
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_comment_send_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PostNotice_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
@@ -617,6 +619,35 @@ namespace Game.Tests
             {
                 m_game.Server.PutTable("svr_wall_msg", wall);
                 m_game.Close("PostNotice");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The player's own message on the wall (served with al_wall_msg_get) shows the member's delete button, the others'
+        // don't; tapped, it sends al_wall_msg_del with the message and the wall no longer shows it.
+        [Fact]
+        public void APlayersOwnWallMessageShowsItsDeleteButtonWhichTakesItOffTheWall()
+        {
+            System.Text.Json.Nodes.JsonNode wall = m_game.Server.GetTable("svr_wall_msg");
+            System.Text.Json.Nodes.JsonNode with_own = wall.DeepClone();
+            with_own.AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("[7003, 1796899500, 3001, 1, 1001, \"Aldric\", \"Mine to take back.\", 1, 0]"));
+            m_game.Server.PutTable("svr_wall_msg", with_own);
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);   // the join's answers refresh the main page first
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(UICamera.Click(window.transform.Find("alliance_main_page/alliance_comment_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[7003]alliance_comment_item") != null, 10f));
+                Assert.False(Child(Child(window, "[7001]alliance_comment_item"), "alliance_comment_delete_btn").activeInHierarchy);
+                GameObject delete = Child(Child(window, "[7003]alliance_comment_item"), "alliance_comment_delete_btn");
+                Assert.Equal("7003", Assert.Single(m_game.Requests("al_wall_msg_del", () => Assert.True(UICamera.Click(delete))))["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.Labels("Alliance_uiwindow").Any(l => l.name == "content_lb" && l.text == "Mine to take back."), 10f));
+                Assert.Equal(new[] { "Brenna", "Corliss" }, Program.Labels("Alliance_uiwindow").Where(l => l.name == "champion_name_desc").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_wall_msg", wall);
                 LeaveTheAlliance();
             }
         }
@@ -1131,6 +1162,39 @@ namespace Game.Tests
             {
                 m_game.Close("EventReward");
                 m_game.Close("AllianceMission");
+                m_game.Close("AllianceAssistance");
+                LeaveTheAlliance();
+                m_game.PutBack("svr_al_assist_list", assists);
+            }
+        }
+
+        // A resource help request sent from AllianceAssistance's request tab shows there as sent, with the time till the
+        // next one may go (basic factor 94), and the requirement tab lists it under the player's name (basic factor 104).
+        [Fact]
+        public void ASentResourceHelpRequestShowsInAllianceAssistance()
+        {
+            System.Text.Json.Nodes.JsonNode assists = m_game.Server.GetTable("svr_al_assist_list");
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceAssistance_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject assistance = GameObject.Find("AllianceAssistance_uiwindow");
+                Assert.True(UICamera.Click(Child(assistance, "request_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                UIInput food = assistance.transform.Find("page_root/request_page_tab/request_scroll_view/status_root/can_send_status/resource_item[0]/input").GetComponent<UIInput>();
+                food.value = "10";
+                food.Submit();
+                Assert.Single(m_game.Requests("al_assist_send", () => Assert.True(UICamera.Click(Child(assistance, "send_btn")))));
+                Assert.True(PlayerLoop.RunUntil(() => Child(assistance, "can_not_send_request_status").activeInHierarchy, 10f));
+                Assert.Matches(@"^(01:00:00|00:59:[45]\d)$", Label("AllianceAssistance_uiwindow", "refresh_time_desc"));
+                Assert.Equal("0/10", Label("AllianceAssistance_uiwindow", "cur_resource_desc"));
+                Assert.True(UICamera.Click(Child(assistance, "requirement_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceAssistance_uiwindow").Any(l => l.name == "name_desc" && l.text == "Aldric"), 10f));
+            }
+            finally
+            {
                 m_game.Close("AllianceAssistance");
                 LeaveTheAlliance();
                 m_game.PutBack("svr_al_assist_list", assists);
