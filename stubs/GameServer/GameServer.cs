@@ -791,11 +791,12 @@ namespace GameServerStandIn
                     {
                         return JsonValue.Create(l);
                     }
-                    // "#{time}+{key0}": a sum of numbers (a march's end: it starts now and lasts what the request says)
+                    // "#{time}+{key0}": a sum of numbers (a march's end: it starts now and lasts what the request says);
+                    // a term "a/b" or "a%b" their quotient or remainder (a compose of all: each four make one)
                     string[] terms = text.Split('+');
-                    if (terms.Length > 1 && terms.All(t => long.TryParse(t, out l)))
+                    if (terms.All(t => Term(t) != null))
                     {
-                        return JsonValue.Create(terms.Sum(t => long.Parse(t)));
+                        return JsonValue.Create(terms.Sum(t => Term(t).Value));
                     }
                     if (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
                     {
@@ -811,6 +812,21 @@ namespace GameServerStandIn
                 return JsonValue.Create(Fill(s, values));
             }
             return template?.DeepClone();
+        }
+
+        private static long? Term(string text)
+        {
+            long a, b;
+            int op = text.IndexOfAny(new[] { '/', '%' });
+            if (op < 0)
+            {
+                return long.TryParse(text, out a) ? a : (long?)null;
+            }
+            if (!long.TryParse(text.Substring(0, op), out a) || !long.TryParse(text.Substring(op + 1), out b) || b == 0)
+            {
+                return null;
+            }
+            return text[op] == '/' ? a / b : a % b;
         }
 
         #endregion

@@ -188,6 +188,29 @@ namespace Game.Tests
             }
         }
 
+        // compose all (key1 1): each four of the one named make one of the next; the page shows the new counts
+        [Fact]
+        public void ForgeComposeAllTakesEveryFourOfTheMaterialAndAddsTheNext()
+        {
+            System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
+            try
+            {
+                Assert.True(Tap("ForgeCompose", "[0][4001]crystal_mat_item"));
+                var sent = m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_all_btn"), new Hashtable()), 4f);
+                Assert.Equal("1", Assert.Single(sent)["key1"]);
+                // 9 Iron Ore: 1 left, 2 more of level 2 (3)
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "3", "1", "2" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("ForgeCompose");
+                m_game.Close("Forge");
+                m_game.PutBack("svr_material", materials);
+            }
+        }
+
         [Fact]
         public void ForgeScrollsStoreShowsTheServedSeriesAndOpensItsDesigns()
         {
