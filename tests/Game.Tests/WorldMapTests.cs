@@ -111,6 +111,25 @@ namespace Game.Tests
             }
         }
 
+        // a tap on the served camp (Brenna's, 127,253) shows WorldmapTile's camp page with its owner and place
+        [Fact]
+        public void ATapOnACampShowsItsOwnerAndPlace()
+        {
+            try
+            {
+                OpenWorldMap();
+                Tap("127,253");
+                GameObject name = GameObject.Find("WorldmapTile_uiwindow/camp_page/detail_info/player_name_desc");
+                Assert.True(name.activeInHierarchy);
+                Assert.Equal("Brenna", name.GetComponent<UILabel>().text);
+                Assert.Equal("K:1 X:127 Y:253", Text("WorldmapTile_uiwindow/camp_page/detail_info/city_location_desc"));
+            }
+            finally
+            {
+                BackToTheCity();
+            }
+        }
+
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
         // march; the dragon's icon shows in the march queue beside its select status group); the march of the chosen
         // troops goes to the server with the march time the distance and the slowest troop give, and the server's answer
