@@ -567,6 +567,12 @@ namespace Game.Tests
                 Assert.Equal("0:5000:0:0:0", transport["key2"]); // by resource id, gold first
                 Assert.Equal("110", transport["key0"]);     // the march's seconds at the transport's speed (basic factor 115)
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("TransportSelect_uiwindow"), 10f));
+                // the transport queues (buff 186, TRANSPORT_QUEUE_NUM: 1) are full: the tile's transport button says so
+                Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_action_type == (int)ACTION_TYPE.TRANSPORT), 10f));
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_transport_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("TransportSelect_uiwindow"));
             }
             finally
             {
