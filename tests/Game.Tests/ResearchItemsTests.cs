@@ -393,6 +393,28 @@ namespace Game.Tests
             });
         }
 
+        // The Shop's use of the bag's Supply Chest, none left, buys and opens one (item_buy_and_use): OpenItem shows the
+        // rewards its answer carries
+        [Fact]
+        public void TheShopsUseOfAChestNoneLeftBuysItAndShowsItsRewards()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                JsonNode bag = m_game.Server.GetTable("svr_bag");
+                bag["item_list"][CHEST_ID.ToString()] = 0;
+                m_game.PutBack("svr_bag", bag);
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+                param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+                Assert.NotNull(m_game.Open("Shop", param));
+                Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
+                Assert.Single(m_game.Requests("item_buy_and_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn")))));
+                Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                m_game.Close("OpenItem");
+                m_game.Close("Shop");
+            });
+        }
+
         // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
         // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood);
         // a tap on a reward opens RewardDialog on it.
