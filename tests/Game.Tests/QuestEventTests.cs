@@ -746,6 +746,9 @@ namespace Game.Tests
                 Assert.Equal("252", spin["key2"]);
                 Assert.Equal("1", spin["key3"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Lottery_uiwindow").Any(l => l.name == "prize_selected_name_lb" && l.text == "You won Gold x10000!"), 20f));
+                // the draw hid the window's close button (no prize page after a daily draw): the wheel's own closes it
+                Assert.True(UICamera.Click(Child(Child(window, "lottery_page"), "close_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Lottery_uiwindow"), 5f));
             }
             finally
             {
