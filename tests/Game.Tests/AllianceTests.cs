@@ -731,6 +731,37 @@ namespace Game.Tests
             }
         }
 
+        // A member's catalog row marks the War Horn (kept in svr_al_store's marked_item); at the next login the row offers
+        // the unmark instead, which sends it.
+        [Fact]
+        public void AllianceStoresCatalogMarksAnItemAndOffersItsUnmarkAtTheNextLogin()
+        {
+            System.Text.Json.Nodes.JsonNode saved = m_game.Server.GetTable("svr_al_store");
+            string row = Util.AddParam(7101) + Util.AddParam(0) + "member_catalog_list_item";
+            System.Func<string, GameObject> button = name =>
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_catalog_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceStore_uiwindow"), row) != null, 10f));
+                return Child(Child(GameObject.Find("AllianceStore_uiwindow"), row), name);
+            };
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_mark", () => Assert.True(UICamera.Click(button("member_star_tab_btn")))))["key0"]);
+                m_game.Close("AllianceStore");
+                m_game.Reload();
+                Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_unmark", () => Assert.True(UICamera.Click(button("member_unstar_tab_btn")))))["key0"]);
+            }
+            finally
+            {
+                m_game.Close("AllianceStore");
+                m_game.PutBack("svr_al_store", saved);
+                LeaveTheAlliance();
+            }
+        }
+
         string ErrorShownAfterConfirmingTheRelation()
         {
             MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
