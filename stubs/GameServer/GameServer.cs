@@ -52,6 +52,8 @@ namespace GameServerStandIn
         private readonly List<(string action, JsonObject rule, Dictionary<string, string> values)> m_ends = new List<(string action, JsonObject rule, Dictionary<string, string> values)>();
         // the tables this answer carries filtered ("only" rules: a search), the server's own left whole
         private readonly Dictionary<string, JsonNode> m_only = new Dictionary<string, JsonNode>();
+        // whether a rule of this request picked an element ("else" rules run only when none did)
+        private bool m_picked;
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -356,6 +358,7 @@ namespace GameServerStandIn
                 }
 
                 m_only.Clear();
+                m_picked = false;
                 ApplyWrites(cmd, param);
                 // an action that ends at the request's own time (an instant one) has ended
                 long sent_time;
@@ -441,7 +444,8 @@ namespace GameServerStandIn
         // "ends" holds the rule back until the action it names ends (see EndActions); "only" filters this answer's copy
         // of the table to the elements picked (a search), "contains" picks those whose field holds the value. "every" runs
         // the rule once for each child of the node it names ({every}: its key); "find" on an object picks its values (and
-        // "remove" deletes them by their keys).
+        // "remove" deletes them by their keys). "else" applies the rule only when no rule before it picked an element (a
+        // mail to a player with no conversation starts one).
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
@@ -459,6 +463,10 @@ namespace GameServerStandIn
                 }
                 // a "when" value true: a parameter the request names, whatever its value (a name searched)
                 if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || (kv.Value.GetValueKind() != JsonValueKind.True && param[kv.Key] != Fill((string)kv.Value, param))))
+                {
+                    continue;
+                }
+                if (rule["else"] != null && m_picked)
                 {
                     continue;
                 }
@@ -636,6 +644,7 @@ namespace GameServerStandIn
             {
                 picked.Add(target);
             }
+            m_picked |= picked.Count > 0;
             if (rule["count"] != null)
             {
                 // the number of elements picked, written into the field of the node the path names

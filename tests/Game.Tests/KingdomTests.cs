@@ -467,6 +467,9 @@ namespace Game.Tests
         [Fact]
         public void JailsMailButtonWritesToTheDragonsOwner()
         {
+            // the mail starts a conversation with her on the server: put back afterwards
+            System.Text.Json.Nodes.JsonNode mails = m_game.Server.GetTable("svr_mail_total_list");
+            System.Text.Json.Nodes.JsonNode details = m_game.Server.GetTable("mail_details");
             try
             {
                 OpenTheCapturedDragon();
@@ -485,6 +488,8 @@ namespace Game.Tests
             {
                 m_game.Close("MailWrite");
                 m_game.Close("Jail");
+                m_game.Server.PutTable("svr_mail_total_list", mails);
+                m_game.Server.PutTable("mail_details", details);
             }
         }
 

@@ -474,6 +474,35 @@ namespace Game.Tests
             }
         }
 
+        // a first mail to a player with no conversation starts one: its row in the list, its detail with the mail sent
+        [Fact]
+        public void AFirstMailToAPlayerStartsAConversation()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                SetInput("MailWrite_uiwindow", "to_input", "Oswin");
+                SetInput("MailWrite_uiwindow", "content_input", "Well met, Oswin");
+                m_game.Requests("mail_send", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable()));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "title_lb" && l.text == "[IRW]Oswin"), 10f));
+                Transform row = Program.Labels("Mail_uiwindow").First(l => l.name == "title_lb" && l.text == "[IRW]Oswin").transform.parent;
+                Assert.True(UICamera.Click(row.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "Well met, Oswin" && l.transform.parent.name == "self_status_root"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MailDetail");
+                m_game.Close("MailWrite");
+                m_game.Close("Mail");
+                PutTheMailsBack(saved, saved_detail);
+            }
+        }
+
         [Fact]
         public void BlackListShowsTheBlockedPlayerAndUnblocksOnTheServer()
         {
