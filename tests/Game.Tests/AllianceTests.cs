@@ -1007,7 +1007,7 @@ namespace Game.Tests
         }
 
         // The main page's reports open AllianceReports: it asks the server for the alliance's reports and lists them
-        // with who attacked whom. Its incoming tab asks for the incoming ones (2; "all" is 0).
+        // with who attacked whom. A tap on its incoming tab asks for the incoming ones (2; "all" is 0).
         [Fact]
         public void AllianceReportsListsTheServedAllianceReports()
         {
@@ -1026,7 +1026,7 @@ namespace Game.Tests
                 Assert.True(item.activeInHierarchy);
                 Assert.Null(Child(GameObject.Find("AllianceReports_uiwindow"), Util.AddParam(1) + "alliance_report_list_item"));
 
-                var incoming = m_game.Requests("al_report_get", () => MsgManager.Broadcast(MsgHelper.Action("AllianceReports", "action_report_incomming_btn"), new Hashtable())).Single();
+                var incoming = m_game.Requests("al_report_get", () => Assert.True(UICamera.Click(Child(GameObject.Find("AllianceReports_uiwindow"), "report_incomming_btn")))).Single();
                 Assert.Equal("2", incoming["key0"]);
                 // Corliss's attack is outgoing: the incoming tab lists no row
                 Assert.DoesNotContain(GameObject.Find("AllianceReports_uiwindow").GetComponentsInChildren<Transform>(), t => t.name.EndsWith("alliance_report_list_item"));
