@@ -1030,6 +1030,9 @@ namespace Game.Tests
                 Assert.Equal("2", incoming["key0"]);
                 // Corliss's attack is outgoing: the incoming tab lists no row
                 Assert.DoesNotContain(GameObject.Find("AllianceReports_uiwindow").GetComponentsInChildren<Transform>(), t => t.name.EndsWith("alliance_report_list_item"));
+                // the empty tab leaves the tab buttons: "all" lists the row again
+                Assert.True(UICamera.Click(Child(GameObject.Find("AllianceReports_uiwindow"), "report_all_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("AllianceReports_uiwindow").GetComponentsInChildren<Transform>().Any(t => t.name.EndsWith("alliance_report_list_item")), 10f));
             }
             finally
             {
