@@ -307,6 +307,7 @@ namespace Game.Tests
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");   // the helm finished joins
+            System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -330,6 +331,11 @@ namespace Game.Tests
                 Assert.NotNull(OpenForge());
                 Assert.True(Shows("Forge", "forge_main_page/forging_equip_info_root"));
                 Assert.Equal("Forging Ember Helm", Label("Forge", "action_desc"));
+                // the materials named are taken: 8 Lv.1 Iron Ore are left, the Lv.2 one and both Dragon Hides are gone
+                Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
+                Assert.Equal(new[] { "8" }, Shown("ForgeMatter", "num_desc"));
+                m_game.Close("ForgeMatter");
+                m_game.PutBack("svr_material", materials);   // so that the helm's forge button shows again
                 Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
                 Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingFinish_uiwindow"), 10f));
@@ -345,7 +351,9 @@ namespace Game.Tests
                 m_game.Close("ForgeForgingFinish");
                 m_game.Close("ForgeScrollsForge");
                 m_game.Close("Forge");
+                m_game.Close("ForgeMatter");
                 m_game.Server.PutTable("svr_equip", equips);
+                m_game.Server.PutTable("svr_material", materials);
                 m_game.PutBack("svr_action_list", actions);
             }
         }
@@ -608,6 +616,7 @@ namespace Game.Tests
         public void ForgeForgingDetailsPutsATappedMaterialInTheTappedSlotAndForgesWithIt()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -644,6 +653,7 @@ namespace Game.Tests
                 m_game.Close("ForgeForgingDetails");
                 m_game.Close("ForgeScrollsForge");
                 m_game.Close("Forge");
+                m_game.Server.PutTable("svr_material", materials);
                 m_game.PutBack("svr_action_list", actions);
             }
         }
