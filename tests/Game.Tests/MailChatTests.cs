@@ -464,25 +464,8 @@ namespace Game.Tests
                 // the conversation with Bertram holds it, on the player's side
                 Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "Meet me at the river" && l.transform.parent.name == "self_status_root"), 10f));
-            }
-            finally
-            {
+                // a first mail to a player with no conversation starts one: its row in the list, its detail with the mail sent
                 m_game.Close("MailDetail");
-                m_game.Close("MailWrite");
-                m_game.Close("Mail");
-                PutTheMailsBack(saved, saved_detail);
-            }
-        }
-
-        // a first mail to a player with no conversation starts one: its row in the list, its detail with the mail sent
-        [Fact]
-        public void AFirstMailToAPlayerStartsAConversation()
-        {
-            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
-            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
-            m_game.Open("Mail");
-            try
-            {
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
