@@ -269,7 +269,8 @@ namespace Game.Tests
             Assert.Contains("Ember Helm", Shown("ForgeScrollsStore", "name_desc"));
             Assert.True(Tap("ForgeScrollsStore", "discard_all_btn"));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-            Assert.Equal("Discard all of these scrolls?", Label("Error", "must_desc"));
+            Assert.Equal("Discard all of these scrolls?", Label("Error", "normal_desc"));
+            Assert.Equal(new[] { "Discard" }, Shown("Error", "left_btn"));
             var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
             Assert.Equal("4001", Assert.Single(sent)["key0"]);
             Assert.True(PlayerLoop.RunUntil(() => !Shown("ForgeScrollsStore", "name_desc").Contains("Ember Helm"), 10f));
@@ -335,6 +336,11 @@ namespace Game.Tests
                 Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
                 Assert.Equal(new[] { "8" }, Shown("ForgeMatter", "num_desc"));
                 m_game.Close("ForgeMatter");
+                // the Dragon Hides used up, the helm's scroll still lists, with no forge button
+                Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+                Assert.Contains("Ember Helm", Shown("ForgeScrollsForge", "name_desc"));
+                Assert.False(Shows("ForgeScrollsForge", "normal_can_forge_btn"));
+                m_game.Close("ForgeScrollsForge");
                 m_game.PutBack("svr_material", materials);   // so that the helm's forge button shows again
                 Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
                 Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -726,6 +732,24 @@ namespace Game.Tests
                 EquipmentModel.need_reset_equip_pack_filter = true;
                 m_game.Close("ForgeFilter");
                 m_game.Close("ForgePack");
+                m_game.Close("Forge");
+            }
+        }
+
+        // ForgeMatter opened from the Forge's Materials entry: its crystal tab lists the crystals (no filter chosen yet)
+        [Fact]
+        public void ForgeMatterFromTheMaterialsEntryListsTheCrystalsOnItsCrystalTab()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("ForgeMatter", "action_crystal_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeMatter", "name_desc").SequenceEqual(new[] { "Ruby Crystal" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("ForgeMatter");
                 m_game.Close("Forge");
             }
         }

@@ -5,8 +5,8 @@ public enum LearnWayType
     TYPE_SERIES_THEME = 40,
 }
 
-// Kinds of the Error window ("status": 0 a plain message, 3 a message with a button)
+// Kinds of the Error window ("status": 0 a message with the caller's buttons, as ErrorCtl reads it)
 public enum TipStatus
 {
-    TIP_WITH_BUTTON = 3,
+    TIP_WITH_BUTTON = 0,
 }

@@ -311,7 +311,7 @@ public class MatterModel
 	// 按属性筛选：保留带有任一选中属性的材料（没有属性的材料保留）
 	public static List<Matter> FilterMatterList(List<Matter> matter_list, List<FilterItem> filter_list)
 	{
-		if (matter_list == null || filter_list == null)
+		if (matter_list == null || filter_list == null || filter_list.Count == 0)
 			return matter_list;
 		HashSet<int> selected = new HashSet<int>();
 		for (int i = 0; i < filter_list.Count; ++i)

@@ -40,7 +40,7 @@ public static class ResearchIndex
 // Levels of a forge matter
 public static class MatterLv
 {
-    public const int MIN = 0;
+    public const int MIN = 1;
     public const int MAX = 6;      // six qualities: the forge views show chances 1..6 (a chance list of MAX + 1)
 }
 
