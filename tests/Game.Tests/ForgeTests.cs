@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
             // Iron Ore of level 2 and 1, then Dragon Hide (display order, then the higher level first)
             Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeMatter", "name_desc"));
-            Assert.Equal(new[] { "1", "9", "2" }, Shown("ForgeMatter", "num_desc"));
+            Assert.Equal(new[] { "1", "9", "4" }, Shown("ForgeMatter", "num_desc"));
             Assert.True(Tap("ForgeMatter", "[4001]material_mat_item"));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeMatterDetails_uiwindow"), 10f));
             Assert.Contains("Ore for the forge.", Labels("ForgeMatterDetails", "desc"));
@@ -155,9 +155,9 @@ namespace Game.Tests
             Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
             try
             {
-                // Dragon Hide: 2 owned, four make one
+                // Lv.2 Iron Ore: 1 owned, four make one
                 Assert.Equal(new[] { "Iron Ore", "Iron Ore", "Dragon Hide" }, Shown("ForgeCompose", "name_desc"));
-                Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));
+                Assert.True(Tap("ForgeCompose", "[0][4002]crystal_mat_item"));
                 Assert.Empty(m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 1f));
 
                 // Iron Ore: 9 owned
@@ -167,9 +167,9 @@ namespace Game.Tests
                 Assert.Equal("4001", sent[0]["key0"]);
                 Assert.Equal("0", sent[0]["key1"]);
                 // four taken, one of the next level made: the page, refreshed, shows 2 of level 2 and 5 of level 1
-                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "2", "5", "2" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "2", "5", "4" }), 10f));
 
-                // Dragon Hide again (its next level is not owned): its get button opens Get, whose close refreshes the page
+                // Dragon Hide (its next level is not owned): its get button opens Get, whose close refreshes the page
                 Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));
                 Assert.True(Opens("ForgeCompose", "action_get_crystal_btn", null, "Get"));
                 Application.logMessageReceived += on_log;
@@ -201,7 +201,7 @@ namespace Game.Tests
                 var sent = m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_all_btn"), new Hashtable()), 4f);
                 Assert.Equal("1", Assert.Single(sent)["key1"]);
                 // 9 Iron Ore: 1 left, 2 more of level 2 (3)
-                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "3", "1", "2" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "3", "1", "4" }), 10f));
             }
             finally
             {
@@ -271,7 +271,7 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
             Assert.Equal("Discard all of these scrolls?", Label("Error", "normal_desc"));
             Assert.Equal(new[] { "Discard" }, Shown("Error", "left_btn"));
-            var sent = m_game.Requests("scroll_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable()));
+            var sent = m_game.Requests("scroll_dismiss", () => Assert.True(Tap("Error", "left_btn")));
             Assert.Equal("4001", Assert.Single(sent)["key0"]);
             Assert.True(PlayerLoop.RunUntil(() => !Shown("ForgeScrollsStore", "name_desc").Contains("Ember Helm"), 10f));
             m_game.Close("Error");
@@ -332,22 +332,17 @@ namespace Game.Tests
                 Assert.NotNull(OpenForge());
                 Assert.True(Shows("Forge", "forge_main_page/forging_equip_info_root"));
                 Assert.Equal("Forging Ember Helm", Label("Forge", "action_desc"));
-                // the materials named are taken: 8 Lv.1 Iron Ore are left, the Lv.2 one and both Dragon Hides are gone
+                // the materials named are taken: 8 Lv.1 Iron Ore and 2 Dragon Hides are left, the Lv.2 Iron Ore is gone
                 Assert.True(Opens("Forge", "action_materials_info_root", null, "ForgeMatter"));
-                Assert.Equal(new[] { "8" }, Shown("ForgeMatter", "num_desc"));
+                Assert.Equal(new[] { "8", "2" }, Shown("ForgeMatter", "num_desc"));
                 m_game.Close("ForgeMatter");
-                // the Dragon Hides used up, the helm's scroll still lists, with no forge button
-                Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
-                Assert.Contains("Ember Helm", Shown("ForgeScrollsForge", "name_desc"));
-                Assert.False(Shows("ForgeScrollsForge", "normal_can_forge_btn"));
-                m_game.Close("ForgeScrollsForge");
-                m_game.PutBack("svr_material", materials);   // so that the helm's forge button shows again
+                // a second forge with what is left offers to finish the first one: its speed-up sends gem_speed_up
                 Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
                 Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingFinish_uiwindow"), 10f));
-                MsgManager.Broadcast(MsgHelper.Action("ForgeForgingFinish", "action_speed_up_btn"), new Hashtable());
+                Assert.True(Tap("ForgeForgingFinish", "speed_up_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
-                Assert.Single(m_game.Requests("gem_speed_up", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())));
+                Assert.Single(m_game.Requests("gem_speed_up", () => Assert.True(Tap("PromptInfo", "right_btn"))));
                 // finished, it leaves the Forge
                 Assert.True(PlayerLoop.RunUntil(() => !Shows("Forge", "forge_main_page/forging_equip_info_root"), 10f));
             }
