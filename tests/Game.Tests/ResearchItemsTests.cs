@@ -706,5 +706,60 @@ namespace Game.Tests
                 m_game.PutBack("svr_bag", bag);
             }
         }
+
+        // A chest's row in the Shop (my items, chests) opens its detail page on what the chest holds (the Resource Crate:
+        // 2,000 food and 2,000 wood); Back shows the chests again, the detail's name and rows gone with their page.
+        [Fact]
+        public void AChestsDetailPageListsWhatItHoldsAndBackLeavesTheList()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("Tab", (int)ItemButton.TAB_TYPE.MY_ITEM);
+            param.Add("Button", (int)ITEM_CATEGORY.CHEST);
+            GameObject shop = m_game.Open("Shop", param);
+            try
+            {
+                Assert.True(UICamera.Click(ListItem("Shop_uiwindow", Util.AddParam(3002) + "chest_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(shop, "chest_name").SequenceEqual(new[] { "Resource Crate" }), 10f));
+                Assert.Equal(new[] { "Food", "Wood" }, Shown(shop, "item_name"));
+                Assert.Equal(new[] { "x2000", "x2000" }, Shown(shop, "item_total_num"));
+                Assert.True(UICamera.Click(Shown(shop.transform, "items_chest_detail_back_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.Empty(Shown(shop, "chest_name"));
+                Assert.Equal(new[] { "Supply Chest", "Resource Crate" }, Shown(shop, "item_name"));
+            }
+            finally
+            {
+                m_game.Close("Shop");
+            }
+        }
+
+        // The bag's one 5-minute speed-up used in SpeedUp (on a research) turns its row to the buy status: the row shows
+        // its price and no more its owned count (own_num_label lies in the use status).
+        [Fact]
+        public void ASpeedUpUsedUpShowsItsPriceAndNoMoreItsOwnedCount()
+        {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
+            JsonNode one = JsonNode.Parse(bag.ToJsonString());
+            one["item_list"]["2"] = 1;
+            m_game.Server.PutTable("svr_bag", one);
+            ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+            try
+            {
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("action_id", ACTION_ID);
+                m_game.Open("SpeedUp", param);
+                Transform row = ListItem("SpeedUp_uiwindow", Util.AddParam(2) + "speedup_list_item");
+                Assert.Equal(new[] { "Owned: 1" }, Shown(row.gameObject, "own_num_label"));
+                Assert.Single(m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(row, "use_item_btn")))));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(row.gameObject, "gem_num_desc").SequenceEqual(new[] { "5" }), 10f));
+                Assert.Empty(Shown(row.gameObject, "own_num_label"));
+            }
+            finally
+            {
+                m_game.Close("SpeedUp");
+                m_game.Server.PutTable("svr_bag", bag);
+                ClearActions();
+            }
+        }
     }
 }

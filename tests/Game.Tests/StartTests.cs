@@ -85,5 +85,36 @@ namespace Game.Tests
             }
             Assert.True(m_game.WaitForMain());
         }
+
+        // Main's queue: each row's buttons lie under the row, whose name the Ctl reads the action from. Two building
+        // upgrades under way: a tap on the one's speed-up button opens SpeedUp on its time left, on the other's free button
+        // (within the free time) sends free_speed_up for it.
+        [Fact]
+        public void MainsQueueRowsSpeedUpAndFreeTheirOwnActions()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            long now = TimerManager.GameTime();
+            System.Func<long, int, long, string> upgrade = (id, pos, left) => "\"" + id + "\":{\"basic\":[" + id + ",1001,0,0,0,0,0," + (now - 100) + "," + (left + 100)
+                + "," + (now + left) + ",1,0,0,0,0,0,1,1,1],\"param\":{\"id\":" + pos + ",\"pos\":" + pos + ",\"target_lv\":4}}";
+            m_game.Server.PutTable("svr_action_list", System.Text.Json.Nodes.JsonNode.Parse("{" + upgrade(9001, 2, DataUtil.GetFreeInstantTime() + 1800) + "," + upgrade(9002, 3, 60) + "}"));
+            m_game.Reload();
+            try
+            {
+                Transform[] parts = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>();
+                Assert.True(UICamera.Click(parts.Single(t => t.name == "speed_up_type" && t.parent.name == "[9001]progress_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Matches("^00:(3[0-9]|4[0-9]):[0-9][0-9]$", Label("SpeedUp_uiwindow", "progress_bar"));
+                m_game.Close("SpeedUp");
+                var sent = m_game.Requests("free_speed_up", () => UICamera.Click(parts.Single(t => t.name == "free_type" && t.parent.name == "[9002]progress_list_item").gameObject));
+                Assert.Equal("9002", Assert.Single(sent)["key0"]);
+            }
+            finally
+            {
+                m_game.Close("SpeedUp");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
     }
 }

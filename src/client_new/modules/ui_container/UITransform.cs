@@ -124,11 +124,17 @@ public class UITransform
 	}
 
 	/*
-	 * 显示这个节点，隐藏同级的节点
+	 * 显示这个节点，隐藏同级的节点；父节点的TabGroupGameobject列出这个节点时，只切换该组的页签
 	 * */
 	public void SetTab()
 	{
 		Transform parent_trans = m_trans.parent;
+		TabGroupGameobject[] group = parent_trans != null ? parent_trans.GetComponents<TabGroupGameobject>() : null;
+		if (group != null && group.Length > 0 && group[0].m_tab.Contains(m_trans))
+		{
+			group[0].SetTab(m_trans);
+			return;
+		}
 		if (parent_trans != null)
 		{
 			for (int i = 0; i < parent_trans.childCount; i++)
