@@ -434,11 +434,11 @@ namespace Game.Tests
                 GameObject window = GameObject.Find("Alliance_uiwindow");
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
                 Transform unopened = Child(window, "[9101][0]alliance_gift_item").transform;
-                Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/gift_title_lb").GetComponent<UILabel>().text);
+                Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/other_gift_tab_status/gift_title_lb").GetComponent<UILabel>().text);
                 Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("alliance_gift_list_open_status/gift_open_status/time_left").GetComponent<UILabel>().text);   // till 1900000000
                 Transform opened = Child(window, "[9102][1]alliance_gift_item").transform;
                 Assert.True(opened.gameObject.activeInHierarchy);
-                Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_title_lb").GetComponent<UILabel>().text);
+                Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_tab_status/mission_gift_title_lb").GetComponent<UILabel>().text);
                 Assert.Equal("Food x5000", opened.Find("alliance_gift_list_clear_status/gift_reward_lb").GetComponent<UILabel>().text);
                 Assert.Equal("Gift points: 150", opened.Find("alliance_gift_list_clear_status/gift_point_lb").GetComponent<UILabel>().text);
             }
@@ -453,6 +453,7 @@ namespace Game.Tests
         [Fact]
         public void AGiftRowsOpenAndClearButtonsSendTheirGift()
         {
+            System.Text.Json.Nodes.JsonNode alliance = m_game.Server.GetTable("svr_alliance");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -468,6 +469,7 @@ namespace Game.Tests
             finally
             {
                 LeaveTheAlliance();
+                m_game.PutBack("svr_alliance", alliance);
             }
         }
 
@@ -1557,6 +1559,85 @@ namespace Game.Tests
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
                 LeaveTheAlliance();
+            }
+        }
+
+        // AllianceMission's mission tab shows the event's info, goals and members' points together (each root under a
+        // parent of its own, so the info's SetTab at the open no longer hides the others); its members page lists the
+        // members' points beside their rows' statuses, and a tap on a member's row opens PlayerInfo on them.
+        [Fact]
+        public void AllianceMissionShowsTheGoalsAndTheMembersPointsAndAMembersRowOpensThePlayer()
+        {
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                PlayerLoop.Run(2f);   // the join's answers refresh the main page first
+                Assert.True(UICamera.Click(GameObject.Find("Alliance_uiwindow").transform.Find("alliance_main_page/alliance_mission_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject mission = GameObject.Find("AllianceMission_uiwindow");
+                Assert.True(UICamera.Click(Child(mission, "alliance_mission_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                UILabel[] shown = mission.GetComponentsInChildren<UILabel>();
+                Assert.Equal(new[] { "Goal 1: 1,000 pts", "Goal 2: 5,000 pts" }, shown.Where(l => l.name == "goal_desc").Select(l => l.text));
+                Assert.Equal(new[] { "900", "600" }, Child(mission, "alliance_member_root").GetComponentsInChildren<UILabel>().Where(l => l.name == "num_desc").Select(l => l.text));
+
+                Assert.True(UICamera.Click(Child(mission, "member_view_btn")));
+                PlayerLoop.RunFrames(5);
+                GameObject brenna = Child(mission, "[2001]member_list_item");
+                Assert.True(Child(brenna, "num_desc").activeInHierarchy);
+                Assert.Equal("900", Child(brenna, "num_desc").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(brenna));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "[IRW]Brenna"), 10f));
+            }
+            finally
+            {
+                m_game.Close("PlayerInfo");
+                m_game.Close("AllianceMission");
+                LeaveTheAlliance();
+            }
+        }
+
+        // The leader of a created alliance: the wall's messages keep their age beside the pin buttons when the wall is laid
+        // out again, and the gift rows keep their titles after a gift is opened (each title under its status, the
+        // mission's or the others'); the Mission Gift's title opens AllianceMission.
+        [Fact]
+        public void ALeadersWallAgesAndTheGiftTitlesStayThroughARefreshAndTheMissionGiftOpensAllianceMission()
+        {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members"), alliance = m_game.Server.GetTable("svr_alliance");
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Oak Shields", "OKS"));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_leader_lb") == "Leader: Aldric", 10f));
+                PlayerLoop.Run(2f);
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(UICamera.Click(window.transform.Find("alliance_main_page/alliance_comment_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[7002]alliance_comment_item") != null, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_refresh_comment_list"), new Hashtable());
+                PlayerLoop.Run(1f);
+                string[] ages = window.GetComponentsInChildren<UILabel>().Where(l => l.name == "champion_daycount_desc").Select(l => l.text).ToArray();
+                Assert.Equal(2, ages.Length);
+                Assert.All(ages, age => Assert.EndsWith(" ago", age));
+
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
+                Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))));
+                PlayerLoop.RunFrames(10);
+                UILabel[] shown = window.GetComponentsInChildren<UILabel>();
+                Assert.Equal(new[] { "Merchant's Gift" }, shown.Where(l => l.name == "gift_title_lb").Select(l => l.text));
+                Assert.Equal(new[] { "Mission Gift" }, shown.Where(l => l.name == "mission_gift_title_lb").Select(l => l.text));
+                Assert.True(UICamera.Click(shown.Single(l => l.name == "mission_gift_title_lb")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceMission");
+                m_game.Close("AllianceCreate");
+                LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
+                m_game.PutBack("svr_alliance", alliance);
             }
         }
     }

@@ -729,5 +729,41 @@ namespace Game.Tests
                 m_game.Close("Forge");
             }
         }
+
+        // the inlay's crystal choice with both attributes filtered off: the Ctl empties the list, and its rows and the chosen
+        // crystal's details (under the has-crystal status) leave with it
+        [Fact]
+        public void TheInlaysCrystalChoiceShowsNoneWithBothAttributesFilteredOff()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
+            try
+            {
+                Assert.True(Tap("ForgePack", "[40001]equip_pack_item"));
+                Assert.True(PlayerLoop.RunUntil(() => Labels("ForgePack", "quality_title_lb").Length > 0, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_inlay_crystal_btn"), new Hashtable { { "button", Part("ForgePack", "[1]slot_crystal_info/inlay_status/inlay_crystal_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeHeroInlaySelectCrystal_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Ruby Crystal Lv.1" }, Shown("ForgeHeroInlaySelectCrystal", "crystal_name_desc"));
+                Assert.True(Opens("ForgeHeroInlaySelectCrystal", "action_filter_btn", null, "ForgeFilter"));
+                Assert.True(Tap("ForgeFilter", "[0]filter_list_item"));
+                Assert.True(Tap("ForgeFilter", "[1]filter_list_item"));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Tap("ForgeFilter", "filter_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("ForgeFilter_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Empty(Shown("ForgeHeroInlaySelectCrystal", "num_desc"));
+                Assert.Empty(Shown("ForgeHeroInlaySelectCrystal", "crystal_name_desc"));
+                Assert.Empty(Shown("ForgeHeroInlaySelectCrystal", "name_desc"));
+            }
+            finally
+            {
+                MatterModel.need_reset_crystal_inlay_filter = true;
+                m_game.Close("ForgeFilter");
+                m_game.Close("ForgeHeroInlaySelectCrystal");
+                m_game.Close("ForgePack");
+                m_game.Close("Forge");
+            }
+        }
     }
 }

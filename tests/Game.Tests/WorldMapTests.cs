@@ -515,7 +515,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc" && l.text == "Attacking Bertram's Hold"), 10f));
                 PlayerLoop.RunFrames(10);
                 Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("slot_status_root/lock_status") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
             }
             finally
@@ -987,9 +987,9 @@ namespace Game.Tests
                 Assert.Equal("K:1 X:127 Y:251", labels.First(l => l.name == "city_crood_desc").text);
                 Assert.Contains(labels, l => l.name == "window_title_desc" && l.text == "Rally Wars");
                 Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
-                Assert.True(slot.Find("lock_status").gameObject.activeSelf);
+                Assert.True(slot.Find("slot_status_root/lock_status").gameObject.activeSelf);
 
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("slot_status_root/lock_status") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal("Unlock a Rally Slot", Text("RallyLock_uiwindow/pop_window_frame/window_title_desc"));
@@ -1155,6 +1155,60 @@ namespace Game.Tests
             {
                 m_game.Close("PromptInfo");
                 m_game.Close("MarchEffect");
+            }
+        }
+
+        // the served rally's detail: the leader's row's hide button, tapped, shows its show button, whose tap shows the hide
+        // button again, the row's troops kept through each re-layout (its slot statuses under slot_status_root); the
+        // target's coordinates (their label sends its text), tapped, open the map on the target's tile
+        [Fact]
+        public void ARallyRowHidesAndShowsAgainAndItsTargetsCoordinatesOpenTheMapThere()
+        {
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
+            JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
+            try
+            {
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 9800;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                m_game.Server.PutTable("svr_al_action_list", new JsonObject { ["9801"] = Rally() });
+                m_game.Server.PutTable("svr_rally_war_info", new JsonObject { ["main_action"] = Rally(), ["reinforce_attacker"] = new JsonArray() });
+                BringTheServersTables();
+                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                GameObject window = GameObject.Find("RallyWar_uiwindow");
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]attack_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
+                PlayerLoop.RunFrames(10);
+
+                Transform row = window.GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]assist_list_item");
+                GameObject hide = row.Find("show_status_root/hide_btn").gameObject, show = row.Find("show_status_root/show_btn").gameObject;
+                Assert.True(hide.activeInHierarchy);
+                Assert.True(UICamera.Click(hide));
+                PlayerLoop.RunFrames(5);
+                Assert.True(show.activeInHierarchy);
+                Assert.False(hide.activeInHierarchy);
+                Assert.Contains("x100", row.GetComponentsInChildren<UILabel>().Where(l => l.name == "troop_num_desc").Select(l => l.text));
+                Assert.True(UICamera.Click(show));
+                PlayerLoop.RunFrames(5);
+                Assert.True(hide.activeInHierarchy);
+                Assert.Contains("x100", row.GetComponentsInChildren<UILabel>().Where(l => l.name == "troop_num_desc").Select(l => l.text));
+
+                Assert.True(UICamera.Click(Program.Labels("RallyWar_uiwindow").First(l => l.name == "city_crood_desc")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && GameObject.Find("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") != null
+                    && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 20f));
+                Assert.False(Program.IsOpen("Error_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("RallyWar");
+                m_game.Server.PutTable("svr_player", player);
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
+                m_game.Server.PutTable("svr_rally_war_info", rally_info);
+                BringTheServersTables();
             }
         }
     }
