@@ -380,17 +380,20 @@ namespace Game.Tests
         }
 
         // Hero's empty body slot, with no plate in the pack: the prompt's Forge Equipment opens the equipment-making guide
-        // (147), whose tap area stands over the forge and opens it
+        // (147), which leaves the dragon scene Hero stands in for the city, its tap area over the forge, and opens it
         [Fact]
         public void HerosForgeEquipmentOnAnEmptySlotGuidesToTheForge()
         {
-            GameObject hero = m_game.Open("Hero");
+            MdUtil.SwitchToDargonScene();
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Hero_uiwindow") && SceneManager.GetCurScene() == "DragonScene", 20f));
+            GameObject hero = GameObject.Find("Hero_uiwindow");
             try
             {
                 Assert.True(UICamera.Click(hero.GetComponentsInChildren<Transform>().First(t => t.name == "[2]equipment_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide", "new_hand_desc") == "Tap the Forge to forge equipment.", 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide", "new_hand_desc") == "Tap the Forge to forge equipment.", 20f));
+                Assert.Equal("FreeMap", SceneManager.GetCurScene());
                 GameObject fake = GameObject.Find("QuestGuide_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "fake_click_button").gameObject;
                 Assert.True(PlayerLoop.RunUntil(() => fake.activeInHierarchy && fake.GetComponent<BoxCollider>().size != Vector3.zero, 10f));
                 Assert.True(UICamera.Click(fake));
@@ -403,8 +406,12 @@ namespace Game.Tests
                 m_game.Close("BuildingBlockPop");
                 m_game.Close("QuestGuide");
                 m_game.Close("PromptInfo");
-                m_game.Close("Hero");
+                if (SceneManager.GetCurScene() == "DragonScene")
+                {
+                    MdUtil.SwitchToMainScene();
+                }
             }
+            Assert.True(m_game.WaitForMain(30f));
         }
 
         // Hero's settings button opens PlayerInfo on the lord; its bonus tab lists the bonuses the profile shows

@@ -228,28 +228,37 @@ namespace Game.Tests
             Assert.True(m_game.WaitForMain(30f));
         }
 
-        // a quest's guide button opens QuestGuide for a building under way (type 150): it leads through the served
-        // steps (op_guide's quest_guide_config), each step's caption from doc_guide; after the last it closes
+        // a quest's guide button opens QuestGuide for a building under way (type 150), or for one to build (100): it leads
+        // through the served steps (op_guide's quest_guide_config), each step's caption from doc_guide, by a tap on the
+        // caption's shown button; the last step's closes it
         [Fact]
         public void QuestGuideLeadsThroughItsStepsAndCloses()
         {
-            Hashtable param = new Hashtable();
-            param.Add("quest_guide_type", 150);
-            param.Add("id", 2);
-            GameObject window = m_game.Open("QuestGuide", param);
-            try
+            var guides = new[] {
+                new { type = 150, id = 2, captions = new[] { "Your builders are at work on this building.", "Speed them up to finish sooner." } },
+                new { type = 100, id = 21, captions = new[] { "Open the build list to raise a new building.", "Choose the building and a free place in your city." } } };
+            foreach (var guide in guides)
             {
-                Assert.NotNull(window);
-                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
-                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your builders are at work on this building.", 10f));
-                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_next_button"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Speed them up to finish sooner.", 10f));
-                MsgManager.Broadcast(MsgHelper.Action("QuestGuide", "action_new_hand_caption_ok_button"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
-            }
-            finally
-            {
-                m_game.Close("QuestGuide");
+                Hashtable param = new Hashtable();
+                param.Add("quest_guide_type", guide.type);
+                param.Add("id", guide.id);
+                GameObject window = m_game.Open("QuestGuide", param);
+                try
+                {
+                    Assert.NotNull(window);
+                    UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                    foreach (string text in guide.captions)
+                    {
+                        Assert.True(PlayerLoop.RunUntil(() => caption.text == text, 10f));
+                        GameObject button = new[] { "new_hand_caption_next_button", "new_hand_caption_ok_button" }.Select(n => Child(window, n)).Single(b => b.activeInHierarchy);
+                        Assert.True(UICamera.Click(button));
+                    }
+                    Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 10f));
+                }
+                finally
+                {
+                    m_game.Close("QuestGuide");
+                }
             }
         }
 
