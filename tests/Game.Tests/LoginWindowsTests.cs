@@ -310,6 +310,25 @@ namespace Game.Tests
             }
         }
 
+        // More's Notifications entry (game_more_interface's NotificationSet row, named in doc_more) opens NotificationSet
+        [Fact]
+        public void MoreOpensNotificationSet()
+        {
+            OpenMore();
+            Transform entry = MoreItems().First(t => Label("More_uiwindow", t.name + "/item_desc") == "Notifications");
+            try
+            {
+                Assert.True(UICamera.Click(entry.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NotificationSet_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("More_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("NotificationSet");
+                m_game.Close("More");
+            }
+        }
+
         // The debug window shows the served player and the build time that ships in Config/build_config.
         [Fact]
         public void DebugShowsThePlayerAndTheBuildTime()
