@@ -220,5 +220,112 @@ namespace Game.Tests
                 }
             }
         }
+
+        // Prompts read for their callers: Edit closed after a pick-up asks to leave without the changes; Research's instant
+        // research asks to spend gems on it; VIP's next-stage help tells how the next stage opens; Account's bind asks to
+        // bind to the mail typed; ChatPop's reinforce with no march queue free (svr_buff 44 at 0) says they are all in use
+        [Fact]
+        public void PromptsReadForTheirCallers()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_pick_up_all_btn"), new Hashtable());
+                PlayerLoop.RunFrames(20);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_close_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal(new[] { "Leave the editor? Your changes won't be kept." }, Shown("Error", "normal_desc"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.WaitForMain(20f);
+            }
+
+            GameObject research = m_game.Open("Research");
+            try
+            {
+                Assert.True(UICamera.Click(research.GetComponentsInChildren<Transform>().First(t => t.name == "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => research.GetComponentsInChildren<Transform>().Any(t => t.name == "[0]tech_item"), 10f));
+                Assert.True(UICamera.Click(research.GetComponentsInChildren<Transform>().First(t => t.name == "[0]tech_item")));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_research_instant_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Spend gems to finish this research at once?" }, Shown("PromptInfo", "info_desc"));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("Research");
+            }
+
+            m_game.Open("VIP");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("VIP", "action_vip_next_stage_help_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Reach the top VIP level of your stage to unlock the next stage and its higher levels." }, Shown("Error", "normal_desc"));
+                Assert.Equal(new[] { "OK" }, Shown("Error", "center_btn"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("VIP");
+            }
+
+            MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Account_uiwindow") && Shown("Account", "account_desc").Length > 0, 15f));
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_bind_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountInput_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform form = GameObject.Find("AccountInput_uiwindow").transform.Find("binding_page");
+                form.Find("binding_mail_input_root/mail_input").GetComponent<UIInput>().value = "aldric@example.com";
+                form.Find("binding_password_input_root/password_input").GetComponent<UIInput>().value = "keep1234";
+                Assert.True(UICamera.Click(form.Find("binding_tab_group/can_binding_tab_status/binding_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Bind your account to this email? You will sign in with it from now on." }, Shown("AccountPop", "chose_pop_desc"));
+            }
+            finally
+            {
+                m_game.Close("AccountPop");
+                m_game.Close("AccountInput");
+                m_game.Close("Account");
+                m_game.WaitForMain();
+            }
+
+            System.Text.Json.Nodes.JsonNode buff = m_game.Server.GetTable("svr_buff");
+            System.Text.Json.Nodes.JsonNode no_queue = buff.DeepClone();
+            no_queue[44] = 0;
+            m_game.PutBack("svr_buff", no_queue);
+            GameObject chat = m_game.Open("Chat", Param("status", 0));
+            try
+            {
+                Transform icon = chat.GetComponentsInChildren<Transform>(true)
+                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), Param("button", icon));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_reinforce_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal(new[] { "All your march queues are in use." }, Shown("Error", "normal_desc"));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("ChatPop");
+                m_game.Close("Chat");
+                m_game.PutBack("svr_buff", buff);
+            }
+        }
     }
 }
