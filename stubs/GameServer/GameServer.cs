@@ -52,8 +52,9 @@ namespace GameServerStandIn
         private readonly List<(string action, JsonObject rule, Dictionary<string, string> values)> m_ends = new List<(string action, JsonObject rule, Dictionary<string, string> values)>();
         // the tables this answer carries filtered ("only" rules: a search), the server's own left whole
         private readonly Dictionary<string, JsonNode> m_only = new Dictionary<string, JsonNode>();
-        // whether a rule of this request picked an element ("else" rules run only when none did)
-        private bool m_picked;
+        // the "each" items ("" for a rule without) for which a rule of this request, not an "else" one, picked an element
+        // ("else" rules run for an item only when none did)
+        private readonly HashSet<string> m_picked = new HashSet<string>();
         private uint m_svr_seq = 0;
         private TcpListener m_listener;
         private Thread m_accept_thread;
@@ -358,7 +359,7 @@ namespace GameServerStandIn
                 }
 
                 m_only.Clear();
-                m_picked = false;
+                m_picked.Clear();
                 ApplyWrites(cmd, param);
                 // an action that ends at the request's own time (an instant one) has ended
                 long sent_time;
@@ -437,15 +438,15 @@ namespace GameServerStandIn
         // copy of them (of the first, when the table is no list: the player or alliance a request asks for); "has" applies
         // the rule only when the table holds that path (the action a speed-up item is used on). "find" with no "where"
         // picks every element; "count" writes the number picked into that field (a list's counters); "from" with "set"
-        // sets the node the path names in the table with the first element picked lending its values ({from:basic/2},
+        // sets the node the path names in the table with the first element picked lending its values (to the path too: {from:basic/2},
         // "#{from}" the whole element; "pick" names the node of the other table the elements are picked in); "from" with
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
         // another parameter ({uid}: a request about the player himself), or be true (any value: a name searched).
         // "ends" holds the rule back until the action it names ends (see EndActions); "only" filters this answer's copy
         // of the table to the elements picked (a search), "contains" picks those whose field holds the value. "every" runs
         // the rule once for each child of the node it names ({every}: its key); "find" on an object picks its values (and
-        // "remove" deletes them by their keys). "else" applies the rule only when no rule before it picked an element (a
-        // mail to a player with no conversation starts one).
+        // "remove" deletes them by their keys). "else" applies the rule only when no rule before it, but an "else" one, picked
+        // an element for its "each" item (a mail to a player with no conversation starts one, for each name sent to).
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
@@ -463,10 +464,6 @@ namespace GameServerStandIn
                 }
                 // a "when" value true: a parameter the request names, whatever its value (a name searched)
                 if (rule["when"] is JsonObject when && when.Any(kv => !param.ContainsKey(kv.Key) || (kv.Value.GetValueKind() != JsonValueKind.True && param[kv.Key] != Fill((string)kv.Value, param))))
-                {
-                    continue;
-                }
-                if (rule["else"] != null && m_picked)
                 {
                     continue;
                 }
@@ -491,6 +488,7 @@ namespace GameServerStandIn
                         {
                             values[i.ToString()] = parts[i];
                         }
+                        values["each"] = item;
                         items.Add(values);
                     }
                 }
@@ -500,6 +498,10 @@ namespace GameServerStandIn
                 }
                 foreach (Dictionary<string, string> values in items)
                 {
+                    if (rule["else"] != null && (m_picked.Contains("") || m_picked.Contains(values.ContainsKey("each") ? values["each"] : "")))
+                    {
+                        continue;
+                    }
                     if (rule["every"] != null)
                     {
                         // once for each child of the node "every" names, its key as {every} (each conversation of mail_details)
@@ -644,7 +646,10 @@ namespace GameServerStandIn
             {
                 picked.Add(target);
             }
-            m_picked |= picked.Count > 0;
+            if (picked.Count > 0 && rule["else"] == null)
+            {
+                m_picked.Add(values.ContainsKey("each") ? values["each"] : "");
+            }
             if (rule["count"] != null)
             {
                 // the number of elements picked, written into the field of the node the path names
@@ -669,7 +674,7 @@ namespace GameServerStandIn
                     Append(m_tables[table_name], Fill((string)rule["path"] ?? string.Empty, values), rule["add"], values);
                     return;
                 }
-                picked = new List<JsonNode> { Walk(m_tables[table_name], path, true) };
+                picked = new List<JsonNode> { Walk(m_tables[table_name], Fill((string)rule["path"] ?? string.Empty, values), true) };
             }
             else if (rule["from"] != null)
             {

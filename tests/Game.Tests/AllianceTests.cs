@@ -1559,5 +1559,32 @@ namespace Game.Tests
                 LeaveTheAlliance();
             }
         }
+
+        // In an alliance the stables' training offers help (the server writes a new action with no help asked, basic[3]
+        // 0); the help button sends al_help_request for the training, which the server keeps: the speed-up shows instead
+        [Fact]
+        public void ATrainingsHelpButtonShowsInAnAllianceUntilHelpIsAsked()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            try
+            {
+                m_game.Open("TrainTroops", new Hashtable { { "troop_id", 2 }, { "cur_status", 0 } });
+                string id = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), new Hashtable { { "num_lb", "50" } })).Single()["reqno"];
+                m_game.Close("TrainTroops");
+                JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
+                GameObject train = m_game.Open("Train", new Hashtable { { "building_pos", 26 }, { "function_idx", 0 } });
+                GameObject help = Child(train, "item_help_btn");
+                Assert.True(help.activeInHierarchy);
+                Assert.Equal(id, m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(help))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !help.activeInHierarchy && Child(train, "item_speed_up_btn").activeInHierarchy, 10f));
+            }
+            finally
+            {
+                m_game.Close("Train");
+                LeaveTheAlliance();
+                m_game.PutBack("svr_action_list", actions);
+            }
+        }
     }
 }

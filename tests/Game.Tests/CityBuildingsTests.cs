@@ -961,5 +961,38 @@ namespace Game.Tests
                 m_game.WaitForMain(20f);
             }
         }
+
+        // Edit: the farm tapped, picked up and settled on a free spot; the save sends its move (building_edit "2:<to>"),
+        // which the server keeps: at the next login the city draws the farm at its new place, none at its old
+        [Fact]
+        public void TheFarmMovedInEditStandsAtItsNewPlace()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_edit_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Edit_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[2]place/scale_root/block_mesh_collider")));
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("Edit", "action_pick_up_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.True(UICamera.Click(GameObject.Find("Edit_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "[0]building_list_item").gameObject));
+                PlayerLoop.RunFrames(5);
+                string to = m_game.Requests("building_edit", () => MsgManager.Broadcast(MsgHelper.Action("Edit", "action_save_btn"), new Hashtable())).Single()["key0"].Split(':')[1];
+                m_game.Reload();
+                Assert.NotNull(GameObject.Find("FreeMap_scene/map_obj_root/[" + to + "]place"));
+                Assert.Null(GameObject.Find("FreeMap_scene/map_obj_root/[2]place"));
+            }
+            finally
+            {
+                if (Program.IsOpen("Edit_uiwindow"))
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Edit", "action_edit_cancle"), new Hashtable());
+                }
+                m_game.Server.PutTable("svr_city_list", city);
+                m_game.Reload();
+            }
+        }
     }
 }

@@ -486,6 +486,43 @@ namespace Game.Tests
             }
         }
 
+        // After Bertram's conversation is deleted, a mail to "Bertram;Corwin" (mail_send, key1 "Bertram:Corwin") starts a
+        // conversation with each: both rows listed, Bertram's detail holding the mail sent
+        [Fact]
+        public void AMailToTwoPlayersAfterDeletingAConversationIsListedForEach()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_edit_btn"), new Hashtable());
+                PlayerLoop.RunFrames(3);
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_item_select_click_under"),
+                    new Hashtable { { "button", SelectButton("Mail_uiwindow", "[5001][0]mail_list_item") } });
+                PlayerLoop.RunFrames(3);
+                Assert.Equal("1:5001", m_game.Requests("mail_del", () => MsgManager.Broadcast(MsgHelper.Action("Mail", "action_mail_delete_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => MailModel.GetMainMailList().m_mail_brief_list.Count == 1, 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                SetInput("MailWrite_uiwindow", "to_input", "Bertram;Corwin");
+                SetInput("MailWrite_uiwindow", "content_input", "To you both");
+                Assert.Equal("Bertram:Corwin", m_game.Requests("mail_send", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable())).Single()["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => new[] { "Bertram", "[SOK]Corwin" }.All(n => Program.Labels("Mail_uiwindow").Any(l => l.name == "title_lb" && l.text == n)), 10f));
+                Transform row = Program.Labels("Mail_uiwindow").First(l => l.name == "title_lb" && l.text == "Bertram").transform.parent;
+                Assert.True(UICamera.Click(row.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "To you both" && l.transform.parent.name == "self_status_root"), 10f));
+            }
+            finally
+            {
+                m_game.Close("MailDetail");
+                m_game.Close("MailWrite");
+                m_game.Close("Mail");
+                PutTheMailsBack(saved, saved_detail);
+            }
+        }
+
         [Fact]
         public void BlackListShowsTheBlockedPlayerAndUnblocksOnTheServer()
         {

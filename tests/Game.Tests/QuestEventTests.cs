@@ -685,10 +685,12 @@ namespace Game.Tests
         }
 
         // Quest's daily tab lists a finished daily quest to collect first; its collect button (under its row) sends
-        // quest_reward_collect with the tab's type and the quest's index
+        // quest_reward_collect with the tab's type and the quest's index, which the server keeps: the quest leaves the
+        // list, and the waiting quests show their start buttons
         [Fact]
         public void QuestDailyTabCollectsAFinishedQuest()
         {
+            JsonNode quests = m_game.Server.GetTable("svr_time_quest");
             GameObject window = m_game.Open("Quest");
             try
             {
@@ -698,10 +700,13 @@ namespace Game.Tests
                 Assert.True(item.activeInHierarchy);
                 var sent = m_game.Requests("quest_reward_collect", () => Assert.True(UICamera.Click(item.GetComponentsInChildren<Transform>().First(t => t.name == "quest_finish_collect_btn").gameObject)));
                 Assert.Equal(new[] { "1", "2" }, new[] { sent.Single()["key0"], sent.Single()["key1"] });
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").Length == 0, 10f));
+                Assert.True(Child(window, Util.AddParam(0) + "time_quest_normal_item").transform.Find("statrt_btn_status_root/start_status").gameObject.activeInHierarchy);
             }
             finally
             {
                 m_game.Close("Quest");
+                m_game.PutBack("svr_time_quest", quests, "all_event_get");
             }
         }
 

@@ -98,6 +98,33 @@ namespace Game.Tests
             }
         }
 
+        // Research at once (research_up, key0 2) of Swordsmanship, its gems confirmed: the server keeps the level, and the
+        // Military tree shows it 1/3
+        [Fact]
+        public void ResearchAtOnceRaisesTheTechsLevel()
+        {
+            JsonNode research = m_game.Server.GetTable("svr_research");
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(window.transform, "[2]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "0/3" }), 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_research_instant_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("research_up", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable())).Single();
+                Assert.Equal(new[] { "2", "201", "1" }, new[] { sent["key0"], sent["key1"], sent["key2"] });
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "1/3" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("Research");
+                m_game.PutBack("svr_research", research);
+            }
+        }
+
         // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
         // (its view checks the action every second and closes once it is over) and shows the time left; it offers the
         // general speed-ups (function 10001) and the research's own (10048).
@@ -453,7 +480,7 @@ namespace Game.Tests
         // With the buff of batch opening of advanced chests (209: up to that many at once) the Shop's use of the Supply
         // Chest (three in the bag) opens OpenItemMulti offering as many as the buff allows but no more than the bag holds;
         // opening them sends vip_open_chest for that many and shows what the answer gave in ItemChestDetail (5000 food,
-        // two 5-minute speed-ups).
+        // two 5-minute speed-ups); the bag holds that many chests fewer.
         [Theory]
         [InlineData(2, 2)]
         [InlineData(5, 3)]
@@ -485,6 +512,7 @@ namespace Game.Tests
                 string[] texts = Program.Labels("ItemChestDetail_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("x5000", texts);
                 Assert.Contains("x2", texts);
+                Assert.Equal(3 - opened, ItemModel.GetItemOwn(CHEST_ID));    // the server took the chests opened off the bag
                 m_game.Close("ItemChestDetail");
                 m_game.Close("Shop");
             });
