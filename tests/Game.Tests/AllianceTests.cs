@@ -449,10 +449,11 @@ namespace Game.Tests
         }
 
         // A gift row's open and clear buttons (five and three levels under the row, as AllianceCtl reads its name) send
-        // their gift.
+        // their gift; the opened gift shows what it gave (its served reward).
         [Fact]
         public void AGiftRowsOpenAndClearButtonsSendTheirGift()
         {
+            System.Text.Json.Nodes.JsonNode gifts = m_game.Server.GetTable("svr_alliance");
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -462,12 +463,14 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
                 GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
                 Assert.Equal("9101", Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))))["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Child(Child(window, "[9101][0]alliance_gift_item"), "gift_reward_lb").GetComponent<UILabel>().text == "Wood x3000", 10f));
                 GameObject clear = Child(Child(window, "[9102][1]alliance_gift_item"), "alliance_gift_clear_btn");
                 Assert.Equal("9102", Assert.Single(m_game.Requests("al_gift_clear", () => Assert.True(UICamera.Click(clear))))["key0"]);
             }
             finally
             {
                 LeaveTheAlliance();
+                m_game.PutBack("svr_alliance", gifts);
             }
         }
 
@@ -1557,6 +1560,102 @@ namespace Game.Tests
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
                 LeaveTheAlliance();
+            }
+        }
+
+        // The leader's pin on a wall message (al_wall_msg_top, key1 1) is kept and comes with its answer: the refreshed
+        // wall shows the message's unpin button
+        [Fact]
+        public void APinnedWallMessageShowsItsUnpinButton()
+        {
+            System.Text.Json.Nodes.JsonNode wall = m_game.Server.GetTable("svr_wall_msg");
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
+                player["alpos"] = 6;
+                m_game.PutBack("svr_player", player);
+                GameObject window = GameObject.Find("Alliance_uiwindow");
+                Assert.True(UICamera.Click(window.transform.Find("alliance_main_page/alliance_comment_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[7002]alliance_comment_item") != null, 10f));
+                PlayerLoop.RunFrames(5);
+                Transform row = Child(window, "[7002]alliance_comment_item").transform;
+                Transform top = row.GetComponentsInChildren<Transform>().Single(t => t.name == "top_btn");
+                var sent = m_game.Requests("al_wall_msg_top", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_top_btn"), new Hashtable { { "button", top } }));
+                Assert.Equal("1", Assert.Single(sent)["key1"]);
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[7002]alliance_comment_item").GetComponentsInChildren<Transform>().Any(t => t.name == "untop_btn"), 10f));
+            }
+            finally
+            {
+                m_game.Server.PutTable("svr_wall_msg", wall);
+                LeaveTheAlliance();
+            }
+        }
+
+        // The leader's clear of an item's marks in the store's catalog (al_item_mark_clear) is kept: the War Horn's row,
+        // marked by two, shows none
+        [Fact]
+        public void ClearingAnItemsMarksInTheStoresCatalogIsKept()
+        {
+            System.Text.Json.Nodes.JsonNode saved = m_game.Server.GetTable("svr_al_store");
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
+                player["alpos"] = 6;
+                m_game.PutBack("svr_player", player);
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_catalog_tab_btn"), new Hashtable());
+                string row = Util.AddParam(7101) + Util.AddParam(0) + "Chancellor_catalog_list_item";
+                System.Func<GameObject> item = () => Child(GameObject.Find("AllianceStore_uiwindow"), row);
+                Assert.True(PlayerLoop.RunUntil(() => item() != null && Child(item(), "item_catalog_num").GetComponent<UILabel>().text == "2", 10f));
+                Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_mark_clear", () => Assert.True(UICamera.Click(Child(item(), "clear_btn")))))["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Child(item(), "item_catalog_num").GetComponent<UILabel>().text == "0", 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceStore");
+                m_game.PutBack("svr_al_store", saved);
+                LeaveTheAlliance();
+            }
+        }
+
+        // The leader makes the friendly Golden Stags (3004) hostile from its details (al_diplomacy_set copies it from
+        // alliances): the hostile tab lists it beside Black Ravens
+        [Fact]
+        public void TheLeaderMakesTheGoldenStagsHostile()
+        {
+            string[] tables = { "svr_diplomacy_list", "svr_alliance_friend", "svr_alliance_hostile" };
+            System.Text.Json.Nodes.JsonNode[] saved = tables.Select(t => m_game.Server.GetTable(t)).ToArray();
+            JoinTheFirstRecommendedAlliance();
+            try
+            {
+                System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
+                player["alpos"] = 6;
+                m_game.PutBack("svr_player", player);
+                GameObject list = m_game.Open("AllianceListInfo", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_friendly_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(GST)Golden Stags" }), 10f));
+                Assert.True(UICamera.Click(Child(list, "[0]alliacne_info_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceDetails_uiwindow", "alliance_name") == "(GST)Golden Stags", 10f));
+                Assert.True(UICamera.Click(Child(GameObject.Find("AllianceDetails_uiwindow"), "diplomacy_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDiplomacy_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_hostility_select_btn"), new Hashtable());
+                Assert.Single(m_game.Requests("al_diplomacy_set", () => MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable())));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens", "(GST)Golden Stags" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("AllianceDiplomacy");
+                m_game.Close("AllianceDetails");
+                m_game.Close("AllianceListInfo");
+                for (int i = 0; i < tables.Length; i++)
+                {
+                    m_game.Server.PutTable(tables[i], saved[i]);
+                }
+                LeaveTheAlliance();     // its answer brings them back
             }
         }
     }

@@ -500,5 +500,31 @@ namespace Game.Tests
                 m_game.Close("KnightSelect");
             }
         }
+
+        // DragonTrial's normal button after its rage button: trial_normal_mode is kept and comes with its answer, so the
+        // trial is back in normal mode (an attack costs the normal 2 shards again, not the rage mode's 5)
+        [Fact]
+        public void DragonTrialsNormalModeIsKeptAfterTheRageMode()
+        {
+            System.Text.Json.Nodes.JsonNode trial = m_game.Server.GetTable("svr_trial");
+            m_game.Reload();
+            GameObject window = m_game.Open("DragonTrial", null, 30f);
+            System.Func<string, bool> cost = n => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "attack_cost_desc" && l.text == n && l.gameObject.activeInHierarchy);
+            try
+            {
+                Assert.NotNull(window);
+                Assert.True(PlayerLoop.RunUntil(() => cost("2"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_violent_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => cost("5"), 10f));
+                Assert.Single(m_game.Requests("trial_normal_mode", () => MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_normal_btn"), new Hashtable())));
+                Assert.True(PlayerLoop.RunUntil(() => cost("2"), 10f));
+                Assert.Equal(0, DragonTrialModel.GetDragonTrialBaseInfo().m_cur_status);
+            }
+            finally
+            {
+                m_game.Close("DragonTrial");
+                m_game.PutBack("svr_trial", trial, "all_event_get");
+            }
+        }
     }
 }

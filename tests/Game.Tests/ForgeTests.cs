@@ -729,5 +729,28 @@ namespace Game.Tests
                 m_game.Close("Forge");
             }
         }
+
+        // ForgeCompose's get buttons open Get on the forge's chests: the material one (types 7 and 2) lists the served
+        // Material Chest, the crystal one (type 3) the Crystal Chest
+        [Fact]
+        public void ForgeComposesGetButtonsListTheMaterialAndCrystalChests()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
+            try
+            {
+                Assert.True(Opens("ForgeCompose", "action_get_material_btn", null, "Get"));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Get", "name_desc").SequenceEqual(new[] { "Material Chest" }), 10f));
+                m_game.Close("Get");
+                Assert.True(Opens("ForgeCompose", "action_get_crystal_btn", null, "Get"));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Get", "name_desc").SequenceEqual(new[] { "Crystal Chest" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("Get");
+                m_game.Close("ForgeCompose");
+                m_game.Close("Forge");
+            }
+        }
     }
 }

@@ -594,7 +594,8 @@ namespace Game.Tests
             }
         }
 
-        // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile.
+        // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
+        // its send button opens MarchSelect for the throne (within basic factor 26's march distance).
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
         {
@@ -611,9 +612,13 @@ namespace Game.Tests
                 Assert.Equal("K:1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
                 // nobody garrisons it
                 Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
+                MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_assign_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                Assert.False(Program.IsOpen("Error_uiwindow"));
             }
             finally
             {
+                m_game.Close("MarchSelect");
                 m_game.Close("ManorOccupy");
                 CloseManor();
             }

@@ -1083,7 +1083,8 @@ namespace Game.Tests
 
         // A member's tap on the alliance theme event's row in Event opens AllianceThemeEvent on its event page (the served
         // event's title, description and scoring); a tap on the goals tab shows the alliance's points on the progress bar
-        // and hides the event page, the contribution tab lists the members who scored, and a tap on a member asks the
+        // and hides the event page, the rank tab when the ranking was updated (lately), the contribution tab lists the
+        // members who scored, and a tap on a member asks the
         // server for that player. ThemeEvent's alliance tab, for him, keeps its progress bar beside its status group
         [Fact]
         public void AllianceThemeEventShowsItsPagesAndAMembersTapAsksForThePlayer()
@@ -1106,6 +1107,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(5,000)", "(10,000)" }), 10f));
                 Assert.Equal(new[] { "5,200" }, Shown("AllianceThemeEvent_uiwindow", "cur_points_desc"));
                 Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "event_info_desc"));
+                Assert.True(UICamera.Click(Child(window, "rank_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "refresh_time_desc").Length == 1, 10f));
+                Assert.StartsWith("Last updated: 2026-", Shown("AllianceThemeEvent_uiwindow", "refresh_time_desc").Single());
                 Assert.True(UICamera.Click(Child(window, "contribution_tab_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceThemeEvent_uiwindow", "name_desc").Contains("Bertram"), 10f));
                 Assert.Empty(Shown("AllianceThemeEvent_uiwindow", "label_desc"));
@@ -1125,6 +1129,42 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceThemeEvent");
                 m_game.Close("Event");
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+            }
+        }
+
+        // ThemeEvent's send button, for a member, opens GiftSelectMember on the points above the last goal reached
+        // (user_goal_get 1: 1,200 less the 1,000 of the first goal); the member picked, ThemeEventScoreDonate offers them
+        [Fact]
+        public void ThemeEventsSendOffersThePointsAboveTheGoalReached()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
+                Assert.NotNull(m_game.Open("ThemeEvent", new Hashtable { { "back_event_list", true } }));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "name_lb").Contains("Dragon Hunt"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_send_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GiftSelectMember_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject select = GameObject.Find("GiftSelectMember_uiwindow");
+                Assert.True(UICamera.Click(Child(Child(select, "[2001]member_list_item"), "item_select_box_btn")));
+                Assert.True(UICamera.Click(select.GetComponentsInChildren<Transform>().Single(t => t.name == "next_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ThemeEventScoreDonate_uiwindow"), 10f));
+                Assert.Equal(new[] { "200" }, Shown("ThemeEventScoreDonate_uiwindow", "extra_point_desc"));
+            }
+            finally
+            {
+                m_game.Close("ThemeEventScoreDonate");
+                m_game.Close("GiftSelectMember");
+                m_game.Close("ThemeEvent");
                 m_game.Open("AllianceLeave", new Hashtable());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
                 PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);

@@ -469,7 +469,8 @@ namespace Game.Tests
 
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
         // (game_rally_war), a row each; the third row's box picks an hour, and set, it hands the rally to MarchSelect, whose
-        // rally (with that hour to gather) the server keeps: RallyWar lists it and its locked slot opens RallyLock
+        // rally (with that hour to gather) the server keeps: RallyWar lists it with room for reinforcements (buff 130), its
+        // locked slot (not full) opens RallyLock, and dismissed (rally_dismiss), the rally is gone
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
@@ -511,15 +512,26 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Transform item = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][" + rally["reqno"] + "]attack_list_item");
+                Assert.Equal("200/1,200", item.Find("force_progress_bar/desc").GetComponent<UILabel>().text);
                 Assert.True(UICamera.Click(item.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc" && l.text == "Attacking Bertram's Hold"), 10f));
                 PlayerLoop.RunFrames(10);
                 Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status") } });
+                Assert.Contains(slot.GetComponentsInChildren<Transform>(), t => t.name == "lock_status");
+                Assert.DoesNotContain(slot.GetComponentsInChildren<Transform>(), t => t.name == "limit_status");
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_lock_btn"), new Hashtable { { "button", slot.Find("lock_status/lock_btn") } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyLock_uiwindow"), 10f));
+                m_game.Close("RallyLock");
+                // its cancel, paid (no Recall Order in the bag), dismisses it
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_cancel_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeUnlockEquipGride_uiwindow"), 10f));
+                var dismiss = m_game.Requests("rally_dismiss", () => MsgManager.Broadcast(MsgHelper.Action("ForgeUnlockEquipGride", "action_buy_btn"), new Hashtable()));
+                Assert.Equal(rally["reqno"], Assert.Single(dismiss)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 0, 10f));
             }
             finally
             {
+                m_game.Close("ForgeUnlockEquipGride");
                 m_game.Close("RallyLock");
                 m_game.Close("RallyWar");
                 m_game.Close("MarchSelect");
