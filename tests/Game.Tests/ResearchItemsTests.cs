@@ -64,6 +64,33 @@ namespace Game.Tests
             }
         }
 
+        // The tree's "Researching: Agriculture" line opens the research guide (152) over Research, which stays open: its
+        // tap area stands over Agriculture's slot, and a tap on it opens Agriculture's detail
+        [Fact]
+        public void TheLastResearchsLineGuidesToItsTech()
+        {
+            ServeResearchAction(1800);
+            try
+            {
+                GameObject go = m_game.Open("Research", new System.Collections.Hashtable());
+                Assert.True(UICamera.Click(Shown(go.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(go, "last_operate_research_desc").SequenceEqual(new[] { "Researching: Agriculture" }), 10f));
+                Assert.True(UICamera.Click(Shown(go.transform, "last_operate_research_status")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide_uiwindow", "new_hand_desc") == "Tap the research to go on with it.", 10f));
+                GameObject fake = GameObject.Find("QuestGuide_uiwindow").GetComponentsInChildren<Transform>(true).First(t => t.name == "fake_click_button").gameObject;
+                Assert.True(PlayerLoop.RunUntil(() => fake.activeInHierarchy && fake.GetComponent<BoxCollider>().size != Vector3.zero, 10f));
+                Assert.True(Program.IsOpen("Research_uiwindow"));
+                Assert.True(UICamera.Click(fake));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(go, "detail_page_title_desc").SequenceEqual(new[] { "Agriculture" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+                m_game.Close("Research");
+                ClearActions();
+            }
+        }
+
         // The categories of the served research tree show as rows; a tap on Economy opens its tree with its techs' names and
         // levels (Agriculture 1/3, Masonry 0/2), and a tap on Agriculture its detail: its level and the time its next takes;
         // the detail's help button opens HelpInfo on the tech (doc_research, a list indexed by the research id); the detail's

@@ -1,9 +1,9 @@
 // How the research window guides to a quest's completion
 public enum Enum_QuestCompleteGuide
 {
-	research = 0,
-	buildup = 1,
-	buildup_upgrade = 2,
-	buildup_upgrading = 3,
-	research_status = 4,
+	research = 103,
+	buildup = 100,
+	buildup_upgrade = 101,
+	buildup_upgrading = 150,
+	research_status = 152,
 }
