@@ -558,6 +558,35 @@ namespace Game.Tests
             }
         }
 
+        // a demolition started from BuildingDetail (building_remove with time: a removal action, type 2) holds the farm:
+        // its BuildingDetail shows the demolition's time left and offers no Upgrade, and Destroy the time the queue frees in
+        [Fact]
+        public void ABuildingUnderDemolitionShowsTheDemolitionsTimeLeft()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            m_game.Open("BuildingDetail", AtPos(2));
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_remove_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Destroy_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Destroy", "action_can_destory_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("BuildingDetail_uiwindow"), 10f));
+                m_game.Open("BuildingDetail", AtPos(2));
+                PlayerLoop.RunFrames(5);
+                Assert.Matches("^00:0[12]:[0-9][0-9]$", Assert.Single(LabelTexts("BuildingDetail_uiwindow", "time_desc")));
+                Assert.DoesNotContain("Upgrade", Program.Labels("BuildingDetail_uiwindow").Where(l => l.gameObject.activeInHierarchy).Select(l => l.text));
+                MsgManager.Broadcast(MsgHelper.Action("BuildingDetail", "action_remove_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Destroy_uiwindow"), 10f));
+                Assert.Matches("^Time left: 00:0[12]:[0-9][0-9]$", Text("Destroy_uiwindow/avail_time_left_lb"));
+            }
+            finally
+            {
+                m_game.Close("Destroy");
+                m_game.Close("BuildingDetail");
+                m_game.PutBack("svr_action_list", actions);
+            }
+        }
+
         [Fact]
         public void TheFarmsUpkeepButtonExplainsTheFoodUpkeep()
         {

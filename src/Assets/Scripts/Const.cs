@@ -326,7 +326,7 @@ public class Const
 	// action types of the server (ACTION_TYPE)
 	public const int ACT_BUILD = (int)ACTION_TYPE.BUILD_UPGRADE;
 
-	public const int ACT_BUILD_DECORATION = 7;
+	public const int ACT_BUILD_DECORATION = (int)ACTION_TYPE.BUILD_REMOVE;
 
 	public const int ACT_REMOVE_OBSTACLE = (int)ACTION_TYPE.REMOVE_OBSTACLE;
 
