@@ -583,6 +583,8 @@ namespace Game.Tests
             {
                 m_game.Close("Destroy");
                 m_game.Close("BuildingDetail");
+                // the pooled window keeps the requirements it hid for the demolition hidden: the next opens a new one
+                WindowManager.RemoveWindow("BuildingDetail" + WindowManager.WINDOW_END);
                 m_game.PutBack("svr_action_list", actions);
             }
         }
