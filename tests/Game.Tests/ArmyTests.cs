@@ -743,5 +743,34 @@ namespace Game.Tests
                 m_game.Reload();
             }
         }
+
+        // A locked troop or trap (the Pikeman needs the barracks at level 10, the Boiling Oil the wall at level 8: a lacking
+        // building, GetRequireCheckResult 3) shows the lacking building's page: its row names the building and the level,
+        // and its guide button opens the upgrade guide (101) on the building
+        [Theory]
+        [InlineData("Train", 28, "[4]train_list_item", "TrainTroops", "Barracks", "Lv.10")]
+        [InlineData("Citywall", 36, "[1]heal_list_item", "CitywallTrain", "City Wall", "Lv.8")]
+        public void ALockedTroopShowsTheLackingBuildingAndItsGuide(string list, int pos, string row, string plugin, string building, string level)
+        {
+            GameObject window = m_game.Open(list, Param("building_pos", pos, "function_idx", 0));
+            try
+            {
+                Assert.True(UICamera.Click(Node(window, row).gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(plugin + "_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Transform list_root = Node(GameObject.Find(plugin + "_uiwindow"), "rely_req_list");
+                GameObject rely = Enumerable.Range(0, list_root.childCount).Select(i => list_root.GetChild(i).gameObject).Single(g => g.name.StartsWith("[31]"));
+                Assert.Equal(building, Shown(rely, "type_tab_root/type_icon_status_root/desc"));
+                Assert.Equal(level, Shown(rely, "need_desc"));
+                Assert.True(UICamera.Click(Node(rely, "guide_tab_root/guide_status/have_guide_status_root/guide_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(GameObject.Find("QuestGuide_uiwindow"), "new_hand_desc") == "Tap the building to upgrade it.", 10f));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+                m_game.Close(plugin);
+                m_game.Close(list);
+            }
+        }
     }
 }

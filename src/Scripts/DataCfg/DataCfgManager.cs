@@ -30,7 +30,7 @@ public class DataTable
     // 需求检查结果（DataUtil.GetRequireCheckResult）
     public enum REQUIREMENT_STATE
     {
-        RELY = 2,       // 缺少道具
+        RELY = 3,       // 缺少前置建筑
         LOCK = 3,       // 前置条件不满足
     }
 

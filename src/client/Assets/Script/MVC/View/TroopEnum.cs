@@ -5,7 +5,7 @@ public static class TroopEnum
     public enum RequirementsStatus
     {
         RESOURCE = 1,
-        RELY = 2,
+        RELY = 3,
     }
 
     // requirement types (Requirement.m_type), as REWARD_TYPE
