@@ -1563,9 +1563,9 @@ namespace Game.Tests
             }
         }
 
-        // AllianceMission's mission tab shows the event's info, goals and members' points together (each root under a
-        // parent of its own, so the info's SetTab at the open no longer hides the others); its members page lists the
-        // members' points beside their rows' statuses, and a tap on a member's row opens PlayerInfo on them.
+        // AllianceMission's mission tab shows the event's info (its time left), goals and members' points together (each
+        // root under a parent of its own, so the info's SetTab at the open no longer hides the others); its members page
+        // lists the members' points beside their rows' statuses, and no time, and a tap on a member's row opens PlayerInfo.
         [Fact]
         public void AllianceMissionShowsTheGoalsAndTheMembersPointsAndAMembersRowOpensThePlayer()
         {
@@ -1581,10 +1581,12 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 UILabel[] shown = mission.GetComponentsInChildren<UILabel>();
                 Assert.Equal(new[] { "Goal 1: 1,000 pts", "Goal 2: 5,000 pts" }, shown.Where(l => l.name == "goal_desc").Select(l => l.text));
+                Assert.Single(shown, l => l.name == "time_desc");
                 Assert.Equal(new[] { "900", "600" }, Child(mission, "alliance_member_root").GetComponentsInChildren<UILabel>().Where(l => l.name == "num_desc").Select(l => l.text));
 
                 Assert.True(UICamera.Click(Child(mission, "member_view_btn")));
                 PlayerLoop.RunFrames(5);
+                Assert.DoesNotContain(mission.GetComponentsInChildren<UILabel>(), l => l.name == "time_desc");
                 GameObject brenna = Child(mission, "[2001]member_list_item");
                 Assert.True(Child(brenna, "num_desc").activeInHierarchy);
                 Assert.Equal("900", Child(brenna, "num_desc").GetComponent<UILabel>().text);
@@ -1669,8 +1671,8 @@ namespace Game.Tests
             }
         }
 
-        // The leader's pin on a wall message (al_wall_msg_top, key1 1) is kept and comes with its answer: the refreshed
-        // wall shows the message's unpin button
+        // The leader's tap on a wall message's pin (al_wall_msg_top, key1 1) is kept and comes with its answer: the
+        // refreshed wall shows the message's unpin button
         [Fact]
         public void APinnedWallMessageShowsItsUnpinButton()
         {
@@ -1687,7 +1689,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Transform row = Child(window, "[7002]alliance_comment_item").transform;
                 Transform top = row.GetComponentsInChildren<Transform>().Single(t => t.name == "top_btn");
-                var sent = m_game.Requests("al_wall_msg_top", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_top_btn"), new Hashtable { { "button", top } }));
+                var sent = m_game.Requests("al_wall_msg_top", () => Assert.True(UICamera.Click(top.gameObject)));
                 Assert.Equal("1", Assert.Single(sent)["key1"]);
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[7002]alliance_comment_item").GetComponentsInChildren<Transform>().Any(t => t.name == "untop_btn"), 10f));
             }
