@@ -816,5 +816,86 @@ namespace Game.Tests
                 ClearActions();
             }
         }
+
+        // a requirement row's guide button in Research's detail (four levels under the row, whose name the Ctl reads)
+        static GameObject RowGuide(GameObject window, string row)
+        {
+            return window.GetComponentsInChildren<Transform>().Single(t => t.name == "guide_btn" && t.parent.parent.parent.parent.name.StartsWith(row)).gameObject;
+        }
+
+        // Research opened on Masonry's detail as MapMonster and ForgePack open it (page_status 2): the guide of its
+        // Agriculture Lv.2 row closes Research and opens the research guide (103)
+        [Fact]
+        public void AResearchRowsGuideOnADetailOpenedByItsCallerOpensTheResearchGuide()
+        {
+            System.Collections.Hashtable param = new System.Collections.Hashtable();
+            param.Add("page_status", 2);
+            param.Add("tech_id", 102);
+            GameObject window = m_game.Open("Research", param);
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
+                Assert.True(UICamera.Click(RowGuide(window, "[8][101]")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide_uiwindow", "new_hand_desc") == "Tap the Academy to research.", 10f));
+                Assert.False(Program.IsOpen("Research_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+                m_game.Close("Research");
+            }
+        }
+
+        // With 1,200 gold, Agriculture's next level (2,000 gold) lacks it: the gold row's guide opens Resource on gold,
+        // its tab showing the 800 missing
+        [Fact]
+        public void AResourceRowsGuideOpensResourceOnTheResourceLacking()
+        {
+            JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode poor = JsonNode.Parse(city.ToJsonString());
+            poor[0]["resource"][0] = 1200;
+            m_game.PutBack("svr_city_list", poor);
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Agriculture" }), 10f));
+                Assert.True(UICamera.Click(RowGuide(window, "[3][0]")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Resource_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("-800", GameObject.Find("Resource_uiwindow").transform.Find("btn_group/gold_tab/tab_selected_bg/Label").GetComponent<UILabel>().text);
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("Research");
+                m_game.PutBack("svr_city_list", city);
+            }
+        }
+
+        // Masonry needs the Quarry Lv.3 (by function, type 31; the city's is Lv.2): its row's guide closes Research and
+        // opens the building's upgrade guide (101)
+        [Fact]
+        public void ABuildingRowsGuideOpensTheUpgradeGuide()
+        {
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
+                Assert.True(UICamera.Click(RowGuide(window, "[31][17]")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide_uiwindow", "new_hand_desc") == "Tap the building to upgrade it.", 10f));
+                Assert.False(Program.IsOpen("Research_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("QuestGuide");
+                m_game.Close("Research");
+            }
+        }
     }
 }

@@ -331,7 +331,7 @@ public class Const
 	public const int ACT_REMOVE_OBSTACLE = (int)ACTION_TYPE.REMOVE_OBSTACLE;
 
 	// requirement type of a resource
-	public const int REQ_RESOURCE = 1;
+	public const int REQ_RESOURCE = 3;
 
 	// upgrade_type of a building request paid with gems
 	public const int GEM_USE = 1;

@@ -2,7 +2,7 @@
 public enum Page_status
 {
     tree = 0,
-    detail = 1,
+    detail = 2,
 }
 
 // Pages of the research window (m_status)

@@ -52,7 +52,7 @@ public enum Enum_PreconditionType
 // DataUtil.GetRequireResourceIdList: the common resources
 public enum Enum_ResourceTypeId
 {
-	TYPE_COMMON = 0,
+	TYPE_COMMON = 1,
 }
 
 // reward types (REWARD_TYPE numbers)
@@ -60,5 +60,5 @@ public enum Enum_RewardType
 {
 	building = REWARD_TYPE.BUILDING_LEVEL,
 	research = REWARD_TYPE.RESEARCH_LEVEL,
-	alliance_building = 100,
+	alliance_building = REWARD_TYPE.BUILDING_LV_FUNC,
 }
