@@ -479,7 +479,7 @@ namespace Game.Tests
         // theme event's tip (its title, the goal reached, the player's score); its claim button fetches mail list 5 and
         // opens MailDetail on the tip's event mail (type 999: its texts, the theme event's title and points, its reward),
         // whose collect button claims it and whose back button lists the event mails under their title; once the tip is
-        // gone the alliance event's pops, titled
+        // gone the alliance event's pops, titled as Event titles it, and its claim opens Event on the event's detail
         [Fact]
         public void TheEventRewardTipsPopAfterTheLogin()
         {
@@ -515,13 +515,15 @@ namespace Game.Tests
                 m_game.Close("MailDetail");
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventRewardTip_uiwindow"), 15f));
                 PlayerLoop.RunFrames(5);
-                // the alliance event's tip (event_type 0) is titled
-                Assert.Equal(new[] { "Theme Event" }, Shown("EventRewardTip_uiwindow", "window_title_lb"));
+                // the alliance event's tip (event_type 0) is titled as Event titles it, and its claim opens the event's detail
+                Assert.Equal(new[] { "Alliance Event" }, Shown("EventRewardTip_uiwindow", "window_title_lb"));
                 labels = Program.Labels("EventRewardTip_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("Goal reached: 1000 points", labels);
                 Assert.Contains("1,500", labels);
-                Assert.True(UICamera.Click(GameObject.Find("EventRewardTip_uiwindow/close_btn")));
-                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("EventRewardTip_uiwindow"), 10f));
+                Assert.True(UICamera.Click(GameObject.Find("EventRewardTip_uiwindow/bottom_btn_status_root/go_to_claim_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Event_uiwindow") && Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
+                Assert.Equal(new[] { "Alliance Event" }, Shown("Event_uiwindow", "window_title_desc"));
+                Assert.False(Program.IsOpen("EventRewardTip_uiwindow"));
             }
             finally
             {
@@ -529,6 +531,7 @@ namespace Game.Tests
                 m_game.Close("MailDetail");
                 m_game.Close("ThemeEventRewardTip");
                 m_game.Close("EventRewardTip");
+                m_game.Close("Event");
                 m_game.Server.PutTable("svr_mail_detail_list", saved_detail);
                 m_game.Server.PutTable("mail_details", details);
             }
