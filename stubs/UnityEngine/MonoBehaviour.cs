@@ -37,6 +37,7 @@ namespace UnityEngine
 		internal float m_resume_time;
 		internal Coroutine m_wait_routine;
 		internal bool m_running;
+		internal bool m_opening;
 
 		internal void Step()
 		{
@@ -173,22 +174,22 @@ namespace UnityEngine
 			return StartRoutine(routine, methodName);
 		}
 
-		bool CanStart(string what)
+		bool CanStart(string method)
 		{
 			if (m_destroyed || m_game_object == null) return false;
-			if (PlayerLoop.StrictCoroutineStart && !m_game_object.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-				return false;
-			}
-			return true;
+			if (m_game_object.activeInHierarchy || Opens(method) || PlayerLoop.Opening(m_game_object)) return true;
+			Debug.LogError("Coroutine " + (method == null ? "" : "'" + method + "' ") + "couldn't be started because the the game object '" + name + "' is inactive!");
+			return false;
 		}
+
+		// the actions that open a window, which the game's framework runs while the window is inactive (see PlayerLoop.Opening)
+		static bool Opens(string method) => method == "action_init" || method == "action_open";
 
 		Coroutine StartRoutine(IEnumerator routine, string method)
 		{
 			if (routine == null) return null;
 			if (method == null && !CanStart(null)) return null;
-			var c = new Coroutine { m_owner = this, m_routine = routine, m_method = method };
+			var c = new Coroutine { m_owner = this, m_routine = routine, m_method = method, m_opening = Opens(method) };
 			c.m_stack.Push(routine);
 			PlayerLoop.AddCoroutine(c);
 			c.Step();

@@ -15,10 +15,6 @@ namespace UnityEngine
 	{
 		/// <summary>Game time of one frame, in seconds.</summary>
 		public static float FrameStep = 1f / 30f;
-		/// <summary>Unity refuses StartCoroutine on a script whose object is inactive. The game's framework starts a window's
-		/// action_init on its Ctl right after it deactivates the window, so by default this stand-in lets it start (false);
-		/// set true for Unity's refusal. Deactivating an object still stops its coroutines, as in Unity.</summary>
-		public static bool StrictCoroutineStart = false;
 		/// <summary>When true, RunFrame waits so that frames take at least FrameStep of wall-clock time (game time then keeps up
 		/// with network replies and other threads). Off by default: frames run as fast as they can.</summary>
 		public static bool Pace = false;
@@ -160,6 +156,15 @@ namespace UnityEngine
 		}
 
 		internal static void AddCoroutine(Coroutine c) { lock (s_lock) s_coroutines.Add(c); }
+		/// <summary>Unity refuses StartCoroutine on a script whose object is inactive (an error logged, null returned), and so does
+		/// this stand-in, but for a window's opening, which the game's framework runs while the window is inactive
+		/// (WindowManager.GetPluginTrans deactivates it before its action_init, its view activates it in view_open): its Ctl's
+		/// action_init and action_open start, and until they end what is started on the window (the base's action_open, the
+		/// view's view_open, a request, an action sent to it meanwhile). Deactivating an object still stops its coroutines.</summary>
+		internal static bool Opening(GameObject go)
+		{
+			lock (s_lock) return s_coroutines.Exists(c => c.m_opening && !c.m_done && c.m_owner.m_game_object == go);
+		}
 		/// <summary>A coroutine that yielded another one goes on in the frame the other one ends.</summary>
 		internal static void ResumeWaitersOf(Coroutine done)
 		{

@@ -783,6 +783,7 @@ namespace Game.Tests
                 Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_mark", () => Assert.True(UICamera.Click(button("member_star_tab_btn")))))["key0"]);
                 m_game.Close("AllianceStore");
                 m_game.Reload();
+                m_game.Open("Alliance");
                 Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_unmark", () => Assert.True(UICamera.Click(button("member_unstar_tab_btn")))))["key0"]);
             }
             finally

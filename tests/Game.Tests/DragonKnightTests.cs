@@ -216,6 +216,7 @@ namespace Game.Tests
         [Fact]
         public void DragonAddExpShowsTheDragonsExpAndBuysAnExpItem()
         {
+            Assert.NotNull(m_game.Open("Hero"));
             MsgManager.Broadcast(MsgHelper.Action("Hero", "action_add_exp_btn"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonAddExp_uiwindow"), 10f));
             PlayerLoop.RunFrames(5);
@@ -244,6 +245,7 @@ namespace Game.Tests
             {
                 m_game.Close("PromptInfo");
                 m_game.Close("DragonAddExp");
+                m_game.Close("Hero");
             }
         }
 

@@ -656,22 +656,34 @@ namespace Game.Tests
             m_game.PutBack("svr_trial", trial, "all_event_get");
         }
 
-        // Confirming the forge's resolve of an equipment (ForgePack's ok) sends equip_destroy; the materials its answer
-        // gives (svr_reward_window_new, got by destroying: two Iron Bars of level 1) pop up in RewardShow.
+        // Confirming the forge's resolve of an equipment (ForgePack's ok on the helm's detail) sends equip_destroy; the
+        // materials its answer gives (svr_reward_window_new, got by destroying: two Iron Bars of level 1) pop up in RewardShow.
         [Fact]
         public void RewardShowPopsUpWithTheMaterialsAnEquipmentResolveGave()
         {
+            JsonNode equips = m_game.Server.GetTable("svr_equip");
             KeepingTheBagAndRewards(() =>
             {
-                int sent = CountRequests("equip_destroy", null);
-                MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_ok_resolve_equip"), new System.Collections.Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 15f));
-                Assert.Equal(sent + 1, CountRequests("equip_destroy", null));
-                PlayerLoop.RunFrames(5);
-                Assert.Equal("Lv.1 Iron Bar x2", Label("RewardShow_uiwindow", "name_desc"));
-                Assert.Equal("Material", Label("RewardShow_uiwindow", "matter_title_desc"));
-                MsgManager.Broadcast(MsgHelper.Action("RewardShow", "action_matter_page_close_btn"), new System.Collections.Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RewardShow_uiwindow"), 10f));
+                try
+                {
+                    m_game.Open("ForgePack", new System.Collections.Hashtable { { "status", 0 } });
+                    Assert.True(UICamera.Click(ListItem("ForgePack_uiwindow", "[40001]equip_pack_item").gameObject));
+                    Assert.True(PlayerLoop.RunUntil(() => Label("ForgePack_uiwindow", "quality_title_lb") != null, 10f));
+                    int sent = CountRequests("equip_destroy", null);
+                    MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_ok_resolve_equip"), new System.Collections.Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 15f));
+                    Assert.Equal(sent + 1, CountRequests("equip_destroy", null));
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal("Lv.1 Iron Bar x2", Label("RewardShow_uiwindow", "name_desc"));
+                    Assert.Equal("Material", Label("RewardShow_uiwindow", "matter_title_desc"));
+                    MsgManager.Broadcast(MsgHelper.Action("RewardShow", "action_matter_page_close_btn"), new System.Collections.Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RewardShow_uiwindow"), 10f));
+                }
+                finally
+                {
+                    m_game.Close("ForgePack");
+                    m_game.Server.PutTable("svr_equip", equips);
+                }
             });
         }
 

@@ -376,6 +376,39 @@ namespace Game.Tests
             }
         }
 
+        // HeroAddEnergy opened from MapMonster opens the tile again when it closes (WorldmapTile, which hands the monster's
+        // tile to MapMonster and closes); the attack sent from MapMonster then closes it for good: the map's answer refreshes
+        // no closed WorldmapTile (Unity starts no coroutine on an inactive object), so MapMonster does not open again
+        [Fact]
+        public void MapMonsterStaysClosedAfterItsAttackOnceHeroAddEnergyWasOpenedFromIt()
+        {
+            try
+            {
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_hero_energy_add_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("HeroAddEnergy_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("HeroAddEnergy", "action_back_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("HeroAddEnergy_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.True(Program.IsOpen("MapMonster_uiwindow"));
+                int sent = m_game.Server.Requests.Count;
+                Assert.Single(m_game.Requests("march_dragon_attack", () => MsgManager.Broadcast(MsgHelper.Action("MapMonster", "action_hero_attack_btn"), new Hashtable())));
+                // the map asked for again after the attack, and its answer taken
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "map_get"), 10f));
+                PlayerLoop.Run(1f);
+                Assert.False(Program.IsOpen("MapMonster_uiwindow"));
+            }
+            finally
+            {
+                m_game.Close("HeroAddEnergy");
+                m_game.Close("MapMonster");
+                BackToTheCity();
+            }
+        }
+
         // the dragon's attack on the served elite monster (Goblin Warlord, server type 9): the server's answer shows the
         // challenger reward (svr_reward_window_new type 19), so PopTipsCtl pops DragonChallengerReward with the reward's
         // name; its open button uses the item (item_use) and OpenItem shows what the chest gave
