@@ -425,6 +425,12 @@ namespace GameServerStandIn
             return param;
         }
 
+        // the "each" item a rule's values were made for ("" for a rule without)
+        private static string EachItem(Dictionary<string, string> values)
+        {
+            return values.TryGetValue("each", out string item) ? item : string.Empty;
+        }
+
         // writes.json: command -> list of rules, each
         //   { "table": T, "path": "a/b", "each": "key0", "split": ",", "part": ":",
         //     "find": "entries", "where": "head_mail/id", "equals": "{1}",
@@ -498,7 +504,7 @@ namespace GameServerStandIn
                 }
                 foreach (Dictionary<string, string> values in items)
                 {
-                    if (rule["else"] != null && (m_picked.Contains("") || m_picked.Contains(values.ContainsKey("each") ? values["each"] : "")))
+                    if (rule["else"] != null && (m_picked.Contains("") || m_picked.Contains(EachItem(values))))
                     {
                         continue;
                     }
@@ -648,7 +654,7 @@ namespace GameServerStandIn
             }
             if (picked.Count > 0 && rule["else"] == null)
             {
-                m_picked.Add(values.ContainsKey("each") ? values["each"] : "");
+                m_picked.Add(EachItem(values));
             }
             if (rule["count"] != null)
             {
@@ -669,12 +675,13 @@ namespace GameServerStandIn
                 }
                 values = new Dictionary<string, string>(values);
                 Flatten(picked[0], "from:", values);
+                string from_path = Fill((string)rule["path"] ?? string.Empty, values);
                 if (rule["add"] != null)
                 {
-                    Append(m_tables[table_name], Fill((string)rule["path"] ?? string.Empty, values), rule["add"], values);
+                    Append(m_tables[table_name], from_path, rule["add"], values);
                     return;
                 }
-                picked = new List<JsonNode> { Walk(m_tables[table_name], Fill((string)rule["path"] ?? string.Empty, values), true) };
+                picked = new List<JsonNode> { Walk(m_tables[table_name], from_path, true) };
             }
             else if (rule["from"] != null)
             {

@@ -89,6 +89,28 @@ namespace Game.Tests
             }
         }
 
+        // Bertram's line in the world chat: a tap on his icon opens ChatPop, whose button (action) shows a prompt: its text
+        string[] ChatPopsPrompt(string action)
+        {
+            GameObject chat = m_game.Open("Chat", Param("status", 0));
+            try
+            {
+                Transform icon = chat.GetComponentsInChildren<Transform>(true)
+                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), Param("button", icon));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ChatPop", action), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                return Shown("Error", "normal_desc");
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("ChatPop");
+                m_game.Close("Chat");
+            }
+        }
+
         static string[] Shown(string window, string name)
         {
             return Program.Labels(window + WindowManager.WINDOW_END).Where(l => l.name == name && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
@@ -125,23 +147,7 @@ namespace Game.Tests
                 m_game.Close("KnightDetail");
             }
 
-            GameObject chat = m_game.Open("Chat", Param("status", 0));
-            try
-            {
-                Transform icon = chat.GetComponentsInChildren<Transform>(true)
-                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
-                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), Param("button", icon));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
-                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_transport_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal(new[] { "This player isn't in your alliance." }, Shown("Error", "normal_desc"));
-            }
-            finally
-            {
-                m_game.Close("Error");
-                m_game.Close("ChatPop");
-                m_game.Close("Chat");
-            }
+            Assert.Equal(new[] { "This player isn't in your alliance." }, ChatPopsPrompt("action_transport_btn"));
         }
 
         // Each prompt asks its own question: MailWrite closed with its text typed asks to leave it (on Leave), a message's
@@ -308,22 +314,12 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode no_queue = buff.DeepClone();
             no_queue[44] = 0;
             m_game.PutBack("svr_buff", no_queue);
-            GameObject chat = m_game.Open("Chat", Param("status", 0));
             try
             {
-                Transform icon = chat.GetComponentsInChildren<Transform>(true)
-                    .First(t => t.name == "player_icon" && t.parent.name.Contains("world_chat_message_item") && t.parent.name.StartsWith("[1002]"));
-                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), Param("button", icon));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
-                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_reinforce_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal(new[] { "All your march queues are in use." }, Shown("Error", "normal_desc"));
+                Assert.Equal(new[] { "All your march queues are in use." }, ChatPopsPrompt("action_reinforce_btn"));
             }
             finally
             {
-                m_game.Close("Error");
-                m_game.Close("ChatPop");
-                m_game.Close("Chat");
                 m_game.PutBack("svr_buff", buff);
             }
         }

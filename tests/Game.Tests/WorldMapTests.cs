@@ -569,10 +569,7 @@ namespace Game.Tests
                 m_game.Close("RallyWar");
                 m_game.Close("MarchSelect");
                 m_game.Close("RallyTime");
-                m_game.Server.PutTable("svr_player", player);
-                m_game.Server.PutTable("svr_al_action_list", al_actions);
-                m_game.Server.PutTable("svr_rally_war_info", rally_info);
-                BringTheServersTables();
+                PutBackTheRally(player, al_actions, rally_info);
             }
         }
 
@@ -981,6 +978,31 @@ namespace Game.Tests
 
         // the player's rally on Bertram, preparing for an hour: its leader's march of 100 troops and room for 400 more in the
         // rally's slots (basic factor 64: 4), none of them opened yet
+        // the player in an alliance (9800) with his rally on Bertram served (svr_al_action_list, its detail svr_rally_war_info):
+        // Main's rally button opens RallyWar on it
+        void OpenTheServedRally(JsonNode player)
+        {
+            JsonNode in_alliance = player.DeepClone();
+            in_alliance["aid"] = 9800;
+            m_game.Server.PutTable("svr_player", in_alliance);
+            m_game.Server.PutTable("svr_al_action_list", new JsonObject { ["9801"] = Rally() });
+            m_game.Server.PutTable("svr_rally_war_info", new JsonObject { ["main_action"] = Rally(), ["reinforce_attacker"] = new JsonArray() });
+            BringTheServersTables();
+            Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
+            PlayerLoop.RunFrames(10);
+        }
+
+        // the tables a rally test changed, put back and brought to the game
+        void PutBackTheRally(JsonNode player, JsonNode al_actions, JsonNode rally_info)
+        {
+            m_game.Server.PutTable("svr_player", player);
+            m_game.Server.PutTable("svr_al_action_list", al_actions);
+            m_game.Server.PutTable("svr_rally_war_info", rally_info);
+            BringTheServersTables();
+        }
+
         static JsonNode Rally()
         {
             long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -1003,17 +1025,7 @@ namespace Game.Tests
             JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
             try
             {
-                JsonNode in_alliance = player.DeepClone();
-                in_alliance["aid"] = 9800;
-                m_game.Server.PutTable("svr_player", in_alliance);
-                m_game.Server.PutTable("svr_al_action_list", new JsonObject { ["9801"] = Rally() });
-                m_game.Server.PutTable("svr_rally_war_info", new JsonObject { ["main_action"] = Rally(), ["reinforce_attacker"] = new JsonArray() });
-                BringTheServersTables();
-                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
-
-                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
-                PlayerLoop.RunFrames(10);
+                OpenTheServedRally(player);
                 List<UILabel> labels = Program.Labels("RallyWar_uiwindow");
                 Assert.Equal("(IWF)Aldric's Rally", labels.First(l => l.name == "source_desc").text);
                 Assert.Equal("100/500", labels.First(l => l.name == "desc").text);
@@ -1059,10 +1071,7 @@ namespace Game.Tests
                 m_game.Close("Error");
                 m_game.Close("RallyLock");
                 m_game.Close("RallyWar");
-                m_game.Server.PutTable("svr_player", player);
-                m_game.Server.PutTable("svr_al_action_list", al_actions);
-                m_game.Server.PutTable("svr_rally_war_info", rally_info);
-                BringTheServersTables();
+                PutBackTheRally(player, al_actions, rally_info);
             }
         }
 
@@ -1214,16 +1223,7 @@ namespace Game.Tests
             JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
             try
             {
-                JsonNode in_alliance = player.DeepClone();
-                in_alliance["aid"] = 9800;
-                m_game.Server.PutTable("svr_player", in_alliance);
-                m_game.Server.PutTable("svr_al_action_list", new JsonObject { ["9801"] = Rally() });
-                m_game.Server.PutTable("svr_rally_war_info", new JsonObject { ["main_action"] = Rally(), ["reinforce_attacker"] = new JsonArray() });
-                BringTheServersTables();
-                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
-                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
-                PlayerLoop.RunFrames(10);
+                OpenTheServedRally(player);
                 GameObject window = GameObject.Find("RallyWar_uiwindow");
                 Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]attack_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
@@ -1250,10 +1250,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("RallyWar");
-                m_game.Server.PutTable("svr_player", player);
-                m_game.Server.PutTable("svr_al_action_list", al_actions);
-                m_game.Server.PutTable("svr_rally_war_info", rally_info);
-                BringTheServersTables();
+                PutBackTheRally(player, al_actions, rally_info);
             }
         }
     }
