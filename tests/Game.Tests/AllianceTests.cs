@@ -58,9 +58,15 @@ namespace Game.Tests
             return t == null ? null : t.gameObject;
         }
 
+        // AllianceJoin shows a player who never joined (svr_login.first_al_time 0) the first join's advantages, and its ok
+        // closes it; once he has joined (al_join sets first_al_time, the Alliance window's login_get brings it) and left,
+        // it shows its normal page
         [Fact]
         public void AllianceJoinShowsTheFirstJoinAdvantagesToAPlayerWhoNeverJoinedAndItsOkCloses()
         {
+            System.Text.Json.Nodes.JsonNode login = m_game.Server.GetTable("svr_login"), never = login.DeepClone();
+            never["first_al_time"] = 0;     // as served (another test's join sets it)
+            m_game.PutBack("svr_login", never);
             GameObject window = m_game.Open("AllianceJoin", new Hashtable());
             try
             {
@@ -70,10 +76,18 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("AllianceJoin", "action_ok_btn"), new Hashtable());
                 PlayerLoop.RunFrames(5);
                 Assert.False(Program.IsOpen("AllianceJoin_uiwindow"));
+
+                JoinTheFirstRecommendedAlliance();
+                LeaveTheAlliance();
+                window = m_game.Open("AllianceJoin", new Hashtable());
+                Assert.True(Child(window, "normal_join_alliance_status").activeSelf);
+                Assert.False(Child(window, "first_time_join_alliance_status").activeSelf);
             }
             finally
             {
                 m_game.Close("AllianceJoin");
+                LeaveTheAlliance();
+                m_game.PutBack("svr_login", login);
             }
         }
 
@@ -765,8 +779,9 @@ namespace Game.Tests
             }
         }
 
-        // A member's catalog row marks the War Horn (kept in svr_al_store's marked_item); at the next login the row offers
-        // the unmark instead, which sends it.
+        // A member's catalog row marks the War Horn (kept in svr_al_store's marked_item, its count, store_item[2], one up);
+        // with the marks cleared by the leader before, at the next login the row offers the unmark and the count 1; the
+        // unmark sends it and takes the count back.
         [Fact]
         public void AllianceStoresCatalogMarksAnItemAndOffersItsUnmarkAtTheNextLogin()
         {
@@ -780,6 +795,10 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Child(GameObject.Find("AllianceStore_uiwindow"), row) != null, 10f));
                 return Child(Child(GameObject.Find("AllianceStore_uiwindow"), row), name);
             };
+            System.Func<string> count = () => Child(Child(GameObject.Find("AllianceStore_uiwindow"), row), "item_catalog_num").GetComponent<UILabel>().text;
+            System.Text.Json.Nodes.JsonNode cleared = saved.DeepClone();
+            cleared["store_item"][0][2] = 0;    // as al_item_mark_clear leaves it
+            m_game.Server.PutTable("svr_al_store", cleared);
             JoinTheFirstRecommendedAlliance();
             try
             {
@@ -787,7 +806,10 @@ namespace Game.Tests
                 m_game.Close("AllianceStore");
                 m_game.Reload();
                 m_game.Open("Alliance");
-                Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_unmark", () => Assert.True(UICamera.Click(button("member_unstar_tab_btn")))))["key0"]);
+                GameObject unmark = button("member_unstar_tab_btn");
+                Assert.Equal("1", count());
+                Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_unmark", () => Assert.True(UICamera.Click(unmark))))["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => count() == "0", 10f));
             }
             finally
             {

@@ -65,8 +65,8 @@ namespace Game.Tests
         }
 
         // Main's bounty button opens Bounty (open: game_func_open 2, svr_bounty): 4 stars passed the first stage (3),
-        // so the next is 6; a goal shows its current stage's target (the second, 100,000) and its progress;
-        // the detail button shows all the stars
+        // so the next is 6, and it ends within a week; a goal shows its current stage's target (the second, 100,000) and
+        // its progress; the detail button shows all the stars
         [Fact]
         public void BountyShowsTheStageReachedAndTheGoalsCurrentTarget()
         {
@@ -77,6 +77,7 @@ namespace Game.Tests
             {
                 string[] labels = Program.Labels("Bounty_uiwindow").Select(l => l.text).ToArray();
                 Assert.Contains("4/6", labels);
+                Assert.Matches(@"^Ends in [0-6]d \d\d:\d\d:\d\d$", Shown("Bounty_uiwindow", "bounty_end_time_desc").Single());
                 Assert.Contains("Stockpile", labels);
                 Assert.Contains("Hold 100,000 resources in your city.", labels);
                 Assert.Contains("60,000/100,000", labels);
@@ -666,8 +667,8 @@ namespace Game.Tests
             }
         }
 
-        // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest); a quest's start
-        // button sends quest_start with the tab's type and the quest's index, and the quest shows running
+        // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest) and their refresh within
+        // a day; a quest's start button sends quest_start with the tab's type and the quest's index, and the quest shows running
         [Fact]
         public void QuestDailyTabListsTheDailyQuestsAndStartsOne()
         {
@@ -681,6 +682,7 @@ namespace Game.Tests
                 Assert.Equal("Scout the Roads", Child(item, "quest_name").GetComponent<UILabel>().text);
                 Assert.Equal("00:10:00", Child(item, "time_cost").GetComponent<UILabel>().text);
                 Assert.Equal("50", Child(window, "time_quest_refresh_gem_num").GetComponent<UILabel>().text);   // the refresh item's (126) price
+                Assert.Matches(@"^\d\d:\d\d:\d\d$", Child(window, "daily_refresh_time_cost").GetComponent<UILabel>().text);
                 Hashtable tap = new Hashtable();
                 tap.Add("button", item.transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn"));
                 var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();

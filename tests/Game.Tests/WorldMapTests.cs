@@ -1016,7 +1016,8 @@ namespace Game.Tests
         // the Main screen's rally button with the player's rally served (svr_al_action_list): RallyWar lists it; its detail
         // (rally_war_info: svr_rally_war_info) shows its title, the target and the locked slots; a slot's lock button opens
         // RallyLock with the slot items' gem prices (items 303, 304); the leader holds a private slot already, so buying one
-        // says so; a public slot is bought from the server (rally_buy_slot), and the detail asks for the rally again
+        // says so; a public slot is bought from the server (rally_buy_slot), and the detail asks for the rally again, which
+        // shows that slot open
         [Fact]
         public void RallyLockOffersTheSlotsOfTheRallysDetail()
         {
@@ -1065,6 +1066,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "9801", "0", "304", "500", "0", "0" }, new[] { buy["key0"], buy["key1"], buy["key2"], buy["key3"], buy["key4"], buy["key5"] });
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("RallyLock_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(sent).Any(r => r["command"] == "rally_war_info"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => slot.Find("slot_status_root/public_status").gameObject.activeSelf, 10f));
+                Assert.False(slot.Find("slot_status_root/lock_status").gameObject.activeSelf);
             }
             finally
             {
