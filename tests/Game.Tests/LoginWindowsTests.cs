@@ -586,7 +586,8 @@ namespace Game.Tests
         }
 
         // AMeau (the debug start menu over Meau's settings): after login it offers the way back, shows the quick-login uid
-        // kept in the config and which account path the next start takes; its return button closes it.
+        // kept in the config and which account path the next start takes; its custom json button shows the player's
+        // custom_avatar on its label (the served player has none); its return button closes it.
         [Fact]
         public void AMeauShowsTheStartPathFromTheConfig()
         {
@@ -602,6 +603,9 @@ namespace Game.Tests
                 string path = ConfigUtil.GetField(ConfigType.IS_ACCOUNT_REPLACE).b ? "当前使用新账号"
                     : !ConfigUtil.GetField(ConfigType.USE_QUICK_LOGIN).b ? "当前走正常账号流程" : "当前使用UID ：" + uid;
                 Assert.Equal(path, Program.Labels("AMeau_uiwindow").First(l => l.name == "load_status_info_lb").text);
+                MsgManager.Broadcast(MsgHelper.Action("AMeau", "action_custom_json_btn"), new Hashtable());
+                PlayerLoop.RunFrames(2);
+                Assert.Equal("svr_player has not field custom_avatar", Program.Labels("AMeau_uiwindow").First(l => l.name == "custom_json_lb").text);
 
                 MsgManager.Broadcast(MsgHelper.Action("AMeau", "action_return_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);

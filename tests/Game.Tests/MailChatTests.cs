@@ -523,6 +523,33 @@ namespace Game.Tests
             }
         }
 
+        // Beside the two served conversations, a mail to "Oswin;Corwin" starts two more: the list, as tall as the screen,
+        // has a row for each of the four
+        [Fact]
+        public void FourConversationsAreListedInFourRows()
+        {
+            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
+            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
+            m_game.Open("Mail");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                SetInput("MailWrite_uiwindow", "to_input", "Oswin;Corwin");
+                SetInput("MailWrite_uiwindow", "content_input", "Well met");
+                m_game.Requests("mail_send", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable()));
+                Assert.True(PlayerLoop.RunUntil(() => Items("Mail_uiwindow", "mail_list_item").Count == 4, 10f));
+                Assert.Equal(new[] { "Bertram", "System", "[IRW]Oswin", "[SOK]Corwin" }, Program.Labels("Mail_uiwindow").Where(l => l.name == "title_lb").Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("MailWrite");
+                m_game.Close("Mail");
+                PutTheMailsBack(saved, saved_detail);
+            }
+        }
+
         [Fact]
         public void BlackListShowsTheBlockedPlayerAndUnblocksOnTheServer()
         {

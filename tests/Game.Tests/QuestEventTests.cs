@@ -667,7 +667,8 @@ namespace Game.Tests
         }
 
         // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest); a quest's start
-        // button sends quest_start with the tab's type and the quest's index, and the quest shows running
+        // button sends quest_start with the tab's type and the quest's index, and the quest shows running; the tab's badge
+        // of the quests waiting to start ("2") hides while one runs
         [Fact]
         public void QuestDailyTabListsTheDailyQuestsAndStartsOne()
         {
@@ -681,6 +682,7 @@ namespace Game.Tests
                 Assert.Equal("Scout the Roads", Child(item, "quest_name").GetComponent<UILabel>().text);
                 Assert.Equal("00:10:00", Child(item, "time_cost").GetComponent<UILabel>().text);
                 Assert.Equal("50", Child(window, "time_quest_refresh_gem_num").GetComponent<UILabel>().text);   // the refresh item's (126) price
+                Assert.Equal("2", Shown(window, "daily_waitstart_num_label"));
                 Hashtable tap = new Hashtable();
                 tap.Add("button", item.transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn"));
                 var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();
@@ -688,6 +690,7 @@ namespace Game.Tests
                 Assert.Equal("0", start["key1"]);
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").Contains("Scout the Roads"), 10f));
                 Assert.True(Child(window, Util.AddParam(0) + "time_quest_ongoing_item").activeInHierarchy);
+                Assert.Null(Shown(window, "daily_waitstart_num_label"));
             }
             finally
             {

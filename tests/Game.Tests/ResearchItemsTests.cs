@@ -909,5 +909,33 @@ namespace Game.Tests
                 m_game.Close("Research");
             }
         }
+
+        // Masonry, lacking the Quarry Lv.3, offers no research: its research button is hidden with its status tab;
+        // Agriculture's research button sends research_up (key0 0: an action) of Agriculture to level 2
+        [Fact]
+        public void OnlyATechWhoseRequirementsAreMetOffersItsResearchButton()
+        {
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
+                GameObject research = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject;
+                Assert.False(research.activeInHierarchy);
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_detail_back_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window.transform, "[0]tech_item") != null, 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Agriculture" }), 10f));
+                var sent = m_game.Requests("research_up", () => Assert.True(UICamera.Click(research))).Single();
+                Assert.Equal(new[] { "0", "101", "2" }, new[] { sent["key0"], sent["key1"], sent["key2"] });
+            }
+            finally
+            {
+                m_game.Close("Research");
+                ClearActions();
+            }
+        }
     }
 }

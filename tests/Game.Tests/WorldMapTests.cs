@@ -202,6 +202,16 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_location").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 10f));
+                // so does the target's place on the march's detail (the row's tap opens it; the place's Form sends it)
+                m_game.Close("WorldmapTile");
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform row = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.EndsWith("march_item"));
+                MsgManager.Broadcast(MsgHelper.Action("March", "action__d__d_march_item"), new Hashtable { { "button", row } });
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "detail_info_target_loc").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 10f));
                 m_game.Close("March");
             }
             finally
