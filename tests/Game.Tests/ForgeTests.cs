@@ -785,9 +785,9 @@ namespace Game.Tests
         }
 
         // ForgeCompose's get buttons open Get on the forge's chests: the material one (types 7 and 2) lists the served
-        // Material Chest, the crystal one (type 3) the Crystal Chest
+        // Material Chest, the crystal one (type 3) the Crystal Chest; so does ForgePack's crystal button
         [Fact]
-        public void ForgeComposesGetButtonsListTheMaterialAndCrystalChests()
+        public void TheForgesGetButtonsListTheMaterialAndCrystalChests()
         {
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_compose_matter_info_root", null, "ForgeCompose"));
@@ -798,10 +798,16 @@ namespace Game.Tests
                 m_game.Close("Get");
                 Assert.True(Opens("ForgeCompose", "action_get_crystal_btn", null, "Get"));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Get", "name_desc").SequenceEqual(new[] { "Crystal Chest" }), 10f));
+                m_game.Close("Get");
+                m_game.Close("ForgeCompose");
+                Assert.True(Opens("Forge", "action_inventory_info_root", null, "ForgePack"));
+                Assert.True(Opens("ForgePack", "action_get_crystal_btn", null, "Get"));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Get", "name_desc").SequenceEqual(new[] { "Crystal Chest" }), 10f));
             }
             finally
             {
                 m_game.Close("Get");
+                m_game.Close("ForgePack");
                 m_game.Close("ForgeCompose");
                 m_game.Close("Forge");
             }

@@ -595,7 +595,8 @@ namespace Game.Tests
         }
 
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
-        // its send button opens MarchSelect for the throne (within basic factor 26's march distance).
+        // its send button opens MarchSelect on the throne's garrison (within basic factor 26's march distance), whose room
+        // MarchSelect reads from ManorModel: the served garrison is full, so MarchSelect says so (10163).
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
         {
@@ -613,11 +614,11 @@ namespace Game.Tests
                 // nobody garrisons it
                 Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
                 MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_assign_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
-                Assert.False(Program.IsOpen("Error_uiwindow"));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Error_uiwindow", "normal_desc") == DocmData.GetErrorDesc(10163), 10f));
             }
             finally
             {
+                m_game.Close("Error");
                 m_game.Close("MarchSelect");
                 m_game.Close("ManorOccupy");
                 CloseManor();

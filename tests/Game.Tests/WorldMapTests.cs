@@ -111,10 +111,13 @@ namespace Game.Tests
             }
         }
 
-        // a tap on the served camp (Brenna's, 127,253) shows WorldmapTile's camp page with its owner and place
+        // a tap on the served camp (Brenna's, 127,253) shows WorldmapTile's camp page with its owner and place; once the
+        // player has joined her Iron Wolves (AllianceRecommend's join, al_join), her tile is a member's (TYPE_UNION): the
+        // camp page shows the member's status, not a stranger's
         [Fact]
         public void ATapOnACampShowsItsOwnerAndPlace()
         {
+            JsonNode members = m_game.Server.GetTable("al_members");
             try
             {
                 OpenWorldMap();
@@ -123,10 +126,31 @@ namespace Game.Tests
                 Assert.True(name.activeInHierarchy);
                 Assert.Equal("Brenna", name.GetComponent<UILabel>().text);
                 Assert.Equal("K:1 X:127 Y:253", Text("WorldmapTile_uiwindow/camp_page/detail_info/city_location_desc"));
+
+                BackToTheCity();
+                m_game.Open("AllianceRecommend", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+                m_game.Close("Alliance");
+                OpenWorldMap();
+                Tap("127,253");
+                Transform status = GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root").transform;
+                Assert.True(status.Find("friendly_city_status").gameObject.activeSelf);
+                Assert.False(status.Find("unfriend_city_status").gameObject.activeSelf);
             }
             finally
             {
                 BackToTheCity();
+                if (UserData.GetAllianceId() != 0)
+                {
+                    m_game.Open("AllianceLeave", new Hashtable());
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                    PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                }
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+                m_game.Server.PutTable("al_members", members);
             }
         }
 
@@ -503,7 +527,8 @@ namespace Game.Tests
         // the tile's rally button (in an alliance, with the served War Hall and Embassy): RallyTime offers the gathering times
         // (game_rally_war), a row each; the third row's box picks an hour, and set, it hands the rally to MarchSelect, whose
         // rally (with that hour to gather) the server keeps: RallyWar lists it with room for reinforcements (buff 130), its
-        // locked slot (not full) opens RallyLock, and dismissed (rally_dismiss), the rally is gone
+        // leader's slot shows a row a troop sent after a hide and a show, its locked slot (not full) opens RallyLock, and
+        // dismissed (rally_dismiss), the rally is gone
         [Fact]
         public void RallyTimeOffersTheGatheringTimesAndHandsTheRallyToMarchSelect()
         {
@@ -549,6 +574,13 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(item.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc" && l.text == "Attacking Bertram's Hold"), 10f));
                 PlayerLoop.RunFrames(10);
+                Transform leader = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][" + rally["reqno"] + "]assist_list_item");
+                foreach (string button in new[] { "hide_btn", "show_btn" })
+                {
+                    Assert.True(UICamera.Click(leader.Find("show_status_root/" + button).gameObject));
+                    PlayerLoop.RunFrames(10);
+                }
+                Assert.Equal(new[] { "x80", "x80", "x40" }, leader.GetComponentsInChildren<UILabel>().Where(l => l.name == "troop_num_desc").Select(l => l.text));
                 Transform slot = GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[1][-1]assist_list_item");
                 Assert.Contains(slot.GetComponentsInChildren<Transform>(), t => t.name == "lock_status");
                 Assert.DoesNotContain(slot.GetComponentsInChildren<Transform>(), t => t.name == "limit_status");

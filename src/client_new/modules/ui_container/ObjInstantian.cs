@@ -1,7 +1,7 @@
 //-----------------------------------------
 //            列表项实例化
 // 以父节点下的第一个子节点(或给定的预制体)为样本，按行列排出列表项
-// 父节点下同名(或名字以样本名结尾)的子节点就是列表项，不够时复制样本，多余的隐藏
+// 父节点下同名(或名字以样本名结尾)的子节点，和给过这个列表的项(调用者改了名也算)，就是列表项，不够时复制样本，多余的隐藏
 //-----------------------------------------
 
 using System.Collections.Generic;
@@ -31,6 +31,7 @@ public class ObjInstantian
 	List<GameObject> m_type_sample_list = new List<GameObject>();
 
 	List<Transform> m_item_list = new List<Transform>();    // 正在用的列表项
+	static Dictionary<Transform, Transform> s_item_parent = new Dictionary<Transform, Transform>();    // 给出过的列表项 -> 它的列表父节点
 
 	/*
 	 * parent      :列表父节点，第一个子节点为样本
@@ -289,7 +290,7 @@ public class ObjInstantian
 
 	bool IsItem(Transform trans)
 	{
-		if (m_sample != null && IsNameOf(trans, m_sample_name))
+		if (m_sample != null && (IsNameOf(trans, m_sample_name) || IsGivenItem(trans)))
 		{
 			return true;
 		}
@@ -326,7 +327,7 @@ public class ObjInstantian
 		for (int i = 0; i < m_parent.childCount; i++)
 		{
 			Transform child = m_parent.GetChild(i);
-			if (IsNameOf(child, sample_name) && !m_item_list.Contains(child))
+			if ((IsNameOf(child, sample_name) || sample == m_sample && IsGivenItem(child)) && !m_item_list.Contains(child))
 			{
 				item = child;
 				break;
@@ -342,7 +343,15 @@ public class ObjInstantian
 		}
 		item.name = sample_name;
 		item.gameObject.SetActive(true);
+		s_item_parent[item] = m_parent;
 		return item;
+	}
+
+	// 给过这个列表的项，不管调用者后来怎么改名
+	bool IsGivenItem(Transform trans)
+	{
+		Transform parent;
+		return s_item_parent.TryGetValue(trans, out parent) && parent == m_parent;
 	}
 
 	void SetItemPos(Transform item, int index)
