@@ -208,7 +208,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Transform row = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.EndsWith("march_item"));
-                MsgManager.Broadcast(MsgHelper.Action("March", "action__d__d_march_item"), new Hashtable { { "button", row } });
+                Assert.True(UICamera.Click(row.gameObject));
                 PlayerLoop.RunFrames(10);
                 Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "detail_info_target_loc").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 10f));
