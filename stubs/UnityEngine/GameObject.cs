@@ -354,11 +354,11 @@ namespace UnityEngine
 			return any;
 		}
 
-		/// <summary>Calls a message method; one that returns an IEnumerator runs as a coroutine of its script, as in Unity.</summary>
+		/// <summary>Calls a message method; one that returns an IEnumerator runs as a coroutine of its script named after it, as in Unity.</summary>
 		internal static void CallOrStart(MonoBehaviour target, MethodInfo m, object[] args)
 		{
 			var r = Call(target, m, args);
-			if (r is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) target.StartCoroutine(e);
+			if (r is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) target.StartMessageRoutine(e, m.Name);
 		}
 
 		internal static object Call(MonoBehaviour target, MethodInfo m, object[] args)

@@ -37,7 +37,7 @@ namespace UnityEngine
 		internal float m_resume_time;
 		internal Coroutine m_wait_routine;
 		internal bool m_running;
-		internal bool m_opening;
+		internal bool m_action;
 
 		internal void Step()
 		{
@@ -177,19 +177,23 @@ namespace UnityEngine
 		bool CanStart(string method)
 		{
 			if (m_destroyed || m_game_object == null) return false;
-			if (m_game_object.activeInHierarchy || Opens(method) || PlayerLoop.Opening(m_game_object)) return true;
+			if (m_game_object.activeInHierarchy || IsAction(method) || PlayerLoop.InAction(m_game_object)) return true;
 			Debug.LogError("Coroutine " + (method == null ? "" : "'" + method + "' ") + "couldn't be started because the the game object '" + name + "' is inactive!");
 			return false;
 		}
 
-		// the actions that open a window, which the game's framework runs while the window is inactive (see PlayerLoop.Opening)
-		static bool Opens(string method) => method == "action_init" || method == "action_open";
+		// a window's actions, which the game's framework runs on the window whether it shows or not (see PlayerLoop.InAction)
+		static bool IsAction(string method) => method != null && method.StartsWith("action_");
+
+		/// <summary>A coroutine a message (SendMessage, Invoke) starts: named after its method, as StartCoroutine(string) names
+		/// it, so StopCoroutine(string) stops it, as in Unity.</summary>
+		internal Coroutine StartMessageRoutine(IEnumerator routine, string method) => CanStart(method) ? StartRoutine(routine, method) : null;
 
 		Coroutine StartRoutine(IEnumerator routine, string method)
 		{
 			if (routine == null) return null;
 			if (method == null && !CanStart(null)) return null;
-			var c = new Coroutine { m_owner = this, m_routine = routine, m_method = method, m_opening = Opens(method) };
+			var c = new Coroutine { m_owner = this, m_routine = routine, m_method = method, m_action = IsAction(method) };
 			c.m_stack.Push(routine);
 			PlayerLoop.AddCoroutine(c);
 			c.Step();

@@ -157,13 +157,15 @@ namespace UnityEngine
 
 		internal static void AddCoroutine(Coroutine c) { lock (s_lock) s_coroutines.Add(c); }
 		/// <summary>Unity refuses StartCoroutine on a script whose object is inactive (an error logged, null returned), and so does
-		/// this stand-in, but for a window's opening, which the game's framework runs while the window is inactive
-		/// (WindowManager.GetPluginTrans deactivates it before its action_init, its view activates it in view_open): its Ctl's
-		/// action_init and action_open start, and until they end what is started on the window (the base's action_open, the
-		/// view's view_open, a request, an action sent to it meanwhile). Deactivating an object still stops its coroutines.</summary>
-		internal static bool Opening(GameObject go)
+		/// this stand-in, but for a window's actions, which the game's framework runs on the window whether it shows or not
+		/// (WindowManager.GetPluginTrans deactivates a window before its action_init, its view activates it in view_open, and an
+		/// action is sent to a closed window on purpose: a callback named on a window just closed, an isMark listener's): a Ctl's
+		/// action_* started by name starts, and until it ends what is started on the window (the base's action_open, the view's
+		/// view_open, a request). MsgManager sends a listener's action added without isMark only to a window open or opening.
+		/// Deactivating an object still stops its coroutines.</summary>
+		internal static bool InAction(GameObject go)
 		{
-			lock (s_lock) return s_coroutines.Exists(c => c.m_opening && !c.m_done && c.m_owner.m_game_object == go);
+			lock (s_lock) return s_coroutines.Exists(c => c.m_action && !c.m_done && c.m_owner.m_game_object == go);
 		}
 		/// <summary>A coroutine that yielded another one goes on in the frame the other one ends.</summary>
 		internal static void ResumeWaitersOf(Coroutine done)

@@ -168,6 +168,11 @@ namespace Game.Tests
                 Assert.Equal("0", sent[0]["key1"]);
                 // four taken, one of the next level made: the page, refreshed, shows 2 of level 2 and 5 of level 1
                 Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "2", "5", "4" }), 10f));
+                // a second compose, once the first's mask (the net's, then its own for 2.4 s) has gone: its mask goes too
+                PlayerLoop.Run(1.5f);
+                Assert.Single(m_game.Requests("compose_material", () => MsgManager.Broadcast(MsgHelper.Action("ForgeCompose", "action_compose_btn"), new Hashtable()), 4f));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ForgeCompose", "num_desc").SequenceEqual(new[] { "3", "1", "4" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Mask_uiwindow"), 5f));
 
                 // Dragon Hide (its next level is not owned): its get button opens Get, whose close refreshes the page
                 Assert.True(Tap("ForgeCompose", "[0][4011]crystal_mat_item"));

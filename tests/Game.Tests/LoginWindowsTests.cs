@@ -637,7 +637,8 @@ namespace Game.Tests
         // Account, opened as a mail's account link opens it, asks the account service for the account's status: never
         // bound, it shows the account page. Its create button opens AccountInput's register page, whose mail check refuses
         // a bad address typed before anything is sent; its help opens AccountPop's tips page. The register button sends
-        // what is typed on its own page (the other pages hold inputs of the same names).
+        // what is typed on its own page (the other pages hold inputs of the same names); the tips' OK (the callback named
+        // on AccountInput as it closed) closes the pop and Account.
         [Fact]
         public void AccountShowsTheServedStatusAndItsInputChecksTheMail()
         {
@@ -690,6 +691,8 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.Contains(m_game.Server.Requests.ToList().Skip(sent), r => r["command"] == "register" && r["key0"] == "aldric@example.com");
                 Assert.Equal("A mail was sent to aldric@example.com.", Label("AccountPop_uiwindow", "tips_desc"));
+                Assert.True(UICamera.Click(GameObject.Find("AccountPop_uiwindow/tips_page/enter_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AccountPop_uiwindow") && !Program.IsOpen("Account_uiwindow"), 10f));
             }
             finally
             {
@@ -721,6 +724,28 @@ namespace Game.Tests
                 m_game.Server.PutTable("op_account_status", status);
                 m_game.Close("Error");
                 m_game.Close("Account");
+            }
+        }
+
+        // A server error of 50000-59999 (al_recommend_get answered 50001) opens Error (DataRefreshCtl) with the reload as its
+        // one button's callback: the button closes Error and reloads the game, which logs in again into Main.
+        [Fact]
+        public void AServerErrorsButtonReloadsTheGameIntoMain()
+        {
+            m_game.Server.Errors["al_recommend_get"] = 50001;
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_open"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 15f));
+                m_game.Server.Errors.Remove("al_recommend_get");
+                PlayerLoop.RunFrames(5);
+                Assert.NotEmpty(m_game.Requests("init", () => Assert.True(UICamera.Click(GameObject.Find("Error_uiwindow/error_tab_root/normal_tab/one_button_tab/center_btn")))));
+                Assert.True(m_game.WaitForMain());
+            }
+            finally
+            {
+                m_game.Server.Errors.Remove("al_recommend_get");
+                m_game.Close("Error");
             }
         }
 

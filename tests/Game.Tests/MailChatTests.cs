@@ -668,8 +668,8 @@ namespace Game.Tests
                 Assert.DoesNotContain(pop.GetComponentsInChildren<Transform>(true), t => t.name == "ally_status" && t.gameObject.activeSelf);
                 Assert.True(outside.GetComponentsInChildren<Transform>(true).First(t => t.name == "add_block_tab_status").gameObject.activeSelf);
                 Assert.DoesNotContain(outside.GetComponentsInChildren<Transform>(true), t => t.name == "remove_block_tab_status" && t.gameObject.activeSelf);
-                // the block button asks first, over the pop; the prompt's ok blocks Bertram and closes the pop. The window
-                // pool is full (seven, as after a while of play), so the prompt's load removes the windows closed by then
+                // the block button closes the pop and asks first; the prompt's ok blocks Bertram. The window pool is full
+                // (seven, as after a while of play), so the prompt's load removes the windows closed by then
                 foreach (string other in new[] { "More", "Setting", "Lord", "Buff", "Mail" })
                 {
                     if (WindowManager.s_window_pool.GetObjectSize() >= WindowManager.MAX_WINDOW_NUM)

@@ -471,7 +471,7 @@ namespace Game.Tests
 
         // The bag's chests in the Shop (my items, chests): using the Resource Crate (a chest of function 1) sends item_use
         // and, once answered, opens ItemChestDetail on what the crate holds (its served rewards: 2,000 food, 2,000 wood);
-        // a tap on a reward opens RewardDialog on it.
+        // a tap on a reward opens RewardDialog on it. The second crate opens the closed ItemChestDetail again.
         [Fact]
         public void UsingAChestOfTheBagInTheShopShowsItsContentsInItemChestDetailAndATapOnOneShowsIt()
         {
@@ -499,6 +499,11 @@ namespace Game.Tests
                 Assert.Equal(icon.GetComponent<RewardForm>().m_reward.m_name, Label("RewardDialog_uiwindow", "item_name"));
                 Assert.Equal("Resource: " + Label("RewardDialog_uiwindow", "item_name"), Label("RewardDialog_uiwindow", "item_desc"));
                 m_game.Close("RewardDialog");
+                m_game.Close("ItemChestDetail");
+                Assert.True(UICamera.Click(Shown(ListItem("Shop_uiwindow", Util.AddParam(3002) + "chest_item"), "use_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ItemChestDetail_uiwindow") && CountRequests("item_use", "3002") == sent + 2, 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(2, Program.Labels("ItemChestDetail_uiwindow").Count(l => l.text == "x2000"));
                 m_game.Close("ItemChestDetail");
                 m_game.Close("Shop");
             });

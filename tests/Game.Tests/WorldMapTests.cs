@@ -87,6 +87,37 @@ namespace Game.Tests
             }
         }
 
+        // Back on the world map from the server map, Main's server coordinate button opens CoordJump's kingdom page; its jump
+        // to the kingdom typed (Brightvale, 2) switches to the server map under the cloud and chooses the kingdom there (the
+        // block click it sends the closed scene), so Main offers its enter button, whose tap opens the map of that kingdom
+        [Fact]
+        public void CoordJumpsKingdomJumpChoosesTheKingdomAndMainOffersToEnterIt()
+        {
+            try
+            {
+                OpenWorldMap();
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && !Program.IsOpen("Cloud_uiwindow"), 20f));
+                OpenWorldMap();
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_server_coord_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CoordJump_uiwindow"), 10f));
+                UIInput kingdom = GameObject.Find("CoordJump_uiwindow/server_map_page/server_k_input").GetComponent<UIInput>();
+                kingdom.value = "2";
+                kingdom.Submit();
+                Assert.True(UICamera.Click(GameObject.Find("CoordJump_uiwindow/server_map_page/btn_root/server_jump_btn")));
+                Transform enter = null;
+                Assert.True(PlayerLoop.RunUntil(() => (enter = GameObject.Find("Main_uiwindow").GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "kindom_enter_btn")) != null, 20f));
+                Assert.Contains(m_game.Requests("map_get", () => Assert.True(UICamera.Click(enter.gameObject)), 5f), r => r["key1"] == "2");
+            }
+            finally
+            {
+                m_game.Close("CoordJump");
+                MdUtil.SwitchToWorldMap(1, 125, 251, true, false);
+                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetMapSvrId() == 1 && !Program.IsOpen("Cloud_uiwindow"), 20f);
+                BackToTheCity();
+            }
+        }
+
         [Fact]
         public void TheWorldButtonShowsTheServedTilesAndATapOpensTheTile()
         {

@@ -44,7 +44,7 @@ public class MsgManager
 
 	/*
 	 * 收到msg时转发action消息
-	 * isMark   :插件界面不存在时是否加载(false时只发给已加载的界面)
+	 * isMark   :插件界面不存在时是否加载，关闭时也发(false时只发给打开着或正在打开的界面)
 	 * */
 	public static void AddListener(string msg, string action, bool isMark = false)
 	{
@@ -194,6 +194,8 @@ public class MsgManager
 			return;
 		}
 
+		// 未标记(isMark)的监听转发(force为false)只发给打开着或正在打开的界面
+		bool only_open = !force;
 		// 关闭和卸载不为此加载界面
 		if (action == "action_close" || action == "action_uninit")
 		{
@@ -214,7 +216,7 @@ public class MsgManager
 		{
 			ctl = plugin.GetController(force) as BaseController;
 		}
-		if (ctl == null)
+		if (ctl == null || (only_open && !ctl.gameObject.activeInHierarchy && !WindowManager.IsOpening(ctl.transform)))
 		{
 			return;
 		}

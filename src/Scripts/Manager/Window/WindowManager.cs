@@ -389,6 +389,14 @@ public class WindowManager : Manager
         m_opening_window_list.Remove((Transform)param["trans"]);
     }
 
+    /*
+     * 窗口是否正在打开(action_open未结束)
+     * */
+    public static bool IsOpening(Transform trans)
+    {
+        return m_opening_window_list.Contains(trans);
+    }
+
     static bool IsWhiteListWindow(string name)
     {
         return name.Equals("Chat_uiwindow");

@@ -246,6 +246,7 @@ public class ChatPopCtl : WindowBaseCtl
     //弹出加入黑名单确认窗口
     public IEnumerator action_add_block_btn(Hashtable hash_param)
     {
+        MsgManager.Broadcast(MsgHelper.Action(m_cur_plugin, WinAction.close), null);
         Hashtable err_param = new Hashtable();
         err_param.Add("title", DocmData.GetLabel((int)ChatLabel.ADD_TO_BLACKLIST));
         err_param.Add("content", DocmData.GetLabel((int)ChatLabel.ADD_TO_BLACKLIST_DETAIL));
@@ -271,8 +272,6 @@ public class ChatPopCtl : WindowBaseCtl
         {
             yield break;
         }
-
-        MsgManager.Broadcast(MsgHelper.Action(m_cur_plugin, WinAction.close), null);
     }
 
     //屏蔽者可以移除黑名单
