@@ -464,15 +464,17 @@ namespace Game.Tests
                 // the conversation with Bertram holds it, on the player's side
                 Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "Meet me at the river" && l.transform.parent.name == "self_status_root"), 10f));
-                // a first mail to a player with no conversation starts one: its row in the list, its detail with the mail sent
+                // a first mail to players with no conversation starts one each: their rows in the list (four rows in all, the
+                // list as tall as the screen), a detail with the mail sent
                 m_game.Close("MailDetail");
                 MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
-                SetInput("MailWrite_uiwindow", "to_input", "Oswin");
+                SetInput("MailWrite_uiwindow", "to_input", "Oswin;Corwin");
                 SetInput("MailWrite_uiwindow", "content_input", "Well met, Oswin");
                 m_game.Requests("mail_send", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable()));
-                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "title_lb" && l.text == "[IRW]Oswin"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Items("Mail_uiwindow", "mail_list_item").Count == 4, 10f));
+                Assert.Equal(new[] { "Bertram", "System", "[IRW]Oswin", "[SOK]Corwin" }, Program.Labels("Mail_uiwindow").Where(l => l.name == "title_lb").Select(l => l.text));
                 Transform row = Program.Labels("Mail_uiwindow").First(l => l.name == "title_lb" && l.text == "[IRW]Oswin").transform.parent;
                 Assert.True(UICamera.Click(row.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("MailDetail_uiwindow").Any(l => l.name == "msg_desc" && l.text == "Well met, Oswin" && l.transform.parent.name == "self_status_root"), 10f));
@@ -517,33 +519,6 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MailDetail");
-                m_game.Close("MailWrite");
-                m_game.Close("Mail");
-                PutTheMailsBack(saved, saved_detail);
-            }
-        }
-
-        // Beside the two served conversations, a mail to "Oswin;Corwin" starts two more: the list, as tall as the screen,
-        // has a row for each of the four
-        [Fact]
-        public void FourConversationsAreListedInFourRows()
-        {
-            JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
-            JsonNode saved_detail = m_game.Server.GetTable("svr_mail_detail_list");
-            m_game.Open("Mail");
-            try
-            {
-                MsgManager.Broadcast(MsgHelper.Action("Mail", "action_write_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
-                PlayerLoop.RunFrames(5);
-                SetInput("MailWrite_uiwindow", "to_input", "Oswin;Corwin");
-                SetInput("MailWrite_uiwindow", "content_input", "Well met");
-                m_game.Requests("mail_send", () => MsgManager.Broadcast(MsgHelper.Action("MailWrite", "action_send_btn"), new Hashtable()));
-                Assert.True(PlayerLoop.RunUntil(() => Items("Mail_uiwindow", "mail_list_item").Count == 4, 10f));
-                Assert.Equal(new[] { "Bertram", "System", "[IRW]Oswin", "[SOK]Corwin" }, Program.Labels("Mail_uiwindow").Where(l => l.name == "title_lb").Select(l => l.text));
-            }
-            finally
-            {
                 m_game.Close("MailWrite");
                 m_game.Close("Mail");
                 PutTheMailsBack(saved, saved_detail);
