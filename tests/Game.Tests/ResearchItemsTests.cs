@@ -892,8 +892,8 @@ namespace Game.Tests
             }
         }
 
-        // Masonry needs the Quarry Lv.3 (by function, type 31; the city's is Lv.2): its row's guide closes Research and
-        // opens the building's upgrade guide (101)
+        // Masonry needs the Quarry Lv.3 (by function, type 31; the city's is Lv.2): it offers no research (its research
+        // button hidden with its status tab), and its row's guide closes Research and opens the building's upgrade guide (101)
         [Fact]
         public void ABuildingRowsGuideOpensTheUpgradeGuide()
         {
@@ -904,6 +904,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
                 Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
+                Assert.False(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject.activeInHierarchy);
                 Assert.True(UICamera.Click(RowGuide(window, "[31][17]")));
                 Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide_uiwindow", "new_hand_desc") == "Tap the building to upgrade it.", 10f));
                 Assert.False(Program.IsOpen("Research_uiwindow"));
@@ -915,24 +916,19 @@ namespace Game.Tests
             }
         }
 
-        // Masonry, lacking the Quarry Lv.3, offers no research: its research button is hidden with its status tab;
-        // Agriculture's research button sends research_up (key0 0: an action) of Agriculture to level 2
+        // Agriculture, whose requirements are met, offers its research: the button sends research_up (key0 0: an action) of
+        // Agriculture to level 2
         [Fact]
-        public void OnlyATechWhoseRequirementsAreMetOffersItsResearchButton()
+        public void ATechWhoseRequirementsAreMetSendsItsResearch()
         {
             GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
             try
             {
                 Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
-                Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
-                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
-                GameObject research = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject;
-                Assert.False(research.activeInHierarchy);
-                MsgManager.Broadcast(MsgHelper.Action("Research", "action_detail_back_btn"), new System.Collections.Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Shown(window.transform, "[0]tech_item") != null, 10f));
                 Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Agriculture" }), 10f));
+                GameObject research = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject;
                 var sent = m_game.Requests("research_up", () => Assert.True(UICamera.Click(research))).Single();
                 Assert.Equal(new[] { "0", "101", "2" }, new[] { sent["key0"], sent["key1"], sent["key2"] });
             }
