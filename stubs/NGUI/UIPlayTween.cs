@@ -1,7 +1,8 @@
 // Stand-in for NGUI: UIPlayTween, which plays the tweens (UITweener) of its active target forward or in
 // reverse and, when they are over, runs onFinished and, after a reverse play, deactivates the target (the
 // game's windows close that way: their prefabs set "disable when finished" to after reverse, this stand-in's
-// default, see the views' view_close). With no tween on the target (placeholders), it is over at once.
+// default, see the views' view_close). With no tween on the target (placeholders), it is over at once. A tap on
+// its part plays it forward (NGUI's trigger, OnClick by default).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -86,6 +87,8 @@ public class UIPlayTween : MonoBehaviour
 			tw.Play(forward);
 		}
 	}
+
+	void OnClick() { if (enabled) Play(true); }
 
 	void OnTweenFinished()
 	{

@@ -162,7 +162,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets the component's fields a layout gives: a number, an array of two or three numbers for a vector, a part's path for a component ("../" for the part above), an array of paths for a list of them, an array of "Script.Method" for a list of callbacks, a text (a label's) as it reads.</summary>
+		/// <summary>Sets the component's fields a layout gives: a number (an enum's too), an array of two or three numbers for a vector, a part's path for a component or a part ("../" for the part above), an array of paths for a list of them, an array of "Script.Method" for a list of callbacks, a text (a label's) as it reads.</summary>
 		static void SetFields(Component c, System.Text.Json.JsonElement fields)
 		{
 			foreach (var f in fields.EnumerateObject())
@@ -174,14 +174,14 @@ namespace UnityEngine
 				// a value the prefab keeps behind a property (a slider's value)
 				else if (text != null && f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) text.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), text.PropertyType));
 				if (info == null) continue;
-				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
-				// a reference to another component: the path of its part under this one ("../" climbs to the part above)
+				if (f.Value.ValueKind == System.Text.Json.JsonValueKind.Number) info.SetValue(c, info.FieldType.IsEnum ? Enum.ToObject(info.FieldType, f.Value.GetInt32()) : Convert.ChangeType(f.Value.GetDouble(), info.FieldType));
+				// a reference to another component or part (a play tween's target): the path of its part under this one ("../" climbs to the part above)
 				else if (f.Value.ValueKind == System.Text.Json.JsonValueKind.String)
 				{
 					Transform from = c.transform;
 					string part = f.Value.GetString();
 					for (; part.StartsWith("../"); part = part.Substring(3)) from = from.parent;
-					info.SetValue(c, from.Find(part)?.GetComponent(info.FieldType));
+					info.SetValue(c, info.FieldType == typeof(GameObject) ? (object)from.Find(part)?.gameObject : from.Find(part)?.GetComponent(info.FieldType));
 				}
 				// a list of references (a tab group's tabs): the paths of their parts under this one
 				else if (f.Value.EnumerateArray().Any(e => e.ValueKind == System.Text.Json.JsonValueKind.String))

@@ -937,7 +937,9 @@ namespace Game.Tests
         }
 
         // Event opened on the alliance event (FEType.FE_Alliance, 0, as the views read it), as MailDetail's event brief
-        // opens it: its title, texts, points, goals on the progress bar and members' points (it had none of them at 1000)
+        // opens it: its title, texts, points, goals on the progress bar and members' points (it had none of them at 1000);
+        // member_view_btn's tween brings the all-members page's list on, its rows hold the members' points, and a row
+        // opens that member's PlayerInfo
         [Fact]
         public void TheAllianceEventsDetailShowsItsTitleTextsGoalsAndMembers()
         {
@@ -955,9 +957,18 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Score points to win rewards." }, Shown("Event_uiwindow", "desc1"));
                 Assert.Equal(new[] { "Alliance Points" }, Shown("Event_uiwindow", "point_lb"));
                 Assert.Equal(new[] { "Brenna", "Aldric" }, Shown("Event_uiwindow", "name_desc"));
+                GameObject window = GameObject.Find("Event_uiwindow");
+                Assert.True(UICamera.Click(Child(window, "member_view_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "window_title_desc").SequenceEqual(new[] { "Alliance Members" }), 10f));
+                Assert.Equal(new[] { "Brenna", "Aldric" }, Shown("Event_uiwindow", "name_desc"));
+                Assert.Equal(new[] { "900", "600" }, Shown("Event_uiwindow", "num_desc"));
+                var asked = m_game.Requests("player_info_get", () => Assert.True(UICamera.Click(Child(window, "[2001]member_list_item"))));
+                Assert.Equal("2001", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("PlayerInfo_uiwindow").Any(l => l.name == "name_desc" && l.text == "[IRW]Brenna"), 10f));
             }
             finally
             {
+                m_game.Close("PlayerInfo");
                 m_game.Close("Event");
             }
         }
