@@ -152,6 +152,88 @@ namespace Game.Tests
             }
         }
 
+        // Research's list page offers the running research's buttons under the statuses that offer them: none with nothing
+        // researched; while one runs its cancel, whose prompt's OK cancels it (action_cancel of its id), and its speed-up;
+        // under the free time its free speed-up (free_speed_up); in an alliance its help (al_help_request), then its speed-up
+        [Fact]
+        public void ResearchsListPageOffersTheRunningResearchsButtonsAsItsStatusSays()
+        {
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            string[] buttons = { "researching_cancel_btn", "researching_speed_up_btn", "researching_free_btn", "researching_help_btn" };
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            System.Func<string, GameObject> button = name => window.GetComponentsInChildren<Transform>(true).Single(t => t.name == name).gameObject;
+            try
+            {
+                Assert.Empty(buttons.Where(b => button(b).activeInHierarchy));
+                m_game.Close("Research");
+                ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+                window = m_game.Open("Research", new System.Collections.Hashtable());
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_speed_up_btn" }, buttons.Where(b => button(b).activeInHierarchy));
+                Assert.True(UICamera.Click(button("researching_cancel_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Error_uiwindow", "recommend_desc") == "Cancel it now?", 10f));
+                var sent = m_game.Requests("action_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new System.Collections.Hashtable()));
+                Assert.Equal(ACTION_ID.ToString(), sent.Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !button("researching_cancel_btn").activeInHierarchy, 10f));
+                m_game.Close("Research");
+
+                ServeResearchAction(60);
+                window = m_game.Open("Research", new System.Collections.Hashtable());
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_free_btn" }, buttons.Where(b => button(b).activeInHierarchy));
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(button("researching_free_btn")))).Single()["key0"]);
+                m_game.Close("Research");
+
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 3001;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+                window = m_game.Open("Research", new System.Collections.Hashtable());
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_help_btn" }, buttons.Where(b => button(b).activeInHierarchy));
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(button("researching_help_btn")))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => buttons.Where(b => button(b).activeInHierarchy).SequenceEqual(new[] { "researching_cancel_btn", "researching_speed_up_btn" }), 10f));
+            }
+            finally
+            {
+                m_game.Close("Error");
+                m_game.Close("Research");
+                m_game.Server.PutTable("svr_player", player);
+                ClearActions();
+            }
+        }
+
+        // The detail of the research under way (Agriculture's, opened as MapMonster and ForgePack open it) offers its free
+        // speed-up under the free time (free_speed_up of its id) and, in an alliance, its help (al_help_request), not both
+        [Fact]
+        public void TheDetailOfTheResearchUnderWayOffersItsFreeSpeedUpOrItsHelpAsItsStatusSays()
+        {
+            JsonNode player = m_game.Server.GetTable("svr_player");
+            GameObject window = null;
+            System.Func<string, GameObject> button = name => window.GetComponentsInChildren<Transform>(true).Single(t => t.name == name).gameObject;
+            try
+            {
+                ServeResearchAction(60);
+                window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
+                Assert.True(PlayerLoop.RunUntil(() => button("research_free_btn").activeInHierarchy, 10f));
+                Assert.False(button("research_help_upgrade_btn").activeInHierarchy);
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(button("research_free_btn")))).Single()["key0"]);
+                m_game.Close("Research");
+
+                JsonNode in_alliance = player.DeepClone();
+                in_alliance["aid"] = 3001;
+                m_game.Server.PutTable("svr_player", in_alliance);
+                ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
+                window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
+                Assert.True(PlayerLoop.RunUntil(() => button("research_help_upgrade_btn").activeInHierarchy, 10f));
+                Assert.False(button("research_free_btn").activeInHierarchy);
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(button("research_help_upgrade_btn")))).Single()["key0"]);
+            }
+            finally
+            {
+                m_game.Close("Research");
+                m_game.Server.PutTable("svr_player", player);
+                ClearActions();
+            }
+        }
+
         // The research's speed-up button opens SpeedUp on the running action; it stays open while the action runs
         // (its view checks the action every second and closes once it is over) and shows the time left; it offers the
         // general speed-ups (function 10001) and the research's own (10048).
@@ -162,7 +244,8 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(m_game.Open("Research", new System.Collections.Hashtable()));
-                MsgManager.Broadcast(MsgHelper.Action("Research", "action_researching_speed_up_btn"), new System.Collections.Hashtable());
+                GameObject speed_up = GameObject.Find("Research_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "researching_speed_up_btn").gameObject;
+                Assert.True(UICamera.Click(speed_up));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
                 PlayerLoop.RunUntil(() => false, 3f);
                 Assert.True(Program.IsOpen("SpeedUp_uiwindow"));
