@@ -213,7 +213,7 @@ namespace Game.Tests
                 ServeResearchAction(60);
                 window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
                 Assert.True(PlayerLoop.RunUntil(() => button("research_free_btn").activeInHierarchy, 10f));
-                Assert.False(button("research_help_upgrade_btn").activeInHierarchy);
+                Assert.False(button("research_help_upgrade_btn").activeInHierarchy || button("research_speed_up_btn").activeInHierarchy);
                 Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(button("research_free_btn")))).Single()["key0"]);
                 m_game.Close("Research");
 
@@ -223,8 +223,9 @@ namespace Game.Tests
                 ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
                 window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
                 Assert.True(PlayerLoop.RunUntil(() => button("research_help_upgrade_btn").activeInHierarchy, 10f));
-                Assert.False(button("research_free_btn").activeInHierarchy);
+                Assert.False(button("research_free_btn").activeInHierarchy || button("research_speed_up_btn").activeInHierarchy);
                 Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(button("research_help_upgrade_btn")))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => button("research_speed_up_btn").activeInHierarchy, 10f));
             }
             finally
             {
