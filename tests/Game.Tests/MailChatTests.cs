@@ -187,7 +187,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APlayersMailOpensMailDetailAndASystemMailOpensItsList()
+        public void APlayersMailOpensMailDetailWhereAMessageIsDeletedAloneAndASystemMailOpensItsList()
         {
             // opening a mail marks it read on the server and rewrites its detail: both are put back afterwards
             JsonNode saved = m_game.Server.GetTable("svr_mail_total_list");
@@ -206,6 +206,22 @@ namespace Game.Tests
                 UILabel[] shown = GameObject.Find("MailDetail_uiwindow").GetComponentsInChildren<UILabel>().Where(l => l.name == "msg_desc").ToArray();
                 Assert.Equal(new[] { "Welcome, my lord", "For your walls." }, shown.Select(l => l.text));
                 Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
+                // a message's delete button, confirmed, deletes it alone (mail_del 0:<id>): Mail entered again lists the
+                // conversation and its counts as before, and it holds the other message
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_item_delete_btn"),
+                    new Hashtable { { "button", Item("MailDetail_uiwindow", "[5001][1]mail_list_item").Find("item_delete_btn") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 5f));
+                var sent = m_game.Requests("mail_del", () => Assert.True(UICamera.Click(GameObject.Find("Error_uiwindow/error_tab_root/recommend_update_tab/ok_btn"))));
+                Assert.Equal("0:5001", Assert.Single(sent)["key0"]);
+                m_game.Close("MailDetail");
+                m_game.Close("Mail");
+                m_game.Open("Mail");
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Mail_uiwindow").Any(l => l.name == "total_message_desc" && l.text == "Total: 2"), 10f));
+                Assert.Equal("New: 1", Program.Labels("Mail_uiwindow").First(l => l.name == "new_message_desc").text);
+                Assert.True(UICamera.Click(Item("Mail_uiwindow", "[5001][0]mail_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "For your walls." }, Program.Labels("MailDetail_uiwindow").Where(l => l.name == "msg_desc").Select(l => l.text));
                 m_game.Close("MailDetail");
 
                 // the system mail's row, list and detail are titled System (MAIL_MAIN_LIST_TITLE_LABEL.REPORT)
