@@ -104,6 +104,10 @@ namespace Game.Tests
         [Fact]
         public void GetViolentModelShowsItsPopAndItsGemButtonOpensIap()
         {
+            System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
+            System.Text.Json.Nodes.JsonNode without = bag.DeepClone();
+            without["item_list"].AsObject().Remove("835");
+            m_game.PutBack("svr_bag", without);
             GameObject window = m_game.Open("GetViolentModel", new Hashtable());
             try
             {
@@ -118,6 +122,7 @@ namespace Game.Tests
             {
                 m_game.Close("Iap");
                 m_game.Close("GetViolentModel");
+                m_game.PutBack("svr_bag", bag);
             }
         }
 
@@ -503,8 +508,10 @@ namespace Game.Tests
             }
         }
 
-        // DragonTrial's normal button after its rage button: trial_normal_mode is kept and comes with its answer, so the
-        // trial is back in normal mode (an attack costs the normal 2 shards again, not the rage mode's 5)
+        // DragonTrial's rage button, the rage not yet open, opens GetViolentModel, whose use (the bag's rage item, 835) sends
+        // trial_rage_mode: it opens the rage and starts it (an attack costs the rage mode's 5 shards). Its normal button:
+        // trial_normal_mode is kept and comes with its answer, so the trial is back in normal mode (the normal 2 shards
+        // again), and the next rage tap starts the rage mode itself
         [Fact]
         public void DragonTrialsNormalModeIsKeptAfterTheRageMode()
         {
@@ -517,13 +524,21 @@ namespace Game.Tests
                 Assert.NotNull(window);
                 Assert.True(PlayerLoop.RunUntil(() => cost("2"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_violent_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => cost("5"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("GetViolentModel_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Hashtable use = new Hashtable { { "button", GameObject.Find("GetViolentModel_uiwindow").transform.Find("btn_root/go_to_use_btn") } };
+                Assert.Single(m_game.Requests("trial_rage_mode", () => MsgManager.Broadcast(MsgHelper.Action("GetViolentModel", "action_go_to_use_btn"), use)));
+                Assert.True(PlayerLoop.RunUntil(() => cost("5") && !Program.IsOpen("GetViolentModel_uiwindow"), 10f));
                 Assert.Single(m_game.Requests("trial_normal_mode", () => MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_normal_btn"), new Hashtable())));
                 Assert.True(PlayerLoop.RunUntil(() => cost("2"), 10f));
                 Assert.Equal(0, DragonTrialModel.GetDragonTrialBaseInfo().m_cur_status);
+                Assert.Single(m_game.Requests("trial_rage_mode", () => MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_violent_btn"), new Hashtable())));
+                Assert.True(PlayerLoop.RunUntil(() => cost("5"), 10f));
+                Assert.False(Program.IsOpen("GetViolentModel_uiwindow"));
             }
             finally
             {
+                m_game.Close("GetViolentModel");
                 m_game.Close("DragonTrial");
                 m_game.PutBack("svr_trial", trial, "all_event_get");
             }

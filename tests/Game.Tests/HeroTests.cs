@@ -38,12 +38,16 @@ namespace Game.Tests
             return m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable()));
         }
 
+        // its energy (40/100) recovers at the time init serves an hour ahead, which its timer counts down to
         [Fact]
         public void HeroShowsTheServedDragon()
         {
             Assert.NotNull(m_game.Open("Hero"));
             Assert.Equal("Ember", Label("Hero", "name_desc"));
             Assert.Equal("5", Label("Hero", "lv_desc"));
+            string time = Label("Hero", "energy_time_desc");
+            Assert.NotEqual("00:00:00", time);
+            Assert.True(PlayerLoop.RunUntil(() => string.CompareOrdinal(Label("Hero", "energy_time_desc"), time) < 0, 5f));
             m_game.Close("Hero");
         }
 
