@@ -324,11 +324,9 @@ namespace Game.Tests
             }
         }
 
-        // Prompts read for their callers' case: Account's change password says the password mail is sent; with the player's
-        // rally served (alliance 9800), RallyWar's join in its detail says he is in the rally already, and the map tile's
-        // rally button says he leads one already
+        // Account's change password: its pop says the password mail is sent
         [Fact]
-        public void PasswordMailAndRallyPromptsReadTheirCase()
+        public void TheChangePasswordsPopSaysThePasswordMailIsSent()
         {
             MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
             try
@@ -344,60 +342,6 @@ namespace Game.Tests
                 m_game.Close("AccountPop");
                 m_game.Close("Account");
                 m_game.WaitForMain();
-            }
-
-            System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
-            System.Text.Json.Nodes.JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
-            System.Text.Json.Nodes.JsonNode rally_info = m_game.Server.GetTable("svr_rally_war_info");
-            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            string rally = "{\"basic\": [9801, 1001, 1250251, 9800, 1002, 1270251, 0, " + now + ", 3600, " + (now + 3600) + ", 24, 8, 0, 0, 0, 0, 1, 1, 0],"
-                + " \"name_info\": {\"source\": [\"Aldric\", \"\", \"\", \"\"], \"target\": [\"Bertram\", \"\", \"\", \"\"]},"
-                + " \"param\": {\"troop\": [100], \"troop_num\": 100, \"knight\": [], \"dragon\": []},"
-                + " \"rally_attacker\": {\"reinforce_troop_num\": 0, \"reinforce_troop_force\": 0, \"total_troop_num\": 100, \"total_troop_force\": 500,"
-                + " \"reinforce_troop_limit\": 400, \"slot\": [], \"total_troop\": [100]}}";
-            System.Text.Json.Nodes.JsonNode in_alliance = player.DeepClone();
-            in_alliance["aid"] = 9800;
-            m_game.Server.PutTable("svr_al_action_list", System.Text.Json.Nodes.JsonNode.Parse("{\"9801\": " + rally + "}"));
-            m_game.Server.PutTable("svr_rally_war_info", System.Text.Json.Nodes.JsonNode.Parse("{\"main_action\": " + rally + ", \"reinforce_attacker\": []}"));
-            m_game.PutBack("svr_player", in_alliance);
-            try
-            {
-                Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
-                MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
-                PlayerLoop.RunFrames(10);
-                Assert.True(UICamera.Click(GameObject.Find("RallyWar_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]attack_list_item").gameObject));
-                Assert.True(PlayerLoop.RunUntil(() => Shown("RallyWar", "city_name_desc").Length > 0, 10f));
-                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_join_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal(new[] { "You are in this rally already." }, Shown("Error", "normal_desc"));
-                m_game.Close("Error");
-                m_game.Close("RallyWar");
-
-                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetTile(new Coord(127, 251)).m_is_valid, 20f));
-                PlayerLoop.RunFrames(30);
-                Assert.True(UICamera.Click(GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "127,251").gameObject));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
-                PlayerLoop.RunFrames(20);
-                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
-                Assert.Equal(new[] { "You lead a rally already." }, Shown("Error", "normal_desc"));
-            }
-            finally
-            {
-                m_game.Close("Error");
-                m_game.Close("RallyWar");
-                m_game.Close("WorldmapTile");
-                if (SceneManager.GetCurScene() != "FreeMap")
-                {
-                    MdUtil.SwitchToMainScene();
-                    PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                    PlayerLoop.RunFrames(60);
-                }
-                m_game.Server.PutTable("svr_al_action_list", al_actions);
-                m_game.Server.PutTable("svr_rally_war_info", rally_info);
-                m_game.PutBack("svr_player", player);
             }
         }
     }

@@ -1288,9 +1288,10 @@ namespace Game.Tests
             }
         }
 
-        // the served rally's detail: the leader's row's hide button, tapped, shows its show button, whose tap shows the hide
-        // button again, the row's troops kept through each re-layout (its slot statuses under slot_status_root); the
-        // target's coordinates (their label sends its text), tapped, open the map on the target's tile
+        // the served rally's detail: its join says the player is in the rally already; the leader's row's hide button, tapped,
+        // shows its show button, whose tap shows the hide button again, the row's troops kept through each re-layout (its slot
+        // statuses under slot_status_root); the target's coordinates (their label sends its text), tapped, open the map on the
+        // target's tile, whose rally button says the player leads a rally already
         [Fact]
         public void ARallyRowHidesAndShowsAgainAndItsTargetsCoordinatesOpenTheMapThere()
         {
@@ -1304,6 +1305,10 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]attack_list_item").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("RallyWar_uiwindow").Any(l => l.name == "city_name_desc"), 10f));
                 PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("RallyWar", "action_join_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("You are in this rally already.", Text("Error_uiwindow/error_tab_root/normal_tab/normal_desc"));
+                m_game.Close("Error");
 
                 Transform row = window.GetComponentsInChildren<Transform>().First(t => t.name == "[0][9801]assist_list_item");
                 GameObject hide = row.Find("show_status_root/hide_btn").gameObject, show = row.Find("show_status_root/show_btn").gameObject;
@@ -1322,9 +1327,13 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && GameObject.Find("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") != null
                     && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 20f));
                 Assert.False(Program.IsOpen("Error_uiwindow"));
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("You lead a rally already.", Text("Error_uiwindow/error_tab_root/normal_tab/normal_desc"));
             }
             finally
             {
+                m_game.Close("Error");
                 m_game.Close("RallyWar");
                 PutBackTheRally(player, al_actions, rally_info);
             }
