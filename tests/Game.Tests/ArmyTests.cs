@@ -278,6 +278,52 @@ namespace Game.Tests
             }
         }
 
+        // The other peoples' tabs: the barracks' savage tab lists the Barbarian (ethnicity 1), its elves tab the Elf Warrior
+        // (3), the wall's savage tab the Spiked Stakes (1); a tap on a row opens its training, whose train button sends it.
+        [Fact]
+        public void TheSavageAndElvesTabsListTheirPeoplesTroopsAndTrainThem()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");   // the server keeps the actions started
+            GameObject window = m_game.Open("Train", Param("building_pos", 28, "function_idx", 0));
+            try
+            {
+                foreach (var (tab, id, name) in new[] { ("action_savage_tab_btn", "5", "Barbarian"), ("action_elves_tab_btn", "6", "Elf Warrior") })
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Train", tab), new Hashtable());
+                    PlayerLoop.RunFrames(5);
+                    Assert.Equal(name, Shown(window, "[" + id + "]train_list_item/troop_name_desc"));
+                    Assert.True(UICamera.Click(Node(window, "[" + id + "]train_list_item").gameObject));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TrainTroops_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    GameObject train = GameObject.Find("TrainTroops_uiwindow");
+                    Assert.Equal(name, Shown(train, "info_root/item_name"));
+                    Assert.Equal(id, m_game.Requests("troop_train", () => UICamera.Click(Node(train, "train_btn").gameObject)).Single()["key0"]);
+                    m_game.PutBack("svr_action_list", actions);   // the troop queue free again
+                }
+                m_game.Close("Train");
+
+                window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0, "citywall_status", 0));
+                MsgManager.Broadcast(MsgHelper.Action("Citywall", "action_savage_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Spiked Stakes", Shown(window, "[2]heal_list_item/fort_name_desc"));
+                Assert.True(UICamera.Click(Node(window, "[2]heal_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTrain_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject wall_train = GameObject.Find("CitywallTrain_uiwindow");
+                Assert.Equal("Spiked Stakes", Shown(wall_train, "item_name"));
+                Assert.Equal("2", m_game.Requests("fort_train", () => UICamera.Click(Node(wall_train, "train_btn").gameObject)).Single()["key0"]);
+            }
+            finally
+            {
+                m_game.Close("TrainTroops");
+                m_game.Close("Train");
+                m_game.Close("CitywallTrain");
+                m_game.Close("Citywall");
+                m_game.Server.PutTable("svr_action_list", actions);
+                m_game.Reload();
+            }
+        }
+
         // The wall's repair page: the 6 wounded logs of 300 places; a tap on their row opens CitywallHeal on them. A repair
         // of one (4 s) shows on the page; the wall closed before it ends stays closed when it ends.
         [Fact]

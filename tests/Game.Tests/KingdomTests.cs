@@ -595,8 +595,9 @@ namespace Game.Tests
         }
 
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
-        // its send button opens MarchSelect on the throne's garrison (within basic factor 26's march distance), whose room
-        // MarchSelect reads from ManorModel: the served garrison is full, so MarchSelect says so (10163).
+        // its troops bar shows the garrison's room (basic factor 312); its send button opens MarchSelect on the throne's
+        // garrison (within basic factor 26's march distance), whose room MarchSelect reads from ManorModel, and the troops quick
+        // select chooses march to the throne (throne_reinforce, within basic factor 81's cells).
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
         {
@@ -613,8 +614,16 @@ namespace Game.Tests
                 Assert.Equal("K:1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
                 // nobody garrisons it
                 Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
+                Assert.Equal("0/500,000", Part("ManorOccupy_uiwindow", "troops_root/troops_progress_bar/desc").GetComponent<UILabel>().text);
                 MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_assign_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Label("Error_uiwindow", "normal_desc") == DocmData.GetErrorDesc(10163), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Part("MarchSelect_uiwindow", "select_troops_page/quick_select_btn")));
+                PlayerLoop.RunFrames(10);
+                var march = m_game.Requests("throne_reinforce", () => UICamera.Click(Part("MarchSelect_uiwindow", "select_troops_page/next_btn"))).Single();
+                Assert.Equal("2500600", march["key1"]);
+                Assert.Equal("80:80:40", march["key2"]);
+                Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
             }
             finally
             {

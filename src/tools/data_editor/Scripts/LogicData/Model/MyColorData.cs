@@ -17,8 +17,8 @@ public class MyColorData
 		MT_RALLY_REINFORCE = MARCH_TYPE.RALLY_REINFORCE,
 		MT_DISPATCH_HERO = MARCH_TYPE.HERO_ASSIGN,
 		MT_CAMP = MARCH_TYPE.CAMP,
-		MT_THRONE_DISPATCH = MARCH_TYPE.REINFORCE_THRONE,
-		MT_HELP = MARCH_TYPE.NONE + 1,	// 援助（无英雄时按派遣英雄处理）
+		MT_THRONE_DISPATCH = MARCH_TYPE.RALLY_WAR_THRONE,	// 王座集结（与集结一同取集结行军速度）
+		MT_HELP = MARCH_TYPE.REINFORCE_THRONE,	// 驻守王座（ManorOccupy 派兵，国王带龙时按派遣英雄处理）
 	}
 
 	// 行动类型（ActionDetail.m_action_type）
