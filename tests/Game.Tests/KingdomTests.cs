@@ -597,10 +597,11 @@ namespace Game.Tests
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
         // its troops bar shows the garrison's room (basic factor 312); its send button opens MarchSelect on the throne's
         // garrison (within basic factor 26's march distance), whose room MarchSelect reads from ManorModel, and the troops quick
-        // select chooses march to the throne (throne_reinforce, within basic factor 81's cells).
+        // select chooses march to the throne (throne_reinforce, within basic factor 81's cells), which goes out.
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
         {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             Hashtable param = new Hashtable();
             param.Add("tile_id", 2500600);
             try
@@ -624,6 +625,7 @@ namespace Game.Tests
                 Assert.Equal("2500600", march["key1"]);
                 Assert.Equal("80:80:40", march["key2"]);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetAllActionDetail().Any(a => a.m_action_id.ToString() == march["reqno"] && CityModel.CoordToId(a.m_target_crood) == 2500600), 10f));
             }
             finally
             {
@@ -631,6 +633,7 @@ namespace Game.Tests
                 m_game.Close("MarchSelect");
                 m_game.Close("ManorOccupy");
                 CloseManor();
+                m_game.PutBack("svr_action_list", actions);
             }
         }
     
