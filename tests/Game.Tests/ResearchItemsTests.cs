@@ -161,25 +161,24 @@ namespace Game.Tests
             JsonNode player = m_game.Server.GetTable("svr_player");
             string[] buttons = { "researching_cancel_btn", "researching_speed_up_btn", "researching_free_btn", "researching_help_btn" };
             GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
-            System.Func<string, GameObject> button = name => window.GetComponentsInChildren<Transform>(true).Single(t => t.name == name).gameObject;
             try
             {
-                Assert.Empty(buttons.Where(b => button(b).activeInHierarchy));
+                Assert.Empty(buttons.Where(b => Part(window, b).activeInHierarchy));
                 m_game.Close("Research");
                 ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
                 window = m_game.Open("Research", new System.Collections.Hashtable());
-                Assert.Equal(new[] { "researching_cancel_btn", "researching_speed_up_btn" }, buttons.Where(b => button(b).activeInHierarchy));
-                Assert.True(UICamera.Click(button("researching_cancel_btn")));
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_speed_up_btn" }, buttons.Where(b => Part(window, b).activeInHierarchy));
+                Assert.True(UICamera.Click(Part(window, "researching_cancel_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Label("Error_uiwindow", "recommend_desc") == "Cancel it now?", 10f));
                 var sent = m_game.Requests("action_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new System.Collections.Hashtable()));
                 Assert.Equal(ACTION_ID.ToString(), sent.Single()["key0"]);
-                Assert.True(PlayerLoop.RunUntil(() => !button("researching_cancel_btn").activeInHierarchy, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => !Part(window, "researching_cancel_btn").activeInHierarchy, 10f));
                 m_game.Close("Research");
 
                 ServeResearchAction(60);
                 window = m_game.Open("Research", new System.Collections.Hashtable());
-                Assert.Equal(new[] { "researching_cancel_btn", "researching_free_btn" }, buttons.Where(b => button(b).activeInHierarchy));
-                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(button("researching_free_btn")))).Single()["key0"]);
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_free_btn" }, buttons.Where(b => Part(window, b).activeInHierarchy));
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(Part(window, "researching_free_btn")))).Single()["key0"]);
                 m_game.Close("Research");
 
                 JsonNode in_alliance = player.DeepClone();
@@ -187,9 +186,9 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_player", in_alliance);
                 ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
                 window = m_game.Open("Research", new System.Collections.Hashtable());
-                Assert.Equal(new[] { "researching_cancel_btn", "researching_help_btn" }, buttons.Where(b => button(b).activeInHierarchy));
-                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(button("researching_help_btn")))).Single()["key0"]);
-                Assert.True(PlayerLoop.RunUntil(() => buttons.Where(b => button(b).activeInHierarchy).SequenceEqual(new[] { "researching_cancel_btn", "researching_speed_up_btn" }), 10f));
+                Assert.Equal(new[] { "researching_cancel_btn", "researching_help_btn" }, buttons.Where(b => Part(window, b).activeInHierarchy));
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(Part(window, "researching_help_btn")))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => buttons.Where(b => Part(window, b).activeInHierarchy).SequenceEqual(new[] { "researching_cancel_btn", "researching_speed_up_btn" }), 10f));
             }
             finally
             {
@@ -207,14 +206,13 @@ namespace Game.Tests
         {
             JsonNode player = m_game.Server.GetTable("svr_player");
             GameObject window = null;
-            System.Func<string, GameObject> button = name => window.GetComponentsInChildren<Transform>(true).Single(t => t.name == name).gameObject;
             try
             {
                 ServeResearchAction(60);
                 window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
-                Assert.True(PlayerLoop.RunUntil(() => button("research_free_btn").activeInHierarchy, 10f));
-                Assert.False(button("research_help_upgrade_btn").activeInHierarchy || button("research_speed_up_btn").activeInHierarchy);
-                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(button("research_free_btn")))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Part(window, "research_free_btn").activeInHierarchy, 10f));
+                Assert.False(Part(window, "research_help_upgrade_btn").activeInHierarchy || Part(window, "research_speed_up_btn").activeInHierarchy);
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("free_speed_up", () => Assert.True(UICamera.Click(Part(window, "research_free_btn")))).Single()["key0"]);
                 m_game.Close("Research");
 
                 JsonNode in_alliance = player.DeepClone();
@@ -222,10 +220,10 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_player", in_alliance);
                 ServeResearchAction(DataUtil.GetFreeInstantTime() + 1800);
                 window = m_game.Open("Research", new System.Collections.Hashtable { { "page_status", 2 }, { "tech_id", 101 } });
-                Assert.True(PlayerLoop.RunUntil(() => button("research_help_upgrade_btn").activeInHierarchy, 10f));
-                Assert.False(button("research_free_btn").activeInHierarchy || button("research_speed_up_btn").activeInHierarchy);
-                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(button("research_help_upgrade_btn")))).Single()["key0"]);
-                Assert.True(PlayerLoop.RunUntil(() => button("research_speed_up_btn").activeInHierarchy, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Part(window, "research_help_upgrade_btn").activeInHierarchy, 10f));
+                Assert.False(Part(window, "research_free_btn").activeInHierarchy || Part(window, "research_speed_up_btn").activeInHierarchy);
+                Assert.Equal(ACTION_ID.ToString(), m_game.Requests("al_help_request", () => Assert.True(UICamera.Click(Part(window, "research_help_upgrade_btn")))).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Part(window, "research_speed_up_btn").activeInHierarchy, 10f));
             }
             finally
             {
@@ -419,6 +417,12 @@ namespace Game.Tests
                 }
             }
             return null;
+        }
+
+        // the part of that name under a window, shown or not
+        static GameObject Part(GameObject window, string name)
+        {
+            return window.GetComponentsInChildren<Transform>(true).Single(t => t.name == name).gameObject;
         }
 
         // the part of that name under a row or window that shows (active in the hierarchy)
@@ -988,7 +992,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
                 Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Masonry" }), 10f));
-                Assert.False(window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject.activeInHierarchy);
+                Assert.False(Part(window, "research_btn").activeInHierarchy);
                 Assert.True(UICamera.Click(RowGuide(window, "[31][17]")));
                 Assert.True(PlayerLoop.RunUntil(() => Label("QuestGuide_uiwindow", "new_hand_desc") == "Tap the building to upgrade it.", 10f));
                 Assert.False(Program.IsOpen("Research_uiwindow"));
@@ -1012,7 +1016,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_name_desc").Length == 2, 10f));
                 Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown(window, "detail_page_title_desc").SequenceEqual(new[] { "Agriculture" }), 10f));
-                GameObject research = window.GetComponentsInChildren<Transform>(true).Single(t => t.name == "research_btn").gameObject;
+                GameObject research = Part(window, "research_btn");
                 var sent = m_game.Requests("research_up", () => Assert.True(UICamera.Click(research))).Single();
                 Assert.Equal(new[] { "0", "101", "2" }, new[] { sent["key0"], sent["key1"], sent["key2"] });
             }
