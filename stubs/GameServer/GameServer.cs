@@ -364,6 +364,8 @@ namespace GameServerStandIn
                 // an action that ends at the request's own time (an instant one) has ended
                 long sent_time;
                 EndActions(param.ContainsKey("time") && long.TryParse(param["time"], out sent_time) ? Math.Max(sent_time, rsp.game_time) : rsp.game_time);
+                // the rules every request runs ("*": an alliance's rows served to its members alone)
+                ApplyWrites("*", param);
 
                 // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
                 // asks for alone
@@ -453,6 +455,8 @@ namespace GameServerStandIn
         // the rule once for each child of the node it names ({every}: its key); "find" on an object picks its values (and
         // "remove" deletes them by their keys). "else" applies the rule only when no rule before it, but an "else" one, picked
         // an element for its "each" item (a mail to a player with no conversation starts one, for each name sent to).
+        // "where" may list paths (any matching picks: a report from or to the alliance), and "via" compares what another
+        // table holds for the value found (see Via). The rules under "*" run for every request, after its own.
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
@@ -577,6 +581,22 @@ namespace GameServerStandIn
             list?.Add(FillValue(add, values));
         }
 
+        // "via": "table/key/field": the value found names an element of that table by its key, whose field is compared
+        // instead (a row naming a member: the member's alliance in al_members)
+        private JsonNode Via(JsonObject rule, JsonNode value)
+        {
+            if (rule["via"] == null || value == null)
+            {
+                return value;
+            }
+            string[] via = ((string)rule["via"]).Split('/', 3);
+            JsonNode table;
+            m_tables.TryGetValue(via[0], out table);
+            IEnumerable<JsonNode> elements = table is JsonArray list ? list : table is JsonObject obj ? obj.Select(kv => kv.Value) : Enumerable.Empty<JsonNode>();
+            JsonNode found = elements.FirstOrDefault(e => Walk(e, via[1], false) is JsonNode key && ValueText(key) == ValueText(value));
+            return found == null ? null : Walk(found, via[2], false);
+        }
+
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
             JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
@@ -620,14 +640,14 @@ namespace GameServerStandIn
                 {
                     return;
                 }
-                string where = (string)rule["where"];
+                // "where" a list of paths: an element is picked when any of them matches
+                List<string> wheres = rule["where"] is JsonArray where_list ? where_list.Select(n => (string)n).ToList() : rule["where"] != null ? new List<string> { (string)rule["where"] } : null;
                 string equals = Fill((string)rule["equals"] ?? string.Empty, values);
                 string contains = rule["contains"] != null ? Fill((string)rule["contains"], values) : null;
                 for (int i = (array != null ? array.Count : keys.Count) - 1; i >= 0; --i)
                 {
                     JsonNode element = array != null ? array[i] : found[keys[i]];
-                    JsonNode field = Walk(element, where ?? string.Empty, false);
-                    if (where == null || (field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0 : ValueText(field) == equals)))
+                    if (wheres == null || wheres.Select(w => Via(rule, Walk(element, w, false))).Any(field => field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0 : ValueText(field) == equals)))
                     {
                         if (remove && array != null)
                         {
@@ -642,9 +662,13 @@ namespace GameServerStandIn
                             picked.Insert(0, element);
                         }
                     }
-                    else if (rule["only"] != null)
+                    else if (rule["only"] != null && array != null)
                     {
                         array.RemoveAt(i);
+                    }
+                    else if (rule["only"] != null)
+                    {
+                        found.AsObject().Remove(keys[i]);
                     }
                 }
             }
