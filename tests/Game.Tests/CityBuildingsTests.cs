@@ -277,8 +277,9 @@ namespace Game.Tests
             }
         }
 
-        // The Event Center's pop offers its events, its gift and the dragon trial: the gift's button opens RegularsGift on
-        // the served trial gift, the trial's (the trial is on and the dragon home) DragonTrial.
+        // The Event Center's pop offers its events, its gift and the dragon trial (function_6_root) beside its name and info
+        // button: the gift's button opens RegularsGift on the served trial gift, the trial's (the trial is on and the dragon
+        // home) DragonTrial; the Gem Mine's pop then shows its own rows only.
         [Fact]
         public void TheEventCentersPopOpensTheGiftAndTheDragonTrial()
         {
@@ -288,6 +289,8 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
                 PlayerLoop.RunFrames(40);
                 Assert.Equal(new[] { "Upgrade", "Events", "Gift", "Dragon Trial" }, LabelTexts("BuildingBlockPop_uiwindow", "function_status"));
+                Assert.Contains("Event Center", LabelTexts("BuildingBlockPop_uiwindow", "building_name_desc"));
+                Assert.True(GameObject.Find("BuildingBlockPop_uiwindow/building_information_btn").activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_2_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RegularsGift_uiwindow") && !Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
                 Assert.Equal(new[] { "Gems *30" }, LabelTexts("RegularsGift_uiwindow", "collect_num"));
@@ -298,6 +301,12 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(40);
                 MsgManager.Broadcast(MsgHelper.Action("BuildingBlockPop", "action_building_function_3_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("DragonTrial_uiwindow"), 30f));
+                m_game.Close("DragonTrial");
+
+                Assert.True(UICamera.Click(GameObject.Find("FreeMap_scene/map_obj_root/[64]place/scale_root/block_mesh_collider")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BuildingBlockPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(40);
+                Assert.Equal(new[] { "Gems", "Upgrade" }, LabelTexts("BuildingBlockPop_uiwindow", "function_status").OrderBy(t => t));
             }
             finally
             {
