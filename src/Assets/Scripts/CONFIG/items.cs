@@ -151,6 +151,6 @@ public enum ITEM_TYPE
 	NORMAL_ITEM = 1 << 0,
 	ALLIANCE_BASIC_ITEM = 1 << 1,
 	ALLIANCE_STORE_ITEM = 1 << 2, //联盟商城的
-	IT_MILITARY_ADD = 10073, // item functions of the march effect items
-	IT_ENCAMPMENT_SPEED_ADD = 10074,
+	IT_MILITARY_ADD = 110, // item functions of the march effect items: a march's troop capacity (MarchSelect's send counts 110)
+	IT_ENCAMPMENT_SPEED_ADD = 10003, // and its speed (ITEM_FUNCTION.SPEED_UP_MARCHSPEED_TIME_PERCENT)
 }
