@@ -280,7 +280,7 @@ namespace Game.Tests
         // A tap on the knight hall (position 33) opens its pop; its Knights button opens KnightHall on the knights, most
         // exp first, the assigned one at its post; the Posts tab shows the served posts in place of the knights, the
         // knight's salary and the post's buff at the knight's level (1% a level: Lv.4 gives +4%), and stays on the posts
-        // across the chat's polls (their answers don't carry the knights)
+        // across the chat's polls and the minute's login_get (their answers don't carry the knights)
         [Fact]
         public void KnightHallFromItsBuildingShowsTheKnightsAndTheirPosts()
         {
@@ -311,6 +311,7 @@ namespace Game.Tests
                 Assert.Equal("+4%", Label("KnightHall_uiwindow", "buff_num_desc").Single());
 
                 Assert.NotEmpty(m_game.Requests("chat", () => { }, 15f));
+                Assert.NotEmpty(m_game.Requests("login_get", () => NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, true))));
                 Assert.Empty(Label("KnightHall_uiwindow", "item_name"));
                 Assert.Equal(new[] { "Foreman", "Marshal" }, Label("KnightHall_uiwindow", "name_desc"));
             }
