@@ -621,11 +621,18 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.True(UICamera.Click(Part("MarchSelect_uiwindow", "select_troops_page/quick_select_btn")));
                 PlayerLoop.RunFrames(10);
+                System.Func<int> asked = () => { lock (m_game.Server.Requests) return m_game.Server.Requests.Count(r => r["command"] == "get_throne_info"); };
+                int before = asked();
                 var march = m_game.Requests("throne_reinforce", () => UICamera.Click(Part("MarchSelect_uiwindow", "select_troops_page/next_btn"))).Single();
                 Assert.Equal("2500600", march["key1"]);
                 Assert.Equal("80:80:40", march["key2"]);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetAllActionDetail().Any(a => a.m_action_id.ToString() == march["reqno"] && CityModel.CoordToId(a.m_target_crood) == 2500600), 10f));
+                // the send's call back asks for the throne again and lays the list anew: the dragon's slot and the open ones still show
+                Assert.True(PlayerLoop.RunUntil(() => asked() > before, 10f));
+                PlayerLoop.Run(1f);
+                Assert.Contains("1. Dragon", Shown("ManorOccupy_uiwindow", "name_desc"));
+                Assert.Contains("4. Open slot", Shown("ManorOccupy_uiwindow", "lb"));
             }
             finally
             {
