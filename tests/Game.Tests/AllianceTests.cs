@@ -236,10 +236,25 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("AllianceMember_uiwindow").Where(l => l.name == "name_desc").Select(l => l.text).SequenceEqual(new[] { "Aldric" }), 10f));
                 Assert.Equal(6, AllianceModel.GetAllianceMemberById(1001).m_alliance_position_id);
+                // its pages list none of Iron Wolves' rows (Brenna's help and resource requests, the wall, Corliss's report,
+                // Brenna's event points): the help and comment pages, the reports, the assistance, the missions (the player's own points)
+                m_game.Close("AllianceMember");
+                foreach (var (item, command, window) in new[] { ("help", "login_get", "Alliance"), ("comment", "al_wall_msg_get", "Alliance"),
+                    ("report", "al_report_get", "AllianceReports"), ("assistance", "al_assist_get", "AllianceAssistance"), ("mission", "all_event_get", "AllianceMission") })
+                {
+                    m_game.Requests(command, () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_" + item + "_list_item"), new Hashtable()));
+                    Assert.DoesNotContain(Program.Labels(window + "_uiwindow"), l => l.text.Contains("Brenna") || l.text.Contains("Corliss"));
+                }
+                Assert.True(UICamera.Click(Child(GameObject.Find("AllianceMission_uiwindow"), "alliance_mission_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Aldric" }, Program.Labels("AllianceMission_uiwindow").Where(l => l.name == "name_desc" && l.transform.parent.name.EndsWith("member_item")).Select(l => l.text));
             }
             finally
             {
                 m_game.Server.PutTable("al_members", members);
+                m_game.Close("AllianceMission");
+                m_game.Close("AllianceAssistance");
+                m_game.Close("AllianceReports");
                 m_game.Close("AllianceMember");
                 m_game.Server.Log = log;
                 if (UserData.GetAllianceId() != 0)
@@ -1630,7 +1645,14 @@ namespace Game.Tests
         [Fact]
         public void ALeadersWallAgesAndTheGiftTitlesStayThroughARefreshAndTheMissionGiftOpensAllianceMission()
         {
-            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members"), alliance = m_game.Server.GetTable("svr_alliance");
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members"), alliance = m_game.Server.GetTable("svr_alliance"), wall = m_game.Server.GetTable("svr_wall_msg");
+            // the new alliance's wall: Iron Wolves' two messages, posted on it (3100)
+            System.Text.Json.Nodes.JsonNode own = wall.DeepClone();
+            foreach (System.Text.Json.Nodes.JsonNode message in own.AsArray())
+            {
+                message[2] = 3100;
+            }
+            m_game.Server.PutTable("svr_wall_msg", own);
             m_game.Open("AllianceCreate", new Hashtable());
             try
             {
@@ -1663,6 +1685,7 @@ namespace Game.Tests
                 m_game.Close("AllianceCreate");
                 LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
+                m_game.Server.PutTable("svr_wall_msg", wall);
                 m_game.PutBack("svr_alliance", alliance);
             }
         }

@@ -939,7 +939,7 @@ namespace Game.Tests
         // Event opened on the alliance event (FEType.FE_Alliance, 0, as the views read it), as MailDetail's event brief
         // opens it: its title, texts, points, goals on the progress bar and members' points (it had none of them at 1000);
         // member_view_btn's tween brings the all-members page's list on, its rows hold the members' points, and a row
-        // opens that member's PlayerInfo
+        // opens that member's PlayerInfo (the player joined Iron Wolves: the server lists its members' points)
         [Fact]
         public void TheAllianceEventsDetailShowsItsTitleTextsGoalsAndMembers()
         {
@@ -948,9 +948,13 @@ namespace Game.Tests
             param.Add("event_type", (int)FEType.FE_Alliance);
             param.Add("top", true);
             param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
-            m_game.Open("Event", param);
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
             try
             {
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin(), 10f));
+                m_game.Close("Alliance");
+                m_game.Open("Event", param);
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
                 Assert.Equal(new[] { "(1,000)", "(5,000)" }, Shown("Event_uiwindow", "label_desc"));
                 Assert.Equal(new[] { "Alliance Event" }, Shown("Event_uiwindow", "window_title_desc"));
@@ -970,6 +974,13 @@ namespace Game.Tests
             {
                 m_game.Close("PlayerInfo");
                 m_game.Close("Event");
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+                m_game.Close("AllianceLeave");
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
             }
         }
 
