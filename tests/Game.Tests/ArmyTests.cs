@@ -530,7 +530,7 @@ namespace Game.Tests
                 var speed_up = m_game.Requests("gem_speed_up", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
                 Assert.Equal(id, speed_up["key0"]);
                 // the server drops the training sped up, and keeps the one the pop then starts
-                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_action_list").AsObject().Count == 1 && m_game.Server.GetTable("svr_action_list")[id] == null, 5f));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_action_list").AsObject().Count == actions.AsObject().Count + 1 && m_game.Server.GetTable("svr_action_list")[id] == null, 5f));
                 m_game.Close("TrainTroops");
 
                 // cancelling asks first; its confirm sends the training's action, which the server drops
@@ -540,7 +540,7 @@ namespace Game.Tests
                 Assert.Equal("Cancel it now?", Text(GameObject.Find("Error_uiwindow"), "recommend_desc"));
                 m_game.Close("Error");
                 Assert.Single(m_game.Requests("troop_cancel", () => MsgManager.Broadcast(MsgHelper.Action("Train", "action_train_cancel"), new Hashtable())));
-                Assert.Empty(m_game.Server.GetTable("svr_action_list").AsObject());
+                Assert.Equal(actions.AsObject().Count, m_game.Server.GetTable("svr_action_list").AsObject().Count);
                 m_game.Close("Train");
             }
             finally

@@ -12,9 +12,12 @@ namespace Game.Tests
         const long ACTION_ID = 9001;
         readonly GameFixture m_game;
 
+        readonly JsonNode m_actions;   // the served actions (the player's camp)
+
         public ResearchItemsTests(GameFixture game)
         {
             m_game = game;
+            m_actions = game.Server.GetTable("svr_action_list");
         }
 
         // A research (action type 3, status 0: running; 1 is over) of Agriculture (101) to level 2 under way on the server,
@@ -30,9 +33,9 @@ namespace Game.Tests
             m_game.Reload();
         }
 
-        void ClearActions()
+        void PutBackActions()
         {
-            m_game.Server.PutTable("svr_action_list", new JsonObject());
+            m_game.Server.PutTable("svr_action_list", m_actions);
             m_game.Reload();
         }
 
@@ -60,7 +63,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Research");
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -87,7 +90,7 @@ namespace Game.Tests
             {
                 m_game.Close("QuestGuide");
                 m_game.Close("Research");
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -195,7 +198,7 @@ namespace Game.Tests
                 m_game.Close("Error");
                 m_game.Close("Research");
                 m_game.Server.PutTable("svr_player", player);
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -229,7 +232,7 @@ namespace Game.Tests
             {
                 m_game.Close("Research");
                 m_game.Server.PutTable("svr_player", player);
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -257,7 +260,7 @@ namespace Game.Tests
             }
             finally
             {
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -279,7 +282,7 @@ namespace Game.Tests
             }
             finally
             {
-                ClearActions();
+                PutBackActions();
             }
         }
         // Buying in the Shop (its row's buy button, then the gem confirmation) sends item_buy with the item and its price to the server.
@@ -918,7 +921,7 @@ namespace Game.Tests
             {
                 m_game.Close("SpeedUp");
                 m_game.Server.PutTable("svr_bag", bag);
-                ClearActions();
+                PutBackActions();
             }
         }
 
@@ -1023,7 +1026,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Research");
-                ClearActions();
+                PutBackActions();
             }
         }
     }

@@ -144,14 +144,36 @@ namespace Game.Tests
 
         // a tap on the served camp (Brenna's, 127,253) shows WorldmapTile's camp page with its owner and place; once the
         // player has joined her Iron Wolves (AllianceRecommend's join, al_join), her tile is a member's (TYPE_UNION): the
-        // camp page shows the member's status, not a stranger's
+        // camp page shows the member's status, not a stranger's. The player's own camp (124,252, arrived: svr_action_list's
+        // 9900017): its camp troops opens March on the camp's troops, and its recall, confirmed, sends the camp's recall, as
+        // March's recall of the arrived march does
         [Fact]
         public void ATapOnACampShowsItsOwnerAndPlace()
         {
             JsonNode members = m_game.Server.GetTable("al_members");
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 OpenWorldMap();
+                Tap("124,252");
+                Assert.True(GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root/self_status").activeSelf);
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_camp_troops_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "120", "80" }, Program.Labels("March_uiwindow").Where(l => l.name == "num_desc").Select(l => l.text));
+                MsgManager.Broadcast(MsgHelper.Action("March", "action_detail_recall_use_noting_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                Assert.Equal("9900017", m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single()["key0"]);
+                m_game.Close("March");
+                m_game.PutBack("svr_action_list", actions);
+                Tap("124,252");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_camp_recall_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("9900017", m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_left_btn"), new Hashtable())).Single()["key0"]);
+                m_game.PutBack("svr_action_list", actions);
+                m_game.Close("Error");
+                m_game.Close("WorldmapTile");
+
                 Tap("127,253");
                 GameObject name = GameObject.Find("WorldmapTile_uiwindow/camp_page/detail_info/player_name_desc");
                 Assert.True(name.activeInHierarchy);
@@ -171,6 +193,9 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("PromptInfo");
+                m_game.Close("March");
+                m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
                 if (UserData.GetAllianceId() != 0)
                 {
@@ -238,6 +263,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 List<UILabel> labels = Program.Labels("March_uiwindow");
                 Assert.Equal("Aldric's Marches", labels.First(l => l.name == "march_list_page_title").text);
+                labels = labels.Where(l => l.transform.parent.name.EndsWith("[12]march_item")).ToList();   // its row, below the served camp's
                 Assert.Equal(new[] { "K:1 X:127 Y:251" }, labels.Where(l => l.name == "march_list_location").Select(l => l.text));
                 Assert.Equal(new[] { "Attack" }, labels.Where(l => l.name == "march_list_type").Select(l => l.text));
                 Assert.Equal(new[] { "Marching" }, labels.Where(l => l.name == "march_list_status").Select(l => l.text));
@@ -245,7 +271,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Target: Bertram's Hold" }, labels.Where(l => l.name == "march_list_target").Select(l => l.text));
                 Assert.Equal(new[] { "Troops: 200" }, labels.Where(l => l.name == "march_list_troop_num").Select(l => l.text));
                 // the row's place button opens TroopPop on the march, whose owner the server filled in
-                Transform pos = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_pos_btn");
+                Transform pos = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_pos_btn" && t.parent.parent.parent.name.EndsWith("[12]march_item"));
                 Assert.True(UICamera.Click(pos.gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopPop_uiwindow"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("TroopPop_uiwindow").Any(l => l.name == "owner_desc" && l.text == "Owner: Aldric"), 10f));
@@ -255,14 +281,14 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
-                Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_location").gameObject));
+                Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "march_list_location" && t.parent.name.EndsWith("[12]march_item")).gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow") && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Bertram", 10f));
                 // so does the target's place on the march's detail (the row's tap opens it; the place's Form sends it)
                 m_game.Close("WorldmapTile");
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_main_march_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("March_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
-                Transform row = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.EndsWith("march_item"));
+                Transform row = GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name.EndsWith("[12]march_item"));
                 Assert.True(UICamera.Click(row.gameObject));
                 PlayerLoop.RunFrames(10);
                 Assert.True(UICamera.Click(GameObject.Find("March_uiwindow").GetComponentsInChildren<Transform>().First(t => t.name == "detail_info_target_loc").gameObject));
@@ -798,9 +824,10 @@ namespace Game.Tests
         }
 
         // the served farmland beside the city (125,253, server type 2), its cell tapped: its tile shows the resource page
-        // with the food it holds; its occupy button opens MarchSelect, whose gather goes to the server (march_occupy)
+        // with the food it holds; its occupy button opens MarchSelect, whose gather goes to the server (march_occupy); so
+        // does a camp from the empty tile beside it (126,252, its camp button: march_camp), which Main's queue names a camp
         [Fact]
-        public void AGatherFromTheFarmlandsTileReachesTheServer()
+        public void AGatherAndACampFromTheirTilesReachTheServer()
         {
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
@@ -821,6 +848,18 @@ namespace Game.Tests
                 // the server keeps the march: March lists it (an occupy, action type 13) marching
                 GameObject march = m_game.Open("March", new Hashtable());
                 Assert.Equal(new[] { "Marching" }, march.GetComponentsInChildren<UILabel>().Where(l => l.name == "march_list_status" && l.transform.parent.name.EndsWith("[13]march_item")).Select(l => l.text));
+                m_game.Close("March");
+                m_game.Close("MarchSelect");
+                m_game.PutBack("svr_action_list", actions);   // the knight the gather took free again
+                Tap("126,252");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_camp_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                string id = Assert.Single(m_game.Requests("march_camp", () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())))["reqno"];
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Main_uiwindow").Any(l => l.name == "progress_label"
+                    && l.transform.parent.parent.name == "[" + id + "]progress_list_item" && l.text == "Marching to camp at X:126 Y:252"), 10f));
             }
             finally
             {
