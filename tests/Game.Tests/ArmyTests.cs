@@ -791,20 +791,26 @@ namespace Game.Tests
         }
 
         // A locked troop or trap (the Pikeman needs the barracks at level 10, the Boiling Oil the wall at level 8: a lacking
-        // building, GetRequireCheckResult 3) shows the lacking building's page: its row names the building and the level,
-        // and its guide button opens the upgrade guide (101) on the building
+        // building, GetRequireCheckResult 3), opened after a trainable one's form, shows the lacking building's page and no
+        // train box: its row (a copy of the list's own row) names the building and the level, and its guide button opens the
+        // upgrade guide (101) on the building
         [Theory]
-        [InlineData("Train", 28, "[4]train_list_item", "TrainTroops", "Barracks", "Lv.10")]
-        [InlineData("Citywall", 36, "[1]heal_list_item", "CitywallTrain", "City Wall", "Lv.8")]
-        public void ALockedTroopShowsTheLackingBuildingAndItsGuide(string list, int pos, string row, string plugin, string building, string level)
+        [InlineData("Train", 28, "[0]train_list_item", "[4]train_list_item", "TrainTroops", "Barracks", "Lv.10")]
+        [InlineData("Citywall", 36, "[0]heal_list_item", "[1]heal_list_item", "CitywallTrain", "City Wall", "Lv.8")]
+        public void ALockedTroopShowsTheLackingBuildingAndItsGuide(string list, int pos, string other, string row, string plugin, string building, string level)
         {
             GameObject window = m_game.Open(list, Param("building_pos", pos, "function_idx", 0));
             try
             {
+                Assert.True(UICamera.Click(Node(window, other).gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(plugin + "_uiwindow"), 10f));
+                m_game.Close(plugin);
                 Assert.True(UICamera.Click(Node(window, row).gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(plugin + "_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
+                Assert.False(Node(GameObject.Find(plugin + "_uiwindow"), "train_btn").gameObject.activeInHierarchy);
                 Transform list_root = Node(GameObject.Find(plugin + "_uiwindow"), "rely_req_list");
+                Assert.Equal("rely_requirement_item", list_root.GetChild(0).name);
                 GameObject rely = Enumerable.Range(0, list_root.childCount).Select(i => list_root.GetChild(i).gameObject).Single(g => g.name.StartsWith("[31]"));
                 Assert.Equal(building, Shown(rely, "type_tab_root/type_icon_status_root/desc"));
                 Assert.Equal(level, Shown(rely, "need_desc"));

@@ -192,7 +192,7 @@ namespace Game.Tests
             GameObject train = m_game.Open("TrainTroops", Param("troop_id", 0, "cur_status", 0));
             try
             {
-                Assert.True(UICamera.Click(train.transform.Find("instant_root/instant_train_btn").gameObject));
+                Assert.True(UICamera.Click(train.transform.Find("train_troops_lack_item_status/instant_root/instant_train_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
                 Assert.Equal(new[] { "Spend gems to finish the training now?" }, Shown("PromptInfo", "info_desc"));
