@@ -203,7 +203,7 @@ namespace Game.Tests
         }
 
         // The VIP page's activate and add-point buttons list the served items of their functions (47: an activation,
-        // 10024: VIP points) with their names and prices.
+        // 10024: VIP points) with their names and prices, in copies of each list's own row.
         [Fact]
         public void VipsActivateAndAddPointPagesListTheirItems()
         {
@@ -213,9 +213,11 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("VIP", "action_main_page_active_vip_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Label("VIP", "active_item_title") == "VIP Activation (1 Day)", 10f));
                 Assert.Contains("300", Program.Labels("VIP_uiwindow").Where(l => l.name == "gems_cost_lb" && l.gameObject.activeInHierarchy).Select(l => l.text));
+                Assert.Equal("[9001]active_item_nomal_list_item", Program.Labels("VIP_uiwindow").First(l => l.name == "active_item_title").transform.parent.name);
                 MsgManager.Broadcast(MsgHelper.Action("VIP", "action_main_page_add_vip_point_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Label("VIP", "point_item_title") == "VIP Points x500", 10f));
                 Assert.Contains("100", Program.Labels("VIP_uiwindow").Where(l => l.name == "gems_cost_lb" && l.gameObject.activeInHierarchy).Select(l => l.text));
+                Assert.Equal("[9011]point_item_nomal_list_item", Program.Labels("VIP_uiwindow").First(l => l.name == "point_item_title").transform.parent.name);
             }
             finally
             {
