@@ -1288,6 +1288,56 @@ namespace Game.Tests
             }
         }
 
+        // MarchSelect (a march on Bertram's city), its button tapped: MarchEffect opens on that button's page (its title), its
+        // item's row made from the layout's template row under items_list_root (no 'has no child' logged), whose buy,
+        // confirmed, sends the item
+        Dictionary<string, string> BuyOnMarchSelectsPage(string button, string title, int item)
+        {
+            List<string> logged = new List<string>();
+            Application.LogCallback log = (text, stack, type) => logged.Add(text);
+            Application.logMessageReceived += log;
+            try
+            {
+                OpenWorldMap();
+                Tap("127,251");
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(GameObject.Find("MarchSelect_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == button).gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchEffect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(title, Text("MarchEffect_uiwindow/window_title_desc"));
+                Transform buy = GameObject.Find("MarchEffect_uiwindow").GetComponentsInChildren<Transform>().Single(t => t.name == "buy_btn");
+                Assert.Equal("[0][" + item + "]items_list_item", buy.parent.parent.parent.name);
+                Assert.True(UICamera.Click(buy.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
+                Assert.DoesNotContain(logged, l => l.Contains("has no child"));
+                return sent;
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                m_game.Close("PromptInfo");
+                m_game.Close("MarchEffect");
+                BackToTheCity();
+            }
+        }
+
+        // the plus button beside MarchSelect's troops bar: the capacity page lists the Army Expansion (function 110)
+        [Fact]
+        public void MarchSelectsPlusButtonOpensTheCapacityPage()
+        {
+            Assert.Equal("8201", BuyOnMarchSelectsPage("plus_btn", "March Size", 8201)["key0"]);
+        }
+
+        // MarchSelect's boost button: the boost page lists the March Boost (march speed, function 10003)
+        [Fact]
+        public void MarchSelectsBoostButtonOpensTheBoostPage()
+        {
+            Assert.Equal("8101", BuyOnMarchSelectsPage("boost_btn", "March Speed", 8101)["key0"]);
+        }
+
         // the served rally's detail: its join says the player is in the rally already; the leader's row's hide button, tapped,
         // shows its show button, whose tap shows the hide button again, the row's troops kept through each re-layout (its slot
         // statuses under slot_status_root); the target's coordinates (their label sends its text), tapped, open the map on the
