@@ -163,10 +163,15 @@ namespace Game.Tests
 
         // New Game, on AccountInput's change page (where a login whose account is gone lands), confirmed in AccountPop: the
         // login starts again with init key4=1, answered with a player whose guide is not done, so NewHandGuide leads him
+        // through stage 2, the Academy's (op_guide guid_config, captions from doc_guide): a tap on the guide's tap area over
+        // the Academy opens its pop, one over the pop's Research button opens Research; the last step's ok sends
+        // guide_finish_stage, the guide closes and Research, open on the Academy, turns to its list page with nothing thrown
         [Fact]
-        public void ANewGameStartsTheNewHandGuide()
+        public void ANewGameRunsTheNewHandGuideToItsEnd()
         {
             JsonNode login = m_game.Server.GetTable("svr_login");
+            List<string> thrown = new List<string>();
+            Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
             try
             {
                 m_game.Server.Errors["init"] = 1004;
@@ -179,9 +184,28 @@ namespace Game.Tests
                 Assert.Equal("1", Assert.Single(init)["key4"]);
                 Assert.True(m_game.WaitForMain());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 30f));
+                GameObject window = GameObject.Find("NewHandGuide_uiwindow");
+                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Academy stands. Let us see what it studies.", 10f));
+                Assert.True(UICamera.Click(Child(window, "new_hand_caption_next_button")));
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Tap the Academy to research." && Child(window, "fake_click_button").activeInHierarchy, 10f));
+                Assert.True(UICamera.Click(Child(window, "fake_click_button")));
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Tap Research to see the techs." && Program.IsOpen("BuildingBlockPop_uiwindow") && Child(window, "fake_click_button").activeInHierarchy, 10f));
+                Assert.True(UICamera.Click(Child(window, "fake_click_button")));
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Well done, my lord!" && Program.IsOpen("Research_uiwindow"), 10f));
+                Application.logMessageReceived += on_log;
+                List<Dictionary<string, string>> finish = m_game.Requests("guide_finish_stage", () => Assert.True(UICamera.Click(Child(window, "new_hand_caption_ok_button"))), 20f);
+                Assert.Equal("2", Assert.Single(finish)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
+                Assert.Equal(new[] { "2" }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => n.ToJsonString()));
+                PlayerLoop.RunFrames(30);
+                Assert.True(GameObject.Find("Research_uiwindow/research_list_page").activeInHierarchy);
+                lock (thrown) Assert.Empty(thrown);
             }
             finally
             {
+                Application.logMessageReceived -= on_log;
+                m_game.Close("Research");
                 // the guide answers the game's requests itself while it runs: the served player comes back with a login
                 m_game.Server.Errors.Remove("init");
                 m_game.Server.PutTable("svr_login", login);
@@ -191,9 +215,8 @@ namespace Game.Tests
         }
 
         // the new-hand guide: the served player has done stage 2 (guide_flag), so nothing guides it; a player who has
-        // not, and meets its trigger (a building of function 15 at level 1), is led by NewHandGuide through the stage's
-        // served steps (op_guide guid_config, captions from doc_guide); the last step sends guide_finish_stage, the
-        // server records the stage and the guide closes
+        // not, and meets its trigger (a building of function 2, the Academy, at level 1), is led by NewHandGuide from the
+        // stage's first served step (op_guide guid_config, its caption from doc_guide)
         [Fact]
         public void NewHandGuideLeadsAPlayerThroughAStageNotDone()
         {
@@ -208,16 +231,8 @@ namespace Game.Tests
                 m_game.PutBack("svr_login", not_done);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("NewHandGuide_uiwindow") && GameObject.Find("NewHandGuide_uiwindow").activeSelf, 20f));
                 Assert.Equal(2, GuideModel.GetCurStageIndex());
-                GameObject window = GameObject.Find("NewHandGuide_uiwindow");
-                UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
-                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Lumber Mill stands. Let us see what it gives.", 10f));
-                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_next_button"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Well done, my lord!", 10f));
-                int before = m_game.Server.Requests.Count;
-                MsgManager.Broadcast(MsgHelper.Action("NewHandGuide", "action_new_hand_caption_ok_button"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.Requests.Skip(before).Any(r => r["command"] == "guide_finish_stage" && r["key0"] == "2"), 20f));
-                Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
-                Assert.Equal(new[] { "1", "2" }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => n.ToJsonString()));
+                UILabel caption = Child(GameObject.Find("NewHandGuide_uiwindow"), "new_hand_desc").GetComponent<UILabel>();
+                Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Academy stands. Let us see what it studies.", 10f));
             }
             finally
             {
