@@ -446,11 +446,11 @@ namespace Game.Tests
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first
                 Assert.NotEmpty(m_game.Requests("al_gift_get", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable())));
                 GameObject window = GameObject.Find("Alliance_uiwindow");
-                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][2]alliance_gift_item") != null, 10f));
                 Transform unopened = Child(window, "[9101][0]alliance_gift_item").transform;
                 Assert.Equal("Merchant's Gift", unopened.Find("gift_description_info/other_gift_tab_status/gift_title_lb").GetComponent<UILabel>().text);
                 Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", unopened.Find("alliance_gift_list_open_status/gift_open_status/time_left").GetComponent<UILabel>().text);   // till 1900000000
-                Transform opened = Child(window, "[9102][1]alliance_gift_item").transform;
+                Transform opened = Child(window, "[9102][2]alliance_gift_item").transform;
                 Assert.True(opened.gameObject.activeInHierarchy);
                 Assert.Equal("Mission Gift", opened.Find("gift_description_info/mission_gift_tab_status/mission_gift_title_lb").GetComponent<UILabel>().text);
                 Assert.Equal("Food x5000", opened.Find("alliance_gift_list_clear_status/gift_reward_lb").GetComponent<UILabel>().text);
@@ -463,7 +463,8 @@ namespace Game.Tests
         }
 
         // A gift row's open and clear buttons (five and three levels under the row, as AllianceCtl reads its name) send
-        // their gift; the opened gift shows what it gave (its served reward).
+        // their gift; the opened gift shows what it gave (its served reward); the expired gift shows its reward and its
+        // own clear button (five levels under the row) sends it.
         [Fact]
         public void AGiftRowsOpenAndClearButtonsSendTheirGift()
         {
@@ -474,12 +475,15 @@ namespace Game.Tests
                 PlayerLoop.Run(2f);
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable());
                 GameObject window = GameObject.Find("Alliance_uiwindow");
-                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][2]alliance_gift_item") != null, 10f));
                 GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
                 Assert.Equal("9101", Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))))["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Child(Child(window, "[9101][0]alliance_gift_item"), "gift_reward_lb").GetComponent<UILabel>().text == "Wood x3000", 10f));
-                GameObject clear = Child(Child(window, "[9102][1]alliance_gift_item"), "alliance_gift_clear_btn");
+                GameObject clear = Child(Child(window, "[9102][2]alliance_gift_item"), "alliance_gift_clear_btn");
                 Assert.Equal("9102", Assert.Single(m_game.Requests("al_gift_clear", () => Assert.True(UICamera.Click(clear))))["key0"]);
+                GameObject expired = Child(Child(window, "[9103][1]alliance_gift_item"), "gift_expired_status");
+                Assert.Equal("Food x2000", Child(expired, "gift_reward_lb").GetComponent<UILabel>().text);
+                Assert.Equal("9103", Assert.Single(m_game.Requests("al_gift_clear", () => Assert.True(UICamera.Click(Child(expired, "gift_expired_btn")))))["key0"]);
             }
             finally
             {
@@ -1647,12 +1651,12 @@ namespace Game.Tests
                 Assert.All(ages, age => Assert.EndsWith(" ago", age));
 
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][1]alliance_gift_item") != null, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Child(window, "[9102][2]alliance_gift_item") != null, 10f));
                 GameObject open = Child(Child(window, "[9101][0]alliance_gift_item"), "alliance_gift_open_btn");
                 Assert.Single(m_game.Requests("al_gift_open", () => Assert.True(UICamera.Click(open))));
                 PlayerLoop.RunFrames(10);
                 UILabel[] shown = window.GetComponentsInChildren<UILabel>();
-                Assert.Equal(new[] { "Merchant's Gift" }, shown.Where(l => l.name == "gift_title_lb").Select(l => l.text));
+                Assert.Equal(new[] { "Merchant's Gift", "Merchant's Gift" }, shown.Where(l => l.name == "gift_title_lb").Select(l => l.text));
                 Assert.Equal(new[] { "Mission Gift" }, shown.Where(l => l.name == "mission_gift_title_lb").Select(l => l.text));
                 Assert.True(UICamera.Click(shown.Single(l => l.name == "mission_gift_title_lb")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
