@@ -669,7 +669,8 @@ namespace Game.Tests
 
         // Quest's daily tab lists the served daily quests (svr_time_quest, names from doc_daily_quest) and their refresh within
         // a day; a quest's start button sends quest_start with the tab's type and the quest's index, and the quest shows
-        // running; the tab's badge of the quests waiting to start ("2") hides while one runs
+        // running; the tab's badge of the quests waiting to start hides while the auto-finished one waits to be collected
+        // and while one runs
         [Fact]
         public void QuestDailyTabListsTheDailyQuestsAndStartsOne()
         {
@@ -684,7 +685,7 @@ namespace Game.Tests
                 Assert.Equal("00:10:00", Child(item, "time_cost").GetComponent<UILabel>().text);
                 Assert.Equal("50", Child(window, "time_quest_refresh_gem_num").GetComponent<UILabel>().text);   // the refresh item's (126) price
                 Assert.Matches(@"^\d\d:\d\d:\d\d$", Child(window, "daily_refresh_time_cost").GetComponent<UILabel>().text);
-                Assert.Equal("2", Shown(window, "daily_waitstart_num_label"));
+                Assert.Null(Shown(window, "daily_waitstart_num_label"));
                 Hashtable tap = new Hashtable();
                 tap.Add("button", item.transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn"));
                 var start = m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)).First();
@@ -703,7 +704,8 @@ namespace Game.Tests
 
         // Quest's daily tab lists a finished daily quest to collect first; its collect button (under its row) sends
         // quest_reward_collect with the tab's type and the quest's index, which the server keeps: the quest leaves the
-        // list, and the waiting quests show their start buttons
+        // list, and the waiting quests show their start buttons; the auto-finished quest (status 4) opens its detail's
+        // auto-finish page, whose button collects it too: the tab's badge then counts the two waiting to start
         [Fact]
         public void QuestDailyTabCollectsAFinishedQuest()
         {
@@ -719,6 +721,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { "1", "2" }, new[] { sent.Single()["key0"], sent.Single()["key1"] });
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").Length == 0, 10f));
                 Assert.True(Child(window, Util.AddParam(0) + "time_quest_normal_item").transform.Find("statrt_btn_status_root/start_status").gameObject.activeInHierarchy);
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action__d_time_quest_normal_item"), new Hashtable { { "button", Child(window, Util.AddParam(3) + "time_quest_normal_item").transform } });
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "daily_auto_finish_desc_label").SequenceEqual(new[] { "Train the new recruits." }), 10f));
+                sent = m_game.Requests("quest_reward_collect", () => Assert.True(UICamera.Click(Child(window, "daily_detail_auto_finish_btn"))));
+                Assert.Equal(new[] { "1", "3" }, new[] { sent.Single()["key0"], sent.Single()["key1"] });
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "daily_waitstart_num_label") == "2", 10f));
             }
             finally
             {
