@@ -206,6 +206,11 @@ namespace Game.Tests
                 UILabel[] shown = GameObject.Find("MailDetail_uiwindow").GetComponentsInChildren<UILabel>().Where(l => l.name == "msg_desc").ToArray();
                 Assert.Equal(new[] { "Welcome, my lord", "For your walls." }, shown.Select(l => l.text));
                 Assert.All(shown, l => Assert.Equal("others_status_root", l.transform.parent.name));
+                // a message's copy button opens MailWrite quoting it, with its sender and receiver
+                MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_item_copy_btn"), new Hashtable { { "button", Item("MailDetail_uiwindow", "[5001][1]mail_list_item") } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MailWrite_uiwindow"), 10f));
+                Assert.StartsWith("--- Bertram wrote to Aldric: ---", Label("MailWrite_uiwindow", "content_input"));
+                m_game.Close("MailWrite");
                 // a message's delete button, confirmed, deletes it alone (mail_del 0:<id>): Mail entered again lists the
                 // conversation and its counts as before, and it holds the other message
                 MsgManager.Broadcast(MsgHelper.Action("MailDetail", "action_item_delete_btn"),
