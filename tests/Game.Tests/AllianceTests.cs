@@ -111,10 +111,14 @@ namespace Game.Tests
             }
         }
 
-        // AllianceRecommend's more page lists the served alliances; a name searched there lists only the alliances so named
+        // AllianceRecommend's more page lists the served alliances; a name searched there lists only the alliances so named.
+        // Crown Guard, the throne's holder (Buff lists its Manor Bonus to no player outside it), found so and joined: Alliance
+        // shows its manor row (its leader Godfrey is the king) and Buff the Manor Bonus.
         [Fact]
         public void AllianceSearchListsOnlyTheAlliancesNamed()
         {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
+            Assert.DoesNotContain("Manor Bonus", BuffNames());
             GameObject window = m_game.Open("AllianceRecommend", new Hashtable());
             try
             {
@@ -123,11 +127,30 @@ namespace Game.Tests
                 Assert.Equal("silver", m_game.Requests("al_list_get", () => UICamera.Click(Child(window, "itme_search_btn"))).Single()["key1"]);
                 Assert.Equal(new[] { "(SOK)Silver Oaks" }, Child(window, "more_alliance_items_list_root").GetComponentsInChildren<UILabel>()
                     .Where(l => l.name == "alliance_name_desc").Select(l => l.text).ToArray());
+                Child(window, "itme_search_input").GetComponent<UIInput>().value = "crown";
+                Assert.Equal("crown", m_game.Requests("al_list_get", () => UICamera.Click(Child(window, "itme_search_btn"))).Single()["key1"]);
+                Assert.True(UICamera.Click(Child(window, "[7001]alliance_more_item").transform.Find("alliance_more_select_click").gameObject));
+                Assert.Equal("7001", m_game.Requests("al_join", () => MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_request_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "manor_pos_btn") == "K:1 X:250 Y:600", 10f));
+                Assert.True(Program.Labels("Alliance_uiwindow").Single(l => l.name == "manor_pos_btn").gameObject.activeInHierarchy);
+                Assert.Equal("Throne of Aldmere", Label("Alliance_uiwindow", "kindom_desc"));
+                Assert.Contains("Manor Bonus", BuffNames());
             }
             finally
             {
-                m_game.Close("AllianceRecommend");
+                LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
             }
+        }
+
+        // the names of the buffs Buff lists
+        string[] BuffNames()
+        {
+            m_game.Open("Buff");
+            PlayerLoop.RunUntil(() => Program.Labels("Buff_uiwindow").Any(l => l.name == "name_desc" && l.text != ""), 10f);
+            string[] names = Program.Labels("Buff_uiwindow").Where(l => l.name == "name_desc" && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+            m_game.Close("Buff");
+            return names;
         }
 
         // AllianceRecommend picks the first recommended alliance; its join button asks the server to join it, and with
@@ -918,7 +941,7 @@ namespace Game.Tests
             m_game.Open("AllianceListInfo", new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks", "(BRV)Black Ravens" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks", "(BRV)Black Ravens", "(CRW)Crown Guard" }), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_friendly_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(GST)Golden Stags" }), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
@@ -937,7 +960,7 @@ namespace Game.Tests
             GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 4, 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
                 window.transform.Find("member_input_item").GetComponent<UIInput>().value = "zzz";
@@ -1411,7 +1434,7 @@ namespace Game.Tests
             GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
             try
             {
-                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 3, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Names().Length == 4, 10f));
                 Assert.True(UICamera.Click(Child(window, "[1]alliacne_info_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceDetails_uiwindow"), 10f));
                 PlayerLoop.RunFrames(5);
