@@ -595,8 +595,8 @@ namespace Game.Tests
         }
 
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
-        // its troops bar shows the garrison's room (basic factor 312); its send button opens MarchSelect on the throne's
-        // garrison (within basic factor 26's march distance), whose room MarchSelect reads from ManorModel, and the troops quick
+        // its troops bar shows the garrison (svr_throne_detail_info) in its room (basic factor 312); its send button opens
+        // MarchSelect on the throne's garrison (within basic factor 26's march distance), whose room MarchSelect reads from ManorModel, and the troops quick
         // select chooses march to the throne (throne_reinforce, within basic factor 81's cells), which goes out.
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
@@ -613,9 +613,14 @@ namespace Game.Tests
                 Assert.Equal("Throne Garrison", Label("ManorOccupy_uiwindow", "window_title_desc"));
                 // the throne stands at tile 2500600 of the map's kingdom
                 Assert.Equal("K:1 X:250 Y:600", Label("ManorOccupy_uiwindow", "target_crood_desc"));
-                // nobody garrisons it
-                Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/no_troop_status").activeSelf);
-                Assert.Equal("0/500,000", Part("ManorOccupy_uiwindow", "troops_root/troops_progress_bar/desc").GetComponent<UILabel>().text);
+                // the king's dragon (its row first) and the player's 150 troops garrison it; the dragon's icon opens its owner
+                Assert.True(Part("ManorOccupy_uiwindow", "reinforce_btn_status_root/all_troop_status").activeSelf);
+                Assert.Equal("350/500,000", Part("ManorOccupy_uiwindow", "troops_root/troops_progress_bar/desc").GetComponent<UILabel>().text);
+                Assert.Equal("Emberwing", Label("ManorOccupy_uiwindow", "hero_name"));
+                Assert.True(ShownPart("ManorOccupy_uiwindow", "hero_icon").GetComponent<BoxCollider>().enabled);
+                Assert.Equal("7001", m_game.Requests("player_info_get", () => MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_hero_icon"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[CRW]Godfrey", 10f));
+                m_game.Close("PlayerInfo");
                 MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_assign_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -630,6 +635,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Error");
+                m_game.Close("PlayerInfo");
                 m_game.Close("MarchSelect");
                 m_game.Close("ManorOccupy");
                 CloseManor();
