@@ -513,8 +513,8 @@ namespace Game.Tests
             }
         }
 
-        // a tap on a served monster nest's cell opens MapNest: its name, level and place, nobody holds it, and the player
-        // (in no alliance) is told to join one to gather there
+        // a tap on a served monster nest's cell opens MapNest: its name, level and place, its time left (hours: init sets
+        // its end three hours on), nobody holds it, and the player (in no alliance) is told to join one to gather there
         [Fact]
         public void AMonsterNestsTileShowsIt()
         {
@@ -527,6 +527,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 Assert.Equal("Lv.1 Wolf Den", Text("MapNest_uiwindow/nest_page/city_name_desc"));   // doc_tile 401
                 Assert.Equal("K:1 X:121 Y:251", Text("MapNest_uiwindow/nest_page/city_location_desc"));
+                Assert.Matches(@"^[23]h\b", Text("MapNest_uiwindow/nest_page/detail_info/detail_info/left_time_root/left_time_desc"));
                 Assert.Equal("Unoccupied", Text("MapNest_uiwindow/nest_page/detail_info/alliance_status/name_desc"));
                 Assert.NotNull(GameObject.Find("MapNest_uiwindow/nest_page/status_root/no_join_alliance_status"));
                 Assert.Null(GameObject.Find("MapNest_uiwindow/nest_page/status_root/occupied_myself_status"));
