@@ -236,12 +236,12 @@ namespace Game.Tests
             }
             finally
             {
+                // left mid-stage, the guide answers the game's requests itself: the served player comes back with a login
                 m_game.Server.PutTable("svr_login", login);
                 m_game.Close("NewHandGuide");
-                m_game.PutBack("svr_login", login);
-                PlayerLoop.RunUntil(() => !GuideModel.IsGuideing(), 20f);
+                m_game.Reload();
             }
-            Assert.True(m_game.WaitForMain(30f));
+            Assert.False(GuideModel.IsGuideing());
         }
 
         // a quest's guide button opens QuestGuide for a building under way (type 150), or for one to build (100): it leads
