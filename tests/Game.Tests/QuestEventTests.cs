@@ -187,19 +187,19 @@ namespace Game.Tests
                 GameObject window = GameObject.Find("NewHandGuide_uiwindow");
                 UILabel caption = Child(window, "new_hand_desc").GetComponent<UILabel>();
                 Assert.True(PlayerLoop.RunUntil(() => caption.text == "Your Academy stands. Let us see what it studies.", 10f));
+                Application.logMessageReceived += on_log;
                 Assert.True(UICamera.Click(Child(window, "new_hand_caption_next_button")));
                 Assert.True(PlayerLoop.RunUntil(() => caption.text == "Tap the Academy to research." && Child(window, "fake_click_button").activeInHierarchy, 10f));
                 Assert.True(UICamera.Click(Child(window, "fake_click_button")));
                 Assert.True(PlayerLoop.RunUntil(() => caption.text == "Tap Research to see the techs." && Program.IsOpen("BuildingBlockPop_uiwindow") && Child(window, "fake_click_button").activeInHierarchy, 10f));
                 Assert.True(UICamera.Click(Child(window, "fake_click_button")));
                 Assert.True(PlayerLoop.RunUntil(() => caption.text == "Well done, my lord!" && Program.IsOpen("Research_uiwindow"), 10f));
-                Application.logMessageReceived += on_log;
                 List<Dictionary<string, string>> finish = m_game.Requests("guide_finish_stage", () => Assert.True(UICamera.Click(Child(window, "new_hand_caption_ok_button"))), 20f);
                 Assert.Equal("2", Assert.Single(finish)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => !window.activeSelf, 20f));
                 Assert.Equal(new[] { "2" }, m_game.Server.GetTable("svr_login")["guide_flag"].AsArray().Select(n => n.ToJsonString()));
                 PlayerLoop.RunFrames(30);
-                Assert.True(GameObject.Find("Research_uiwindow/research_list_page").activeInHierarchy);
+                Assert.Equal(new[] { "Academy" }, Shown("Research_uiwindow", "title_desc"));
                 lock (thrown) Assert.Empty(thrown);
             }
             finally
