@@ -597,13 +597,16 @@ namespace Game.Tests
         // The world map's throne garrison button asks for the throne's detail, then opens ManorOccupy on the throne's tile;
         // its troops bar shows the garrison (svr_throne_detail_info) in its room (basic factor 312); its send button opens
         // MarchSelect on the throne's garrison (within basic factor 26's march distance), whose room MarchSelect reads from ManorModel, and the troops quick
-        // select chooses march to the throne (throne_reinforce, within basic factor 81's cells), which goes out.
+        // select chooses march to the throne (throne_reinforce, within basic factor 81's cells), which goes out. The rows'
+        // buttons: the hero icon, hide/show, an open slot's join, the sent march's speed-up, the stationed troops' recall.
         [Fact]
         public void ManorOccupyShowsTheThronesGarrison()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode throne = m_game.Server.GetTable("svr_throne_detail_info").DeepClone();
             Hashtable param = new Hashtable();
             param.Add("tile_id", 2500600);
+            System.Func<int, string, GameObject> row = (i, p) => Part("ManorOccupy_uiwindow", "war_detail_scroll_view/assist_list_panel/assist_list_root/[" + i + "]assist_list_item/" + p);
             try
             {
                 OpenManorMain();
@@ -618,10 +621,14 @@ namespace Game.Tests
                 Assert.Equal("350/500,000", Part("ManorOccupy_uiwindow", "troops_root/troops_progress_bar/desc").GetComponent<UILabel>().text);
                 Assert.Equal("Emberwing", Label("ManorOccupy_uiwindow", "hero_name"));
                 Assert.True(ShownPart("ManorOccupy_uiwindow", "hero_icon").GetComponent<BoxCollider>().enabled);
-                Assert.Equal("7001", m_game.Requests("player_info_get", () => MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_hero_icon"), new Hashtable())).Single()["key0"]);
+                Assert.Equal("7001", m_game.Requests("player_info_get", () => UICamera.Click(row(0, "status_root/dragon_occupy_status/hero_info_root/hero_icon"))).Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "[CRW]Godfrey", 10f));
                 m_game.Close("PlayerInfo");
-                MsgManager.Broadcast(MsgHelper.Action("ManorOccupy", "action_assign_btn"), new Hashtable());
+                // the player's stationed troops (9301): hide unfolds them, show folds them; an open slot's join opens MarchSelect
+                GameObject troops = row(1, "status_root/occupy_status/troop_detail_info_root");
+                Assert.True(UICamera.Click(row(1, "show_status_root/hide_btn")) && PlayerLoop.RunUntil(() => troops.activeInHierarchy, 10f));
+                Assert.True(UICamera.Click(row(1, "show_status_root/show_btn")) && PlayerLoop.RunUntil(() => !troops.activeInHierarchy, 10f));
+                Assert.True(UICamera.Click(row(2, "status_root/public_status/join_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 Assert.True(UICamera.Click(Part("MarchSelect_uiwindow", "select_troops_page/quick_select_btn")));
@@ -636,17 +643,27 @@ namespace Game.Tests
                 // the send's call back asks for the throne again and lays the list anew: the dragon's slot and the open ones still show
                 Assert.True(PlayerLoop.RunUntil(() => asked() > before, 10f));
                 PlayerLoop.Run(1f);
-                Assert.Contains("1. Dragon", Shown("ManorOccupy_uiwindow", "name_desc"));
+                Assert.Contains("1. (CRW)Godfrey", Shown("ManorOccupy_uiwindow", "name_desc"));
                 Assert.Contains("4. Open slot", Shown("ManorOccupy_uiwindow", "lb"));
+                // the march sent, now in the garrison, speeds up in SpeedUp; the stationed troops' recall, confirmed, frees their slot
+                Assert.True(UICamera.Click(row(2, "status_root/occupy_status/info_status_root/march_status/speedup_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                m_game.Close("SpeedUp");
+                Assert.True(UICamera.Click(row(1, "status_root/occupy_status/info_status_root/rallied_status/recall_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Error_uiwindow"), 10f));
+                Assert.Equal("9301", m_game.Requests("throne_recall_reinforce", () => MsgManager.Broadcast(MsgHelper.Action("Error", "action_ok_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ManorOccupy_uiwindow", "lb").Contains("3. Open slot"), 10f));
             }
             finally
             {
                 m_game.Close("Error");
                 m_game.Close("PlayerInfo");
                 m_game.Close("MarchSelect");
+                m_game.Close("SpeedUp");
                 m_game.Close("ManorOccupy");
                 CloseManor();
                 m_game.PutBack("svr_action_list", actions);
+                m_game.Server.PutTable("svr_throne_detail_info", throne);
             }
         }
     
