@@ -996,13 +996,7 @@ namespace Game.Tests
             {
                 m_game.Close("PlayerInfo");
                 m_game.Close("Event");
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                PlayerLoop.RunFrames(10);
-                m_game.Close("AllianceLeave");
-                m_game.Close("Alliance");
-                m_game.Close("AllianceRecommend");
+                LeaveTheAlliance();
             }
         }
 
@@ -1195,14 +1189,20 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceThemeEvent");
                 m_game.Close("Event");
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                PlayerLoop.RunFrames(10);
-                m_game.Close("AllianceLeave");
-                m_game.Close("Alliance");
-                m_game.Close("AllianceRecommend");
+                LeaveTheAlliance();
             }
+        }
+
+        // leaves the alliance through AllianceLeave's confirm and closes the alliance's windows
+        void LeaveTheAlliance()
+        {
+            m_game.Open("AllianceLeave", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+            PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+            PlayerLoop.RunFrames(10);
+            m_game.Close("AllianceLeave");
+            m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
         }
 
         // ThemeEvent's send button, for a member, opens GiftSelectMember on the points above the last goal reached
@@ -1231,13 +1231,7 @@ namespace Game.Tests
                 m_game.Close("ThemeEventScoreDonate");
                 m_game.Close("GiftSelectMember");
                 m_game.Close("ThemeEvent");
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                PlayerLoop.RunFrames(10);
-                m_game.Close("AllianceLeave");
-                m_game.Close("Alliance");
-                m_game.Close("AllianceRecommend");
+                LeaveTheAlliance();
             }
         }
     }
