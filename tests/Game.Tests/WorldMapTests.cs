@@ -1330,8 +1330,12 @@ namespace Game.Tests
 
         // MarchSelect (a march on Bertram's city), its button tapped: MarchEffect opens on that button's page (its title), its
         // item's row made from the layout's template row under items_list_root (no 'has no child' logged), whose buy,
-        // confirmed, sends the item
-        Dictionary<string, string> BuyOnMarchSelectsPage(string button, string title, int item)
+        // confirmed, sends the item. The plus button beside the troops bar opens the capacity page, listing the Army Expansion
+        // (function 110); the boost button the boost page, listing the March Boost (march speed, function 10003)
+        [Theory]
+        [InlineData("plus_btn", "March Size", 8201)]
+        [InlineData("boost_btn", "March Speed", 8101)]
+        public void MarchSelectsButtonOpensItsMarchEffectPage(string button, string title, int item)
         {
             List<string> logged = new List<string>();
             Application.LogCallback log = (text, stack, type) => logged.Add(text);
@@ -1353,7 +1357,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 var sent = m_game.Requests("item_buy_and_use", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single();
                 Assert.DoesNotContain(logged, l => l.Contains("has no child"));
-                return sent;
+                Assert.Equal(item.ToString(), sent["key0"]);
             }
             finally
             {
@@ -1362,20 +1366,6 @@ namespace Game.Tests
                 m_game.Close("MarchEffect");
                 BackToTheCity();
             }
-        }
-
-        // the plus button beside MarchSelect's troops bar: the capacity page lists the Army Expansion (function 110)
-        [Fact]
-        public void MarchSelectsPlusButtonOpensTheCapacityPage()
-        {
-            Assert.Equal("8201", BuyOnMarchSelectsPage("plus_btn", "March Size", 8201)["key0"]);
-        }
-
-        // MarchSelect's boost button: the boost page lists the March Boost (march speed, function 10003)
-        [Fact]
-        public void MarchSelectsBoostButtonOpensTheBoostPage()
-        {
-            Assert.Equal("8101", BuyOnMarchSelectsPage("boost_btn", "March Speed", 8101)["key0"]);
         }
 
         // the served rally's detail: its join says the player is in the rally already; the leader's row's hide button, tapped,
