@@ -145,8 +145,8 @@ namespace Game.Tests
         // a tap on the served camp (Brenna's, 127,253) shows WorldmapTile's camp page with its owner and place; once the
         // player has joined her Iron Wolves (AllianceRecommend's join, al_join), her tile is a member's (TYPE_UNION): the
         // camp page shows the member's status, not a stranger's. The player's own camp (124,252, arrived: svr_action_list's
-        // 9900017): its camp troops opens March on the camp's troops, and its recall, confirmed, sends the camp's recall, as
-        // March's recall of the arrived march does
+        // 9900017): its camp troops opens March on the camp's troops, and its recall, confirmed, sends the camp's recall (Main's
+        // queue names the march returning), as March's recall of the arrived march does
         [Fact]
         public void ATapOnACampShowsItsOwnerAndPlace()
         {
@@ -164,6 +164,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("March", "action_detail_recall_use_noting_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 Assert.Equal("9900017", m_game.Requests("action_recall", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable())).Single()["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Main_uiwindow").Any(l => l.name == "progress_label" && l.text == "Returning from X:124 Y:252"), 10f));
                 m_game.Close("March");
                 m_game.PutBack("svr_action_list", actions);
                 Tap("124,252");
@@ -213,7 +214,7 @@ namespace Game.Tests
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
         // march; the dragon's icon shows in the march queue beside its select status group); the march of the chosen
         // troops goes to the server with the march time the distance and the slowest troop give, and the server's answer
-        // shows it on the map as an arrow to the target
+        // shows it on the map as an arrow to the target and in Main's queue as an attack
         [Fact]
         public void AMarchFromMarchSelectReachesTheServerAndShowsOnTheMap()
         {
@@ -248,6 +249,7 @@ namespace Game.Tests
                 Assert.Equal("3", march["key2"]);   // the free knight
                 Assert.Equal("80:80:40", march["key3"]);
                 Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_target_city_id == 1270251), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Main_uiwindow").Any(l => l.name == "progress_label" && l.text == "Attacking X:127 Y:251"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchSelect_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
                 // the march's arrow beside that of Bertram's served attack on the city
@@ -349,7 +351,7 @@ namespace Game.Tests
         }
 
         // the tile's scout button (with the served scouting research and War Hall): MarchScout shows the gold a scout of the tile's level costs
-        // and the time the scout's speed gives; its scout button sends the scout to the server
+        // and the time the scout's speed gives; its scout button sends the scout to the server, which Main's queue names
         [Fact]
         public void AScoutFromMarchScoutReachesTheServer()
         {
@@ -370,6 +372,7 @@ namespace Game.Tests
                 Assert.Equal("120", scout["key0"]);
                 Assert.Equal("1270251", scout["key1"]);
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("MarchScout_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Main_uiwindow").Any(l => l.name == "progress_label" && l.text == "Scouting X:127 Y:251"), 10f));
             }
             finally
             {
@@ -674,7 +677,7 @@ namespace Game.Tests
         }
 
         // the tile's transport button: TransportSelect offers the city's served resources; sending none says so; 5,000 food
-        // typed in its row's input and submitted go to the server with the transport
+        // typed in its row's input and submitted go to the server with the transport, which Main's queue names
         [Fact]
         public void TransportSelectOffersTheCitysResources()
         {
@@ -709,6 +712,7 @@ namespace Game.Tests
                 Assert.Equal("0:5000:0:0:0", transport["key2"]); // by resource id, gold first
                 Assert.Equal("110", transport["key0"]);     // the march's seconds at the transport's speed (basic factor 115)
                 Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("TransportSelect_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Main_uiwindow").Any(l => l.name == "progress_label" && l.text == "Transporting to X:127 Y:251"), 10f));
                 // the transport queues (buff 186, TRANSPORT_QUEUE_NUM: 1) are full: the tile's transport button says so
                 Assert.True(PlayerLoop.RunUntil(() => ActionModel.GetMarchList(0).Any(a => a.m_action_type == (int)ACTION_TYPE.TRANSPORT), 10f));
                 Tap("127,251");
