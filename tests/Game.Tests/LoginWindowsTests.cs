@@ -708,6 +708,27 @@ namespace Game.Tests
             }
         }
 
+        // Account's multi-device button opens AccountPop's multi-device page, which lists the served tips (doc_account) numbered
+        [Fact]
+        public void AccountsMultiDevicePageListsItsNumberedTips()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("Account", "action_open"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Account_uiwindow"), 15f));
+                MsgManager.Broadcast(MsgHelper.Action("Account", "action_multidevice_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AccountPop_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "1", "2", "3" }, Program.Labels("AccountPop_uiwindow").Where(l => l.name == "index_desc").Select(l => l.text));
+                Assert.StartsWith("On the other device", Program.Labels("AccountPop_uiwindow").Where(l => l.name == "index_tips_desc").ElementAt(1).text);
+            }
+            finally
+            {
+                m_game.Close("AccountPop");
+                m_game.Close("Account");
+            }
+        }
+
         // An account whose login has run out (op_account_status 3: its password changed elsewhere): Account asks for its
         // status, and the Error that opens on it reloads the game at its ok; the game logs in again into Main.
         [Fact]
