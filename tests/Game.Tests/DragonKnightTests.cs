@@ -60,8 +60,8 @@ namespace Game.Tests
             Assert.Equal(1, KnightModel.KnightExpToLevel(100));
         }
         // EventCtl's enter button opens DragonTrial: the monster's animations are in the served asset list, so it leaves its
-        // loading; a tap on the monster attacks it (its life falls, the shards it cost come off the count, the fourth kills
-        // it), and leaving the window sends the attacks (trial_attack)
+        // loading (its refresh time a day away); a tap on the monster attacks it (its life falls, the shards it cost come
+        // off the count, the fourth kills it), and leaving the window sends the attacks (trial_attack)
         [Fact]
         public void DragonTrialAttacksTheMonsterAndSendsTheAttacks()
         {
@@ -73,6 +73,7 @@ namespace Game.Tests
             {
                 Assert.NotNull(window);
                 Assert.True(PlayerLoop.RunUntil(() => Program.Labels("DragonTrial_uiwindow").Any(l => l.name == "desc" && l.text == "100%"), 10f));
+                Assert.Matches(@"^(1d )?\d\d:\d\d:\d\d$", Program.Labels("DragonTrial_uiwindow").Single(l => l.name == "refresh_time_desc").text);
                 var attack = m_game.Requests("trial_attack", () =>
                 {
                     MsgManager.Broadcast(MsgHelper.Action("DragonTrial", "action_trial_bg"), new Hashtable());
