@@ -407,8 +407,9 @@ namespace Game.Tests
         }
 
         // A created alliance's leader: its name and tag changes cost basic factors 52 and 53's gems; its requests page
-        // lists Bertram's join request (svr_al_request_list) in a copy of its list's row, whose approval the server keeps (he
-        // joins the members, the list empties), and his member row leads to AllianceManagePosition
+        // lists Bertram's join request (svr_al_request_list) in a copy of its list's row, whose mail button opens his PlayerInfo
+        // and whose approval the server keeps (he joins the members, the list empties), and his member row leads to
+        // AllianceManagePosition
         [Fact]
         public void ACreatedAlliancesLeaderApprovesAJoinRequest()
         {
@@ -429,6 +430,8 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_request_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Child(window, "[1002][Bertram]alliance_apply_item") != null, 10f));
                 Assert.Equal("alliance_apply_item", Child(window, "request_list_root").transform.GetChild(0).name);   // the list's own row
+                Assert.True(UICamera.Click(Child(Child(window, "[1002][Bertram]alliance_apply_item"), "apply_mail_btn")));   // its mail button: his PlayerInfo
+                Assert.True(PlayerLoop.RunUntil(() => Label("PlayerInfo_uiwindow", "name_desc") == "Bertram", 10f));
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action__d__d_alliance_apply_item"), new Hashtable { { "button", Child(window, "[1002][Bertram]alliance_apply_item").transform } });
                 Assert.Equal("1002", m_game.Requests("al_allow_join", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_approve_btn"), new Hashtable())).Single()["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.GetAllianceApplyList().Count == 0 && !Child(window, "[1002][Bertram]alliance_apply_item").activeInHierarchy, 10f));
@@ -441,6 +444,7 @@ namespace Game.Tests
             }
             finally
             {
+                m_game.Close("PlayerInfo");
                 m_game.Close("AllianceManagePosition");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
