@@ -478,6 +478,36 @@ namespace Game.Tests
             }
         }
 
+        // A member's alliance chat (Chat as Main's alliance chat button opens it, status 1) sends the line typed in the
+        // footer its view shows there (the world one; the alliance footer stays hidden) as an alliance line (type 1: the
+        // group list), which the chat shows; an empty line is not sent
+        [Fact]
+        public void AMembersAllianceChatLineIsSentAndShown()
+        {
+            System.Text.Json.Nodes.JsonNode chat = m_game.Server.GetTable("svr_chat");
+            JoinTheFirstRecommendedAlliance();
+            GameObject window = m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+            try
+            {
+                UIInput input = Child(window, "world_input").GetComponent<UIInput>();
+                input.value = "   ";
+                Assert.True(UICamera.Click(Child(window, "world_send_btn")));
+                PlayerLoop.RunFrames(10);
+                Assert.Empty(m_game.Server.GetTable("svr_chat")["group_list"].AsArray());
+                input.value = "Hail, wolves";
+                Assert.True(UICamera.Click(Child(window, "world_send_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_chat")["group_list"].AsArray().Count == 1, 10f));
+                Assert.Equal("Hail, wolves", (string)m_game.Server.GetTable("svr_chat")["group_list"][0][3]);
+                Assert.Contains(Program.Labels("Chat_uiwindow"), l => l.name == "msg_desc" && l.text.Contains("Hail, wolves"));
+            }
+            finally
+            {
+                m_game.Close("Chat");
+                LeaveTheAlliance();
+                m_game.Server.PutTable("svr_chat", chat);
+            }
+        }
+
         // The main page's gift button asks for the alliance's gifts (al_gift_get) and lists the served ones: an unopened
         // gift by its name with its time left, an opened mission gift with what it gave and its points
         [Fact]
