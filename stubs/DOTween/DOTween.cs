@@ -16,7 +16,7 @@ namespace DG.Tweening
 		static bool s_hooked;
 		static bool s_initialized;
 
-		/// Start the manager. Safe mode kills, silently, the tweens whose target is destroyed; tweens are not
+		/// Start the manager. Safe mode kills, silently, the tweens whose target is destroyed or null; tweens are not
 		/// pooled (recycling) and only errors are logged, whatever the log behaviour.
 		public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
 		{

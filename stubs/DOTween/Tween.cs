@@ -82,7 +82,7 @@ namespace DG.Tweening
 			get
 			{
 				UnityEngine.Object uo = target as UnityEngine.Object;
-				return !ReferenceEquals(uo, null) && uo == null;
+				return target == null || (!ReferenceEquals(uo, null) && uo == null);
 			}
 		}
 

@@ -390,10 +390,13 @@ namespace Game.Tests
 
         // DragonTrial's lucky bag icon opens BigLuckyBag (rage status): opened once, its bags can be opened up to the
         // lucky-gems bag (the second of the three served); a tap on a bag opens it (trial_lucky_bag_rage 2) and shows
-        // the lucky gems in it
+        // the lucky gems in it, and the goblin walks off with the rest (1.5 s on, for 2 s): a bag tapped meanwhile starts
+        // another walk, whose goblin the first one destroys; once the walks are over, nothing is thrown
         [Fact]
         public void BigLuckyBagCanBeOpenedUpToTheLuckyGemsBag()
         {
+            List<string> thrown = new List<string>();
+            Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + stack); };
             Assert.True(TrialServed());
             BigLuckyBagNeedData data = DragonTrialModel.GetBigLuckyBagNeedData();
             Assert.Equal(1, data.m_cur_times);
@@ -412,9 +415,16 @@ namespace Game.Tests
                 var rage = m_game.Requests("trial_lucky_bag_rage", () => Assert.True(UICamera.Click(Child(bag, "uncollect_img")))).Single();
                 Assert.Equal("2", rage["key0"]);
                 Assert.Equal("* 50", Shown(bag, "reward_info"));
+                PlayerLoop.Run(1.5f);
+                Assert.True(UICamera.Click(Child(Child(window, Util.AddParam(4) + "reward_item"), "uncollect_img")));
+                PlayerLoop.Run(4.5f);
+                Application.logMessageReceived += on_log;
+                PlayerLoop.Run(0.5f);
+                Assert.Empty(thrown);
             }
             finally
             {
+                Application.logMessageReceived -= on_log;
                 m_game.Close("BigLuckyBag");
                 PutTrialBack(trial);
             }
