@@ -408,7 +408,8 @@ namespace Game.Tests
 
         // A created alliance's leader: its name and tag changes cost basic factors 52 and 53's gems; its requests page
         // lists Bertram's join request (svr_al_request_list) in a copy of its list's row, whose approval the server keeps (he
-        // joins the members, the list empties), and his member row leads to AllianceManagePosition
+        // joins the members, the list empties), and his member row leads to AllianceManagePosition; its gift page lists no
+        // gift (Iron Wolves' are their own)
         [Fact]
         public void ACreatedAlliancesLeaderApprovesAJoinRequest()
         {
@@ -438,6 +439,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                Assert.NotEmpty(m_game.Requests("al_gift_get", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable())));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_gift_progress_bar") == "Gift Lv.0: 0/1,000", 10f));
+                Assert.DoesNotContain(Program.Labels("Alliance_uiwindow"), l => l.name == "gift_title_lb" || l.name == "mission_gift_title_lb");
             }
             finally
             {
@@ -1681,6 +1685,13 @@ namespace Game.Tests
                 message[2] = 3100;
             }
             m_game.Server.PutTable("svr_wall_msg", own);
+            // and Iron Wolves' three gifts, given to it
+            System.Text.Json.Nodes.JsonNode gifts = alliance.DeepClone();
+            foreach (System.Text.Json.Nodes.JsonNode gift in gifts["al_gift_list"].AsArray())
+            {
+                gift[6] = 3100;
+            }
+            m_game.Server.PutTable("svr_alliance", gifts);
             m_game.Open("AllianceCreate", new Hashtable());
             try
             {
