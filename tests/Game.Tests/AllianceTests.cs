@@ -1673,7 +1673,8 @@ namespace Game.Tests
 
         // The leader of a created alliance: the wall's messages keep their age beside the pin buttons when the wall is laid
         // out again, and the gift rows keep their titles after a gift is opened (each title under its status, the
-        // mission's or the others'); the Mission Gift's title opens AllianceMission.
+        // mission's or the others'); the Mission Gift's title opens AllianceMission, on the new alliance's own points (its
+        // leader's 600, not Iron Wolves' 1,500).
         [Fact]
         public void ALeadersWallAgesAndTheGiftTitlesStayThroughARefreshAndTheMissionGiftOpensAllianceMission()
         {
@@ -1716,7 +1717,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Merchant's Gift", "Merchant's Gift" }, shown.Where(l => l.name == "gift_title_lb").Select(l => l.text));
                 Assert.Equal(new[] { "Mission Gift" }, shown.Where(l => l.name == "mission_gift_title_lb").Select(l => l.text));
                 Assert.True(UICamera.Click(shown.Single(l => l.name == "mission_gift_title_lb")));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceMission_uiwindow", "cur_points") == "600", 10f));
             }
             finally
             {

@@ -504,7 +504,8 @@ namespace Game.Tests
         // theme event's tip (its title, the goal reached, the player's score); its claim button fetches mail list 5 and
         // opens MailDetail on the tip's event mail (type 999: its texts, the theme event's title and points, its reward),
         // whose collect button claims it and whose back button lists the event mails under their title; once the tip is
-        // gone the alliance event's pops, titled as Event titles it, and its claim opens Event on the event's detail
+        // gone the alliance event's pops, titled as Event titles it, and its claim opens Event on the event's detail (with
+        // no points: the player is in no alliance, so no alliance's result is his)
         [Fact]
         public void TheEventRewardTipsPopAfterTheLogin()
         {
@@ -546,7 +547,7 @@ namespace Game.Tests
                 Assert.Contains("Goal reached: 1000 points", labels);
                 Assert.Contains("1,500", labels);
                 Assert.True(UICamera.Click(GameObject.Find("EventRewardTip_uiwindow/bottom_btn_status_root/go_to_claim_btn")));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Event_uiwindow") && Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "1,500" }), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Event_uiwindow") && Shown("Event_uiwindow", "cur_points").SequenceEqual(new[] { "0" }), 10f));
                 Assert.Equal(new[] { "Alliance Event" }, Shown("Event_uiwindow", "window_title_desc"));
                 Assert.False(Program.IsOpen("EventRewardTip_uiwindow"));
             }
