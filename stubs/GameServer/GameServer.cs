@@ -369,7 +369,7 @@ namespace GameServerStandIn
 
                 // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
                 // asks for alone
-                JsonArray alone = m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null && r["set"] == null && r["add"] == null) ? from_rules : null;
+                JsonArray alone = m_writes[cmd] is JsonArray from_rules && from_rules.Any(r => r["from"] != null && r["set"] == null && r["add"] == null && r["then"] == null) ? from_rules : null;
                 foreach (var kv in m_tables)
                 {
                     List<string> sent_on;
@@ -456,7 +456,8 @@ namespace GameServerStandIn
         // "remove" deletes them by their keys). "else" applies the rule only when no rule before it, but an "else" one, picked
         // an element for its "each" item (a mail to a player with no conversation starts one, for each name sent to).
         // "where" may list paths (any matching picks: a report from or to the alliance), and "via" compares what another
-        // table holds for the value found (see Via). The rules under "*" run for every request, after its own.
+        // table holds for the value found (see Via). "from" with "then" applies the rule "then" holds to the table with
+        // the first element picked lending its values. The rules under "*" run for every request, after its own.
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
             rules = rules ?? m_writes[cmd] as JsonArray;
@@ -689,7 +690,7 @@ namespace GameServerStandIn
                 }
                 return;
             }
-            if (rule["from"] != null && (rule["set"] != null || rule["add"] != null))
+            if (rule["from"] != null && (rule["set"] != null || rule["add"] != null || rule["then"] != null))
             {
                 // the first element picked lends its fields ({from:basic/2}) to what is set in the node the path names
                 // (or to what is added to the array it names)
@@ -699,6 +700,12 @@ namespace GameServerStandIn
                 }
                 values = new Dictionary<string, string>(values);
                 Flatten(picked[0], "from:", values);
+                if (rule["then"] is JsonObject then)
+                {
+                    // a rule of its own on the table, with those values (the player's tiles take his alliance's names)
+                    ApplyRule(table_name, then, values);
+                    return;
+                }
                 string from_path = Fill((string)rule["path"] ?? string.Empty, values);
                 if (rule["add"] != null)
                 {

@@ -146,7 +146,8 @@ namespace Game.Tests
         // player has joined her Iron Wolves (AllianceRecommend's join, al_join), her tile is a member's (TYPE_UNION): the
         // camp page shows the member's status, not a stranger's. The player's own camp (124,252, arrived: svr_action_list's
         // 9900017): its camp troops opens March on the camp's troops, and its recall, confirmed, sends the camp's recall, as
-        // March's recall of the arrived march does
+        // March's recall of the arrived march does. The player's own city and camp read his alliance (al_join writes it on
+        // his tiles), and None once he has left it
         [Fact]
         public void ATapOnACampShowsItsOwnerAndPlace()
         {
@@ -190,6 +191,19 @@ namespace Game.Tests
                 Transform status = GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root").transform;
                 Assert.True(status.Find("friendly_city_status").gameObject.activeSelf);
                 Assert.False(status.Find("unfriend_city_status").gameObject.activeSelf);
+                System.Func<string, string, string> alliance = (cell, page) =>
+                {
+                    m_game.Close("WorldmapTile");
+                    Tap(cell);
+                    return Text("WorldmapTile_uiwindow/" + page + "/detail_info/alliance_name_desc");
+                };
+                Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("125,251", "player_city_page"));
+                Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("124,252", "camp_page"));
+                BackToTheCity();
+                LeaveTheAlliance();
+                OpenWorldMap();
+                Assert.Equal("Alliance: None", alliance("125,251", "player_city_page"));
+                Assert.Equal("Alliance: None", alliance("124,252", "camp_page"));
             }
             finally
             {
@@ -197,17 +211,23 @@ namespace Game.Tests
                 m_game.Close("March");
                 m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
-                if (UserData.GetAllianceId() != 0)
-                {
-                    m_game.Open("AllianceLeave", new Hashtable());
-                    MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                    PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                }
-                m_game.Close("AllianceLeave");
-                m_game.Close("Alliance");
-                m_game.Close("AllianceRecommend");
+                LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
+        }
+
+        // leaves the alliance, if he is in one, through AllianceLeave's confirm and closes the alliance's windows
+        void LeaveTheAlliance()
+        {
+            if (UserData.GetAllianceId() != 0)
+            {
+                m_game.Open("AllianceLeave", new Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+            }
+            m_game.Close("AllianceLeave");
+            m_game.Close("Alliance");
+            m_game.Close("AllianceRecommend");
         }
 
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
