@@ -409,7 +409,7 @@ namespace Game.Tests
         // A created alliance's leader: its name and tag changes cost basic factors 52 and 53's gems; its requests page
         // lists Bertram's join request (svr_al_request_list) in a copy of its list's row, whose mail button opens his PlayerInfo
         // and whose approval the server keeps (he joins the members, the list empties), and his member row leads to
-        // AllianceManagePosition
+        // AllianceManagePosition; its gift page lists no gift (Iron Wolves' are their own)
         [Fact]
         public void ACreatedAlliancesLeaderApprovesAJoinRequest()
         {
@@ -441,6 +441,9 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMemberDialog_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMemberDialog", "action_manage_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceManagePosition_uiwindow"), 10f));
+                Assert.NotEmpty(m_game.Requests("al_gift_get", () => MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_gift_btn"), new Hashtable())));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "alliance_gift_progress_bar") == "Gift Lv.0: 0/1,000", 10f));
+                Assert.DoesNotContain(Program.Labels("Alliance_uiwindow"), l => l.name == "gift_title_lb" || l.name == "mission_gift_title_lb");
             }
             finally
             {
@@ -1703,7 +1706,8 @@ namespace Game.Tests
 
         // The leader of a created alliance: the wall's messages keep their age beside the pin buttons when the wall is laid
         // out again, and the gift rows keep their titles after a gift is opened (each title under its status, the
-        // mission's or the others'); the Mission Gift's title opens AllianceMission.
+        // mission's or the others'); the Mission Gift's title opens AllianceMission, on the new alliance's own points (its
+        // leader's 600, not Iron Wolves' 1,500).
         [Fact]
         public void ALeadersWallAgesAndTheGiftTitlesStayThroughARefreshAndTheMissionGiftOpensAllianceMission()
         {
@@ -1715,6 +1719,13 @@ namespace Game.Tests
                 message[2] = 3100;
             }
             m_game.Server.PutTable("svr_wall_msg", own);
+            // and Iron Wolves' three gifts, given to it
+            System.Text.Json.Nodes.JsonNode gifts = alliance.DeepClone();
+            foreach (System.Text.Json.Nodes.JsonNode gift in gifts["al_gift_list"].AsArray())
+            {
+                gift[6] = 3100;
+            }
+            m_game.Server.PutTable("svr_alliance", gifts);
             m_game.Open("AllianceCreate", new Hashtable());
             try
             {
@@ -1739,7 +1750,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Merchant's Gift", "Merchant's Gift" }, shown.Where(l => l.name == "gift_title_lb").Select(l => l.text));
                 Assert.Equal(new[] { "Mission Gift" }, shown.Where(l => l.name == "mission_gift_title_lb").Select(l => l.text));
                 Assert.True(UICamera.Click(shown.Single(l => l.name == "mission_gift_title_lb")));
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceMission_uiwindow"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Label("AllianceMission_uiwindow", "cur_points") == "600", 10f));
             }
             finally
             {
