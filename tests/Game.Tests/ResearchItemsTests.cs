@@ -754,7 +754,7 @@ namespace Game.Tests
 
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
         // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
-        // Back on the list, the Duke title's row opens its detail with its boost alone.
+        // Back on the list, the Duke title's row shows its bonus and opens its detail with its bonus and boost alone.
         [Fact]
         public void BuffListsTheServedBuffAndItsDetailUsesItsItem()
         {
@@ -775,10 +775,11 @@ namespace Game.Tests
             PlayerLoop.RunFrames(10);
             MsgManager.Broadcast(MsgHelper.Action("Buff", "action_buff_detail_page_back_btn"), new System.Collections.Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => (row = ListItem("Buff_uiwindow", Util.AddParam(7001) + Util.AddParam(2) + Util.AddParam(UserData.GetServerId()) + "buff_normal_list_item")) != null, 10f));
+            Assert.Equal("Troop attack +10%", row.Find("info_desc").GetComponent<UILabel>().text);
             Assert.True(UICamera.Click(row.gameObject));
             PlayerLoop.RunFrames(10);
             Assert.Equal(new[] { "Troop Attack" }, Shown(GameObject.Find("Buff_uiwindow"), "boost_name_desc"));
-            Assert.Empty(Shown(GameObject.Find("Buff_uiwindow"), "info_desc"));
+            Assert.Equal(new[] { "Troop attack +10%" }, Shown(GameObject.Find("Buff_uiwindow"), "info_desc"));
             m_game.Close("Buff");
             m_game.PutBack("svr_bag", bag);
         }
