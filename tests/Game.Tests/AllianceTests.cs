@@ -33,6 +33,13 @@ namespace Game.Tests
             return label == null ? null : label.text;
         }
 
+        // the texts of the labels of that name that show under a window
+        static string[] Shown(string plugin, string name)
+        {
+            GameObject go = GameObject.Find(plugin + WindowManager.WINDOW_END);
+            return go == null ? new string[0] : go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
         // The create button's handler sends the three inputs' values.
         static Hashtable CreateInput(string name, string nickname)
         {
@@ -113,7 +120,8 @@ namespace Game.Tests
 
         // AllianceRecommend's more page lists the served alliances; a name searched there lists only the alliances so named.
         // Crown Guard, the throne's holder (Buff lists its Manor Bonus to no player outside it), found so and joined: Alliance
-        // shows its manor row (its leader Godfrey is the king) and Buff the Manor Bonus.
+        // shows its manor row (its leader Godfrey is the king) and Buff the Manor Bonus, whose row and detail show its text and,
+        // with no throne window opened, the throne's bonuses.
         [Fact]
         public void AllianceSearchListsOnlyTheAlliancesNamed()
         {
@@ -134,7 +142,13 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "manor_pos_btn") == "K:1 X:250 Y:600", 10f));
                 Assert.True(Program.Labels("Alliance_uiwindow").Single(l => l.name == "manor_pos_btn").gameObject.activeInHierarchy);
                 Assert.Equal("Throne of Aldmere", Label("Alliance_uiwindow", "kindom_desc"));
-                Assert.Contains("Manor Bonus", BuffNames());
+                GameObject manor = Child(m_game.Open("Buff"), "[0][1][1]buff_normal_list_item");
+                Assert.Equal("Your alliance holds this kingdom's manor.", manor.transform.Find("info_desc").GetComponent<UILabel>().text);
+                Assert.True(UICamera.Click(manor));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Your alliance holds this kingdom's manor." }, Shown("Buff", "info_desc"));
+                Assert.Equal(new[] { "Troop Attack", "Troop Defense" }, Shown("Buff", "boost_name_desc"));
+                m_game.Close("Buff");
             }
             finally
             {
