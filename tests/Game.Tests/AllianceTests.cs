@@ -157,6 +157,35 @@ namespace Game.Tests
             }
         }
 
+        // A member of the king's alliance (Crown Guard, joined from its details, as ManorRank opens them) taps Alliance's manor
+        // row: ManorMain shows the king and his alliance, and its bonus, title and tax rows open their windows.
+        [Fact]
+        public void TheKingsAllianceManorRowOpensManorMainWithItsRows()
+        {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
+            GameObject details = m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
+            try
+            {
+                Assert.True(UICamera.Click(Child(details, "can_request_to_jion_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "manor_pos_btn") == "K:1 X:250 Y:600", 10f));
+                Assert.True(UICamera.Click(Child(GameObject.Find("Alliance_uiwindow"), "alliance_manor_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ManorMain", "player_name_desc").SequenceEqual(new[] { "(CRW)Godfrey" }), 10f));
+                Assert.Equal(new[] { "Alliance: (CRW)Crown Guard" }, Shown("ManorMain", "desc"));
+                foreach (var (row, window) in new[] { ("manor_bonus_item", "ManorBonus"), ("manor_loyola_item", "ManorTitle"), ("manor_traitor_item", "ManorTitle"), ("tax_item", "ManorTax") })
+                {
+                    Assert.True(UICamera.Click(Child(GameObject.Find("ManorMain_uiwindow"), row)));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen(window + "_uiwindow"), 10f));
+                    m_game.Close(window);
+                }
+            }
+            finally
+            {
+                m_game.Close("ManorMain");
+                LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
+            }
+        }
+
         // the names of the buffs Buff lists
         string[] BuffNames()
         {

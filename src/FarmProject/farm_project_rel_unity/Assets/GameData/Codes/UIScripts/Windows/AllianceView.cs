@@ -358,6 +358,7 @@ public class AllianceView : WindowBaseView
         Transform base_pos_tran = m_ui_container["write_info"].transform;
         if (have_manor)
         {
+            m_ui_container["alliance_manor_item"].active = true;
             int kid = ad.m_throne_sid;
             Coord coord = CityModel.IdToCoord(ad.m_throne_pos);
             m_ui_container["alliance_manor_item"]["manor_pos_btn"].text = DocmData.GetEscLabel(86, ad.m_throne_sid + "&" + coord.m_x + "&" + coord.m_y);
