@@ -171,6 +171,7 @@ namespace Game.Tests
                 Assert.True(UICamera.Click(Child(GameObject.Find("Alliance_uiwindow"), "alliance_manor_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("ManorMain", "player_name_desc").SequenceEqual(new[] { "(CRW)Godfrey" }), 10f));
                 Assert.Equal(new[] { "Alliance: (CRW)Crown Guard" }, Shown("ManorMain", "desc"));
+                Assert.Equal(new[] { "Your alliance holds this manor." }, Shown("ManorMain", "tip_desc"));   // a member's tip (60203), not the king's
                 foreach (var (row, window) in new[] { ("manor_bonus_item", "ManorBonus"), ("manor_loyola_item", "ManorTitle"), ("manor_traitor_item", "ManorTitle"), ("tax_item", "ManorTax") })
                 {
                     Assert.True(UICamera.Click(Child(GameObject.Find("ManorMain_uiwindow"), row)));
