@@ -4,6 +4,7 @@ using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameFixture;
 
 namespace Game.Tests
 {
@@ -31,13 +32,6 @@ namespace Game.Tests
         {
             UILabel label = Program.Labels(window).FirstOrDefault(l => l.name == name);
             return label == null ? null : label.text;
-        }
-
-        // the texts of the labels of that name that show under a window
-        static string[] Shown(string plugin, string name)
-        {
-            GameObject go = GameObject.Find(plugin + WindowManager.WINDOW_END);
-            return go == null ? new string[0] : go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
         // The create button's handler sends the three inputs' values.
@@ -85,7 +79,7 @@ namespace Game.Tests
                 Assert.False(Program.IsOpen("AllianceJoin_uiwindow"));
 
                 JoinTheFirstRecommendedAlliance();
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 window = m_game.Open("AllianceJoin", new Hashtable());
                 Assert.True(Child(window, "normal_join_alliance_status").activeSelf);
                 Assert.False(Child(window, "first_time_join_alliance_status").activeSelf);
@@ -93,7 +87,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceJoin");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_login", login);
             }
         }
@@ -152,7 +146,7 @@ namespace Game.Tests
             }
             finally
             {
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
         }
@@ -182,7 +176,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("ManorMain");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
         }
@@ -401,33 +395,18 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
         }
 
-        // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)...
+        // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)
         void JoinTheFirstRecommendedAlliance()
         {
             m_game.Open("AllianceRecommend", new Hashtable());
             MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
             Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
-        }
-
-        // ...and leave through AllianceLeave's confirm
-        void LeaveTheAlliance()
-        {
-            if (UserData.GetAllianceId() != 0)
-            {
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-                PlayerLoop.RunFrames(10);
-            }
-            m_game.Close("AllianceLeave");
-            m_game.Close("Alliance");
-            m_game.Close("AllianceRecommend");
         }
 
         // Each member AllianceMember lists (al_members) opens PlayerInfo on that member (his row, as the list shows it)
@@ -497,7 +476,7 @@ namespace Game.Tests
                 m_game.Close("AllianceMember");
                 m_game.Close("AllianceChangeName");
                 m_game.Close("AllianceCreate");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
                 m_game.PutBack("svr_al_request_list", requests);
             }
@@ -521,7 +500,7 @@ namespace Game.Tests
             }
             finally
             {
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -550,7 +529,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Chat");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("svr_chat", chat);
             }
         }
@@ -578,7 +557,7 @@ namespace Game.Tests
             }
             finally
             {
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -607,7 +586,7 @@ namespace Game.Tests
             }
             finally
             {
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_alliance", alliance);
             }
         }
@@ -641,7 +620,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -668,7 +647,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceNoticeBoard");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -704,7 +683,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceNoticeBoard");
                 m_game.Close("AllianceCreate");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -728,7 +707,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceDescription");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -760,7 +739,7 @@ namespace Game.Tests
             {
                 m_game.Server.PutTable("svr_wall_msg", wall);
                 m_game.Close("PostNotice");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -789,7 +768,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_wall_msg", wall);
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -829,7 +808,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceChangeName");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -873,7 +852,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceStoreBuy");
                 m_game.Close("AllianceStore");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_bag", bag);
             }
         }
@@ -899,7 +878,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceStore");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -939,7 +918,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceStore");
                 m_game.PutBack("svr_al_store", saved);
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1152,7 +1131,7 @@ namespace Game.Tests
                 m_game.Close("AllianceManagePosition");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1187,7 +1166,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceReports");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1219,7 +1198,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceChangeFlag");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1271,7 +1250,7 @@ namespace Game.Tests
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
                 m_game.Close("Shop");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_bag", bag);
             }
         }
@@ -1347,7 +1326,7 @@ namespace Game.Tests
                 m_game.Close("EventReward");
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceAssistance");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_al_assist_list", assists);
             }
         }
@@ -1380,7 +1359,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("AllianceAssistance");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_al_assist_list", assists);
             }
         }
@@ -1489,7 +1468,7 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1524,7 +1503,7 @@ namespace Game.Tests
                 m_game.Close("MarchSelect");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1587,7 +1566,7 @@ namespace Game.Tests
                 UICamera.selectedObject = null;
                 m_game.Close("GiftWishesPost");
                 m_game.Close("GiftSelectMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_bag", bag);
             }
         }
@@ -1629,7 +1608,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceReports");
                 m_game.Close("AllianceStore");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1650,7 +1629,7 @@ namespace Game.Tests
             {
                 m_game.Close("Report");
                 m_game.Close("AllianceReports");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1676,7 +1655,7 @@ namespace Game.Tests
             {
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceMission");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1706,7 +1685,7 @@ namespace Game.Tests
                 m_game.Close("Error");
                 m_game.Close("AllianceMemberDialog");
                 m_game.Close("AllianceMember");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1744,7 +1723,7 @@ namespace Game.Tests
             {
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceMission");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1800,7 +1779,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceMission");
                 m_game.Close("AllianceCreate");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
                 m_game.Server.PutTable("svr_wall_msg", wall);
                 m_game.PutBack("svr_alliance", alliance);
@@ -1829,7 +1808,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("Train");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.PutBack("svr_action_list", actions);
             }
         }
@@ -1859,7 +1838,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Server.PutTable("svr_wall_msg", wall);
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1888,7 +1867,7 @@ namespace Game.Tests
             {
                 m_game.Close("AllianceStore");
                 m_game.PutBack("svr_al_store", saved);
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1926,7 +1905,7 @@ namespace Game.Tests
                 {
                     m_game.Server.PutTable(tables[i], saved[i]);
                 }
-                LeaveTheAlliance();     // its answer brings them back
+                m_game.LeaveTheAlliance();     // its answer brings them back
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameFixture;
 
 namespace Game.Tests
 {
@@ -26,12 +27,6 @@ namespace Game.Tests
         static string[] Labels(string plugin, string name)
         {
             return Program.Labels(plugin + WindowManager.WINDOW_END).Where(l => l.name == name).Select(l => l.text).ToArray();
-        }
-
-        // the texts of the labels of that name that show (active in the hierarchy) under a window
-        static string[] Shown(string plugin, string name)
-        {
-            return GameObject.Find(plugin + WindowManager.WINDOW_END).GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
         // a tap on the part of that name that shows under a window

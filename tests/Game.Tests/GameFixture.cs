@@ -106,6 +106,28 @@ namespace Game.Tests
             PlayerLoop.RunFrames(5);
         }
 
+        // the texts of the labels of that name that show (active in the hierarchy) under a window
+        public static string[] Shown(string plugin, string name)
+        {
+            GameObject go = GameObject.Find(plugin + WindowManager.WINDOW_END);
+            return go == null ? new string[0] : go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+        }
+
+        // Leaves the alliance, if the player is in one, through AllianceLeave's confirm and closes the alliance's windows
+        public void LeaveTheAlliance()
+        {
+            if (UserData.GetAllianceId() != 0)
+            {
+                Open("AllianceLeave");
+                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
+                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
+                PlayerLoop.RunFrames(10);
+            }
+            Close("AllianceLeave");
+            Close("Alliance");
+            Close("AllianceRecommend");
+        }
+
         public void Dispose()
         {
             Application.Quit();

@@ -1007,7 +1007,7 @@ namespace Game.Tests
             {
                 m_game.Close("PlayerInfo");
                 m_game.Close("Event");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -1200,20 +1200,8 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("AllianceThemeEvent");
                 m_game.Close("Event");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
-        }
-
-        // leaves the alliance through AllianceLeave's confirm and closes the alliance's windows
-        void LeaveTheAlliance()
-        {
-            m_game.Open("AllianceLeave", new Hashtable());
-            MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-            PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-            PlayerLoop.RunFrames(10);
-            m_game.Close("AllianceLeave");
-            m_game.Close("Alliance");
-            m_game.Close("AllianceRecommend");
         }
 
         // ThemeEvent's send button, for a member, opens GiftSelectMember on the points above the last goal reached
@@ -1242,7 +1230,7 @@ namespace Game.Tests
                 m_game.Close("ThemeEventScoreDonate");
                 m_game.Close("GiftSelectMember");
                 m_game.Close("ThemeEvent");
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
             }
         }
     }

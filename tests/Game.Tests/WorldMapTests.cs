@@ -201,7 +201,7 @@ namespace Game.Tests
                 Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("125,251", "player_city_page"));
                 Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("124,252", "camp_page"));
                 BackToTheCity();
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 OpenWorldMap();
                 Assert.Equal("Alliance: None", alliance("125,251", "player_city_page"));
                 Assert.Equal("Alliance: None", alliance("124,252", "camp_page"));
@@ -212,23 +212,9 @@ namespace Game.Tests
                 m_game.Close("March");
                 m_game.PutBack("svr_action_list", actions);
                 BackToTheCity();
-                LeaveTheAlliance();
+                m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
-        }
-
-        // leaves the alliance, if he is in one, through AllianceLeave's confirm and closes the alliance's windows
-        void LeaveTheAlliance()
-        {
-            if (UserData.GetAllianceId() != 0)
-            {
-                m_game.Open("AllianceLeave", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceLeave", "action_confrm_btn"), new Hashtable());
-                PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f);
-            }
-            m_game.Close("AllianceLeave");
-            m_game.Close("Alliance");
-            m_game.Close("AllianceRecommend");
         }
 
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
