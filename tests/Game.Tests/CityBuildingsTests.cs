@@ -394,6 +394,23 @@ namespace Game.Tests
             }
         }
 
+        // the city's totals beside the house's own: the city's gold capacity (svr_buff 6) and the recruit speed of its
+        // one house (svr_buff 213: house 2's 200 / 100 %)
+        [Fact]
+        public void HouseShowsTheCitysTotals()
+        {
+            m_game.Open("House", Function(22));
+            try
+            {
+                Assert.Equal("100,000", Text("House_uiwindow/city_item_lb"));
+                Assert.Equal("+2%", Text("House_uiwindow/total_train_speed_item_lb"));
+            }
+            finally
+            {
+                m_game.Close("House");
+            }
+        }
+
         [Fact]
         public void HotelShowsTheMarchSpeedBonuses()
         {
