@@ -217,6 +217,31 @@ namespace Game.Tests
             }
         }
 
+        // March's free recall of the arrived camp march (its row's recall_use_noting_btn, four levels under the row): the
+        // prompt's confirm button names the recall (doc_label 35), and its tap sends it with no item (key1 -1)
+        [Fact]
+        public void MarchsFreeRecallConfirmNamesTheRecall()
+        {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            try
+            {
+                GameObject march = m_game.Open("March", new Hashtable());   // as Main's march button
+                Transform recall = march.GetComponentsInChildren<Transform>().First(t => t.name == "recall_use_noting_btn" && t.parent.parent.parent.parent.name == "[9900017][17]march_item");
+                Assert.True(UICamera.Click(recall.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                Assert.Equal(new[] { "Recall" }, GameFixture.Shown("PromptInfo", "right_btn"));
+                GameObject confirm = GameObject.Find("PromptInfo_uiwindow/prompt_info_page/button_tab_group/two_btn_tab_status/right_btn");
+                Dictionary<string, string> sent = Assert.Single(m_game.Requests("action_recall", () => Assert.True(UICamera.Click(confirm))));
+                Assert.Equal(new[] { "9900017", "-1" }, new[] { sent["key0"], sent["key1"] });
+            }
+            finally
+            {
+                m_game.Close("PromptInfo");
+                m_game.Close("March");
+                m_game.PutBack("svr_action_list", actions);
+            }
+        }
+
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
         // march; the dragon's icon shows in the march queue beside its select status group); the march of the chosen
         // troops goes to the server with the march time the distance and the slowest troop give, and the server's answer
