@@ -256,6 +256,31 @@ namespace Game.Tests
             m_game.PutBack("svr_scrolls_new", scrolls);
         }
 
+        // the themed series (4002, ui_status 1): its tap turns the store to its theme page, which lists its theme (Ember
+        // Set, 4001), whose tap opens the theme's designs
+        [Fact]
+        public void ForgeScrollsStoresThemedSeriesOpensItsThemePage()
+        {
+            Assert.NotNull(OpenForge());
+            try
+            {
+                Assert.True(Opens("Forge", "action_store_info_root", null, "ForgeScrollsStore"));
+                Assert.True(Tap("ForgeScrollsStore", "[4002]series_list_item"));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Themed Sets" }, Shown("ForgeScrollsStore", "title"));
+                Assert.Equal(new[] { "Ember Set" }, Shown("ForgeScrollsStore", "name_desc"));
+                Assert.True(Tap("ForgeScrollsStore", "[4001]theme_list_item"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeScrollsDesign_uiwindow"), 10f));
+                Assert.Equal("Ember Set", Label("ForgeScrollsDesign", "title"));
+            }
+            finally
+            {
+                m_game.Close("ForgeScrollsDesign");
+                m_game.Close("ForgeScrollsStore");
+                m_game.Close("Forge");
+            }
+        }
+
         // the store's bag tab lists the owned scrolls; the helm's discard button (two levels under its row, as
         // ForgeScrollsStoreCtl climbs back to it), tapped and confirmed, sends the scroll's dismissal
         [Fact]
