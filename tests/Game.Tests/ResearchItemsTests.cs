@@ -752,6 +752,51 @@ namespace Game.Tests
             m_game.PutBack("svr_city_list", served_city);
         }
 
+        // Itemlocationshift as the map tile's move opens it switches its buttons by the bag: the Kingdom Teleport (333, one
+        // owned) shows its use button and count; the Teleport (1, none owned) then its buy button and price alone. With one
+        // Teleport and no Kingdom Teleport in the bag, the Teleport shows its count and the Kingdom Teleport its own price.
+        [Fact]
+        public void ItemlocationshiftShowsTheCountOfAnItemOwnedAndThePriceOfOneNot()
+        {
+            JsonNode bag = m_game.Server.GetTable("svr_bag");
+            System.Func<int, int, GameObject> open = (item_id, svr_id) =>
+            {
+                m_game.Close("Itemlocationshift");
+                System.Collections.Hashtable param = new System.Collections.Hashtable();
+                param.Add("default_coord", new Coord(127, 253));
+                param.Add("item_id", item_id);
+                param.Add("svr_id", svr_id);
+                param.Add("callback", MsgHelper.Action("WorldmapTile", "action_close"));
+                return m_game.Open("Itemlocationshift", param);
+            };
+            try
+            {
+                GameObject window = open(333, 2);
+                Assert.Equal(new[] { "Owned: 1" }, Shown(window, "own_num_lb"));
+                Assert.Empty(Shown(window, "gems_cost_lb"));
+                window = open(1, 1);
+                Assert.Equal(new[] { "2,000" }, Shown(window, "gems_cost_lb"));
+                Assert.Empty(Shown(window, "own_num_lb"));
+                Assert.Null(Shown(window.transform, "use_submit_btn"));
+
+                JsonNode one = JsonNode.Parse(bag.ToJsonString());
+                one["item_list"]["1"] = 1;
+                one["item_list"].AsObject().Remove("333");
+                m_game.PutBack("svr_bag", one);
+                window = open(1, 1);
+                Assert.Equal(new[] { "Owned: 1" }, Shown(window, "own_num_lb"));
+                Assert.Null(Shown(window.transform, "buy_submit_btn"));
+                window = open(333, 2);
+                Assert.Equal(new[] { "3,000" }, Shown(window, "gems_cost_lb"));
+                Assert.Empty(Shown(window, "own_num_lb"));
+            }
+            finally
+            {
+                m_game.Close("Itemlocationshift");
+                m_game.PutBack("svr_bag", bag);
+            }
+        }
+
         // The buff info button opens Buff: it lists the shown buffs the player has items for (Gathering Speed: the bag's
         // Gathering Boost has its function); a buff's row opens its detail with those items, and using one sends item_use.
         // Back on the list, the Duke title's row shows its bonus and opens its detail with its bonus and boost alone.

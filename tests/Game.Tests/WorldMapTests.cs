@@ -964,8 +964,8 @@ namespace Game.Tests
         }
 
         // the server map's second kingdom (Brightvale, 2), entered from its cell: a tile's move button opens Itemlocationshift
-        // with the Kingdom Teleport (item 333, one in the bag); the move, confirmed, reaches the server, which keeps the shield
-        // it starts (an action of type 49, eight hours), and CountDown opens on the shield's time left
+        // with the Kingdom Teleport (item 333, one in the bag: its use button); the move, confirmed, reaches the server, which
+        // keeps the shield it starts (an action of type 49, eight hours), and CountDown opens on the shield's time left
         [Fact]
         public void AMoveToAnotherKingdomOpensCountDownOnTheShieldsTimeLeft()
         {
@@ -990,7 +990,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(10);
                 GameObject window = GameObject.Find("Itemlocationshift_uiwindow");
                 Assert.Equal("Kingdom Teleport", Text("Itemlocationshift_uiwindow/title_desc"));
-                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "buy_submit_btn").gameObject));
+                Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().First(t => t.name == "use_submit_btn").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 15f));
