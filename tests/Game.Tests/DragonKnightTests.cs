@@ -345,6 +345,25 @@ namespace Game.Tests
             }
         }
 
+        // KnightDetail of a free knight (Sir Edric), opened after the posted one's (Lady Maren, the Alchemist), shows no post
+        [Fact]
+        public void AFreeKnightsDetailOpenedAfterAPostedOnesShowsNoPost()
+        {
+            try
+            {
+                m_game.Open("KnightDetail", new Hashtable { { "knight_id", 1 } });
+                Assert.Equal(new[] { "Alchemist" }, Label("KnightDetail_uiwindow", "positioned_desc"));
+                m_game.Close("KnightDetail");
+                m_game.Open("KnightDetail", new Hashtable { { "knight_id", 3 } });
+                Assert.Equal(new[] { "Sir Edric" }, Label("KnightDetail_uiwindow", "knight_name"));
+                Assert.Empty(Label("KnightDetail_uiwindow", "positioned_desc"));
+            }
+            finally
+            {
+                m_game.Close("KnightDetail");
+            }
+        }
+
         // A free post's assign button in KnightHall opens KnightAssign: the unassigned knight's row shows; a tap on its
         // check box and on the assign button sends knight_assign with the knight and the post (Foreman, 1); KnightHall
         // then shows the knight at the post
