@@ -1279,7 +1279,7 @@ namespace Game.Tests
                 GameObject mission = GameObject.Find("AllianceMission_uiwindow");
                 Assert.True(Child(mission, "have_mission_status").activeInHierarchy);
                 Assert.Equal("1,500", Label("AllianceMission_uiwindow", "cur_points"));
-                Assert.Equal("1,500 points", Label("AllianceMission_uiwindow", "point_desc"));
+                Assert.Equal("1,500 points", mission.GetComponentsInChildren<UILabel>().Single(l => l.name == "point_desc" && l.transform.parent.name == "point_root").text);
                 Assert.Equal(new[] { "(1,000)", "(5,000)" }, mission.GetComponentsInChildren<UILabel>().Where(l => l.name == "label_desc").Select(l => l.text).ToArray());
                 MsgManager.Broadcast(MsgHelper.Action("AllianceMission", "action_solo_history_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(10);

@@ -993,8 +993,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Alliance Event" }, Shown("Event_uiwindow", "window_title_desc"));
                 Assert.Equal(new[] { "Score points to win rewards." }, Shown("Event_uiwindow", "desc1"));
                 Assert.Equal(new[] { "Alliance Points" }, Shown("Event_uiwindow", "point_lb"));
-                Assert.Equal(new[] { "Brenna", "Aldric" }, Shown("Event_uiwindow", "name_desc"));
                 GameObject window = GameObject.Find("Event_uiwindow");
+                Assert.Equal(new[] { "Brenna", "Aldric" }, Child(window, "alliance_member_root").GetComponentsInChildren<UILabel>().Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
                 Assert.True(UICamera.Click(Child(window, "member_view_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "window_title_desc").SequenceEqual(new[] { "Alliance Members" }), 10f));
                 Assert.Equal(new[] { "Brenna", "Aldric" }, Shown("Event_uiwindow", "name_desc"));
@@ -1008,6 +1008,31 @@ namespace Game.Tests
                 m_game.Close("PlayerInfo");
                 m_game.Close("Event");
                 m_game.LeaveTheAlliance();
+            }
+        }
+
+        // The alliance event's detail, opened as MailDetail's event brief opens it, lists under How to Score the event's
+        // score rules (svr_event_list 0's calc_score), named by doc_event, with their points from game_event
+        [Fact]
+        public void TheAllianceEventsDetailListsItsScoreRulesWithTheirPoints()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
+            param.Add("event_type", (int)FEType.FE_Alliance);
+            param.Add("top", true);
+            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            try
+            {
+                m_game.Open("Event", param);
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Event_uiwindow", "title_desc").Contains("How to Score"), 10f));
+                UILabel[] rules = Child(GameObject.Find("Event_uiwindow"), "guide_info_root").GetComponentsInChildren<UILabel>();
+                Assert.Equal(new[] { "Train a soldier", "Gather 1,000 resources", "Help an alliance member", "Kill a monster" },
+                    rules.Where(l => l.name == "name_desc").Select(l => l.text).ToArray());
+                Assert.Equal(new[] { "+2 pts", "+1 pts", "+10 pts", "+50 pts" }, rules.Where(l => l.name == "point_desc").Select(l => l.text).ToArray());
+            }
+            finally
+            {
+                m_game.Close("Event");
             }
         }
 
