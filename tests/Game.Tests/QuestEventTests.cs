@@ -1036,6 +1036,32 @@ namespace Game.Tests
             }
         }
 
+        // Event's detail, goal and rank tabs (their buttons) on the alliance event each show only their own part: the
+        // detail's text, the goal rewards' title or the rank rewards' title
+        [Fact]
+        public void TheEventDetailsTabsEachShowOnlyTheirOwnContents()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
+            param.Add("event_type", (int)FEType.FE_Alliance);
+            param.Add("top", true);
+            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            string[] parts = { "desc1", "goals_rewards_info_desc", "rank_rewards_info_desc" };
+            try
+            {
+                GameObject window = m_game.Open("Event", param);
+                Assert.True(PlayerLoop.RunUntil(() => parts.SelectMany(p => Shown("Event_uiwindow", p)).SequenceEqual(new[] { "Score points to win rewards." }), 10f));
+                Assert.True(UICamera.Click(Child(window, "solo_goal_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => parts.SelectMany(p => Shown("Event_uiwindow", p)).SequenceEqual(new[] { "Goal Rewards" }), 10f));
+                Assert.True(UICamera.Click(Child(window, "solo_rank_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => parts.SelectMany(p => Shown("Event_uiwindow", p)).SequenceEqual(new[] { "Rank high when the event ends for more rewards." }), 10f));
+            }
+            finally
+            {
+                m_game.Close("Event");
+            }
+        }
+
         // ThemeEventContribution's layout: the members who scored show as rows ([N]member_item) with their ranks; a tap on
         // Bertram's row asks the server for him and shows him in PlayerInfo.
         [Fact]
