@@ -812,6 +812,46 @@ namespace Game.Tests
             }
         }
 
+        // A created alliance's leader renames it and changes its tag (the name and tag buttons' AllianceChangeName): his city
+        // tile on the world map reads the new name and tag (al_name_change and al_nick_change write them on his tiles)
+        [Fact]
+        public void ARenamedAlliancesNameAndTagShowOnTheLeadersCityTile()
+        {
+            m_game.Open("AllianceCreate", new Hashtable());
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("AllianceCreate", "action_can_create_btn"), CreateInput("Oak Shields", "OKS"));
+                Assert.True(PlayerLoop.RunUntil(() => AllianceModel.CanManageAlliance() && Program.IsOpen("Alliance_uiwindow"), 10f));
+                foreach (var (button, change, input, name) in new[] { ("action_name_change_btn", "action_change_name_btn", "change_name_label", "Oak Hammers"),
+                    ("action_nickname_change_btn", "action_change_nick_name_btn", "change_nick_name_label", "OKH") })
+                {
+                    MsgManager.Broadcast(MsgHelper.Action("Alliance", button), new Hashtable());
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                    PlayerLoop.RunFrames(5);
+                    MsgManager.Broadcast(MsgHelper.Action("AllianceChangeName", change), new Hashtable { { input, name } });
+                    Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("AllianceChangeName_uiwindow"), 10f));
+                }
+                m_game.Close("Alliance");
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetTile(new Coord(125, 251)).m_is_valid, 20f));
+                PlayerLoop.RunFrames(30);
+                Assert.True(UICamera.Click(GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "125,251").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.Equal(new[] { "Alliance: (OKH)Oak Hammers" }, Program.Labels("WorldmapTile_uiwindow").Where(l => l.name == "alliance_name_desc" && l.gameObject.activeInHierarchy).Select(l => l.text));
+            }
+            finally
+            {
+                m_game.Close("WorldmapTile");
+                MdUtil.SwitchToMainScene();
+                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+                PlayerLoop.RunFrames(60);
+                m_game.Close("AllianceChangeName");
+                m_game.Close("AllianceCreate");
+                m_game.LeaveTheAlliance();
+            }
+        }
+
         // The main page's store opens AllianceStore with the items sold for loyalty; an item's buy button opens
         // AllianceStoreBuy on its member page (name, loyalty price), whose buy sends the item and the count.
         [Fact]
