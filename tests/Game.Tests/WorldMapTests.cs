@@ -50,6 +50,15 @@ namespace Game.Tests
             BackToTheCity();
         }
 
+        // AllianceRecommend's join (al_join): the player joins Iron Wolves (3001), as the game's join does
+        void JoinIronWolves()
+        {
+            m_game.Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+            m_game.Close("Alliance");
+        }
+
         // a tap on a cell: its MapBlockControl sends the map's block click
         static void Tap(string cell_name)
         {
@@ -183,10 +192,7 @@ namespace Game.Tests
                 Assert.Equal("K:1 X:127 Y:253", Text("WorldmapTile_uiwindow/camp_page/detail_info/city_location_desc"));
 
                 BackToTheCity();
-                m_game.Open("AllianceRecommend", new Hashtable());
-                MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
-                m_game.Close("Alliance");
+                JoinIronWolves();
                 OpenWorldMap();
                 Tap("127,253");
                 Transform status = GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root").transform;
@@ -239,6 +245,32 @@ namespace Game.Tests
                 m_game.Close("PromptInfo");
                 m_game.Close("March");
                 m_game.PutBack("svr_action_list", actions);
+            }
+        }
+
+        // Brenna's city (128,254, where players and al_members place it), the player in her Iron Wolves: its tile shows the
+        // member's city page, whose reinforce button opens MarchSelect on the reinforcements her city takes (its tile's 20,000)
+        [Fact]
+        public void AMembersCityShowsTheMembersPageWhoseReinforceOpensTheMarch()
+        {
+            try
+            {
+                JoinIronWolves();
+                OpenWorldMap();
+                Tap("128,254");
+                Assert.Equal("Brenna", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
+                Transform member = GameObject.Find("WorldmapTile_uiwindow").GetComponentsInChildren<Transform>(true).Single(t => t.name == "member_city_status");
+                Assert.True(member.gameObject.activeSelf);
+                Assert.All(member.parent.GetComponentsInChildren<Transform>(true).Where(t => t.parent == member.parent && t != member), t => Assert.False(t.gameObject.activeSelf));
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_reinforce_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "Reinforcements:0/20,000" }, GameFixture.Shown("MarchSelect", "reinforce_troops_desc"));
+            }
+            finally
+            {
+                BackToTheCity();
+                m_game.LeaveTheAlliance();
             }
         }
 
@@ -596,6 +628,33 @@ namespace Game.Tests
             {
                 m_game.Close("MapNest");
                 BackToTheCity();
+            }
+        }
+
+        // the nest beside it (121,253) is held by Corliss of Iron Wolves: the player in Iron Wolves, its tile shows the ally's
+        // page, with its gatherers and its occupy button
+        [Fact]
+        public void ANestHeldByAnAllyShowsTheAllysPage()
+        {
+            try
+            {
+                JoinIronWolves();
+                OpenWorldMap();
+                GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,253").gameObject;
+                MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal("Corliss", Text("MapNest_uiwindow/nest_page/detail_info/alliance_status/name_desc"));
+                Transform status = GameObject.Find("MapNest_uiwindow/nest_page/status_root").transform;
+                Assert.Equal(new[] { "ally_status" }, status.GetComponentsInChildren<Transform>(true).Where(t => t.parent == status && t.gameObject.activeSelf).Select(t => t.name));
+                Assert.Equal("Gatherers: 3/5", Text("MapNest_uiwindow/nest_page/status_root/ally_status/gathering_player_num_desc"));
+                Assert.True(status.Find("ally_status/occupy_root/occupy_btn").gameObject.activeSelf);
+            }
+            finally
+            {
+                m_game.Close("MapNest");
+                BackToTheCity();
+                m_game.LeaveTheAlliance();
             }
         }
 
