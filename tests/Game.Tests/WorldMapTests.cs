@@ -274,6 +274,25 @@ namespace Game.Tests
             }
         }
 
+        // In Iron Wolves, the king Godfrey's city (130,320) names its relation to his Crown Guard, which Iron Wolves'
+        // diplomacy list leaves out: none, neutral (0, as AllianceDetails reads it)
+        [Fact]
+        public void AnotherAlliancesCityNamesItsRelation()
+        {
+            try
+            {
+                JoinIronWolves();
+                JumpTo(130, 320);
+                Assert.Equal("Relation: Neutral", Text("WorldmapTile_uiwindow/player_city_page/detail_info/alliance_diplomacy_desc"));
+            }
+            finally
+            {
+                JumpTo(125, 251);
+                BackToTheCity();
+                m_game.LeaveTheAlliance();
+            }
+        }
+
         // Another lord's city: its tile's attack button opens MarchSelect (the served city's War Hall lets troops
         // march; the dragon's icon shows in the march queue beside its select status group); the march of the chosen
         // troops goes to the server with the march time the distance and the slowest troop give, and the server's answer

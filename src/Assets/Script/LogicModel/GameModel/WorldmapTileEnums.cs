@@ -50,13 +50,14 @@ public static class ManorStatus
     public const int STATUS_FIRE = 2;
 }
 
-// Relations of a tile's alliance to the player's (m_alliance_relation: 1 friendly, 2 hostile, 3 neutral)
+// Relations of a tile's alliance to the player's (m_alliance_relation, svr_diplomacy_list's type as AllianceModel and
+// AllianceDiplomacy read it: 0 none (neutral, not listed), 1 hostile, 2 territory union, 3 friendly)
 public enum ZhunDaoAllianceRelationType
 {
-    QINYI_HEZHU = 1,
-    ENEMY_ALLIANCE = 2,
-    NONE_RELTION = 3,
-    S_TERRITORY_UNION = 4,
+    NONE_RELTION = 0,
+    ENEMY_ALLIANCE = 1,
+    S_TERRITORY_UNION = 2,
+    QINYI_HEZHU = 3,
 }
 
 // Icons of ICON_TYPE.ICON_SMALL_TEXTURE of the tile pages
