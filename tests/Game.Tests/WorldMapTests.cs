@@ -274,19 +274,23 @@ namespace Game.Tests
             }
         }
 
-        // In Iron Wolves, the king Godfrey's city (130,320) names its relation to his Crown Guard, which Iron Wolves'
-        // diplomacy list leaves out: none, neutral (0, as AllianceDetails reads it)
+        // In Iron Wolves, the king Godfrey's city (130,320, where ManorMain's king location leads) names its relation to
+        // his Crown Guard, which Iron Wolves' diplomacy list leaves out: none, neutral (0, as AllianceDetails reads it)
         [Fact]
         public void AnotherAlliancesCityNamesItsRelation()
         {
             try
             {
                 JoinIronWolves();
-                JumpTo(130, 320);
+                m_game.Open("ManorMain", null);
+                MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_kingdom_location_desc"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") != null
+                    && Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") == "Godfrey", 20f));
                 Assert.Equal("Relation: Neutral", Text("WorldmapTile_uiwindow/player_city_page/detail_info/alliance_diplomacy_desc"));
             }
             finally
             {
+                m_game.Close("ManorMain");
                 JumpTo(125, 251);
                 BackToTheCity();
                 m_game.LeaveTheAlliance();
