@@ -78,7 +78,7 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 Assert.False(Program.IsOpen("AllianceJoin_uiwindow"));
 
-                JoinTheFirstRecommendedAlliance();
+                m_game.JoinTheFirstRecommendedAlliance();
                 m_game.LeaveTheAlliance();
                 window = m_game.Open("AllianceJoin", new Hashtable());
                 Assert.True(Child(window, "normal_join_alliance_status").activeSelf);
@@ -401,14 +401,6 @@ namespace Game.Tests
         }
 
         // As JoiningTheFirstRecommendedAllianceThenLeavingIt does: join from AllianceRecommend (the Alliance window opens)
-        void JoinTheFirstRecommendedAlliance()
-        {
-            m_game.Open("AllianceRecommend", new Hashtable());
-            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
-            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
-            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
-        }
-
         // Each member AllianceMember lists (al_members) opens PlayerInfo on that member (his row, as the list shows it)
         [Fact]
         public void EachListedMemberOpensPlayerInfo()
@@ -487,7 +479,7 @@ namespace Game.Tests
         [Fact]
         public void AlliancesCommentPageShowsTheWallsMessages()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first
@@ -511,7 +503,7 @@ namespace Game.Tests
         public void AMembersAllianceChatLineIsSentAndShown()
         {
             System.Text.Json.Nodes.JsonNode chat = m_game.Server.GetTable("svr_chat");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             GameObject window = m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
             try
             {
@@ -539,7 +531,7 @@ namespace Game.Tests
         [Fact]
         public void AlliancesGiftPageListsTheServedGifts()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first
@@ -568,7 +560,7 @@ namespace Game.Tests
         public void AGiftRowsOpenAndClearButtonsSendTheirGift()
         {
             System.Text.Json.Nodes.JsonNode alliance = m_game.Server.GetTable("svr_alliance");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);
@@ -596,7 +588,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMemberShowsTheServedMembersByPositionThenPower()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 Hashtable param = new Hashtable();
@@ -629,7 +621,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceNoticeBoardShowsTheNoticeAndASavedOneShowsOnTheMainPage()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_edit_notice_btn"), new Hashtable());
@@ -691,7 +683,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceDescriptionShowsTheDescriptionAndSavesANewOne()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_description_btn"), new Hashtable());
@@ -717,7 +709,7 @@ namespace Game.Tests
         public void PostNoticeSendsTheTypedTextToTheWall()
         {
             System.Text.Json.Nodes.JsonNode wall = m_game.Server.GetTable("svr_wall_msg");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first; the send button is on the comment page
@@ -752,7 +744,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode with_own = wall.DeepClone();
             with_own.AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("[7003, 1796899500, 3001, 1, 1001, \"Aldric\", \"Mine to take back.\", 1, 0]"));
             m_game.Server.PutTable("svr_wall_msg", with_own);
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first
@@ -788,7 +780,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceChangeNameChecksTheNameThenRenamesTheAlliance()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_name_change_btn"), new Hashtable());
@@ -842,10 +834,7 @@ namespace Game.Tests
             }
             finally
             {
-                m_game.Close("WorldmapTile");
-                MdUtil.SwitchToMainScene();
-                PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                PlayerLoop.RunFrames(60);
+                m_game.BackToTheCity();
                 m_game.Close("AllianceChangeName");
                 m_game.Close("AllianceCreate");
                 m_game.LeaveTheAlliance();
@@ -858,7 +847,7 @@ namespace Game.Tests
         public void AllianceStoreListsTheLoyaltyItemsAndAllianceStoreBuySendsThePurchase()
         {
             System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
@@ -902,7 +891,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceStoresCatalogListsTheCombatItemsItMayStock()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
@@ -942,7 +931,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode cleared = saved.DeepClone();
             cleared["store_item"][0][2] = 0;    // as al_item_mark_clear leaves it
             m_game.Server.PutTable("svr_al_store", cleared);
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 Assert.Equal("7101", Assert.Single(m_game.Requests("al_item_mark", () => Assert.True(UICamera.Click(button("member_star_tab_btn")))))["key0"]);
@@ -1114,7 +1103,7 @@ namespace Game.Tests
         [Fact]
         public void TheLeaderMovesAnOfficerThroughAllianceMemberDialogAndAllianceManagePosition()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
             System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
             player["alpos"] = 6;
@@ -1180,7 +1169,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceReportsListsTheServedAllianceReports()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_report_list_item"), new Hashtable());
@@ -1215,7 +1204,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceChangeFlagListsTheFlagsAndChangesTheAlliancesFlag()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_change_icon_btn"), new Hashtable());
@@ -1249,7 +1238,7 @@ namespace Game.Tests
         public void GiftSelectMemberShowsTheMembersAndGiftWishesPostSendsTheGift()
         {
             System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 // the Alliance Banner (a gift, 10064) in the shop's own misc items: its use button
@@ -1303,7 +1292,7 @@ namespace Game.Tests
         public void AllianceMissionAndAllianceAssistanceOpenFromTheMainPageAndAskTheServer()
         {
             System.Text.Json.Nodes.JsonNode assists = m_game.Server.GetTable("svr_al_assist_list");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             int asked;
             lock (m_game.Server.Requests)
             {
@@ -1377,7 +1366,7 @@ namespace Game.Tests
         public void ASentResourceHelpRequestShowsInAllianceAssistance()
         {
             System.Text.Json.Nodes.JsonNode assists = m_game.Server.GetTable("svr_al_assist_list");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_assistance_list_item"), new Hashtable());
@@ -1482,7 +1471,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMemberRowsOpenTheMembersDialogAndItsViewButtonShowsThePlayer()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
@@ -1517,7 +1506,7 @@ namespace Game.Tests
         [Fact]
         public void ReinforceFromAllianceMemberDialogOpensMarchSelectForTheMember()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             List<string> thrown = new List<string>();
             Application.LogCallback on_log = (text, stack, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
             try
@@ -1574,7 +1563,7 @@ namespace Game.Tests
         public void GiftSelectMemberChoosesAMemberByTapsAndGoesOnToTheWishes()
         {
             System.Text.Json.Nodes.JsonNode bag = m_game.Server.GetTable("svr_bag");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 Hashtable param = new Hashtable();
@@ -1616,7 +1605,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMainPageItemsTappedOpenTheirWindowsAndPages()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.RunFrames(5);
@@ -1656,7 +1645,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceReportsRowTappedOpensTheReport()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 GameObject window = m_game.Open("AllianceReports", new Hashtable());
@@ -1678,7 +1667,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMissionHistoryRowTappedOpensTheMember()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 GameObject window = m_game.Open("AllianceMission", new Hashtable());
@@ -1705,7 +1694,7 @@ namespace Game.Tests
         [Fact]
         public void AMembersReinforceButtonOpensMarchSelectWithinMarchRange()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_member_btn"), new Hashtable());
@@ -1735,7 +1724,7 @@ namespace Game.Tests
         [Fact]
         public void AllianceMissionShowsTheGoalsAndTheMembersPointsAndAMembersRowOpensThePlayer()
         {
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 PlayerLoop.Run(2f);   // the join's answers refresh the main page first
@@ -1837,7 +1826,7 @@ namespace Game.Tests
                 m_game.Open("TrainTroops", new Hashtable { { "troop_id", 2 }, { "cur_status", 0 } });
                 string id = m_game.Requests("troop_train", () => MsgManager.Broadcast(MsgHelper.Action("TrainTroops", "action_train_btn"), new Hashtable { { "num_lb", "50" } })).Single()["reqno"];
                 m_game.Close("TrainTroops");
-                JoinTheFirstRecommendedAlliance();
+                m_game.JoinTheFirstRecommendedAlliance();
                 m_game.Close("Alliance");
                 GameObject train = m_game.Open("Train", new Hashtable { { "building_pos", 26 }, { "function_idx", 0 } });
                 GameObject help = Child(train, "item_help_btn");
@@ -1859,7 +1848,7 @@ namespace Game.Tests
         public void APinnedWallMessageShowsItsUnpinButton()
         {
             System.Text.Json.Nodes.JsonNode wall = m_game.Server.GetTable("svr_wall_msg");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
@@ -1888,7 +1877,7 @@ namespace Game.Tests
         public void ClearingAnItemsMarksInTheStoresCatalogIsKept()
         {
             System.Text.Json.Nodes.JsonNode saved = m_game.Server.GetTable("svr_al_store");
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");
@@ -1918,7 +1907,7 @@ namespace Game.Tests
         {
             string[] tables = { "svr_diplomacy_list", "svr_alliance_friend", "svr_alliance_hostile" };
             System.Text.Json.Nodes.JsonNode[] saved = tables.Select(t => m_game.Server.GetTable(t)).ToArray();
-            JoinTheFirstRecommendedAlliance();
+            m_game.JoinTheFirstRecommendedAlliance();
             try
             {
                 System.Text.Json.Nodes.JsonNode player = m_game.Server.GetTable("svr_player");

@@ -113,6 +113,27 @@ namespace Game.Tests
             return go == null ? new string[0] : go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
+        // AllianceRecommend's join (al_join): the player joins the first recommended alliance, Iron Wolves (3001), and the
+        // Alliance window opens on it
+        public void JoinTheFirstRecommendedAlliance()
+        {
+            Open("AllianceRecommend", new Hashtable());
+            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
+        }
+
+        // From the world map back to the city: the map's windows closed, the main scene again, Main open
+        public void BackToTheCity()
+        {
+            Close("MarchSelect");
+            Close("WorldmapTile");
+            Close("Error");
+            MdUtil.SwitchToMainScene();
+            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
+            PlayerLoop.RunFrames(60);
+        }
+
         // Leaves the alliance, if the player is in one, through AllianceLeave's confirm and closes the alliance's windows
         public void LeaveTheAlliance()
         {

@@ -26,6 +26,17 @@ namespace Game.Tests
             return GameObject.Find(window).GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
         }
 
+        // Event's parameters for an event's detail page (the event type's) on one of its tabs
+        static Hashtable EventDetail(FEType type, EVENT_TAB_STATUS tab)
+        {
+            Hashtable param = new Hashtable();
+            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
+            param.Add("event_type", (int)type);
+            param.Add("top", true);
+            param.Add("tab_state", tab);
+            return param;
+        }
+
         static GameObject Child(GameObject root, string name)
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
@@ -942,11 +953,7 @@ namespace Game.Tests
         [Fact]
         public void EventHistoryPlayerOpensEventRewardOnThatRanksReward()
         {
-            Hashtable param = new Hashtable();
-            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
-            param.Add("event_type", (int)FEType.FE_Solo);
-            param.Add("top", true);
-            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_HISTORY_TAB);
+            Hashtable param = EventDetail(FEType.FE_Solo, EVENT_TAB_STATUS.EVENT_HISTORY_TAB);
             try
             {
                 var asked = m_game.Requests("event_history_info_get", () => m_game.Open("Event", param));
@@ -976,11 +983,7 @@ namespace Game.Tests
         [Fact]
         public void TheAllianceEventsDetailShowsItsTitleTextsGoalsAndMembers()
         {
-            Hashtable param = new Hashtable();
-            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
-            param.Add("event_type", (int)FEType.FE_Alliance);
-            param.Add("top", true);
-            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            Hashtable param = EventDetail(FEType.FE_Alliance, EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
             m_game.Open("AllianceRecommend", new Hashtable());
             MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
             try
@@ -1016,11 +1019,7 @@ namespace Game.Tests
         [Fact]
         public void TheAllianceEventsDetailListsItsScoreRulesWithTheirPoints()
         {
-            Hashtable param = new Hashtable();
-            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
-            param.Add("event_type", (int)FEType.FE_Alliance);
-            param.Add("top", true);
-            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            Hashtable param = EventDetail(FEType.FE_Alliance, EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
             try
             {
                 m_game.Open("Event", param);
@@ -1041,11 +1040,7 @@ namespace Game.Tests
         [Fact]
         public void TheEventDetailsTabsEachShowOnlyTheirOwnContents()
         {
-            Hashtable param = new Hashtable();
-            param.Add("page_state", EVENT_PAGE.EVENT_DETAIL_PAGE);
-            param.Add("event_type", (int)FEType.FE_Alliance);
-            param.Add("top", true);
-            param.Add("tab_state", EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
+            Hashtable param = EventDetail(FEType.FE_Alliance, EVENT_TAB_STATUS.EVENT_DETAIL_TAB);
             string[] parts = { "desc1", "goals_rewards_info_desc", "rank_rewards_info_desc" };
             try
             {

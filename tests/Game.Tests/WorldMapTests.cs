@@ -30,33 +30,14 @@ namespace Game.Tests
             PlayerLoop.RunFrames(30);
         }
 
-        void BackToTheCity()
-        {
-            m_game.Close("MarchSelect");
-            m_game.Close("WorldmapTile");
-            m_game.Close("Error");
-            MdUtil.SwitchToMainScene();
-            PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "FreeMap" && Program.IsOpen("Main_uiwindow") && !Program.IsOpen("Cloud_uiwindow"), 20f);
-            PlayerLoop.RunFrames(60);
-        }
-
         // after a test put back the server's tables: a trip to the map brings them (its map_get answer carries them all)
         void BringTheServersTables()
         {
-            BackToTheCity();
+            m_game.BackToTheCity();
             MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
             PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f);
             PlayerLoop.RunFrames(30);
-            BackToTheCity();
-        }
-
-        // AllianceRecommend's join (al_join): the player joins Iron Wolves (3001), as the game's join does
-        void JoinIronWolves()
-        {
-            m_game.Open("AllianceRecommend", new Hashtable());
-            MsgManager.Broadcast(MsgHelper.Action("AllianceRecommend", "action_join_alliance_btn"), new Hashtable());
-            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 3001, 10f));
-            m_game.Close("Alliance");
+            m_game.BackToTheCity();
         }
 
         // a tap on a cell: its MapBlockControl sends the map's block click
@@ -92,7 +73,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("CoordJump");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -123,7 +104,7 @@ namespace Game.Tests
                 m_game.Close("CoordJump");
                 MdUtil.SwitchToWorldMap(1, 125, 251, true, false);
                 PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetMapSvrId() == 1 && !Program.IsOpen("Cloud_uiwindow"), 20f);
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -147,7 +128,7 @@ namespace Game.Tests
             }
             finally
             {
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -191,8 +172,9 @@ namespace Game.Tests
                 Assert.Equal("Brenna", name.GetComponent<UILabel>().text);
                 Assert.Equal("K:1 X:127 Y:253", Text("WorldmapTile_uiwindow/camp_page/detail_info/city_location_desc"));
 
-                BackToTheCity();
-                JoinIronWolves();
+                m_game.BackToTheCity();
+                m_game.JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
                 OpenWorldMap();
                 Tap("127,253");
                 Transform status = GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root").transform;
@@ -206,7 +188,7 @@ namespace Game.Tests
                 };
                 Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("125,251", "player_city_page"));
                 Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("124,252", "camp_page"));
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
                 OpenWorldMap();
                 Assert.Equal("Alliance: None", alliance("125,251", "player_city_page"));
@@ -217,7 +199,7 @@ namespace Game.Tests
                 m_game.Close("PromptInfo");
                 m_game.Close("March");
                 m_game.PutBack("svr_action_list", actions);
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
                 m_game.Server.PutTable("al_members", members);
             }
@@ -255,7 +237,8 @@ namespace Game.Tests
         {
             try
             {
-                JoinIronWolves();
+                m_game.JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
                 OpenWorldMap();
                 Tap("128,254");
                 Assert.Equal("Brenna", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
@@ -269,7 +252,7 @@ namespace Game.Tests
             }
             finally
             {
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
             }
         }
@@ -281,7 +264,8 @@ namespace Game.Tests
         {
             try
             {
-                JoinIronWolves();
+                m_game.JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
                 m_game.Open("ManorMain", null);
                 MsgManager.Broadcast(MsgHelper.Action("ManorMain", "action_kingdom_location_desc"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc") != null
@@ -292,7 +276,7 @@ namespace Game.Tests
             {
                 m_game.Close("ManorMain");
                 JumpTo(125, 251);
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
             }
         }
@@ -412,7 +396,7 @@ namespace Game.Tests
 
                 // the served War Hall again: a rally needs an alliance
                 m_game.Server.PutTable("svr_city_list", city);
-                BackToTheCity();
+                m_game.BackToTheCity();
                 OpenWorldMap();
                 Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) > 0, 10f));
                 AsksFor("rally_war_btn", "Join an alliance first.");
@@ -464,7 +448,7 @@ namespace Game.Tests
             {
                 m_game.Close("MarchScout");
                 m_game.PutBack("svr_action_list", actions);
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -485,7 +469,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MarchEffect");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -527,7 +511,7 @@ namespace Game.Tests
             {
                 m_game.Close("MonsterHelp");
                 m_game.Close("MapMonster");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -552,7 +536,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MapMonster");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -585,7 +569,7 @@ namespace Game.Tests
             {
                 m_game.Close("HeroAddEnergy");
                 m_game.Close("MapMonster");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -623,7 +607,7 @@ namespace Game.Tests
                 m_game.Close("OpenItem");
                 m_game.Close("DragonChallengerReward");
                 m_game.Close("MapMonster");
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.PutBack("svr_bag", bag);
             }
         }
@@ -650,7 +634,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MapNest");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -661,7 +645,8 @@ namespace Game.Tests
         {
             try
             {
-                JoinIronWolves();
+                m_game.JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
                 OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,253").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
@@ -676,7 +661,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("MapNest");
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
             }
         }
@@ -704,7 +689,7 @@ namespace Game.Tests
             {
                 m_game.Close("NestHelp");
                 m_game.Close("MapNest");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -749,7 +734,7 @@ namespace Game.Tests
                 Dictionary<string, string> rally = m_game.Requests("rally_attack", () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())).Single();
                 Assert.Equal("3600", rally["key4"]);
                 Assert.True(PlayerLoop.RunUntil(() => RallyWarModel.GetRallyWarAttack().Count == 1, 10f));
-                BackToTheCity();
+                m_game.BackToTheCity();
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_rally_war_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RallyWar_uiwindow"), 10f));
                 PlayerLoop.RunFrames(10);
@@ -837,7 +822,7 @@ namespace Game.Tests
             {
                 m_game.Close("TransportSelect");
                 m_game.PutBack("svr_action_list", actions);
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -868,7 +853,7 @@ namespace Game.Tests
                 m_game.Close("ManorMain");
                 m_game.Close("MapManorGuide");
                 JumpTo(125, 251);   // the map back on the city's place for the other tests
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -984,7 +969,7 @@ namespace Game.Tests
                 m_game.Close("March");
                 m_game.Close("MarchSelect");
                 m_game.PutBack("svr_action_list", actions);
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -1024,7 +1009,7 @@ namespace Game.Tests
                 }
                 // the map back on the city's place, where the world button shows it to the other tests
                 JumpTo(125, 251);
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -1066,7 +1051,7 @@ namespace Game.Tests
             }
             finally
             {
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
@@ -1114,7 +1099,7 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
                 PlayerLoop.RunUntil(() => MapModel.GetMapSvrId() == UserData.GetServerId() && SceneManager.GetCurScene() == "WorldMap", 20f);
                 PlayerLoop.RunFrames(30);
-                BackToTheCity();
+                m_game.BackToTheCity();
                 m_game.PutBack("svr_bag", bag);
             }
         }
@@ -1481,7 +1466,7 @@ namespace Game.Tests
                 Application.logMessageReceived -= log;
                 m_game.Close("PromptInfo");
                 m_game.Close("MarchEffect");
-                BackToTheCity();
+                m_game.BackToTheCity();
             }
         }
 
