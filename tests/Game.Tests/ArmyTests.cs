@@ -278,6 +278,33 @@ namespace Game.Tests
             }
         }
 
+        // CitywallTrain, opened from the wall's row, lists the logs' resources (wood, stone: copies of its layout's row); a
+        // tap on the stone's row opens Resource on stone.
+        [Fact]
+        public void CitywallTrainResourceRowOpensResourceOnATap()
+        {
+            GameObject window = m_game.Open("Citywall", Param("building_pos", 36, "function_idx", 0));
+            try
+            {
+                Assert.True(UICamera.Click(Node(window, "[0]heal_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CitywallTrain_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject wall_train = GameObject.Find("CitywallTrain_uiwindow");
+                Assert.Equal("Need: 10K", Shown(wall_train, "[0]requirement_item/need_desc"));
+                Assert.Equal("15K", Shown(wall_train, "[1]requirement_item/requirement_item_status/meet_status/Label"));
+                Assert.Equal("Need: 6K", Shown(wall_train, "[1]requirement_item/need_desc"));
+
+                Assert.True(UICamera.Click(Node(wall_train, "[1]requirement_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(GameObject.Find("Resource_uiwindow"), "[102][10]item/title_lb") == "Stone Pack", 10f));
+            }
+            finally
+            {
+                m_game.Close("Resource");
+                m_game.Close("CitywallTrain");
+                m_game.Close("Citywall");
+            }
+        }
+
         // The other peoples' tabs: the barracks' savage tab lists the Barbarian (ethnicity 1), its elves tab the Elf Warrior
         // (3), the wall's savage tab the Spiked Stakes (1); a tap on a row opens its training, whose train button sends it.
         [Fact]
