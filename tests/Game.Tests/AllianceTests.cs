@@ -951,6 +951,34 @@ namespace Game.Tests
             }
         }
 
+        // AllianceStore's history tab opens on the members' loyalty (Brenna, Corliss ...), whose rows lie under its funds
+        // status: its purchase tab and the store tab show none of them.
+        [Fact]
+        public void AllianceStoresLoyaltyRowsShowOnTheHistorysFundsTabOnly()
+        {
+            m_game.JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                GameObject store = GameObject.Find("AllianceStore_uiwindow");
+                Assert.True(UICamera.Click(Child(store, "history_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("AllianceStore", "name_desc").Contains("Corliss"), 10f));
+                Assert.Contains("Brenna", Shown("AllianceStore", "name_desc"));
+                Assert.True(UICamera.Click(Child(store, "purchase_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.DoesNotContain("Brenna", Shown("AllianceStore", "name_desc"));
+                Assert.True(UICamera.Click(Child(store, "store_tab_btn")));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Alliance Banner" }, Shown("AllianceStore", "name_desc"));
+            }
+            finally
+            {
+                m_game.Close("AllianceStore");
+                m_game.LeaveTheAlliance();
+            }
+        }
+
         string ErrorShownAfterConfirmingTheRelation()
         {
             MsgManager.Broadcast(MsgHelper.Action("AllianceDiplomacy", "action_confirm_btn"), new Hashtable());
