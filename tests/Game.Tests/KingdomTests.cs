@@ -564,6 +564,34 @@ namespace Game.Tests
             }
         }
 
+        // A member of Crown Guard (joined from its details) opens the alliance ranking: its detail names his alliance's
+        // own rank (svr_alliance_rank's self_rank, the row of the request's alliance)
+        [Fact]
+        public void AllianceRankingNamesTheAlliancesOwnRank()
+        {
+            System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
+            try
+            {
+                m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
+                Assert.True(UICamera.Click(ShownPart("AllianceDetails_uiwindow", "can_request_to_jion_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
+                m_game.Close("Alliance");
+                m_game.Open("Rank", new Hashtable());
+                Assert.True(UICamera.Click(Part("Rank_uiwindow", "rank_page/alliance_group_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Rank_uiwindow", "[101]rank_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Rank_uiwindow", "[101]rank_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "details_rank_lable").SequenceEqual(new[] { "Your rank: 1" }), 10f));
+                Assert.Equal(new[] { "Your points: 9,800,000" }, Shown("Rank_uiwindow", "details_points_lable"));
+            }
+            finally
+            {
+                m_game.Close("Rank");
+                m_game.Close("AllianceDetails");
+                m_game.LeaveTheAlliance();
+                m_game.Server.PutTable("al_members", members);
+            }
+        }
+
         // A ranking's detail searched (Rank's search button: action_get_detail) shows the players the server answers with.
         [Fact]
         public void RankDetailSearchedShowsThePlayersFound()

@@ -771,6 +771,28 @@ namespace Game.Tests
             }
         }
 
+        // MainMetro's quests badge counts the quests that can start (MainMetroCtl recounts on svr_login, which quest_start's
+        // answer brings): a daily quest started leaves the alliance's and the VIP's two, while MainMetro stays open
+        [Fact]
+        public void MainMetroQuestsBadgeCountsADailyQuestStarted()
+        {
+            JsonNode quests = m_game.Server.GetTable("svr_time_quest");
+            GameObject window = m_game.Open("Quest");
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Quest", "action_daily_tab_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Hashtable tap = new Hashtable { { "button", Child(window, Util.AddParam(0) + "time_quest_normal_item").transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn") } };
+                Assert.Single(m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("MainMetro_uiwindow", "complete_quest_count_desc").Contains("2"), 10f));
+            }
+            finally
+            {
+                m_game.Close("Quest");
+                m_game.PutBack("svr_time_quest", quests, "all_event_get");
+            }
+        }
+
         // a quest to claim is offered only once its prequel is claimed (102 waits for 101), in recommend order
         [Fact]
         public void QuestsToClaimWaitForTheirPrequelAndFollowTheRecommendOrder()
