@@ -782,8 +782,13 @@ namespace Game.Tests
             {
                 MsgManager.Broadcast(MsgHelper.Action("Quest", "action_daily_tab_btn"), new Hashtable());
                 PlayerLoop.RunFrames(5);
-                Hashtable tap = new Hashtable { { "button", Child(window, Util.AddParam(0) + "time_quest_normal_item").transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn") } };
-                Assert.Single(m_game.Requests("quest_start", () => MsgManager.Broadcast(MsgHelper.Action("Quest", "action_quest_list_start_btn"), tap)));
+                // the finished quest is collected first: none starts while one is finished or running
+                GameObject finished = Child(window, Util.AddParam(2) + "time_quest_ongoing_item");
+                Assert.Single(m_game.Requests("quest_reward_collect", () => Assert.True(UICamera.Click(finished.GetComponentsInChildren<Transform>().First(t => t.name == "quest_finish_collect_btn").gameObject))));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Quest_uiwindow", "time_quest_name").Length == 0, 10f));
+                Assert.Contains("4", Shown("MainMetro_uiwindow", "complete_quest_count_desc"));
+                Transform start_btn = Child(window, Util.AddParam(0) + "time_quest_normal_item").transform.Find("statrt_btn_status_root/start_status/quest_list_start_btn");
+                Assert.Single(m_game.Requests("quest_start", () => Assert.True(UICamera.Click(start_btn.gameObject))));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("MainMetro_uiwindow", "complete_quest_count_desc").Contains("2"), 10f));
             }
             finally
