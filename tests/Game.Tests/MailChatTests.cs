@@ -785,5 +785,79 @@ namespace Game.Tests
                 m_game.PutBack("svr_stat", Served("svr_stat"));
             }
         }
+
+        // As a member of Crown Guard (joined from its details), the served report shared from Report (its share button's action),
+        // with Report and Mail closed again
+        void ShareTheReportInCrownGuard()
+        {
+            GameObject details = m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
+            Assert.True(UICamera.Click(details.GetComponentsInChildren<Transform>(true).First(t => t.name == "can_request_to_jion_btn").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
+            m_game.Close("Alliance");
+            m_game.Open("Mail");
+            MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
+            PlayerLoop.RunFrames(10);
+            Assert.True(UICamera.Click(Item("Mail_uiwindow", "[7001][0]report_list_item").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+            MsgManager.Broadcast(MsgHelper.Action("Report", "action_share_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_chat")["group_list"].AsArray().Count == 1, 10f));
+            m_game.Close("Report");
+            m_game.Close("Mail");
+        }
+
+        void PutBackTheShare()
+        {
+            m_game.Close("Report");
+            m_game.Close("Chat");
+            m_game.Close("Mail");
+            m_game.LeaveTheAlliance();
+            foreach (string table in new[] { "al_members", "svr_chat", "svr_report_total_list", "svr_report_info" })
+            {
+                m_game.Server.PutTable(table, Served(table));
+            }
+            m_game.PutBack("svr_stat", Served("svr_stat"));
+            m_game.Reload();
+        }
+
+        // A report shared in an alliance goes on the alliance's channel (type 1: the group list) and Chat's alliance tab
+        // (as Main's alliance chat button opens it) lists it as a report row: sender, report, alliance
+        [Fact]
+        public void AReportSharedInAnAllianceIsListedOnChatsAllianceTab()
+        {
+            try
+            {
+                ShareTheReportInCrownGuard();
+                JsonArray line = m_game.Server.GetTable("svr_chat")["group_list"][0].AsArray();
+                Assert.Equal(new[] { "1001", "1", "7001", "7001" }, new[] { 1, 12, 13, 6 }.Select(i => line[i].ToString()));
+                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith("[1001][Aldric][7001][7001]")), 10f));
+            }
+            finally
+            {
+                PutBackTheShare();
+            }
+        }
+
+        // The shared report's row, tapped, asks for that report (op_report_get) and opens Report on it
+        [Fact]
+        public void ASharedReportsRowTappedOpensReport()
+        {
+            try
+            {
+                ShareTheReportInCrownGuard();
+                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(), 10f));
+                var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
+                Assert.Equal("7001", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Report ID: 7,001", Label("Report_uiwindow", "detail_report_id_lb"));
+                Assert.Equal("Bertram", Label("Report_uiwindow", "defender_name"));
+            }
+            finally
+            {
+                PutBackTheShare();
+            }
+        }
     }
 }

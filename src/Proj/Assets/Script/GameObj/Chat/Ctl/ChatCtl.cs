@@ -312,12 +312,12 @@ public class ChatCtl : WindowBaseCtl
     }
 
 
-    private IEnumerator action_world_chat_message_item(Hashtable map)
+    private IEnumerator action__d__d__d__d__d__d_world_chat_message_item(Hashtable map)
     {
         yield break;
     }
 
-    private IEnumerator action_report_chat_message_item(Hashtable map)
+    private IEnumerator action__d__d__d__d__d__d__d_report_chat_message_item(Hashtable map)
     {
         Transform tran = (Transform)map["button"];
         
@@ -326,7 +326,7 @@ public class ChatCtl : WindowBaseCtl
         yield break;
     }
 
-    private IEnumerator action_share_chat_message_item(Hashtable map)
+    private IEnumerator action__d__d__d_share_chat_message_item(Hashtable map)
     {
         Transform tran = (Transform) map["button"];
         
@@ -352,7 +352,7 @@ public class ChatCtl : WindowBaseCtl
         yield break;
     }
    
-    private IEnumerator action_alliance_chat_message_item(Hashtable map)
+    private IEnumerator action__d__d__d__d__d__d_alliance_chat_message_item(Hashtable map)
     {
         Transform tran = (Transform) map["button"];
 
