@@ -40,6 +40,8 @@ namespace GameServerStandIn
         private readonly Dictionary<string, JsonNode> m_tables = new Dictionary<string, JsonNode>();
         private readonly List<Socket> m_clients = new List<Socket>();
         private readonly Dictionary<string, byte[]> m_static_files = new Dictionary<string, byte[]>();
+        // the static tables by "<file>/<table>" (game.bytes.txt/game_chest), which a "from" rule may pick in
+        private readonly Dictionary<string, JsonNode> m_static_tables = new Dictionary<string, JsonNode>();
         private JsonObject m_writes = new JsonObject();
         // server.json "sent_on": table -> the commands whose answers carry it (a list the client asks for and keeps, and
         // empties when it comes again, e.g. the mail list on mail_get); the other tables go with every answer
@@ -198,6 +200,7 @@ namespace GameServerStandIn
         private void LoadStatic()
         {
             m_static_files.Clear();
+            m_static_tables.Clear();
             string static_dir = Path.Combine(DataDir, "static");
             if (!Directory.Exists(static_dir))
             {
@@ -234,6 +237,7 @@ namespace GameServerStandIn
                         }
                         TableDomData tdd = new TableDomData();
                         tdd.table_name = Path.GetFileNameWithoutExtension(file);
+                        m_static_tables[name + "/" + tdd.table_name] = table;
                         tdd.updt_type = 0;
                         tdd.dom_type = 1;       // json text
                         tdd.dom_data = Encoding.UTF8.GetBytes(table.ToJsonString());
@@ -600,7 +604,9 @@ namespace GameServerStandIn
 
         private void ApplyRule(string table_name, JsonObject rule, Dictionary<string, string> values)
         {
-            JsonNode target = m_tables[rule["from"] != null ? (string)rule["from"] : table_name];
+            string from_name = rule["from"] != null ? (string)rule["from"] : table_name;
+            // a "from" may name a static table (a chest's contents in game.bytes.txt/game_chest)
+            JsonNode target = m_tables.ContainsKey(from_name) ? m_tables[from_name] : m_static_tables[from_name];
             if (rule["only"] != null)
             {
                 // this answer's copy of the table, with only the elements picked (the server's own stays whole)

@@ -462,8 +462,8 @@ namespace Game.Tests
 
         // ForgeCompose's soul button opens Get on the chests of types 7 and 5: it lists the served Supply Chest (type 5)
         // with the player's three; without batch opening its use button opens OpenItem, which sends item_use for the chest
-        // and lists the rewards the answer carries (svr_reward_window_new: 5000 food, 3000 wood), a row each, and the two
-        // chests left.
+        // and lists the rewards the answer carries (svr_reward_window_new: the chest's served contents, 5000 food and two
+        // 5-minute speed-ups), a row each, and the two chests left.
         [Fact]
         public void GetListsTheServedChestAndItsUseOpensItWithTheAnsweredRewards()
         {
@@ -489,7 +489,7 @@ namespace Game.Tests
                 Transform rows = GameObject.Find("OpenItem_uiwindow/get_moreitem_page/chest_list_root").transform;
                 string[] shown = Enumerable.Range(0, rows.childCount).Select(i => rows.GetChild(i)).Where(r => r.gameObject.activeInHierarchy)
                     .Select(r => r.Find("reward_name").GetComponent<UILabel>().text + " " + r.Find("reward_lv").GetComponent<UILabel>().text).ToArray();
-                Assert.Equal(new[] { "Food * 5000", "Wood * 3000" }, shown);
+                Assert.Equal(new[] { "Food * 5000", "Speed Up 5 Min * 2" }, shown);
                 Assert.Equal("Chests left: 2", Label("OpenItem_uiwindow", "chest_left_desc"));
                 m_game.Close("OpenItem");
                 m_game.Close("Get");
@@ -555,6 +555,30 @@ namespace Game.Tests
                 Transform item = ListItem("Shop_uiwindow", Util.AddParam(CHEST_ID) + "chest_item");
                 Assert.Single(m_game.Requests("item_buy_and_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn")))));
                 Assert.True(PlayerLoop.RunUntil(() => Label("OpenItem_uiwindow", "reward_lv") == "* 5000", 10f));
+                m_game.Close("OpenItem");
+                m_game.Close("Shop");
+            });
+        }
+
+        // The Material Chest (3004) bought on the Shop's own chests (item_buy, the gems confirmed) and used from the bag's
+        // (item_use): OpenItem lists what the served game_chest gives, which the answer's reward window carries
+        [Fact]
+        public void TheMaterialChestBoughtAndUsedInTheShopShowsItsContents()
+        {
+            KeepingTheBagAndRewards(() =>
+            {
+                string chest = Util.AddParam(3004) + "chest_item";
+                GameObject shop = m_game.Open("Shop", new System.Collections.Hashtable());
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_chest_group_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown(shop.transform, chest) != null, 10f));
+                Assert.True(UICamera.Click(Shown(Shown(shop.transform, chest).transform, "buy_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
+                Assert.Single(m_game.Requests("item_buy", () => MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new System.Collections.Hashtable())));
+                MsgManager.Broadcast(MsgHelper.Action("Shop", "action_my_item_group_btn"), new System.Collections.Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown(shop.transform, "use_btn") != null, 10f));
+                Assert.Single(m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(Shown(shop.transform, chest).transform, "use_btn")))));
+                Assert.True(PlayerLoop.RunUntil(() => GameFixture.Shown("OpenItem", "reward_lv").SequenceEqual(new[] { "* 4", "* 4" }), 10f));
+                Assert.Equal(new[] { "Iron Ore", "Dragon Hide" }, GameFixture.Shown("OpenItem", "reward_name"));
                 m_game.Close("OpenItem");
                 m_game.Close("Shop");
             });
