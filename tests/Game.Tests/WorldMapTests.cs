@@ -639,10 +639,12 @@ namespace Game.Tests
         }
 
         // the nest beside it (121,253) is held by Corliss of Iron Wolves: the player in Iron Wolves, its tile shows the ally's
-        // page, with its gatherers and its occupy button
+        // page, with its gatherers, its supply (its first reward, the nest a mine to MapModel) and its occupy button, which
+        // opens MarchSelect to gather there, its load up to the supply; the gather goes to the server (march_occupy)
         [Fact]
-        public void ANestHeldByAnAllyShowsTheAllysPage()
+        public void ANestHeldByAnAllyShowsTheAllysPageAndItsOccupyGathersThere()
         {
+            JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
                 m_game.JoinTheFirstRecommendedAlliance();
@@ -657,10 +659,21 @@ namespace Game.Tests
                 Assert.Equal(new[] { "ally_status" }, status.GetComponentsInChildren<Transform>(true).Where(t => t.parent == status && t.gameObject.activeSelf).Select(t => t.name));
                 Assert.Equal("Gatherers: 3/5", Text("MapNest_uiwindow/nest_page/status_root/ally_status/gathering_player_num_desc"));
                 Assert.True(status.Find("ally_status/occupy_root/occupy_btn").gameObject.activeSelf);
+                Assert.Equal("5,000", Text("MapNest_uiwindow/nest_page/supply_num_desc"));
+                Assert.True(UICamera.Click(status.Find("ally_status/occupy_root/occupy_btn").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Assert.Equal(new[] { "0/5K" }, GameFixture.Shown("MarchSelect", "load_limit_progress_bar"));
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_quick_select_btn"), new Hashtable());
+                PlayerLoop.RunFrames(10);
+                Dictionary<string, string> gather = Assert.Single(m_game.Requests("march_occupy",
+                    () => MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_next_btn"), new Hashtable())));
+                Assert.Equal("1210253", gather["key1"]);
             }
             finally
             {
                 m_game.Close("MapNest");
+                m_game.PutBack("svr_action_list", actions);
                 m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
             }

@@ -17,8 +17,8 @@ public class MapUtil
 		COMMON_TILE = 0,		// 普通地块
 		CITY = 1,				// 玩家城市
 		RESOURCE_CAMP = 2,		// 资源营地
-		RESOURCE_MINE = 3,		// 资源矿
-		MONSTER_TERRITORY = 4,	// 怪物巢穴
+		RESOURCE_MINE = 4,		// 资源矿 (SVR_WILD_TYPE.MONSTER_NEST: MapNest's nest, its supply reward_list[0], gathered by occupy)
+		MONSTER_TERRITORY = 3,	// 怪物巢穴 (SVR_WILD_TYPE.MONSTER: held by nobody)
 		UNITED_TOMB = 5,		// 联合墓地
 		MANOR = 6,				// 领地
 		FIRE_IDOL = 11,			// 火焰神像 (SVR_WILD_TYPE.IDOL: WorldmapTile's idol page)
@@ -33,8 +33,8 @@ public class MapUtil
 	public enum ETileBelongType
 	{
 		TYPE_SELF = 0,		// 自己 (the views take 0 for the player's own: m_belong_type == 0 && a city is the player's city)
-		UNOWNED = 1,		// 无主
-		TYPE_UNION = 2,		// 盟友
+		UNOWNED = 2,		// 无主
+		TYPE_UNION = 1,		// 盟友 (MapNestView takes 1 for an ally's)
 		TYPE_FOE = 3,		// 敌人
 		TYPE_CONFLICT = 4,	// 交战中
 		TYPE_WERID = 5,		// 其他王国
