@@ -364,6 +364,26 @@ namespace Game.Tests
             }
         }
 
+        // Lady Maren's detail, opened as KnightHall's row opens it, lists her march buffs: game_knight's b at her level
+        // (Lv.4), troop attack 2% a level, defense and health 1%, named by doc_buff_info
+        [Fact]
+        public void KnightDetailListsTheKnightsMarchBuffsAtItsLevel()
+        {
+            Hashtable param = new Hashtable();
+            param.Add("knight_id", 1);
+            param.Add("upgrade_callback", MsgHelper.Action("KnightHall", "action_knight_upgrade_callback"));
+            m_game.Open("KnightDetail", param);
+            try
+            {
+                Assert.Equal(new[] { "Troop Attack", "Troop Defense", "Troop Health" }, Label("KnightDetail_uiwindow", "buff_name_desc"));
+                Assert.Equal(new[] { "+8%", "+4%", "+4%" }, Label("KnightDetail_uiwindow", "buff_num_desc"));
+            }
+            finally
+            {
+                m_game.Close("KnightDetail");
+            }
+        }
+
         // A free post's assign button in KnightHall opens KnightAssign: the unassigned knight's row shows; a tap on its
         // check box and on the assign button sends knight_assign with the knight and the post (Foreman, 1); KnightHall
         // then shows the knight at the post
