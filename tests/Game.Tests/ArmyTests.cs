@@ -679,6 +679,40 @@ namespace Game.Tests
             }
         }
 
+        // MarchSelect (an attack on Bertram's city) with Lady Maren (Lv.4) as the march's knight, as KnightSelect's pick
+        // calls back: a troop row's button (two levels under the row, as MarchSelectCtl climbs back to it), tapped, opens
+        // TroopDetail on that troop with her march buffs among its bonuses (game_troop's ab names 41, 62 and 42)
+        [Fact]
+        public void AMarchTroopRowOpensTroopDetailWithTheKnightsBonus()
+        {
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetTile(new Coord(127, 251)).m_is_valid, 30f));
+                PlayerLoop.RunFrames(30);
+                Assert.True(UICamera.Click(Descendants(GameObject.Find("WorldMap_scene").transform).First(t => t.name == "127,251").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                MsgManager.Broadcast(MsgHelper.Action("MarchSelect", "action_select_knight_callback"), Param("knight_id", 1));
+                PlayerLoop.RunFrames(5);
+                Transform row = Descendants(GameObject.Find("MarchSelect_uiwindow").transform).First(t => t.name == "[0][0]simple_troop_list_item");
+                Transform button = Descendants(row).Single(t => t.GetComponents<Component>().OfType<BoxCollider>().Any());
+                Assert.Equal(row, button.parent.parent);
+                Assert.True(UICamera.Click(button.gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TroopDetail_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                GameObject detail = GameObject.Find("TroopDetail_uiwindow");
+                Assert.Equal(new[] { "Swordsman", "+8%", "+4%", "+4%" }, new[] { "item_name_lb", "bonus_attack_num", "bonus_defense_num", "bonus_life_num" }.Select(n => Text(detail, n)));
+            }
+            finally
+            {
+                m_game.Close("TroopDetail");
+                m_game.BackToTheCity();
+            }
+        }
+
         // The troops of the marches a window sums up (the consulate's reinforcements, a rally), as the march's troop
         // list parses: highest tier first, then by category.
         [Fact]
