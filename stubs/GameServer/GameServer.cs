@@ -451,7 +451,8 @@ namespace GameServerStandIn
         // "add" appends the element filled with them (a wall message with its poster's name); a "when" value may name
         // another parameter ({uid}: a request about the player himself), or be true (any value: a name searched).
         // "ends" holds the rule back until the action it names ends (see EndActions); "only" filters this answer's copy
-        // of the table to the elements picked (a search), "contains" picks those whose field holds the value. "every" runs
+        // of the table to the elements picked (a search), "contains" picks those whose field holds the value, "above" those
+        // whose field is a number greater than it (none when it is no number: chat lines after the tick asked for). "every" runs
         // the rule once for each child of the node it names ({every}: its key); "find" on an object picks its values (and
         // "remove" deletes them by their keys). "else" applies the rule only when no rule before it, but an "else" one, picked
         // an element for its "each" item (a mail to a player with no conversation starts one, for each name sent to).
@@ -645,10 +646,12 @@ namespace GameServerStandIn
                 List<string> wheres = rule["where"] is JsonArray where_list ? where_list.Select(n => (string)n).ToList() : rule["where"] != null ? new List<string> { (string)rule["where"] } : null;
                 string equals = Fill((string)rule["equals"] ?? string.Empty, values);
                 string contains = rule["contains"] != null ? Fill((string)rule["contains"], values) : null;
+                string above = rule["above"] != null ? Fill((string)rule["above"], values) : null;
                 for (int i = (array != null ? array.Count : keys.Count) - 1; i >= 0; --i)
                 {
                     JsonNode element = array != null ? array[i] : found[keys[i]];
-                    if (wheres == null || wheres.Select(w => Via(rule, Walk(element, w, false))).Any(field => field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0 : ValueText(field) == equals)))
+                    if (wheres == null || wheres.Select(w => Via(rule, Walk(element, w, false))).Any(field => field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0
+                        : above != null ? long.TryParse(above, out long least) && long.TryParse(ValueText(field), out long number) && number > least : ValueText(field) == equals)))
                     {
                         if (remove && array != null)
                         {

@@ -859,5 +859,27 @@ namespace Game.Tests
                 PutBackTheShare();
             }
         }
+
+        // The chat server answers a poll with the lines after the ticks it names (atime): the player's own lines, skipped once
+        // by their send time when they come back, show once on the alliance tab after several polls (the shared report, a line)
+        [Fact]
+        public void ThePlayersOwnAllianceLinesShowOnceAfterSeveralPolls()
+        {
+            try
+            {
+                ShareTheReportInCrownGuard();
+                GameObject window = m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                window.GetComponentsInChildren<UIInput>().First(i => i.name == "world_input").value = "Hail, guards";
+                Assert.True(UICamera.Click(Item("Chat_uiwindow", "world_send_btn").gameObject));
+                var polls = m_game.Requests("chat", () => PlayerLoop.Run(4 * Const.CHAT_MIN_INTERVAL));
+                Assert.True(polls.Count(r => r["cmd"] == "2") >= 3);
+                Assert.Single(Items("Chat_uiwindow", "report_chat_message_item"));
+                Assert.Single(Program.Labels("Chat_uiwindow"), l => l.name == "msg_desc" && l.text.Contains("Hail, guards"));
+            }
+            finally
+            {
+                PutBackTheShare();
+            }
+        }
     }
 }
