@@ -820,9 +820,10 @@ namespace Game.Tests
         }
 
         // A report shared in an alliance goes on the alliance's channel (type 1: the group list) and Chat's alliance tab
-        // (as Main's alliance chat button opens it) lists it as a report row: sender, report, alliance
+        // (as Main's alliance chat button opens it) lists it as a report row (sender, report, alliance), whose tap asks for
+        // that report (op_report_get) and opens Report on it
         [Fact]
-        public void AReportSharedInAnAllianceIsListedOnChatsAllianceTab()
+        public void AReportSharedInAnAllianceIsListedOnChatsAllianceTabAndItsRowOpensReport()
         {
             try
             {
@@ -831,22 +832,6 @@ namespace Game.Tests
                 Assert.Equal(new[] { "1001", "1", "7001", "7001" }, new[] { 1, 12, 13, 6 }.Select(i => line[i].ToString()));
                 m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
                 Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith("[1001][Aldric][7001][7001]")), 10f));
-            }
-            finally
-            {
-                PutBackTheShare();
-            }
-        }
-
-        // The shared report's row, tapped, asks for that report (op_report_get) and opens Report on it
-        [Fact]
-        public void ASharedReportsRowTappedOpensReport()
-        {
-            try
-            {
-                ShareTheReportInCrownGuard();
-                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
-                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(), 10f));
                 var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
                 Assert.Equal("7001", Assert.Single(asked)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
