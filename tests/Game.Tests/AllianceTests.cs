@@ -157,10 +157,9 @@ namespace Game.Tests
         public void TheKingsAllianceManorRowOpensManorMainWithItsRows()
         {
             System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
-            GameObject details = m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
             try
             {
-                Assert.True(UICamera.Click(Child(details, "can_request_to_jion_btn")));
+                m_game.JoinCrownGuard();
                 Assert.True(PlayerLoop.RunUntil(() => Label("Alliance_uiwindow", "manor_pos_btn") == "K:1 X:250 Y:600", 10f));
                 Assert.True(UICamera.Click(Child(GameObject.Find("Alliance_uiwindow"), "alliance_manor_item")));
                 Assert.True(PlayerLoop.RunUntil(() => Shown("ManorMain", "player_name_desc").SequenceEqual(new[] { "(CRW)Godfrey" }), 10f));

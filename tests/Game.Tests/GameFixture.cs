@@ -123,6 +123,14 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Alliance_uiwindow"), 10f));
         }
 
+        // AllianceDetails' join (al_join), as ManorRank opens the king's alliance's details: the player joins Crown Guard (7001)
+        public void JoinCrownGuard()
+        {
+            GameObject details = Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
+            Assert.True(UICamera.Click(details.GetComponentsInChildren<Transform>(true).First(t => t.name == "can_request_to_jion_btn").gameObject));
+            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
+        }
+
         // From the world map back to the city: the map's windows closed, the main scene again, Main open
         public void BackToTheCity()
         {

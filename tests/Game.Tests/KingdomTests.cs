@@ -572,9 +572,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode members = m_game.Server.GetTable("al_members");
             try
             {
-                m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
-                Assert.True(UICamera.Click(ShownPart("AllianceDetails_uiwindow", "can_request_to_jion_btn")));
-                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
+                m_game.JoinCrownGuard();
                 m_game.Close("Alliance");
                 m_game.Open("Rank", new Hashtable());
                 Assert.True(UICamera.Click(Part("Rank_uiwindow", "rank_page/alliance_group_btn")));

@@ -790,9 +790,7 @@ namespace Game.Tests
         // with Report and Mail closed again
         void ShareTheReportInCrownGuard()
         {
-            GameObject details = m_game.Open("AllianceDetails", new Hashtable { { "top", true }, { "aid", 7001 } });
-            Assert.True(UICamera.Click(details.GetComponentsInChildren<Transform>(true).First(t => t.name == "can_request_to_jion_btn").gameObject));
-            Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
+            m_game.JoinCrownGuard();
             m_game.Close("Alliance");
             m_game.Open("Mail");
             MsgManager.Broadcast(MsgHelper.Action("Mail", "action_report_tab_btn"), new Hashtable());
