@@ -714,9 +714,7 @@ namespace Game.Tests
         {
             try
             {
-                MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && MapModel.GetTile(new Coord(127, 251)).m_is_valid, 30f));
-                PlayerLoop.RunFrames(30);
+                m_game.OpenWorldMap();
                 Assert.True(UICamera.Click(Descendants(GameObject.Find("WorldMap_scene").transform).First(t => t.name == "127,251").gameObject));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());

@@ -131,6 +131,15 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 7001, 10f));
         }
 
+        // the Main screen's world button: the map asks the server for the tiles around the city and keeps what it serves
+        public void OpenWorldMap()
+        {
+            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
+            Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(127, 251)).m_is_valid, 20f));
+            PlayerLoop.RunFrames(30);
+        }
+
         // From the world map back to the city: the map's windows closed, the main scene again, Main open
         public void BackToTheCity()
         {

@@ -21,15 +21,6 @@ namespace Game.Tests
             PlayerLoop.RunFrames(30);
         }
 
-        // the Main screen's world button: the map asks the server for the tiles around the city and keeps what it serves
-        void OpenWorldMap()
-        {
-            MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
-            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "WorldMap" && GameObject.Find("WorldMap_scene") != null, 20f));
-            Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(127, 251)).m_is_valid, 20f));
-            PlayerLoop.RunFrames(30);
-        }
-
         // after a test put back the server's tables: a trip to the map brings them (its map_get answer carries them all)
         void BringTheServersTables()
         {
@@ -85,10 +76,10 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetCurScene() == "ServerMap" && !Program.IsOpen("Cloud_uiwindow"), 20f));
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 MsgManager.Broadcast(MsgHelper.Action("Main", "action_server_coord_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CoordJump_uiwindow"), 10f));
                 UIInput kingdom = GameObject.Find("CoordJump_uiwindow/server_map_page/server_k_input").GetComponent<UIInput>();
@@ -113,7 +104,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Assert.Contains(m_game.Server.Requests.ToList(), r => r["command"] == "map_get");
                 Assert.Equal("Aldric", MapModel.GetTile(new Coord(125, 251)).m_owner_name);
 
@@ -145,7 +136,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("124,252");
                 Assert.True(GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root/self_status").activeSelf);
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_camp_troops_btn"), new Hashtable());
@@ -175,7 +166,7 @@ namespace Game.Tests
                 m_game.BackToTheCity();
                 m_game.JoinTheFirstRecommendedAlliance();
                 m_game.Close("Alliance");
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,253");
                 Transform status = GameObject.Find("WorldmapTile_uiwindow/camp_page/status_root").transform;
                 Assert.True(status.Find("friendly_city_status").gameObject.activeSelf);
@@ -190,7 +181,7 @@ namespace Game.Tests
                 Assert.Equal("Alliance: (IRW)Iron Wolves", alliance("124,252", "camp_page"));
                 m_game.BackToTheCity();
                 m_game.LeaveTheAlliance();
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Assert.Equal("Alliance: None", alliance("125,251", "player_city_page"));
                 Assert.Equal("Alliance: None", alliance("124,252", "camp_page"));
             }
@@ -239,7 +230,7 @@ namespace Game.Tests
             {
                 m_game.JoinTheFirstRecommendedAlliance();
                 m_game.Close("Alliance");
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("128,254");
                 Assert.Equal("Brenna", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
                 Transform member = GameObject.Find("WorldmapTile_uiwindow").GetComponentsInChildren<Transform>(true).Single(t => t.name == "member_city_status");
@@ -291,7 +282,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 Assert.Equal("Bertram", Text("WorldmapTile_uiwindow/player_city_page/detail_info/player_name_desc"));
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
@@ -389,7 +380,7 @@ namespace Game.Tests
                 JsonNode without_scouting = research.DeepClone();
                 without_scouting.AsObject().Remove("62");
                 m_game.Server.PutTable("svr_research", without_scouting);
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) == 0 && ResearchModel.GetLevel(62) == 0, 10f));
                 AsksFor("attack_btn", "Build a War Hall first.");
                 AsksFor("scout_btn", "Research Scouting first.");
@@ -397,7 +388,7 @@ namespace Game.Tests
                 // the served War Hall again: a rally needs an alliance
                 m_game.Server.PutTable("svr_city_list", city);
                 m_game.BackToTheCity();
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Assert.True(PlayerLoop.RunUntil(() => BuildingModel.GetMaxLevelByFunction(6) > 0, 10f));
                 AsksFor("rally_war_btn", "Join an alliance first.");
                 Assert.False(Program.IsOpen("MarchScout_uiwindow") || Program.IsOpen("MarchSelect_uiwindow") || Program.IsOpen("RallyTime_uiwindow"));
@@ -428,7 +419,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_scout_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchScout_uiwindow"), 10f));
@@ -458,7 +449,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_improve_march_num"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchEffect_uiwindow"), 10f));
@@ -480,7 +471,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject elite = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,253").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", elite }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
@@ -522,7 +513,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
@@ -548,7 +539,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,251").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapMonster_uiwindow"), 10f));
@@ -582,7 +573,7 @@ namespace Game.Tests
             JsonNode bag = m_game.Server.GetTable("svr_bag");   // the chest used leaves the bag
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 // the pops come one at a time: what the login popped is dismissed first
                 m_game.Close("CastleReward");
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "123,253").gameObject;
@@ -619,7 +610,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,251").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
@@ -649,7 +640,7 @@ namespace Game.Tests
             {
                 m_game.JoinTheFirstRecommendedAlliance();
                 m_game.Close("Alliance");
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,253").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
@@ -686,7 +677,7 @@ namespace Game.Tests
         {
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 GameObject cell = GameObject.Find("WorldMap_scene").GetComponentsInChildren<Transform>(true).First(t => t.name == "121,251").gameObject;
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), new Hashtable { { "block", cell }, { "block_screen_pos", Vector3.zero } });
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MapNest_uiwindow"), 10f));
@@ -722,7 +713,7 @@ namespace Game.Tests
                 JsonNode in_alliance = player.DeepClone();
                 in_alliance["aid"] = 8001;
                 m_game.Server.PutTable("svr_player", in_alliance);
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Assert.True(PlayerLoop.RunUntil(() => AllianceModel.HasJoin() && BuildingModel.GetMaxLevelByFunction(4) > 0, 10f));
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_rally_war_btn"), new Hashtable());
@@ -795,7 +786,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_transport_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("TransportSelect_uiwindow"), 10f));
@@ -878,7 +869,7 @@ namespace Game.Tests
             JsonNode bookmarks = m_game.Server.GetTable("svr_bookmark_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_book_mark_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("BookmarkRename_uiwindow"), 10f));
@@ -948,7 +939,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("125,253");
                 Assert.True(Program.IsOpen("WorldmapTile_uiwindow"));
                 Assert.Equal("Lv.3 Farmland", Text("WorldmapTile_uiwindow/resource_station_page/resource_name_desc"));
@@ -1457,7 +1448,7 @@ namespace Game.Tests
             Application.logMessageReceived += log;
             try
             {
-                OpenWorldMap();
+                m_game.OpenWorldMap();
                 Tap("127,251");
                 MsgManager.Broadcast(MsgHelper.Action("WorldmapTile", "action_attack_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("MarchSelect_uiwindow"), 10f));
