@@ -561,7 +561,8 @@ namespace Game.Tests
         }
 
         // The Material Chest (3004) bought on the Shop's own chests (item_buy, the gems confirmed) and used from the bag's
-        // (item_use): OpenItem lists what the served game_chest gives, which the answer's reward window carries
+        // (item_use): OpenItem lists what the served game_chest gives, which the answer's reward window carries; once it
+        // closes, the Shop's my items show the chest no longer owned (OpenItem's call_back, the Shop's refresh)
         [Fact]
         public void TheMaterialChestBoughtAndUsedInTheShopShowsItsContents()
         {
@@ -580,6 +581,7 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => GameFixture.Shown("OpenItem", "reward_lv").SequenceEqual(new[] { "* 4", "* 4" }), 10f));
                 Assert.Equal(new[] { "Iron Ore", "Dragon Hide" }, GameFixture.Shown("OpenItem", "reward_name"));
                 m_game.Close("OpenItem");
+                Assert.True(PlayerLoop.RunUntil(() => Shown(Shown(shop.transform, chest).transform, "item_num").GetComponent<UILabel>().text == "Own: 0", 10f));
                 m_game.Close("Shop");
             });
         }

@@ -190,7 +190,7 @@ public class PopTipsCtl
                 break;
             case 1:
                 MusicManager.Play(Enum_Music.Open_Chest.ToString());
-                MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open"), new Hashtable { { "chest_id", hash_param["chest_id"] }, { "status", 2 } });
+                MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open"), new Hashtable { { "chest_id", hash_param["chest_id"] }, { "status", 2 }, { "call_back", hash_param["call_back"] } });
                 MsgManager.Broadcast(MsgHelper.Action("OpenItem", "action_open_oneitem_page"), hash_param);
                 break;
             default:
