@@ -843,6 +843,40 @@ namespace Game.Tests
             }
         }
 
+        // An alliance's report (Iron Wolves' 6001, Corliss's, from AllianceReports' row) shared from Report: its row on Chat's
+        // alliance tab asks for it (op_report_get), served from the alliance's reports, and opens Report on it
+        [Fact]
+        public void AnAllianceReportSharedToChatOpensReportFromItsRow()
+        {
+            try
+            {
+                m_game.JoinTheFirstRecommendedAlliance();
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_report_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceReports_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.True(UICamera.Click(Item("AllianceReports_uiwindow", "[0]alliance_report_list_item").gameObject));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("Report", "action_share_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => m_game.Server.GetTable("svr_chat")["group_list"].AsArray().Count == 1, 10f));
+                m_game.Close("Report");
+                m_game.Close("AllianceReports");
+                m_game.Close("Alliance");
+                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith("[1001][Aldric][6001][3001]")), 10f));
+                var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
+                Assert.Equal("6001", Assert.Single(asked)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal("Report ID: 6,001", Label("Report_uiwindow", "detail_report_id_lb"));
+            }
+            finally
+            {
+                m_game.Close("AllianceReports");
+                m_game.Close("Alliance");
+                PutBackTheShare();
+            }
+        }
+
         // The chat server answers a poll with the lines after the ticks it names (atime): the player's own lines, skipped once
         // by their send time when they come back, show once on the alliance tab after several polls (the shared report, a line)
         [Fact]
