@@ -525,6 +525,44 @@ namespace Game.Tests
             }
         }
 
+        // A member's leave from the manage page (its leave button, the prompt's OK) runs to its end: the window closes with its
+        // tween, the leave's callback tells the game (system action_alliance_leave), and Chat's alliance tab, in the next
+        // alliance, lists none of the old one's lines
+        [Fact]
+        public void LeavingFromTheManagePageClearsTheOldAlliancesChatLines()
+        {
+            System.Text.Json.Nodes.JsonNode chat = m_game.Server.GetTable("svr_chat");
+            m_game.JoinTheFirstRecommendedAlliance();
+            try
+            {
+                GameObject window = m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                Child(window, "world_input").GetComponent<UIInput>().value = "Hail, wolves";
+                Assert.True(UICamera.Click(Child(window, "world_send_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.Labels("Chat_uiwindow").Any(l => l.name == "msg_desc" && l.text.Contains("Hail, wolves")), 10f));
+                m_game.Close("Chat");
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_manage_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_leave_alliance_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 5f));
+                MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => UserData.GetAllianceId() == 0, 10f));
+                PlayerLoop.RunFrames(30);
+                m_game.JoinCrownGuard();
+                m_game.Close("Alliance");
+                m_game.Close("AllianceDetails");
+                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                PlayerLoop.Run(1f);
+                Assert.DoesNotContain(Program.Labels("Chat_uiwindow"), l => l.name == "msg_desc" && l.text.Contains("Hail, wolves"));
+            }
+            finally
+            {
+                m_game.Close("Chat");
+                m_game.Close("PromptInfo");
+                m_game.LeaveTheAlliance();
+                m_game.Server.PutTable("svr_chat", chat);
+            }
+        }
+
         // The main page's gift button asks for the alliance's gifts (al_gift_get) and lists the served ones: an unopened
         // gift by its name with its time left, an opened mission gift with what it gave and its points
         [Fact]
