@@ -370,6 +370,8 @@ namespace GameServerStandIn
                 EndActions(param.ContainsKey("time") && long.TryParse(param["time"], out sent_time) ? Math.Max(sent_time, rsp.game_time) : rsp.game_time);
                 // the rules every request runs ("*": an alliance's rows served to its members alone)
                 ApplyWrites("*", param);
+                // the answer's sid, which the client takes for the kingdom it plays in: the player's (a kingdom move writes it)
+                rsp.sid = (int)((long?)m_tables["svr_player"]["sid"] ?? Sid);
 
                 // a request for another player or alliance (a "from" rule that copies, no "set") is answered with what it
                 // asks for alone
