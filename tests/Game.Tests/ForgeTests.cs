@@ -205,6 +205,8 @@ namespace Game.Tests
             }
             finally
             {
+                // the compose's Mask lifts (2.4 s) before the player can close it: left up, it held back the pops after it
+                PlayerLoop.RunUntil(() => !WindowManager.GetAtive("Mask"), 10f);
                 m_game.Close("ForgeCompose");
                 m_game.Close("Forge");
                 m_game.PutBack("svr_material", materials);
@@ -334,6 +336,7 @@ namespace Game.Tests
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
             System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");   // the helm finished joins
             System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
+            System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
             Assert.NotNull(OpenForge());
             Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
             Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
@@ -368,11 +371,14 @@ namespace Game.Tests
                 Assert.True(Tap("ForgeForgingFinish", "speed_up_btn"));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 Assert.Single(m_game.Requests("gem_speed_up", () => Assert.True(Tap("PromptInfo", "right_btn"))));
-                // finished, it leaves the Forge
+                // finished, it leaves the Forge, and the forged helm pops up (svr_reward_window_new's compose entry)
                 Assert.True(PlayerLoop.RunUntil(() => !Shows("Forge", "forge_main_page/forging_equip_info_root"), 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 10f));
+                Assert.Equal("Ember Helm", Part("RewardShow", "equip_info_root/name_desc").GetComponent<UILabel>().text);
             }
             finally
             {
+                m_game.Close("RewardShow");
                 m_game.Close("PromptInfo");
                 m_game.Close("ForgeForgingFinish");
                 m_game.Close("ForgeScrollsForge");
@@ -380,6 +386,7 @@ namespace Game.Tests
                 m_game.Close("ForgeMatter");
                 m_game.Server.PutTable("svr_equip", equips);
                 m_game.Server.PutTable("svr_material", materials);
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
                 m_game.PutBack("svr_action_list", actions);
             }
         }
