@@ -803,6 +803,18 @@ namespace Game.Tests
             m_game.Close("Mail");
         }
 
+        // Chat's alliance tab (as Main's alliance chat button opens it) lists the shared report as a row (sender, report,
+        // alliance), whose tap asks for that report (op_report_get) and opens Report on it
+        void TapTheSharedReportsRow(string row, string report)
+        {
+            m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+            Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith(row)), 10f));
+            var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
+            Assert.Equal(report, Assert.Single(asked)["key0"]);
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
+            PlayerLoop.RunFrames(5);
+        }
+
         void PutBackTheShare()
         {
             m_game.Close("Report");
@@ -828,12 +840,7 @@ namespace Game.Tests
                 ShareTheReportInCrownGuard();
                 JsonArray line = m_game.Server.GetTable("svr_chat")["group_list"][0].AsArray();
                 Assert.Equal(new[] { "1001", "1", "7001", "7001" }, new[] { 1, 12, 13, 6 }.Select(i => line[i].ToString()));
-                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
-                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith("[1001][Aldric][7001][7001]")), 10f));
-                var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
-                Assert.Equal("7001", Assert.Single(asked)["key0"]);
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
-                PlayerLoop.RunFrames(5);
+                TapTheSharedReportsRow("[1001][Aldric][7001][7001]", "7001");
                 Assert.Equal("Report ID: 7,001", Label("Report_uiwindow", "detail_report_id_lb"));
                 Assert.Equal("Bertram", Label("Report_uiwindow", "defender_name"));
             }
@@ -861,12 +868,7 @@ namespace Game.Tests
                 m_game.Close("Report");
                 m_game.Close("AllianceReports");
                 m_game.Close("Alliance");
-                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
-                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "report_chat_message_item").Any(n => n.StartsWith("[1001][Aldric][6001][3001]")), 10f));
-                var asked = m_game.Requests("op_report_get", () => UICamera.Click(Item("Chat_uiwindow", "report_chat_message_item").gameObject));
-                Assert.Equal("6001", Assert.Single(asked)["key0"]);
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Report_uiwindow"), 10f));
-                PlayerLoop.RunFrames(5);
+                TapTheSharedReportsRow("[1001][Aldric][6001][3001]", "6001");
                 Assert.Equal("Report ID: 6,001", Label("Report_uiwindow", "detail_report_id_lb"));
             }
             finally

@@ -1061,8 +1061,11 @@ namespace Game.Tests
 
         // the server map's second kingdom (Brightvale, 2), entered from its cell: a tile's move button (251,601) opens
         // Itemlocationshift with the Kingdom Teleport (item 333, one in the bag: its use button); the move, confirmed, reaches
-        // the server and CountDown opens; the test's steps run then, and the served tables and the map are put back
-        void TeleportToBrightvale(System.Action then)
+        // the server, which keeps the shield it starts (an action of type 49, eight hours), and CountDown opens on the shield's
+        // time left; the server keeps the city's new place and kingdom (key5, key4): Main's locate button opens the city's
+        // tile at K:2 X:251 Y:601, and after a switch to the city and back the world map asks for Brightvale's tiles around it
+        [Fact]
+        public void AMoveToAnotherKingdomOpensCountDownAndTakesTheCityThere()
         {
             JsonNode bag = m_game.Server.GetTable("svr_bag");
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
@@ -1091,7 +1094,20 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
                 MsgManager.Broadcast(MsgHelper.Action("PromptInfo", "action_right_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("CountDown_uiwindow"), 15f));
-                then();
+                var move = m_game.Server.Requests.Last(r => r["command"] == "move_city_new");
+                Assert.Equal(new[] { "333", "2", "2510601" }, new[] { move["key0"], move["key4"], move["key5"] });
+                PlayerLoop.RunFrames(10);
+                string shown = Program.Labels("CountDown_uiwindow").Single(l => l.name == "normal_desc").text;
+                Assert.Matches("^Your peace shield ends in (08:00:00|07:59:[0-5][0-9])$", shown);
+                m_game.Close("CountDown");
+                MsgManager.Broadcast(MsgHelper.Action("Main", "action_my_city_locate_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
+                PlayerLoop.RunFrames(20);
+                Assert.Contains("K:2 X:251 Y:601", Program.Labels("WorldmapTile_uiwindow").Select(l => l.text));
+                m_game.BackToTheCity();
+                var map = m_game.Requests("map_get", () => MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable()), 5f);
+                Assert.Equal("2", map[0]["key1"]);
+                Assert.Contains("250,260,600,610", map[0]["key0"].Split(';'));
             }
             finally
             {
@@ -1105,40 +1121,6 @@ namespace Game.Tests
                 m_game.BackToTheCity();
                 m_game.PutBack("svr_bag", bag);
             }
-        }
-
-        // the move to Brightvale reaches the server, which keeps the shield it starts (an action of type 49, eight hours),
-        // and CountDown opens on the shield's time left
-        [Fact]
-        public void AMoveToAnotherKingdomOpensCountDownOnTheShieldsTimeLeft()
-        {
-            TeleportToBrightvale(() =>
-            {
-                var move = m_game.Server.Requests.Last(r => r["command"] == "move_city_new");
-                Assert.Equal(new[] { "333", "2", "2510601" }, new[] { move["key0"], move["key4"], move["key5"] });
-                PlayerLoop.RunFrames(10);
-                string shown = Program.Labels("CountDown_uiwindow").Single(l => l.name == "normal_desc").text;
-                Assert.Matches("^Your peace shield ends in (08:00:00|07:59:[0-5][0-9])$", shown);
-            });
-        }
-
-        // the server keeps the city's new place and kingdom (key5, key4): Main's locate button opens the city's tile at
-        // K:2 X:251 Y:601, and after a switch to the city and back the world map asks for Brightvale's tiles around it
-        [Fact]
-        public void AMoveToAnotherKingdomTakesTheCityThere()
-        {
-            TeleportToBrightvale(() =>
-            {
-                m_game.Close("CountDown");
-                MsgManager.Broadcast(MsgHelper.Action("Main", "action_my_city_locate_btn"), new Hashtable());
-                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("WorldmapTile_uiwindow"), 10f));
-                PlayerLoop.RunFrames(20);
-                Assert.Contains("K:2 X:251 Y:601", Program.Labels("WorldmapTile_uiwindow").Select(l => l.text));
-                m_game.BackToTheCity();
-                var map = m_game.Requests("map_get", () => MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable()), 5f);
-                Assert.Equal("2", map[0]["key1"]);
-                Assert.Contains("250,260,600,610", map[0]["key0"].Split(';'));
-            });
         }
 
         // the served War Hall's function (the building pop's button): RallyField shows the marches and troops a march takes
