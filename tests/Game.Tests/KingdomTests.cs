@@ -564,6 +564,27 @@ namespace Game.Tests
             }
         }
 
+        // A tap on Rank's Kills row lists that ranking alone (svr_player_rank's rows of the type asked, key0 2), its
+        // champion first, and the player's own rank and points in it.
+        [Fact]
+        public void RankKillsRowListsTheKillsRanking()
+        {
+            try
+            {
+                m_game.Open("Rank", new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => ShownPart("Rank_uiwindow", "[2]rank_item") != null, 10f));
+                Assert.True(UICamera.Click(ShownPart("Rank_uiwindow", "[2]rank_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("Rank_uiwindow", "kingdom_detail_list_player_name").FirstOrDefault() == "Hilda", 10f));
+                Assert.Equal(new[] { "18,000", "9,000", "6,000", "2,000", "1,200" }, Shown("Rank_uiwindow", "kingdom_detail_list_points"));
+                Assert.Equal(new[] { "Your rank: 5" }, Shown("Rank_uiwindow", "details_rank_lable"));
+                Assert.Equal(new[] { "Your points: 1,200" }, Shown("Rank_uiwindow", "details_points_lable"));
+            }
+            finally
+            {
+                m_game.Close("Rank");
+            }
+        }
+
         // A member of Crown Guard (joined from its details) opens the alliance ranking: its detail names his alliance's
         // own rank (svr_alliance_rank's self_rank, the row of the request's alliance)
         [Fact]
