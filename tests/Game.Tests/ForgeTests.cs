@@ -391,6 +391,74 @@ namespace Game.Tests
             }
         }
 
+        // the helm forged from the Forge (ForgeScrollsForge, its details' forge button), which closes the Forge; its action's
+        // id is the request's number
+        string ForgeTheHelm()
+        {
+            Assert.NotNull(OpenForge());
+            Assert.True(Opens("Forge", "action_forge_info_root", null, "ForgeScrollsForge"));
+            Assert.True(Tap("ForgeScrollsForge", "normal_can_forge_btn"));
+            Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
+            var sent = m_game.Requests("compose_equip", () => Assert.True(Tap("ForgeForgingDetails", "forging_btn")), 4f);
+            Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Forge_uiwindow"), 10f));
+            m_game.Close("ForgeScrollsForge");
+            return Assert.Single(sent)["reqno"];
+        }
+
+        // the Forge's forging bar: its speed-up opens SpeedUp on the forging, whose instant finishes it (the helm pops, the
+        // bar goes); in an alliance the bar offers the help first (al_help_request), then the speed-up
+        [Fact]
+        public void TheForgesForgingBarSpeedsUpTheForgingAndAsksTheAlliancesHelp()
+        {
+            System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
+            System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
+            System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
+            try
+            {
+                ForgeTheHelm();
+                Assert.NotNull(OpenForge());
+                Assert.True(Shows("Forge", "forging_equip_info_root/speed_up_status"));
+                Assert.True(Tap("Forge", "speed_up_btn"));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("SpeedUp_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Matches("^00:59:[0-9][0-9]$", Assert.Single(Shown("SpeedUp", "progress_bar")));
+                // its instant (gems) button, as the tap hands it on
+                Transform instant = GameObject.Find("SpeedUp_uiwindow").transform.Find("normal_tab/instant_btn");
+                Assert.Single(m_game.Requests("gem_speed_up", () => MsgManager.Broadcast(MsgHelper.Action("SpeedUp", "action_instant_btn"), new Hashtable { { "button", instant } })));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 10f));
+                Assert.Equal("Ember Helm", Part("RewardShow", "equip_info_root/name_desc").GetComponent<UILabel>().text);
+                Assert.False(Shows("Forge", "forge_main_page/forging_equip_info_root"));
+                m_game.Close("RewardShow");
+                m_game.Close("Forge");
+
+                m_game.JoinTheFirstRecommendedAlliance();
+                m_game.Close("Alliance");
+                m_game.Close("AllianceRecommend");
+                string action_id = ForgeTheHelm();
+                Assert.NotNull(OpenForge());
+                Assert.True(Shows("Forge", "forging_equip_info_root/help_status"));
+                Assert.False(Shows("Forge", "forging_equip_info_root/speed_up_status"));
+                var sent = m_game.Requests("al_help_request", () => Assert.True(Tap("Forge", "forge_help_btn")));
+                Assert.Equal(action_id, Assert.Single(sent)["key0"]);
+                Assert.True(PlayerLoop.RunUntil(() => Shows("Forge", "forging_equip_info_root/speed_up_status"), 10f));
+                Assert.False(Shows("Forge", "forging_equip_info_root/help_status"));
+            }
+            finally
+            {
+                m_game.Close("RewardShow");
+                m_game.Close("SpeedUp");
+                m_game.Close("ForgeForgingDetails");
+                m_game.Close("ForgeScrollsForge");
+                m_game.Close("Forge");
+                m_game.LeaveTheAlliance();
+                m_game.Server.PutTable("svr_equip", equips);
+                m_game.Server.PutTable("svr_material", materials);
+                m_game.Server.PutTable("svr_reward_window_new", rewards);
+                m_game.PutBack("svr_action_list", actions);
+            }
+        }
+
         // a part of an open window by the end of its path ("[1]slot_crystal_info/inlay_status/inlay_crystal_btn")
         static Transform Part(string plugin, string path)
         {

@@ -23,6 +23,9 @@ public class ForgeCtl : BuildingBaseCtl
     // 0 基础页（锻造、卷轴、合成材料），1 镶嵌页（装备、材料、水晶）
     private int m_status = 0;
 
+    // 正在锻造的装备（锻造进度条的加速、免费、帮助按钮用）
+    private ActionDetail m_forging_action = new ActionDetail();
+
     IEnumerator action_init(Hashtable hash_param)
     {
         yield return StartCoroutine(base.action_init(hash_param));
@@ -112,6 +115,40 @@ public class ForgeCtl : BuildingBaseCtl
         yield break;
     }
 
+    // 锻造进度条：加速、免费完成、请求联盟帮助
+    public IEnumerator action_speed_up_btn(Hashtable hash_param)
+    {
+        Hashtable hash = new Hashtable();
+        hash.Add("action_id", m_forging_action.m_action_id);
+        hash.Add("action_callback", MsgHelper.Action(m_cur_plugin, "action_forge_main_page"));
+        MsgManager.Broadcast(MsgHelper.Action("SpeedUp", "action_open"), hash);
+        yield break;
+    }
+
+    public IEnumerator action_forge_free_btn(Hashtable hash_param)
+    {
+        MdNetParam mdnp = ActionModel.RequestFreeSpeedUp(m_forging_action.m_action_id);
+        yield return StartCoroutine(NetProtocol.SyncRequest(mdnp));
+        int err_code = NetProtocol.GetErrCode(mdnp);
+        if (err_code != (int)Enum_ErrorCode.none)
+        {
+            yield break;
+        }
+        MsgManager.Broadcast(MsgHelper.Action(m_cur_plugin, "action_forge_main_page"), new Hashtable());
+    }
+
+    public IEnumerator action_forge_help_btn(Hashtable hash_param)
+    {
+        MdNetParam param = AllianceModel.RequestHelpSelf(m_forging_action.m_action_id);
+        yield return StartCoroutine(NetProtocol.SyncRequest(param));
+        int err_code = NetProtocol.GetErrCode(param);
+        if (err_code != (int)Enum_ErrorCode.none)
+        {
+            yield break;
+        }
+        MsgManager.Broadcast(MsgHelper.Action(m_cur_plugin, "action_forge_main_page"), new Hashtable());
+    }
+
     private void SetForgeMainPageParam(Hashtable hash_param)
     {
         AddParam(hash_param, "status", m_status);
@@ -122,7 +159,8 @@ public class ForgeCtl : BuildingBaseCtl
         AddParam(hash_param, "is_forging", is_forging);
         if (is_forging)
         {
-            AddParam(hash_param, "forging_action", forging_list[0]);
+            m_forging_action = forging_list[0];
+            AddParam(hash_param, "forging_action", m_forging_action);
         }
 
         int scrolls_num = EquipmentModel.GetForgeSrollsNum();
