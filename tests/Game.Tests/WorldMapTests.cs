@@ -1063,7 +1063,8 @@ namespace Game.Tests
         // Itemlocationshift with the Kingdom Teleport (item 333, one in the bag: its use button); the move, confirmed, reaches
         // the server, which keeps the shield it starts (an action of type 49, eight hours), and CountDown opens on the shield's
         // time left; the server keeps the city's new place and kingdom (key5, key4): Main's locate button opens the city's
-        // tile at K:2 X:251 Y:601, and after a switch to the city and back the world map asks for Brightvale's tiles around it
+        // tile at K:2 X:251 Y:601; the minute's login_get makes the city's kingdom the player's (svr_player's ksid), which the
+        // Castle names, and after a switch to the city and back the world map asks for Brightvale's tiles around it
         [Fact]
         public void AMoveToAnotherKingdomOpensCountDownAndTakesTheCityThere()
         {
@@ -1105,6 +1106,10 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(20);
                 Assert.Contains("K:2 X:251 Y:601", Program.Labels("WorldmapTile_uiwindow").Select(l => l.text));
                 m_game.BackToTheCity();
+                m_game.Requests("login_get", () => NetProtocol.AsyncRequest(new MdNetParam(Const.s_server_url, "login_get", 0, false, false, false, false, false)));
+                m_game.Open("Castle", new Hashtable { { "building_pos", 1 }, { "function_idx", 1 } });
+                Assert.Contains("Kingdom: Kingdom of Brightvale", Program.Labels("Castle_uiwindow").Select(l => l.text));
+                m_game.Close("Castle");
                 var map = m_game.Requests("map_get", () => MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable()), 5f);
                 Assert.Equal("2", map[0]["key1"]);
                 Assert.Contains("250,260,600,610", map[0]["key0"].Split(';'));
@@ -1112,6 +1117,7 @@ namespace Game.Tests
             finally
             {
                 m_game.Close("CountDown");
+                m_game.Close("Castle");
                 m_game.Server.PutTable("svr_action_list", actions);
                 m_game.Server.PutTable("svr_city_list", city);
                 m_game.PutBack("svr_player", player);
