@@ -734,16 +734,18 @@ namespace Game.Tests
 
         // The map tile's move button opens Itemlocationshift (move item 1, the Teleport, the tile's coordinates): it shows where
         // the city stands (the served city 125,251 in the player's kingdom) and the gems the move costs (item 1 not owned: its
-        // price); coordinates off the map are refused with their error and nothing is sent; the tile's own coordinates, in
-        // the player's own kingdom, move the city there once confirmed (the Teleport is not a kingdom-change item).
+        // price); coordinates off the map are refused with their error and nothing is sent; the tile's own coordinates (empty
+        // land), in the player's own kingdom, move the city there once confirmed (the Teleport is not a kingdom-change item),
+        // where the world map then shows its tile, gone from the old place.
         [Fact]
         public void ItemlocationshiftShowsTheCityAndRefusesCoordinatesOffTheMap()
         {
             JsonNode served_city = m_game.Server.GetTable("svr_city_list");
             JsonNode player = m_game.Server.GetTable("svr_player");
+            JsonNode tiles = m_game.Server.GetTable("svr_map");
             int svr_id = PlayerModel.GetSelfPlayerDetail().m_svr_id;
             System.Collections.Hashtable param = new System.Collections.Hashtable();
-            param.Add("default_coord", new Coord(127, 253));
+            param.Add("default_coord", new Coord(130, 260));
             param.Add("item_id", 1);
             param.Add("svr_id", svr_id);
             param.Add("callback", MsgHelper.Action("WorldmapTile", "action_close"));
@@ -755,7 +757,7 @@ namespace Game.Tests
             Assert.Equal("Teleport", Label("Itemlocationshift_uiwindow", "title_desc"));
             Assert.Equal("2,000", Label("Itemlocationshift_uiwindow", "gems_cost_lb"));
             // the tile's coordinates are in the inputs (the kingdom can't be changed for this item); x is typed off the map
-            Assert.Equal(new[] { "127", "253" }, new[] { "x_input", "y_input" }.Select(n => Shown(window.transform, n).GetComponent<UIInput>().value).ToArray());
+            Assert.Equal(new[] { "130", "260" }, new[] { "x_input", "y_input" }.Select(n => Shown(window.transform, n).GetComponent<UIInput>().value).ToArray());
             Shown(window.transform, "x_input").GetComponent<UIInput>().value = "600";
             int sent = CountRequests("move_city_prepare_new", null);
             Assert.True(UICamera.Click(Shown(window.transform, "buy_submit_btn")));
@@ -764,7 +766,7 @@ namespace Game.Tests
             Assert.Equal(sent, CountRequests("move_city_prepare_new", null));
             m_game.Close("Error");
 
-            Shown(window.transform, "x_input").GetComponent<UIInput>().value = "127";
+            Shown(window.transform, "x_input").GetComponent<UIInput>().value = "130";
             int moved = CountRequests("move_city_new", null);
             Assert.True(UICamera.Click(Shown(window.transform, "buy_submit_btn")));
             Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("PromptInfo_uiwindow"), 10f));
@@ -772,8 +774,13 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => CountRequests("move_city_new", null) == moved + 1, 15f));
             var move = m_game.Server.Requests.Last(r => r["command"] == "move_city_new");
             Assert.Equal("1", move["key0"]);
-            Assert.Equal(CityModel.CoordToId(new Coord(127, 253)).ToString(), move["key5"]);
+            Assert.Equal(CityModel.CoordToId(new Coord(130, 260)).ToString(), move["key5"]);
             Assert.True(PlayerLoop.RunUntil(() => !Program.IsOpen("Itemlocationshift_uiwindow"), 10f));
+            m_game.OpenWorldMap();
+            Assert.True(PlayerLoop.RunUntil(() => MapModel.GetTile(new Coord(130, 260)).m_tile_name == "Aldric's Keep", 10f));
+            Assert.Equal(0, MapModel.GetTile(new Coord(125, 251)).m_owner_id);
+            m_game.BackToTheCity();
+            m_game.Server.PutTable("svr_map", tiles);
             m_game.Server.PutTable("svr_player", player);
             m_game.PutBack("svr_city_list", served_city);
         }

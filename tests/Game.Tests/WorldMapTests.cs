@@ -1063,7 +1063,8 @@ namespace Game.Tests
         // Itemlocationshift with the Kingdom Teleport (item 333, one in the bag: its use button); the move, confirmed, reaches
         // the server, which keeps the shield it starts (an action of type 49, eight hours), and CountDown opens on the shield's
         // time left; the server keeps the city's new place and kingdom (key5, key4): Main's locate button opens the city's
-        // tile at K:2 X:251 Y:601, and after a switch to the city and back the world map asks for Brightvale's tiles around it
+        // tile at K:2 X:251 Y:601, and after a switch to the city and back the world map asks for Brightvale's tiles around it;
+        // kingdom 1's map then holds no tile of the city at its old place (125,251), only its camp beside it
         [Fact]
         public void AMoveToAnotherKingdomOpensCountDownAndTakesTheCityThere()
         {
@@ -1071,6 +1072,7 @@ namespace Game.Tests
             JsonNode actions = m_game.Server.GetTable("svr_action_list");
             JsonNode player = m_game.Server.GetTable("svr_player");
             JsonNode city = m_game.Server.GetTable("svr_city_list");
+            JsonNode tiles = m_game.Server.GetTable("svr_map");
             try
             {
                 MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_server_map_btn"), new Hashtable());
@@ -1108,12 +1110,16 @@ namespace Game.Tests
                 var map = m_game.Requests("map_get", () => MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable()), 5f);
                 Assert.Equal("2", map[0]["key1"]);
                 Assert.Contains("250,260,600,610", map[0]["key0"].Split(';'));
+                MdUtil.SwitchToWorldMap(1, 125, 251, true, false);
+                Assert.True(PlayerLoop.RunUntil(() => MapModel.GetMapSvrId() == 1 && MapModel.GetTile(new Coord(124, 252)).m_tile_name == "Aldric's Camp", 20f));
+                Assert.Equal(0, MapModel.GetTile(new Coord(125, 251)).m_owner_id);
             }
             finally
             {
                 m_game.Close("CountDown");
                 m_game.Server.PutTable("svr_action_list", actions);
                 m_game.Server.PutTable("svr_city_list", city);
+                m_game.Server.PutTable("svr_map", tiles);
                 m_game.PutBack("svr_player", player);
                 MsgManager.Broadcast(MsgHelper.Action("MainMetro", "action_world_map_btn"), new Hashtable());
                 PlayerLoop.RunUntil(() => MapModel.GetMapSvrId() == UserData.GetServerId() && SceneManager.GetCurScene() == "WorldMap", 20f);
