@@ -463,8 +463,7 @@ namespace GameServerStandIn
         // "remove" deletes them by their keys). "else" applies the rule only when no rule before it, but an "else" one, picked
         // an element for its "each" item (a mail to a player with no conversation starts one, for each name sent to).
         // "where" may list paths (any matching picks: a report from or to the alliance), and "via" compares what another
-        // table holds for the value found (see Via); "and" names fields the element picked must hold too (the player's tile
-        // that is his city, not his camp). "from" with "then" applies the rule "then" holds to the table with
+        // table holds for the value found (see Via). "from" with "then" applies the rule "then" holds to the table with
         // the first element picked lending its values. The rules under "*" run for every request, after its own.
         private void ApplyWrites(string cmd, Dictionary<string, string> param, JsonArray rules = null)
         {
@@ -659,9 +658,8 @@ namespace GameServerStandIn
                 for (int i = (array != null ? array.Count : keys.Count) - 1; i >= 0; --i)
                 {
                     JsonNode element = array != null ? array[i] : found[keys[i]];
-                    if ((wheres == null || wheres.Select(w => Via(rule, Walk(element, w, false))).Any(field => field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0
+                    if (wheres == null || wheres.Select(w => Via(rule, Walk(element, w, false))).Any(field => field != null && (contains != null ? ValueText(field).IndexOf(contains, StringComparison.OrdinalIgnoreCase) >= 0
                         : above != null ? long.TryParse(above, out long least) && long.TryParse(ValueText(field), out long number) && number > least : ValueText(field) == equals)))
-                        && (!(rule["and"] is JsonObject also) || also.All(kv => Walk(element, kv.Key, false) is JsonNode held && ValueText(held) == Fill((string)kv.Value, values))))
                     {
                         if (remove && array != null)
                         {
