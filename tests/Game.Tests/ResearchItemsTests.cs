@@ -306,9 +306,11 @@ namespace Game.Tests
             }
         }
         // The Shop's My items, misc tab: one row for each owned item (the bag's Dimension Door 0, Kingdom Teleport 333,
-        // Lucky Coin 8, Knight Tome 1101), as the dynamic list places its rows by the item template's height
+        // the lord's and the city's rename cards 6 and 8, Knight Tome 1101, Alliance Banner 6001), as the dynamic list
+        // places its rows by the item template's height; a rename card's use sends no item_use and opens EditName on the
+        // lord's name (6) or the city's (8)
         [Fact]
-        public void ShopMyItemsListsEachOwnedItemOnce()
+        public void ShopMyItemsListsEachOwnedItemOnceAndTheRenameCardsOpenEditName()
         {
             GameObject shop = m_game.Open("Shop");
             try
@@ -318,11 +320,22 @@ namespace Game.Tests
                 MsgManager.Broadcast(MsgHelper.Action("Shop", "action_misc_group_btn"), new System.Collections.Hashtable());
                 PlayerLoop.RunFrames(10);
                 Transform list = shop.GetComponentsInChildren<Transform>().First(t => t.name == "items_my_normal_list_root");
-                Assert.Equal(new[] { "[0]normal_item", "[333]normal_item", "[8]normal_item", "[1101]normal_item", "[6001]normal_item" },
+                Assert.Equal(new[] { "[0]normal_item", "[333]normal_item", "[6]normal_item", "[8]normal_item", "[1101]normal_item", "[6001]normal_item" },
                     list.GetComponentsInChildren<Transform>().Where(t => t.parent == list).Select(t => t.name));
+                foreach (var (row, card, title, name) in new[] { ("[6]normal_item", "Lord Rename Card", "Change Name", "Aldric"), ("[8]normal_item", "City Rename Card", "Change City Name", "Aldric's Keep") })
+                {
+                    Transform item = list.Find(row);
+                    Assert.Equal(card, item.Find("item_name").GetComponent<UILabel>().text);
+                    Assert.Empty(m_game.Requests("item_use", () => Assert.True(UICamera.Click(item.Find("use_root/can_use_status/use_btn").gameObject)), 0.3f));
+                    Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EditName_uiwindow"), 10f));
+                    Assert.Equal(title, Label("EditName_uiwindow", "change_name_title"));
+                    Assert.Equal(name, GameObject.Find("EditName_uiwindow").transform.Find("change_name_input/label").GetComponent<UILabel>().text);
+                    m_game.Close("EditName");
+                }
             }
             finally
             {
+                m_game.Close("EditName");
                 m_game.Close("Shop");
             }
         }
@@ -918,7 +931,7 @@ namespace Game.Tests
         }
 
         // Resource opened on food as Main's resource bar opens it: every tab's icon shows beside its status, the served
-        // Food Pack (one in the bag) shows in the food list, a tap on its use button sends item_use for it, and a tap on the
+        // Food Pack (100, one in the bag) shows in the food list, a tap on its use button sends item_use for it, and a tap on the
         // stone tab lists the Stone Pack
         [Fact]
         public void ResourceListsTheFoodPackAndItsUseButtonUsesIt()
@@ -931,11 +944,11 @@ namespace Game.Tests
             {
                 Assert.True(window.transform.Find("btn_group/food_tab/icon_sp").gameObject.activeInHierarchy);
                 Assert.True(window.transform.Find("btn_group/iron_tab/icon_sp").gameObject.activeInHierarchy);
-                Transform item = ListItem("Resource_uiwindow", "[6][10]item");
+                Transform item = ListItem("Resource_uiwindow", "[100][10]item");
                 Assert.Equal(new[] { "Food Pack" }, Shown(window, "title_lb"));
                 Assert.Equal(new[] { "You own: 1" }, Shown(window, "own_desc"));
                 var sent = m_game.Requests("item_use", () => Assert.True(UICamera.Click(Shown(item, "use_btn"))));
-                Assert.Equal("6", Assert.Single(sent)["key0"]);
+                Assert.Equal("100", Assert.Single(sent)["key0"]);
                 // the stone tab lists the Stone Pack, for sale
                 Assert.True(UICamera.Click(window.transform.Find("btn_group/stone_tab").gameObject));
                 PlayerLoop.RunFrames(10);

@@ -121,7 +121,7 @@ namespace Game.Tests
             {
                 OpenMoreInformation();
                 Assert.Equal("$19.99", Label("IapMoreInformation", "buy_btn_desc"));
-                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack", "Speed Up 8 Hours", "Research Speed Up 30 Min", "Lucky Coin" },
+                Assert.Equal(new[] { "Gems", "Speed Up 1 Hour", "Food Pack", "Speed Up 8 Hours", "Research Speed Up 30 Min", "City Rename Card" },
                     BonusNames("IapMoreInformation", "iap_onsale_name_lb"));
 
                 int before = Sent(m_game);
@@ -156,7 +156,7 @@ namespace Game.Tests
                 lock (m_game.Server.Requests)
                     Assert.Contains(m_game.Server.Requests.Skip(before), r => r["command"] == "gem_recharge");
                 Assert.False(Program.IsOpen("IapMoreInformation_uiwindow"));
-                Assert.Contains("Lucky Coin", BonusNames("IapPurchaseSuccess", "iap_onsale_name_desc"));
+                Assert.Contains("City Rename Card", BonusNames("IapPurchaseSuccess", "iap_onsale_name_desc"));
             }
             finally
             {
