@@ -1886,6 +1886,7 @@ namespace Game.Tests
         public void ATrainingsHelpButtonShowsInAnAllianceUntilHelpIsAsked()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
             try
             {
                 m_game.Open("TrainTroops", new Hashtable { { "troop_id", 2 }, { "cur_status", 0 } });
@@ -1903,6 +1904,7 @@ namespace Game.Tests
             {
                 m_game.Close("Train");
                 m_game.LeaveTheAlliance();
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
                 m_game.PutBack("svr_action_list", actions);
             }
         }

@@ -406,11 +406,13 @@ namespace Game.Tests
         }
 
         // the Forge's forging bar: its speed-up opens SpeedUp on the forging, whose instant finishes it (the helm pops, the
-        // bar goes); in an alliance the bar offers the help first (al_help_request), then the speed-up
+        // bar goes); in an alliance the bar offers the help first (al_help_request), then the speed-up, and the help page
+        // (Main's help button) lists the player's own request first, with no help button, then Brenna's
         [Fact]
         public void TheForgesForgingBarSpeedsUpTheForgingAndAsksTheAlliancesHelp()
         {
             System.Text.Json.Nodes.JsonNode actions = m_game.Server.GetTable("svr_action_list");
+            System.Text.Json.Nodes.JsonNode al_actions = m_game.Server.GetTable("svr_al_action_list");
             System.Text.Json.Nodes.JsonNode equips = m_game.Server.GetTable("svr_equip");
             System.Text.Json.Nodes.JsonNode materials = m_game.Server.GetTable("svr_material");
             System.Text.Json.Nodes.JsonNode rewards = m_game.Server.GetTable("svr_reward_window_new");
@@ -443,6 +445,12 @@ namespace Game.Tests
                 Assert.Equal(action_id, Assert.Single(sent)["key0"]);
                 Assert.True(PlayerLoop.RunUntil(() => Shows("Forge", "forging_equip_info_root/speed_up_status"), 10f));
                 Assert.False(Shows("Forge", "forging_equip_info_root/help_status"));
+
+                m_game.Open("Alliance", new Hashtable { { "status", 1 } });
+                Assert.Equal(new[] { "Help Forge Ember Helm Helped: 0/5", "Brenna Upgrade to Lv.4 Farm Helped: 2/5" },
+                    Rows("Alliance", "have_alliance_help_list_root", "name_desc", "help_info", "count_desc"));
+                Assert.False(Shows("Alliance", "[" + action_id + "]alliance_help_item/status_root/can_help_status/alliance_item_help_btn"));
+                Assert.True(Shows("Alliance", "[7001]alliance_help_item/status_root/can_help_status/alliance_item_help_btn"));
             }
             finally
             {
@@ -455,6 +463,7 @@ namespace Game.Tests
                 m_game.Server.PutTable("svr_equip", equips);
                 m_game.Server.PutTable("svr_material", materials);
                 m_game.Server.PutTable("svr_reward_window_new", rewards);
+                m_game.Server.PutTable("svr_al_action_list", al_actions);
                 m_game.PutBack("svr_action_list", actions);
             }
         }

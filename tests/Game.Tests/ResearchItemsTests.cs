@@ -13,11 +13,13 @@ namespace Game.Tests
         readonly GameFixture m_game;
 
         readonly JsonNode m_actions;   // the served actions (the player's camp)
+        readonly JsonNode m_al_actions;   // the alliance's (Brenna's help request)
 
         public ResearchItemsTests(GameFixture game)
         {
             m_game = game;
             m_actions = game.Server.GetTable("svr_action_list");
+            m_al_actions = game.Server.GetTable("svr_al_action_list");
         }
 
         // A research (action type 3, status 0: running; 1 is over) of Agriculture (101) to level 2 under way on the server,
@@ -36,6 +38,7 @@ namespace Game.Tests
         void PutBackActions()
         {
             m_game.Server.PutTable("svr_action_list", m_actions);
+            m_game.Server.PutTable("svr_al_action_list", m_al_actions);
             m_game.Reload();
         }
 
