@@ -212,6 +212,7 @@ public class ResearchView : BuildingBaseView {
 		}
 
 		if (detail.m_need_show_level_buff) {
+			m_ui_container["basic_info_root"]["top_info"]["buff_desc_root"].active = true;
 			string cur_buff_value = detail.m_cur_level_bonus_type != 0 ?  DocmData.GetEscLabel(5, detail.m_cur_level_buff_value.ToString()) : detail.m_cur_level_buff_value.ToString();
 			string next_level_buff_value = detail.m_next_level_bonus_type != 0 ?  DocmData.GetEscLabel(5,detail.m_next_level_buff_value.ToString()) : detail.m_next_level_buff_value.ToString();
 			m_ui_container["basic_info_root"]["top_info"]["buff_desc_root"]["cur_desc"].text = DocmData.GetEscLabel(18041, cur_buff_value);
@@ -249,6 +250,8 @@ public class ResearchView : BuildingBaseView {
 			}
 			UiUtil.SetWidgetUpDown(detail_trans["detail_tech_info_root"].transform, detail_trans["help_info_root"].transform, 10);
 		} else {
+			detail_trans["require_info_root"].active = true;
+			detail_trans["reward_info_root"].active = true;
 			switch (detail.m_research_status) {
 			case 0:
 				m_detail_page_status_tabs.SetTab(detail_trans["requirements_met_status"].transform);
@@ -262,8 +265,10 @@ public class ResearchView : BuildingBaseView {
 			case 4:
 				m_detail_page_status_tabs.SetTab(detail_trans["researching_other_status"].transform);
 				if (detail.m_research_status == 4) {
+					detail_trans["researching_other_status"]["lack_res_status"].active = true;
 					detail_trans["researching_other_status"]["normal_status"].active = false;
 				} else {
+					detail_trans["researching_other_status"]["normal_status"].active = true;
 					detail_trans["researching_other_status"]["lack_res_status"].active = false;
 					detail_trans["researching_other_status"]["normal_status"]["gem_info"].text = Util.LongValueToCommaString(detail.m_gem_cost);
 					DataUtil.SetBtnInnerInfo(detail_trans["researching_other_status"]["normal_status"]["gem_info"].transform);
