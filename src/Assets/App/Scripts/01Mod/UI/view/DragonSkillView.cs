@@ -354,7 +354,7 @@ public class DragonSkillView : WindowBaseView
             }
         }
 
-        int item_num = line_item_tran_dic.Keys.Count + common_line_item_tran_dic.Keys.Count;
+        int item_num = skill_brief_list.Count;
         //设置普通技能
         for (i = 0; i < item_num; i++)
         {
