@@ -285,6 +285,8 @@ public class AllianceStoreView : WindowBaseView
 				//倒计时
 				if (shop_item.m_end_time != 0)
 				{
+					m_ui_container[item]["time_info"].active = true;
+					m_ui_container[item]["refresh_time"].active = true;
 					m_ui_container[item]["refresh_time"].text =  Util.SecToHMS((int)(shop_item.m_end_time - TimerManager.GameTime()));
 					m_ui_container[item]["item_num"].text = DocmData.GetEscLabel( 28070 , shop_item.m_total_supply.ToString() );
 					
@@ -299,6 +301,8 @@ public class AllianceStoreView : WindowBaseView
 				}
 
 				
+				m_ui_container[item]["can_buy_tab_btn"].active = true;
+				m_ui_container[item]["no_buy_tab_btn"].active = true;
 				if(PlayerModel.GetSelfPlayerDetail().m_cur_loyalty < shop_item.m_price)
 				{
 					
@@ -447,6 +451,8 @@ public class AllianceStoreView : WindowBaseView
 				m_ui_container[item]["item_num"].text = DocmData.GetEscLabel( 28070 , shop_item.m_total_supply.ToString() );
 				
 				
+				m_ui_container[item]["can_buy_tab_btn"].active = true;
+				m_ui_container[item]["no_buy_tab_btn"].active = true;
 				if( PlayerModel.GetSelfPlayerDetail().m_cur_loyalty < shop_item.m_price)
 				{
 					
@@ -692,6 +698,8 @@ public class AllianceStoreView : WindowBaseView
 		m_ui_container [tran]["info_desc"].text = catalogItem.m_desc;
 		m_ui_container [tran]["catalog_item_icon"].icon  = catalogItem.m_icon_name;
 		
+		m_ui_container [tran]["member_unstar_tab"].active = true;
+		m_ui_container [tran]["member_star_tab"].active = true;
 		if( catalogItem.m_self_star )
 		{
 			
@@ -745,6 +753,8 @@ public class AllianceStoreView : WindowBaseView
 		
 		AllianceDetail alliance = AllianceModel.GetSelfAlliance();
 		
+		m_ui_container [tran]["can_buy_tab_btn"].active = true;
+		m_ui_container [tran]["no_buy_tab_btn"].active = true;
 		if (catalogItem.m_price > alliance.m_cur_loyalty)
 		{
 			
