@@ -225,6 +225,10 @@ public class AllianceModel
             data.m_is_top_gift_level = true;
 
             data.m_for_newhand = false;
+            if (data_basic["base"].list_count > 15)
+            {
+                data.m_for_newhand = data_basic["base"][15].l == 1;
+            }
             if (data.m_for_newhand)
             {
                 data.m_language_id = -1;
@@ -387,7 +391,7 @@ public class AllianceModel
                 data.m_flag_big_icon_name = DataUtil.GetIconName(ICON_TYPE.ALLIANCE_FLAG_BIG, data.m_flag_id);
             }
             data.m_nick_name = data_basic["base"][14].str;
-            data.m_gift_level = gift_data.a0.Count;
+            data.m_gift_level = GetGiftLevelByPoint(cur_gift_cnt);
         }
         return data;
     }
