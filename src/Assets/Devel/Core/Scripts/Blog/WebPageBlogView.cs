@@ -159,6 +159,7 @@ public class WebPageBlogView : WindowBaseView
             webView.Show();
         } else {
             Debug.Log("Something wrong in webview loading: " + errorMessage);
+            TimeOutCallback();
         }
     }
 
