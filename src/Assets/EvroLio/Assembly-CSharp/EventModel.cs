@@ -411,10 +411,10 @@ public static class EventModel
         even_reward.m_reward_list = new List<Reward>();
         for (int i = 0; i < reward_list.Count; i++)
         {
-            even_reward = reward_list[i];
-            if (rank >= even_reward.m_from && rank <= even_reward.m_to)
+            EventReward bound_reward = reward_list[i];
+            if (rank >= bound_reward.m_from && rank <= bound_reward.m_to)
             {
-                return even_reward;
+                return bound_reward;
             }
         }
         return even_reward;
