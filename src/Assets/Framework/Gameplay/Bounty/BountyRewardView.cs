@@ -80,6 +80,7 @@ public class BountyRewardView : WindowBaseView
         if (star_num >= 1)
         {
             Transform star_info_root = m_ui_container["goal_page"]["star_info_root"].transform;
+            m_ui_container[star_info_root].active = true;
             int cur_stage_num = star_num;
             if (cur_stage_num >= BountyModel.GOAL_MAX_STAR_NUM)
             {
@@ -87,10 +88,7 @@ public class BountyRewardView : WindowBaseView
             }
             for (int stage = 1; stage <= BountyModel.GOAL_MAX_STAR_NUM; stage++)
             {
-                if (stage != cur_stage_num)
-                {
-                    m_ui_container[star_info_root][Util.AddParam(stage) + "stage_root"].active = false;
-                }
+                m_ui_container[star_info_root][Util.AddParam(stage) + "stage_root"].active = stage == cur_stage_num;
             }
             Transform stage_root = m_ui_container[star_info_root][Util.AddParam(cur_stage_num) + "stage_root"].transform;
             for (int i = 0; i < cur_stage_num; i++)
@@ -110,6 +108,7 @@ public class BountyRewardView : WindowBaseView
         if (m_goal_brief.m_reward_list.Count > m_goal_brief.m_finish_stage_idx && m_goal_brief.m_reward_list[m_goal_brief.m_finish_stage_idx].Count > 0)
         {
             Reward reward = m_goal_brief.m_reward_list[m_goal_brief.m_finish_stage_idx][0];
+            m_ui_container["goal_page"]["reward_info_root"].active = true;
 
                 m_ui_container["goal_page"]["reward_info_root"]["name_desc"].text = DocmData.GetEscLabel(110, reward.m_name + "&" + Util.LongValueToCommaString(reward.m_num));
                 m_ui_container["goal_page"]["reward_info_root"]["icon"].reward = reward;
@@ -156,6 +155,7 @@ public class BountyRewardView : WindowBaseView
         if (m_bounty_brief.m_reward_list.Count > 0)
         {
             Reward reward = m_bounty_brief.m_reward_list[0];
+            m_ui_container["bounty_page"]["reward_info_root"].active = true;
             m_ui_container["bounty_page"]["reward_info_root"]["name_desc"].text = DocmData.GetEscLabel(110, reward.m_name + "&" + Util.LongValueToCommaString(reward.m_num));
             m_ui_container["bounty_page"]["reward_info_root"]["icon"].reward = reward;
             RewardUtil.SetReward(m_ui_container["bounty_page"]["reward_info_root"]["icon"].transform, reward, false, true, false);
