@@ -150,6 +150,7 @@ public partial class BountyView : WindowBaseView
         if (!goal_brief.m_finish && goal_brief.m_reward_list.Count > goal_brief.m_cur_stage_idx && goal_brief.m_reward_list[goal_brief.m_cur_stage_idx].Count > 0)
         {
             m_ui_container[trans]["finish_status"].active = false;
+            m_ui_container[trans]["unfinish_status"].active = true;
                 Reward reward = goal_brief.m_reward_list[goal_brief.m_cur_stage_idx][0];
                 m_ui_container[trans]["unfinish_status"]["reward_info"]["desc"].text = DocmData.GetEscLabel(107, Util.LongValueToCommaString(reward.m_num));
                 if (reward.m_type == (int)ST_OBJ_TYPE.OT_ITEM)
@@ -195,6 +196,7 @@ public partial class BountyView : WindowBaseView
                 }
             }
             Transform stage_root = m_ui_container[star_info_root][Util.AddParam(cur_stage_num) + "stage_root"].transform;
+            m_ui_container[stage_root].active = true;
             for (int i = 0; i < cur_stage_num; i++)
             {
                 Transform star_item = m_ui_container[stage_root][Util.AddParam(i) + "star_level_item"].transform;
@@ -297,7 +299,7 @@ public partial class BountyView
         {
             Transform reward_item = reward_item_list[i];
             Reward reward = reward_list[i];
-            if (reward.m_type == (int)ST_OBJ_TYPE.OT_ITEM)
+            if (reward.m_type == (int)REWARD_TYPE.GEM)
             {
                 m_ui_container[reward_item]["icon"].icon = DataUtil.GetIconName(ICON_TYPE.REWARD_BIG, reward.m_type);
             }
