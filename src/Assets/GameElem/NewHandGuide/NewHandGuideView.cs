@@ -1123,7 +1123,7 @@ public class NewHandGuideView : WindowBaseView
             }
             else
             {
-                bds = m_ui_container[target_go]["color_root"]["building"].transform.GetComponent<SpriteRenderer>().bounds;                
+                bds = NGUIMath.CalculateRelativeWidgetBounds(m_ui_container[target_go]["color_root"]["building"].transform);
             }            
         }
         else
