@@ -99,6 +99,7 @@ public class HouseView : BuildingBaseView
 
 		if (house_brief.m_cur_troop_attack > 0) {
 			m_ui_container["total_train_speed_item"]["shadow_trans"].active = true;
+			m_ui_container["troop_attack_item"].active = true;
 			DocmBaseData.BuffInfo buffData = new DocmBaseData.BuffInfo();
 			if (DocmData.TryBuffInfoById(41, ref buffData))
 			{
