@@ -1174,6 +1174,10 @@ public class MarchSelectCtl: WindowBaseCtl
 
 	private string getFirstPage()
 	{
+		if (m_select_tab_map.Count == 0)
+		{
+			return string.Empty;
+		}
 		return m_select_tab_map[0];
 	}
 
