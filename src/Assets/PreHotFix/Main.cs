@@ -51,6 +51,7 @@ public class CloudBirdAniControl
 	public void Close()
 	{
 		this.m_instant.ReturnAllItem();
+		this.m_trans_list.Clear();
 	}
 
 	public void Clear()
