@@ -130,31 +130,31 @@ public class TroopDetailView : WindowBaseView
         m_ui_container["item_detail_root"]["other_info_root"]["load_lb"].text = DocmData.GetLabel(17007) + m_detail.m_attribute.m_load;
 
         m_ui_container["attack_icon_root"].active = true;
-        for (int i = m_detail.m_attribute.m_star_attack; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string icon_name = Util.AddParam(i) + "icon_sp";
-            m_ui_container["attack_icon_root"][icon_name].active = false;
+            m_ui_container["attack_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_attack;
         }
 
         m_ui_container["defense_icon_root"].active = true;
-        for (int i = m_detail.m_attribute.m_star_denfense; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string icon_name = Util.AddParam(i) + "icon_sp";
-            m_ui_container["defense_icon_root"][icon_name].active = false;
+            m_ui_container["defense_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_denfense;
         }
 
         m_ui_container["life_icon_root"].active = true;
-        for (int i = m_detail.m_attribute.m_star_health; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string icon_name = Util.AddParam(i) + "icon_sp";
-            m_ui_container["life_icon_root"][icon_name].active = false;
+            m_ui_container["life_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_health;
         }
 
         m_ui_container["speed_icon_root"].active = true;
-        for (int i = m_detail.m_attribute.m_star_speed; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string icon_name = Util.AddParam(i) + "icon_sp";
-            m_ui_container["speed_icon_root"][icon_name].active = false;
+            m_ui_container["speed_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_speed;
         }
 
         if (m_detail.m_own <= 0)
@@ -180,6 +180,12 @@ public class TroopDetailView : WindowBaseView
             m_ui_container["dismiss_slider"].active = false;
             m_ui_container["dismiss_slider_input"].active = false;
             m_ui_container["dismiss_status_root"].active = false;
+        }
+        else
+        {
+            m_ui_container["dismiss_slider"].active = true;
+            m_ui_container["dismiss_slider_input"].active = true;
+            m_ui_container["dismiss_status_root"].active = true;
         }
 
     }
