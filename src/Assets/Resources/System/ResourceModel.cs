@@ -122,6 +122,10 @@ public class ResourceModel {
                 {
                     num += production_increase - upkeep;
                 }
+                else if (num < capacity)
+                {
+                    num = capacity;
+                }
             }
         }
 
