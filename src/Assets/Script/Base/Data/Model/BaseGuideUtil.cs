@@ -133,6 +133,7 @@ class BaseGuideUtil {
                         break;
                     case 1:
                     case 3: {
+                            step.m_target_click_obj = guide_step["clickobj"].str;
                             int.TryParse(step.m_target_click_obj, out building_my_id);
                             var attr = BuildingModel.GetBuildingAttribute(building_my_id);
                             var building_my_pos = BuildingModel.GetMaxLevelCommonStatusLocation(attr.m_function_type);
