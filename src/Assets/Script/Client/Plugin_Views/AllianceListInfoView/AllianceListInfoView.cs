@@ -96,6 +96,7 @@ public class AllianceListInfoView : WindowBaseView
         }
         else
         {
+            m_ui_container[tran]["relation_icon"].active = true;
             m_ui_container[tran]["relation_icon"].icon = DataUtil.GetIconName(ICON_TYPE.ALLIANCE_RELATION, relation);
             m_ui_container[tran]["relation_icon"].MakePixelPerfect();
         }        
