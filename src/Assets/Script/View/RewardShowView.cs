@@ -119,6 +119,7 @@ public class RewardShowView : WindowBaseView
 		m_ui_container["show_matter_page"]["matter_info"]["quality_icon"].icon = DataUtil.GetIconName(ICON_TYPE.EQUIPMENT_QUALITY, matter.m_level);
 		m_ui_container["show_matter_page"]["name_desc"].text = DocmData.GetEscLabel(49194, matter.m_level + "&" + matter.m_name + "&" + matter.m_num);
 		m_ui_container["show_matter_page"]["desc"].text = matter.m_desc;
+		m_ui_container["show_matter_page"]["matter_info"]["quality_icon"].active = true;
 
 		if(matter.m_matter_type == 3 || matter.m_matter_type == 4)
 		{
