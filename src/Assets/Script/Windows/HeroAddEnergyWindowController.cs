@@ -159,6 +159,7 @@ public class HeroAddEnergyCtl : WindowBaseCtl
     IEnumerator action_hero_energy_update(Hashtable hash_param)
     {
         if (m_cur_btn_type == BUTTON_TYPE.HERO_ADD_ENERGY){
+            hash_param["call_back"] = call_back;
             MsgManager.Broadcast(MsgHelper.Action(m_cur_plugin, "action_open"), hash_param);
         }
         yield break;
