@@ -30,7 +30,7 @@ public class AllianceReportsCtl : WindowBaseCtl
 
         if (refresh)
         {  // 页面首次打开
-            MdNetParam mdnp = AllianceModel.RequestReport(0, cur_page);
+            MdNetParam mdnp = AllianceModel.RequestReport(0, 1);
             yield return StartCoroutine(NetProtocol.SyncRequest(mdnp));
             has_net_error = (NetProtocol.GetErrCode(mdnp, true) == 0) ? false : true;
             if (has_net_error == false)
@@ -65,7 +65,7 @@ public class AllianceReportsCtl : WindowBaseCtl
 
     private IEnumerator action_report_all_btn(Hashtable map)
     {
-        MdNetParam mdnp = AllianceModel.RequestReport(0, cur_page);
+        MdNetParam mdnp = AllianceModel.RequestReport(0, 1);
         yield return StartCoroutine(NetProtocol.SyncRequest(mdnp));
         bool has_net_error = (NetProtocol.GetErrCode(mdnp, true) == 0) ? false : true;
         if (has_net_error == false)
@@ -90,7 +90,7 @@ public class AllianceReportsCtl : WindowBaseCtl
     }
     private IEnumerator action_report_incomming_btn(Hashtable map)
     {
-        MdNetParam mdnp = AllianceModel.RequestReport((int)ALLIANCE_ACTION_REPORT.IN_MSG, cur_page);
+        MdNetParam mdnp = AllianceModel.RequestReport((int)ALLIANCE_ACTION_REPORT.IN_MSG, 1);
         yield return StartCoroutine(NetProtocol.SyncRequest(mdnp));
         bool has_net_error = (NetProtocol.GetErrCode(mdnp, true) == 0) ? false : true;
         if (has_net_error == false)
@@ -110,7 +110,7 @@ public class AllianceReportsCtl : WindowBaseCtl
 
     private IEnumerator action_report_outgoing_btn(Hashtable map)
     {
-        MdNetParam mdnp = AllianceModel.RequestReport((int)ALLIANCE_ACTION_REPORT.OUT_MSG, cur_page);
+        MdNetParam mdnp = AllianceModel.RequestReport((int)ALLIANCE_ACTION_REPORT.OUT_MSG, 1);
         yield return StartCoroutine(NetProtocol.SyncRequest(mdnp));
         bool has_net_error = (NetProtocol.GetErrCode(mdnp, true) == 0) ? false : true;
         if (has_net_error == false)
