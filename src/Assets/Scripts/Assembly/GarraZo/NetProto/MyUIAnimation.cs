@@ -197,7 +197,7 @@ public class MyUIAnimation : MonoBehaviour
                     
                     List<string> ret = new List<string>();
                     Util.SkipAndGetNumStr(sprite.name, ref ret);
-                    if (Int32.TryParse(ret[ret.Count -1], out frame)) {
+                    if (ret.Count > 0 && Int32.TryParse(ret[ret.Count -1], out frame)) {
 						sp_name_frames.Add (frame);
                     }
                     
