@@ -364,6 +364,7 @@ public class BuffView : WindowBaseView
             }
 
             InvokeRepeating("UpdateBuffDetailValue", 1.0f, 1.0f);
+            m_ui_container["top_tab_root"]["active_progress_bar"].active = true;
             long time_remaining = m_buff_detail.m_brief.m_end_time - TimerManager.GameTime();
             m_ui_container["top_tab_root"]["active_progress_bar"].sliderValue = 1 - (float)time_remaining / m_buff_detail.m_brief.m_time_total;
             m_ui_container["top_tab_root"]["active_progress_bar"].text = Util.SecToDHMS(time_remaining);
