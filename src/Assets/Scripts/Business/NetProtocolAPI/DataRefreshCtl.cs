@@ -719,6 +719,8 @@ public class DataRefreshCtl
                          &&title_list[i].m_occupy_player_id == m_title_list[j].m_occupy_player_id
                          &&title_list[i].m_sid == m_title_list[j].m_sid)
                      {
+                         is_find = true;
+                         break;
                      }
                      else
                      {
