@@ -15,6 +15,14 @@ public class MyFontAnimation : MonoBehaviour
 	public List<string> m_text_list = new List<string>();
 	public float m_text_duration = 1.0f;
 	
+	bool m_playing = false;
+	UILabel.Overflow m_saved_overflow;
+	Vector2 m_saved_size;
+	Vector3 m_saved_scale;
+	int m_saved_font;
+	UIWidget.Pivot m_saved_pivot;
+	Vector3 m_saved_pos;
+	
 	/// <summary>
 	/// Raises the start event.
 	/// </summary>
@@ -85,6 +93,7 @@ public class MyFontAnimation : MonoBehaviour
 		}
 		
 		StopAllCoroutines();
+		RestoreIfPlaying();
 	}
 	
 	void OnDestroy()
@@ -95,6 +104,32 @@ public class MyFontAnimation : MonoBehaviour
 		}
 		
 		StopAllCoroutines();
+		RestoreIfPlaying();
+	}
+	
+	private void RestoreIfPlaying()
+	{
+		if (!m_playing)
+		{
+			return;
+		}
+		m_playing = false;
+		if (m_label != null)
+		{
+			m_label.transform.DOKill();
+			m_label.width = (int)m_saved_size.x;
+			m_label.height = (int)m_saved_size.y;
+			m_label.overflowMethod = m_saved_overflow;
+			m_label.transform.localScale = m_saved_scale;
+			m_label.fontSize = m_saved_font;
+			m_label.pivot = m_saved_pivot;
+			m_label.transform.localPosition = m_saved_pos;
+		}
+		if (animationOver != null)
+		{
+			animationOver();
+			animationOver = null;
+		}
 	}
 	
 	IEnumerator AdjustLabelFont()
@@ -105,6 +140,13 @@ public class MyFontAnimation : MonoBehaviour
 		int original_font = m_label.fontSize;
 		UIWidget.Pivot pivot = m_label.pivot;
 		Vector3 original_pos = m_label.transform.localPosition;
+		m_saved_overflow = overflow;
+		m_saved_size = size;
+		m_saved_scale = original_scale;
+		m_saved_font = original_font;
+		m_saved_pivot = pivot;
+		m_saved_pos = original_pos;
+		m_playing = true;
 		
 		m_label.overflowMethod = UILabel.Overflow.ResizeFreely;
 		m_label.pivot = UIWidget.Pivot.Center;
@@ -145,6 +187,7 @@ public class MyFontAnimation : MonoBehaviour
 		m_label.fontSize = original_font;
 		m_label.pivot = pivot;
 		m_label.transform.localPosition = original_pos;
+		m_playing = false;
 		
 		if (animationOver != null)
 		{
