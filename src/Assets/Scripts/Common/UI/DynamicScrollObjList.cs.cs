@@ -207,7 +207,7 @@ public partial class DynamicScrollObjList
         else
         {
             m_item_bounds_list.RemoveRange(m_first_idx, m_item_bounds_list.Count - m_first_idx);
-            m_name_trans_list.RemoveRange(m_first_idx, m_item_bounds_list.Count - m_first_idx);
+            m_name_trans_list.RemoveRange(m_first_idx, m_name_trans_list.Count - m_first_idx);
         }
 
         m_item_idx_trans_map.Clear();
