@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Const
@@ -286,7 +287,7 @@ public class Const
 		Const.SetBoolValue(json, ref Const.EDITOR_BG_IAP, "EDITOR_BG_IAP");
 		Const.SetBoolValue(json, ref Const.IS_IPAD, "IS_IPAD");
 		Const.SetBoolValue(json, ref Const.WITH_KOCHAVA, "WITH_KOCHAVA");
-		Const.CLIENT_VERSION = float.Parse(json["CLIENT_VERSION"].str);
+		Const.CLIENT_VERSION = float.Parse(json["CLIENT_VERSION"].str, CultureInfo.InvariantCulture);
 		Const.SetBoolValue(json, ref Const.IS_ART, "IS_ART");
 		Resources.UnloadAsset(textAsset);
 	}
