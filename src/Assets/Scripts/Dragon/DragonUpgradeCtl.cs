@@ -92,7 +92,7 @@ public class DragonUpgradeCtl : WindowBaseCtl {
 		int error_code = NetProtocol.GetErrCode (mdnp, true);
 		if (error_code == 0) {
 			MsgManager.Broadcast (MsgHelper.Action ("refresh", "action_hero_exp_update"), null);
-			if(!PlayerModel.CanLevelUp()){
+			if(!DragonModel.CanLevelUp()){
 				MsgManager.Broadcast(MsgHelper.Action (m_cur_plugin, "action_close"), null);
 				MsgManager.Broadcast(MsgHelper.Action ("DragonSkill", "action_open"),new Hashtable() );
 			}else{
