@@ -187,6 +187,7 @@ public class ForgeScrollsForgeCtl : WindowBaseCtl{
 			param.Add ("scrolls_equip_brief", m_scrolls_equip_brief);
 			param.Add ("callback", MsgHelper.Action (m_cur_plugin, "action_refresh"));
 			MsgManager.Broadcast(MsgHelper.Action("Forge","action_forge_main_page"), new Hashtable());
+			MsgManager.Broadcast(MsgHelper.Action("ForgeForgingDetails","action_open"), param);
 		}
 	}
 
