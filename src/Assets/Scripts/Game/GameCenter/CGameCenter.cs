@@ -87,11 +87,22 @@ public class CGameCenter : MonoBehaviour
     //传分
     public static bool ReportScore(long score)
     {
-        m_operator = 4;
         m_leaderboard_score = score;
-        Social.ReportScore(m_leaderboard_score, m_leaderboard_id, GameCenterCallBack);
+        Social.ReportScore(m_leaderboard_score, m_leaderboard_id, ReportScoreCallBack);
 
         return true;
+    }
+
+    private static void ReportScoreCallBack(bool success)
+    {
+        if (success)
+        {
+            Debug.Log("report score " + m_leaderboard_score + " of " + m_leaderboard_id + " ok");
+        }
+        else
+        {
+            Debug.Log("report score " + m_leaderboard_score + " of " + m_leaderboard_id + " fail");
+        }
     }
 
     private static void GameCenterCallBack(bool success)
