@@ -496,8 +496,7 @@ public static class GameData
     {
         if (m_base_data.InitBaseData("game_lord_skill"))
         {
-            m_base_data.game_lord_skill.TryGetValue(id, out range);
-            return true;
+            return m_base_data.game_lord_skill.TryGetValue(id, out range);
         }
 
         return false;
@@ -540,8 +539,7 @@ public static class GameData
     {
         if (m_base_data.InitBaseData("game_dragon_skill"))
         {
-            m_base_data.game_dragon_skill.TryGetValue(id, out range);
-            return true;
+            return m_base_data.game_dragon_skill.TryGetValue(id, out range);
         }
 
         return false;
@@ -562,8 +560,7 @@ public static class GameData
     {
         if (m_base_data.InitBaseData("game_dragon_skill_monster"))
         {
-            m_base_data.game_dragon_skill_monster.TryGetValue(id, out range);
-            return true;
+            return m_base_data.game_dragon_skill_monster.TryGetValue(id, out range);
         }
 
         return false;
