@@ -86,7 +86,7 @@ public class HospitalModel
             for (int ga = 0, gal = troop_wounded_json.list_count; ga < gal; ga++)
             {
                 int num = (int)troop_wounded_json[ga].l;
-                if (num > 0)
+                if (num > 0 && all_troop_list.Count > ga)
                 {
                     GameBaseData.Troop.Attribute std_troop = all_troop_list[ga].a;
                     if (std_troop.a0 == troop_id)
