@@ -235,7 +235,6 @@ public class TaskModel{
                 if (JSONObject.IsValid(list)) {
                     //实时数据判断是否有
                     task.m_end_time = list["basic"][(int)TaskKey.END_TIME].l;
-                    task.m_status = CalcuateStatus(task, list);
                     task.m_is_limit = !(list["basic"][(int)TaskKey.END_TIME].l == 0);
                 }
                 //任务完成条件列表
@@ -260,6 +259,9 @@ public class TaskModel{
                     list_condition.Add(condition);
                 }
                 task.m_condition_list = list_condition;
+                if (JSONObject.IsValid(list)) {
+                    task.m_status = CalcuateStatus(task, list);
+                }
 
                 //引导参数
                 task.m_guide_param_list = new List<TaskGuideParam>();
