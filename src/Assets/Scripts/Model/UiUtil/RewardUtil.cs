@@ -115,7 +115,7 @@ public class RewardUtil
 		{
 			result = true;
 		}
-		if (reward1.m_type == 0 && (ItemModel.IsEquipmentChest(reward1.m_id) || ItemModel.IsEquipmentChest(reward2.m_id)))
+		if ((reward1.m_type == 0 && ItemModel.IsEquipmentChest(reward1.m_id)) || (reward2.m_type == 0 && ItemModel.IsEquipmentChest(reward2.m_id)))
 		{
 			result = true;
 		}
