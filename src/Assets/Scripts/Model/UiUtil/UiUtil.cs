@@ -679,7 +679,7 @@ public class UiUtil
 			for (int i = 1; i < icon_list.Count; ++i)
 			{
 				if (is_self)
-					SetWidgetLeftRight(icon_list[i], icon_list[i - 1], 2f);
+					SetWidgetLeftRight(icon_list[icon_list.Count - i], icon_list[icon_list.Count - i - 1], 2f);
 				else
 					SetWidgetLeftRight(icon_list[i - 1], icon_list[i], 2f);
 			}
@@ -702,7 +702,7 @@ public class UiUtil
 		trans.localScale = new Vector3(scale.x, scale.y, 1f);
 		TweenAlpha tween = TweenAlpha.Begin(trans.gameObject, duration, min_alpha);
 		tween.from = 1f;
-		tween.style = loop ? UITweener.Style.PingPong : UITweener.Style.Once;
+		tween.style = loop && times <= 0f ? UITweener.Style.PingPong : UITweener.Style.Once;
 		if (loop && times > 0f)
 		{
 			float end_time = Time.time + duration * times;
@@ -712,6 +712,10 @@ public class UiUtil
 				{
 					tween.enabled = false;
 					tween.value = 1f;
+				}
+				else
+				{
+					tween.Play(tween.amountPerDelta < 0f);
 				}
 			});
 		}
