@@ -132,10 +132,9 @@ public class RallyWarModel
 		main_action.m_action_id = ActionDetail.INVALID_ACTION_ID;
 		for (int j=0; j < war_list.Count; j++)
 		{
-			main_action =  war_list[j];
-			if(main_action.m_action_id == main_action_id)
+			if(war_list[j].m_action_id == main_action_id)
 			{
-				return main_action;
+				return war_list[j];
 			}
 		}
 		return main_action;
