@@ -304,10 +304,19 @@ public class BookmarkCtl : WindowBaseCtl
             yield break;
         }
 
-        if (m_select_sid_list.Contains(sid) && m_select_pos_list.Contains(pos))
+        int select_idx = -1;
+        for (int i = 0; i < m_select_sid_list.Count && i < m_select_pos_list.Count; i++)
         {
-            m_select_pos_list.Remove(pos);
-            m_select_sid_list.Remove(sid);
+            if (m_select_sid_list[i] == sid && m_select_pos_list[i] == pos)
+            {
+                select_idx = i;
+                break;
+            }
+        }
+        if (select_idx >= 0)
+        {
+            m_select_pos_list.RemoveAt(select_idx);
+            m_select_sid_list.RemoveAt(select_idx);
         }
         else
         {
