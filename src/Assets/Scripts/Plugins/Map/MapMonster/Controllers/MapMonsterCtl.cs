@@ -80,6 +80,12 @@ public class MapMonsterCtl : WindowBaseCtl
         m_coord = CityModel.IdToCoord(m_position_id);
         m_mtb = MapModel.GetTile(m_coord);
 
+        if (m_mtb.m_server_type == 1 && m_mtb.m_city_heart_type == 2)//if the click monster is the city decorater ,then use the city center decorater
+        {
+            m_coord = CityModel.IdToCoord(m_mtb.m_city_tile_id);
+            m_mtb = MapModel.GetTile(m_coord);
+        }
+
         //only the monster type and heart type can open this window
         if (m_mtb.m_server_type != 3 && m_mtb.m_server_type != 9)
         {
