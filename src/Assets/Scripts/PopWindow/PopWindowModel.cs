@@ -51,8 +51,8 @@ public class PopWindowModel {
          for (int i = 0, max_i = m_delay_pop_window_list.Count; i < max_i; ++i)
          {
              PopWindowItem tmp_pwi = m_delay_pop_window_list[i];
-             if (tmp_pwi.m_pop_game_time >= TimerManager.GameTime() ||
-                 tmp_pwi.m_pop_statrt_up_time >= Time.realtimeSinceStartup)
+             if (tmp_pwi.m_pop_game_time <= TimerManager.GameTime() &&
+                 tmp_pwi.m_pop_statrt_up_time <= Time.realtimeSinceStartup)
              {
                  MsgManager.Broadcast(MsgHelper.Action(tmp_pwi.m_plugin_name, "action_open"), tmp_pwi.m_param);
                  m_delay_pop_window_list.RemoveAt(i);
