@@ -890,9 +890,9 @@ public class JSONObject
                     return false;
                 }
                 SkipSpace();
-                if (m_pos < m_text.Length && value.type != Type.OBJECT && value.type != Type.ARRAY)
+                if (m_pos < m_text.Length)
                 {
-                    return false;   // 单个值后面还有内容
+                    return false;   // 值后面还有内容
                 }
                 root.CopyFrom(value);
                 return true;
