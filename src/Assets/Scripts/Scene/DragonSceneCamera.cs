@@ -131,6 +131,7 @@ public class DragonSceneCamera : MonoBehaviour {
     private Vector2 m_moving_pos;
 
     private float m_last_distance;
+    private float m_begin_distance;
 
     void Update()
     {
@@ -243,7 +244,7 @@ public class DragonSceneCamera : MonoBehaviour {
                 {
                     m_scale_touch_pos1 = Input.GetTouch(0).position;
                     m_scale_touch_pos2 = Input.GetTouch(1).position;
-                    m_last_distance = CameraAndDragonDis();
+                    m_begin_distance = CameraAndDragonDis();
                     m_begin_pos = m_scale_touch_pos2 - m_scale_touch_pos1;
                 }
 
@@ -345,7 +346,7 @@ public class DragonSceneCamera : MonoBehaviour {
             {
                 m_scale_touch_pos1 = Vector2.zero;
                 m_scale_touch_pos2 = Input.mousePosition;
-                m_last_distance = CameraAndDragonDis();
+                m_begin_distance = CameraAndDragonDis();
                 m_begin_pos = m_scale_touch_pos2 - m_scale_touch_pos1;
             }
             else if(Input.GetMouseButtonUp(1))
@@ -456,14 +457,14 @@ public class DragonSceneCamera : MonoBehaviour {
     private void ScaleAndMoveCamera()
     {
         float delta_distance = m_begin_pos.magnitude / m_moving_pos.magnitude;
-        float goal_distance = delta_distance * m_last_distance;
+        float goal_distance = delta_distance * m_begin_distance;
 
         if (goal_distance < m_min_distance * 0.8f)
             goal_distance = m_min_distance * 0.8f;
         else if (goal_distance > m_max_distance * 1.2f)
             goal_distance = m_max_distance * 1.2f;
 
-        SetCamera(m_last_distance - goal_distance);
+        SetCamera(CameraAndDragonDis() - goal_distance);
     }
 
     private float CameraAndDragonDis()
