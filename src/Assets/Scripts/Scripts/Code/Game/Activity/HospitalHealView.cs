@@ -47,7 +47,7 @@ public class HospitalHealView : WindowBaseView
 
 		Util.SetActive(m_trans, true);
 
-		play_tween.Play(true);
+		if (play_tween != null) play_tween.Play(true);
 
 		IconCtrl.LoadIcon(m_ui_container["pop_window_frame"]["paper_bg"].transform, DataUtil.GetIconName(ICON_TYPE.ICON_SMALL_TEXTURE ,32), false);
 		SetTroopBasicInfo(m_brief, m_troop_detail);
