@@ -131,28 +131,28 @@ public class HospitalWoundedDetailView : WindowBaseView
 		m_ui_container["item_detail_root"]["other_info_root"]["load_lb"].text = DocmData.GetLabel(24007) + Util.LongValueToCommaString(m_detail.m_attribute.m_load);
 
 		m_ui_container["attack_icon_root"].active = true;
-		for (int i = m_detail.m_attribute.m_star_attack; i < 5; i++)
+		for (int i = 0; i < 5; i++)
 		{
 			string icon_name = Util.AddParam(i) + "icon_sp";
-			m_ui_container["attack_icon_root"][icon_name].active = false;
+			m_ui_container["attack_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_attack;
 		}
 		m_ui_container["defense_icon_root"].active = true;
-		for (int i = m_detail.m_attribute.m_star_denfense; i < 5; i++)
+		for (int i = 0; i < 5; i++)
 		{
 			string icon_name = Util.AddParam(i) + "icon_sp";
-			m_ui_container["defense_icon_root"][icon_name].active = false;
+			m_ui_container["defense_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_denfense;
 		}
 		m_ui_container["life_icon_root"].active = true;
-		for (int i = m_detail.m_attribute.m_star_health; i < 5; i++)
+		for (int i = 0; i < 5; i++)
 		{
 			string icon_name = Util.AddParam(i) + "icon_sp";
-			m_ui_container["life_icon_root"][icon_name].active = false;
+			m_ui_container["life_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_health;
 		}
 		m_ui_container["speed_icon_root"].active = true;
-		for (int i = m_detail.m_attribute.m_star_speed; i < 5; i++)
+		for (int i = 0; i < 5; i++)
 		{
 			string icon_name = Util.AddParam(i) + "icon_sp";
-			m_ui_container["speed_icon_root"][icon_name].active = false;
+			m_ui_container["speed_icon_root"][icon_name].active = i < m_detail.m_attribute.m_star_speed;
 		}
 
 		if (m_detail.m_own <= 0)
