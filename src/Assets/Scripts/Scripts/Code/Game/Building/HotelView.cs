@@ -64,6 +64,7 @@ public class HotelView : BuildingBaseView
 			}
 			m_ui_container["reinforce_speed_rate"]["desc"].text = DocmData.GetEscLabel(2, hotel_brief.m_reinforce_speed_rate.ToString());
 			m_ui_container["reinforce_speed_rate"]["text_box"]["icon"].icon = DataUtil.GetIconName(ICON_TYPE.BUFF_SMALL_ICON, 66);
+			m_ui_container["reinforce_speed_rate"].active = true;
 			m_ui_container["march_speed_rate"]["shadow_trans"].active = true;
 		}
 
