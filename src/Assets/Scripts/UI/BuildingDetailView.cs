@@ -150,6 +150,7 @@ public class BuildingDetailView : WindowBaseView
             str_instant_build = DocmData.GetLabel(15021);//立即建设
         }
         
+        m_ui_container["building_desc_root"].active = true;
         if (m_is_building_area_max == true)
         {
             ut_temp = m_ui_container["building_num_max_status_root"];
@@ -188,6 +189,7 @@ public class BuildingDetailView : WindowBaseView
                         ut_temp["upgrade_btn"].text = str_build;
                         ut_temp["upgrade_btn"]["time_info"].text = Util.SecToDHMS(bd.m_build_time);
                         DataUtil.SetBtnInnerInfo(ut_temp["upgrade_btn"]["time_info"].transform);
+                        ut_temp["instant_btn"].active = m_can_instant;
 
                         if (m_can_instant)
                         {
@@ -217,6 +219,7 @@ public class BuildingDetailView : WindowBaseView
                         m_building_tab_group.SetTab(ut_temp.transform);
                         ut_temp["fake_upgrade_btn"].text = str_build;
                         ut_temp["wait_time"].text = DocmData.GetLabel(15011) + "\n" + Util.SecToDHMS(bd.m_build_time);
+                        ut_temp["instant_btn"].active = m_can_instant;
                         if (m_can_instant)
                         {                   
                             ut_temp["instant_btn"].text = str_instant_build;
@@ -245,6 +248,7 @@ public class BuildingDetailView : WindowBaseView
 
                         if (m_can_instant)
                         {
+                            ut_temp["instant_btn"].active = true;
                             ut_temp["instant_btn"].text = str_instant_build;
                         }
                         else
