@@ -15,7 +15,7 @@ public class CastleCtl : BuildingBaseCtl
     {
         if (hash_param.ContainsKey("building_pos") == false)
         {
-            int building_pos = BuildingModel.GetPosByType((int)BuildingType.EMBASSY);
+            int building_pos = BuildingModel.GetPosByType((int)BuildingType.CENTER);
             hash_param.Add("building_pos", building_pos);
         }
 
