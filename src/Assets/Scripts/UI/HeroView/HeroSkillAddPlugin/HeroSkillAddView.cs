@@ -146,6 +146,7 @@ public class HeroSkillAddView : WindowBaseView
 						if(temp_num > 1)
 						_id = 64031;
 					}
+					m_ui_container["skill_unlock_tab"]["skill_unlock_lb"][widget_name].active = true;
 					m_ui_container["skill_unlock_tab"]["skill_unlock_lb"][widget_name]["have_lb"].active = false;
 					m_ui_container["skill_unlock_tab"]["skill_unlock_lb"][widget_name]["not_have_lb"].active = true;
 					m_ui_container["skill_unlock_tab"]["skill_unlock_lb"][widget_name]["not_have_lb"].text = DocmData.GetEscLabel(_id, temp_num.ToString() + "&" + buff_lst[temp_i].m_name);
@@ -192,6 +193,7 @@ public class HeroSkillAddView : WindowBaseView
 			{
                 int type2 = m_skill_detail.m_brief.m_display_type == 0 ? 60 : 2;
                 m_ui_container["skill_normal_tab"]["skill_normal_box"]["class_lb"].text = DocmData.GetEscLabel(type2, add_point_buff_value.ToString());
+				m_ui_container["skill_normal_tab"]["skill_normal_box"]["class_lb"].active = true;
 				int color_type = 1;
                 m_ui_container["skill_normal_tab"]["skill_normal_box"]["class_lb"].color = UiUtil.GetEnumColor(color_type);
 			}
