@@ -249,6 +249,8 @@ public class ForgeForgingDetailsView : WindowBaseView {
 
            if (equip_buff_list.Count < 10)
            {
+               m_expand_buff_list = equip_buff_list;
+               m_ui_container["buff_expanded_root"]["expanded_buff_static_list"].active = true;
                List<ObjInstantian.Item> items = new List<ObjInstantian.Item>();              
                items.Add(new ObjInstantian.Item() { m_name = "buff_item", m_height = 28, m_line_num = 1 });
 
