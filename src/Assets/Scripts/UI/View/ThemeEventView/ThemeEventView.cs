@@ -761,6 +761,7 @@ public class ThemeEventView : WindowBaseView
 				m_ui_container["ongoing_rank_list_root"]["no_rank_status"].SetTab();
 				m_ui_container["ongoing_rank_list_root"]["no_rank_status"]["tips_desc"].text = DocmData.GetEscLabel(65083, self_result.m_rank.ToString());
 			}
+			m_ui_container["ongoing_rank_list_root"]["rank_list_root"].active = true;
 			SetRankItem();
 		}
 		else 
