@@ -84,6 +84,7 @@ public class ResourceView : WindowBaseView {
                 m_ui_container["btn_group"][resouce_tab_name].active = false;
                 continue;
             }
+            re_trans.active = true;
             long resource_own = 0;
             foreach (ResourceItemBrief rib in resource_list_brief.m_resource_list)
             {
