@@ -329,6 +329,7 @@ public class AllianceAssistanceView : WindowBaseView
         if (arh_list.Count > 0)
         {
             m_ui_container["no_require_lb"].active = false;
+            m_ui_container["requirement_list_panel"].active = true;
             bool re_pos = (bool)hash_param["re_pos"];
             m_data_list = new List<object>();
             List<string> item_name_list = new List<string>();
@@ -347,6 +348,7 @@ public class AllianceAssistanceView : WindowBaseView
         else
         {
             m_ui_container["requirement_list_panel"].active = false;
+            m_ui_container["no_require_lb"].active = true;
         }
     }
 
