@@ -55,7 +55,7 @@ public class CitizenPath : PeoplePathBase
         }
         else
         {
-            if (m_building)
+            if (!m_building)
             {
                 Vector3 building_pos = new Vector3(0.1f, 0.1f, 0);
                 MoveTo(building_pos, (int)CITIZEN_ACTION_STATUS.move);
