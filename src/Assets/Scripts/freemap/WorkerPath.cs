@@ -35,6 +35,7 @@ public class WorkerPath : PeoplePathBase
             type = 0;
             int pos_temp = BuildingModel.GetPosByType(type);
             int distance_temp = FreeMapCreate.GetDistance(m_space_info.m_id, pos_temp);
+            type = (distance <= distance_temp) ? escape_type : type;
             pos = (distance <= distance_temp) ? pos : pos_temp;
         }
 
