@@ -153,26 +153,26 @@ public class CitywallWoundedDetailView : WindowBaseView
 
         // 攻击相关
         (m_ui_container["attack_icon_root"]).active = true;
-        for (int i = m_detail.m_attribute.m_star_attack; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string temp_widget_name = Util.AddParam(i) + "icon_sp";
-            (m_ui_container["attack_icon_root"][temp_widget_name]).active = false;
+            (m_ui_container["attack_icon_root"][temp_widget_name]).active = i < m_detail.m_attribute.m_star_attack;
         }
 
         // 防御相关
         (m_ui_container["defense_icon_root"]).active = true;
-        for (int i = m_detail.m_attribute.m_star_denfense; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string temp_widget_name = Util.AddParam(i) + "icon_sp";
-            (m_ui_container["defense_icon_root"][temp_widget_name]).active = false;
+            (m_ui_container["defense_icon_root"][temp_widget_name]).active = i < m_detail.m_attribute.m_star_denfense;
         }
 
         // 生命值相关
         (m_ui_container["life_icon_root"]).active = true;
-        for (int i = m_detail.m_attribute.m_star_health; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string temp_widget_name = Util.AddParam(i) + "icon_sp";
-            (m_ui_container["life_icon_root"][temp_widget_name]).active = false;
+            (m_ui_container["life_icon_root"][temp_widget_name]).active = i < m_detail.m_attribute.m_star_health;
         }
 
         if(m_detail.m_own <= 0)
