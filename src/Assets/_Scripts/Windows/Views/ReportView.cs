@@ -583,7 +583,7 @@ public partial class ReportView : WindowBaseView
             //以父对象的缩放值 为子对象的缩放值            
             m_item_trans_list[i].localScale = Vector3.one;
             UITransform item_info_trans = new UITransform(m_item_trans_list[i]);
-            RewardUtil.SetReward(m_ui_container["reward_item_icon"]["reward"].transform, m_reward_list[i], true, false,true);
+            RewardUtil.SetReward(m_ui_container[m_item_trans_list[i]]["reward_item_icon"]["reward"].transform, m_reward_list[i], true, false,true);
             item_info_trans["reward_name_desc"].text = m_reward_list[i].m_name;
             item_info_trans["reward_num_desc"].text = DocmData.GetEscLabel(48, m_reward_list[i].m_num.ToString());
         }
