@@ -439,11 +439,11 @@ public class MusicManager : Manager
     /// </summary>
     public static void StartPlayProminentMusic(string music, float reduce_duration = 0.5f, float add_duration=0.5f)
     {
-        m_cur_prominent_music_num++;
         if (false == m_music_switch)
         {
             return;
         }
+        m_cur_prominent_music_num++;
 
         string old_bgm = GetCurPlayingBGM();
         Hashtable hash_param = new Hashtable();
