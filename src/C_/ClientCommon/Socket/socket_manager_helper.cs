@@ -19,12 +19,15 @@ public class SocketManagerHelper : MonoBehaviour
 
     static public void SetSocketMsg(int type, bool flag = true, Hashtable map = null)
     {
-        if (m_msg_cache.ContainsKey(type))
+        lock (this_lock)
         {
-            m_msg_cache[type].m_msg_flag = flag;
-            if (map != null)
+            if (m_msg_cache.ContainsKey(type))
             {
-                m_msg_cache[type].m_msg_param = map;
+                if (map != null)
+                {
+                    m_msg_cache[type].m_msg_param = map;
+                }
+                m_msg_cache[type].m_msg_flag = flag;
             }
         }
     }
