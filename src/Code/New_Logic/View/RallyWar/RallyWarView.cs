@@ -1223,9 +1223,17 @@ public class RallyWarView : WindowBaseView
 		if (actionParamMarch.m_has_dragon)
 		{
 			this.SetHeroInfoRoot(trans, index, actionParamMarch.m_dragon);
-			this.SetKnightInfoRoot(trans, index, actionParamMarch.m_knight);
-			this.m_ui_container[trans]["knight_info_root"].transform.localPosition = this.m_ui_container[trans]["flag_widget_4"].transform.localPosition;
-			this.m_ui_container[trans]["troop_info_root"].transform.localPosition = new Vector3(0f, -444f, 0f);
+			if (actionParamMarch.m_has_knight)
+			{
+				this.SetKnightInfoRoot(trans, index, actionParamMarch.m_knight);
+				this.m_ui_container[trans]["knight_info_root"].transform.localPosition = this.m_ui_container[trans]["flag_widget_4"].transform.localPosition;
+				this.m_ui_container[trans]["troop_info_root"].transform.localPosition = new Vector3(0f, -444f, 0f);
+			}
+			else
+			{
+				this.m_ui_container[trans]["knight_info_root"].active = false;
+				this.m_ui_container[trans]["troop_info_root"].transform.localPosition = this.m_ui_container[trans]["flag_widget_5"].transform.localPosition;
+			}
 		}
 		else if (actionParamMarch.m_has_knight)
 		{
