@@ -140,6 +140,11 @@ public class HelpModel
                 level_bouns.m_content_list = new List<string>();
                 for (int j = 0, jmax = buff_id_list.Count; j < jmax; j++)
                 {
+                    if (!buff_data.dict.ContainsKey(buff_id_list[j]))
+                    {
+                        level_bouns.m_content_list.Add(string.Empty);
+                        continue;
+                    }
                     GameBaseData.Buff buff = buff_data.dict[buff_id_list[j]];
                     BuffReward reward = new BuffReward();
                     reward.m_id = buff.list[(int)GameEnum.BuffParam.UNIQUE_ID];
