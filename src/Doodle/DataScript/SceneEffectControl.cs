@@ -326,6 +326,15 @@ public class SceneEffectControl : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if (m_is_init)
+		{
+			MsgManager.RemoveListener("data:kvk_event_update", action_set_event_anim);
+			MsgManager.RemoveListener(MsgHelper.Action("kvk", "action_kvk_anim_switch_update"), action_kvk_switch_update);
+		}
+	}
+
 	private void SetCameraEffect()
 	{
 		m_cur_camera_effect_obj = ResourceManager.LoadInstantiate(m_scene_efffect_path + s_cur_camera_effect_prefab);
