@@ -553,11 +553,13 @@ public class AllianceView : WindowBaseView
         if (self_player.m_user_id == ad.m_source_user_id)
         {
             helper["can_help_status"].active = false;
+            helper["no_help_status"].active = true;
             helper["name_desc"].text = DocmData.GetLabel(28186);
         }
         else
         {
             helper["no_help_status"].active = false;
+            helper["can_help_status"].active = true;
             helper["name_desc"].text = UiUtil.ConstrainStringSafe(DataUtil.GetFullUserName(ad.m_source_user_name, UserData.GetKindomId(), string.Empty, false), 45, true);
         }
         string icon_name;
@@ -829,9 +831,11 @@ public class AllianceView : WindowBaseView
         {
             m_ui_container[tran]["alliance_gift_list_open_status"].active = true;
             m_ui_container[tran]["alliance_gift_list_clear_status"].active = false;
+            m_ui_container[tran]["alliance_gift_open_btn"].active = true;
             if (ag.m_is_expire)
             {
                 m_ui_container[tran]["gift_open_status"].active = false;
+                m_ui_container[tran]["gift_expired_status"].active = true;
                 IconCtrl.LoadIcon(m_ui_container[tran]["gift_expired_status"]["expire_sp"].transform, DataUtil.GetIconName(ICON_TYPE.ICON_SMALL_TEXTURE,
                     (int)SMALL_ICON.EXPIRED_STATUS), false);
                 m_ui_container[tran]["gift_expired_status"]["gift_reward_lb"].text = GetAlGiftReward(ag);
@@ -840,6 +844,7 @@ public class AllianceView : WindowBaseView
             {
                 is_unopen_and_unexpire = false;
                 m_ui_container[tran]["gift_expired_status"].active = false;
+                m_ui_container[tran]["gift_open_status"].active = true;
                 long time_left = ag.m_end_time - TimerManager.GameTime();
                 m_ui_container[tran]["time_left"].text = Util.SecToDHMS((int)time_left);
                 UiUtil.SetWidgetLeftRight(m_ui_container[tran]["time_left"]["lb"].transform, m_ui_container[tran]["time_left"]["desc"].transform, 10, true);
@@ -1109,6 +1114,7 @@ public class AllianceView : WindowBaseView
             if (m_apply_list.Count > 0)
             {
                 m_ui_container["request_page"]["no_request_lb"].active = false;
+                m_ui_container["request_page"]["request_list_panel"].active = true;
                 m_apply_obj_list.GopInstantiate(m_apply_list.Count, ref m_apply_tran_list, re_pos);
                 for (int i = 0; i < m_apply_list.Count; i++)
                 {
