@@ -39,6 +39,7 @@ public class AssetUpdateManager
     private static bool m_stop_download = false;
     private static Thread m_save_file_thread = null;
     private static byte[] m_uncompress_buff = null;
+    private static object m_lock_save_asset_to_disk = new object();
     private static long m_svr_seq_num = -1;
     #region wait download
     private static List<AssetInfo> m_wait_download_list = new List<AssetInfo>();
@@ -891,6 +892,7 @@ public class AssetUpdateManager
 
     static bool SaveAssetToDisk(byte[] bytes, AssetInfo server_item, bool md5_check)
     {
+        lock (m_lock_save_asset_to_disk)
         try
         {
             if (bytes == null)
@@ -1011,7 +1013,7 @@ public class AssetUpdateManager
             var asset = m_wait_download_list[i];
             if (asset.m_pkg_name == asset_info.m_pkg_name && asset.m_asset_name == asset_info.m_asset_name)
             {
-                if (asset_info.m_priority >= priority)
+                if (asset.m_priority >= priority)
                 {
                     add_flag = false;
                 }
