@@ -364,7 +364,7 @@ public class FreeMapView : SceneBaseView {
                 break;
             }
         }
-        if (m_map_obj == null) {
+        if (m_map_obj == null || m_obj_handle == null) {
             return;
         }
         // 移除节点
@@ -923,6 +923,9 @@ public class FreeMapView : SceneBaseView {
             if (err_code == 0) {
                 break;
             }
+            CityModel.AgeChangeOver = true;
+            MsgManager.Broadcast(MsgHelper.Action("Mask", "action_close"), new Hashtable());
+            yield break;
         }
         MsgManager.Broadcast(MsgHelper.Action("AgeEffect", "action_open"), new Hashtable());
         MsgManager.Broadcast(MsgHelper.Action("Mask", "action_close"), new Hashtable());
