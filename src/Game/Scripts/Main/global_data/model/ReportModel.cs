@@ -4470,7 +4470,7 @@ public class ReportModel
     public static List<Resource> GetResourceListByLoad(int load, int total_load, List<Resource> resource_list)
     {
         List<Resource> resourceList = new List<Resource>();
-        float percent = 1.0f * load / total_load;
+        float percent = total_load > 0 ? 1.0f * load / total_load : 0f;
         for (int i = 0; i < resource_list.Count; i++)
         {
             Resource r = new Resource();
