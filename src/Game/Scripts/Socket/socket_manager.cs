@@ -135,7 +135,7 @@ public class SocketManager
             UnityEngine.Debug.LogError("Socket is Disabled");
             return;
         }
-        m_client_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        m_client_socket = new Socket(m_end_point.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         try
         {
             UnityEngine.Debug.Log("Begin Connect!");
@@ -186,7 +186,9 @@ public class SocketManager
                 return;
             }
             Hashtable map = new Hashtable();
-            map.Add("data", m_buffer);
+            byte[] data = new byte[count];
+            Array.Copy(m_buffer, data, count);
+            map.Add("data", data);
             map.Add("size", count);
             SocketManagerHelper.SetSocketMsg((int)USOCKET_MSG_TYPE.USOCKET_TYPE_RECEIVE, true, map);
             m_client_socket.BeginReceive(m_buffer, 0, BUFFER_SIZE, SocketFlags.None, ReceiveCallBack, m_client_socket);
