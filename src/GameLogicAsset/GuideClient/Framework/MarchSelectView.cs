@@ -1675,7 +1675,7 @@ public class MarchSelectView : WindowBaseView
         }
         else
         {
-            m_ui_container["next_btn"].active = true;
+            m_ui_container[page_name]["next_btn"].active = true;
             m_ui_container[page_name]["next_status"].SetTab();
             m_ui_container[page_name]["next_gray_status"].active = false;
         }
