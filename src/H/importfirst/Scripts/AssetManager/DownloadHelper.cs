@@ -41,7 +41,7 @@ public class DownloadHelper
         {
             try
             {
-                m_dai.m_loaded_size += (int)e.BytesReceived;
+                m_dai.m_loaded_size = (int)e.BytesReceived;
             }
             catch (Exception ex)
             {
