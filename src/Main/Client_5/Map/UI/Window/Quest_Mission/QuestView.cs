@@ -894,13 +894,16 @@ public class QuestView : WindowBaseView
 
     void SetRunningOrFinishTimeQuestItem(Transform trans, int idx)
     {
-        CancelInvoke("CheckTaskStatus");
         TimeQuestBrief time_quest_brief = (TimeQuestBrief)m_data_list[idx];
         m_ui_container[trans]["time_quest_name"].text = time_quest_brief.m_name;
         m_ui_container[trans]["time_quest_icon"].icon = time_quest_brief.m_icon_name;
         m_ui_container[trans]["brief_desc"].text = time_quest_brief.m_reward_str;
 
-        m_running_time_quest_trans_name = string.Empty;
+        if (trans.name == m_running_time_quest_trans_name)
+        {
+            CancelInvoke("CheckTaskStatus");
+            m_running_time_quest_trans_name = string.Empty;
+        }
         trans.name = Util.AddParam(time_quest_brief.m_idx) + ONGOING_QUEST_NAME;
 
         if (time_quest_brief.m_status == 2)
@@ -911,9 +914,11 @@ public class QuestView : WindowBaseView
             if (time_pass > 0)
             {
                 m_ui_container[trans]["quest_finish_status"].active = false;
+                m_ui_container[trans]["quest_runing_status"].active = true;
                 m_running_time_quest_trans_name = trans.name;
                 m_chek_task_tab = m_last_select_tab;
                 Debug.LogError("m_chek_task_tab = " + m_chek_task_tab);
+                CancelInvoke("CheckTaskStatus");
                 InvokeRepeating("CheckTaskStatus", 0.01f, 1f);
                 m_ui_container[trans]["brief_desc"].active = false;
 
@@ -921,12 +926,14 @@ public class QuestView : WindowBaseView
             else
             {
                 m_ui_container[trans]["quest_runing_status"].active = false;
+                m_ui_container[trans]["quest_finish_status"].active = true;
                 m_ui_container[trans]["brief_desc"].active = true;
             }
         }
         else if (time_quest_brief.m_status == 3)
         {
             m_ui_container[trans]["quest_runing_status"].active = false;
+            m_ui_container[trans]["quest_finish_status"].active = true;
             m_ui_container[trans]["brief_desc"].active = true;
         }
 
