@@ -437,11 +437,13 @@ public class RankView : WindowBaseView
 		if (rank.m_rank >= 1 && rank.m_rank <= 3)
 		{
 			this.m_ui_container[cur_tran]["alliance_detail_list_rank_sp"].icon = DataUtil.GetIconName(92, rank.m_rank - 1);
+			this.m_ui_container[cur_tran]["alliance_detail_list_rank_sp"].active = true;
 			this.m_ui_container[cur_tran]["alliance_detail_list_rank"].active = false;
 		}
 		else
 		{
 			this.m_ui_container[cur_tran]["alliance_detail_list_rank"].text = rank.m_rank.ToString();
+			this.m_ui_container[cur_tran]["alliance_detail_list_rank"].active = true;
 			this.m_ui_container[cur_tran]["alliance_detail_list_rank_sp"].active = false;
 		}
 		this.m_ui_container[cur_tran]["click_background"].transform.GetComponent<UISprite>().depth = idx - 10000;
@@ -467,11 +469,13 @@ public class RankView : WindowBaseView
 		if (rank.m_rank >= 1 && rank.m_rank <= 3)
 		{
 			this.m_ui_container[cur_tran]["kingdom_detail_list_rank_sp"].icon = DataUtil.GetIconName(92, rank.m_rank - 1);
+			this.m_ui_container[cur_tran]["kingdom_detail_list_rank_sp"].active = true;
 			this.m_ui_container[cur_tran]["kingdom_detail_list_rank"].active = false;
 		}
 		else
 		{
 			this.m_ui_container[cur_tran]["kingdom_detail_list_rank"].text = rank.m_rank.ToString();
+			this.m_ui_container[cur_tran]["kingdom_detail_list_rank"].active = true;
 			this.m_ui_container[cur_tran]["kingdom_detail_list_rank_sp"].active = false;
 		}
 		this.m_ui_container[cur_tran]["click_background"].transform.GetComponent<UISprite>().depth = idx - 10000;
