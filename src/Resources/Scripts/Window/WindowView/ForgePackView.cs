@@ -376,6 +376,7 @@ public class ForgePackView : WindowBaseView
 				m_ui_container[trans].transform.name = (Util.AddParam(svr_equip.m_svr_equip_id) + "equip_pack_item");
 
 				m_ui_container[trans]["no_equip_status"].active = false;
+				m_ui_container[trans]["has_equip_status"].active = true;
 				Transform has_equip_status_trans = m_ui_container[trans]["has_equip_status"].transform;
 
 				m_ui_container[has_equip_status_trans]["icon"].icon = svr_equip.m_baisc.m_icon_name;
