@@ -344,7 +344,7 @@ public class CityWallModel
 
             d.m_max_train_num = max_wounded_num;
 
-            d.m_max_train_time = GetRealTrainTime(troop_id, max_wounded_num);
+            d.m_max_train_time = GetRealHealTime(troop_id, max_wounded_num);
             d.m_requirement.Sort(TrainModel.TroopRequirementCompare);
         }
 
