@@ -57,6 +57,10 @@ public class RallyFieldView : BuildingBaseView
         {
             m_ui_container["troops_defend_item"].active = false;
         }
+        else
+        {
+            m_ui_container["troops_defend_item"].active = true;
+        }
 
         m_camera_view.UpdateView(true, false, true);
 
