@@ -52,7 +52,9 @@ public class WatchTowerModel
                             break;
                         }
                     }
-                    if (!isNotAdd) {
+                    if (!isNotAdd && isKing) {
+                        returnList.Add(allianceList[i]);
+                    } else if (!isNotAdd) {
                         for (int j = 0; j < selfList.Count; j ++) {
                             if (selfList [j].m_action_type == 41||isKing){
                                 returnList.Add(allianceList[i]);
