@@ -118,6 +118,8 @@ public class OpData
     public static JSONObject GetFuncOpen()
     {
         DataTable table = DataManager.GetTable("op_svr_conf");
+        if (table == null)
+            return null;
         JSONObject data = table.m_data;
         if (JSONObject.IsValid(data))
         {
