@@ -140,7 +140,7 @@ public class MailStream
         FileInfo[] files = direction.GetFiles();
         int pNum = 0;
         int uNum = 0;
-        int max_id = 0;
+        long max_id = 0;
 
         for (int j = 0; j < files.Length; j++)
         {
@@ -149,7 +149,7 @@ public class MailStream
                 string path_all = files[j].FullName;
                 string indexData = CFileUtil.LoadFile(path_all);
                 string fileName = files[j].Name;
-                int itemID = int.Parse(fileName.Replace(m_type + "_index_", string.Empty).Replace(".json", string.Empty));
+                long itemID = long.Parse(fileName.Replace(m_type + "_index_", string.Empty).Replace(".json", string.Empty));
                 string indexSubPath = IndexSubFileName(itemID);
                 string mailPath = MailFileName(itemID);
 
@@ -191,13 +191,13 @@ public class MailStream
 
         if (m_index_json_obj["read_max_id"] == null || m_index_json_obj["read_max_id"].type == JSONObject.Type.NULL)
         {
-            m_index_json_obj.AddField("read_max_id", new JSONObject((int)max_id));
+            m_index_json_obj.AddField("read_max_id", new JSONObject(max_id));
         }
         else
         {
-            int exist_read_max_id = (int)m_index_json_obj["read_max_id"].n;
+            long exist_read_max_id = m_index_json_obj["read_max_id"].l;
             exist_read_max_id = exist_read_max_id <= max_id ? max_id : exist_read_max_id;
-            m_index_json_obj.SetField("read_max_id", new JSONObject((int)exist_read_max_id));
+            m_index_json_obj.SetField("read_max_id", new JSONObject(exist_read_max_id));
         }
 
         CFileUtil.SaveFile(IndexFileName(), m_index_json_obj.ToString());
