@@ -263,6 +263,10 @@ public class UICameraManeger
 		int depth = window_obj != null ? window_obj.m_camera_depth + 1 : m_max_depth + 1;
 		CameraQueueObj obj = GetCamera(camera_trans, true, depth);
 		obj.m_use_tran = camera_trans;
+		if (!m_use_list.Exists(o => o != obj && o.m_camera == obj.m_camera))
+		{
+			obj.m_camera.gameObject.SetActive(false);
+		}
 
 		Camera camera = camera_trans.GetComponent<Camera>();
 		if (camera != null)
