@@ -831,6 +831,8 @@ public class MapModel
 
         UnityEngine.Debug.LogWarning("abandon by distance: " + cur_block_to_delete);
 
+        m_block_cache.Remove(cur_block_to_delete);
+
         // 清除地图的可视范围
         if (m_block_had_load.ContainsKey(cur_block_to_delete))
             m_block_had_load.Remove(cur_block_to_delete);
