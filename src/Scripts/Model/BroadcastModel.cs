@@ -217,7 +217,7 @@ public class BroadcastModel
     public static string GetBroadcastLabel(int id, string param)
     {
         string return_desc = GetBroadcastLabel(id);
-        string[] param_array = param.Split('#');
+        string[] param_array = null == param ? new string[0] : param.Split('#');
         for (int i = 0, i_count = param_array.Length; i < i_count; ++i)
         {
             return_desc = return_desc.Replace("STRING" + i, param_array[i]);
