@@ -140,6 +140,12 @@ public class CityModel
         info.m_id = pos_id;
 
         DataTable city_table = DataManager.GetTable("svr_city_list");
+
+		if(city_table == null)
+		{
+			return info;
+		}
+
         JSONObject building_list = city_table.m_data[m_curr_base]["building"];
 
         info.m_building_level = 0;
