@@ -194,15 +194,18 @@ public class TaskView: WindowBaseView
 		if( m_task_list.m_task_list.Count > 0 )
 		{
     		m_ui_container[ "no_task_desc" ].active = false;
+			m_ui_container[ "recommend_task_list_item" ].active = true;
 			SetTaskItemValue( m_ui_container[ "recommend_task_list_item" ].transform, m_task_list.m_task_list[ 0 ], true );
 		}
 		else
 		{
 			m_ui_container[ "recommend_task_list_item" ].active = false;
+			m_ui_container[ "no_task_desc" ].active = true;
 		}
 
 		if( m_task_list.m_task_list.Count > 1 )
 		{
+			m_ui_container[ "task_list_panel" ].active = true;
 			
 			List<Transform> check_point_trans_list = new List<Transform>();
 			m_task_list_obj.GopInstantiate( m_task_list.m_task_list.Count - 1, ref check_point_trans_list, re_pos );
