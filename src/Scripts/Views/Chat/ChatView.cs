@@ -514,6 +514,7 @@ public class ChatView : WindowBaseView
         }
         else
         {
+            ut["translate_root"].active = true;
             if (string.IsNullOrEmpty(ct.m_chat.m_translate_content) || ct.m_chat.m_raw_language == UserData.GetLanguageId())
             {
                 msg_desc = LABEL_COLOR + ct.m_chat.m_content + COLOR_SUFFIX;
@@ -1726,7 +1727,8 @@ public class ChatView : WindowBaseView
         tran = tran.parent;
         List<string> param_list = Util.GetParamList(tran.name);
         int user_id = UserData.GetUserId();
-        int.TryParse(param_list[0], out user_id);
+        bool is_share = tran.name.Contains("share_chat_message_item");
+        int.TryParse(param_list[is_share ? 1 : 0], out user_id);
 
         if (user_id == 0)
         {
@@ -1748,7 +1750,7 @@ public class ChatView : WindowBaseView
             yield break;
         }
 
-        m_wispher_name = param_list[1];
+        m_wispher_name = param_list[is_share ? 2 : 1];
         
         int aid = 0;
         int newhand_alliance_status = 0;
@@ -1773,7 +1775,10 @@ public class ChatView : WindowBaseView
         }
         
         int icon_id = 0;
-        int.TryParse(param_list[5], out icon_id);
+        if (param_list.Count > 5)
+        {
+            int.TryParse(param_list[5], out icon_id);
+        }
         
         
         Hashtable hash_table = new Hashtable();
