@@ -133,8 +133,10 @@ public class MailListInfoView : WindowBaseView {
 		if (is_in_edit) {
 			if (m_has_select_mail_list.Contains(md.m_id)) {
 				m_ui_container[trans]["choice_tab_unselect_bg"].active = false;
+				m_ui_container[trans]["choice_tab_selected_bg"].active = true;
 			} else {
 				m_ui_container[trans]["choice_tab_selected_bg"].active = false;
+				m_ui_container[trans]["choice_tab_unselect_bg"].active = true;
 			}
 		} else {
 			m_ui_container[trans]["edit_mail_status"].active = false;
