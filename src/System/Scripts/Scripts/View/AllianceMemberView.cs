@@ -168,6 +168,8 @@ public class AllianceMemberView : WindowBaseView
         }
         else if (m_is_self_al)
         {
+            m_ui_container[tran]["arrow"].active = true;
+            m_ui_container[tran]["state_icon"].active = true;
             if (p_detail.m_is_on_line)
             {
                 m_ui_container[tran]["state_icon"].icon = DataUtil.GetIconName(ICON_TYPE.ICON_MISSING, 70);
