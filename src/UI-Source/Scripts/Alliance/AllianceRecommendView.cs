@@ -238,11 +238,13 @@ public class AllianceRecommendView : WindowBaseView
             if (this.m_more_alliance_list.Count > 0)
             {
                 this.m_ui_container["more_alliance_page"]["no_list_lb"].active = false;
+                this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = true;
                 this.m_more_obj_list.SetLayerMaxIdx(this.m_more_alliance_list.Count, re_pos);
             }
             else
             {
                 this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = false;
+                this.m_ui_container["more_alliance_page"]["no_list_lb"].active = true;
             }
         }
         this.m_ui_container["itme_search_input"].input.value = m_search_match;
@@ -275,11 +277,13 @@ public class AllianceRecommendView : WindowBaseView
             if (this.m_more_alliance_list.Count > 0)
             {
                 this.m_ui_container["more_alliance_page"]["no_list_lb"].active = false;
+                this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = true;
                 this.m_more_obj_list.SetLayerMaxIdx(this.m_more_alliance_list.Count, re_pos);
             }
             else
             {
                 this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = false;
+                this.m_ui_container["more_alliance_page"]["no_list_lb"].active = true;
             }
         }
         this.m_ui_container["itme_search_input"].input.value = m_search_match;
@@ -311,11 +315,13 @@ public class AllianceRecommendView : WindowBaseView
             if (this.m_more_alliance_list.Count > 0)
             {
                 this.m_ui_container["more_alliance_page"]["no_list_lb"].active = false;
+                this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = true;
                 this.m_more_obj_list.SetLayerMaxIdx(this.m_more_alliance_list.Count, re_pos);
             }
             else
             {
                 this.m_ui_container["more_alliance_page"]["more_alliance_list_panel"].active = false;
+                this.m_ui_container["more_alliance_page"]["no_list_lb"].active = true;
             }
         }
         this.m_ui_container["itme_search_input"].input.value = m_search_match;
