@@ -874,6 +874,7 @@ public class AllianceThemeEventView : WindowBaseView
                 m_ui_container["ongoing_rank_list_root"]["no_rank_status"]["tips_desc"].text = DocmData.GetEscLabel(65113, selfRank.m_rank.
                     ToString());
             }
+            m_ui_container["ongoing_rank_list_root"]["rank_list_root"].active = true;
             SetRankItem();
         }
         else
