@@ -1052,7 +1052,14 @@ public class MailDetailCtl : WindowBaseCtl {
         yield return new WaitForSeconds(2.5f);
         MsgManager.Broadcast(MsgHelper.Action("MailDetail", callback), hash);
 
-        MailModel.CacheCollectMailReward(m_mail_detail);
+        foreach (MailDetail md in m_detail_mail_list.m_mail_detail_list)
+        {
+            if (md.m_id == mail_chat.m_id)
+            {
+                MailModel.CacheCollectMailReward(md);
+                break;
+            }
+        }
 
         RenderView(map);
         yield return null;
