@@ -196,7 +196,7 @@ public class OpenItemView : WindowBaseView
         this.m_ui_container[tab]["info_root"]["open_all_btn"]["lb"].text = DocmData.GetEscLabel(26028, open_num.ToString());
 
         this.m_ui_container[tab]["info_root"]["own_desc"].text = DocmData.GetEscLabel(49238, item.m_own.ToString());
-        DataUtil.SetBtnInnerInfo(this.m_ui_container["info_root"]["item_info"].transform);
+        DataUtil.SetBtnInnerInfo(this.m_ui_container[tab]["info_root"]["item_info"].transform);
     }
 
     public void GetMoreItemPage(Hashtable hash_param)
@@ -319,6 +319,10 @@ public class OpenItemView : WindowBaseView
             if (!item.m_is_show && item.m_own == 0)
             {
                 this.m_ui_container[tab]["info_root"]["open_moreitem_desc"].active = false;
+            }
+            else
+            {
+                this.m_ui_container[tab]["info_root"]["open_moreitem_desc"].active = true;
             }
         }
         else if (chest.m_own == 0)
