@@ -277,6 +277,7 @@ public class HeroSelectEquipView : WindowBaseView
                     continue;
                 }
 
+                m_ui_container[trans][Util.AddParam(cyrstal_index) + "slot_crystal_info"].active = true;
                 m_ui_container[trans][Util.AddParam(cyrstal_index) + "slot_crystal_info"]["icon"].icon = matter.m_icon_name;
             }
 
@@ -341,6 +342,7 @@ public class HeroSelectEquipView : WindowBaseView
 
     private void SetSelectEquipInfoRoot(Hashtable hash_param)
     {
+        m_ui_container["select_equip_info_root"].active = true;
         SetEquipBuffListScrollView(hash_param);
     }
 
