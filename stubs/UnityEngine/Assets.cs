@@ -50,6 +50,8 @@ namespace UnityEngine
 			return false;
 		}
 		public void LoadRawTextureData(byte[] data) { }
+		public Color[] GetPixels() { return new Color[width * height]; }
+		public void SetPixels(Color[] colors) { }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 	}

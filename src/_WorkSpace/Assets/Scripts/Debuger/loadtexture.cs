@@ -37,7 +37,7 @@ public class loadtexture : MonoBehaviour {
 
         Texture2D texture = new Texture2D(texture_src.width , texture_src.height , format , false );
         Debuger.LogError( "LoadTex: " + texture.format + " , " + texture_src.width + " , " + texture_src.height);
-        texture.LoadRawTextureData( bytes );
+        texture.SetPixels( texture_src.GetPixels() );
         texture.Apply();
         Debuger.LogError( "LoadImage: " + texture.format );
         // 把这张贴图作为material的顶层贴图
