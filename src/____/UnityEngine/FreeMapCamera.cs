@@ -363,6 +363,7 @@ public class FreeMapCamera : MonoBehaviour
             {
                 if (m_ui_camera != null)
                 {
+                    bool popup_hit = false;
                     int m_exclude_tmp_layer = 0;
                     Camera tmp_camera = UICameraManeger.GetInstance().GetUICameraByWindow("BuildingBlockPop_uiwindow");
                     if (tmp_camera != null)
@@ -379,6 +380,7 @@ public class FreeMapCamera : MonoBehaviour
                             lastSpeed = 0f;
 
                             is_last_click_on_ui = true;
+                            popup_hit = true;
                         }
                     }
 
@@ -399,7 +401,7 @@ public class FreeMapCamera : MonoBehaviour
                     }
                     else
                     {
-                        is_last_click_on_ui = false;
+                        is_last_click_on_ui = popup_hit;
                     }
                 }
             }
