@@ -366,7 +366,9 @@ public class WorldMapCamera : MonoBehaviour {
                     block = cell.gameObject;
                 }
                 value.Add("block", block);
-                value.Add("block_screen_pos", cur_camera.WorldToScreenPoint(block.transform.position));
+                if (block != null) {
+                    value.Add("block_screen_pos", cur_camera.WorldToScreenPoint(block.transform.position));
+                }
                 MsgManager.Broadcast(MsgHelper.Action("WorldMap", "action_block_click"), value);
             }
         } else {
