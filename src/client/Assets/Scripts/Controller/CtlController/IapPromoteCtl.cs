@@ -103,8 +103,8 @@ public class IapPromoteCtl : WindowBaseCtl
             case 10105:                
                 error_table.Add("content", DocmData.GetErrorDesc(10014));
                 error_table.Add("status", 2);
-                error_table.Add("retry", MsgHelper.Action("Iap", "action_retry"));
-                error_table.Add("mail", MsgHelper.Action("Iap", "action_mail"));
+                error_table.Add("retry", MsgHelper.Action(m_cur_plugin, "action_retry"));
+                error_table.Add("mail", MsgHelper.Action(m_cur_plugin, "action_mail"));
                 MsgManager.Broadcast(MsgHelper.Action("Error", "action_open"), error_table);
                 LogUtil.OperateLog("[IAP_TRACK]PURCHASE_SERVER_ERROR:" + m_ipb.m_product_id);
                 break;
