@@ -1143,7 +1143,7 @@ public class ActionModel
                 JSONObject road = road_array[i];
                 MarchRoad mr = new MarchRoad();
                 mr.m_x = (float)road[0].n;
-                mr.m_x = (float)road[1].n;
+                mr.m_y = (float)road[1].n;
                 mr.m_type = road[2].n1;
                 apmarch.m_road_list.Add(mr);
             }
