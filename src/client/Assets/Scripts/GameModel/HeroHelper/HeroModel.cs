@@ -12,7 +12,7 @@ public class HeroModel
         hero.m_name = name;
         hero.m_level = level;
         hero.m_icon_name = DataUtil.GetIconName(ICON_TYPE.DRAGON_BIG, icon_id);
-        hero.m_icon_big = DataUtil.GetIconName(ICON_TYPE.DRAGON_BIG_UP, hero.m_icon_id);
+        hero.m_icon_big = DataUtil.GetIconName(ICON_TYPE.DRAGON_BIG_UP, icon_id);
         
         return hero;
     }
