@@ -88,6 +88,7 @@ public class MarchScoutCtl : WindowBaseCtl
             {
                 docm_errinfo.info += " " + (int)ERR.BROKE_PEACE_TIPS;
             }
+            m_march_param.m_is_instant = false;
             SetPromptInfoWindow(docm_errinfo.info, MsgHelper.Action("MarchScout", "action_broke_peace_time"));
             yield break;
         }
@@ -222,6 +223,7 @@ public class MarchScoutCtl : WindowBaseCtl
             {
                 docm_errinfo.info += " " + (int)ERR.BROKE_PEACE_TIPS;
             }
+            m_march_param.m_is_instant = true;
             SetErrorWindow(docm_errinfo.info, MsgHelper.Action("MarchScout", "action_broke_peace_time"), string.Empty, 1);
             yield break;
         }
