@@ -101,7 +101,7 @@ public class MyOffsetProgress : MonoBehaviour
 			{
 				int last_item_value = i <= 0 ? 0 : m_values[i-1];
 				rate = (i + 1.0f * (cur_value - last_item_value) / (m_values[i] - last_item_value)) / m_values.Count;
-				rate = rate - m_border_offset * (1 - i / (m_values.Count - 1));
+				rate = rate - m_border_offset * (1 - (m_values.Count > 1 ? i / (m_values.Count - 1) : 1));
 				break;
 			}
 		}
