@@ -909,13 +909,13 @@ public class LotteryView : WindowBaseView
 			}
 			if (reward.m_level > 0)
 			{
-				m_ui_container[m_chest_trans_list[i]]["chest_item_level_lb"].active = true;
+				m_ui_container[m_chest_trans_list[i]]["chest_item_level"].active = true;
 				m_ui_container[chest_lv_lb_trans].text = DocmData.GetEscLabel(14, reward.m_level.ToString());
 				UiUtil.AdaptWidgetSize(chest_lv_lb_trans, chest_lv_bg_trans, 4, 1);
 			}
 			else
 			{
-				m_ui_container[m_chest_trans_list[i]]["chest_item_level_lb"].active = false;
+				m_ui_container[m_chest_trans_list[i]]["chest_item_level"].active = false;
 			}
 		}
 
