@@ -1024,14 +1024,17 @@ public class InstantianObjList
     void ReOrderByCamera()
     {
         float temp_pos = 0; 
+        Vector3 view_local_pos;
         //判断实际坐标
         if (m_direction == ScrollDirection.Horizontal)
         {
             temp_pos = cur_dragable_camera.localPosition.x;
+            view_local_pos = Vector3.right * (temp_pos - cur_parent.localPosition.x);
         }
         else
         {
             temp_pos = cur_dragable_camera.localPosition.y;
+            view_local_pos = Vector3.up * (temp_pos - cur_parent.localPosition.y - create_item_height/2);
         }
 
         if (m_idx_list.size == 0)
@@ -1053,7 +1056,7 @@ public class InstantianObjList
             }
             
         }
-        int cur_min_idx = GetIndexByLocalPos(Vector3.up * (temp_pos - cur_parent.localPosition.y - create_item_height/2));
+        int cur_min_idx = GetIndexByLocalPos(view_local_pos);
 
         cur_min_idx = cur_min_idx - create_item_line_num/2 - m_dy_item_size/2;
 
@@ -1522,7 +1525,7 @@ public class InstantianObjList
         float count_number_by_view = view_height / item_height;
         if (create_item_list.Count > Mathf.RoundToInt(count_number_by_view))
         {
-            float camera_border = (float)(136.0f * (count_number_by_view - Mathf.FloorToInt(count_number_by_view)));
+            float camera_border = (float)(item_height * (count_number_by_view - Mathf.FloorToInt(count_number_by_view)));
             float ref_height_offset = (index != 0)? (view_height * 0.5f - camera_border - item_height * 0.5f) : (view_height * 0.5f - item_height * 0.5f);
             float gametarget_height = create_item_list[index].localPosition.y - ref_height_offset;
             int item_index_to_end_count = 0;
@@ -1532,7 +1535,7 @@ public class InstantianObjList
             }
             if (item_index_to_end_count < (int)count_number_by_view)
             {
-                gametarget_height += (float)(136.0f * (Mathf.FloorToInt(count_number_by_view) - item_index_to_end_count));
+                gametarget_height += (float)(item_height * (Mathf.FloorToInt(count_number_by_view) - item_index_to_end_count));
             }
             float delta_height = camera_pos.y - gametarget_height;
             float to_pos = cur_dragable_camera.localPosition.y - delta_height;
