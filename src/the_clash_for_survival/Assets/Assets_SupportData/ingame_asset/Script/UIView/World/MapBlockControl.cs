@@ -221,6 +221,7 @@ public class MapBlockControl : CellControl
         
         //主建筑
         ReturnChild(m_ui_container["main_root"].transform);          //**主建筑(资源)**
+        m_map_ins_obj.m_main_asset = null;
 
         //额外建筑
         ReturnChild(m_ui_container["extra_main_root"].transform);
