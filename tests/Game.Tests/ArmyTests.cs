@@ -730,6 +730,10 @@ namespace Game.Tests
                 PlayerLoop.RunFrames(5);
                 GameObject detail = GameObject.Find("TroopDetail_uiwindow");
                 Assert.Equal(new[] { "Swordsman", "+8%", "+4%", "+4%" }, new[] { "item_name_lb", "bonus_attack_num", "bonus_defense_num", "bonus_life_num" }.Select(n => Text(detail, n)));
+                Assert.False(Node(detail, "dismiss_slider").gameObject.activeInHierarchy);
+                // opened again as a camp's troop opens it (TrainTroops' stats button), it offers the dismissal again
+                m_game.Close("TroopDetail");
+                Assert.True(Node(m_game.Open("TroopDetail", Param("troop_id", 0)), "dismiss_slider").gameObject.activeInHierarchy);
             }
             finally
             {

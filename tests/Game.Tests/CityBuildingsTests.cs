@@ -1051,5 +1051,31 @@ namespace Game.Tests
                 m_game.Reload();
             }
         }
+
+        // the Hotel opened with no reinforcement bonus (svr_buff 214) hides its row; opened again once the served +5% has
+        // come, it shows the row
+        [Fact]
+        public void HotelShowsTheReinforcementBonusOnceItComes()
+        {
+            System.Text.Json.Nodes.JsonNode buff = m_game.Server.GetTable("svr_buff");
+            try
+            {
+                System.Text.Json.Nodes.JsonNode none = buff.DeepClone();
+                none[214] = 0;
+                m_game.PutBack("svr_buff", none);
+                m_game.Open("Hotel", Function(23));
+                Assert.False(Active("Hotel_uiwindow/reinforce_speed_rate"));
+                m_game.Close("Hotel");
+                m_game.PutBack("svr_buff", buff);
+                m_game.Open("Hotel", Function(23));
+                Assert.True(Active("Hotel_uiwindow/reinforce_speed_rate"));
+                Assert.Equal("+5%", Text("Hotel_uiwindow/reinforce_speed_rate/desc"));
+            }
+            finally
+            {
+                m_game.Close("Hotel");
+                m_game.PutBack("svr_buff", buff);
+            }
+        }
     }
 }
