@@ -1112,12 +1112,15 @@ namespace Game.Tests
         [Fact]
         public void AllianceListInfoTabsListTheServedAlliances()
         {
-            m_game.Open("AllianceListInfo", new Hashtable());
+            GameObject window = m_game.Open("AllianceListInfo", new Hashtable());
             try
             {
                 Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(IRW)Iron Wolves", "(SOK)Silver Oaks", "(BRV)Black Ravens", "(CRW)Crown Guard" }), 10f));
+                Assert.False(Child(Child(window, "[0]alliacne_info_item"), "relation_icon").activeSelf);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_friendly_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(GST)Golden Stags" }), 10f));
+                // the first row again, now the friendly alliance's, shows its relation
+                Assert.True(Child(Child(window, "[0]alliacne_info_item"), "relation_icon").activeInHierarchy);
                 MsgManager.Broadcast(MsgHelper.Action("AllianceListInfo", "action_hostile_tab_btn"), new Hashtable());
                 Assert.True(PlayerLoop.RunUntil(() => Names().SequenceEqual(new[] { "(BRV)Black Ravens" }), 10f));
             }
@@ -2002,6 +2005,35 @@ namespace Game.Tests
                     m_game.Server.PutTable(tables[i], saved[i]);
                 }
                 m_game.LeaveTheAlliance();     // its answer brings them back
+            }
+        }
+
+        // A member's mark of the War Horn in the store's catalog (marked by two others) is shown at once: the row, set
+        // again on the refresh, offers the unmark in place of the mark, with the count one up
+        [Fact]
+        public void AMarkedCatalogRowOffersItsUnmarkAtOnce()
+        {
+            System.Text.Json.Nodes.JsonNode saved = m_game.Server.GetTable("svr_al_store");
+            m_game.JoinTheFirstRecommendedAlliance();
+            try
+            {
+                MsgManager.Broadcast(MsgHelper.Action("Alliance", "action_alliance_store_list_item"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("AllianceStore_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("AllianceStore", "action_catalog_tab_btn"), new Hashtable());
+                string row = Util.AddParam(7101) + Util.AddParam(0) + "member_catalog_list_item";
+                System.Func<GameObject> item = () => Child(GameObject.Find("AllianceStore_uiwindow"), row);
+                Assert.True(PlayerLoop.RunUntil(() => item() != null && Child(item(), "item_catalog_num").GetComponent<UILabel>().text == "2", 10f));
+                Assert.True(UICamera.Click(Child(item(), "member_star_tab_btn")));
+                Assert.True(PlayerLoop.RunUntil(() => Child(item(), "item_catalog_num").GetComponent<UILabel>().text == "3", 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.True(Child(item(), "member_unstar_tab").activeInHierarchy);
+                Assert.False(Child(item(), "member_star_tab").activeInHierarchy);
+            }
+            finally
+            {
+                m_game.Close("AllianceStore");
+                m_game.PutBack("svr_al_store", saved);
+                m_game.LeaveTheAlliance();
             }
         }
     }
