@@ -202,7 +202,7 @@ public class BookmarkView : WindowBaseView
                     m_ui_container[item_trans]["can_edit_status"].active = false;
                     m_ui_container[item_trans]["can_not_edit_status"].active = true;
                 }
-                if (m_select_pos_list.Contains(item.m_pos) && m_select_sid_list.Contains(item.m_sid))
+                if (IsSelected(item.m_sid, item.m_pos))
                 {
                     m_ui_container[item_trans]["select_status"].active = true;
                     m_ui_container[item_trans]["unselect_status"].active = false;
@@ -251,6 +251,18 @@ public class BookmarkView : WindowBaseView
         }
     }
 
+    bool IsSelected(int sid, int pos)
+    {
+        for (int i = 0; i < m_select_sid_list.Count && i < m_select_pos_list.Count; i++)
+        {
+            if (m_select_sid_list[i] == sid && m_select_pos_list[i] == pos)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     void view__d__d__d_bookmark_item(Hashtable map)
     {
         Transform cur_transform = (Transform)map["cur_transform"];
@@ -258,7 +270,7 @@ public class BookmarkView : WindowBaseView
         int cur_sid = (int)map["cur_select_sid"];
         m_select_pos_list = (List<int>)map["select_pos_list"];
         m_select_sid_list = (List<int>)map["select_sid_list"];
-        if (m_select_pos_list.Contains(cur_pos) && m_select_sid_list.Contains(cur_sid))
+        if (IsSelected(cur_sid, cur_pos))
         {
             m_ui_container[cur_transform]["select_status"].active = true;
             m_ui_container[cur_transform]["unselect_status"].active = false;
