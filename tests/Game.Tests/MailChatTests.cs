@@ -900,5 +900,35 @@ namespace Game.Tests
                 PutBackTheShare();
             }
         }
+
+        // An alliance-assistance line shared by Bertram (share type 1 in the served line) lists as a share row named
+        // [type][uid][name]; a tap on its player icon opens ChatPop on Bertram, whose whisper puts his name in the input
+        [Fact]
+        public void TappingThePlayerOfASharedAssistanceLineOpensChatPopOnHim()
+        {
+            try
+            {
+                m_game.JoinCrownGuard();
+                m_game.Close("Alliance");
+                JsonNode chat = Served("svr_chat");
+                chat["group_list"].AsArray().Add(JsonNode.Parse(
+                    "[1796920000000001, 1002, \"Bertram\", \"Help me!\", \"Crown Guard\", \"\", 7001, 0, \"\", 1, 2, 0, 0, 0, 1, \"\", \"\", 1796920000, \"\", 0]"));
+                m_game.Server.PutTable("svr_chat", chat);
+                m_game.Open("Chat", new Hashtable { { "status", (int)MainScene.world_map } });
+                Assert.True(PlayerLoop.RunUntil(() => Items("Chat_uiwindow", "share_chat_message_item").Any(n => n.StartsWith("[1][1002][Bertram]")), 10f));
+                Transform icon = GameObject.Find("Chat_uiwindow").GetComponentsInChildren<Transform>(true)
+                    .First(t => t.name == "player_icon" && t.parent.name.EndsWith("share_chat_message_item"));
+                MsgManager.Broadcast(MsgHelper.Action("Chat", "action_player_icon"), new Hashtable { { "button", icon } });
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ChatPop_uiwindow"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ChatPop", "action_whisper_btn"), new Hashtable());
+                PlayerLoop.RunFrames(5);
+                Assert.Contains("Bertram", GameObject.Find("Chat_uiwindow").GetComponentsInChildren<UIInput>(true).First(i => i.name == "world_input").value);
+            }
+            finally
+            {
+                m_game.Close("ChatPop");
+                PutBackTheShare();
+            }
+        }
     }
 }
