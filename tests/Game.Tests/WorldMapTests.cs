@@ -1551,5 +1551,43 @@ namespace Game.Tests
                 PutBackTheRally(player, al_actions, rally_info);
             }
         }
+
+        // Bookmarks in two kingdoms: with Goblin Raiders (1:1230251) and a camp in kingdom 2 (2:1240251) selected in edit
+        // mode, a tap on the row of kingdom 1's 1240251 selects that one (it is neither) and a second tap unselects it alone:
+        // delete sends the two other pairs
+        [Fact]
+        public void ABookmarkWhoseKingdomAndPositionEachMatchAnotherSelectedOneIsSelectedAndUnselectedByItself()
+        {
+            JsonNode bookmarks = m_game.Server.GetTable("svr_bookmark_list");
+            m_game.PutBack("svr_bookmark_list", JsonNode.Parse(
+                "[[1, 1230251, 3, \"Goblin Raiders\", 1796900000], [2, 1240251, 3, \"Far camp\", 1796900000], [1, 1240251, 3, \"Near camp\", 1796900000]]"));
+            MsgManager.Broadcast(MsgHelper.Action("Main", "action_bookmark_btn"), new Hashtable());
+            try
+            {
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("Bookmark_uiwindow"), 10f));
+                PlayerLoop.RunFrames(10);
+                Transform window = GameObject.Find("Bookmark_uiwindow").transform;
+                Assert.True(UICamera.Click(window.Find("footer_normal_status/footer_edit_btn").gameObject));
+                PlayerLoop.RunFrames(10);
+                foreach (string name in new[] { "[1][1230251][1]bookmark_item", "[2][1240251][1]bookmark_item", "[1][1240251][1]bookmark_item" })
+                {
+                    Assert.True(UICamera.Click(window.GetComponentsInChildren<Transform>().Single(t => t.name == name).gameObject));
+                    PlayerLoop.RunFrames(10);
+                }
+                Transform near = window.GetComponentsInChildren<Transform>().Single(t => t.name == "[1][1240251][1]bookmark_item");
+                Assert.True(near.Find("edit_status/select_status").gameObject.activeInHierarchy);
+                Assert.True(UICamera.Click(near.gameObject));
+                PlayerLoop.RunFrames(10);
+                Assert.False(near.Find("edit_status/select_status").gameObject.activeInHierarchy);
+                List<Dictionary<string, string>> sent = m_game.Requests("bookmark_del", () => Assert.True(UICamera.Click(window.Find("footer_edit_status/footer_delete_btn").gameObject)));
+                Assert.Equal("1230251,1240251", Assert.Single(sent)["key0"]);
+                Assert.Equal("1,2", sent[0]["key1"]);
+            }
+            finally
+            {
+                m_game.Close("Bookmark");
+                m_game.PutBack("svr_bookmark_list", bookmarks);
+            }
+        }
     }
 }
