@@ -93,8 +93,8 @@ public class IapMoreInformationCtl : WindowBaseCtl
             case 10105:
                 params1.Add("content", DocmData.GetErrorDesc(10014));
                 params1.Add("status", 2);
-                params1.Add("retry", MsgHelper.Action("Iap", "action_retry"));
-                params1.Add("mail", MsgHelper.Action("Iap", "action_mail"));
+                params1.Add("retry", MsgHelper.Action(m_cur_plugin, "action_retry"));
+                params1.Add("mail", MsgHelper.Action(m_cur_plugin, "action_mail"));
                 MsgManager.Broadcast(MsgHelper.Action("Error", "action_open"), params1);
                 LogUtil.OperateLog("[IAP_TRACK]PURCHASE_SERVER_ERROR:" + m_ipb.m_product_id);
                 break;
