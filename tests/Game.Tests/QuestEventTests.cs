@@ -1306,5 +1306,61 @@ namespace Game.Tests
                 m_game.LeaveTheAlliance();
             }
         }
+
+        // A past event's player ranked below every rank reward bracket (11th: the brackets end at 10) opens EventReward
+        // on no reward, not the last bracket's
+        [Fact]
+        public void EventHistoryPlayerRankedBeyondTheRewardsOpensEventRewardOnNoReward()
+        {
+            JsonNode history = m_game.Server.GetTable("svr_event_history_list");
+            JsonNode served = JsonNode.Parse(history.ToJsonString());
+            served["1"][0]["result"]["rank_result"].AsArray().Add(JsonNode.Parse(@"{ ""id"": 2004, ""name"": ""Dunstan"", ""score"": 900, ""rank"": 11, ""sid"": 1, ""al_short_name"": """" }"));
+            m_game.Server.PutTable("svr_event_history_list", served);
+            try
+            {
+                m_game.Requests("event_history_info_get", () => m_game.Open("Event", EventDetail(FEType.FE_Solo, EVENT_TAB_STATUS.EVENT_HISTORY_TAB)));
+                Assert.True(UICamera.Click(Child(GameObject.Find("Event_uiwindow"), Util.AddParam(0) + Util.AddParam(2) + "player_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("EventReward_uiwindow"), 10f));
+                PlayerLoop.RunFrames(5);
+                Assert.Equal(new[] { "Dunstan" }, Shown("EventReward_uiwindow", "player_name"));
+                Assert.Empty(Shown("EventReward_uiwindow", "name_desc"));
+            }
+            finally
+            {
+                m_game.Close("EventReward");
+                m_game.Close("Event");
+                m_game.PutBack("svr_event_history_list", history, "event_history_info_get");
+            }
+        }
+
+        // ThemeEvent's rank tab while nobody is ranked yet says so; opened again once the served ranking has players, it
+        // lists them
+        [Fact]
+        public void ThemeEventsRankTabListsThePlayersRankedAfterAnEmptyRanking()
+        {
+            JsonNode events = m_game.Server.GetTable("svr_theme_event_list");
+            JsonNode empty = JsonNode.Parse(events.ToJsonString());
+            empty["result"]["rank_result"] = new JsonArray();
+            m_game.Server.PutTable("svr_theme_event_list", empty);
+            try
+            {
+                m_game.Open("ThemeEvent", new Hashtable { { "back_event_list", true } });
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "name_lb").Contains("Dragon Hunt"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "refresh_time_desc").Length == 1, 10f));
+                Assert.Empty(Shown("ThemeEvent_uiwindow", "server_desc"));
+                m_game.Close("ThemeEvent");
+                m_game.Server.PutTable("svr_theme_event_list", events);
+                m_game.Open("ThemeEvent", new Hashtable { { "back_event_list", true } });
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "name_lb").Contains("Dragon Hunt"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_rank_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "server_desc").Length == 4, 10f));
+            }
+            finally
+            {
+                m_game.Close("ThemeEvent");
+                m_game.PutBack("svr_theme_event_list", events, "all_event_get");
+            }
+        }
     }
 }
