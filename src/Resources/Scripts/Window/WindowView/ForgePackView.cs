@@ -388,6 +388,7 @@ public class ForgePackView : WindowBaseView
 					if (crystal.m_id == -1) {
 						m_ui_container[has_equip_status_trans][Util.AddParam(i)+ "slot_crystal_info"].active = false;
 					} else {
+						m_ui_container[has_equip_status_trans][Util.AddParam(i) + "slot_crystal_info"].active = true;
 						m_ui_container[has_equip_status_trans][Util.AddParam(i) + "slot_crystal_info"]["icon"].icon = crystal.m_icon_name;
 					}
 				}
