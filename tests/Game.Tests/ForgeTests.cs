@@ -375,11 +375,15 @@ namespace Game.Tests
                 Assert.True(PlayerLoop.RunUntil(() => !Shows("Forge", "forge_main_page/forging_equip_info_root"), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("RewardShow_uiwindow"), 10f));
                 Assert.Equal("Ember Helm", Part("RewardShow", "equip_info_root/name_desc").GetComponent<UILabel>().text);
+                // and the second forge goes on: the details open on the helm
+                Assert.True(PlayerLoop.RunUntil(() => Program.IsOpen("ForgeForgingDetails_uiwindow"), 10f));
+                Assert.Equal("Ember Helm", Label("ForgeForgingDetails", "title_desc"));
             }
             finally
             {
                 m_game.Close("RewardShow");
                 m_game.Close("PromptInfo");
+                m_game.Close("ForgeForgingDetails");
                 m_game.Close("ForgeForgingFinish");
                 m_game.Close("ForgeScrollsForge");
                 m_game.Close("Forge");
