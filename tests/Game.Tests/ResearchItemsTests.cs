@@ -1124,5 +1124,37 @@ namespace Game.Tests
                 PutBackActions();
             }
         }
+
+        // A mastered tech's detail (Masonry 2/2) hides its requirements, rewards and level buff; the next tech's detail
+        // (Agriculture 1/3) shows its own again
+        [Fact]
+        public void ATechsDetailAfterAMasteredTechsShowsItsRequirementsRewardsAndBuff()
+        {
+            JsonNode research = m_game.Server.GetTable("svr_research");
+            JsonNode mastered = research.DeepClone();
+            mastered["102"] = 2;
+            m_game.PutBack("svr_research", mastered);
+            GameObject window = m_game.Open("Research", new System.Collections.Hashtable());
+            try
+            {
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]research_list_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "tech_level_desc").SequenceEqual(new[] { "1/3", "2/2" }), 10f));
+                Assert.True(UICamera.Click(Shown(window.transform, "[1]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window.transform, "max_level_status_root") != null, 10f));
+                Assert.Null(Shown(window.transform, "require_info_root"));
+                MsgManager.Broadcast(MsgHelper.Action("Research", "action_detail_back_btn"), new System.Collections.Hashtable());
+                PlayerLoop.RunFrames(10);
+                Assert.True(UICamera.Click(Shown(window.transform, "[0]tech_item")));
+                Assert.True(PlayerLoop.RunUntil(() => Shown(window, "time_info").SequenceEqual(new[] { "00:30:00" }), 10f));
+                Assert.NotNull(Shown(window.transform, "require_info_root"));
+                Assert.NotNull(Shown(window.transform, "reward_info_root"));
+                Assert.Equal(new[] { "Current: 5%" }, Shown(window, "cur_desc"));
+            }
+            finally
+            {
+                m_game.Close("Research");
+                m_game.PutBack("svr_research", research);
+            }
+        }
     }
 }
