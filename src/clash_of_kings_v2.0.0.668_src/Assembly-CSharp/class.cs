@@ -1539,6 +1539,8 @@ public static class DataUtil
 		}
 		else
 		{
+			transContainer["require_info_root"].active = true;
+			transContainer["reward_info_root"].active = true;
 			List<Transform> requireList = new List<Transform>();
 			require_instantian.Instantiate(bd.m_requirement.Count, ref requireList, true);
 			DataUtil.SetRequireListValues(requireList, bd.m_requirement, true);
@@ -1554,6 +1556,7 @@ public static class DataUtil
 			last_info_root = transContainer["reward_info_root"].transform;
 			if (bd.m_top_buff_list.Count > 0)
 			{
+				transContainer["top_buff_info_root"].active = true;
 				List<Transform> buffList = new List<Transform>();
 				buff_instantian.Instantiate(bd.m_top_buff_list.Count, ref buffList, true);
 				DataUtil.SetUpgradeRewardsListValues(buffList, bd.m_top_buff_list, new List<Reward>());
