@@ -1077,5 +1077,31 @@ namespace Game.Tests
                 m_game.PutBack("svr_buff", buff);
             }
         }
+
+        // BuildingDetail on a building at its top level hides the building's description and what the next level needs;
+        // the window opened next on a building that can still upgrade shows them again (the farm served at 25, its top level)
+        [Fact]
+        public void BuildingDetailShowsTheDescriptionAgainAfterATopLevelBuilding()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            System.Text.Json.Nodes.JsonNode top_farm = city.DeepClone();
+            top_farm[0]["building"]["2"][1] = 25;
+            m_game.PutBack("svr_city_list", top_farm);
+            try
+            {
+                m_game.Open("BuildingDetail", AtPos(2));
+                Assert.True(Active("BuildingDetail_uiwindow/building_max_level_status_root"));
+                Assert.False(Active("BuildingDetail_uiwindow/building_desc_root"));
+                m_game.Close("BuildingDetail");
+                m_game.Open("BuildingDetail", AtPos(3));
+                Assert.True(Active("BuildingDetail_uiwindow/building_desc_root"));
+                Assert.True(Active("BuildingDetail_uiwindow/require_info_root"));
+            }
+            finally
+            {
+                m_game.Close("BuildingDetail");
+                m_game.PutBack("svr_city_list", city);
+            }
+        }
     }
 }
