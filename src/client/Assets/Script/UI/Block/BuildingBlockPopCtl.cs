@@ -145,7 +145,7 @@ public class BuildingBlockPopCtl : WindowBaseCtl
 						hash.Add(param_name, int.Parse(param_json[2].str));
 						break;
 					case "float":
-						hash.Add(param_name, float.Parse(param_json[2].str));
+						hash.Add(param_name, float.Parse(param_json[2].str, System.Globalization.CultureInfo.InvariantCulture));
 						break;
 					}
 				}
