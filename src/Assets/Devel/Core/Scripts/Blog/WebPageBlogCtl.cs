@@ -146,7 +146,7 @@ public class WebPageBlogCtl : WindowBaseCtl
                             msg_param.Add(key, int.Parse(param_json[2].str));
                             break;
                         case "float":
-                            msg_param.Add(key, float.Parse(param_json[2].str));
+                            msg_param.Add(key, float.Parse(param_json[2].str, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                         default:
                             // do nothing
