@@ -1362,5 +1362,29 @@ namespace Game.Tests
                 m_game.PutBack("svr_theme_event_list", events, "all_event_get");
             }
         }
+
+        // A theme event with a single goal (2,000, above the player's 1,200 points): ThemeEvent's goal tab shows that
+        // goal on the progress bar and the player's points
+        [Fact]
+        public void ThemeEventsGoalTabShowsASingleGoal()
+        {
+            JsonNode theme = m_game.Server.GetTable("svr_theme_event_list");
+            JsonNode single = JsonNode.Parse(theme.ToJsonString());
+            single["reward"]["user_goal_reward"].AsArray().RemoveAt(0);
+            m_game.Server.PutTable("svr_theme_event_list", single);
+            try
+            {
+                Assert.NotNull(m_game.Open("ThemeEvent", new Hashtable { { "back_event_list", true } }));
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "name_lb").Contains("Dragon Hunt"), 10f));
+                MsgManager.Broadcast(MsgHelper.Action("ThemeEvent", "action_goal_tab_btn"), new Hashtable());
+                Assert.True(PlayerLoop.RunUntil(() => Shown("ThemeEvent_uiwindow", "label_desc").SequenceEqual(new[] { "(2,000)" }), 10f));
+                Assert.Equal(new[] { "1,200" }, Shown("ThemeEvent_uiwindow", "cur_points_desc"));
+            }
+            finally
+            {
+                m_game.Close("ThemeEvent");
+                m_game.PutBack("svr_theme_event_list", theme, "all_event_get");
+            }
+        }
     }
 }
