@@ -140,6 +140,7 @@ public class WebPageHelpView : WindowBaseView
         else
         {
             Debug.Log("Something wrong in webview loading: " + errorMessage);
+            TimeOutCallback();
         }
     }
 
