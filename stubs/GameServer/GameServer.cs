@@ -883,7 +883,7 @@ namespace GameServerStandIn
             int op = text.IndexOfAny(new[] { '/', '%' });
             if (op < 0)
             {
-                return long.TryParse(text, out a) ? a : (long?)null;
+                return long.TryParse(text, out a) ? a : null;
             }
             if (!long.TryParse(text.Substring(0, op), out a) || !long.TryParse(text.Substring(op + 1), out b) || b == 0)
             {

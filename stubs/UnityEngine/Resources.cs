@@ -181,7 +181,7 @@ namespace UnityEngine
 					Transform from = c.transform;
 					string part = f.Value.GetString();
 					for (; part.StartsWith("../"); part = part.Substring(3)) from = from.parent;
-					info.SetValue(c, info.FieldType == typeof(GameObject) ? (object)from.Find(part)?.gameObject : from.Find(part)?.GetComponent(info.FieldType));
+					info.SetValue(c, info.FieldType == typeof(GameObject) ? from.Find(part)?.gameObject : from.Find(part)?.GetComponent(info.FieldType));
 				}
 				// a list of references (a tab group's tabs): the paths of their parts under this one
 				else if (f.Value.EnumerateArray().Any(e => e.ValueKind == System.Text.Json.JsonValueKind.String))
@@ -189,7 +189,7 @@ namespace UnityEngine
 					var list = (System.Collections.IList)Activator.CreateInstance(info.FieldType);
 					Type item = info.FieldType.GetGenericArguments()[0];
 					// or of callbacks (a widget's onChange, onSubmit): "Script.Method", the script on the part or above it
-					foreach (var e in f.Value.EnumerateArray()) list.Add(item == typeof(Transform) ? c.transform.MakePath(e.GetString()) : !typeof(Component).IsAssignableFrom(item) ? Activator.CreateInstance(item, Callee(c.transform, e.GetString().Split('.')[0]), e.GetString().Split('.')[1]) : (object)c.transform.MakePath(e.GetString()).GetComponent(item));
+					foreach (var e in f.Value.EnumerateArray()) list.Add(item == typeof(Transform) ? c.transform.MakePath(e.GetString()) : !typeof(Component).IsAssignableFrom(item) ? Activator.CreateInstance(item, Callee(c.transform, e.GetString().Split('.')[0]), e.GetString().Split('.')[1]) : c.transform.MakePath(e.GetString()).GetComponent(item));
 					info.SetValue(c, list);
 				}
 				else

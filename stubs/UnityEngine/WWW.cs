@@ -48,7 +48,7 @@ namespace UnityEngine
 		readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		public string url { get; }
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, null, postData, headers) { }

@@ -13,7 +13,7 @@ namespace LuaInterface
 	public class LuaState : IDisposable
 	{
 		static readonly Dictionary<IntPtr, LuaState> s_states = new Dictionary<IntPtr, LuaState>();
-		static readonly IntPtr ERR_MARK = (IntPtr)0x4c55;
+		static readonly IntPtr ERR_MARK = 0x4c55;
 
 		const string HELPER = @"
 local ERR = ...

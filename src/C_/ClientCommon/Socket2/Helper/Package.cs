@@ -29,7 +29,7 @@ namespace Pomelo.DotNetClient
             m_request.sid = UserData.GetServerId();
             m_request.aid = UserData.GetAllianceId();
             m_request.req_url = Encoding.UTF8.GetBytes(param.m_url == null ? string.Empty : param.m_url);
-            m_request.m_scene = (int)SceneManager.GetCurSceneType();
+            m_request.m_scene = SceneManager.GetCurSceneType();
             m_request.m_sid = MapModel.GetMapSvrId();
             m_request.m_pos = MapModel.GetCurCenterPos();
             m_request.cid = CityModel.GetCurrId();
