@@ -65,8 +65,7 @@ public class ResourceManager
 			Debuger.LogError("[LoadAnimation] parent null: " + path);
 			return;
 		}
-		string anim_name = Path.GetFileName(path);
-		Transform anim = parent.Find(anim_name);
+		Transform anim = parent.Find(Path.GetFileName(path));
 		if (anim == null)
 		{
 			GameObject obj = LoadInstantiate(path);

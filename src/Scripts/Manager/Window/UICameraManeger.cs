@@ -60,8 +60,7 @@ public class UICameraManeger
 		Transform camera_trans = root.Find(UI_CAMERA_NAME);
 		if (camera_trans == null)
 		{
-			GameObject obj = new GameObject(UI_CAMERA_NAME);
-			camera_trans = obj.transform;
+			camera_trans = new GameObject(UI_CAMERA_NAME).transform;
 			camera_trans.parent = root;
 			camera_trans.localPosition = Vector3.zero;
 			camera_trans.localScale = Vector3.one;
