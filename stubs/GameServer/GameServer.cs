@@ -913,8 +913,7 @@ namespace GameServerStandIn
                 {
                     m_clients.Add(client);
                 }
-                Thread t = new Thread(() => Serve(client)) { IsBackground = true, Name = "GameServer client" };
-                t.Start();
+                new Thread(() => Serve(client)) { IsBackground = true, Name = "GameServer client" }.Start();
             }
         }
 

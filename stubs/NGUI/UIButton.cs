@@ -50,8 +50,7 @@ public class UIButton : UIButtonColor
 		get
 		{
 			if (!enabled) return false;
-			Collider[] cols = GetComponents<Collider>();
-			foreach (Collider c in cols) if (c != null && !c.enabled) return false;
+			foreach (Collider c in GetComponents<Collider>()) if (c != null && !c.enabled) return false;
 			return true;
 		}
 		set

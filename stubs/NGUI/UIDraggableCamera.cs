@@ -92,8 +92,7 @@ public class UIDraggableCamera : MonoBehaviour
 			if (isPressed)
 			{
 				CalculateBounds();
-				SpringPosition[] sps = GetComponents<SpringPosition>();
-				foreach (SpringPosition sp in sps) sp.enabled = false;
+				foreach (SpringPosition sp in GetComponents<SpringPosition>()) sp.enabled = false;
 			}
 			else
 			{

@@ -155,8 +155,7 @@ public class UIScrollView : MonoBehaviour
 	public void DisableSpring()
 	{
 		if (gameObject == null) return;
-		SpringPanel[] sps = GetComponents<SpringPanel>();
-		foreach (SpringPanel sp in sps) sp.enabled = false;
+		foreach (SpringPanel sp in GetComponents<SpringPanel>()) sp.enabled = false;
 	}
 }
 

@@ -357,8 +357,7 @@ namespace UnityEngine
 		/// <summary>Calls a message method; one that returns an IEnumerator runs as a coroutine of its script named after it, as in Unity.</summary>
 		internal static void CallOrStart(MonoBehaviour target, MethodInfo m, object[] args)
 		{
-			var r = Call(target, m, args);
-			if (r is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) target.StartMessageRoutine(e, m.Name);
+			if (Call(target, m, args) is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) target.StartMessageRoutine(e, m.Name);
 		}
 
 		internal static object Call(MonoBehaviour target, MethodInfo m, object[] args)

@@ -104,8 +104,7 @@ namespace UnityEngine
 		internal void Sync()
 		{
 			if (m_destroyed || m_game_object == null) return;
-			bool active = m_game_object.activeInHierarchy;
-			if (active)
+			if (m_game_object.activeInHierarchy)
 			{
 				m_was_active = true;
 				if (!m_awoken)

@@ -50,8 +50,7 @@ namespace UnityEngine
 			{
 				if (mb.m_started || !mb.m_enable_called || mb.m_destroyed) continue;
 				mb.m_started = true;
-				var r = Callback(mb, "Start");
-				if (r is IEnumerator e && mb.m_game_object != null && mb.m_game_object.activeInHierarchy) mb.StartCoroutine(e);
+				if (Callback(mb, "Start") is IEnumerator e && mb.m_game_object != null && mb.m_game_object.activeInHierarchy) mb.StartCoroutine(e);
 			}
 			foreach (var mb in Snapshot())
 				if (mb.m_started && mb.m_enable_called && !mb.m_destroyed) Callback(mb, "Update");

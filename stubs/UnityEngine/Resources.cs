@@ -100,8 +100,7 @@ namespace UnityEngine
 			if (type == typeof(Object) || type == typeof(GameObject)) return WithLayout(MakePlaceholder(name), path);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				var go = MakePlaceholder(name);
-				return go.GetComponent(type);
+				return MakePlaceholder(name).GetComponent(type);
 			}
 			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 			{

@@ -392,8 +392,7 @@ return wrapcf, makeclass, index, traceback
 
 		int OnGc(IntPtr ptr)
 		{
-			Lua l = Lua.FromIntPtr(ptr);
-			IntPtr block = l.ToUserData(1);
+			IntPtr block = Lua.FromIntPtr(ptr).ToUserData(1);
 			if (block == IntPtr.Zero)
 				return 0;
 			int id = Marshal.ReadInt32(block);
