@@ -94,7 +94,7 @@ public class ForgeCtl : BuildingBaseCtl
     public IEnumerator action_inventory_info_root(Hashtable hash_param)
     {
         Hashtable param = new Hashtable();
-        param.Add("status", 0);     // ForgePackCtl: FORGE_PACK_PAGE, the forge entry
+        param.Add("status", (int)ForgePackCtl.Status.FORGE_PACK_PAGE);     // the forge entry
         MsgManager.Broadcast(MsgHelper.Action("ForgePack", "action_open"), param);
         yield break;
     }
