@@ -1,8 +1,8 @@
 // Item ids of the move items (ItemModel.GetMoveType), as ITEM_ID where they meet
 public enum PROP_ID
 {
-    MOVE_PROP = (int)ITEM_ID.BASE_EXACT_MOVE,
-    SVR_MOVE = (int)ITEM_ID.MOVE_CITY_ON_SVR,
+    MOVE_PROP = ITEM_ID.BASE_EXACT_MOVE,
+    SVR_MOVE = ITEM_ID.MOVE_CITY_ON_SVR,
     MOVE_AND_ACCELERATE = 1554,
     LORD_MOVE_FREE_1 = 1555,
     LORD_MOVE_FREE_30 = 1556,
@@ -53,7 +53,7 @@ public enum RewardTableIndex
 // Item function ranges of ITEM_FUNCTION
 public enum ITEM_FUNC
 {
-    RESOURCE_TYPE_START = (int)ITEM_FUNCTION.RESOURCE_ADD_GOLD,
+    RESOURCE_TYPE_START = ITEM_FUNCTION.RESOURCE_ADD_GOLD,
 }
 
 // Resource ids, as RESOURCE_ID

@@ -428,7 +428,7 @@ public struct TroopSize
   // troop types of m_troop_type, as TROOP_TRAP_CATEGORY
   public enum TroopType
   {
-    Normal = (int)TROOP_TRAP_CATEGORY.TROOP,
+    Normal = TROOP_TRAP_CATEGORY.TROOP,
   }
 
   public int m_id;

@@ -15,7 +15,7 @@ public enum PlayerProperty
 // Title ids of the kingdom titles, as TITLE_ID
 public enum TitleId
 {
-    KING = (int)TITLE_ID.KING,
+    KING = TITLE_ID.KING,
     KING_RETURN = 101,
 }
 

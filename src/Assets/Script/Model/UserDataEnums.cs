@@ -12,5 +12,5 @@ public enum ResourceDef
 // Flags of the player's status ("status" of svr_player), as WILD_STATE
 public enum PlayerStatus
 {
-    IS_PEACE_TIME = (int)WILD_STATE.PEACETIME,
+    IS_PEACE_TIME = WILD_STATE.PEACETIME,
 }

@@ -10,7 +10,7 @@ public struct RewardShowBrief
     // get types of m_get_type, as REWARD_WINDOW_GET_TYPE
     public enum GET_TYPE
     {
-        CHEST = (int)REWARD_WINDOW_GET_TYPE.OPEN_CHEST,
+        CHEST = REWARD_WINDOW_GET_TYPE.OPEN_CHEST,
     }
 
     public bool m_is_valid;

@@ -1,8 +1,8 @@
 // States of a knight (KnightDetail.m_status), as KNIGHT_STATUS
 public enum KT_STATUS
 {
-    KT_OUT = (int)KNIGHT_STATUS.MARCHING,
-    KT_POSITIONED = (int)KNIGHT_STATUS.ASSIGNED,
+    KT_OUT = KNIGHT_STATUS.MARCHING,
+    KT_POSITIONED = KNIGHT_STATUS.ASSIGNED,
 }
 
 // Pages of the knight detail window

@@ -3,7 +3,7 @@ public struct Reward
     // reward types of m_type, as REWARD_TYPE
     public enum TYPE
     {
-        EQUIPMENT = (int)global::REWARD_TYPE.EQUIP,
+        EQUIPMENT = global::REWARD_TYPE.EQUIP,
     }
 
     public int m_type;

@@ -1,5 +1,5 @@
 // Item ids of the lottery items, as ITEM_ID
 public enum ItemType
 {
-    EVENT_LOTTERY_SPIN = (int)ITEM_ID.LOTTERY_STONE,
+    EVENT_LOTTERY_SPIN = ITEM_ID.LOTTERY_STONE,
 }

@@ -23,9 +23,9 @@ public struct Matter
 {
 	public enum MATTER_TYPE
 	{
-		MATTER_TYPE_MATERIAL = (int)global::MATTER_TYPE.MATERIAL,
-		MATTER_TYPE_SOUL = (int)global::MATTER_TYPE.SOUL,
-		MATTER_TYPE_CRYSTAL = (int)global::MATTER_TYPE.CRYSTAL,
+		MATTER_TYPE_MATERIAL = global::MATTER_TYPE.MATERIAL,
+		MATTER_TYPE_SOUL = global::MATTER_TYPE.SOUL,
+		MATTER_TYPE_CRYSTAL = global::MATTER_TYPE.CRYSTAL,
 	}
 
 	public int m_matter_type;//MATTER_TYPE

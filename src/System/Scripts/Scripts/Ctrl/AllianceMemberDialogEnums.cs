@@ -19,13 +19,13 @@ public enum kErrorCode
 // Kinds of the ViewTileDialog window ("type"), as MARCH_TYPE
 public enum kViewTileDialogType
 {
-    kTransport = (int)MARCH_TYPE.TRANSPORT,
+    kTransport = MARCH_TYPE.TRANSPORT,
 }
 
 // March types of the march windows ("type"), as MARCH_TYPE
 public enum kMarchType
 {
-    kEscort = (int)MARCH_TYPE.REINFORCE,
+    kEscort = MARCH_TYPE.REINFORCE,
 }
 
 // Buff ids of the march buffs (BuffModel.GetTotalBuff)

@@ -19,5 +19,5 @@ public enum TroopBonusDetailPage
 // Report types of the report bonus window (ReportDetail.m_type), as REPORT_TYPE
 public enum TILE_USER_TYPE
 {
-    IDOL = (int)REPORT_TYPE.IDOL_ATTACK,
+    IDOL = REPORT_TYPE.IDOL_ATTACK,
 }

@@ -11,14 +11,14 @@ public static class TroopEnum
     // requirement types (Requirement.m_type), as REWARD_TYPE
     public enum RequireType
     {
-        ITEM = (int)REWARD_TYPE.ITEM,
+        ITEM = REWARD_TYPE.ITEM,
     }
 }
 
 // Resource ids, as RESOURCE_ID
 public enum ResourceType
 {
-    MONEY = (int)RESOURCE_ID.GOLD,
-    FOOD = (int)RESOURCE_ID.FOOD,
-    WOOD = (int)RESOURCE_ID.WOOD,
+    MONEY = RESOURCE_ID.GOLD,
+    FOOD = RESOURCE_ID.FOOD,
+    WOOD = RESOURCE_ID.WOOD,
 }

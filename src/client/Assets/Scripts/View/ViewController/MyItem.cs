@@ -4,6 +4,6 @@ public static class MyItem
     // item ids, as ITEM_ID
     public enum Item
     {
-        ITEM_DIMENSIONDOOR = (int)ITEM_ID.BASE_RANDOM_MOVE,
+        ITEM_DIMENSIONDOOR = ITEM_ID.BASE_RANDOM_MOVE,
     }
 }

@@ -12,7 +12,7 @@ public class MarchSelectModel
     // march targets of the MarchSelect window ("type"), as MARCH_TYPE
     public enum MarchTarget
     {
-        MANOR_OCCUPY = (int)MARCH_TYPE.REINFORCE_THRONE,
+        MANOR_OCCUPY = MARCH_TYPE.REINFORCE_THRONE,
     }
 
     //存储Reinforce出征选兵界面下方出征队列的位置状态信息；
