@@ -45,6 +45,16 @@ public class BookmarkModel {
         return bb;
     }
 
+    // the index of the bookmark (sid, pos) among those selected, the two lists read as pairs; -1 when not selected
+    public static int GetSelectIndex(List<int> select_sid_list, List<int> select_pos_list, int sid, int pos) {
+        for (int i = 0; i < select_sid_list.Count && i < select_pos_list.Count; i++) {
+            if (select_sid_list[i] == sid && select_pos_list[i] == pos) {
+                return i;
+            }
+        }
+        return -1;
+    }
+
     public static bool HasMarked(int sid, int pos, out BookmarkBrief bb) {
         if (pos == CityModel.GetCurrId()) { //在本地服中收藏自己的城堡
             if (sid == PlayerModel.GetSelfPlayerDetail().m_svr_id) {

@@ -304,15 +304,7 @@ public class BookmarkCtl : WindowBaseCtl
             yield break;
         }
 
-        int select_idx = -1;
-        for (int i = 0; i < m_select_sid_list.Count && i < m_select_pos_list.Count; i++)
-        {
-            if (m_select_sid_list[i] == sid && m_select_pos_list[i] == pos)
-            {
-                select_idx = i;
-                break;
-            }
-        }
+        int select_idx = BookmarkModel.GetSelectIndex(m_select_sid_list, m_select_pos_list, sid, pos);
         if (select_idx >= 0)
         {
             m_select_pos_list.RemoveAt(select_idx);

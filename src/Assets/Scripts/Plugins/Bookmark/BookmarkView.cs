@@ -253,14 +253,7 @@ public class BookmarkView : WindowBaseView
 
     bool IsSelected(int sid, int pos)
     {
-        for (int i = 0; i < m_select_sid_list.Count && i < m_select_pos_list.Count; i++)
-        {
-            if (m_select_sid_list[i] == sid && m_select_pos_list[i] == pos)
-            {
-                return true;
-            }
-        }
-        return false;
+        return BookmarkModel.GetSelectIndex(m_select_sid_list, m_select_pos_list, sid, pos) >= 0;
     }
 
     void view__d__d__d_bookmark_item(Hashtable map)
