@@ -437,7 +437,6 @@ public class ResearchModel
 
         int buff_id = 0;
         int top_level = curr_data.r.r0.Count;
-        bool show_level_buff = (curr_data.a.a4 == 1);
         if (level > 0)
         {
             last_buff_dict = research_buff_list[level - 1];
