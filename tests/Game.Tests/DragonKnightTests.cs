@@ -169,6 +169,32 @@ namespace Game.Tests
             }
         }
 
+        // a player without the dragon on a server that has it: DragonPop lists the unlock's resources (game_dragon a9: food,
+        // wood, stone, iron), each row with its own resource's icon
+        [Fact]
+        public void DragonPopShowsEachUnlockResourceWithItsIcon()
+        {
+            System.Text.Json.Nodes.JsonNode served = m_game.Server.GetTable("svr_player");
+            System.Text.Json.Nodes.JsonNode player = served.DeepClone();
+            player["has_dragon"] = 0;
+            player["svr_has_dragon"] = 1;
+            m_game.Server.PutTable("svr_player", player);
+            m_game.Reload();
+            try
+            {
+                GameObject window = m_game.Open("DragonPop");
+                Assert.True(Child(window, "can_unlock_dragon_status").activeSelf);
+                Assert.Equal(new[] { "3-1", "3-2", "3-3", "3-4" }, Enumerable.Range(0, 4)
+                    .Select(i => Child(window, "[" + i + "]requirement_item").transform.Find("item_icon_sp").GetComponent<UITexture>().mainTexture.name));
+            }
+            finally
+            {
+                m_game.Close("DragonPop");
+                m_game.Server.PutTable("svr_player", served);
+                m_game.Reload();
+            }
+        }
+
         // the served dragon lair (building 62, position 62): a tap opens its pop (Dragon, Skills) and its dragon button switches
         // the scene: SceneManager's current scene is DragonScene, its view stands in the scene with the dragon and its
         // camera, and Main is closed; Hero's back button switches back to the main scene and reopens Main, and the closed

@@ -101,7 +101,7 @@ public class DragonPopView : WindowBaseView
                 
                 UITransform requirement_item = can_unlock_dragon_status["resource_req_list"][goods_name];
                 requirement_item.active = true;
-                requirement_item["item_icon_sp"].icon = DataUtil.GetIconName(ICON_TYPE.RESOURCE_MIN_ICON, i);
+                requirement_item["item_icon_sp"].icon = DataUtil.GetIconName(ICON_TYPE.RESOURCE_MIN_ICON, requir.m_id);
                 if (requir.m_meeted)
                 {
                     requirement_item["requirement_item_status"]["no_meet_status"].active = false;
