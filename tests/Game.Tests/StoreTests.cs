@@ -260,7 +260,7 @@ namespace Game.Tests
         public void VipShowsTheServedVipLevel()
         {
             Assert.NotNull(m_game.Open("VIP", new Hashtable()));
-            // svr_player: vip_level 10; game_vip_new serves two stages of ten levels
+            // svr_player: vip_level 10; game_vip_new serves four stages of ten levels
             Assert.Equal("VIP Level 10", Label("VIP", "main_page_title"));
             m_game.Close("VIP");
         }
@@ -342,6 +342,31 @@ namespace Game.Tests
                 Assert.Equal("VIP Level 14", ShownText(vip, "main_page_title"));
                 Assert.True(UICamera.Click(Shown(vip, "[4]select_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 14", 5f));
+            }
+            finally
+            {
+                m_game.Close("VIP");
+                m_game.Server.PutTable("svr_player", served);
+                m_game.Reload();
+            }
+        }
+
+        // A player of stage III (VIP level 21): the main page names the stage and the next one in Roman numerals
+        [Fact]
+        public void VipsThirdStageNamesTheFourthAsNext()
+        {
+            System.Text.Json.Nodes.JsonNode served = m_game.Server.GetTable("svr_player");
+            System.Text.Json.Nodes.JsonNode player = served.DeepClone();
+            player["vip_stage"] = 3;
+            player["vip_level"] = 21;
+            player["vip_point"] = 60000;
+            m_game.Server.PutTable("svr_player", player);
+            m_game.Reload();
+            try
+            {
+                GameObject vip = m_game.Open("VIP", new Hashtable());
+                Assert.Equal("Stage III", ShownText(vip, "cur_vip_stage_desc"));
+                Assert.Equal("Stage IV", ShownText(vip, "next_vip_stage_desc"));
             }
             finally
             {

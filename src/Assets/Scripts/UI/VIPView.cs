@@ -307,17 +307,17 @@ public class VIPView : WindowBaseView {
         }
         string result = String.Empty;
         if (num > 8) {
-            result = appendRoma(2);
-            result += "V";
+            result = appendRoma(10 - num);
+            result += "X";
         }
         else if (num > 3) {
             int current = Mathf.Abs(num - 5);
             result = appendRoma(current);
             if (num - 5 > 0) {
-                result += "V";
+                result = "V" + result;
             }
             else {
-                result = "V" + result;
+                result += "V";
             }
         }
         else {
