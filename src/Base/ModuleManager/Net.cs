@@ -241,8 +241,8 @@ public class Net : Manager
                 if (param.m_abandon_callback != null)
                 {
                     param.m_abandon_callback(param);
-                    return false;
                 }
+                return false;
             }
         }
         else
