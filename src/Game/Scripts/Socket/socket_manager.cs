@@ -79,6 +79,7 @@ public class SocketManager
         SocketManagerHelper.AddSocketMsg(item);
         item = GetSocketItem((int)USOCKET_MSG_TYPE.USOCKET_TYPE_RECEIVE, ReceiveFunc);
         SocketManagerHelper.AddSocketMsg(item);
+        StartTimer();
     }
 
     private SocketItem GetSocketItem(int type, Callback<Hashtable> func)
