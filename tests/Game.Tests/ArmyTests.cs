@@ -451,6 +451,34 @@ namespace Game.Tests
             }
         }
 
+        // Repair opened on the logs (one resource, wood), then on 4 wounded Boiling Oil: both of the oil's resources show,
+        // 15 and 8 a trap.
+        [Fact]
+        public void CitywallHealOpenedOnAnotherTrapShowsAllItsResources()
+        {
+            System.Text.Json.Nodes.JsonNode city = m_game.Server.GetTable("svr_city_list");
+            System.Text.Json.Nodes.JsonNode with_oil = city.DeepClone();
+            with_oil[0]["fort_dead"] = System.Text.Json.Nodes.JsonNode.Parse("[6, 4]");
+            m_game.PutBack("svr_city_list", with_oil);
+            try
+            {
+                GameObject window = m_game.Open("CitywallHeal", Param("troop_id", 0, "cur_status", 0));
+                Assert.Equal("Need: 120", Shown(window, "[0]resource_item/need_desc"));
+                Assert.Null(Shown(window, "[1]resource_item/need_desc"));
+                m_game.Close("CitywallHeal");
+
+                window = m_game.Open("CitywallHeal", Param("troop_id", 1, "cur_status", 0));
+                Assert.Equal("Boiling Oil", Text(window, "title_lb"));
+                Assert.Equal("Need: 60", Shown(window, "[0]resource_item/need_desc"));
+                Assert.Equal("Need: 32", Shown(window, "[1]resource_item/need_desc"));
+            }
+            finally
+            {
+                m_game.Close("CitywallHeal");
+                m_game.PutBack("svr_city_list", city);
+            }
+        }
+
         // The details a troop's or trap's icon opens: what the player has of it, from the served city.
         [Theory]
         [InlineData("TroopDetail", "other_info_root/item_own_lb", "Owned: 120")]

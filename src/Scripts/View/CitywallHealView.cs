@@ -191,6 +191,7 @@ public class CitywallHealView : WindowBaseView
 
 			
 				UITransform item = m_ui_container["resource_list"][ui_name] as UITransform;
+				item.active = true;
 				if (r.m_is_the_limit)
 				{
 					item["lack_resources_tab"].active = false;
