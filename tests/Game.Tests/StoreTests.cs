@@ -328,45 +328,39 @@ namespace Game.Tests
         [Fact]
         public void VipsSecondStageCountsItsLevelsFromEleven()
         {
-            System.Text.Json.Nodes.JsonNode served = m_game.Server.GetTable("svr_player");
-            System.Text.Json.Nodes.JsonNode player = served.DeepClone();
-            player["vip_stage"] = 2;
-            player["vip_level"] = 14;
-            player["vip_point"] = 18500;
-            m_game.Server.PutTable("svr_player", player);
-            m_game.Reload();
-            try
+            OpenVipAs(2, 14, 18500, vip =>
             {
-                GameObject vip = m_game.Open("VIP", new Hashtable());
                 Assert.Equal("Stage II", ShownText(vip, "cur_vip_stage_desc"));
                 Assert.Equal("VIP Level 14", ShownText(vip, "main_page_title"));
                 Assert.True(UICamera.Click(Shown(vip, "[4]select_btn")));
                 Assert.True(PlayerLoop.RunUntil(() => ShownText(vip, "detail_cur_level_lb") == "VIP 14", 5f));
-            }
-            finally
-            {
-                m_game.Close("VIP");
-                m_game.Server.PutTable("svr_player", served);
-                m_game.Reload();
-            }
+            });
         }
 
         // A player of stage III (VIP level 21): the main page names the stage and the next one in Roman numerals
         [Fact]
         public void VipsThirdStageNamesTheFourthAsNext()
         {
+            OpenVipAs(3, 21, 60000, vip =>
+            {
+                Assert.Equal("Stage III", ShownText(vip, "cur_vip_stage_desc"));
+                Assert.Equal("Stage IV", ShownText(vip, "next_vip_stage_desc"));
+            });
+        }
+
+        // VIP opened for the served player at another stage, level and points; the served player comes back after
+        void OpenVipAs(int stage, int level, long point, System.Action<GameObject> check)
+        {
             System.Text.Json.Nodes.JsonNode served = m_game.Server.GetTable("svr_player");
             System.Text.Json.Nodes.JsonNode player = served.DeepClone();
-            player["vip_stage"] = 3;
-            player["vip_level"] = 21;
-            player["vip_point"] = 60000;
+            player["vip_stage"] = stage;
+            player["vip_level"] = level;
+            player["vip_point"] = point;
             m_game.Server.PutTable("svr_player", player);
             m_game.Reload();
             try
             {
-                GameObject vip = m_game.Open("VIP", new Hashtable());
-                Assert.Equal("Stage III", ShownText(vip, "cur_vip_stage_desc"));
-                Assert.Equal("Stage IV", ShownText(vip, "next_vip_stage_desc"));
+                check(m_game.Open("VIP", new Hashtable()));
             }
             finally
             {
